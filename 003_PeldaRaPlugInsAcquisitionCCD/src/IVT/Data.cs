@@ -1,0 +1,14 @@
+namespace PeldaRa.PlugIns.Acquisition.CCD.IVT
+{
+    using PeldaRa.Controls.Acquisition;
+    using PeldaRa.Hardware.Detector;
+    using PeldaRa.Hardware.Graphics;
+    using PeldaRa.Hardware.Setup;
+    using PeldaRa.Hardware.Spectrometer;
+    using PeldaRa.Library;
+
+    /// <summary>
+    /// A parameterless delegate used to queue work through the dispatcher.
+    /// </summary>
+    public delegate void VoidDelegate();
+}

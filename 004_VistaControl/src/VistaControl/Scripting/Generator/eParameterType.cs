@@ -1,0 +1,18 @@
+using System;
+using PeldaRa.Library.Control;
+
+namespace VistaControl.Scripting.Generator
+{
+	/// <summary>
+	/// Kinds of value a generated script parameter can hold.
+	/// </summary>
+	public enum eParameterType
+	{
+		Filename,
+		IntegerValue,
+		DoubleValue,
+		String,
+		Variable,
+		Wavelength
+	}
+}

@@ -1,0 +1,20 @@
+using DetectorPiCam.Classes;
+using TorleTo.Interop.PI;
+using TorleTo.Interop.PI.Enums;
+using System.Windows;
+using PeldaRa.Library;
+using PeldaRa.Library.PlugInSystem;
+
+namespace DetectorPiCam
+{
+    public class Registration : PlugInBaseRegister
+    {
+        /// <summary>
+        /// Entry point for the plug-in system; it registers a single Driver instance.
+        /// </summary>
+        public void main()
+        {
+            RegisterDriverDetectorPlugIn(new Driver());
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Windows;
+
+namespace HardwareControl
+{
+    public partial class App : Application
+    {
+    }
+
+}

@@ -1,0 +1,31 @@
+namespace PeldaRa.Hardware.ArduinoHardware
+{
+	#region Enumeration 
+	public enum eFilterWheelPath
+	{
+		right,
+		left
+	}
+	public enum eMotorType
+	{
+		Disabled,
+		LinearStage,
+		LinearStageLong,
+		RotaryStage,
+		FilterWheel,
+		FilterWheel2,
+		FilterWheel3,
+		Polarizer,
+		Shutter,
+		Alignment,
+		/// <summary>Universial UDP (Universial Device Port)</summary>
+		UDP,
+		OlympusWheel,
+		Pinhole
+	}
+	/// <summary>
+	/// The values run 0 to 6; None is last, so the default is AlwaysOpen.
+	/// </summary>
+	public enum eShutterMode { AlwaysOpen, AlwaysClosed, OpenForExposure, OpenForExperiment, Open, Closed, None }
+	#endregion
+}

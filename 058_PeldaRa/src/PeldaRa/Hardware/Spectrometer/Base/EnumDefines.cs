@@ -1,0 +1,3 @@
+namespace PeldaRa.Hardware.Spectrometer.Base
+{
+}

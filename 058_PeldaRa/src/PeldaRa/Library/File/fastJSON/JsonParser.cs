@@ -1,0 +1,5 @@
+using System.IO;
+
+namespace PeldaRa.Library.File.fastJSON
+{
+}
