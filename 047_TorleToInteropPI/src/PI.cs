@@ -34,11 +34,6 @@ namespace TorleTo.Interop.PI
         [MarshalAs(UnmanagedType.I4)]
 		public int              valueCount;
 	}
-	public struct ColumnDefectStruct
-	{
-	    public PixelLocationStruct start;
-	    public int height;
-	}
 	/// <summary>
 	/// Numbering starts at 1, so a zero-initialised field of this type holds no named member. The
 	/// same holds for the other enums here except DynamicsMask.
