@@ -1,0 +1,6 @@
+// The callers import these namespaces but use none of their members; a namespace exists in an
+// assembly only through a type, so each holds an empty NamespaceDoc.
+namespace PeldaRa.Resources.Strings { internal static class NamespaceDoc { } }
+namespace PeldaRa.Resources.Menu.ControlMenu { internal static class NamespaceDoc { } }
+namespace PeldaRa.Resources.Setup { internal static class NamespaceDoc { } }
+namespace PeldaRa.Resources.Classes { internal static class NamespaceDoc { } }
