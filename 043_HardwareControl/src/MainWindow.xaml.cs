@@ -280,7 +280,14 @@ namespace HardwareControl
         {
             if (sender == mnuFileOpen)
             {
-               
+                Microsoft.Win32.OpenFileDialog? dlg = new Microsoft.Win32.OpenFileDialog()
+                {
+                    DefaultExt = ".settings",
+                    Filter = "Settings Files (*.settings)|*.settings|All Files (*.*)|*.*",
+                };
+                // Writes what Save wrote back to the connected devices with the same IDs.
+                if (dlg.ShowDialog() == true)
+                    statusBarText.Text = Boards.LoadDeviceSettingsFromFile(dlg.FileName) ? "open ok" : "open failed";
             }
             else if (sender == mnuFileSave)
             {

@@ -79,7 +79,8 @@ namespace HardwareControl.Controls
             // their own Loaded runs.
             foreach (ControlLaser cl in wrapMain.Children) cl.parentControl = this;
 
-            if (parentBoard.OpenConnection("192.168.1.10", 5000))
+            // The address the readout found the board at (from its settings), else the first board's.
+            if (parentBoard.OpenConnection(parentBoard.IP ?? "192.168.1.10", 5000))
             {
                 ctrlSerialnumber.Text = parentBoard.SendAndReceive("?serial");
 

@@ -234,11 +234,11 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
                 string result = ParentDevice.SendAndReceive($"s{ID}.lock?", 1000);
                 if (result.ToLower().Contains("ok"))
                 {
-                    // its "Ok 123" we want to return the ID only
+                    // its "123 ok" we want to return the ID only
                     string[] parts = result.Split(' ');
                     if (parts.Length == 2)
                     {
-                        return int.Parse(parts[1]);
+                        return int.Parse(parts[0]);
                     }
                 }
                 return -1;

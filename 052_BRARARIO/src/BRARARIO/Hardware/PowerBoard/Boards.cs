@@ -20,7 +20,7 @@ namespace BRARARIO.Hardware.PowerBoard
 
         /// <summary>
         /// read out power boards: check for ethernet connections
-        /// (search in the ip range 192.168.1.10 - 12)
+        /// (search in the ip range 192.168.1.10 - 12, unless the boards' settings name others)
         /// and USB for available boards and their devices
         /// </summary>
         /// <returns>list of available power boards</returns>
@@ -68,12 +68,16 @@ namespace BRARARIO.Hardware.PowerBoard
             {
                 for (int i = 0; i <= 2; i++)
                 {
-                    string ip = $"192.168.1.{10 + i}";
+                    // "Board1.settings" .. "Board3.settings" in Board.SettingsPath may name
+                    // another address and port.
+                    Settings settings = Board.LoadSettingsFromFile<Settings>($"Board{i + 1}.settings");
+                    string ip = settings?.Connection_IP ?? $"192.168.1.{10 + i}";
+                    int port = settings?.Connection_Port > 0 ? settings.Connection_Port : Board.DefaultPort;
                     // The availability check comes before opening so unreachable addresses are
                     // skipped without waiting for the open timeout.
-                    if (Board.IsBoardAvailable(ip))
+                    if (Board.IsBoardAvailable(ip, port))
                     {
-                        Board etherBoard = new Board { Name = $"Board{i + 1}" };
+                        Board etherBoard = new Board { Name = $"Board{i + 1}", Port = port };
                         // The board is kept only if the connection opens within 5000 ms; a
                         // reachable address that fails to open is dropped.
                         if (etherBoard.OpenConnection(ip, 5000))
@@ -126,6 +130,47 @@ namespace BRARARIO.Hardware.PowerBoard
             catch (Exception ex)
             {
                 Logfile.AddString("PowerBoard.Boards.SaveSettingsAsFile(): " + ex.Message);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Reads a JSON list of devices as HardwareControl's File > Save writes it and writes the
+        /// motor names and parameters and the output names and types back to the connected devices
+        /// with the same ID; returns false and logs the message on any error.
+        /// </summary>
+        public bool LoadDeviceSettingsFromFile(string filename)
+        {
+            try
+            {
+                foreach (JsonElement saved in JsonDocument.Parse(File.ReadAllText(filename)).RootElement.EnumerateArray())
+                {
+                    DeviceBase device = GetDeviceByID(saved.GetProperty("ID").GetString());
+                    if (device is DeviceMotorCard motorCard)
+                    {
+                        List<Motor> motors = saved.GetProperty("Motors").Deserialize<List<Motor>>();
+                        for (int i = 0; i < motors.Count && i < motorCard.Motors.Count; i++)
+                        {
+                            motorCard.Motors[i].Parameters = motors[i].Parameters;
+                            motorCard.Motors[i].SaveParameters();
+                            motorCard.Motors[i].SetName(motors[i].Name);
+                        }
+                    }
+                    else if (device is DeviceOutputCard outputCard)
+                    {
+                        JsonElement outputs = saved.GetProperty("Outputs");
+                        for (int i = 0; i < outputs.GetArrayLength() && i < outputCard.Outputs.Count; i++)
+                        {
+                            outputCard.Outputs[i].SetName(outputs[i].GetProperty("Name").GetString());
+                            outputCard.Outputs[i].SetType((eOutputType)outputs[i].GetProperty("Type").GetInt32());
+                        }
+                    }
+                }
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Logfile.AddString("PowerBoard.Boards.LoadDeviceSettingsFromFile(): " + ex.Message);
                 return false;
             }
         }

@@ -18,6 +18,14 @@ namespace BRARARIO.Hardware.PowerBoard
         LaserSafety = 4,
         ShutterControl = 5,
         OutputControl = 6,
+        NONE = None,
+        POWERBOARD_V4 = PowerBoard,
+        MOTOR_CARD = MotorControl,
+        MIRROR_CARD = MirrorControl,
+        LASER_SAFETY = LaserSafety,
+        SHUTTER_CARD = ShutterControl,
+        OUTPUT_CARD = OutputControl,
+        PBIO16 = OutputControl,
     }
 
     /// <summary>
@@ -27,6 +35,7 @@ namespace BRARARIO.Hardware.PowerBoard
     {
         Enabled = 0,
         Disabled = 1,
+        Close = Disabled,
     }
 
     public enum eLaser
@@ -48,7 +57,10 @@ namespace BRARARIO.Hardware.PowerBoard
     {
         On = 0,
         Off = 1,
-        None = 2
+        None = 2,
+        Interlocked = 3,
+        ON = On,
+        OFF = Off,
     }
 
     /// <summary>
@@ -66,14 +78,21 @@ namespace BRARARIO.Hardware.PowerBoard
     {
         Open = 0,
         Close = 1,
-        None = 2
+        None = 2,
+        Position1 = Open,
+        Position2 = Close,
     }
 
     public enum eOutputState
     {
         Off = 0,
         On = 1,
-        None = 2
+        None = 2,
+        OFF = Off,
+        ON = On,
+        Undefined = None,
+        Pos1 = On,
+        Pos2 = Off,
     }
 
     public enum eOutputType
@@ -88,6 +107,8 @@ namespace BRARARIO.Hardware.PowerBoard
         Switch2 = 7,
         Switch3 = 8,
         Switch4 = 9,
+        CalibLamp = 10,
+        Output = 11,
     }
 
     /// <summary>
@@ -97,7 +118,13 @@ namespace BRARARIO.Hardware.PowerBoard
     {
         Open = 0,
         Close = 1,
-        None = 2
+        None = 2,
+        P1 = Open,
+        P0 = Close,
+        OPEN = Open,
+        CLOSE = Close,
+        ssOpen = Open,
+        ssClose = Close,
     }
 
     namespace Classes
@@ -145,6 +172,13 @@ namespace BRARARIO.Hardware.PowerBoard
             ND_Linear2 = 6,
             AlignX = 7,
             AlignY = 8,
+            LinearStageImage1 = 9,
+            LinearStageImage2 = 10,
+            AASFilter = 11,
+            RotaryStage = Rotarystage,
+            LinearStage = Linearstage,
+            NDFilterLinear1 = ND_Linear1,
+            NDFilterLinear2 = ND_Linear2,
 
         }
     }

@@ -91,13 +91,13 @@ namespace BRARARIO.Hardware.PowerBoard.Classes
                 string s = ReadParametersComplete(device, motorName);
                 // Expected reply form "name:key=value;key=value;...". A null reply or a missing
                 // ':' throws and the method returns false.
-                string[] list = s.Split(":");
-                string[] list2 = list[1].Split(";");
+                string[] list = s.Split(':');
+                string[] list2 = list[1].Split(';');
                 // Keys not listed below are ignored; a bad number stops parsing midway, leaving
                 // the fields set so far changed.
                 foreach(string s2 in list2)
                 {
-                    string[] list3 = s2.Split("=");
+                    string[] list3 = s2.Split('=');
                     if (list3[0] == "type")
                         Type = list3[1];
                     else if (list3[0] == "dir")
@@ -305,7 +305,7 @@ namespace BRARARIO.Hardware.PowerBoard.Classes
         {
             if (s != null && s.Contains("="))
             {
-                string[] list = s.Split("=");
+                string[] list = s.Split('=');
                 // Takes the text after the last '=', so "a=b=3" gives "3"; a string without '=' is
                 // returned as is.
                 return list.Last();
