@@ -1,0 +1,20 @@
+// Stand-in for Actipro namespaces that the parts name in using directives but take no type from.
+namespace ActiproSoftware.Ribbon { internal static class NamespaceAnchor { } }
+namespace ActiproSoftware.Windows.Input { internal static class NamespaceAnchor { } }
+namespace ActiproSoftware.Windows.Data { internal static class NamespaceAnchor { } }
+namespace ActiproSoftware.Windows.Media { internal static class NamespaceAnchor { } }
+namespace ActiproSoftware.Windows.Shapes { internal static class NamespaceAnchor { } }
+namespace ActiproSoftware.Windows.Extensions { internal static class NamespaceAnchor { } }
+namespace ActiproSoftware.Windows.Controls.Shapes { internal static class NamespaceAnchor { } }
+namespace ActiproSoftware.Windows.Controls.ProgressIndication { internal static class NamespaceAnchor { } }
+namespace ActiproSoftware.Windows.Controls.Docking.Documents { internal static class NamespaceAnchor { } }
+namespace ActiproSoftware.Windows.Controls.Ribbon.Framework { internal static class NamespaceAnchor { } }
+namespace ActiproSoftware.Windows.Controls.Ribbon.Primitives { internal static class NamespaceAnchor { } }
+namespace ActiproSoftware.Windows.Controls.Ribbon.Controls.Primitives { internal static class NamespaceAnchor { } }
+namespace ActiproSoftware.Windows.Controls.SyntaxEditor.Outlining { internal static class NamespaceAnchor { } }
+namespace ActiproSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt { internal static class NamespaceAnchor { } }
+namespace ActiproSoftware.Collections.ObjectModel { internal static class NamespaceAnchor { } }
+namespace ActiproSoftware.Shared.Imaging { internal static class NamespaceAnchor { } }
+namespace ActiproSoftware.Shared.Media.Imaging { internal static class NamespaceAnchor { } }
+namespace ActiproSoftware.Text.Utility { internal static class NamespaceAnchor { } }
+namespace ActiproSoftware.Text.Languages.DotNet { internal static class NamespaceAnchor { } }
