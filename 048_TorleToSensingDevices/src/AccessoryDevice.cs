@@ -92,7 +92,7 @@ namespace TorleTo.SensingDevices
         {
             // The buffer is passed by reference, so the interop layer may replace the array the
             // caller passed in. Count is forwarded unchecked against the buffer length.
-            PicamError ret = internalAccess.ReadNVRAM(Handle, section, offset, ref buffer, count);
+            PicamError ret = internalAccess.ReadNVRAM(Handle, (InteropNvramSection)section, offset, ref buffer, count);
             if (ret != PicamError.None)
             {
                 handleError("ReadNvram Failed", ret);
@@ -111,7 +111,7 @@ namespace TorleTo.SensingDevices
         public void WriteNvram(NvramSection section, UInt32 offset, Byte[] buffer, int count)
         {
             // Count is forwarded unchecked; the caller must keep it within the buffer length.
-            PicamError ret = internalAccess.WriteNVRAM(Handle, section, offset, buffer, count);
+            PicamError ret = internalAccess.WriteNVRAM(Handle, (InteropNvramSection)section, offset, buffer, count);
             if (ret != PicamError.None)
             {
                 handleError("WriteNvram Failed", ret);
@@ -343,7 +343,7 @@ namespace TorleTo.SensingDevices
                 return (RegisterLogType)log_type;
             }
             set {
-                PicamError ret = internalAccess.SetRegisterLogType(Handle, value);
+                PicamError ret = internalAccess.SetRegisterLogType(Handle, (InteropRegisterLogType)value);
                 if (ret != PicamError.None)
                 {
                     handleError("SetRegisterLogType Failed", ret);

@@ -463,14 +463,14 @@ namespace TorleTo.SensingDevices {
 
         [CLSCompliant( false )]
         public void ReadNvram( NvramSection section, uint offset, ref byte[] buffer, int count ) {
-            PicamError ret = internalAccess.ReadNVRAM( this.Handle, section, offset, ref buffer, count );
+            PicamError ret = internalAccess.ReadNVRAM( this.Handle, (InteropNvramSection)section, offset, ref buffer, count );
             if( ret != PicamError.None )
                 handleError( "ReadNvram Failed", ret );
         }
 
         [CLSCompliant( false )]
         public void WriteNvram( NvramSection section, uint offset, byte[] buffer, int count ) {
-            PicamError ret = internalAccess.WriteNVRAM( this.Handle, section, offset, buffer, count );
+            PicamError ret = internalAccess.WriteNVRAM( this.Handle, (InteropNvramSection)section, offset, buffer, count );
             if( ret != PicamError.None ) {
                 // A failing write never raises NvramUpdated; the handler is expected to throw, and
                 // the return stops the event either way.
@@ -679,7 +679,7 @@ namespace TorleTo.SensingDevices {
 
         public RegisterLogType RegisterLogType {
             set {
-                PicamError ret = internalAccess.SetRegisterLogType( this.Handle, value );
+                PicamError ret = internalAccess.SetRegisterLogType( this.Handle, (InteropRegisterLogType)value );
                 if( ret != PicamError.None )
                     handleError( "SetRegisterLogType Failed", ret );
             }
@@ -688,7 +688,7 @@ namespace TorleTo.SensingDevices {
                 PicamError ret = internalAccess.GetRegisterLogType( this.Handle, out retVal );
                 if( ret != PicamError.None )
                     handleError( "GetRegisterLogType Failed", ret );
-                return retVal;
+                return (RegisterLogType)retVal;
             }
         }
 

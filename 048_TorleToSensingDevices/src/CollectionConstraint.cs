@@ -70,23 +70,23 @@ namespace TorleTo.SensingDevices {
         /// CollectionConstraintStruct of XmlConstraint class
         /// </param>
         internal Constraint( CollectionConstraintStruct constrainStruct )
-            : base( constrainStruct.severity, constrainStruct.scope ) {
+            : base( (ConstraintSeverity)constrainStruct.severity, (ConstraintScope)constrainStruct.scope ) {
         }
 
         internal Constraint( RangeConstraintStruct constrainStruct )
-            : base( constrainStruct.severity, constrainStruct.scope ) {
+            : base( (ConstraintSeverity)constrainStruct.severity, (ConstraintScope)constrainStruct.scope ) {
         }
 
         internal Constraint( RegionsOfInterestConstraintStruct constrainStruct )
-            : base( constrainStruct.severity, constrainStruct.scope ) {
+            : base( (ConstraintSeverity)constrainStruct.severity, (ConstraintScope)constrainStruct.scope ) {
         }
 
         internal Constraint( PulseConstraintStruct constrainStruct )
-            : base( constrainStruct.severity, constrainStruct.scope ) {
+            : base( (ConstraintSeverity)constrainStruct.severity, (ConstraintScope)constrainStruct.scope ) {
         }
 
         internal Constraint( ModulationConstraintStruct constrainStruct )
-            : base( constrainStruct.severity, constrainStruct.scope ) {
+            : base( (ConstraintSeverity)constrainStruct.severity, (ConstraintScope)constrainStruct.scope ) {
         }
 
         /// <summary>

@@ -137,7 +137,7 @@ namespace TorleTo.SensingDevices
             // The driver return code is not checked, so on failure the last cached access value is
             // returned.
             InteropCamSetting.GetParameterValueAccess(hcam, paramId, ref access);
-            return access;
+            return (ValueAccess)access;
         }
 
         /// <summary>
@@ -147,7 +147,7 @@ namespace TorleTo.SensingDevices
         {
             // As with GetAccess, a failed call leaves the previously stored mask in place.
             InteropCamSetting.GetSettingDynamicsMask(hcam, paramId, ref dynamicsMask);
-            return dynamicsMask;
+            return (SettingDynamics)dynamicsMask;
         }
 
         #endregion

@@ -25,7 +25,7 @@ namespace TorleTo.SensingDevices
         private InteropCameraParameterSetting interopCamSetting_ = new InteropCameraParameterSetting();
         private Int64 hCam_;
         private ParameterName paramId_;
-        private ValueAccess access_;
+        private TorleTo.Interop.PI.ValueAccess access_;
         private DynamicsMask dynamicsMask_;
         private bool canWait_;
         private ReadOnlyCollection<T> statusPurview_;
@@ -208,7 +208,7 @@ namespace TorleTo.SensingDevices
         {
             // access_ is refreshed from the device on every call, and the return code is ignored.
             interopCamSetting_.GetParameterValueAccess(hCam_, paramId_, ref access_);
-            return access_;
+            return (ValueAccess)access_;
         }
         /// <summary>
         /// GetSettingDynamics.
@@ -217,7 +217,7 @@ namespace TorleTo.SensingDevices
         public SettingDynamics GetSettingDynamics()
         {
             interopCamSetting_.GetSettingDynamicsMask(hCam_, paramId_, ref dynamicsMask_);
-            return dynamicsMask_;
+            return (SettingDynamics)dynamicsMask_;
         }
 
         private void handleError(string errStr, PicamError retCode)

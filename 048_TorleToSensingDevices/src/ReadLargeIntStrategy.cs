@@ -15,7 +15,7 @@ namespace TorleTo.SensingDevices
         #region Fields (5) 
         private long hcam;
         private ParameterName paramId;
-        private ValueAccess access;
+        private TorleTo.Interop.PI.ValueAccess access;
         private DynamicsMask dynamicsMask;
 
         private InteropCameraParameterSetting InteropCamSetting = new InteropCameraParameterSetting();
@@ -88,14 +88,14 @@ namespace TorleTo.SensingDevices
             // The return code is ignored here; if the call fails, the value read last time is
             // returned.
             InteropCamSetting.GetParameterValueAccess(hcam, paramId, ref access);
-            return access;
+            return (ValueAccess)access;
         }
 
         public SettingDynamics GetSettingDynamics()
         {
             // Also ignores the return code, and the mask is returned as SettingDynamics.
             InteropCamSetting.GetSettingDynamicsMask(hcam, paramId, ref dynamicsMask);
-            return dynamicsMask;
+            return (SettingDynamics)dynamicsMask;
         }
 
         private void handleError(string errStr, PicamError retCode)

@@ -81,19 +81,19 @@ namespace TorleTo.SensingDevices
         protected override ValueAccess GetAccess()
         {
             InteropCamSetting.GetParameterValueAccess(cameraHandle, paramId, ref access);
-            return access;
+            return (ValueAccess)access;
         }
 
         protected override SettingDynamics GetSettingDynamics()
         {
             InteropCamSetting.GetSettingDynamicsMask(cameraHandle, paramId, ref dynamicsMask);
-            return dynamicsMask;
+            return (SettingDynamics)dynamicsMask;
         }
 
         private readonly InteropCamera interopCamera_ = new InteropCamera();
         private readonly InteropCameraParameterSetting InteropCamSetting = new InteropCameraParameterSetting();
 
-        private ValueAccess access;
+        private TorleTo.Interop.PI.ValueAccess access;
         private DynamicsMask dynamicsMask;
         private Int64 cameraHandle;
         private ParameterName paramId;

@@ -101,7 +101,7 @@ namespace TorleTo.SensingDevices
         parallelLengthConstraint  = new RangeConstraint<int>(constraintStruct.parallelLengthConstraint);
         emptySet                  = Convert.ToBoolean(constraintStruct.emptySet);
         maxCount                  = constraintStruct.maxroiCount;
-        rules                     = constraintStruct.rules;
+        rules                     = (RegionsOfInterestConstraintRules)constraintStruct.rules;
 
         // The validator is built once from the device limits; later changes to these range
         // constraints do not reach it.
@@ -202,7 +202,7 @@ namespace TorleTo.SensingDevices
 
       protected override bool DoIsValid(RegionOfInterestCollection value)
       {
-          RegionsOfInterestValidationResult result = validator.Validate(value);
+          RegionsOfInterestValidationFailure result = validator.Validate(value);
           // The validator returns null when the set passes, and a result object describing the
           // failure otherwise.
           return result == null;

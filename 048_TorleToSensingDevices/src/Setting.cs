@@ -116,7 +116,7 @@ namespace TorleTo.SensingDevices
 				{
 					handleError("GetParameterExtrinsicDynamics failed", retCode);
 				}
-				return dynamics;
+				return (SettingDynamics)dynamics;
 			}
 		}
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using TorleTo.SupportServices.Logging;
 using TorleTo.SupportServices.Threading;
 using System.Diagnostics;
 using System.Threading;
@@ -107,8 +108,8 @@ namespace TorleTo.SpectralDevices
                 // otherwise the next blocking set would return at once.
                 if (SyncClient.WaitOne(180000, true))
                     SyncClient.Reset();
-                // IOError is not cleared here, so an error kept from an earlier command is thrown
-                // again by every later blocking set.
+                // IOError is cleared when the next command starts, so only this command's error is
+                // thrown here.
                 if (IOError != null)
                     throw IOError;
             }
@@ -360,7 +361,7 @@ namespace TorleTo.SpectralDevices
             }
         }
 
-        private Utility MonoUtility = new Utility();
+        private TorleTo.Interop.Arc.Utility MonoUtility = new TorleTo.Interop.Arc.Utility();
         /// <summary>
         /// A supplied exception takes precedence. Otherwise an IOException is built from the text
         /// of the error code, with no inner exception since e is null on that branch.

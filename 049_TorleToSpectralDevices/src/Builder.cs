@@ -75,7 +75,7 @@ namespace TorleTo.SpectralDevices
         TorleTo.Interop.Arc.ExternalFilterWheel.Information ArcExtInfor = new TorleTo.Interop.Arc.ExternalFilterWheel.Information();
         TorleTo.Interop.Arc.Monochromator.Communication ArcComm = new TorleTo.Interop.Arc.Monochromator.Communication();
         TorleTo.Interop.Arc.ExternalFilterWheel.Communication ArcExtComm = new TorleTo.Interop.Arc.ExternalFilterWheel.Communication();
-        TorleTo.Interop.Arc.Utility MonoUtility = new Utility();
+        TorleTo.Interop.Arc.Utility MonoUtility = new TorleTo.Interop.Arc.Utility();
         TorleTo.Interop.Arc.DirectCommunication ArcCommDirect = new DirectCommunication();
         TorleTo.Interop.Arc.Initialization MonoInit = new Initialization();
         TorleTo.Interop.Arc.LightSourceDevice.Communication ArcSourceCom = new TorleTo.Interop.Arc.LightSourceDevice.Communication();

@@ -14,7 +14,7 @@ namespace TorleTo.SpectralDevices
         /// Each instance owns its own interop objects; every call passes monoEnum to select the
         /// device.
         /// </summary>
-        FilterWheel filter = new FilterWheel();
+        TorleTo.Interop.Arc.ExternalFilterWheel.FilterWheel filter = new TorleTo.Interop.Arc.ExternalFilterWheel.FilterWheel();
         Communication ComPort = new Communication();
 
         internal void close(int monoEnum, out int errorCode)

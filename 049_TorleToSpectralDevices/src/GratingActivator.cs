@@ -1,10 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading;
-using TorleTo.SupportServices.Devices;
-using TorleTo.SupportServices.Abstractions;
 using TorleTo.SupportServices.Threading;
-using TorleTo.SupportServices.ExceptionTypes;
 
 namespace TorleTo.SpectralDevices
 {

@@ -1,7 +1,4 @@
-using TorleTo.SupportServices.Abstractions;
-using TorleTo.SupportServices.Exceptions;
 using TorleTo.SupportServices.Threading;
-using TorleTo.SupportServices.Devices;
 
 namespace TorleTo.SpectralDevices
 {

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TorleTo.SupportServices.Exceptions;
-using TorleTo.SupportServices.Abstractions;
 using TorleTo.SupportServices.Threading;
 
 namespace TorleTo.SpectralDevices

@@ -787,12 +787,12 @@ namespace TorleTo.SpectralDevices
         /// </summary>
         public void UpdateGrating(int gratingIndex, int groovesPerMm, string blazeDetails, bool blazingNm, bool blazingUm, bool blazingHolographic, bool mirror)
             {
-            TorleTo.Interop.Arc.Monochromator.Reserved rt;
-            rt = new Reserved();
+            TorleTo.Interop.Arc.Monochromator.AdvancedGrating rt;
+            rt = new AdvancedGrating();
             const int maxBlazeStringLength = 314;
 
             Int32 errorCode;
-            rt.GratingInstallNoHello(tag.MonoEnum, gratingIndex, groovesPerMm, new StringBuilder(blazeDetails), blazingNm, blazingUm, blazingHolographic, mirror, maxBlazeStringLength, out errorCode);
+            rt.Install(tag.MonoEnum, gratingIndex, groovesPerMm, blazeDetails.Length > maxBlazeStringLength ? blazeDetails.Substring(0, maxBlazeStringLength) : blazeDetails, blazingNm, blazingUm, blazingHolographic, mirror, false, out errorCode);
 
             if (errorCode == 0)
                 return;

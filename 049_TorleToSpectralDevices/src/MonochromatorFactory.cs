@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System;
+using TorleTo.SupportServices.Logging;
 using TorleTo.SupportServices.Threading;
 
 namespace TorleTo.SpectralDevices

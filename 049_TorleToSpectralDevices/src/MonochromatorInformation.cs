@@ -1,5 +1,4 @@
 using TorleTo.SupportServices.Logging;
-using TorleTo.SupportServices.Utility;
 
 namespace TorleTo.SpectralDevices
 {

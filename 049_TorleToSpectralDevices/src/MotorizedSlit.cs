@@ -3,7 +3,6 @@ using TorleTo.Interop.Arc.Monochromator;
 using TorleTo.SupportServices.Logging;
 using System.Threading;
 using TorleTo.SupportServices.Threading;
-using TorleTo.SupportServices.Utility;
 
 namespace TorleTo.SpectralDevices
 {

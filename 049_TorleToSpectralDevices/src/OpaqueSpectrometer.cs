@@ -7,7 +7,6 @@ using System.Xml.Linq;
 
 using TorleTo.SupportServices.Logging;
 using TorleTo.SupportServices.Threading;
-using TorleTo.SupportServices.Utility;
 using TorleTo.SpectralDevices.Core.Device;
 using TorleTo.SpectralDevices.Core;
 

@@ -26,7 +26,7 @@ namespace TorleTo.SpectralDevices
             get { return shutterType; }
             }
 
-        public SlitInfor(OpticalPortLocation slitLocation, String slitName, OpticalPortType slitType, Tag tag, OpticalPortShutterType? shutterType)
+        public SlitInfor(OpticalPortLocation slitLocation, String slitName, OpticalPortType slitType, Tag tag, OpticalPortShutterType? shutterType = null)
             {
             this.diverterPosition = slitLocation;
             this.slitName = slitName;

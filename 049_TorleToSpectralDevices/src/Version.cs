@@ -6,14 +6,14 @@ namespace TorleTo.SpectralDevices
 
     internal class Version
     {
-        private Utility MonoUtility;
+        private TorleTo.Interop.Arc.Utility MonoUtility;
         private Int32 major, minor, build;
 
         /// <summary>
         /// The version is queried at construction; if the query returns false, Major, Minor and
         /// Build stay zero.
         /// </summary>
-        public Version(Utility MonoUtility)
+        public Version(TorleTo.Interop.Arc.Utility MonoUtility)
         {
             this.MonoUtility = MonoUtility;
 

@@ -20,5 +20,17 @@ namespace TorleTo.DataAcquisition
         ShutterOverheated       = 1 << 3,
 
         CameraFaulted           = 1 << 4,
+
+        AcquisitionInProgress   = 1 << 5,
+
+        StopRequested           = 1 << 6,
+
+        NoError                 = None,
+
+        BufferOverrun           = DataLost,
+
+        EstimatedReadoutTimeExceeded = DataNotArriving,
+
+        UnknownInternalError    = CameraFaulted,
     }
 }

@@ -1,7 +1,6 @@
 using System;
 
 using TorleTo.DataStorage;
-using TorleTo.DataStorage.Validation;
 using TorleTo.SensingDevices;
 using TorleTo.SupportServices.Validation;
 

@@ -15,8 +15,7 @@ namespace TorleTo.DataProcessing
 		/// </summary>
 		static readonly PathValidator validator_ = new PathValidator(
 			PathValidationRules.None,
-			extension: "csv",
-			isExtensionRequired: true);
+			extension: "csv");
 
 		public BlemishCorrectionDataProcess(string defectMapFullPath, DataProcessSource primaryInputSource)
 			: base(

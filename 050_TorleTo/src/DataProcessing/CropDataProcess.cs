@@ -253,7 +253,7 @@ namespace TorleTo.DataProcessing
       var regions =
           croppedRegions.Concat(input.RegionFormats.Skip(areas.Count())).ToList();
 
-      return input.With(regions: regions);
+      return input.With(regionFormats: regions);
     }
 
     private static SensorDataFormat GetOutputSensorFormatImpl<T>(

@@ -244,8 +244,8 @@ namespace TorleTo.DataProcessing
                 totalDataSize = list.Sum(f => f.Stride);
                 metadataBlocks = MetadataBlockFormat.Empty;
             }
-            return input.With(regions: list, totalDataSize: totalDataSize,
-                metadataBlocks: metadataBlocks);
+            return input.With(regionFormats: list, stride: totalDataSize,
+                metadataFormat: metadataBlocks);
         }
 
         /// <summary>

@@ -70,7 +70,7 @@ namespace TorleTo.DataProcessing
             // 1340×100 becomes 2048×128.
             var regions = input.RegionFormats.Select(f => f.With(pixelFormat,
                 width: ExpandToPowerOf2(f.Width), height: ExpandToPowerOf2(f.Height))).ToList();
-            return input.With(regions: regions);
+            return input.With(regionFormats: regions);
         }
 
         /// <summary>

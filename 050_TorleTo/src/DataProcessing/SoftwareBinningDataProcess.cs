@@ -362,10 +362,10 @@ namespace TorleTo.DataProcessing
                                  .Select(paired => new { bin = paired.Item1, format = paired.Item2 })
                                  .Select(a => new { a.bin, a.format, xBinning = Math.Max(Math.Min(getXBinning(a.bin), a.format.Width), 1) })
                                  .Select(a => new { a.format, a.xBinning, yBinning = Math.Max(Math.Min(getYBinning(a.bin), a.format.Height), 1) })
-                                 .Select(a => a.format.With(pixelDataFormat: pixelFormat, width: a.format.Width / a.xBinning, height: a.format.Height / a.yBinning));
+                                 .Select(a => a.format.With(pixelFormat: pixelFormat, width: a.format.Width / a.xBinning, height: a.format.Height / a.yBinning));
             // Regions beyond the binning list keep their size but still take the widened pixel
             // format, because the frame uses one format throughout.
-            var others = input.RegionFormats.Skip(binning.Count()).Select(f => f.With(pixelDataFormat: pixelFormat));
+            var others = input.RegionFormats.Skip(binning.Count()).Select(f => f.With(pixelFormat: pixelFormat));
             var newFormats = regions.Concat(others).ToList();
             return input.With(regionFormats: newFormats);
         }
@@ -395,7 +395,7 @@ namespace TorleTo.DataProcessing
             // Regions with no matching binning entry pass through unchanged, after the binned
             // ones, so the region order is kept.
             var rois = new RegionOfInterestCollection(regions.Concat(input.Regions.Skip(binning.Count())).ToList());
-            return input.With(roi: rois);
+            return input.With(regions: rois);
         }
 
         private static IEnumerable<T> ExpandForEachRegion<T>(IEnumerable<T> enumerable, int inputRegionCount)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
+using TorleTo.Utility;
 
 namespace TorleTo.DataStorage {
   public sealed class MetadataBlockFormat : IEquatable<MetadataBlockFormat> {

@@ -272,6 +272,7 @@ namespace TorleTo.SensingDevices
         NotConnected = 1,
         Connected = 2,
         Overheated = 3,
+        OpenedNotConnected = NotConnected,
     }
 
     public enum ShutterTimingMode

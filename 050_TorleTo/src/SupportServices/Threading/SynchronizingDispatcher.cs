@@ -281,7 +281,7 @@ namespace TorleTo.SupportServices.Threading
         /// <param name="asyncCallback">The callback that is invoked when the operation completes.</param>
         /// <param name="asyncState">The user-supplied state object passed to the callback.</param>
         /// <returns>The result of the asynchronous method invocation.</returns>
-        public ICancelableAsyncResult BeginInvoke<T>(Action<T> action, T obj, AsyncCallback asyncCallback, object asyncState)
+        public ICancelableAsyncResult BeginInvoke<T>(Action<T> action, T obj, AsyncCallback asyncCallback = null, object asyncState = null)
         {
             if (disposed_)
                 throw new ObjectDisposedException(GetType().ToString());

@@ -270,6 +270,8 @@ namespace TorleTo.SupportServices.Validation {
         VerticalSymmetry = 8,
   
         SymmetryBoundsBinning = 16,
+
+        SymmetryBounds = SymmetryBoundsBinning,
     }
     
     /// <summary>
