@@ -8,7 +8,7 @@ namespace PeldaRa.Controls.General.Buttons {
   /// <summary>
   /// A ribbon button that swaps its small image on hover.
   /// </summary>
-  public class TransparentButton : Button {
+  public class TransparentButton : ActiproSoftware.Windows.Controls.Ribbon.Controls.Button {
     private ImageSource imageEnter = null;
     private ImageSource imageLeave = null;
 

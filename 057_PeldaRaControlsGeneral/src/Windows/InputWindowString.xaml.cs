@@ -2,7 +2,7 @@ using System.Windows;
 
 namespace PeldaRa.Controls.General.Windows
 {
-    public partial class InputWindowString : Window
+    public partial class InputWindowString : System.Windows.Window
     {
 
         /// <summary>
