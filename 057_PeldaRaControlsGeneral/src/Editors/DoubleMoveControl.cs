@@ -159,12 +159,15 @@ namespace PeldaRa.Controls.General.Editors
 
         public event DoubleValueChangedEventHandler ValueIsChanging;
 
+        public event RoutedEventHandler OnKeyReturn;
+
 
         private void DoubleMoveControl_PreviewKeyUp(object sender, KeyEventArgs e)
         {
             if (canUseReturnKey && e.Key == Key.Return)
             {
                 Move();
+                if (OnKeyReturn != null) OnKeyReturn(this, new RoutedEventArgs());
             }
             else
             {

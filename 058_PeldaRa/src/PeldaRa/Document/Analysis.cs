@@ -8,6 +8,8 @@ using PeldaRa.Library;
 using PeldaRa.Library.Math;
 using PeldaRa.Library.PlugInSystem;
 using PeldaRa.Document.Serializable;
+using MotorizedStage = PeldaRa.Library.PlugInSystem.MotorizedStage;
+using Interpolation = PeldaRa.Library.Math.Interpolation;
 
 using MathNet.Numerics.LinearAlgebra;
 

@@ -113,7 +113,12 @@ namespace PeldaRa.Document
 		Position,
 		Temperature,
 		Wavelength,
-		Angle
+		Angle,
+		ZIndependentDerivedSpectrum,
+		Image,
+		Rotation = Angle, Angle_Measurement = Angle, AngleArray = Angle, Acquisition = Angle,
+		Thermal = Temperature, Data_Temperature = Temperature, Temperatore = Temperature,
+		XYZ_Stage = Position, Stage = Position, Map = Position, VS_6000 = Position, ExValue = Position
 	}
 	/// <summary>
 	/// The values are implicit (0 to 2); inserting a member renumbers every member after it.
@@ -123,6 +128,8 @@ namespace PeldaRa.Document
 		Double,     /// 8 bytes per point
 		RGB36,      /// 6*4 bytes per point
 		Gray16,     /// 2 bytes per point
+		doubleType = Double,
+		shortType = Gray16
 	}
 	public enum ColorMode
 	{
@@ -130,15 +137,15 @@ namespace PeldaRa.Document
 		Color_RGGB,
 		Color_RGB,
 		Color_RGB24,
-		ColorWithValue
-	}
-	public enum DocType
-	{
-		DocFile,
-		Spectra,
-		Image,
-		Bitmap,
-		Report
+		ColorWithValue,
+		BGR,
+		Blue,
+		LUTImage,
+		FALSE_COLOR,
+		NONE,
+		RGB = Color_RGB, Colors = Color_RGB,
+		GrayScale = Grayscale, Gray = Grayscale, GREY = Grayscale, Greyscale = Grayscale, greyscale = Grayscale,
+		grayscale = Grayscale, BW = Grayscale
 	}
 
 	/// <summary>Minimum, Maximum or Unknown statement type enumeration.</summary>

@@ -10,12 +10,11 @@ using System.Globalization;
 using System.Linq;
 using System.Xml;
 using PeldaRa.Document.Serializable;
-using FrameType = PeldaRa.Document.Serializable.FrameType;
+using FrameType = PeldaRa.Document.FrameType;
 using PeldaRa.Library;
 using Newtonsoft.Json;
 using System.Threading.Tasks;
 using System.Windows.Media.Media3D;
-using PeldaRa.Library.Math.Filter.Black;
 using PeldaRa.Library.Math;
 using PeldaRa.Library.Math.Interpolation;
 using PeldaRa.Library.PlugInSystem;
@@ -23,13 +22,16 @@ using UniversalSerializerLib3;
 using PeldaRa.Library.Tools;
 using VistaControl.Library;
 using PeldaRa.Document.Tools;
+using Math = System.Math;
+using File = System.IO.File;
 
 namespace PeldaRa.Document
 {
     /// <summary>
     /// defines the type of a document
     /// </summary>
-    public enum DocType { NotDefined, Spectra, Image, Bitmap, ManualCalibration, PeldaraView, Report, Map };
+    public enum DocType { NotDefined, Spectra, Image, Bitmap, ManualCalibration, PeldaraView, Report, Map,
+        None = NotDefined, Spectrum = Spectra, Graph = Spectra, PixelImage = Image, RAW_Data = Image, Stack = Image };
 
     /// <summary>
 	/// a document is a container for spectral or image data
@@ -3104,7 +3106,7 @@ namespace PeldaRa.Document
 
             if (DocFile == null)
             {
-                DocFile = new DocumentFile(null);
+                DocFile = new DocumentFile();
                 DocFile.AddDocument(this);
             }
         }
@@ -3126,7 +3128,7 @@ namespace PeldaRa.Document
 
             if (document.DocFile == null)
             {
-                document.DocFile = new DocumentFile(null);
+                document.DocFile = new DocumentFile();
                 document.DocFile.AddDocument(document);
             }
 

@@ -333,8 +333,7 @@ namespace PeldaRa.Document
 					// Only a single document can be written as binary JSON; several documents go
 					// to a .tvf file with the same base name instead.
 					if(Documents.Count == 1) {
-							// rv stays false on this path even when the write succeeds.
-							Documents[0].WriteBinaryFile(filename);
+							rv = Documents[0].WriteBinaryFile(filename);
 						} else {
 							filename = PeldaRa.Library.Tools.File.GetFilenameWithoutExtension(filename, true) + ".tvf";
 							XmlTextWriter stream = new XmlTextWriter(filename, Encoding.UTF8);
@@ -539,15 +538,12 @@ namespace PeldaRa.Document
 							return Load(msSource);
 						}
 					case ".tvb":
-						Newtonsoft.Json.JsonSerializer ser = new Newtonsoft.Json.JsonSerializer();
-						DocumentFile file;
-						using(FileStream fsIn = new FileStream(filename, FileMode.Open))
-						using(Newtonsoft.Json.Bson.BsonReader dr = new Newtonsoft.Json.Bson.BsonReader(fsIn)) {
-							// The deserialized file is not copied into this instance, so this
-							// object's fields stay unchanged.
-							file = ser.Deserialize<DocumentFile>(dr);
-							dr.Close();
-						}
+						// Read as Save writes it: one binary document (Document.WriteBinaryFile).
+						Document binDoc = Document.FromBinaryFile(filename);
+						if(binDoc == null) return false;
+						Filename = filename;
+						Documents = new List<Document>();
+						AddDocument(binDoc);
 						return true;
 					default:
 						return false;

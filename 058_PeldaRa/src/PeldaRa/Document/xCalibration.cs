@@ -26,7 +26,11 @@ namespace PeldaRa.Document
 		/// Scanning builds its axis as ValueArray, with values filled from two interpolation
 		/// points.
 		/// </summary>
-		None, Counts, Points, ValueArray, Linear, Polynomial, ByExperiment, Standard
+		None, Counts, Points, ValueArray, Linear, Polynomial, ByExperiment, Standard,
+		Interpolation, Interpolation2D, Interpolation3D, spline, Log, Spectrum, LateralDimension, Detector,
+		PixelItem, DefaultLambda, Temperature, Wavelength, Calibration,
+		NONE = None, linear = Linear, LinearInterpol = Linear, Interpolated = Linear, InterpolationPoints = Linear,
+		ArbitraryLinearAxis = Linear, coefficient = Polynomial
 	}
 
 	/// <summary>Analysis type enumeration.</summary>
@@ -37,6 +41,8 @@ namespace PeldaRa.Document
 		Temperature, // T-type axis analysis mode (constant temperature)
 		Angle,       // Angle-type axis analysis mode
 		Custom,      // Custom unit axis analysis mode
-		CrossSection // Cross-section 2D document axis mode
+		CrossSection, // Cross-section 2D document axis mode
+		Frame,
+		TimeProfile = Time, AngularProfile = Angle
 	}
 }

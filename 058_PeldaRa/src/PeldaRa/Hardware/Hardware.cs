@@ -7,15 +7,14 @@ using PeldaRa.Library.Tools;
 using PeldaRa.Library.PlugInSystem;
 using PeldaRa.Library.PlugInSystem.MotorizedStage;
 using PeldaRa.Hardware.Detector;
-using PeldaRa.Library.Document;
 using System.Drawing;
-using PeldaRa.Library.Elements;
 using PeldaRa.Library.IO.SerialPort;
 using PeldaRa.Document;
 using PeldaRa.Hardware.Spectrometer;
 using PeldaRa.Hardware.Setup;
 using BRARARIO.Hardware.PowerBoard;
 using System.IO;
+using File = System.IO.File;
 using Color = System.Windows.Media.Color;
 using PeldaRa.Hardware.Microscope;
 using Port = PeldaRa.Library.IO.SerialPort.Port;
@@ -1024,7 +1023,7 @@ namespace PeldaRa.Hardware
         /// </summary>
         public static void SaveHardware(string filename)
         {
-            DocumentFile document = new DocumentFile(null);
+            DocumentFile document = new DocumentFile();
             document.Hardware = Global.application.Hardware;
             document.Save(filename, true, false);              
         }
@@ -1250,7 +1249,7 @@ namespace PeldaRa.Hardware
         #endregion
 
         #region Cryostat Related Methods
-        public List<DriverBase> GetCryostatDrivers()
+        public List<Cryostat.DriverBase> GetCryostatDrivers()
         {
             return PlugIns.PlugInsRegisteredDriversCryostat;
         }

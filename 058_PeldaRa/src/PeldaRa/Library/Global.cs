@@ -38,7 +38,7 @@ namespace PeldaRa.Library
 
         public static bool DebugMode = false;
 
-        public static Hardware.Hardware Hardware = null;
+        public static PeldaRa.Hardware.Hardware Hardware = null;
         public static PeldaRa.Hardware.Setup.SetupFile SetupFile = null;
 
         /// <summary>
@@ -290,6 +290,14 @@ namespace PeldaRa.Library
             }
             catch
             { }
+        }
+
+        /// <summary>
+        /// The resources assembly's image loader, under the name the plug-ins call.
+        /// </summary>
+        public static System.Windows.Controls.Image GetImageFromURI(string uri)
+        {
+            return PeldaRa.Resources.Global.GetImageFromURI(uri);
         }
 
         public static void UpdateGC()

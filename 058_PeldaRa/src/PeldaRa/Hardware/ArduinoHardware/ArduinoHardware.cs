@@ -6,16 +6,12 @@ using System.Xml;
 using PeldaRa.Library.Tools;
 using System.IO.Ports;
 using System.Threading;
-using PeldaRa.Library.Global;
-using PeldaRa.Library.GUIs.Hardware;
+using static PeldaRa.Library.Global;
 using System.Windows.Controls;
 using System.Windows;
-using VistaControl.Document;
 using System.Windows.Media.Effects;
 using Newtonsoft.Json;
 using PeldaRa.Controls.General;
-using PeldaRa.Library.Hardware.PowerBoard;
-using PeldaRa.Library.GUIs.Hardware.PowerBoard;
 using System.Windows.Documents;
 using MathNet.Numerics.Statistics;
 
@@ -195,12 +191,12 @@ namespace PeldaRa.Hardware.ArduinoHardware
                         return true;
                     else if (this.CheckBaudRateAndOpen(115200))
                         {
-                        PeldaRa.Library.Global.Hardware.SaveHardware(); // save
+                        PeldaRa.Hardware.Hardware.SaveHardware(); // save
                         return true;
                         }
                     else if (this.CheckBaudRateAndOpen(19200))
                         {
-                        PeldaRa.Library.Global.Hardware.SaveHardware();
+                        PeldaRa.Hardware.Hardware.SaveHardware();
                         return true;
                         }
                     }

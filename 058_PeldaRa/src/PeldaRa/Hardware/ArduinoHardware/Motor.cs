@@ -12,7 +12,7 @@ using Newtonsoft.Json;
 
 using PeldaRa.Library.Tools;
 using PeldaRa.Library.Math;
-using PeldaRa.Library.Global;
+using static PeldaRa.Library.Global;
 using PeldaRa.Hardware.LightSource;
 
 namespace PeldaRa.Hardware.ArduinoHardware

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO.Ports;
 using System.Xml;
 using System.Windows;
-using PeldaRa.Library.WPF.GUI;
 
 namespace PeldaRa.Hardware.ArduinoHardware
 {

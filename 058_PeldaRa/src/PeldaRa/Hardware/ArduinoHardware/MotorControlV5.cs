@@ -1,6 +1,6 @@
 using System;
 using System.Xml;
-using PeldaRa.Library.Global;
+using static PeldaRa.Library.Global;
 
 
 namespace PeldaRa.Hardware.ArduinoHardware

@@ -2,8 +2,7 @@ using System;
 using System.Threading;
 using System.Xml;
 using PeldaRa.Library.Tools;
-using PeldaRa.Library.Global;
-using PeldaRa.Library.GUIs.Hardware;
+using static PeldaRa.Library.Global;
 using System.Windows;
 
 using System.Windows.Controls;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using PeldaRa.Hardware.Setup;
 using System.Windows.Interop;
 using PeldaRa.Library;
-using PeldaRa.Library.WPF.GUI;
+using Tools = PeldaRa.Library.Tools;
 
 namespace PeldaRa.Hardware.ArduinoHardware
 {

@@ -68,7 +68,7 @@ namespace PeldaRa.Hardware.LightSource
         public bool FixedWavelength = true;
         public bool CanChange = false;
         public List<double> Wavelengths = new List<double>();
-        public Type Type = Hardware.LightSource.Type.Laser;
+        public Type Type = PeldaRa.Hardware.LightSource.Type.Laser;
         public string ConnectionString = "None";
         public bool IsMirrorPositionValid = false;
         public Point MirrorsAlignmentPositionTop = new Point();

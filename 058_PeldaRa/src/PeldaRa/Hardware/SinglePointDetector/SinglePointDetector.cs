@@ -1,4 +1,3 @@
-using PeldaRa.Hardware.SinglePointDetector.WinSpecPMT;
 
 namespace PeldaRa.Hardware.SinglePointDetector
 {

@@ -2,20 +2,16 @@ using System.Windows;
 using System.Windows.Controls;
 
 using PeldaRa.Library;
-using PeldaRa.Library.Plugins;
 using PeldaRa.Library.Classes;
 using PeldaRa.Library.Tools;
 using PeldaRa.Library.General;
-using ISpectrometer;
 using Newtonsoft.Json;
 using PeldaRa.Hardware.Spectrometer;
 using PeldaRa.Library.Classes.Enumerations;
 
 
-using PeldaRa.Hardware.ArduinoHardware.Data;
 using PeldaRa.Hardware.ArduinoHardware.Motors.Controls;
 using PeldaRa.Hardware.ArduinoHardware.Motors;
-using PeldaRa.Library.General.ExceptionLogger.Enumerations;
 
 
 namespace PeldaRa.Hardware.Spectrometer

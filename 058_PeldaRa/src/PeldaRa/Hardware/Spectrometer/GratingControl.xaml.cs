@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 
 using PeldaRa.Library;
-using PeldaRa.Library.Plugins;
 using Microsoft.Win32;
 using System.Windows.Resources;
 
@@ -16,23 +15,18 @@ using System.Windows.Resources;
 
 using PeldaRa.Library.Tools;
 using PeldaRa.Library.General;
-using ISpectrometer;
 using Newtonsoft.Json;
 using System.Xml;
 using System.Windows.Threading;
 using PeldaRa.Library.Classes;
 using PeldaRa.Controls.General;
-using PeldaRa.Library.Controls.Dialogs;
 
 using PeldaRa.Library.Classes.Enumerations;
 using PeldaRa.Library.Processing;
 
 
-using PeldaRa.Library.General.ExceptionLogger;
-using PeldaRa.Library.General.ExceptionLogger.Enumerations;
 
 
-using PeldaRa.Hardware.ArduinoHardware.Data;
 using PeldaRa.Hardware.ArduinoHardware.Motors.Controls;
 using PeldaRa.Hardware.ArduinoHardware.Motors;
 

@@ -2,7 +2,6 @@ using System;
 
 using PeldaRa.Library.Tools;
 using PeldaRa.Library.Classes;
-using PeldaRa.Hardware.Spectrometer.Enumerations;
 
 namespace PeldaRa.Hardware.Spectrometer
 {

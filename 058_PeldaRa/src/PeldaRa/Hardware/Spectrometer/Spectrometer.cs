@@ -7,6 +7,7 @@ using PeldaRa.Library;
 using PeldaRa.Library.PlugInSystem;
 using System.Threading.Tasks;
 using System.Windows;
+using MirrorType = PeldaRa.Hardware.Spectrometer.MirrorState;
 
 namespace PeldaRa.Hardware.Spectrometer
 {

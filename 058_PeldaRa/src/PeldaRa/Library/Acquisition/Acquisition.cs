@@ -5,4 +5,18 @@ namespace PeldaRa.Library.Acquisition
     /// zero-based index just acquired.
     /// </summary>
     public delegate void AcquisitionEventHandler(AcquisitionEventArgs e);
+
+    public class AcquisitionEventArgs : System.EventArgs
+    {
+        /// <summary>Number of positions expected.</summary>
+        public int Count { get; private set; }
+        /// <summary>Zero-based index of the position just acquired.</summary>
+        public int Index { get; private set; }
+
+        public AcquisitionEventArgs(int count, int index)
+        {
+            Count = count;
+            Index = index;
+        }
+    }
 }

@@ -263,7 +263,7 @@ namespace PeldaRa.Library.Acquisition
 
 			if( failure == true )
 				return null;
-				return null;
+			return CalcEntireDocument();
 		}
 		#endregion
 

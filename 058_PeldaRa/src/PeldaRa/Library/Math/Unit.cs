@@ -21,6 +21,33 @@ namespace PeldaRa.Library.Math
         /// Manual is hidden from COM callers through ComVisible(false), unlike the other members.
         /// </summary>
         [Description("Manual"), ComVisible(false)]
-        Manual = 4
+        Manual = 4,
+        [Description("Pixel")]
+        Pixel = 5,
+        [Description("µm")]
+        Micrometer = 6,
+        [Description("°")]
+        Degrees = 7,
+        [Description("°C")]
+        C = 8,
+        [Description("K")]
+        K = 9,
+        [Description("J")]
+        Joule = 10,
+        [Description("")]
+        None = 11,
+        [Description("cts")]
+        cts = 12,
+
+        // names used by other versions of the program
+        Nm = Nanometer, NANOMETER = Nanometer, Nanometers = Nanometer, nm = Nanometer, Wave = Nanometer, Wavelength = Nanometer, wavelengthNM = Nanometer,
+        Wavenumber = absWavenumber, WaveNumber = absWavenumber, Wavenumbers = absWavenumber,
+        Wavenumber_Cm = relWavenumber, CCM = relWavenumber, Raman = relWavenumber, RamanCm = relWavenumber, Waveshift = relWavenumber,
+        eV = ElectronVolt, Electrovolt = ElectronVolt,
+        Numbers = Manual,
+        pixel = Pixel, PIXEL = Pixel, Index = Pixel,
+        Micro = Micrometer, LateralDimension = Micrometer,
+        Angle = Degrees, Angle_degree = Degrees,
+        none = None, AbsoluteValue = None, Count = None
     }
 }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Windows.Controls;
 using PeldaRa.Document;
+using Frame = PeldaRa.Document.Frame;
 using PeldaRa.Hardware.Setup;
 
 namespace PeldaRa.Library.PlugInSystem {

@@ -16,10 +16,10 @@ namespace PeldaRa.Library.PlugInSystem
         public static List<RegisteredPlugInToCheck> UserAdvancedPlugins = new List<RegisteredPlugInToCheck>();
         public static List<object> PlugInsRegistered = new List<object>();
         public static List<object> PlugInsRegisteredAcquisition = new List<object>();
-        public static List<Hardware.Spectrometer.ISpectrometerDriver> PlugInsRegisteredDriversSpectrometers = new List<Hardware.Spectrometer.ISpectrometerDriver>();
-        public static List<Hardware.Detector.DetectorDriverBase> PlugInsRegisteredDriversDetector = new List<Hardware.Detector.DetectorDriverBase>();
+        public static List<PeldaRa.Hardware.Spectrometer.ISpectrometerDriver> PlugInsRegisteredDriversSpectrometers = new List<PeldaRa.Hardware.Spectrometer.ISpectrometerDriver>();
+        public static List<PeldaRa.Hardware.Detector.DetectorDriverBase> PlugInsRegisteredDriversDetector = new List<PeldaRa.Hardware.Detector.DetectorDriverBase>();
         public static List<PeldaRa.Library.PlugInSystem.MotorizedStage.DriverBase> PlugInsRegisteredDriversMotorizedStages = new List<DriverBase>();
-        public static List<Hardware.Cryostat.DriverBase> PlugInsRegisteredDriversCryostat = new List<Hardware.Cryostat.DriverBase>();
+        public static List<PeldaRa.Hardware.Cryostat.DriverBase> PlugInsRegisteredDriversCryostat = new List<PeldaRa.Hardware.Cryostat.DriverBase>();
         public static List<RegisteredPlugIn_PostprocessingOnline> PlugInsRegisteredPostprocessingOnline = new List<RegisteredPlugIn_PostprocessingOnline>();
         public static List<RegisteredPlugIn_UI> PlugInsRegisteredUI = new List<RegisteredPlugIn_UI>();
         public static List<RegisteredPlugIn_FileImport> PlugInsRegisteredFileImport = new List<RegisteredPlugIn_FileImport>();

@@ -9,6 +9,7 @@ using System.Windows.Media;
 using System.Windows.Media.Effects;
 using System.Windows.Media.Imaging;
 using PeldaRa.Document;
+using Frame = PeldaRa.Document.Frame;
 using PeldaRa.Library.PlugInSystem.Parameters;
 
 namespace PeldaRa.Library.PlugInSystem

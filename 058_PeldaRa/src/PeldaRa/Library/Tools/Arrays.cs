@@ -4,7 +4,6 @@ using System.Linq;
 
 namespace PeldaRa.Library.Tools
 {
-	public enum OrderByDirection { Ascending, Descending };
 
 	public static class Arrays
 	{

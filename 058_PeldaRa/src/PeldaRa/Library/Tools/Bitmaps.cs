@@ -115,7 +115,7 @@ namespace PeldaRa.Library.Tools
 
             for (int n = 0; n < pixels.Length; n++)
             {
-                pixels1[n] = (byte)Math.Min(255, (pixels[n] * scale));
+                pixels1[n] = (byte)System.Math.Min(255, (pixels[n] * scale));
             }
 
             BitmapSource bmOut = BitmapSource.Create(bm1.PixelWidth, bm1.PixelHeight, 96, 96, PixelFormats.Bgr24, null, pixels1, stride1);
@@ -155,7 +155,7 @@ namespace PeldaRa.Library.Tools
 
             for (int n = 0; n < pixels.Length; n++)
             {
-                pixels1[n] = (byte)Math.Min(255, (pixels[n] * scale));
+                pixels1[n] = (byte)System.Math.Min(255, (pixels[n] * scale));
             }
 
             BitmapSource bmOut = BitmapSource.Create(bm1.PixelWidth, bm1.PixelHeight, 96, 96, PixelFormats.Bgr24, null, pixels1, stride1);

@@ -80,14 +80,14 @@ namespace PeldaRa.Document.IO.File
         }
 
         /// <summary>
-        /// Reads a *vista file. The loaded file is not converted, so null is returned.
+        /// Reads a *vista file and converts it.
         /// </summary>
         /// <param name="filename">Source Filename</param>
         /// <returns>(<see cref="PeldaRa.Document.Serializable.DocumentFile"/>)</returns>
         public static DocumentFile LoadFromBinaryFile(string filename)
         {
             VistaControl.Documents.DocumentFile iDocFile = VistaControl.Documents.DocumentFile.LoadFromBinaryFile(filename);
-            PeldaRa.Document.Serializable.DocumentFile peldaraDocFile = null;
+            DocumentFile peldaraDocFile = Converter.ConvertDocumentFile(iDocFile);
 
             return peldaraDocFile;
         }

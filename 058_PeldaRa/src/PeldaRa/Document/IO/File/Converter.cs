@@ -292,7 +292,7 @@ namespace PeldaRa.Document.IO.File
         {
             // Filename is copied over, but SaveTime is replaced by the current time as a string in
             // the local culture's format.
-            DocumentFile convDocFile = new DocumentFile(null) { Filename = docFile.Filename };
+            DocumentFile convDocFile = new DocumentFile() { Filename = docFile.Filename };
             convDocFile.SaveTime = DateTime.Now.ToString();
 
             Info info = new Info();
@@ -303,7 +303,7 @@ namespace PeldaRa.Document.IO.File
             {
                 // ConvertDocument can return null, and the property accesses below then throw out
                 // of this method.
-                PeldaRa.Document.Serializable.Document convDoc = ConvertDocument(document);
+                Document convDoc = ConvertDocument(document);
                 convDoc.DocFile = convDocFile;
                 // Each calibration is linked back to its owning document before the display array
                 // is built from the value array.
@@ -326,7 +326,7 @@ namespace PeldaRa.Document.IO.File
         /// <returns>Returns document as 'PeldaRa.Document.Serializable.Document' or null if an exception occurs</returns>
         private static Document ConvertDocument(VistaControl.Documents.Document doc)
         {
-            Document convDoc = new PeldaRa.Document.Serializable.Document();
+            Document convDoc = new Document();
             try
             {
                 // An axis without a calibration keeps the default calibration that the new

@@ -4,13 +4,11 @@ using System.Windows;
 using System.Windows.Controls;
 
 using PeldaRa.Hardware.Microscope;
-using PeldaRa.Hardware.Other;
 using PeldaRa.Hardware.ArduinoHardware.Motors.Controls;
 using PeldaRa.Hardware.LightSource;
 using PeldaRa.Hardware.Setup;
 
 using PeldaRa.Library.Tools;
-using PeldaRa.Library.GeneralControls;
 
 namespace PeldaRa.Hardware.ArduinoHardware.Motors
 {

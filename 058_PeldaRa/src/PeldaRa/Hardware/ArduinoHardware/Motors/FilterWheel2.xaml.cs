@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using PeldaRa.Hardware.ArduinoHardware.Motors.Controls;
 using PeldaRa.Library;
-using PeldaRa.Library.WPF.GUI;
+using Tools = PeldaRa.Library.Tools;
 
 namespace PeldaRa.Hardware.ArduinoHardware.Motors
 {

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using PeldaRa.Library;
-using PeldaRa.Library.WPF.GUI;
 
 namespace PeldaRa.Hardware.ArduinoHardware.Motors
 {
@@ -94,7 +93,7 @@ namespace PeldaRa.Hardware.ArduinoHardware.Motors
             int? spr = motor.ReadStepsPerRevolution();
             if (!spr.HasValue) return false;
             stepsperrevolution = spr.Value;
-            if (motor.ReadFilterPosition(out pos1, out pos2))
+            if (motor.ReadFilterPosition(ref pos1, ref pos2))
             {
                 UpdateTotalND();
                 return true;

@@ -2,7 +2,6 @@ using System.Windows.Controls;
 using Newtonsoft.Json;
 using Microsoft.Win32;
 using System.Net.Sockets;
-using VistaControl.Diagnostics;
 
 namespace PeldaRa.Hardware.ArduinoHardware.Motors
 	{

@@ -1,7 +1,6 @@
 using System.IO;
 using System.Xml.Serialization;
 using System.Reflection.Emit;
-using PeldaRa.Library.Hardware.Microscope.SX;
 
 namespace PeldaRa.Library.File.fastJSON
 {

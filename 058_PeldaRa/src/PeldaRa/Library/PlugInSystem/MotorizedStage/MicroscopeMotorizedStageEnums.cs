@@ -12,6 +12,7 @@ namespace PeldaRa.Library.PlugInSystem.MotorizedStage
         microm,
         mm,
         cm,
+        Micrometer = microm, MILLIMETER = mm,   // names used by other versions of the program
     }
 
     /// <summary>
@@ -29,6 +30,11 @@ namespace PeldaRa.Library.PlugInSystem.MotorizedStage
         NotFound,
         Stop,
         StartSearching,
+        LostFocusExternal,
+        ManualIntervention,
+        // names used by other versions of the program
+        off = None, GetReference = SearchReference, Reference = SearchReference, CoarseSearch = Searching, FineSearch = SearchingFine,
+        ReferenceFailure = ReferenceNotFound, FocusFailure = NotFound, LostFocusInternal = StartSearching,
     }
 
     /// <summary>
@@ -38,24 +44,32 @@ namespace PeldaRa.Library.PlugInSystem.MotorizedStage
     {
         Reference,
         Stop,
+        MoveToMiddle,
+        search_reference = Reference, stop = Stop, Abort = Stop,   // names used by other versions of the program
     }
 
     public enum AFCMode
     {
         Whitelight,
-        Raman
+        Raman,
+        Up,
+        standard = Whitelight, raman = Raman   // names used by other versions of the program
     }
 
     public enum AFCWaitMode
     {
         None,
         WaitForExternal,
+        NoWait = None, WaitForStart = WaitForExternal,   // names used by other versions of the program
     }
 
     public enum MicroscopeLimitSwitchType
     {
         None,
         Available,
+        NormallyClosed,
+        NormallyOpened,
+        Normal = Available,   // name used by another version of the program
     }
 
     public enum LimitSwitchStatus
@@ -96,7 +110,12 @@ namespace PeldaRa.Library.PlugInSystem.MotorizedStage
         MappingXYZ,
         [Description("Point-Mapping")]
         PointMapping,
-        None
+        None,
+        // names used by other versions of the program
+        X = LineScanX, Y = LineScanY, Z = LineScanZ, XY = MappingXY, XZ = MappingXZ, XYZ = MappingXYZ,
+        AcquisitionX = LineScanX, AcquisitionY = LineScanY, AcquisitionZ = LineScanZ,
+        AcquisitionXX = MappingXY, AcquisitionX_Z = MappingXZ, AcquisitionXXX = MappingXYZ,
+        SaveSingle = None, SpatiallyResolvedData_Spectroscopy = None
     }
 
     /// <summary>
@@ -120,10 +139,4 @@ namespace PeldaRa.Library.PlugInSystem.MotorizedStage
         public string calibValueString;
         public int integral;
     }
-
-    //Event handler for stage position changed
-    public delegate void StagePositionChangedEventHandler(StagePositionChangedArgs e);
-
-    //Event handler for autofocus position changed
-    public delegate void AutofocusPositionChangedEventHandler(AutofocusPositionChangedArgs e);
 }

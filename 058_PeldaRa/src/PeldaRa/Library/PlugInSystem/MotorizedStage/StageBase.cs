@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Images;
 using System.Windows;
 using System.Windows.Media.Media3D;
 using PeldaRa.Document;

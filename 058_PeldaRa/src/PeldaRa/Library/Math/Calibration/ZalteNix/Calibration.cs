@@ -170,7 +170,7 @@ namespace PeldaRa.Library.Math.Calibration.ZalteNix {
       if (Setup == null) return;
       Setup.CalibrationSettingsString = SettingsString;
       Setup.Calibration.SettingsString = SettingsString;
-      Hardware.Hardware.SaveSetups();
+      PeldaRa.Hardware.Hardware.SaveSetups();
     }
 
     public override double? GetValue(int pixelPosition) {
@@ -185,7 +185,7 @@ namespace PeldaRa.Library.Math.Calibration.ZalteNix {
 
         result = ((pixelPosition - centerPixel)) * pixelDispersion;
         if (settings.UseDetectorAngle)
-          result /= Tools.cos(detectorAngle);
+          result /= Standard.cos(detectorAngle);
 
         double f_left = 1.0 + settings.FactorLeft;
         double f_right = 1.0 + settings.FactorRight;
