@@ -1,4 +1,5 @@
 using System.ServiceModel;
+using PeldaRa.Library.PlugInSystem.MotorizedStage;
 
 namespace VistaControl.Remoting.AFC
 {
