@@ -28,7 +28,7 @@ namespace MotorizedStage.Custom
             // One shared file for the plug-in, e.g. "Plugin.dll" becomes "Plugin.xml"; a missing
             // file keeps defaults.
             string fileName = Assembly.GetExecutingAssembly().Location.Replace(".dll", ".xml");
-            if (File.Exists(fileName))
+            if (System.IO.File.Exists(fileName))
             {
                 Settings = XmlSerializationHelper.Deserialize<Settings>(fileName);
             }

@@ -4,8 +4,9 @@ using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Media.Media3D;
 using PeldaRa.Library.PlugInSystem.MotorizedStage;
-using PeldaRa.Library.Controls;
 using VistaControl.Remoting.AFC;
+using AFCWaitMode = PeldaRa.Library.PlugInSystem.MotorizedStage.AFCWaitMode;
+using AFCState = VistaControl.Remoting.AFC.AFCState;
 
 namespace MotorizedStage.Custom
 {
@@ -513,7 +514,7 @@ namespace MotorizedStage.Custom
 
         public override void SetWaitMode(AFCWaitMode mode)
         {
-            client.pipeProxy.SetWaitMode(mode);
+            client.pipeProxy.SetWaitMode((VistaControl.Remoting.AFC.AFCWaitMode)mode);
         }
 
         public override void ContinueAfterExternal()
@@ -607,7 +608,7 @@ namespace MotorizedStage.Custom
         #endregion
         public void SetAdFoConState(AFCState state)
         {
-            AdFoConState = state;
+            AdFoConState = (PeldaRa.Library.PlugInSystem.MotorizedStage.AFCState)Enum.Parse(typeof(PeldaRa.Library.PlugInSystem.MotorizedStage.AFCState), state.ToString());
 
             // Only InFocus counts as in focus; every other state clears the flag.
             if (state == AFCState.InFocus)

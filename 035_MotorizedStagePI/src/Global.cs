@@ -31,7 +31,7 @@ namespace MotorizedStage.PI
             string settingsFile = PeldaRa.Library.Global.SettingsPluginsPath + GetAssemblyName().Replace(".dll", ".xml");
             // With no file present the current Settings instance stays in place, so first runs
             // keep defaults.
-            if (File.Exists(settingsFile))
+            if (System.IO.File.Exists(settingsFile))
                 Settings = PeldaRa.Library.Tools.XmlSerializationHelper.Deserialize<Settings>(settingsFile);
         }
 

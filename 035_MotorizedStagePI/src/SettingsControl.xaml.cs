@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using PeldaRa.Library.PlugInSystem.MotorizedStage;
 using PeldaRa.Library.Tools;
-using PeldaRa.Library.DataClassTools;
 using PeldaRa.Library.PlugInSystem;
 
 namespace MotorizedStage.PI

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 
+using PeldaRa;
 using PeldaRa.Hardware.Spectrometer;
 
 namespace Driver.Spectrometer.Valtato

@@ -27,7 +27,7 @@ namespace Cryostat
             try
             {
                 string path = PeldaRa.Library.Global.SettingsPluginsPath + GetAssemblyName().Replace(".dll", ".xml");
-                if (File.Exists(path))
+                if (System.IO.File.Exists(path))
                     Settings = XmlSerializationHelper.Deserialize<Settings>(path);
             }
             catch

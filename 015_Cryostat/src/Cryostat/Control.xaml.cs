@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using PeldaRa.Library;
-using PeldaRa.Core.Library;
 using PeldaRa.Hardware.Cryostat;
 using PeldaRa.Library.PlugInSystem;
 using System.Windows.Threading;

@@ -25,7 +25,7 @@ namespace Cryostat
         public static string GetAssemblyName()
         {
             string codeBase = Assembly.GetExecutingAssembly().Location;
-            FileInfo fi = new FileInfo(codeBase);
+            System.IO.FileInfo fi = new System.IO.FileInfo(codeBase);
 
             return fi.Name;
         }
@@ -40,7 +40,7 @@ namespace Cryostat
 
                 // If the file is missing, the current Settings are kept. On first use that is the
                 // empty default list.
-                if (File.Exists(file))
+                if (System.IO.File.Exists(file))
                     Settings = XmlSerializationHelper.Deserialize<Settings>(file);
 
             }

@@ -17,7 +17,7 @@ public partial class MainWindow : Window
 	{
         // Settings must load before Init, which lays out the rows from the labels.
         Global.LoadSettings();
-		ctrlMain.Init("192.168.1.10");
+		ctrlMain.Init(Global.Settings.IP);
     }
 
 	private void MainWindow_Unloaded(object sender, RoutedEventArgs e)

@@ -99,16 +99,19 @@ namespace PeldaRa.Document
         }
 
         #region Arrays
-        /// <summary>The calibrated value of each pixel, in Unit (useNanometer) or DisplayUnit.</summary>
+        /// <summary>
+        /// The calibrated value of each pixel, in Unit (useNanometer) or DisplayUnit: from the
+        /// interpolation points for Linear and Polynomial, else the value array (pixel numbers 1..n
+        /// when there is none).
+        /// </summary>
         public double[] GetArray(bool useNanometer, int binning = 1, int offset = 0, bool isReversed = false)
         {
             double[] values;
             switch (Type)
             {
-                case CalibType.ValueArray: values = ValueArray == null ? GetCountArray(true) : (double[])ValueArray.Clone(); break;
                 case CalibType.Linear: values = GetLinearArray(true); break;
                 case CalibType.Polynomial: values = GetPolynomialArray(true); break;
-                default: values = ValueArray != null && ValueArray.Length == Length ? (double[])ValueArray.Clone() : GetCountArray(true); break;
+                default: values = ValueArray == null ? GetCountArray(false) : (double[])ValueArray.Clone(); break;
             }
             if (binning > 1 || offset > 0)
             {
@@ -190,7 +193,7 @@ namespace PeldaRa.Document
         /// <summary>The value at the pixel in Unit, or null outside the axis.</summary>
         public double? GetValueAtPosition(int position)
         {
-            double[] values = ValueArray != null && (Type == CalibType.ValueArray || ValueArray.Length == Length) ? ValueArray : GetArray(true);
+            double[] values = GetArray(true);
             if (position < 0 || position >= values.Length) return null;
             return values[position];
         }

@@ -179,6 +179,8 @@ namespace BRARARIO.Hardware.PowerBoard
             LinearStage = Linearstage,
             NDFilterLinear1 = ND_Linear1,
             NDFilterLinear2 = ND_Linear2,
+            LINEAR_STAGE_MOTOR = Linearstage,   // name used by the custom stage plug-in (034)
+            FilterWheel = ND_Filterwheel, NDFilter = ND_Linear1, Alignment = AlignX, AlignmentXY = AlignY,   // names used by 056's acquisition control
 
         }
     }

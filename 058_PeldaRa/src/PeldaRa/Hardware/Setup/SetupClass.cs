@@ -119,6 +119,21 @@ namespace PeldaRa.Hardware.Setup
             return UsedStages.Select(s => s.Spectrometer).Where(s => s != null).ToList();
         }
 
+        /// <summary>The spectrometers of the excitation stages, in stage order.</summary>
+        public List<Spectrometer.Spectrometer> GetUsedExitationSpectrometers()
+        {
+            return UsedExcitationStages.Select(s => s.Spectrometer).Where(s => s != null).ToList();
+        }
+
+        /// <summary>Opens the spectrometers of all stages; false when one of them is missing or does not open.</summary>
+        public bool TryOpenSpecs()
+        {
+            bool ok = true;
+            foreach (Stage stage in Stages)
+                ok &= stage.Spectrometer != null && stage.Spectrometer.Open();
+            return ok;
+        }
+
         public Object GetObjectByID(string hardwareID)
         {
             return Objects.FirstOrDefault(o => o.GetValue("HardwareID") == hardwareID);

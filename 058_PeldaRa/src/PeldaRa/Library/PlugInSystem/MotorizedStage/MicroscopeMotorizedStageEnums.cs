@@ -115,7 +115,10 @@ namespace PeldaRa.Library.PlugInSystem.MotorizedStage
         X = LineScanX, Y = LineScanY, Z = LineScanZ, XY = MappingXY, XZ = MappingXZ, XYZ = MappingXYZ,
         AcquisitionX = LineScanX, AcquisitionY = LineScanY, AcquisitionZ = LineScanZ,
         AcquisitionXX = MappingXY, AcquisitionX_Z = MappingXZ, AcquisitionXXX = MappingXYZ,
-        SaveSingle = None, SpatiallyResolvedData_Spectroscopy = None
+        SaveSingle = None, SpatiallyResolvedData_Spectroscopy = None,
+        // the scan modes the custom (034) and PI (035) stages offer
+        Forward, Reverse, FastForward, FastReverse, Wobbling, Bidirectional, FastBidirectional, Snake,
+        Single, Image2D, Image3D, ImageAuto, Mos, Wavelength, WavelengthAuto
     }
 
     /// <summary>
