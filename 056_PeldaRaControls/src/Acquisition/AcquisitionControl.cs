@@ -23,7 +23,6 @@ using PeldaRa.Library.Math;
 using PeldaRa.Library.PlugInSystem;
 using PeldaRa.Library.Tools;
 using System.ComponentModel;
-using PeldaRa.Document.Serializable.Objects;
 using System.IO;
 using BRARARIO.Hardware.PowerBoard.Devices;
 using BRARARIO.Hardware.PowerBoard.Classes;
@@ -32,6 +31,11 @@ using Object = PeldaRa.Hardware.Setup.Object;
 using Group = PeldaRa.Document.Serializable.Group;
 using Item = PeldaRa.Document.Serializable.Item;
 using Motor = PeldaRa.Hardware.ArduinoHardware.Motor;
+using Frame = PeldaRa.Document.Frame;
+using ErrorEventArgs = PeldaRa.Hardware.Detector.ErrorEventArgs;
+using ErrorEventHandler = PeldaRa.Hardware.Detector.ErrorEventHandler;
+using File = System.IO.File;
+using Parameter = PeldaRa.Hardware.Setup.Parameter;
 
 
 namespace PeldaRa.Controls.Acquisition
@@ -95,7 +99,7 @@ namespace PeldaRa.Controls.Acquisition
                 SettingsControl.Init();
 
                 SettingsControl.ctrlSetupSelection.SelectionChanged += new SelectionChangedEventHandler(ctrlSetupSelection_SelectionChanged);
-                SettingsControl.ctrlWavelength.UnitChanged += new UnitChangedEventHandler(ctrlWavelength_UnitChanged);
+                SettingsControl.ctrlWavelength.UnitChanged += new PeldaRa.Controls.Editors.UnitChangedEventHandler(ctrlWavelength_UnitChanged);
 
                 this.Loaded += new RoutedEventHandler(AcquisitionControl_Loaded);
                 this.Unloaded += new RoutedEventHandler(AcquisitionControl_Unloaded);
@@ -620,7 +624,7 @@ namespace PeldaRa.Controls.Acquisition
             toolBar.detecorSelection.SelectedDetector = SettingsControl.SelectedSetup.Detector;
         }
 
-        private void ctrlWavelength_UnitChanged(UnitChangedEventArgs e)
+        private void ctrlWavelength_UnitChanged(PeldaRa.Controls.Editors.UnitChangedEventArgs e)
         {
             if (this.Document != null && this.Document.xCalibration != null)
             {
@@ -1424,7 +1428,7 @@ namespace PeldaRa.Controls.Acquisition
                             if (rawData != null)
                             {
                                 Frame frame = data[0];
-                                Conversion.RawDataToArray(rawData, ref frame);
+                                PeldaRa.Document.Conversion.RawDataToArray(rawData, ref frame);
                                 Document.Frames = data;
                             }
                             break;

@@ -1,18 +1,8 @@
 using System;
-using ISpectrometer.Events;
-using ISpectrometer.Interfaces;
-using ISpectrometer.Manager;
-using PeldaRa.Acquisition;
-using PeldaRa.Acquisition.SessionCommon;
 using PeldaRa.Controls.Windows;
-using PeldaRa.Core;
 using PeldaRa.Library.Math;
-using PeldaRa.Library.Settings;
 using PeldaRa.Library.Tools;
-using PeldaRa.Controls.StatusBar;
-using PeldaRa.Controls.LogExtensions;
 using PeldaRa.Resources.Strings;
-using PeldaRa.Utilities;
 
 namespace PeldaRa.Controls.Acquisition
 {

@@ -339,7 +339,7 @@ namespace PeldaRa.Controls.Acquisition
                 // by the same shift the stages make.
                 double deltaX = newX - SelectedSetup.Wavelength;
                 SelectedSetup.Wavelength = newX;
-                Hardware.Hardware.SaveSetups();
+                PeldaRa.Hardware.Hardware.SaveSetups();
 
                 // The setup is reset only after the slit values are saved, so the reset starts
                 // from the stored slits. The pause gives the hardware time to settle before the
@@ -646,7 +646,7 @@ namespace PeldaRa.Controls.Acquisition
         private void btnSaveLaserWavelength_Click(object sender, RoutedEventArgs e)
         {
             this.ctrlSetupSelection.SelectedSetup.LaserWavelength = this.ctrlLaserWavelength.Wavelength;
-            Hardware.Hardware.SaveHardware();
+            PeldaRa.Hardware.Hardware.SaveHardware();
         }
 
         private void ctrlShutterMode_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -660,7 +660,7 @@ namespace PeldaRa.Controls.Acquisition
                     eShutterMode mode = (eShutterMode)this.ctrlShutterModeSelection.SelectedIndex;
                     this.ctrlSetupSelection.SelectedSetup.SetShutterMode(this.systemShutter, mode);
 
-                    Hardware.Hardware.SaveHardware();
+                    PeldaRa.Hardware.Hardware.SaveHardware();
 
                     switch (mode)
                     {

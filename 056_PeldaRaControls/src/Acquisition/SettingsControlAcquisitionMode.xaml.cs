@@ -26,7 +26,7 @@ namespace PeldaRa.Controls.Acquisition
 
     #region Fields
 
-    private Hardware.Detector.SettingsBase detectorSettings = null;
+    private PeldaRa.Hardware.Detector.SettingsBase detectorSettings = null;
 
     #endregion
 

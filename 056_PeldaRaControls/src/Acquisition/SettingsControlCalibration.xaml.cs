@@ -11,6 +11,8 @@ using PeldaRa.Hardware.Setup;
 using PeldaRa.Library;
 using PeldaRa.Controls.General;
 using PeldaRa.Library.PlugInSystem;
+using ComboBoxItem = System.Windows.Controls.ComboBoxItem;
+using Calibration = PeldaRa.Library.PlugInSystem.Calibration;
 
 
 #endregion
@@ -179,7 +181,7 @@ namespace PeldaRa.Controls.Acquisition
             contenControl.Content = this.selectedCalibration.SettingsControl;
 
             // Every change of selection with a valid setup is written to storage at once.
-            Hardware.Hardware.SaveSetups();
+            PeldaRa.Hardware.Hardware.SaveSetups();
           } else
           {
             this.selectedCalibration.Setup = null;

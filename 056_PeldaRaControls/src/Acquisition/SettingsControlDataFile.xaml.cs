@@ -5,8 +5,6 @@ using PeldaRa.Controls.General;
 using PeldaRa.Hardware.Detector;
 using PeldaRa.Hardware.Setup;
 using PeldaRa.Library;
-using PeldaRa.Library.Extensions;
-using PeldaRa.Library.Measurement;
 
 namespace PeldaRa.Controls.Acquisition;
 

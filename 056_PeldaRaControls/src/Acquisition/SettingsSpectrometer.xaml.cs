@@ -9,6 +9,8 @@ using PeldaRa.Hardware;
 using PeldaRa.Hardware.Setup;
 using PeldaRa.Hardware.Spectrometer;
 using State = PeldaRa.Hardware.Spectrometer.SlitState;
+using VoidDelegate = PeldaRa.Library.VoidDelegate;
+using Frame = PeldaRa.Document.Frame;
 using PeldaRa.Document;
 
 
@@ -579,8 +581,8 @@ namespace PeldaRa.Controls.Acquisition
 
             // Flags the setup for reset before saving, so the stored offsets are reloaded.
             setup.SetupShouldReset = true;
-            Hardware.Hardware.SaveHardware();
-            Hardware.Hardware.SaveSetups();
+            PeldaRa.Hardware.Hardware.SaveHardware();
+            PeldaRa.Hardware.Hardware.SaveSetups();
         }
 
         private void btnSaveSystemOffset_Click(object sender, RoutedEventArgs e)
@@ -591,8 +593,8 @@ namespace PeldaRa.Controls.Acquisition
             SaveSystemOffsetValue();
 
             setup.SetupShouldReset = true;
-            Hardware.Hardware.SaveHardware();
-            Hardware.Hardware.SaveSetups();
+            PeldaRa.Hardware.Hardware.SaveHardware();
+            PeldaRa.Hardware.Hardware.SaveSetups();
         }
 
         private void ctrlSystemOffset_ValueChanged(object sender, PeldaRa.Controls.General.Editors.DoubleValueChangedEventArgs e)
@@ -646,7 +648,7 @@ namespace PeldaRa.Controls.Acquisition
                     System.Windows.Application.Current.Dispatcher.Invoke(() =>
                     {
                         if (DoLastSpecJob(destWavelengthPos))
-                            Hardware.Hardware.SaveSetups();
+                            PeldaRa.Hardware.Hardware.SaveSetups();
                         else
                             result = false;
                     });
@@ -728,8 +730,8 @@ namespace PeldaRa.Controls.Acquisition
 			
 			SaveSlitValues();
 
-			Hardware.Hardware.SaveHardware();
-			Hardware.Hardware.SaveSetups();
+			PeldaRa.Hardware.Hardware.SaveHardware();
+			PeldaRa.Hardware.Hardware.SaveSetups();
 		}
 		#endregion
 

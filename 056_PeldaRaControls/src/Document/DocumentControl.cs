@@ -26,7 +26,9 @@ namespace PeldaRa.Controls.Document
         [Description("3D XZ")]
         Image3DXZ = 0x011,
         [Description("3D XYZ")]
-        XYZ3D = 0x012
+        XYZ3D = 0x012,
+        // names used by detector plug-ins for their regions of interest
+        Image = ImageXY, FullChip = ImageXY, imageAutoStretch = ImageXY, Line = Graph, shiftRegister = Graph
 
     }
 

@@ -6,14 +6,12 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Media3D;
-using ISpectrometer;
 using System.Windows.Threading;
 using System.IO;
 using System.Windows.Media.Imaging;
 using PeldaRa.Controls.Document.Views;
 using PeldaRa.Library.Math;
 using PeldaRa.Library.PlugInSystem;
-using PeldaRa.Library.Hardware.Detectors;
 using PeldaRa.Library.Tools;
 using System.Windows.Documents;
 using System.Windows.Controls.Primitives;
@@ -21,11 +19,10 @@ using ActiproSoftware.Windows.Controls;
 using PeldaRa.Controls.General;
 using PeldaRa.Document;
 using PeldaRa.Library;
-using PeldaRa.Library.Datatypes;
 using PeldaRa.Library.General;
-using PeldaRa.Library.Images;
-using PeldaRa.Library.Writer;
-using PeldaRa.Library.XY;
+using ViewBase = PeldaRa.Controls.Document.Views.ViewBase;
+using TextBlock = System.Windows.Controls.TextBlock;
+using Button = System.Windows.Controls.Button;
 
 namespace PeldaRa.Controls.Document
 {
@@ -65,7 +62,7 @@ namespace PeldaRa.Controls.Document
         /// is used in image view. can be used to export the selected data range
         /// </summary>
         public BitmapSource DocumentImage = null;
-        internal Selection selectedRectangle = new Selection();
+        internal PeldaRa.Library.PlugInSystem.Selection selectedRectangle = new PeldaRa.Library.PlugInSystem.Selection();
 
         private List<DisplayMode> displayModes = new List<DisplayMode>();
 
@@ -464,7 +461,7 @@ namespace PeldaRa.Controls.Document
         /// rowS of graph / x,y of image
         /// this is using the range calibration p(range)
         /// </summary>
-        public Selection SelectedRectangle
+        public PeldaRa.Library.PlugInSystem.Selection SelectedRectangle
         {
             get { return selectedRectangle;}
             set { selectedRectangle = value; }
@@ -726,7 +723,7 @@ namespace PeldaRa.Controls.Document
         /// </summary>
         /// <param name="setup"></param>
         /// <param name="calibration"></param>
-        public void UpdateCalibration(Hardware.Setup.Setup setup, CalibrationBase calibration)
+        public void UpdateCalibration(PeldaRa.Hardware.Setup.Setup setup, CalibrationBase calibration)
         {
             if (calibration != null)
             {

@@ -8,6 +8,7 @@ using PeldaRa.Document;
 using PeldaRa.Library;
 using PeldaRa.Controls.Document.Views;
 using System.Linq;
+using FileInfo = System.IO.FileInfo;
 
 namespace PeldaRa.Controls.Document
 {

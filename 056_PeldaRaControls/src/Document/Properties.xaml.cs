@@ -7,6 +7,8 @@ using PeldaRa.Controls;
 using PeldaRa.Document;
 using PeldaRa.Library;
 using PeldaRa.Controls.General;
+using Label = System.Windows.Controls.Label;
+using GroupBox = System.Windows.Controls.GroupBox;
 
 namespace PeldaRa.Controls.Document
 {

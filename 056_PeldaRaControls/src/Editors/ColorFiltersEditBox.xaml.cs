@@ -9,6 +9,8 @@ using PeldaRa.Controls.General.Editors;
 using PeldaRa.Controls.Classes;
 using PeldaRa.Document;
 using ActiproSoftware.Windows.Themes;
+using Label = System.Windows.Controls.Label;
+using Button = System.Windows.Controls.Button;
 
 namespace PeldaRa.Controls.Editors
 {

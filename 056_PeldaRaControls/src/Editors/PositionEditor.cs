@@ -36,6 +36,7 @@ namespace PeldaRa.Controls.Editors
         minute = 3,
         [Description("hour")]
         hour = 4,
+        Millisecond = millisecond, Second = second,   // names used by detector plug-ins
     }
 
     /// <summary>
@@ -50,6 +51,7 @@ namespace PeldaRa.Controls.Editors
         microsecond = 1,
         [Description("ms")]
         millisecond = 2,
+        Nanosecond = nanosecond, Microsecond = microsecond, Millisecond = millisecond,   // names used by detector plug-ins
     }
     #endregion
 }

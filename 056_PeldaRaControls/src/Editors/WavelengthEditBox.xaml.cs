@@ -8,18 +8,6 @@ using PeldaRa.Library.Math;
 
 namespace PeldaRa.Controls.Editors
 {
-    public delegate void UnitChangedEventHandler(UnitChangedEventArgs e);
-
-    public class UnitChangedEventArgs : EventArgs
-    {
-        public Unit Unit;
-
-        public UnitChangedEventArgs(Unit unit)
-        {
-            Unit = unit;
-        }
-    }
-
     /// <summary>
     /// Interaktionslogik für WavelengthEditBox.xaml
     /// </summary>

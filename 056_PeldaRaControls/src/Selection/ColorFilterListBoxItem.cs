@@ -8,6 +8,7 @@ using ActiproSoftware.Windows.Themes;
 using PeldaRa.Controls.Classes;
 using PeldaRa.Controls.General;
 using PeldaRa.Document;
+using Label = System.Windows.Controls.Label;
 
 namespace PeldaRa.Controls.Selection
 {

@@ -8,7 +8,7 @@ using PeldaRa.Controls.General;
 namespace PeldaRa.Controls.Selection
 {
 	#region DetectorComboBoxItem class
-	internal class DetectorComboBoxItem : ComboBoxItem
+	internal class DetectorComboBoxItem : PeldaRa.Controls.General.ComboBoxItem
 	{
 		public DetectorBase Detector = null;
 

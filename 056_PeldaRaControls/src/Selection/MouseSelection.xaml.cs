@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 
 using System.ComponentModel;
+using PeldaRa.Resources;
 
 namespace PeldaRa.Controls.Selection
 {

@@ -16,7 +16,7 @@ namespace PeldaRa.Controls.Selection
 	{
 		public event VoidDelegate SelectionChanged;
 
-		public Document.Document SelectedDocument = null;
+		public PeldaRa.Document.Document SelectedDocument = null;
 
 		#region Constructor
 		public TextBlockDropDocument()
@@ -61,9 +61,9 @@ namespace PeldaRa.Controls.Selection
 				if (tvi != null && tvi.Tag != null && tvi.Tag is NavigatorItemTag)
 				{
 					NavigatorItemTag document = (NavigatorItemTag)tvi.Tag;
-					if (document.Object is Document.Document)
+					if (document.Object is PeldaRa.Document.Document)
 					{
-						Document.Document doc = document.Object as Document.Document;
+						PeldaRa.Document.Document doc = document.Object as PeldaRa.Document.Document;
 						if (doc != null)
 						{
 							e.Effects = DragDropEffects.Copy;
@@ -89,9 +89,9 @@ namespace PeldaRa.Controls.Selection
 				if (tvi != null && tvi.Tag != null && tvi.Tag is NavigatorItemTag)
 				{
 					NavigatorItemTag document = (NavigatorItemTag)tvi.Tag;
-					if (document.Object is Document.Document)
+					if (document.Object is PeldaRa.Document.Document)
 					{
-						Document.Document doc = document.Object as Document.Document;
+						PeldaRa.Document.Document doc = document.Object as PeldaRa.Document.Document;
 						SelectedDocument = doc;
 
 						// Documents labelled with "intensity" (any case) are shown by their file

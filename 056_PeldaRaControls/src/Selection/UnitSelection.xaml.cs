@@ -6,7 +6,7 @@ using System.Windows.Threading;
 using Library = PeldaRa.Library;
 using PeldaRa.Controls.General;
 using PeldaRa.Document;
-using PeldaRa.Library.DesignHelpers;
+using ComboBoxItem = System.Windows.Controls.ComboBoxItem;
 
 namespace PeldaRa.Controls.Selection
 {

@@ -10,7 +10,7 @@ using Setup = PeldaRa.Hardware.Setup;
 
 namespace PeldaRa.Controls.Windows
 {
-    public partial class WindowSetupOffsets : ToolWindow
+    public partial class WindowSetupOffsets : PeldaRa.Controls.General.Windows.ToolWindow
     {
         /// <summary>
         /// Setup whose offsets this window edits; OnOK_Click clears it after saving, so later
@@ -257,7 +257,7 @@ namespace PeldaRa.Controls.Windows
                 }
             }
 
-            Hardware.Hardware.SaveSetups();
+            PeldaRa.Hardware.Hardware.SaveSetups();
 
             Setup = null;
             Close();

@@ -4,13 +4,11 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using PeldaRa.Designer.Classes;
-using PeldaRa.Designer.ContextMenus;
 using PeldaRa.Hardware;
 using System.Collections.Generic;
 using System.Windows.Media.Effects;
 using System.Xml;
 using PeldaRa.Library.Tools;
-using PeldaRa.Library.Filesystem;
 using PeldaRa.Resources.Setup;
 
 namespace PeldaRa.Designer.Objects

@@ -2,8 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using PeldaRa;
-using DocumentManager;
-using PropertyManager;
 using PeldaRa.Library;
 
 namespace PeldaRa.Controls.Document.DocumentControl2

@@ -16,6 +16,7 @@ namespace PeldaRa.Controls.Document.Views
     {
         MaxValue = 0,
         Additive = 1,
-        Overlay = 2
+        Overlay = 2,
+        Off = 3
     }
 }

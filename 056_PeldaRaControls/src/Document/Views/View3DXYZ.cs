@@ -11,9 +11,7 @@ using PeldaRa.Library;
 using PeldaRa.Library.Math;
 using System.Windows.Threading;
 using System.Linq;
-using PeldaRa.Library.Interfaces;
 using System.Collections.Generic;
-using PeldaRa.Library.Hardware.Detector;
 
 using LightningChartLib.WPF.Charting.Views.View3D;
 using PeldaRa.Resources;
@@ -24,18 +22,18 @@ using LightningChartLib.WPF.Charting.Axes;
 using LightningChartLib.WPF.Charting.Titles;
 using PeldaRa.Controls.Document;
 using LightningChartLib.WPF.Charting.SeriesXY;
-using PeldaRa.Document.Utility.Macros;
 using System.Windows.Media.Media3D;
+using Global = PeldaRa.Controls.Classes.Global;
 
 namespace PeldaRa.Controls.Document.Views
 {
-	[PeldaRa.Library.View(DisplayMode.XYZ3D, "3D-Cube (XYZ)", @"pack://application:,,,/PeldaRa.Controls;component/Resources/Images/DisplayMode/image3D.png")]
+	[View(DisplayMode.XYZ3D, "3D-Cube (XYZ)", @"pack://application:,,,/PeldaRa.Controls;component/Resources/Images/DisplayMode/image3D.png")]
 	public class View3DXYZ : ViewBase
 	{
 		#region Variables
 
 		private ViewImageXYZToolBar toolBar;
-		private PeldaRa.Controls.ZoomToolBar zoomToolBar;
+		private ZoomToolBar zoomToolBar;
 		private PointLineSeries3D series;
 		private Point3D oldRotation;
 		private Vector3D camPosition = new Vector3D();
@@ -127,8 +125,8 @@ namespace PeldaRa.Controls.Document.Views
 			// so lowering the threshold brings boxes back.
 			ChartControl.View3D.Polygons.Clear();
 
-			int threshold = PeldaRa.Library.Global.Settings.ViewImageXYZ.Threshold;
-			int factor = PeldaRa.Library.Global.Settings.ViewImageXYZ.Intensity;
+			int threshold = Global.Settings.ViewImageXYZ.Threshold;
+			int factor = Global.Settings.ViewImageXYZ.Intensity;
 
 			foreach (mPolygon3D poly in mPolygons)
 			{
@@ -312,7 +310,7 @@ namespace PeldaRa.Controls.Document.Views
 
 			if (ChartControl != null)
 			{
-				ChartControl.ChartRenderOptions.AntiAliasLevel = (uint)Global.application.ApplicationSettings.Settings.DocControlView.AntialiasingFactor;
+				ChartControl.ChartRenderOptions.AntiAliasLevel = (uint)PeldaRa.Library.Global.application.ApplicationSettings.Settings.DocControlView.AntialiasingFactor;
 				// BeginUpdate/EndUpdate batches the setup and the initial box build into one
 				// redraw.
 				ChartControl.BeginUpdate();
@@ -459,7 +457,7 @@ namespace PeldaRa.Controls.Document.Views
 
 					double yPos = yn;
 
-					int threshold = PeldaRa.Library.Global.Settings.ViewImageXYZ.Threshold;
+					int threshold = Global.Settings.ViewImageXYZ.Threshold;
 
 					// Rows run from the last y index down to 0. Every frame contributes one layer
 					// along chart Y, so there is one box per x, y and frame.
@@ -502,7 +500,7 @@ namespace PeldaRa.Controls.Document.Views
 				{
 					// Any failure while building is reported as a user message instead of
 					// propagating out of the dispatcher callback.
-					Global.application.UserInterface.AddMessage(System.Drawing.SystemIcons.Error, "Error updating ViewXYZ", ex.Message, "ViewXYZ");
+					PeldaRa.Library.Global.application.UserInterface.AddMessage(System.Drawing.SystemIcons.Error, "Error updating ViewXYZ", ex.Message, "ViewXYZ");
 				}
 			}));
 		}

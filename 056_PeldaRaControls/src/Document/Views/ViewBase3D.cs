@@ -11,11 +11,8 @@ using LightningChartLib.WPF.Charting.Palettes;
 using LightningChartLib.WPF.Charting.Views.View3D;
 
 using PeldaRa.Controls.Document.Views;
-using PeldaRa.Controls.Document.ValueFormatters;
 using PeldaRa.Document;
 using System;
-using PeldaRa.Library.Camera;
-using PeldaRa.Controls.Document.LegendBoxes;
 using PeldaRa.Controls.Classes;
 using LightningChartLib.WPF.Charting.Axes;
 using LightningChartLib.WPF.Charting.Titles;

@@ -16,10 +16,10 @@ namespace PeldaRa.Controls.Document.Views {
     using PeldaRa.Library.Hardware;
     using PeldaRa.Library.Math;
     using PeldaRa.Library.Math.Interpolation;
-    using PeldaRa.Library.Global;
     using PeldaRa.Library.PlugInSystem;
     using PeldaRa.Library.Tools;
-    using PeldaRa.Library.UserInterface;
+    using PeldaRa.Library;
+    using static PeldaRa.Library.Global;
     
     using LightningChartLib.WPF.Charting;
     using LightningChartLib.WPF.Charting.Axes;
@@ -403,7 +403,7 @@ namespace PeldaRa.Controls.Document.Views {
 
                     if (Document.xCalibration.IsReversed) {
                         var data = Document.Frames[(int)DocumentControl.CursorPosition.Z].GetLine((int)DocumentControl.CursorPosition.Y);
-                        data = data.Reverse().ToArray();
+                        data = Enumerable.Reverse(data).ToArray();
 
                         for (int i = 0; i < points_length; ++i) {
                             points[i].X = xAxisValues[i];
@@ -548,8 +548,8 @@ namespace PeldaRa.Controls.Document.Views {
                     halfHeight = PeldaRa.Document.Tools.Math.GetHalfHeight(pointsSurroundingPeak);
 
                     // Now interpolate between pixels
-                    var interpolatedValueX1 = Library.Tools.Arrays.GetInterpolatedValue(calibrationArray, halfWidth.valueXLeft.Value);
-                    var interpolatedValueX2 = Library.Tools.Arrays.GetInterpolatedValue(calibrationArray, halfWidth.valueXRight.Value);
+                    var interpolatedValueX1 = Library.Tools.Arrays.GetInterpolatedValue(calibrationArray, halfWidth.left.Value);
+                    var interpolatedValueX2 = Library.Tools.Arrays.GetInterpolatedValue(calibrationArray, halfWidth.right.Value);
                     halfWidthUnitValue = interpolatedValueX2 - interpolatedValueX1;
                 }
 
@@ -1067,7 +1067,7 @@ namespace PeldaRa.Controls.Document.Views {
                             }
 
                             if (xAxisValues.First() > xAxisValues.Last()) {
-                                xAxisValues = xAxisValues.Reverse().ToArray();
+                                xAxisValues = Enumerable.Reverse(xAxisValues).ToArray();
                                 document.xCalibration.IsReversed = true;
                             } else {
                                 document.xCalibration.IsReversed = false;

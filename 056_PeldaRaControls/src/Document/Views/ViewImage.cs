@@ -9,8 +9,6 @@ using LightningChartLib.WPF.Charting.Markers;
 using LightningChartLib.WPF.Charting.Cursors;
 
 using PeldaRa.Controls.Acquisition;
-using PeldaRa.Controls.Document.LegendBoxes;
-using PeldaRa.Controls.Document.ValueFormatters;
 using PeldaRa.Controls.Selection;
 using PeldaRa.Document;
 using PeldaRa.Library;

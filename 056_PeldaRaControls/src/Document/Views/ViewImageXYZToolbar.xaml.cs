@@ -1,6 +1,7 @@
 using System.Windows.Controls;
 using System.Windows;
 using PeldaRa.Library;
+using Global = PeldaRa.Controls.Classes.Global;
 using System.Windows.Controls.Primitives;
 
 namespace PeldaRa.Controls.Document.Views

@@ -18,13 +18,12 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using System.Windows.Threading;
-using PeldaRa.CustomControlLibrary;
 using PeldaRa.Document;
 using PeldaRa.Library;
-using PeldaRa.Library.Balances;
 using PeldaRa.Controls.Classes;
 using PeldaRa.Controls.General;
 using Point = System.Windows.Point;
+using Global = PeldaRa.Library.Global;
 
 namespace PeldaRa.Controls.Document.Views
 {

@@ -6,7 +6,7 @@ namespace PeldaRa.Controls.Document.Views
     /// <summary>
     /// WindowHalfWidth
     /// </summary>
-    public partial class WindowHalfWidth : PeldaRa.Controls.Windows.Window
+    public partial class WindowHalfWidth : PeldaRa.Controls.General.Windows.Window
     {
         internal ViewGraph parent = null;
 

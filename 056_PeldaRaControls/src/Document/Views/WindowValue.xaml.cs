@@ -6,7 +6,7 @@ namespace PeldaRa.Controls.Document.Views
     /// <summary>
     /// WindowValue
     /// </summary>
-    public partial class WindowValue : PeldaRa.Controls.Windows.Window
+    public partial class WindowValue : PeldaRa.Controls.General.Windows.Window
     {
         internal ViewBase parent = null;
 
