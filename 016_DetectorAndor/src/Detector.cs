@@ -12,21 +12,17 @@ using DetectorAndor.Controls;
 using PeldaRa;
 using PeldaRa.Controls;
 using PeldaRa.Controls.Acquisition;
-using PeldaRa.Controls.Display;
 using PeldaRa.Controls.Document;
-using PeldaRa.Controls.FrameSelection;
 using PeldaRa.Controls.General;
-using PeldaRa.Controls.HorzVertProfile;
-using PeldaRa.Controls.Theme;
 using PeldaRa.Document;
 using PeldaRa.Document.Serializable;
 using PeldaRa.Hardware.Detector;
 using PeldaRa.Library;
-using PeldaRa.Library.Calibration;
 using PeldaRa.Library.PlugInSystem;
-using PeldaRa.Library.Theme;
 using PeldaRa.Library.Tools;
-using PeldaRa.Library.Windows;
+using File = System.IO.File;
+using FileInfo = System.IO.FileInfo;
+using Parameter = PeldaRa.Hardware.Detector.Parameter;
 
 namespace DetectorAndor
 {
@@ -1062,7 +1058,7 @@ namespace DetectorAndor
 
         public Detector()
         {
-            this.SettingsControl = new Settings();
+            this.SettingsControl = new Controls.Settings();
 
             AddParameter(eParameters.Pixel_Size_In_Width, "Pixel-Size in µm", 0.0);
             AddParameter(eParameters.Pixel_Size_In_Height, "Pixel-Size in µm", 0.0);
@@ -1390,11 +1386,11 @@ namespace DetectorAndor
             FileInfo fi = new FileInfo(file);
             if (File.Exists(file))
             {
-                var tmpfile = Global.SettingsCamerasPath + fi.Name;
+                var tmpfile = PeldaRa.Library.Global.SettingsCamerasPath + fi.Name;
                 File.Move(file, tmpfile);
                 if (File.Exists(file)) File.Delete(file);
             }
-            file = Global.SettingsCamerasPath + fi.Name;
+            file = PeldaRa.Library.Global.SettingsCamerasPath + fi.Name;
             
             if (File.Exists(file))
             {
@@ -1440,7 +1436,7 @@ namespace DetectorAndor
             if (!String.IsNullOrEmpty(this.SettingsFilename))
                 file = this.SettingsFilename;
             FileInfo fi = new FileInfo(file);
-            file = Global.SettingsCamerasPath + fi.Name;
+            file = PeldaRa.Library.Global.SettingsCamerasPath + fi.Name;
             Logfile.AddString("andor_logfile.txt", string.Format("SaveSettings - begin"));
 
             XmlSerializationHelper.Serialize(file, this.Settings);
@@ -1475,10 +1471,10 @@ namespace DetectorAndor
                 FileInfo fi = new FileInfo(file);
                 if (File.Exists(file))
                 {
-                    var tmpfile = Global.SettingsCamerasPath + fi.Name;
+                    var tmpfile = PeldaRa.Library.Global.SettingsCamerasPath + fi.Name;
                     if(File.Exists(file)) File.Delete(file);
                 }
-                file = Global.SettingsCamerasPath + fi.Name;
+                file = PeldaRa.Library.Global.SettingsCamerasPath + fi.Name;
                 this.Properties = null;
                 // A JSON file takes priority over an XML file; in both cases each channel's bias
                 // array is resized to its gain count.
@@ -1514,7 +1510,7 @@ namespace DetectorAndor
             if (!String.IsNullOrEmpty(this.SettingsFilename))
                 file = this.SettingsFilename;
             FileInfo fi = new FileInfo(file);
-            file = Global.SettingsCamerasPath + fi.Name;
+            file = PeldaRa.Library.Global.SettingsCamerasPath + fi.Name;
             Logfile.AddString("andor_logfile.txt", string.Format("ReadoutProperties().SaveProperties ({0}, '{1}') - begin", handle,file));
 
             JsonHelpers.WriteTextObject(file + ".json", this.Properties);

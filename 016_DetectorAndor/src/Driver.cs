@@ -7,8 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using PeldaRa;
-using PeldaRa.Rendering;
-using PeldaRa.ViewModel.Tools;
 
 namespace DetectorAndor
 {

@@ -4,9 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Media.Effects;
 
 using PeldaRa;
-using PeldaRa.Rendering;
 using PeldaRa.Library;
-using PeldaRa.ViewModel.Tools;
 using PeldaRa.Library.PlugInSystem;
 using PeldaRa.Library.Tools;
 using ATMCD64CS;

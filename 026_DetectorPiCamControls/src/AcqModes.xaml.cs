@@ -2,12 +2,11 @@ using System.Windows;
 using System.Windows.Controls;
 
 
-using PiCam;
+using static DetectorPiCam.PiCam;
 
 using PeldaRa.Library.PlugInSystem;
 
 using PeldaRa.Hardware.Detector;
-using PeldaRa.Hardware.Acquisition;
 
 using PeldaRa.Library;
 

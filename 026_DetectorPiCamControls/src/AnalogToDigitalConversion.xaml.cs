@@ -4,12 +4,11 @@ using System.Windows.Controls;
 using System.Linq;
 
 
-using PiCam;
+using static DetectorPiCam.PiCam;
 
 using PeldaRa.Library.PlugInSystem;
 
 using PeldaRa.Hardware.Detector;
-using PeldaRa.Hardware.Acquisition;
 
 using PeldaRa.Library;
 

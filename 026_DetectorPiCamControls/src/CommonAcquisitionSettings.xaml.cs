@@ -13,6 +13,7 @@ using PeldaRa.Controls.General.Editors;
 using ActiproSoftware.Windows.Controls.Docking;
 
 using DetectorPiCam.Classes;
+using Button = System.Windows.Controls.Button;
 
 namespace DetectorPiCam.Controls
 {
@@ -186,7 +187,7 @@ namespace DetectorPiCam.Controls
             // The whole settings object is replaced, then the full settings control is
             // re-initialised so every panel shows the loaded values. A failure in either step
             // shows one message. If loading throws, the previous settings object stays in place.
-            this.detector.Settings = Settings.LoadFromFile( file );
+            this.detector.Settings = Classes.Settings.LoadFromFile( file );
             this.detector.SettingsControl.Init( this.detector );
           }
           catch( Exception )

@@ -2,14 +2,13 @@ using System.Windows;
 using System.Windows.Controls;
 
 
-using PiCam;
+using static DetectorPiCam.PiCam;
 
 using DetectorPiCam.Classes;
 
 using PeldaRa.Library.PlugInSystem;
 
 using PeldaRa.Hardware.Detector;
-using PeldaRa.Hardware.Acquisition;
 
 using PeldaRa.Library;
 

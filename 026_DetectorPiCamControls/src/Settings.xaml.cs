@@ -3,13 +3,12 @@ using System.Windows;
 using System.Windows.Controls;
 
 
-using PiCam;
+using static DetectorPiCam.PiCam;
 using DetectorPiCam.Classes;
 
 using PeldaRa.Library.PlugInSystem;
 
 using PeldaRa.Hardware.Detector;
-using PeldaRa.Hardware.Acquisition;
 
 using PeldaRa.Library;
 
@@ -77,10 +76,10 @@ namespace DetectorPiCam.Controls
             this.ctrlCorrections.Init(this.detector, this);
 
             // Hide the sections the detector does not support
-            this.expanderGating.Visibility = PiCam.PiCam.DoesParameterExist(this.detector.handle, PicamParameter.PicamParameter_GatingMode) ? Visibility.Visible : Visibility.Collapsed;
+            this.expanderGating.Visibility = PiCam.DoesParameterExist(this.detector.handle, PicamParameter.PicamParameter_GatingMode) ? Visibility.Visible : Visibility.Collapsed;
             // Sections the camera lacks stay collapsed even though their controls were set up
             // above.
-            this.expanderShutter.Visibility = PiCam.PiCam.DoesParameterExist(this.detector.handle, PicamParameter.PicamParameter_ShutterTimingMode) ? Visibility.Visible : Visibility.Collapsed;
+            this.expanderShutter.Visibility = PiCam.DoesParameterExist(this.detector.handle, PicamParameter.PicamParameter_ShutterTimingMode) ? Visibility.Visible : Visibility.Collapsed;
 
             return true;
         }

@@ -3,11 +3,9 @@ using DetectorPiCam.Controls.Shutter;
 using PeldaRa.Controls;
 using PeldaRa.Controls.Acquisition;
 using PeldaRa.Controls.Document;
-using PeldaRa.Controls.ExperimentSetup;
 using PeldaRa.Controls.General;
 using PeldaRa.Library;
 using PeldaRa.Library.PlugInSystem;
-using PeldaRa.PI.SDK2.Bindings;
 using System.Windows;
 using System.Windows.Controls;
 

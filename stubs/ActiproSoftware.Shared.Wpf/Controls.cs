@@ -27,6 +27,9 @@ namespace ActiproSoftware.Windows.Controls
 
         public PopupButtonDisplayMode DisplayMode { get; set; }
 
+        /// <summary>Menu opened below the button on a click when there is no PopupContent.</summary>
+        public ContextMenu PopupMenu { get; set; }
+
         public object PopupContent
         {
             get { return ((ContentPresenter)popup.Child).Content; }
@@ -58,6 +61,12 @@ namespace ActiproSoftware.Windows.Controls
             base.OnClick();
             if (PopupContent != null)
                 IsPopupOpen = !IsPopupOpen;
+            else if (PopupMenu != null)
+            {
+                PopupMenu.PlacementTarget = this;
+                PopupMenu.Placement = PlacementMode.Bottom;
+                PopupMenu.IsOpen = true;
+            }
         }
     }
 

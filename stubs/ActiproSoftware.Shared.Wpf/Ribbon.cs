@@ -12,6 +12,9 @@ namespace ActiproSoftware.Windows.Controls.Ribbon
     public class RibbonWindow : Window
     {
         public bool IsGlassEnabled { get; set; }
+
+        /// <summary>The application name in the title bar.</summary>
+        public string ApplicationName { get { return Title; } set { Title = value; } }
     }
 }
 

@@ -5,6 +5,7 @@ using PeldaRa.Library.PlugInSystem;
 
 using PeldaRa.Controls;
 using PeldaRa.Controls.General;
+using ComboBoxItem = System.Windows.Controls.ComboBoxItem;
 
 using PeldaRa.Hardware.Detector;
 

@@ -6,6 +6,7 @@ using PeldaRa.Controls.General.Editors;
 using PeldaRa.Library;
 using PeldaRa.Library.File;
 using PeldaRa.Controls.General;
+using Button = System.Windows.Controls.Button;
 
 namespace DetectorAndor.Controls
 {
@@ -20,7 +21,7 @@ namespace DetectorAndor.Controls
         /// </summary>
         public IApplication Application
         {
-            get { return Global.application; }
+            get { return PeldaRa.Library.Global.application; }
         }
 
         public Detector detector = null;
@@ -142,7 +143,7 @@ namespace DetectorAndor.Controls
             switch ((string)button.Tag)
             {
                 case "import":
-                    filename = PeldaRa.Library.Tools.FileDialogs.OpenFileDialog(settingsFile, "*.settings", "Settings-File", Global.SettingsCamerasPath);
+                    filename = PeldaRa.Library.Tools.FileDialogs.OpenFileDialog(settingsFile, "*.settings", "Settings-File", PeldaRa.Library.Global.SettingsCamerasPath);
                     if (string.IsNullOrEmpty(filename))
                         return;
                     try
@@ -159,7 +160,7 @@ namespace DetectorAndor.Controls
 
                     break;
                 case "export":
-                    filename = PeldaRa.Library.Tools.FileDialogs.SaveFileDialog("", "*.settings", "Settings-File", Global.SettingsCamerasPath);
+                    filename = PeldaRa.Library.Tools.FileDialogs.SaveFileDialog("", "*.settings", "Settings-File", PeldaRa.Library.Global.SettingsCamerasPath);
                     if (string.IsNullOrEmpty(filename))
                         return;
                     try

@@ -20,7 +20,7 @@ namespace DetectorAndor.Controls
         private const uint CameraTypeInGaAs = 14;
 
         public IApplication Application{
-            get { return Global.application; } 
+            get { return PeldaRa.Library.Global.application; } 
         }
 
         public Detector detector = null;

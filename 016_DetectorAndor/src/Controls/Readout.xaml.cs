@@ -14,7 +14,7 @@ namespace DetectorAndor.Controls
     {
         public IApplication Application
         {
-            get { return Global.application; }
+            get { return PeldaRa.Library.Global.application; }
         }
 
         public Detector detector = null;

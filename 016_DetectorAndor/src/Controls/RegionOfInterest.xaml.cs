@@ -11,7 +11,6 @@ using PeldaRa.Controls.General;
 using PeldaRa.Hardware.Detector;
 using PeldaRa.Controls.Acquisition;
 using PeldaRa.Controls.Document;
-using PeldaRa.Library.Xml;
 
 namespace DetectorAndor.Controls
 {
@@ -22,7 +21,7 @@ namespace DetectorAndor.Controls
     {
         public IApplication Application
         {
-            get { return Global.application; }
+            get { return PeldaRa.Library.Global.application; }
         }
 
         public Detector detector = null;

@@ -14,7 +14,7 @@ namespace DetectorAndor.Controls
     {
         #region IDE generated properties (XAML creator)
 
-        public IApplication Application => Global.application;
+        public IApplication Application => PeldaRa.Library.Global.application;
 
         #endregion
 
@@ -75,8 +75,8 @@ namespace DetectorAndor.Controls
         /// </summary>
         internal void UpdateAdvancedControls()
         {
-            dockFanMode.Visibility = Global.ShowAdvancedControls ? Visibility.Visible : Visibility.Collapsed;
-            buttonCustomSensor.Visibility = Global.ShowAdvancedControls ? Visibility.Visible : Visibility.Collapsed;
+            dockFanMode.Visibility = PeldaRa.Library.Global.ShowAdvancedControls ? Visibility.Visible : Visibility.Collapsed;
+            buttonCustomSensor.Visibility = PeldaRa.Library.Global.ShowAdvancedControls ? Visibility.Visible : Visibility.Collapsed;
         }
 
         public void SaveSettings()

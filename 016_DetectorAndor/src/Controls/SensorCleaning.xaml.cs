@@ -13,7 +13,7 @@ namespace DetectorAndor.Controls
     {
         #region IDE generated properties (XAML creator)
 
-        public IApplication Application => Global.application;
+        public IApplication Application => PeldaRa.Library.Global.application;
 
         #endregion
 

@@ -8,6 +8,7 @@ using PeldaRa.Library;
 using PeldaRa.Document;
 
 using PeldaRa.Controls.Document.Views;
+using ViewBase = PeldaRa.Controls.Document.Views.ViewBase;
 using PeldaRa.Hardware.Detector;
 
 namespace DetectorAndor.Windows

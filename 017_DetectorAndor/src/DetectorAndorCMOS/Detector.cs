@@ -8,10 +8,15 @@ using System.Runtime.InteropServices;
 using System.Text;
 using PeldaRa;
 using PeldaRa.Document;
+using Serializable = PeldaRa.Document.Serializable;
 using PeldaRa.Hardware;
 using PeldaRa.Hardware.Detector;
 using PeldaRa.Library;
 using PeldaRa.Library.Tools;
+using File = System.IO.File;
+using FileInfo = System.IO.FileInfo;
+using Parameter = PeldaRa.Hardware.Detector.Parameter;
+using Tools = PeldaRa.Library.Tools;
 using System.IO;
 
 namespace DetectorAndorCMOS
@@ -771,7 +776,7 @@ namespace DetectorAndorCMOS
         public Detector()
         {
             #region Settingscontrol
-            SettingsControl = new Settings();
+            SettingsControl = new DetectorAndor.Controls.Settings();
             #endregion
             #region Parameters
             //
@@ -956,11 +961,11 @@ namespace DetectorAndorCMOS
             FileInfo info = new FileInfo(filename);
             if (File.Exists(filename))
             {
-                string newname = Global.SettingsCamerasPath + info.Name;
+                string newname = PeldaRa.Library.Global.SettingsCamerasPath + info.Name;
                 File.Move(filename, newname);
                 if (File.Exists(filename)) File.Delete(filename);
             }
-            filename = Global.SettingsCamerasPath + info.Name;
+            filename = PeldaRa.Library.Global.SettingsCamerasPath + info.Name;
             if (File.Exists(filename))
             {
                 this.Settings = XmlSerializationHelper.Deserialize<DetectorSettings>(filename);
@@ -1004,7 +1009,7 @@ namespace DetectorAndorCMOS
             string filename = Assembly.GetExecutingAssembly().Location.Replace(".dll", "_" + Name + ".xml");
             if (!string.IsNullOrEmpty(SettingsFilename)) filename = SettingsFilename;
             FileInfo info = new FileInfo(filename);
-            filename = Global.SettingsCamerasPath + info.Name;
+            filename = PeldaRa.Library.Global.SettingsCamerasPath + info.Name;
             XmlSerializationHelper.Serialize(filename, this.Settings);
         }
         public bool SaveSettings(string filename)
@@ -1032,10 +1037,10 @@ namespace DetectorAndorCMOS
             FileInfo info = new FileInfo(filename);
             if (File.Exists(filename))
             {
-                string newname = Global.SettingsCamerasPath + info.Name;
+                string newname = PeldaRa.Library.Global.SettingsCamerasPath + info.Name;
                 if (File.Exists(filename)) File.Delete(filename);
             }
-            filename = Global.SettingsCamerasPath + info.Name;
+            filename = PeldaRa.Library.Global.SettingsCamerasPath + info.Name;
             if (File.Exists(filename))
             {
                 this.Properties = XmlSerializationHelper.Deserialize<DetectorProperties>(filename);
@@ -1050,7 +1055,7 @@ namespace DetectorAndorCMOS
             filename = filename.Replace(":", "");
             if (!string.IsNullOrEmpty(SettingsFilename)) filename = SettingsFilename;
             FileInfo info = new FileInfo(filename);
-            filename = Global.SettingsCamerasPath + info.Name;
+            filename = PeldaRa.Library.Global.SettingsCamerasPath + info.Name;
             XmlSerializationHelper.Serialize(filename, this.Properties);
         }
 

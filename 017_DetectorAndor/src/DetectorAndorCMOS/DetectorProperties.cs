@@ -3,8 +3,6 @@ using System;
 using System.Windows;
 using System.Xml.Serialization;
 
-using PeldaRa.Library.Data;
-using PeldaRa.Library.ComponentModel;
 
 namespace DetectorAndorCMOS
 {

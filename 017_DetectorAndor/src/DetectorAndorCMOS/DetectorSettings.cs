@@ -2,7 +2,6 @@ using System;
 
 using System.Xml.Serialization;
 
-using PeldaRa.Library.Data;
 using PeldaRa.Library.Tools;
 using PeldaRa.Controls.Editors;
 using PeldaRa.Hardware.Detector;

@@ -7,6 +7,7 @@ using System.Drawing;
 using PeldaRa;
 using PeldaRa.Library;
 using PeldaRa.Library.Tools;
+using File = System.IO.File;
 
 namespace DetectorAndorCMOS
 {

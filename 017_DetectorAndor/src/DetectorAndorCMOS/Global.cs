@@ -8,8 +8,8 @@ using System.Windows.Media.Effects;
 using System.Windows.Media.Imaging;
 using PeldaRa.Controls.Editors;
 using PeldaRa.Hardware.Detector;
-using PeldaRa.Library.Data;
 using PeldaRa.Library.Tools;
+using File = System.IO.File;
 using System.IO;
 
 namespace DetectorAndorCMOS

@@ -1,6 +1,5 @@
 using System.Xml.Serialization;
 
-using PeldaRa.Library.Data;
 using PeldaRa.Library.Tools;
 using PeldaRa.Controls.Editors;
 using PeldaRa.Hardware.Detector;

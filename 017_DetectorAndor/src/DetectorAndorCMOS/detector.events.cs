@@ -1,13 +1,9 @@
 using System;
 using System.Buffers;
 using PeldaRa.Hardware.Detector;
-using PeldaRa.Device.General;
-using PeldaRa.Device.General.Collections;
 using PeldaRa.Document;
 using System.Timers;
-using PeldaRa.Storage.Data;
 using PeldaRa.Library;
-using AndorSDK;
 using System.Windows;
 
 #pragma warning disable CS1591

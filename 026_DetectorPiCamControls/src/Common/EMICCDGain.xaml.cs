@@ -1,4 +1,4 @@
-using PiCam;
+using static DetectorPiCam.PiCam;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,7 +1,5 @@
-using PeldaRa.Library.Helper;
 using PeldaRa.Library.PlugInSystem;
 using DetectorPiCam.Controls.Gating;
-using DetectorPiCam.Interfaces;
 using System.Windows;
 using System.Windows.Controls;
 using DetectorPiCam.Controls.Common;

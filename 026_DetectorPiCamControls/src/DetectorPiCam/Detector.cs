@@ -9,7 +9,6 @@ using PeldaRa.Document;
 using PeldaRa.Hardware.Detector;
 using PeldaRa.Library;
 using PeldaRa.Library.Tools;
-using PeldaRa.Library.Tools.Extensions;
 using System.Drawing;
 
 using PeldaRa.Document.Serializable;
@@ -24,6 +23,10 @@ using System.Windows;
 using Application = System.Windows.Application;
 using Point = System.Windows.Point;
 using Size = System.Windows.Size;
+using File = System.IO.File;
+using FileInfo = System.IO.FileInfo;
+using Parameter = PeldaRa.Hardware.Detector.Parameter;
+using InfoWindow = PeldaRa.Controls.General.Windows.InfoWindow;
 
 namespace DetectorPiCam
 {
@@ -627,7 +630,7 @@ namespace DetectorPiCam
 			}
 		}
 
-		public bool SetupCorrections(Settings settings)
+		public bool SetupCorrections(Classes.Settings settings)
 		{
 			try
 			{
@@ -2166,7 +2169,7 @@ namespace DetectorPiCam
 				// Missing or unreadable settings are replaced by defaults read from the detector.
 				if (!LoadSettings() || this.Settings == null)
 				{
-					this.Settings = new Settings();
+					this.Settings = new Classes.Settings();
 
 					this.Settings.Sensor.ReadoutDefaults(this);
 					this.Settings.Sensor.TemperatureSetPoint = Properties.Sensor.TemperatureSetPoint.DefaultDouble;

@@ -1,6 +1,6 @@
 using DetectorPiCam.Classes;
 using TorleTo.Interop.PI;
-using TorleTo.Interop.PI.Enums;
+using PicamError = TorleTo.Interop.PI.PicamError;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -11,9 +11,7 @@ using PeldaRa.Library;
 using PeldaRa.Library.Math;
 using PeldaRa.Library.PlugInSystem;
 using PeldaRa.Library.Tools;
-using static DetectorPiCam.Classes.Global;
-using static DetectorPiCam.Classes.PiCam;
-using static PeldaRa.Hardware.Detector.DetectorInfo;
+using static DetectorPiCam.PiCam;
 using static PeldaRa.Library.Global;
 
 namespace DetectorPiCam
@@ -32,7 +30,7 @@ namespace DetectorPiCam
             PeldaRa.Library.Global.SendTextToSplashWindow("Init 'PiCam' Driver");
             // The library is started as soon as the driver is constructed, so Open can check
             // IsLibraryInitialized without starting it first.
-            DetectorPiCam.Classes.PiCam.InitializeLibrary();
+            DetectorPiCam.PiCam.InitializeLibrary();
         }
 
         public override string DriverName => "PiCam Driver";

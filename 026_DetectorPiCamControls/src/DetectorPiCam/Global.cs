@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using File = System.IO.File;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Media;
@@ -13,6 +14,8 @@ namespace DetectorPiCam
     public static class Global
     {
         public static Settings Settings = new Settings();
+        public static PeldaRa.Library.PlugInSystem.IApplication application => PeldaRa.Library.Global.application;
+        public static string SettingsCamerasPath => PeldaRa.Library.Global.SettingsCamerasPath;
         public static void LoadSettings()
         {
             // The settings file sits beside the add-on with the same base name, e.g.

@@ -1,6 +1,4 @@
 using TorleTo.Interop.PI;
-using TorleTo.Interop.PI.Enums;
-using TorleTo.Interop.PI.Internal;
 using PeldaRa.Library;
 
 namespace DetectorPiCam

@@ -1,6 +1,5 @@
 using DetectorPiCam.Classes;
 using TorleTo.Interop.PI;
-using TorleTo.Interop.PI.Enums;
 using System.Windows;
 using PeldaRa.Library;
 using PeldaRa.Library.PlugInSystem;

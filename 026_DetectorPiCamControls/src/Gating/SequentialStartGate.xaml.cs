@@ -1,6 +1,5 @@
 using PeldaRa.Controls.General.Editors;
 using DetectorPiCam.Controls;
-using DetectorPiCam.Interfaces;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -36,7 +36,9 @@ namespace PeldaRa.Controls.Editors
         minute = 3,
         [Description("hour")]
         hour = 4,
-        Millisecond = millisecond, Second = second,   // names used by detector plug-ins
+        Millisecond = millisecond, Second = second, ms = millisecond, Miliseconds = millisecond, Milliseconds = millisecond,   // names used by detector plug-ins
+        microSeconds = microsecond, milliSeconds = millisecond,
+        microSecondsGreaterEqualThanMilliSeconds = 5, microSecondsAndMilliSeconds = 6,   // exposure resolutions of the PvCam plug-in
     }
 
     /// <summary>

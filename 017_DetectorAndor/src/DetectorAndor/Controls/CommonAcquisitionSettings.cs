@@ -3,6 +3,7 @@ using System.Windows;
 using PeldaRa.Library;
 using PeldaRa.Library.PlugInSystem;
 using PeldaRa.Controls.General;
+using Button = System.Windows.Controls.Button;
 using PeldaRa.Controls.General.Editors;
 using System.IO;
 using System.Windows.Controls;

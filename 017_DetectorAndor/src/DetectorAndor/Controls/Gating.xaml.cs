@@ -4,6 +4,8 @@ using System.Windows.Controls;
 using PeldaRa.Resources;
 using PeldaRa.Library.PlugInSystem;
 using PeldaRa.Controls.General;
+using ComboBox = System.Windows.Controls.ComboBox;
+using ComboBoxItem = System.Windows.Controls.ComboBoxItem;
 using PeldaRa.Library;
 using DetectorAndorCMOS;
 using DetectorAndorCMOS.Controls;
@@ -15,7 +17,7 @@ namespace DetectorAndor.Controls
   /// </summary>
   public partial class Gating : UserControl
   {
-    public IApplication Application { get { return Global.application; } }
+    public IApplication Application { get { return PeldaRa.Library.Global.application; } }
 
     public DetectorAndorCMOS.Detector detector = null;
     

@@ -3,10 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using PeldaRa.Library;
 using PeldaRa.Library.PlugInSystem;
-using PeldaRa.Library.Utilities;
 using PeldaRa.Hardware.Detector;
-using PeldaRa.Hardware.Doublemonochromator;
-using DetectorAndorCMOS.Common;
 
 namespace DetectorAndor.Controls
 {

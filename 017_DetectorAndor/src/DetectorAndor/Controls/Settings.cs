@@ -5,11 +5,7 @@ using System.Windows.Controls;
 using PeldaRa;
 using PeldaRa.Library;
 using PeldaRa.Library.PlugInSystem;
-using PeldaRa.Library.Database;
-using PeldaRa.Library.Utilities;
 using PeldaRa.Hardware.Detector;
-using PeldaRa.Hardware.Doublemonochromator;
-using DetectorAndorCMOS.Common;
 
 namespace DetectorAndor.Controls
 {

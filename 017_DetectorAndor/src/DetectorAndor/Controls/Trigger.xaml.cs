@@ -11,7 +11,7 @@ namespace DetectorAndor.Controls
         #region Properties
         public IApplication Application
         {
-            get { return Global.application; }
+            get { return PeldaRa.Library.Global.application; }
         }
         #endregion
 

@@ -13,14 +13,6 @@ namespace DetectorAndorCMOS.Controls
             Unit = unit;
         }
     }
-    public class DoubleValueChangedEventArgs : EventArgs
-    {
-        public double Value;
-        public DoubleValueChangedEventArgs(double value) : base()
-        {
-            Value = value;
-        }
-    }
 
     /// <summary>
     /// Interaction logic for TimeEdit.xaml
@@ -202,13 +194,14 @@ namespace DetectorAndorCMOS.Controls
         {
             if (e.Key == Key.Return)
             {
+                double oldValue = Value;
                 if (ValueInPicoSeconds < minValue)
                     ValueInPicoSeconds = minValue;
                 if (ValueInPicoSeconds > maxValue)
                     ValueInPicoSeconds = maxValue;
 
                 if (ValueChanged != null)
-                    ValueChanged(this, new DoubleValueChangedEventArgs(Value));
+                    ValueChanged(this, new DoubleValueChangedEventArgs(Value, oldValue));
             }
         }
 

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Collections.Generic;
 using System.Linq;
 
-using PeldaRa.CoreOperations.Configuration;
 
 using PeldaRa.Library.Tools;
 

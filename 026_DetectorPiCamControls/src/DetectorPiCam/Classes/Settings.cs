@@ -5,7 +5,6 @@ using System.Linq;
 
 using PeldaRa.Hardware.Detector;
 using PeldaRa.Library.Tools;
-using Library;
 
 namespace DetectorPiCam.Classes
 {

@@ -1,5 +1,5 @@
 using DetectorPiCam.Classes;
-using PiCam;
+using static DetectorPiCam.PiCam;
 using System.Windows;
 using System.Windows.Controls;
 using PeldaRa.Controls.General.Editors;
@@ -50,13 +50,13 @@ namespace DetectorPiCam.Controls.Sensor.Cleaning
         {
             this.parentControl = parentControl;
             this.Visibility = Visibility.Collapsed;
-            if (PiCam.PiCam.DoesParameterExist(parentControl.detector.handle, parameter) == true)
+            if (PiCam.DoesParameterExist(parentControl.detector.handle, parameter) == true)
             {
                 // -1 means the height was never saved; the camera default replaces it only when
                 // one exists.
                 if (SettingsValue == -1)
                 {
-                    int? val = PiCam.PiCam.GetParameterIntegerDefaultValue(parentControl.detector.handle, parameter);
+                    int? val = PiCam.GetParameterIntegerDefaultValue(parentControl.detector.handle, parameter);
                     if (val != null)
                         SettingsValue = (int)val;
                 }
@@ -74,10 +74,10 @@ namespace DetectorPiCam.Controls.Sensor.Cleaning
             if (parentControl == null)
                 return;
 
-            this.Visibility = PiCam.PiCam.IsParameterRelevant(parentControl.detector.handle, parameter) ? Visibility.Visible : Visibility.Collapsed;
+            this.Visibility = PiCam.IsParameterRelevant(parentControl.detector.handle, parameter) ? Visibility.Visible : Visibility.Collapsed;
             // The range is re-read on every Update so its limits follow other cleaning and sensor
             // settings.
-            var range = PiCam.PiCam.GetParameterRangeConstraint(parentControl.detector.handle, parameter, PiCam.PicamConstraintCategory.PicamConstraintCategory_Capable);
+            var range = PiCam.GetParameterRangeConstraint(parentControl.detector.handle, parameter, PiCam.PicamConstraintCategory.PicamConstraintCategory_Capable);
             if (range != null)
             {
                 ctrlValue.Minimum = (int)range.minimum;
@@ -87,7 +87,7 @@ namespace DetectorPiCam.Controls.Sensor.Cleaning
         
         public void SetDefault()
         {
-            int? val = PiCam.PiCam.GetParameterIntegerDefaultValue(parentControl.detector.handle, parameter);
+            int? val = PiCam.GetParameterIntegerDefaultValue(parentControl.detector.handle, parameter);
             if (val != null)
                 SettingsValue = (int)val;
 

@@ -1,5 +1,5 @@
 using DetectorPiCam.Classes;
-using PiCam;
+using static DetectorPiCam.PiCam;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -50,7 +50,7 @@ namespace DetectorPiCam.Controls.Sensor.Cleaning
         {
             this.parentControl = parentControl;
             this.Visibility = Visibility.Collapsed;
-            if (PiCam.PiCam.DoesParameterExist(parentControl.detector.handle, parameter) == true)
+            if (PiCam.DoesParameterExist(parentControl.detector.handle, parameter) == true)
             {
                 // Setting IsChecked raises Checked or Unchecked when the state changes, which
                 // already commits; the explicit call commits in every case.
@@ -65,14 +65,14 @@ namespace DetectorPiCam.Controls.Sensor.Cleaning
             if (parentControl == null)
                 return;
 
-            this.Visibility = PiCam.PiCam.IsParameterRelevant(parentControl.detector.handle, parameter) ? Visibility.Visible : Visibility.Collapsed;
+            this.Visibility = PiCam.IsParameterRelevant(parentControl.detector.handle, parameter) ? Visibility.Visible : Visibility.Collapsed;
         }
 
         public void SetDefault()
         {
             // The default comes as an integer, and only 1 counts as enabled. SetDefault updates
             // the check box, whose change event commits only if the state actually changes.
-            int? val = PiCam.PiCam.GetParameterIntegerDefaultValue(parentControl.detector.handle, parameter);
+            int? val = PiCam.GetParameterIntegerDefaultValue(parentControl.detector.handle, parameter);
             if (val != null)
                 SettingsIsEnabled = ((int)val) == 1;
 

@@ -1,5 +1,5 @@
 using DetectorPiCam.Classes;
-using PiCam;
+using static DetectorPiCam.PiCam;
 using System.Windows;
 using System.Windows.Controls;
 using PeldaRa.Controls.General.Editors;
@@ -47,12 +47,12 @@ namespace DetectorPiCam.Controls.Sensor.Custom
         {
             this.parentControl = parentControl;
             this.Visibility = Visibility.Collapsed;
-            if (PiCam.PiCam.DoesParameterExist(parentControl.detector.handle, parameter) == true)
+            if (PiCam.DoesParameterExist(parentControl.detector.handle, parameter) == true)
             {
                 // -1 marks an unset height; the camera default replaces it only when one exists.
                 if (SettingsValue == -1)
                 {
-                    int? val = PiCam.PiCam.GetParameterIntegerDefaultValue(parentControl.detector.handle, parameter);
+                    int? val = PiCam.GetParameterIntegerDefaultValue(parentControl.detector.handle, parameter);
                     if (val != null)
                         SettingsValue = (int)val;
                 }
@@ -70,10 +70,10 @@ namespace DetectorPiCam.Controls.Sensor.Custom
             if (parentControl == null)
                 return;
 
-            this.Visibility = PiCam.PiCam.IsParameterRelevant(parentControl.detector.handle, parameter) ? Visibility.Visible : Visibility.Collapsed;
+            this.Visibility = PiCam.IsParameterRelevant(parentControl.detector.handle, parameter) ? Visibility.Visible : Visibility.Collapsed;
             // Range is read on every Update so it follows changes to the masked area and other
             // linked parameters.
-            var range = PiCam.PiCam.GetParameterRangeConstraint(parentControl.detector.handle, parameter, PiCam.PicamConstraintCategory.PicamConstraintCategory_Capable);
+            var range = PiCam.GetParameterRangeConstraint(parentControl.detector.handle, parameter, PiCam.PicamConstraintCategory.PicamConstraintCategory_Capable);
             if (range != null)
             {
                 ctrlValue.Minimum = (int)range.minimum;
@@ -83,7 +83,7 @@ namespace DetectorPiCam.Controls.Sensor.Custom
 
         public void SetDefault()
         {
-            int? val = PiCam.PiCam.GetParameterIntegerDefaultValue(parentControl.detector.handle, parameter);
+            int? val = PiCam.GetParameterIntegerDefaultValue(parentControl.detector.handle, parameter);
             if (val != null)
                 SettingsValue = (int)val;
 

@@ -1,5 +1,5 @@
 using DetectorPiCam.Classes;
-using PiCam;
+using static DetectorPiCam.PiCam;
 using System.Windows;
 using System.Windows.Controls;
 using PeldaRa.Controls.General.Editors;
@@ -55,13 +55,13 @@ namespace DetectorPiCam.Controls.Sensor.Custom
         {
             this.parentControl = parentControl;
             this.Visibility = Visibility.Collapsed;
-            if (PiCam.PiCam.DoesParameterExist(parentControl.detector.handle, parameter) == true)
+            if (PiCam.DoesParameterExist(parentControl.detector.handle, parameter) == true)
             {
                 // A stored value of -1 means no value has been saved yet, so the camera default is
                 // taken instead; if the camera gives no default, -1 stays and is still sent.
                 if (SettingsValue == -1)
                 {
-                    int? val = PiCam.PiCam.GetParameterIntegerDefaultValue(parentControl.detector.handle, parameter);
+                    int? val = PiCam.GetParameterIntegerDefaultValue(parentControl.detector.handle, parameter);
                     if (val != null)
                         SettingsValue = (int)val;
                 }
@@ -81,10 +81,10 @@ namespace DetectorPiCam.Controls.Sensor.Custom
             if (parentControl == null)
                 return;
 
-            this.Visibility = PiCam.PiCam.IsParameterRelevant(parentControl.detector.handle, parameter) ? Visibility.Visible : Visibility.Collapsed;
+            this.Visibility = PiCam.IsParameterRelevant(parentControl.detector.handle, parameter) ? Visibility.Visible : Visibility.Collapsed;
             // The range is read again on every Update, not only at Init, so the limits follow
             // changes made by the other sensor parameters.
-            var range = PiCam.PiCam.GetParameterRangeConstraint(parentControl.detector.handle, parameter, PiCam.PicamConstraintCategory.PicamConstraintCategory_Capable);
+            var range = PiCam.GetParameterRangeConstraint(parentControl.detector.handle, parameter, PiCam.PicamConstraintCategory.PicamConstraintCategory_Capable);
             if (range != null)
             {
                 ctrlValue.Minimum = (int)range.minimum;
@@ -94,7 +94,7 @@ namespace DetectorPiCam.Controls.Sensor.Custom
 
         public void SetDefault()
         {
-            int? val = PiCam.PiCam.GetParameterIntegerDefaultValue(parentControl.detector.handle, parameter);
+            int? val = PiCam.GetParameterIntegerDefaultValue(parentControl.detector.handle, parameter);
             if (val != null)
                 SettingsValue = (int)val;
 

@@ -1,5 +1,5 @@
 using DetectorPiCam.Classes;
-using PiCam;
+using static DetectorPiCam.PiCam;
 using System.Windows;
 using System.Windows.Controls;
 using PeldaRa.Controls.General.Editors;
@@ -47,11 +47,11 @@ namespace DetectorPiCam.Controls.Sensor.Custom
         {
             this.parentControl = parentControl;
             this.Visibility = Visibility.Collapsed;
-            if (PiCam.PiCam.DoesParameterExist(parentControl.detector.handle, parameter) == true)
+            if (PiCam.DoesParameterExist(parentControl.detector.handle, parameter) == true)
             {
                 // The limits are applied before the value is written so the edit box bounds are in
                 // place when the stored value is shown.
-                var range = PiCam.PiCam.GetParameterRangeConstraint(parentControl.detector.handle, parameter, PiCam.PicamConstraintCategory.PicamConstraintCategory_Capable);
+                var range = PiCam.GetParameterRangeConstraint(parentControl.detector.handle, parameter, PiCam.PicamConstraintCategory.PicamConstraintCategory_Capable);
                 if (range != null)
                 {
                     ctrlValue.Minimum = (int)range.minimum;
@@ -62,7 +62,7 @@ namespace DetectorPiCam.Controls.Sensor.Custom
                 // visibility, so these limits are not refreshed after other parameters change.
                 if (SettingsValue == -1)
                 {
-                    int? val = PiCam.PiCam.GetParameterIntegerDefaultValue(parentControl.detector.handle, parameter);
+                    int? val = PiCam.GetParameterIntegerDefaultValue(parentControl.detector.handle, parameter);
                     if (val != null)
                         SettingsValue = (int)val;
                 }
@@ -79,7 +79,7 @@ namespace DetectorPiCam.Controls.Sensor.Custom
             if (parentControl == null)
                 return;
 
-            this.Visibility = PiCam.PiCam.IsParameterRelevant(parentControl.detector.handle, parameter) ? Visibility.Visible : Visibility.Collapsed;
+            this.Visibility = PiCam.IsParameterRelevant(parentControl.detector.handle, parameter) ? Visibility.Visible : Visibility.Collapsed;
         }
         
         /// <summary>
@@ -87,7 +87,7 @@ namespace DetectorPiCam.Controls.Sensor.Custom
         /// </summary>
         public void SetDefault()
         {
-            int? val = PiCam.PiCam.GetParameterIntegerDefaultValue(parentControl.detector.handle, parameter);
+            int? val = PiCam.GetParameterIntegerDefaultValue(parentControl.detector.handle, parameter);
             if (val != null)
                 SettingsValue = (int)val;
 

@@ -1,5 +1,5 @@
 using DetectorPiCam.Classes;
-using PiCam;
+using static DetectorPiCam.PiCam;
 using System.Windows;
 using System.Windows.Controls;
 using PeldaRa.Controls.General.Editors;
@@ -47,10 +47,10 @@ namespace DetectorPiCam.Controls.Sensor.Custom
         {
             this.parentControl = parentControl;
             this.Visibility = Visibility.Collapsed;
-            if (PiCam.PiCam.DoesParameterExist(parentControl.detector.handle, parameter) == true)
+            if (PiCam.DoesParameterExist(parentControl.detector.handle, parameter) == true)
             {
                 // The capable range is read only here; Update does not refresh it.
-                var range = PiCam.PiCam.GetParameterRangeConstraint(parentControl.detector.handle, parameter, PiCam.PicamConstraintCategory.PicamConstraintCategory_Capable);
+                var range = PiCam.GetParameterRangeConstraint(parentControl.detector.handle, parameter, PiCam.PicamConstraintCategory.PicamConstraintCategory_Capable);
                 if (range != null)
                 {
                     ctrlValue.Minimum = (int)range.minimum;
@@ -60,7 +60,7 @@ namespace DetectorPiCam.Controls.Sensor.Custom
                 // -1 is the unset marker; it is replaced only when the camera reports a default.
                 if (SettingsValue == -1)
                 {
-                    int? val = PiCam.PiCam.GetParameterIntegerDefaultValue(parentControl.detector.handle, parameter);
+                    int? val = PiCam.GetParameterIntegerDefaultValue(parentControl.detector.handle, parameter);
                     if (val != null)
                         SettingsValue = (int)val;
                 }
@@ -77,12 +77,12 @@ namespace DetectorPiCam.Controls.Sensor.Custom
             if (parentControl == null)
                 return;
 
-            this.Visibility = PiCam.PiCam.IsParameterRelevant(parentControl.detector.handle, parameter) ? Visibility.Visible : Visibility.Collapsed;
+            this.Visibility = PiCam.IsParameterRelevant(parentControl.detector.handle, parameter) ? Visibility.Visible : Visibility.Collapsed;
         }
 
         public void SetDefault()
         {
-            int? val = PiCam.PiCam.GetParameterIntegerDefaultValue(parentControl.detector.handle, parameter);
+            int? val = PiCam.GetParameterIntegerDefaultValue(parentControl.detector.handle, parameter);
             if (val != null)
                 SettingsValue = (int)val;
 

@@ -1,5 +1,5 @@
 using DetectorPiCam.Classes;
-using PiCam;
+using static DetectorPiCam.PiCam;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -72,9 +72,9 @@ namespace DetectorPiCam.Controls.Sensor.Custom
         {
             this.parentControl = parentControl;
             this.Visibility = Visibility.Collapsed;
-            if (PiCam.PiCam.DoesParameterExist(parentControl.detector.handle, parameter) == true)
+            if (PiCam.DoesParameterExist(parentControl.detector.handle, parameter) == true)
             {
-                items = PiCam.PiCam.GetEnumerationFromCollection(parentControl.detector.handle, parameter);
+                items = PiCam.GetEnumerationFromCollection(parentControl.detector.handle, parameter);
                 // With no enumeration entries the panel returns before Update and stays collapsed.
                 if (items == null || items.Length < 1)
                     return;
@@ -91,7 +91,7 @@ namespace DetectorPiCam.Controls.Sensor.Custom
                 // is given, which matches no item.
                 if (SettingsValue <= 0d)
                 {
-                    double? val = PiCam.PiCam.GetParameterFloatingPointDefaultValue(parentControl.detector.handle, parameter);
+                    double? val = PiCam.GetParameterFloatingPointDefaultValue(parentControl.detector.handle, parameter);
                     if (val != null)
                         SettingsValue = (double)val;
                     else
@@ -110,14 +110,14 @@ namespace DetectorPiCam.Controls.Sensor.Custom
             if (parentControl == null)
                 return;
 
-            this.Visibility = PiCam.PiCam.IsParameterRelevant(parentControl.detector.handle, parameter) ? Visibility.Visible : Visibility.Collapsed;
+            this.Visibility = PiCam.IsParameterRelevant(parentControl.detector.handle, parameter) ? Visibility.Visible : Visibility.Collapsed;
         }
 
         public void SetDefault()
         {
             // If the camera has no default, the stored rate is reselected; when it equals the
             // current selection, no change event fires and nothing is committed.
-            double? val = PiCam.PiCam.GetParameterFloatingPointDefaultValue(parentControl.detector.handle, parameter);
+            double? val = PiCam.GetParameterFloatingPointDefaultValue(parentControl.detector.handle, parameter);
             if (val != null)
             {
                 SettingsValue = (double)val;

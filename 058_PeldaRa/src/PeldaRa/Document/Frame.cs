@@ -196,6 +196,11 @@ namespace PeldaRa.Document
         public void AddFrame(Frame frame) { for (int i = 0; i < Data.Length; i++) Data[i] += frame.Data[i]; }
         public void SubtractFrame(Frame frame) { for (int i = 0; i < Data.Length; i++) Data[i] -= frame.Data[i]; }
         public void MultiplyFrame(Frame frame) { for (int i = 0; i < Data.Length; i++) Data[i] *= frame.Data[i]; }
+        /// <summary>Value by value into a new frame; a zero divisor gives infinity or NaN.</summary>
+        public static Frame operator /(Frame a, Frame b) { Frame f = a.Clone(); for (int i = 0; i < f.Data.Length; i++) f.Data[i] /= b.Data[i]; return f; }
+        public static Frame operator *(Frame a, Frame b) { Frame f = a.Clone(); f.MultiplyFrame(b); return f; }
+        public static Frame operator +(Frame a, Frame b) { Frame f = a.Clone(); f.AddFrame(b); return f; }
+        public static Frame operator -(Frame a, Frame b) { Frame f = a.Clone(); f.SubtractFrame(b); return f; }
 
         /// <summary>Divides value by value; where the divisor is zero the result is valueOnZero.</summary>
         public void DivideFrame(Frame frame, double valueOnZero = 0.0)

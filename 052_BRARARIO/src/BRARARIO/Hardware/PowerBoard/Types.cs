@@ -181,6 +181,13 @@ namespace BRARARIO.Hardware.PowerBoard
             NDFilterLinear2 = ND_Linear2,
             LINEAR_STAGE_MOTOR = Linearstage,   // name used by the custom stage plug-in (034)
             FilterWheel = ND_Filterwheel, NDFilter = ND_Linear1, Alignment = AlignX, AlignmentXY = AlignY,   // names used by 056's acquisition control
+            // names used by the application (062)
+            Filterwheel = ND_Filterwheel, Polarization = Polarizer, MirrorAlignment = AlignX, NDLinear = ND_Linear1,
+            mtFilterwheel = ND_Filterwheel, mtLinear = Linearstage, mtRotary = Rotarystage, mtPolarizer = Polarizer, mtAlign = AlignX, mtNDLinear = ND_Linear1,
+            eFilterwheel = ND_Filterwheel, eLinearStage = Linearstage, eRotaryStage = Rotarystage, eLinearPolarizer = Polarizer, ePhotonControl8302Alignment = AlignX, eLinearNDFilter = ND_Linear1,
+            GratingTurret = 12, Move3to1Turret = 13,
+            // names used by the settings plug-in (055)
+            FilterWheel_ND_Wheel = ND_Filterwheel, FilterWheel_ND_Linear = ND_Linear1, Alignemnt = AlignX, FilterWheel_ND_StepModeSensor = 14,
 
         }
     }

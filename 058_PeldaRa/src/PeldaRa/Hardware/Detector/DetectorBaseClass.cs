@@ -49,7 +49,7 @@ namespace PeldaRa.Hardware.Detector
         public string ErrorString = null;
         public int ErrorCode = 0;
         public bool UseCosmicRayRemoval = false;
-        public int CosmicRayRemovalAfterAccumulations = 0;
+        public bool CosmicRayRemovalAfterAccumulations = false;
         public BitmapSource LastBitmapSource = null;
         public PeldaRa.Library.PlugInSystem.IApplication Application { get { return PeldaRa.Library.Global.application; } }
 

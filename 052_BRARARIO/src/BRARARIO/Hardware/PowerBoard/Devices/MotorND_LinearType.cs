@@ -9,6 +9,7 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
     public enum MotorND_LinearType
     {
         Linear,
-        Segments
+        Segments,
+        ND = Linear,   // name used by the settings plug-in (055)
     }
 }

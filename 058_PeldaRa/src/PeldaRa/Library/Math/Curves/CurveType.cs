@@ -10,6 +10,7 @@ namespace PeldaRa.Library.Math.Curves
         Gauss = 1,
         ExpDecay = 2,
         Sinus = 3,
-        Default = Lorentz   // name used by another version of the program
+        Default = Lorentz,  // name used by another version of the program
+        Gaussian = Gauss
     }
 }
