@@ -214,7 +214,7 @@ namespace Detector
             // "X_uEye_123.properties".
             string filename = PeldaRa.Library.Global.SettingsCamerasPath + thisExe.ManifestModule.Name.Replace(".dll", "_" + Name + ".properties");
 
-            if (File.Exists(filename))
+            if (System.IO.File.Exists(filename))
             {
                 Properties = DetectorProperties.LoadFromFile(filename);
 
@@ -257,7 +257,7 @@ namespace Detector
             Assembly thisExe = System.Reflection.Assembly.GetExecutingAssembly();
             string filename = PeldaRa.Library.Global.SettingsCamerasPath + thisExe.ManifestModule.Name.Replace(".dll", "_" + Name + ".settings");
 
-            if (File.Exists(filename))
+            if (System.IO.File.Exists(filename))
             {
                 // An exception from a malformed file is not caught here; inside Open it makes the
                 // open fail.
@@ -825,8 +825,8 @@ namespace Detector
                         histogram[avg]++;
                     }
 
-                    double[] smth = histogram.SmoothingArray(3, 10);
-                    int? pos = smth.GetIndex(smth.Max());
+                    double[] smth = VistaControl.Library.Arrays.SmoothingArray(histogram, 3, 10);
+                    int? pos = Array.IndexOf(smth, smth.Max());
                     if (pos != null)
                     {
                         // The smoothed histogram peak is kept between 100 and 200 by changing the

@@ -81,6 +81,7 @@ namespace Detector
     {
         public    static Settings         Settings = new Settings();
         public    static Driver           Driver = null;
+        public    static PeldaRa.Hardware.Hardware Hardware { get { return PeldaRa.Library.Global.Hardware; } }
 
         /// <summary>
         /// lädt die Einstellungen aus der Datei mit der Endung ".properties", falls vorhanden

@@ -6,7 +6,6 @@ using PeldaRa.Hardware.Detector;
 using System.IO;
 using System.Windows.Threading;
 using System.Threading;
-using PeldaRa.Hardware.Objective;
 using PeldaRa.Hardware;
 using PeldaRa.Library;
 using System.Diagnostics.Eventing;
@@ -557,7 +556,7 @@ namespace Detector
                 // The detector is restarted with binning and subsampling off, so the reference
                 // frame is taken at full sensor resolution.
                 System.Threading.Thread.Sleep(200);    //Need time to stabilize after shutdown and restart.
-                Frame frame = detector.AcquireFrame();
+                PeldaRa.Document.Frame frame = detector.AcquireFrame();
 
                 // Converted to grayscale so the stored flatfield holds a single channel.
                 frame.Data = frame.GetDataAsGrayscale(PeldaRa.Document.ColorMode.Gray);

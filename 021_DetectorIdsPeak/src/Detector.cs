@@ -976,7 +976,7 @@ namespace DetectorIdsPeak
             // plus the suffix. For example, X.dll and cam1 give X_cam1.properties in the cameras
             // settings folder.
             string filePath = Global.SettingsCamerasPath + assembly.ManifestModule.Name.Replace(".dll", "_" + Name + ".properties");
-            if (File.Exists(filePath))
+            if (System.IO.File.Exists(filePath))
             {
                 // A saved properties file takes precedence over the values read out from the
                 // detector just above.
@@ -1007,7 +1007,7 @@ namespace DetectorIdsPeak
         {
             System.Reflection.Assembly assembly = System.Reflection.Assembly.GetExecutingAssembly();
             string filePath = Global.SettingsCamerasPath + assembly.ManifestModule.Name.Replace(".dll", "_" + Name + ".settings");
-            if (File.Exists(filePath))
+            if (System.IO.File.Exists(filePath))
             {
                 // A missing file leaves the current settings unchanged and returns false.
                 Settings = PeldaRa.Library.Tools.XmlSerializationHelper.Deserialize<DetectorSettings>(filePath);
@@ -1331,8 +1331,8 @@ namespace DetectorIdsPeak
 
                 // The histogram is smoothed before the peak search, so a single spike of identical
                 // pixels does not decide the exposure step.
-                double[] dd = PeldaRa.Library.Math.Arrays.SmoothingArray(histogram, 3, 10);
-                int? peak = PeldaRa.Library.Math.Arrays.GetIndex(dd, dd.Max());
+                double[] dd = VistaControl.Library.Arrays.SmoothingArray(histogram, 3, 10);
+                int? peak = Array.IndexOf(dd, dd.Max());
                 if (peak != null)
                 {
                     // The exposure is only adjusted when the brightest-populated grey level lies
@@ -1348,7 +1348,7 @@ namespace DetectorIdsPeak
 
                         // This runs on the acquisition thread, so the settings control is updated
                         // through the WPF dispatcher rather than directly.
-                        Application.Current.Dispatcher.BeginInvoke(new Action(delegate
+                        System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(delegate
                         {
                             ((DetectorIdsPeak.SettingsControl)SettingsControl).ctrlExposureTime.Value = Settings.ExposureTime.Value;
                         }), System.Windows.Threading.DispatcherPriority.SystemIdle);
@@ -1361,7 +1361,7 @@ namespace DetectorIdsPeak
 
                         this.ExposureTime = Settings.ExposureTime.Value;
 
-                        Application.Current.Dispatcher.BeginInvoke(new Action(delegate
+                        System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(delegate
                         {
                             ((DetectorIdsPeak.SettingsControl)SettingsControl).ctrlExposureTime.Value = Settings.ExposureTime.Value;
                         }), System.Windows.Threading.DispatcherPriority.SystemIdle);

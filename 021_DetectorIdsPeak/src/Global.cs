@@ -14,6 +14,9 @@ namespace DetectorIdsPeak
 
         public static Driver Driver = null;
 
+        public static string SettingsCamerasPath { get { return PeldaRa.Library.Global.SettingsCamerasPath; } }
+        public static PeldaRa.Hardware.Hardware Hardware { get { return PeldaRa.Library.Global.Hardware; } }
+
         public static void LoadProperties()
         {
             // The file sits next to the assembly, e.g. Driver.dll gives Driver.properties; Replace

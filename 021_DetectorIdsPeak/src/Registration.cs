@@ -2,7 +2,6 @@ using PeldaRa.Hardware.Detector;
 using PeldaRa.Library;
 using System.Windows.Controls;
 using PeldaRa.Document;
-using PeldaRa.Library.Logging;
 using PeldaRa.Library.PlugInSystem;
 using PeldaRa.Library.Tools;
 using System.Windows;

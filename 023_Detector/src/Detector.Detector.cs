@@ -13,6 +13,9 @@ using System.Windows;
 using System.IO;
 using PeldaRa.Document.Serializable;
 using PeldaRa.Library.IO.ArduinoPort;
+using File = System.IO.File;
+using FileInfo = System.IO.FileInfo;
+using Parameter = PeldaRa.Hardware.Detector.Parameter;
 
 namespace Detector
 {

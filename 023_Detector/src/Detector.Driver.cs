@@ -4,9 +4,7 @@ using System.Threading;
 
 using PeldaRa.Hardware;
 using PeldaRa.Hardware.Detector;
-using PeldaRa.Spectrometer;
 using PeldaRa.Library.Tools;
-using PeldaRa.Diagnostic;
 using PeldaRa.Library;
 
 namespace Detector

@@ -4,6 +4,7 @@ using Microsoft.Win32;
 using System.IO;
 using System.Reflection;
 using PeldaRa.Library.Tools;
+using File = System.IO.File;
 
 namespace Detector
 {

@@ -13,7 +13,12 @@ namespace MeldaRia
         /// <summary>
         /// Snapshot mode.
         /// </summary>
-        Snapshot = 1
+        Snapshot = 1,
+
+        /// <summary>
+        /// Used by the Raptor driver (030); the USB readout trigger is switched off.
+        /// </summary>
+        TriggerEMX4
     };
 
     /// <summary>
@@ -115,5 +120,11 @@ namespace MeldaRia
         FI,
 
         BI,
+
+        TOU,
+
+        BOA,
+
+        Swir,
     }
 }

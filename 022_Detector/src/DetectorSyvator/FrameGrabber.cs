@@ -15,6 +15,8 @@ using PeldaRa.Library.Tools;
 using PeldaRa.Library.Math;
 using System.IO;
 using PeldaRa;
+using File = System.IO.File;
+using FileInfo = System.IO.FileInfo;
 
 namespace DetectorSyvator {
     #region Camera
@@ -312,13 +314,13 @@ namespace DetectorSyvator {
                     // If both rotation flags are set, the image is turned right and then left.
                     // Width and height are read back because a quarter turn swaps them.
                     if (Settings.RotateImageRight) {
-                        bitmapSource = bitmapSource.RotateRight();
+                        bitmapSource = Bitmaps.RotateRight(bitmapSource);
                         FrameWidth = bitmapSource.PixelWidth;
                         FrameHeight = bitmapSource.PixelHeight;
                     }
 
                     if (Settings.RotateImageLeft) {
-                        bitmapSource = bitmapSource.RotateLeft();
+                        bitmapSource = Bitmaps.RotateLeft(bitmapSource);
                         FrameWidth = bitmapSource.PixelWidth;
                         FrameHeight = bitmapSource.PixelHeight;
                     }
@@ -355,8 +357,8 @@ namespace DetectorSyvator {
                         // The exposure is steered so the smoothed histogram's peak stays between
                         // 100 and 200. Each frame moves it by 5 and clamps it to the range the
                         // camera reported, so a large error takes several frames to settle.
-                        double[] signal = histogram.SmoothingArray(3, 10);
-                        int? peakIndex = signal.GetIndex(signal.Max());
+                        double[] signal = VistaControl.Library.Arrays.SmoothingArray(histogram, 3, 10);
+                        int? peakIndex = Array.IndexOf(signal, signal.Max());
                         if (peakIndex is not null) {
                             //mean value is too high
                             if (peakIndex > 200) {
@@ -875,7 +877,7 @@ namespace DetectorSyvator {
 
                 PeldaRa.Document.Document doc = PeldaRa.Document.Document.FromBinaryFile(Settings.Flatfield.Filename);
                 BitmapSource orgBitmpaSource = doc.FirstFrame.ToBitmapSource(doc.ColorMode, 0, doc.FirstFrame.MaxValue);
-                BitmapSource newBitmapSource = orgBitmpaSource.Resize(width, height);
+                BitmapSource newBitmapSource = Bitmaps.Resize(orgBitmpaSource, width, height);
                 
                 newBitmapSource = PeldaRa.Library.Tools.Bitmaps.ConvertPixelFormat(newBitmapSource, System.Windows.Media.PixelFormats.Bgr24);
                 int bytesPerPixel = (newBitmapSource.PixelWidth * 3);

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using Driver.Detector.NI_USB6002;
 using PeldaRa.Controls.Acquisition;
 using PeldaRa.Document;
+using Frame = PeldaRa.Document.Frame;
 using PeldaRa.Hardware.Detector;
 using PeldaRa.Library.PlugInSystem;
 

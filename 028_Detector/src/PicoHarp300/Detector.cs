@@ -14,6 +14,10 @@ using PeldaRa.Library;
 using PeldaRa.Library.Tools;
 using Group = PeldaRa.Document.Serializable.Group;
 using Size = System.Windows.Size;
+using Frame = PeldaRa.Document.Frame;
+using File = System.IO.File;
+using FileInfo = System.IO.FileInfo;
+using PlugInSystem = PeldaRa.Library.PlugInSystem;
 
 namespace Detector.PicoHarp300
 {
@@ -178,7 +182,7 @@ namespace Detector.PicoHarp300
         {
             doLoop = false;
             int retcode = wrapper.PH_StopMeas(deviceIndex);
-            Application.Current.Dispatcher.Invoke(new Action(() =>
+            System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
             {
                 if (SettingsControl != null)
                     SettingsControl.IsAcquisitionActive = false;

@@ -4,9 +4,7 @@ using System.Timers;
 using PeldaRa.Controls.Editors;
 using PeldaRa.Hardware.Detector;
 using PeldaRa.Library;
-using PeldaRa.Library.Language;
 using PeldaRa.Library.PlugInSystem;
-using PeldaRa.Library.Purchase;
 using PeldaRa.Library.Tools;
 namespace Detector.PicoHarp300
 {

@@ -8,6 +8,10 @@ namespace Detector.PicoHarp300
     {
         public static Settings Settings = new Settings();
 
+        public static PeldaRa.Library.PlugInSystem.IApplication application { get { return PeldaRa.Library.Global.application; } }
+        public static string StartupPath { get { return PeldaRa.Library.Global.StartupPath; } }
+        public static string SettingsCamerasPath { get { return PeldaRa.Library.Global.SettingsCamerasPath; } }
+
         /// <summary>
         /// The settings file has the assembly's path with .xml in place of .dll; when it is absent,
         /// the defaults already in Settings stay in place.

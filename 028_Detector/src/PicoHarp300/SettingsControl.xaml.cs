@@ -9,6 +9,7 @@ using PeldaRa.Hardware.Detector;
 using PeldaRa.Controls;
 using PeldaRa.Controls.General;
 using PeldaRa.Controls.General.Editors;
+using ComboBoxItem = System.Windows.Controls.ComboBoxItem;
 
 namespace Detector.PicoHarp300
 {

@@ -12,7 +12,6 @@ using System.Windows.Threading;
 using System.Xml.Serialization;
 using PeldaRa.Controls;
 using PeldaRa.Controls.Acquisition;
-using PeldaRa.CrossCutting.Enums;
 using PeldaRa.Document;
 using PeldaRa.Document.Serializable;
 using PeldaRa.Hardware.Detector;
@@ -23,6 +22,8 @@ using PeldaRa.Controls.General.Charts;
 using DetectorSpectraHub;
 using System.Threading;
 using PeldaRa.Library.IO.ArduinoPort;
+using File = System.IO.File;
+using FileInfo = System.IO.FileInfo;
 
 namespace DetectorSpectraHub
 {
@@ -433,11 +434,11 @@ namespace DetectorSpectraHub
                 {
                     acqControl = acqWindow.AcquisitionControl;
 
-                    if (Settings.AcquisitionMode == eScanningMode.SingleShot)
+                    if ((eScanningMode)Settings.AcquisitionMode == eScanningMode.SingleShot)
                     {
                         acqControl.ProgressBar.Visibility = Visibility.Hidden;
                     }
-                    else if (Settings.AcquisitionMode == eScanningMode.Scanning)
+                    else if ((eScanningMode)Settings.AcquisitionMode == eScanningMode.Scanning)
                     {
 
                         // Set the calibration range and the Detector Calibration flag
@@ -488,7 +489,7 @@ namespace DetectorSpectraHub
 
         public override Frame AcquireFrame()
         {
-            if (Settings.AcquisitionMode == eScanningMode.SingleShot)
+            if ((eScanningMode)Settings.AcquisitionMode == eScanningMode.SingleShot)
             {
                 return AcquireSingleShot();
             }
@@ -764,7 +765,7 @@ namespace DetectorSpectraHub
 
         public override void Abort()
         {
-            if (Settings.AcquisitionMode == eScanningMode.Scanning)
+            if ((eScanningMode)Settings.AcquisitionMode == eScanningMode.Scanning)
             {
 
                 // Invoke runs on the UI thread; acqControl is set only in SetupAcquisition, so

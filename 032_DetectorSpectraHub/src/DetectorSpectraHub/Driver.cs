@@ -2,11 +2,9 @@ using System;
 using System.Linq;
 using System.Threading;
 using PeldaRa.Hardware.Detector;
-using PeldaRa.Hardware.Exposure.EventArguments;
 using PeldaRa.Library;
 using PeldaRa.Library.IO.SerialPort;
 using PeldaRa.Library.PlugInSystem;
-using PeldaRa.Library.PlugInSystem.EventArguments;
 using PeldaRa.Library.Tools;
 
 namespace DetectorSpectraHub

@@ -17,6 +17,8 @@ namespace DetectorSpectraHub
     public static class Global
     {
         public static Settings Settings = new Settings();
+        public static PeldaRa.Library.PlugInSystem.IApplication application { get { return PeldaRa.Library.Global.application; } }
+        public static string SettingsCamerasPath { get { return PeldaRa.Library.Global.SettingsCamerasPath; } }
         /// <summary>
         /// Load plug-in settings.
         /// </summary>

@@ -10,6 +10,8 @@ using PeldaRa.Document.Serializable;
 using PeldaRa.Hardware.Detector;
 using PeldaRa.Library;
 using PeldaRa.Library.Tools;
+using File = System.IO.File;
+using FileInfo = System.IO.FileInfo;
 
 namespace Driver.Detector.NI_USB6002
 {

@@ -2,6 +2,7 @@ using System.IO;
 using System.Reflection;
 using System.Windows;
 using PeldaRa.Library.Tools;
+using File = System.IO.File;
 
 namespace Driver.Detector.NI_USB6002
 {
