@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using PeldaRa.Document;
 using PeldaRa.Library;
 using PeldaRa.Library.PlugInSystem.MotorizedStage;
-using PeldaRa.Library.PlugInSystem.Acquisition;
 
 namespace PeldaRa.PlugIns.Acquisition.AFM
 {
@@ -68,7 +67,7 @@ namespace PeldaRa.PlugIns.Acquisition.AFM
 
         public void Update(bool setNanToZero = false)
         {
-            Global.application.ApplicationSettings.Settings.DocControlView.ViewStage.DataViewIndex = 0;
+            Library.Global.application.ApplicationSettings.Settings.DocControlView.ViewStage.DataViewIndex = 0;
             Analysis a = new Analysis(ParentDocumentControl.Document, false);
             // The cursor X is truncated to an integer position index.
             PeldaRa.Document.Document doc = a.CreatePositionDocument((int)ParentDocumentControl.CursorPosition.X, AcquisitionMode.SpatiallyResolvedData_Spectroscopy);

@@ -9,9 +9,7 @@ using System.ComponentModel;
 using PeldaRa.Library.Tools;
 using VistaControl.Remoting.TCP;
 using System.Threading;
-using PeldaRa.Document.PeakDetector;
 using PeldaRa.Controls.Acquisition;
-using PeldaRa.Controls.Document.AddInControls;
 using System.Net.Sockets;
 
 namespace PeldaRa.PlugIns.Acquisition.AFM
@@ -75,7 +73,7 @@ namespace PeldaRa.PlugIns.Acquisition.AFM
 
         private void UpdateList()
         {
-            Application.Current.Dispatcher.Invoke(() =>
+            System.Windows.Application.Current.Dispatcher.Invoke(() =>
             {
                 listMain.Items.Clear();
                 int cnt = 0;
@@ -103,7 +101,7 @@ namespace PeldaRa.PlugIns.Acquisition.AFM
 
         private void UpdateProgressBar(double val)
         {
-            Application.Current.Dispatcher.Invoke(() =>
+            System.Windows.Application.Current.Dispatcher.Invoke(() =>
             {
                 statusProgressBar.Value = val;
             });
@@ -268,7 +266,7 @@ namespace PeldaRa.PlugIns.Acquisition.AFM
                 server.OnDataReceived -= server_OnDataReceived;
                 server.OnDataSend -= server_OnDataSend;
 
-                Application.Current.Dispatcher.Invoke(() =>
+                System.Windows.Application.Current.Dispatcher.Invoke(() =>
                 {
                     btnStartExperiment.IsEnabled = true;
                     btnStopExperiment.IsEnabled = false;
@@ -287,7 +285,7 @@ namespace PeldaRa.PlugIns.Acquisition.AFM
             server.OnDataReceived -= server_OnDataReceived;
             server.OnDataSend -= server_OnDataSend;
 
-            Application.Current.Dispatcher.Invoke(() =>
+            System.Windows.Application.Current.Dispatcher.Invoke(() =>
             {
                 acqControl.AcquireStop();
                 btnStartExperiment.IsEnabled = true;
@@ -334,7 +332,7 @@ namespace PeldaRa.PlugIns.Acquisition.AFM
                     case "SetPointList":
                         Global.Settings.PointList.Clear();
                         SetPointList(e.Client, line);
-                        Application.Current.Dispatcher.Invoke(() =>
+                        System.Windows.Application.Current.Dispatcher.Invoke(() =>
                         {
                             UpdateList();
                         });
@@ -343,7 +341,7 @@ namespace PeldaRa.PlugIns.Acquisition.AFM
                     case "SetPointGrid":
                         Global.Settings.PointList.Clear();
                         SetPointGrid(e.Client, line);
-                        Application.Current.Dispatcher.Invoke(() =>
+                        System.Windows.Application.Current.Dispatcher.Invoke(() =>
                         {
                             UpdateList();
                         });
@@ -357,7 +355,7 @@ namespace PeldaRa.PlugIns.Acquisition.AFM
                         break;
 
                     case "GetRamanParam":
-                        Application.Current.Dispatcher.Invoke(() =>
+                        System.Windows.Application.Current.Dispatcher.Invoke(() =>
                         {
                             if (acqControl != null && acqControl.SelectedDetector != null)
                             {
@@ -383,7 +381,7 @@ namespace PeldaRa.PlugIns.Acquisition.AFM
                         time = double.Parse(strings[2].Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator));
                         accum = int.Parse(strings[3]);
 
-                        Application.Current.Dispatcher.Invoke(() =>
+                        System.Windows.Application.Current.Dispatcher.Invoke(() =>
                         {
                             if (acqControl != null && acqControl.SelectedDetector != null)
                             {
@@ -395,7 +393,7 @@ namespace PeldaRa.PlugIns.Acquisition.AFM
                         server.SendLine(e.Client, CommandID + " OK");
                         break;
                     case "SetActivePoint":
-                        Application.Current.Dispatcher.Invoke(() =>
+                        System.Windows.Application.Current.Dispatcher.Invoke(() =>
                         {
                             try
                             {
@@ -434,7 +432,7 @@ namespace PeldaRa.PlugIns.Acquisition.AFM
         private void StartExperiment()
         {
 
-            Application.Current.Dispatcher.Invoke(() =>
+            System.Windows.Application.Current.Dispatcher.Invoke(() =>
             {
                 statusProgressBar.Value = 0;
 

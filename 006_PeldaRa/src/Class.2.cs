@@ -2,14 +2,13 @@ using System.Windows.Controls;
 using System.Windows;
 using PeldaRa.Library.Tools;
 using PeldaRa.Library.PlugInSystem;
-using PeldaRa.Window;
 using System.IO;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using PeldaRa.Controls.General;
 using PeldaRa.Document;
+using Frame = PeldaRa.Document.Frame;
 using PeldaRa.Controls.Document;
-using PeldaRa.Hardware.Acquisition;
 
 namespace PeldaRa
 {

@@ -1,5 +1,4 @@
 using System;
-using PeldaRa.CUDA.ImageReconstruction;
 using System.Windows;
 using System.Windows.Controls;
 

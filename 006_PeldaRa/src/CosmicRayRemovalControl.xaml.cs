@@ -1,4 +1,3 @@
-using PeldaRa.CUDA.ImageReconstruction;
 using System.Windows;
 using System.Windows.Controls;
 

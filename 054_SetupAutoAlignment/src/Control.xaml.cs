@@ -14,6 +14,7 @@ using PeldaRa.Library;
 using System.Windows.Threading;
 using Point = System.Windows.Point;
 using Size = System.Windows.Size;
+using TextBlock = System.Windows.Controls.TextBlock;
 using System.Windows.Media.Imaging;
 using PeldaRa.Hardware.Setup;
 using System.Linq;

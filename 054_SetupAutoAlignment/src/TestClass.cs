@@ -7,8 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Xaml;
 using PeldaRa.Library;
-using PeldaRa.Library.Hardware.PowerBoard;
-using PeldaRa.Library.Hardware.Spectrograph;
 using PeldaRa.Library.PlugInSystem;
 using PeldaRa.Library.Tools;
 

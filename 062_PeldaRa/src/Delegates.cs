@@ -1,4 +1,3 @@
-using PeldaRa.Devices;
 using PeldaRa.Controls.Document;
 using PeldaRa.Library;
 using PeldaRa.Controls.General.Windows;

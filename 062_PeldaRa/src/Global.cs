@@ -41,10 +41,29 @@ namespace PeldaRa
         /// Read once when the type initializes. Ports added later are not listed.
         /// </summary>
         public static string[] AvailableComPorts = System.IO.Ports.SerialPort.GetPortNames();
-        public static PeldaRa.Library.PlugInSystem.PostprocessingSetups PostprocessingSetups = new Library.PlugInSystem.PostprocessingSetups();
+        public static PeldaRa.Library.PlugInSystem.PostprocessingSetups PostprocessingSetups = Library.PlugInSystem.PostprocessingSetups.Load();
         /// <summary>
         /// Shared across the program, so every caller sees and changes the same document list.
         /// </summary>
         public static List<PeldaRa.Document.DocumentFile> DocumentFiles = new List<PeldaRa.Document.DocumentFile>();
+
+        // The application's code reads these here; they are the core's (PeldaRa.Library.Global).
+        public static PeldaRa.Library.PlugInSystem.IApplication application
+        {
+            get { return Library.Global.application; }
+        }
+        public static bool ShowAdvancedControls
+        {
+            get { return Library.Global.ShowAdvancedControls; }
+        }
+        public static PeldaRa.ApplicationColorSet ApplicationColors
+        {
+            get { return Library.Global.ApplicationColors; }
+            set { Library.Global.ApplicationColors = value; }
+        }
+        public static void UserLevelHasChanged()
+        {
+            Library.Global.UserLevelHasChanged();
+        }
     }
 }

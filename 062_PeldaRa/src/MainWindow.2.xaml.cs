@@ -22,6 +22,7 @@ using PeldaRa.Library;
 using PeldaRa.Library.PlugInSystem;
 using VistaControl.License;
 using Forms = System.Windows.Forms;
+using FileInfo = System.IO.FileInfo;
 
 
 namespace PeldaRa
@@ -118,7 +119,8 @@ namespace PeldaRa
         using (var ms = new MemoryStream())
         {
           var stream = assembly.GetManifestResourceStream("PeldaRa.LicenseVerify.cer");
-          stream.CopyTo(ms);
+          // no certificate is embedded: the licence file is then refused
+          stream?.CopyTo(ms);
           rootCAData = ms.ToArray();
         }
 
@@ -182,7 +184,7 @@ namespace PeldaRa
       {
         var stream = assembly.GetManifestResourceStream("PeldaRa.LicenseVerify.cer");
 
-        stream.CopyTo(ms);
+        stream?.CopyTo(ms);
         rootCAData = ms.ToArray();
       }
 
@@ -358,6 +360,8 @@ namespace PeldaRa
             busyThread = new Thread(() =>
             {
               WindowBusy b = new WindowBusy();
+              b.Text = busyText;
+              busyWindow = b;
 
               b.Left = left + width / 2 - b.Width / 2;
               b.Top = top + height / 2 - b.Height / 2;
@@ -366,6 +370,7 @@ namespace PeldaRa
               Dispatcher.Run();
             });
             busyThread.SetApartmentState(ApartmentState.STA);
+            busyThread.Start();
           }
         }
         else
@@ -375,6 +380,7 @@ namespace PeldaRa
           if ((busyThread != null) && (busyCounter <= 0))
           {
             busyThread.Abort();
+            busyWindow = null;
             busyCounter = 0;
             busyText = "";
           }
@@ -477,7 +483,7 @@ namespace PeldaRa
         {
           System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Send, new Action(() =>
           {
-            navigator.AddDocumentFile(docFile, show: true);
+            navigator.AddDocumentFile(docFile, checkBefore: true);
           }));
         }
       }
@@ -492,7 +498,7 @@ namespace PeldaRa
       if (addToOpenDocuments)
       {
         // Open an Info-Windows
-        infoWindow = new Controls.Windows.InfoWindow();
+        infoWindow = new Controls.General.Windows.InfoWindow();
         infoWindow.Topmost = true;
         infoWindow.Text = "Open file '" + filename + "'";
         infoWindow.Show();
@@ -529,7 +535,7 @@ namespace PeldaRa
                       openInWindow = false;
                     System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Send, new Action(() =>
                       {
-                        navigator.AddDocumentFile(df, show: true, openInNewWindow: openInWindow);
+                        navigator.AddDocumentFile(df, checkBefore: true, openInWindow: openInWindow);
                         recentDocManager.NotifyDocumentOpened(new Uri(filename));
                       }));
                   }
@@ -906,7 +912,7 @@ namespace PeldaRa
 
     public Controls.Document.DocumentWindow CreateNewDocumentWindow(int xDim, int yDim, int zDim)
     {
-      DocumentFile openFile = new DocumentFile(null);
+      DocumentFile openFile = new DocumentFile((PeldaRa.Hardware.Setup.Setup)null);
       Document.Document document = openFile.AddDocument();
       document = new Document.Document(xDim, yDim, zDim);
       var window = CreateNewDocumentWindow(document);
@@ -914,7 +920,7 @@ namespace PeldaRa
       if (openFile != null)
       {
         openFile.Filename = GetDocumentName();
-        this.navigator.AddDocumentFile(openFile, show: true, openInNewWindow: true);
+        this.navigator.AddDocumentFile(openFile, checkBefore: true, openInWindow: true);
       }
       return window;
     }

@@ -12,29 +12,21 @@ using ActiproSoftware.Windows.Controls.Ribbon.Controls.Primitives;
 using ActiproSoftware.Windows.Controls.Docking;
 using ActiproSoftware.Windows.Media;
 
-using PeldaRa.Acquisition;
-using PeldaRa.Shared;
-using PeldaRa.Shared.Feedback;
-using PeldaRa.Criteria;
-using PeldaRa.Hardware.Acquisition.WDS;
 using PeldaRa.Library;
 using PeldaRa.Library.PlugInSystem;
 using PeldaRa.Library.Hardware;
-using PeldaRa.License;
-using PeldaRa.Templates;
 using PeldaRa.Windows;
 using PeldaRa.Controls;
 using PeldaRa.Controls.Acquisition;
-using PeldaRa.Checksum;
 using PeldaRa.Hardware;
 using PeldaRa.Hardware.ArduinoHardware;
 using PeldaRa.Hardware.Spectrometer;
 using PeldaRa.Document;
-using PeldaRa.Document.Wpf;
 
 using Button = ActiproSoftware.Windows.Controls.Ribbon.Controls.Button;
 using StackPanel = ActiproSoftware.Windows.Controls.Ribbon.Controls.StackPanel;
 using Separator = ActiproSoftware.Windows.Controls.Ribbon.Controls.Separator;
+using Group = ActiproSoftware.Windows.Controls.Ribbon.Controls.Group;
 using ContentWindow = PeldaRa.Controls.Docking.ContentWindow;
 
 

@@ -8,20 +8,9 @@ using PeldaRa.Controls;
 using PeldaRa.Controls.Acquisition;
 using PeldaRa.Controls.Document;
 using PeldaRa.Controls.Document.Views;
-using PeldaRa.Controls.General.Numeric;
 using PeldaRa.Document;
 using PeldaRa.Library;
 using PeldaRa.Library.Hardware;
-using PeldaRa.Library.Hardware.Abstract.Dummy;
-using PeldaRa.Library.Hardware.EuresysCamera;
-using PeldaRa.Library.Hardware.GratingChangeSetup;
-using PeldaRa.Library.Hardware.Lamp;
-using PeldaRa.Library.Hardware.Motor.Base.Terminators;
-using PeldaRa.Library.Hardware.Motor.SmartTerminator;
-using PeldaRa.Library.Hardware.SeaBreeze;
-using PeldaRa.Library.Hardware.TeledyneJai;
-using PeldaRa.Library.Hardware.Thorlabs;
-using PeldaRa.Library.Hardware.ZaberDevice;
 using PeldaRa.Library.PlugInSystem;
 using PeldaRa.Resources.Menu.ControlMenu;
 using ActiproSoftware.Windows.Themes;
@@ -34,28 +23,13 @@ using System.Windows.Threading;
 using System.ServiceModel;
 using ActiproSoftware.Windows.Controls.Ribbon.Controls;
 using ActiproSoftware.Windows.Extensions;
-using PeldaRa.Controls.Calibration;
-using PeldaRa.Controls.DataViewer;
-using PeldaRa.Controls.ExternalTrigger;
-using PeldaRa.Controls.General.Dialog;
-using PeldaRa.Controls.GratingSettings;
-using PeldaRa.Controls.Menu.LiveTools;
-using PeldaRa.Controls.MotorControl.SetHardware;
-using PeldaRa.Controls.Recording;
-using PeldaRa.Controls.Start;
-using PeldaRa.Converter;
-using PeldaRa.Document.Calibration;
-using PeldaRa.Document.Serializer;
-using PeldaRa.Document.Serializer.PeldaRaData;
 using PeldaRa.Library.Acquisition;
 using PeldaRa.Library.Tools;
-using PeldaRa.Library.Tools.Guardian;
-using PeldaRa.Licensing;
-using PeldaRa.Library.Tools.Hardware;
 using QLicense;
 using Button = ActiproSoftware.Windows.Controls.Ribbon.Controls.Button;
 using StackPanel = ActiproSoftware.Windows.Controls.Ribbon.Controls.StackPanel;
 using Group = ActiproSoftware.Windows.Controls.Ribbon.Controls.Group;
+using File = System.IO.File;
 using ContentWindow = PeldaRa.Controls.Docking.ContentWindow;
 using DocumentWindow = PeldaRa.Controls.Document.DocumentWindow;
 /*
@@ -604,12 +578,12 @@ namespace PeldaRa
                     bool? isPositive = frame.IsPeakPositive(xPosition, yPosition);
 
                     if (isPositive == true){
-                        Document.Tools.Spikes.RemoveSpike(doc, ref frame, xPosition, (int)docControl.CursorPosition.Y, Settings.Spikes.MaxHalfWidth);
+                        PeldaRa.Document.Tools.Spikes.RemoveSpike(doc, ref frame, xPosition, (int)docControl.CursorPosition.Y, Settings.Spikes.MaxHalfWidth);
 
                     }else{
                         // multiply with -1 for removing spikes
                         frame.MultiplyValue(-1);
-                        Document.Tools.Spikes.RemoveSpike(doc, ref frame, xPosition, (int)docControl.CursorPosition.Y, Settings.Spikes.MaxHalfWidth);
+                        PeldaRa.Document.Tools.Spikes.RemoveSpike(doc, ref frame, xPosition, (int)docControl.CursorPosition.Y, Settings.Spikes.MaxHalfWidth);
                         frame.MultiplyValue(-1);
                     }
 
@@ -712,7 +686,7 @@ namespace PeldaRa
                     doc.SetUndo();
                     btnAppMenuUndo.IsEnabled = true;
 
-                    Document.Tools.Spikes.RemoveSpikes(doc, ref frame, (int)docControl.CursorPosition.Y, Settings.Spikes.MaxIterations, Settings.Spikes.MaxHalfWidth);
+                    PeldaRa.Document.Tools.Spikes.RemoveSpikes(doc, ref frame, (int)docControl.CursorPosition.Y, Settings.Spikes.MaxIterations, Settings.Spikes.MaxHalfWidth);
 
                     // Notify changes and update
                     if (doc.DocFile != null)
@@ -732,7 +706,7 @@ namespace PeldaRa
                     doc.SetUndo();
                     btnAppMenuUndo.IsEnabled = true;
 
-                    Document.Tools.Spikes.InterpolateArea(doc, ref frame, docControl.SelectedRectangle.RectangleAxisCoordinates, (int)docControl.CursorPosition.Y);
+                    PeldaRa.Document.Tools.Spikes.InterpolateArea(doc, ref frame, docControl.SelectedRectangle.RectangleAxisCoordinates, (int)docControl.CursorPosition.Y);
 
                     // Notify changes and update
                     if (doc.DocFile != null)

@@ -763,9 +763,25 @@ namespace PeldaRa
             navigator.UpdateDocumentFile(docFile);
         }
 
+        /// <summary>
+        /// Starts the registered plug-in named "Group.Name" or "Name". "Acquisition" (the plug-ins
+        /// ask for "CCD.Acquisition") is the program's own acquisition window.
+        /// </summary>
         public bool StartPlugIn(string name)
         {
             bool ret = false;
+            if (name == "Acquisition" || name == "CCD.Acquisition")
+                return OpenAcquisitionWindow(true, true) != null;
+            foreach (object item in PlugIns.PlugInsRegistered)
+            {
+                RegisteredPlugIn plugin = item as RegisteredPlugIn;
+                if (plugin != null && (plugin.Name == name || plugin.Group + "." + plugin.Name == name))
+                {
+                    plugin.Start();
+                    ret = true;
+                    break;
+                }
+            }
             return ret;
         }
 

@@ -10,6 +10,7 @@ using System.Windows.Input;
 using System.IO;
 using PeldaRa.Controls.General;
 using TreeViewItem = PeldaRa.Controls.General.TreeViewItem;
+using TextBlock = System.Windows.Controls.TextBlock;
 
 namespace PeldaRa
 {
@@ -452,6 +453,20 @@ namespace PeldaRa
                 }
             }
             return null;
+        }
+
+        /// <summary>
+        /// Selects the file's node and returns its index among the top-level items, or -1 when the
+        /// file is not shown.
+        /// </summary>
+        public int SelectDocumentFile(string filename)
+        {
+            TreeViewItem item = SearchItemByFilename(filename);
+            if (item == null)
+                return -1;
+            item.IsSelected = true;
+            item.BringIntoView();
+            return this.Items.IndexOf(item);
         }
 
         /// <summary>

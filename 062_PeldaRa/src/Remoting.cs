@@ -7,6 +7,7 @@ using System.ServiceModel;
 using PeldaRa.Controls.Acquisition;
 using PeldaRa.Hardware.Detector;
 using VistaControl.Remoting;
+using PeldaRa.Document.Serializable;
 
 namespace PeldaRa
 {
@@ -165,6 +166,14 @@ namespace PeldaRa
             // Also reached when a get or set matched nothing. A null reply covers both errors and
             // unknown commands.
             return null;
+        }
+
+        /// <summary>
+        /// The WCF operation of IService: the text protocol of SendCommand.
+        /// </summary>
+        public string SendReceive(string text)
+        {
+            return SendCommand(text) as string;
         }
         #endregion
         #region VistaControl
@@ -592,7 +601,7 @@ namespace PeldaRa
                 if (OpenAcquisitionWindow())
                 {
                     AcquisitionControl acqControl = acqWindow.Content as AcquisitionControl;
-                    VistaControl.Remoting.AcquisitionState state = acqControl.AcquisitionState;
+                    VistaControl.Remoting.AcquisitionState state = (VistaControl.Remoting.AcquisitionState)acqControl.AcquisitionState;
                     return state;
                 }
             }

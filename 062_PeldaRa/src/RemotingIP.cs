@@ -368,7 +368,7 @@ namespace PeldaRa
                                             else server.SendLine(e.Client, Library.Tools.XML.DoubleToString(position, false));
                                             break;
                                         default:
-                                            long? positionl = motors.First().GetPosition();
+                                            long? positionl = (long?)motors.First().GetPosition();
                                             if (positionl == null)
                                                 server.SendLine(e.Client, e.Message + " - failed");
                                             else server.SendLine(e.Client, Library.Tools.XML.DoubleToString(positionl.Value, false));

@@ -5,7 +5,6 @@ using System.ServiceModel;
 
 using PeldaRa;
 using PeldaRa.Library.File;
-using PeldaRa.Library.Data;
 using PeldaRa.Controls.General;
 
 namespace PeldaRa

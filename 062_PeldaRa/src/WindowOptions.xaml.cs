@@ -3,7 +3,6 @@ using System.ServiceModel;
 using System.Windows;
 using System.Windows.Controls;
 using PeldaRa.Library.PlugInSystem;
-using PeldaRa.Library.Hardware.PowerBoard;
 using PeldaRa.Library;
 
 using PeldaRa.Controls.Selection;

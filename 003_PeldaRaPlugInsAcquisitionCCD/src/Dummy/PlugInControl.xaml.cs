@@ -9,7 +9,6 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.Dummy
     using Microsoft.Win32;
 
     using PeldaRa.Controls.Acquisition;
-    using PeldaRa.Controls.Instruments;
     using PeldaRa.Document;
     using PeldaRa.Hardware.Detector;
     using PeldaRa.Hardware.Setup;
@@ -17,6 +16,8 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.Dummy
     using PeldaRa.Library;
     using PeldaRa.Library.PlugInSystem;
     using PeldaRa.PlugIns.Acquisition.CCD.Dummy;
+    using Global = PeldaRa.PlugIns.Acquisition.CCD.Global;
+    using SettingsScanning = PeldaRa.PlugIns.Acquisition.CCD.SettingsScanning;
 
     /// <summary>
     /// Interaction logic for PlugInControl.xaml

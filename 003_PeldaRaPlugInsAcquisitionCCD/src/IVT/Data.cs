@@ -2,7 +2,6 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.IVT
 {
     using PeldaRa.Controls.Acquisition;
     using PeldaRa.Hardware.Detector;
-    using PeldaRa.Hardware.Graphics;
     using PeldaRa.Hardware.Setup;
     using PeldaRa.Hardware.Spectrometer;
     using PeldaRa.Library;

@@ -7,7 +7,6 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.IVT
     using Document;
     using Controls.Document.Views;
     using Controls.Acquisition;
-    using Controls.Specialized;
     using Hardware.Detector;
     using Hardware.Setup;
     using Controls.Hardware.StageControl;

@@ -6,11 +6,13 @@ using System.Xml.Serialization;
 using PeldaRa.Controls.Acquisition;
 using PeldaRa.Controls.Document;
 using PeldaRa.Controls.Document.Views;
+using ViewBase = PeldaRa.Controls.Document.Views.ViewBase;
 using PeldaRa.Controls.General;
 using PeldaRa.Document;
 using PeldaRa.Hardware.Detector;
 using PeldaRa.Library.PlugInSystem;
 using PeldaRa.Library.Tools;
+using File = System.IO.File;
 using PeldaRa.PlugIns.Acquisition.CCD.Normalize.Pages;
 
 namespace PeldaRa.PlugIns.Acquisition.CCD.Normalize

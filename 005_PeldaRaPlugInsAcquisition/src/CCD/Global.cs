@@ -1,6 +1,7 @@
 using System.IO;
 using System.Reflection;
 using PeldaRa.Library.Tools;
+using File = System.IO.File;
 
 namespace PeldaRa.PlugIns.Acquisition.CCD
 {

@@ -15,6 +15,7 @@ using System.IO;
 using System.Collections.Generic;
 using System.Windows.Threading;
 using PeldaRa.Document;
+using FileInfo = System.IO.FileInfo;
 
 namespace PeldaRa.PlugIns.Acquisition.Polarization.OpticalActivity
 {

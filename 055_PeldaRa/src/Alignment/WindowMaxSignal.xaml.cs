@@ -17,8 +17,7 @@ using PeldaRa.Controls.Acquisition;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using PeldaRa.Controls.General.Windows;
-using PeldaRa.Acquisition;
-using PeldaRa.Hardware.Setup.ProfileCollections;
+using File = System.IO.File;
 
 namespace Alignment
 {

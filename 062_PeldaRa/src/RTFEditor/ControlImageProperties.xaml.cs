@@ -8,7 +8,6 @@ using ActiproSoftware.Windows.Controls.Ribbon;
 using PeldaRa.Library.PlugInSystem;
 using PeldaRa.Library;
 using ActiproSoftware.Shared.Imaging;
-using PeldaRa.Controls.TreeView.ObjectModel;
 
 namespace PeldaRa.RTFEditor {
     /// <summary>

@@ -11,7 +11,6 @@ using Newtonsoft.Json;
 using ActiproSoftware.Shared.Imaging;
 using PeldaRa.Library.PlugInSystem;
 using PeldaRa.Library;
-using PeldaRa.Controls.TreeView.ObjectModel;
 
 using BRARARIO.Hardware.PowerBoard;
 using BRARARIO.Hardware.PowerBoard.Devices;
@@ -114,7 +113,7 @@ namespace PeldaRa.Windows {
             string[] dir = Directory.GetFiles(path, "*.collection");
             foreach (var filename in dir) {
                                 
-                var index = Tools.File.GetFilenameWithoutExtension(filename, false);
+                var index = Library.Tools.File.GetFilenameWithoutExtension(filename, false);
                 ctrlSelection.Items.Add(index);
             }
         }

@@ -10,6 +10,7 @@ using System.IO;
 using System.Linq;
 using PeldaRa.Library;
 using PeldaRa.Library.Tools;
+using File = System.IO.File;
 
 namespace PeldaRa.PlugIns.Acquisition.CCD.Normalize.Pages
 {

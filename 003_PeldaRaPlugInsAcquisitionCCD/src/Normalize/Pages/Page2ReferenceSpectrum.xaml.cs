@@ -127,7 +127,7 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.Normalize.Pages
         {
             if (CalibrationLampReference != null)
             {
-                string filename = PeldaRa.Library.Tools.FileDialogs.SaveFileDialog(CalibrationLampReference.Filename ?? "");
+                string filename = PeldaRa.Library.Tools.FileDialogs.SaveFileDialog(CalibrationLampReference.Filename ?? "", ".tvb", "PeldaRa Binary File");
                 if (!string.IsNullOrEmpty(filename))
                 {
                     // The stored setting points to the new file only after the save call returns.

@@ -6,6 +6,8 @@ using System.Windows.Controls;
 using PeldaRa.Document;
 using PeldaRa.Library.Math.Interpolation;
 using PeldaRa.Library.Tools;
+using Frame = PeldaRa.Document.Frame;
+using FileInfo = System.IO.FileInfo;
 
 namespace PeldaRa.PlugIns.Acquisition.CCD.Normalize.Pages
 {

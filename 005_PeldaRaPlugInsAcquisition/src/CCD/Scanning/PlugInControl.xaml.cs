@@ -19,6 +19,8 @@ using PeldaRa.Hardware;
 using PeldaRa.Hardware.Setup;
 using PeldaRa.Hardware.Cryostat;
 using PeldaRa.Hardware.Detector;
+using Frame = PeldaRa.Document.Frame;
+using SettingsUIBase = PeldaRa.Hardware.Detector.SettingsUIBase;
 
 namespace PeldaRa.PlugIns.Acquisition.CCD.Scanning
 {

@@ -31,7 +31,7 @@ namespace PeldaRa.Controls.AnalysisWindows
             // rendering.
             Dispatcher.BeginInvoke(new VoidDelegate(delegate()
             {
-                Document.Document newDoc = anal.CreateDocumentFromSource((int)ParentDocumentControl.CursorPosition.X, type);
+                PeldaRa.Document.Document newDoc = anal.CreateDocumentFromSource((int)ParentDocumentControl.CursorPosition.X, type);
                 // If the dimensions match, the existing document is updated in place so the
                 // current view stays. Otherwise the document is replaced and the display mode is
                 // chosen again.

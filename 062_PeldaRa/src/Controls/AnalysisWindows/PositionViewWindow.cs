@@ -42,7 +42,7 @@ namespace PeldaRa.Controls.AnalysisWindows
             }
 
             Analysis anal = new Analysis(ParentDocumentControl.Document, true);
-            Document.Document newDoc = null;
+            PeldaRa.Document.Document newDoc = null;
 
             ProgressWindow progressWindow;
             bool isFinished;

@@ -23,7 +23,7 @@ namespace PeldaRa.Controls.AnalysisWindows
             Analysis anal = new Analysis(ParentDocumentControl.Document, true);
             Dispatcher.BeginInvoke(new VoidDelegate(delegate()
             {
-                Document.Document newDoc = anal.CreateDocumentFromSource((int)ParentDocumentControl.CursorPosition.X, AnalysisType.Temperature);
+                PeldaRa.Document.Document newDoc = anal.CreateDocumentFromSource((int)ParentDocumentControl.CursorPosition.X, AnalysisType.Temperature);
                 // With unchanged dimensions the current view is kept. Any change of size replaces
                 // the document and re-chooses the display mode.
                 if (DocumentControl.Document != null && newDoc.xDim == DocumentControl.Document.xDim && newDoc.yDim == DocumentControl.Document.yDim && newDoc.zDim == DocumentControl.Document.zDim)

@@ -7,7 +7,6 @@ using System.Windows.Threading;
 using PeldaRa.Library;
 using PeldaRa.Library.Tools;
 using PeldaRa.Hardware.Setup;
-using PeldaRa.Hardware.I2C;
 using PeldaRa.Hardware.LightSource;
 using PeldaRa.Windows;
 using BRARARIO.Hardware.PowerBoard;
@@ -33,7 +32,7 @@ namespace PeldaRa.Controls.PowerBoard
         private MotorRotaryStage _rotarystage;
         private MotorLinearStage _linearstage;
         private MotorPolarizer _polarizer;
-        private MotorAlignment _alignmentX;
+        private BRARARIO.Hardware.PowerBoard.Devices.MotorAlignment _alignmentX;
         private MotorND_Linear _ndlinear1;
         internal DeviceLaserSafety _laserSafety;
 
@@ -222,11 +221,11 @@ namespace PeldaRa.Controls.PowerBoard
                     case MotorType.mtAlign:
                         stackAlignment.Visibility = Visibility.Visible;
 
-                        _alignmentX = _motor as MotorAlignment;
+                        _alignmentX = _motor as BRARARIO.Hardware.PowerBoard.Devices.MotorAlignment;
                         ctrlAlignmentName.Text = _alignmentX.Name;
 
-                        MotorAlignment motor1 = null;
-                        MotorAlignment motor2 = null;
+                        BRARARIO.Hardware.PowerBoard.Devices.MotorAlignment motor1 = null;
+                        BRARARIO.Hardware.PowerBoard.Devices.MotorAlignment motor2 = null;
                         _alignmentX.GetBothMotors(ref motor1, ref motor2);
 
                         long pos1 = 0;
@@ -408,7 +407,7 @@ namespace PeldaRa.Controls.PowerBoard
                     if (setup != null)
                     {
                         LightSource lightsource = LightSource.ByName(setup.LightSource);
-                        Hardware.Microscope.Microscope microscope = setup.GetUsedMicroscope();
+                        PeldaRa.Hardware.Microscope.Microscope microscope = setup.GetUsedMicroscope();
                         if (microscope != null && lightsource != null)
                         {
                             // The light source keeps one power entry per objective, indexed by the
@@ -559,13 +558,13 @@ namespace PeldaRa.Controls.PowerBoard
                     // setup is active at the time of the click.
                     selectedSetup = Setup.ByName(Global.application.ApplicationSettings.Settings.General.ActiveSetup);
 
-                    Hardware.Setup.Object setupObj = selectedSetup.GetObjectByID(_motor.GetCompleteID());
+                    PeldaRa.Hardware.Setup.Object setupObj = selectedSetup.GetObjectByID(_motor.GetCompleteID());
                     if (_alignmentX != null)
                     {
                         setupObj.SetValue("Position1", ctrlAlignmentPos1.Value.ToString());
                         setupObj.SetValue("Position2", ctrlAlignmentPos2.Value.ToString());
 
-                        Hardware.Hardware.SaveSetups();
+                        PeldaRa.Hardware.Hardware.SaveSetups();
                     }
                     else if (_filterwheel != null)
                     {
@@ -576,31 +575,31 @@ namespace PeldaRa.Controls.PowerBoard
                         // and polarizer store their numeric value through XML.DoubleToString.
                         setupObj.SetValue("Position1", selectedItem.Content as String);
 
-                        Hardware.Hardware.SaveSetups();
+                        PeldaRa.Hardware.Hardware.SaveSetups();
                     }
                     else if (_linearstage != null)
                     {
                         setupObj.SetValue("Position1", ctrlLinearstagePos.SelectedIndex.ToString());
 
-                        Hardware.Hardware.SaveSetups();
+                        PeldaRa.Hardware.Hardware.SaveSetups();
                     }
                     else if (_ndlinear1 != null)
                     {
                         setupObj.SetValue("Position1", XML.DoubleToString(ctrlNdLinearValue.Value, false));
 
-                        Hardware.Hardware.SaveSetups();
+                        PeldaRa.Hardware.Hardware.SaveSetups();
                     }
                     else if (_polarizer != null)
                     {
                         setupObj.SetValue("Position1", XML.DoubleToString(ctrlPolarizerPos.Value, false));
 
-                        Hardware.Hardware.SaveSetups();
+                        PeldaRa.Hardware.Hardware.SaveSetups();
                     }
                     else if (_rotarystage != null)
                     {
                         setupObj.SetValue("Position1", ctrlRotarystagePos.SelectedIndex.ToString());
 
-                        Hardware.Hardware.SaveSetups();
+                        PeldaRa.Hardware.Hardware.SaveSetups();
                     }
                 }
                 else if (sender == btnLinearStageSave)
@@ -721,8 +720,8 @@ namespace PeldaRa.Controls.PowerBoard
         {
             if (_alignmentX == null) return;
 
-            MotorAlignment motor1 = null;
-            MotorAlignment motor2 = null;
+            BRARARIO.Hardware.PowerBoard.Devices.MotorAlignment motor1 = null;
+            BRARARIO.Hardware.PowerBoard.Devices.MotorAlignment motor2 = null;
             // Nothing moves unless both axes are found. Each value box drives only its own axis,
             // and the timer tracks that axis.
             if (_alignmentX.GetBothMotors(ref motor1, ref motor2))

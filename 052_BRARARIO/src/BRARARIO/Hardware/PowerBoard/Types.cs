@@ -188,6 +188,7 @@ namespace BRARARIO.Hardware.PowerBoard
             GratingTurret = 12, Move3to1Turret = 13,
             // names used by the settings plug-in (055)
             FilterWheel_ND_Wheel = ND_Filterwheel, FilterWheel_ND_Linear = ND_Linear1, Alignemnt = AlignX, FilterWheel_ND_StepModeSensor = 14,
+            PiezoX = AlignX, PiezoY = AlignY, Mirror = AlignX,   // names used by the auto alignment plug-in (054)
 
         }
     }

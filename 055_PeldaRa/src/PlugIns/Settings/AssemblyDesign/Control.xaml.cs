@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Input;
 using Microsoft.Win32;
 using PeldaRa.Designer;
-using PeldaRa.Designer.Behaviours;
 using PeldaRa.Designer.Objects;
 using PeldaRa.Hardware;
 using PeldaRa.Library;

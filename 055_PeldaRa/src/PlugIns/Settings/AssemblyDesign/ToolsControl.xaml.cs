@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 
-using PeldaRa.Library.Global;
 
 namespace PeldaRa.PlugIns.Settings.AssemblyDesign
 {
@@ -659,7 +658,7 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign
                 mobj.HardwareID = mobj.ID.ToString() + ";" + mtype.ToString();
                 mobj.Type = mtype;
 
-                this.panelMicroscope.Children.Add(new PeldaRa.Designer.Classes.WrapPanelObject(mobj.CreateContent(), mtype.ToString(), mobj));
+                this.panelMicroscope.Children.Add(new PeldaRa.Designer.Classes.WrapPanelObject(mobj.CreateContent(), mtype.ToString(), mobj, null));
             }
         }
 
@@ -674,7 +673,7 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign
                 gobj.HardwareID = "";
                 gobj.Type = gtype;
 
-                this.panelGeneral.Children.Add(new PeldaRa.Designer.Classes.WrapPanelObject(gobj.CreateContent(), gtype.ToString(), gobj));
+                this.panelGeneral.Children.Add(new PeldaRa.Designer.Classes.WrapPanelObject(gobj.CreateContent(), gtype.ToString(), gobj, null));
             }
         }
         #endregion

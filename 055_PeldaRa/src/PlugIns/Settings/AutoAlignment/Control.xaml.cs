@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using PeldaRa.Hardware.PowerMeter;
 
 namespace PeldaRa.PlugIns.Settings.AutoAlignment
 {

@@ -3,16 +3,7 @@ using System.Windows.Controls;
 using System.Resources;
 using System.Windows.Forms;
 using PeldaRa.Library;
-using PeldaRa.Library.Cleaning;
-using PeldaRa.Library.Utility;
-using PeldaRa.Library.Discovery;
-using PeldaRa.Library.Drivers;
-using PeldaRa.Library.Hardware.PowerBoard;
-using PeldaRa.Library.ISpectrometer;
-using PeldaRa.Library.StageSystem;
 using PeldaRa.Library.PlugInSystem;
-using PeldaRa.Library.DataFile;
-using PeldaRa.Library.SpecFile;
 
 namespace PeldaRa.PlugIns.Settings.Devices
 {

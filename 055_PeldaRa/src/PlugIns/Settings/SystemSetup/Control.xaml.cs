@@ -27,6 +27,7 @@ using Window = System.Windows.Window;
 using Setup = PeldaRa.Hardware.Setup.Setup;
 using MirrorState = PeldaRa.Library.Hardware.ArduinoHardware.MirrorState;
 using ModeEnum = PeldaRa.Library.Classes.Enumerations.ModeEnum;
+using SelectionChangedEventArgs = System.Windows.Controls.SelectionChangedEventArgs;
 using System.Security.AccessControl;
 using System.Windows.Media.Animation;
 using System.Linq;

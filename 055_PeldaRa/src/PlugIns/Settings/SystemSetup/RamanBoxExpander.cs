@@ -3,15 +3,15 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 
-using Scan;
 using PeldaRa.Controls.General;
+using CheckBox = PeldaRa.Controls.General.CheckBox;
+using ComboBox = PeldaRa.Controls.General.ComboBox;
+using GroupBox = PeldaRa.Controls.General.GroupBox;
 using PeldaRa.Hardware.ArduinoHardware;
 using PeldaRa.Hardware.Microscope;
 using PeldaRa.Hardware.Setup;
 using PeldaRa.Library;
 using PeldaRa.Library.Classes;
-using PeldaRa.Library.Resources;
-using PeldaRa.Studio.Lib;
 
 namespace PeldaRa.PlugIns.Settings.SystemSetup
 {

@@ -8,20 +8,17 @@ using PeldaRa.Hardware;
 using PeldaRa.Hardware.ArduinoHardware;
 using PeldaRa.Hardware.LightSource;
 using PeldaRa.Hardware.Microscope;
-using PeldaRa.Hardware.Objects;
 using PeldaRa.Hardware.SinglePointDetector;
 using PeldaRa.Hardware.Spectrometer;
 using PeldaRa.Hardware.Setup;
 using PeldaRa.Hardware.Detector;
 using PeldaRa.Library;
 using PeldaRa.Library.Classes;
-using PeldaRa.Library.Classes.Interfaces;
 using PeldaRa.Library.Classes.Enumerations;
 using PeldaRa.Library.Tools;
 
 using PeldaRa.Controls.General;
 
-using Scan;
 using PeldaRa.Designer;
 using PeldaRa.Designer.Objects;
 
@@ -29,11 +26,13 @@ using PeldaRa.Designer.Objects;
 using BRARARIO.Hardware.PowerBoard.Devices;
 using PeldaRa.PlugIns.Settings.SystemSetup.Controls.PowerBoard;
 using BRARARIO.Hardware.PowerBoard;
-using PeldaRa.Hardware.Connector;
-using PeldaRa.Hardware.Essentials;
+using ComboBoxItem = System.Windows.Controls.ComboBoxItem;
+using Parameter = PeldaRa.Hardware.Setup.Parameter;
 
 
 namespace PeldaRa.PlugIns.Settings.SystemSetup {
+  using Alignment = PeldaRa.PlugIns.Settings.SystemSetup.Controls.PowerBoard.Alignment;
+
   /// <summary>
   /// Interaction logic for SettingsControl.xaml
   /// </summary>

@@ -39,7 +39,7 @@ namespace PeldaRa.PlugIns.Settings.SystemSetup
             this.Update(_setup);
         }
 
-        private void OnLoaded(Object sender, RoutedEventArgs e)
+        private void OnLoaded(object sender, RoutedEventArgs e)
         {
             if (_setup == null)
                 return;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using PeldaRa.PlugIns.Settings.AssemblyDesign.Spectrometer.Position;
-using PeldaRa.Hardware.Shutter;
 using PeldaRa.Library.PlugInSystem;
 using PeldaRa.Hardware.Detector;
 

@@ -2,7 +2,6 @@ using BRARARIO.Hardware.PowerBoard.Devices;
 using System.Windows.Controls;
 using PeldaRa.Designer.Objects;
 using PeldaRa.Library;
-using PeldaRa.UI;
 
 namespace PeldaRa.PlugIns.Settings.AssemblyDesign.PowerboardMotor
 {
@@ -42,7 +41,7 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign.PowerboardMotor
                 ctrlMode.SelectedIndex = (int)device.Settings.ShutterMode;
                 ctrlCloseForLaser.IsChecked = device.Settings.CloseForLaserCrossing;
                 ctrlCloseForLaserDistance.Value = device.Settings.CloseForLaserCrossingValue;
-                ctrlCloseForLaserUnit.SelectedUnit = device.Settings.CloseForLaserCrossingUnit;
+                ctrlCloseForLaserUnit.SelectedUnit = (PeldaRa.Library.Math.Unit)device.Settings.CloseForLaserCrossingUnit;
                 ctrlCloseForFilter.IsChecked = device.Settings.CloseForFilterMovement;
                 ctrlCloseForSystem.IsChecked = device.Settings.CloseForSystemMovement;
             }
@@ -59,7 +58,7 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign.PowerboardMotor
             device.Settings.ShutterMode = (LaserSafetyShutterMode)ctrlMode.SelectedIndex;
             device.Settings.CloseForLaserCrossing = ctrlCloseForLaser.IsChecked.Value;
             device.Settings.CloseForLaserCrossingValue = ctrlCloseForLaserDistance.Value;
-            device.Settings.CloseForLaserCrossingUnit = ctrlCloseForLaserUnit.SelectedUnit;
+            device.Settings.CloseForLaserCrossingUnit = (LaserSafetyUnit)ctrlCloseForLaserUnit.SelectedUnit;
             device.Settings.CloseForFilterMovement = ctrlCloseForFilter.IsChecked.Value;
             device.Settings.CloseForSystemMovement = ctrlCloseForSystem.IsChecked.Value;
             device.WriteSettingsToFile();

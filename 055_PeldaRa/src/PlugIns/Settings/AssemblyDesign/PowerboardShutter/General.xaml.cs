@@ -5,10 +5,6 @@ using System.Windows.Controls;
 
 using PeldaRa.Resources;
 using PeldaRa.Library.General;
-using PeldaRa.Library.Path;
-using PeldaRa.Library.Global;
-using PeldaRa.Library.Message;
-using PeldaRa.Library.Hardware.Manager;
 
 using BRARARIO.Hardware.PowerBoard;
 using BRARARIO.Hardware.PowerBoard.Devices;
@@ -23,7 +19,7 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign.PowerboardShutter
     {
         #region - Member -
 
-        Shutter shutter = null;
+        BRARARIO.Hardware.PowerBoard.Devices.Shutter shutter = null;
         public bool isChanged = false;
         public PeldaRa.Designer.Objects.PowerBoardMotorObject MotorObject = null;
 
@@ -83,7 +79,7 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign.PowerboardShutter
                 shutter.WriteSettingsToFile();
             }
 
-            Hardware.SaveHardware();
+            PeldaRa.Hardware.Hardware.SaveHardware();
         }
     }
 }

@@ -6,9 +6,6 @@ using PeldaRa.Designer;
 
 using PeldaRa.Resources;
 using PeldaRa.Library.General;
-using PeldaRa.Library.Path;
-using PeldaRa.Library.Global;
-using PeldaRa.Library.Message;
 
 using BRARARIO.Hardware.PowerBoard.Devices;
 

@@ -2,8 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using PeldaRa.Hardware.ArduinoHardware;
 using PeldaRa.Hardware.Spectrometer;
-using PeldaRa.PlugIns.Settings.General;
-using PeldaRa.UI;
 
 namespace PeldaRa.PlugIns.Settings.AssemblyDesign.Shutter
 {

@@ -5,10 +5,11 @@ using PeldaRa.Designer;
 using PeldaRa.Hardware.ArduinoHardware;
 using PeldaRa.Hardware.Spectrometer;
 using PeldaRa.Library.PlugInSystem;
-using PeldaRa.UI;
 
 namespace PeldaRa.PlugIns.Settings.AssemblyDesign.Shutter
 {
+    using Spectrometer = PeldaRa.Hardware.Spectrometer.Spectrometer;
+
     /// <summary>
     /// Interaction logic for SettingsControl.xaml
     /// </summary>

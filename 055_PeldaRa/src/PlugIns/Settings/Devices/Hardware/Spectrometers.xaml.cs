@@ -1,4 +1,3 @@
-using Setup.System;
 using System;
 using System.Collections.Generic;
 using System.IO.Ports;

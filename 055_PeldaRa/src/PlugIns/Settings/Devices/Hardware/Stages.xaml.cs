@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using PeldaRa.Hardware;
 using PeldaRa.Library;
-using PeldaRa.Library.CLRWrapping;
 using PeldaRa.Library.PlugInSystem.MotorizedStage;
 
 namespace PeldaRa.PlugIns.Settings.Devices.Hardware

@@ -93,7 +93,7 @@ namespace PeldaRa.PlugIns.Settings.SystemSetup.Controls.PowerBoard
       try
       {
         // If no designer item has the stored hardware ID, nothing is written.
-        DesignerItem item = Global.SystemSetup.mainControl.designer.DesignerItemByID(paramID.Value);
+        DesignerItem item = Settings.Global.SystemSetup.mainControl.designer.DesignerItemByID(paramID.Value);
         if (item == null)
           return;
         PowerBoardMotorObject pb = item as PowerBoardMotorObject;

@@ -114,7 +114,7 @@ namespace PeldaRa.PlugIns.Settings.SystemSetup.Controls.PowerBoard
       {
         // The designer item is looked up by the stored hardware ID. If no item matches, nothing is
         // written, neither to the parameters nor to the designer object.
-        DesignerItem item = Global.SystemSetup.mainControl.designer.DesignerItemByID(paramID.Value);
+        DesignerItem item = Settings.Global.SystemSetup.mainControl.designer.DesignerItemByID(paramID.Value);
         if (item == null)
           return;
         PowerBoardMotorObject pb = item as PowerBoardMotorObject;
