@@ -68,7 +68,7 @@ namespace Analysis.DataView
         {
             string fileName = PeldaRa.Library.Global.StartupPath + @"Plugins\Analysis.DataView.settings";
 
-            if (File.Exists(fileName))
+            if (System.IO.File.Exists(fileName))
             {
                    // This replaces the default instance as a whole. Exceptions from reading the
                    // file are not caught here.

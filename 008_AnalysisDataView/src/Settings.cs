@@ -22,7 +22,8 @@ namespace Analysis.DataView
         public int integral = 0;
         public bool UseRelativePixelPosition = false;
         public int RelativePixelPosition = 0;
-        public int SelectionMode = 0;
+        public SelectionModes SelectionMode = SelectionModes.freeway;
+        public enum SelectionModes { freeway, constrain }
         public int PixelPositionRed = 0;
         public int PixelPositionGreen = 0;
         public int PixelPositionBlue = 0;

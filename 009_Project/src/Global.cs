@@ -14,7 +14,7 @@ namespace Project
             // Plugin.xml.
             var name= System.Reflection.Assembly.GetExecutingAssembly().Location.Replace(".dll",".xml");
             // With no file present, the defaults built into Settings stay in use.
-            if (File.Exists(name))
+            if (System.IO.File.Exists(name))
                 Settings = XmlSerializationHelper.Deserialize<Settings>(name);
         }
         public static void SaveSettings()

@@ -6,14 +6,12 @@ using System.Windows.Input;
 using System.Windows.Media;
 using PeldaRa.Library;
 using PeldaRa.Library.PlugInSystem;
-using PeldaRa.Library.COM;
 using PeldaRa.Library.Math;
 
 using PeldaRa.Controls;
 using PeldaRa.Controls.Document;
 using PeldaRa.Controls.Document.Views;
 using PeldaRa.Document;
-using PeldaRa.Document.IO.Tvf;
 using PeldaRa.Library.Tools;
 
 namespace PeldaRa.PlugIns.ImExport
@@ -26,7 +24,7 @@ namespace PeldaRa.PlugIns.ImExport
         /// and Export methods, so any format difference is decided inside DocumentFile.Load and
         /// Save, not here.
         /// </summary>
-        public void RegisterPlugIns()
+        public void main()
         {
             RegisterPlugIn_FileImport("tvf", "PeldaRa-File", Import);
             RegisterPlugIn_FileExport("tvf", "PeldaRa-File", true, Export, ExportGetControl);
@@ -45,7 +43,7 @@ namespace PeldaRa.PlugIns.ImExport
         {
             // Load reports failure by returning false; the half-filled DocumentFile is dropped and
             // null is returned so the host treats the import as failed.
-            var docFile = new DocumentFile(null);
+            var docFile = new DocumentFile();
             if (docFile.Load(filename))
                 return docFile;
             return null;

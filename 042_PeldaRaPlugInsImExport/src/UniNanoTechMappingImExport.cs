@@ -2,23 +2,21 @@ using System;
 using PeldaRa.Library;
 using PeldaRa.Library.PlugInSystem;
 using PeldaRa.Document;
+using FileInfo = System.IO.FileInfo;
 using System.IO;
 using PeldaRa.Library.Math;
 using System.Windows.Media.Media3D;
-using PeldaRa.Document.IO.Tvf;
-using PeldaRa.Document.Measurement;
 using PeldaRa.Document.IO;
 using PeldaRa.Document.Serializable;
 using PeldaRa.Library.Tools;
 using PeldaRa.Hardware.Setup;
-using PeldaRa.Controls.LaserWizard.Model;
 using PeldaRa.Library.Hardware;
 
 namespace PeldaRa.PlugIns.ImExport
 {
     public class UniNanoTechMappingImExport: PlugInBaseRegister
     {
-        public void RegisterPlugIns()
+        public void main()
         {
             RegisterPlugIn_FileImport("ump", "UniNanoTech Mapping File", Import);
             RegisterPlugIn_FileImport("umt", "UniNanoTech Mapping File", Import);

@@ -19,6 +19,8 @@ using PeldaRa.Library;
 using PeldaRa.Library.Math;
 using PeldaRa.Library.Math.Curves;
 using PeldaRa.Library.Math.NumericalMethods;
+using VistaControl.Math.NumericalMethods.MPFit;
+using mp_func = PeldaRa.Library.Math.NumericalMethods.mp_func;
 using PeldaRa.Library.Tools;
 
 
@@ -713,9 +715,9 @@ namespace PeldaRa.Math.CurveFitting
 					if(this.Items.BaselineItem != null)
 						baselineValue = this.Items.BaselineItem.Value;
 
-					// The curve is placed at the peak found near the cursor, not at the cursor
-					// column itself.
-					int xPosPixel = Document.SearchPeak((int)DocumentControl.CursorPosition.X, (int)DocumentControl.CursorPosition.Y, (int)DocumentControl.CursorPosition.Z); ;
+					// The curve is placed at the peak found within 10 pixels around the cursor, not at
+					// the cursor column itself.
+					int xPosPixel = Document.SearchPeak((int)DocumentControl.CursorPosition.X, (int)DocumentControl.CursorPosition.Y, (int)DocumentControl.CursorPosition.Z, 10); ;
 
 					this.listBox.Items.Add(new ListBoxItemCurve
 					{

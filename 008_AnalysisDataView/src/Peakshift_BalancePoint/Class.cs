@@ -3,7 +3,6 @@ using System.Windows;
 using PeldaRa.Library.Math;
 using PeldaRa.Library.Math.Interpolation;
 using PeldaRa.Library.PlugInSystem;
-using PeldaRa.Utilities;
 
 namespace Analysis.DataView.Peakshift_BalancePoint
 {

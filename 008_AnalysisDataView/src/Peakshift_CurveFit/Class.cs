@@ -8,7 +8,7 @@ using PeldaRa.Library.Math.Curves;
 using PeldaRa.Library.Math.Interpolation;
 using PeldaRa.Library.Math.NumericalMethods;
 using PeldaRa.Library.PlugInSystem;
-using PeldaRa.Utilities;
+using VistaControl.Math.NumericalMethods.MPFit;
 
 namespace Analysis.DataView.Peakshift_CurveFit
 {

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using PeldaRa.Library;
-using PeldaRa.Tools;
 
 namespace Analysis.DataView.Peakshift_Parabolic
 {

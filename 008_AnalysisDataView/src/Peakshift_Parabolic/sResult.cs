@@ -1,4 +1,3 @@
-using PeldaRa.Library.Calculation.Fitting;
 
 namespace Analysis.DataView.Peakshift_Parabolic
 {

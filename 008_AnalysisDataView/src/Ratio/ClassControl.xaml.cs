@@ -1,12 +1,10 @@
 using System.Windows;
 using System.Windows.Controls;
 using PeldaRa.Library;
-using PeldaRa.Tools;
 using PeldaRa.Library.Tools;
 using PeldaRa.Library.Math;
 using PeldaRa.Library.Math.Parser;
 using PeldaRa.Library.PlugInSystem;
-using PeldaRa.Dialogs;
 using PeldaRa.Document;
 
 namespace Analysis.DataView.Ratio

@@ -33,7 +33,7 @@ namespace Test
         {
             // Settings must be loaded before either command is registered, so both windows start
             // with the saved values.
-            Global.LoadSettings();
+            Project.Global.LoadSettings();
 
             // Each command is bound to its handler here; the name must match a case in GetIcon or
             // the command gets no icon.
@@ -47,14 +47,14 @@ namespace Test
         /// </summary>
         public bool ShowUI(Document doc, IDocumentControl docWindow, object data)
         {
-            ManageLibrary.Control ctrl = new ManageLibrary.Control();
+            Project.ManageLibrary.Control ctrl = new Project.ManageLibrary.Control();
             Application.UserInterface.OpenControlAsDocument("Manage Library", ctrl);
 
             return true;
         }
         public bool ShowUISearch(Document doc, IDocumentControl docWindow, object data)
         {
-            Search.Control ctrl = new Search.Control();
+            Project.Search.Control ctrl = new Project.Search.Control();
             Application.UserInterface.OpenControlInFloatingWindow("Search in Library", ctrl,null, new System.Windows.Size(1000,550));
 
             return true;

@@ -20,7 +20,7 @@ namespace Project
             // The XML file sits beside the plug-in DLL. If it is missing, the default settings are
             // kept.
             var fn = System.Reflection.Assembly.GetExecutingAssembly().Location.Replace(".dll", ".xml");
-            if (File.Exists(fn))
+            if (System.IO.File.Exists(fn))
                 Settings = XmlSerializationHelper.Deserialize<Settings>(fn);
         }
 

@@ -5,9 +5,9 @@ using System.Reflection;
 using System.Windows.Controls;
 
 using PeldaRa.Document;
-using PeldaRa.Library.ComponentModel;
 using System.Windows.Threading;
 using PeldaRa.Library;
+using Tools = PeldaRa.Library.Tools;
 
 namespace Project
 {

@@ -25,7 +25,7 @@ namespace Test
         {
             // Settings are loaded before registration so they are in place when the window is
             // first opened.
-            Global.LoadSettings();
+            Project.Global.LoadSettings();
             this.RegisterPlugIn("TCSPC", "Analysis", "TCSPC", "", false, true, this.ShowUI, null, PlugInType.Window);            
         }
 

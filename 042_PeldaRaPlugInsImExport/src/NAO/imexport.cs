@@ -10,10 +10,9 @@ using System.Windows;
 using PeldaRa.Library.PlugInSystem;
 using PeldaRa.Hardware;
 using PeldaRa.Document;
-using PeldaRa.Bitmap;
 using PeldaRa.Document.Serializable;
+using Calibration = PeldaRa.Document.Calibration;
 
-using tTekst = PeldaRa.Library.Tools.Serialization.Text;
 using tXML = PeldaRa.Library.Tools.XML;
 
 namespace PeldaRa.PlugIns.ImExport.NAO
@@ -26,7 +25,7 @@ namespace PeldaRa.PlugIns.ImExport.NAO
         FileStream fs = null;
         BinaryReader br = null;
 
-        public void RegisterImport()
+        public void main()
         {
             RegisterPlugIn_FileImport("nao", "NanoObserver-File", Import);
         }
@@ -40,7 +39,7 @@ namespace PeldaRa.PlugIns.ImExport.NAO
             // in the catch block below. No partial document file is returned.
             try
             {
-                DocumentFile docFile = new DocumentFile(null);
+                DocumentFile docFile = new DocumentFile();
 
                 string version = "";
 

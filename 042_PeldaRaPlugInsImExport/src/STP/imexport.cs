@@ -3,16 +3,14 @@ using System.Collections.Generic;
 using PeldaRa.Library;
 using PeldaRa.Library.PlugInSystem;
 using PeldaRa.Document;
+using Calibration = PeldaRa.Document.Calibration;
 using System.IO;
 using PeldaRa.Library.Math;
 using System.Windows.Media.Media3D;
-using PeldaRa.Document.IO.Tvf;
-using PeldaRa.Document.Measurement;
 using PeldaRa.Document.IO;
 using PeldaRa.Document.Serializable;
 using PeldaRa.Library.Tools;
 using PeldaRa.Hardware.Setup;
-using PeldaRa.Controls.LaserWizard.Model;
 using PeldaRa.Library.Hardware;
 using System.Drawing;
 
@@ -22,7 +20,7 @@ namespace PeldaRa.PlugIns.ImExport.STP
 {
     public class imexport : PlugInBaseRegister
     {
-        public void RegisterPlugIns()
+        public void main()
         {
             RegisterPlugIn_FileImport("stp", "Nanotec-File", Import); 
         }
@@ -34,7 +32,7 @@ namespace PeldaRa.PlugIns.ImExport.STP
         {
             try
             {
-                var docFile = new DocumentFile(null);
+                var docFile = new DocumentFile();
                      
                 // The stream is kept in a field and is not closed if an exception is thrown before
                 // the Close call.

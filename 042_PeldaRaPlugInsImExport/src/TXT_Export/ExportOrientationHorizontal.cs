@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using PeldaRa.Document;
+using FileInfo = System.IO.FileInfo;
 
 namespace PeldaRa.PlugIns.ImExport.TXT_Export
 {

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using PeldaRa.Document;
+using FileInfo = System.IO.FileInfo;
 using PeldaRa.Library.Math;
 
 namespace PeldaRa.PlugIns.ImExport.TXT_Export

@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 using PeldaRa.Document;
+using FileInfo = System.IO.FileInfo;
 using PeldaRa.Library;
 using PeldaRa.Library.PlugInSystem;
+using Calibration = PeldaRa.Document.Calibration;
 
 namespace PeldaRa.PlugIns.ImExport.TXT_Export
 {

@@ -8,6 +8,7 @@ using PeldaRa;
 using PeldaRa.Library.PlugInSystem;
 
 using PeldaRa.Controls.General;
+using Button = System.Windows.Controls.Button;
 
 using PeldaRa.Document;
 using PeldaRa.Library.Tools;

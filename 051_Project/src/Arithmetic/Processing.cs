@@ -8,13 +8,10 @@ using System.Windows;
 using System.Windows.Controls;
 
 using PeldaRa;
-using PeldaRa.CoreModuleInterfaces;
 using PeldaRa.Library.Tools;
-using PeldaRa.Library.ProgressInterface;
 using PeldaRa.Library.PlugInSystem;
 using PeldaRa.Library.PlugInSystem.Parameters;
 
-using PeldaRa.Algorithms;
 using PeldaRa.Document;
 
 using PeldaRa.Library.Math.Parser;
@@ -53,11 +50,11 @@ namespace Project.Arithmetic
         #region Constructors
         public Processing()
         {
-            Parameters = new Params(
+            Parameters = new Params(new Param[] {
                 new Param("UseFormular", ParamTypes.Bool, false),
                 new Param("Function", ParamTypes.String, "+"),
                 new Param("Value", ParamTypes.Double, 1.0),
-                new Param("Formular", ParamTypes.String, ""));
+                new Param("Formular", ParamTypes.String, "")});
 
         }
 

@@ -9,7 +9,7 @@ namespace Project.ArithmeticFile
     {
         public Processing()
         {
-            this.Parameters = new PeldaRa.Library.PlugInSystem.Parameters.Params(
+            this.Parameters = new PeldaRa.Library.PlugInSystem.Parameters.Params(new PeldaRa.Library.PlugInSystem.Parameters.Param[] {
                 new PeldaRa.Library.PlugInSystem.Parameters.Param("UseFormular", PeldaRa.Library.PlugInSystem.Parameters.ParamTypes.Boolean, false),
                 new PeldaRa.Library.PlugInSystem.Parameters.Param("Filename", PeldaRa.Library.PlugInSystem.Parameters.ParamTypes.String, ""),
                 new PeldaRa.Library.PlugInSystem.Parameters.Param("DocumentBackground", PeldaRa.Library.PlugInSystem.Parameters.ParamTypes.Document, null, "", false),
@@ -17,7 +17,7 @@ namespace Project.ArithmeticFile
                 new PeldaRa.Library.PlugInSystem.Parameters.Param("Function", PeldaRa.Library.PlugInSystem.Parameters.ParamTypes.String, "+"),
                 new PeldaRa.Library.PlugInSystem.Parameters.Param("Value", PeldaRa.Library.PlugInSystem.Parameters.ParamTypes.Double, 1.0),
                 new PeldaRa.Library.PlugInSystem.Parameters.Param("Formular", PeldaRa.Library.PlugInSystem.Parameters.ParamTypes.String, "")
-                );
+                });
         }
 
         private void PrepareParser(PeldaRa.Document.Document doc)

@@ -15,10 +15,10 @@ namespace Project.NormalizeByFile
     {
         public Processing() : base()
         {
-            Parameters = new Params(new Param("FilenameReference", ParamTypes.Filename, ""),
+            Parameters = new Params(new Param[] {new Param("FilenameReference", ParamTypes.Filename, ""),
                                     new Param("DocumentReference", ParamTypes.Document, null),
                                     new Param("FilenameCalibration", ParamTypes.Filename, ""),
-                                    new Param("DocumentCalibration", ParamTypes.Document, null)); 
+                                    new Param("DocumentCalibration", ParamTypes.Document, null)}); 
         }
 
         public override string Name { get => "Normalize With Reference"; }

@@ -1,5 +1,4 @@
 using VistaControl.Documents;
-using PeldaRa.Scripting;
 
 namespace VistaControl.Scripting
 {

@@ -120,7 +120,7 @@ namespace Analysis.TCSPC
                 new MathNet.Numerics.LinearAlgebra.Double.DenseVector(new double[] { init_center, init_height, init_width, init_offset }),
                 new MathNet.Numerics.LinearAlgebra.Double.DenseVector(new double[] { 0, 0, 0, -10000 }),
                 new MathNet.Numerics.LinearAlgebra.Double.DenseVector(new double[] {x.Last() * 2, y.Max(), 500, 10000 }),
-                weightMatrix: null, fixedParameters: new List<bool>() { true, false, false, true });
+                scales: null, isFixed: new List<bool>() { true, false, false, true });
 
             IRF_Result  irfResult = new IRF_Result()
             {
@@ -245,7 +245,7 @@ namespace Analysis.TCSPC
                 new MathNet.Numerics.LinearAlgebra.Double.DenseVector(new double[] { y.Min(), initialA.value, initialTau.value }),
                 new MathNet.Numerics.LinearAlgebra.Double.DenseVector(new double[] { -10, initialA.minimum, initialTau.minimum }),
                 new MathNet.Numerics.LinearAlgebra.Double.DenseVector(new double[] { 1000, initialA.maximum, initialTau.maximum }),
-                weightMatrix: null, fixedParameters: new List<bool>() { false, initialA.isFixed, initialTau.isFixed });
+                scales: null, isFixed: new List<bool>() { false, initialA.isFixed, initialTau.isFixed });
 
 
             DecayCurveDocument = document.Clone();
@@ -384,7 +384,7 @@ namespace Analysis.TCSPC
                  new MathNet.Numerics.LinearAlgebra.Double.DenseVector(new double[] { initialA1.value, initialTau1.value, initialTau2.value }),
                  new MathNet.Numerics.LinearAlgebra.Double.DenseVector(new double[] { initialA1.minimum, initialTau1.minimum, initialTau2.minimum }),
                  new MathNet.Numerics.LinearAlgebra.Double.DenseVector(new double[] { initialA1.maximum, initialTau1.maximum, initialTau2.maximum }),
-                 weightMatrix: null, fixedParameters: new List<bool>() { initialA1.isFixed, initialTau1.isFixed, initialTau2.isFixed });
+                 scales: null, isFixed: new List<bool>() { initialA1.isFixed, initialTau1.isFixed, initialTau2.isFixed });
 
             //1個目
             DecayResult r1 = new DecayResult() { a = result.MinimizingPoint[0], tau = result.MinimizingPoint[1] };
@@ -452,7 +452,7 @@ namespace Analysis.TCSPC
                 new MathNet.Numerics.LinearAlgebra.Double.DenseVector(new double[] { initialA1.value, initialTau1.value, initialA2.value, initialTau2.value, initialA3.value, initialTau3.value }),
                  new MathNet.Numerics.LinearAlgebra.Double.DenseVector(new double[] { initialA1.minimum, initialTau1.minimum, initialA2.minimum, initialTau2.minimum, initialA3.minimum, initialTau3.minimum }),
                  new MathNet.Numerics.LinearAlgebra.Double.DenseVector(new double[] { initialA1.maximum, initialTau1.maximum, initialA2.maximum, initialTau2.maximum, initialA3.maximum, initialTau3.maximum }),
-            weightMatrix: null, fixedParameters: new List<bool>() { initialA1.isFixed, initialTau1.isFixed, initialA2.isFixed, initialTau2.isFixed, initialA3.isFixed, initialTau3.isFixed });
+            scales: null, isFixed: new List<bool>() { initialA1.isFixed, initialTau1.isFixed, initialA2.isFixed, initialTau2.isFixed, initialA3.isFixed, initialTau3.isFixed });
 
 
             //1個目

@@ -329,7 +329,7 @@ public class main
     public partial class Generator : UserControl
     {
         PeldaRa.Hardware.Setup.Setup selectedSetup = null;
-        PeldaRa.Library.Math.Unit selectedUnit = null;
+        PeldaRa.Library.Math.Unit selectedUnit;
 
         internal FormulaEditor formulaEditor = null;
 

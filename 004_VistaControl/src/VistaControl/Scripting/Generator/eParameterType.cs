@@ -1,5 +1,4 @@
 using System;
-using PeldaRa.Library.Control;
 
 namespace VistaControl.Scripting.Generator
 {

@@ -1,4 +1,3 @@
-using Analysis.Controls;
 using ActiproSoftware.Windows;
 using Analysis.TCSPC.Calc;
 using LightningChartLib.WPF.Charting.Axes;
@@ -207,8 +206,10 @@ namespace Analysis.TCSPC.Controls
             irfDoc = Document.Clone();
             var xvalues = Document.xCalibration.ValueArray;
 
-			var irfFit = new IRFCalculation(xvalues, Document.FirstFrame.Data);
-            var irfValues = irfFit.CalcIRFArray();
+			var irfFit = new Calculation(Document);
+			var irfResult = irfFit.CalcIRFValues();
+			if (irfResult == null) return;
+            var irfValues = irfFit.GetIRF_Document(irfResult.Value).FirstFrame.Data;
 			irfDoc.FirstFrame.Data = irfValues;
 
 			irfMaxValue = irfDoc.FirstFrame.MaxValue;

@@ -1,0 +1,23 @@
+using PeldaRa.Library.Tools;
+
+namespace Project
+{
+    public static class Global
+    {
+        public static Settings Settings = new Settings();
+
+        public static void LoadSettings()
+        {
+            // The settings file sits beside the plug-in with the same name; without it the defaults stay.
+            var name = System.Reflection.Assembly.GetExecutingAssembly().Location.Replace(".dll", ".xml");
+            if (System.IO.File.Exists(name))
+                Settings = XmlSerializationHelper.Deserialize<Settings>(name);
+        }
+
+        public static void SaveSettings()
+        {
+            var name = System.Reflection.Assembly.GetExecutingAssembly().Location.Replace(".dll", ".xml");
+            XmlSerializationHelper.Serialize<Settings>(name, Settings);
+        }
+    }
+}
