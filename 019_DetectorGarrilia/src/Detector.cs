@@ -6,6 +6,8 @@ using System.Collections.Generic;
 using PeldaRa.Hardware.Detector;
 using System.Reflection;
 using System.IO;
+using File = System.IO.File;
+using FileInfo = System.IO.FileInfo;
 using PeldaRa.Library.Tools;
 using PeldaRa.Library;
 using PeldaRa.Document;
@@ -50,7 +52,7 @@ namespace DetectorGarrilia
 
             this.AddParameter(eParameters.RestartAcquisition, "Restart Acquisition", false);
 
-            this.AddParameter(eParameters.ExposureTime, "Exposure Time set in Settings", 0.0);
+            this.AddParameter(eParameters.ExposureTimeDisplay, "Exposure Time set in Settings", 0.0);
 
             this.AddParameter(eParameters.ExposureTimeUnit, "Exposure Time Unit", "msec");
             this.AddParameter(eParameters.ExposureTimeMilliseconds, "Exposure Time in Milliseconds", 0.0);
@@ -58,7 +60,7 @@ namespace DetectorGarrilia
             this.AddParameter(eParameters.NumberOfFrames, "No Of Frames", 1);
             this.AddParameter(eParameters.RepititiveWaitTime, "Time from one to the other frame", 0.00);
             this.AddParameter(eParameters.RepititiveWaitUnit, "Time Unit for delay", "msec");
-            this.AddParameter(eParameters.NumberOfFramesDelay, "Time from one to the other frame in Milliseconds", 0.00);
+            this.AddParameter(eParameters.ExposureNoOfFramesDelayTimeMilliSeconds, "Time from one to the other frame in Milliseconds", 0.00);
 
             this.AddParameter(eParameters.NumberOfAccumulations, "No Of Accumulations", 1);
             this.AddParameter(eParameters.AccumulationsInBackground, "Accumulations in Background", false);
@@ -535,7 +537,7 @@ namespace DetectorGarrilia
 
                 //Keep true Exposuretime!!
                 this.SetParameterValue(eParameters.ExposureTimeMilliseconds, (double)settings.General.ExposureTimeMillis, true);
-                this.SetParameterValue(eParameters.NumberOfFramesDelay, settings.General.NumberOfFramesDelay, true);
+                this.SetParameterValue(eParameters.ExposureNoOfFramesDelayTimeMilliSeconds, settings.General.NumberOfFramesDelay, true);
 
                 this.SetParameterValue(eParameters.NumberOfAccumulations, settings.General.NumberOfAccumulations, true);
                 this.SetParameterValue(eParameters.AccumulationsInBackground, settings.General.AccumulationsInBackground, true);

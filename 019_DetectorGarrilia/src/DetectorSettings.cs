@@ -33,7 +33,8 @@ namespace DetectorGarrilia
 	{
 		public double ExposureTime = 0;
         public TimeUnit ExposureTimeUnit = TimeUnit.ms;
-        public int ExposureTimeMillis = 0;
+        /// <summary>ExposureTime (ms) as the whole milliseconds the camera takes.</summary>
+        [XmlIgnore] public int ExposureTimeMillis { get { return (int)Math.Round(ExposureTime); } }
 		/// <summary>
 		/// A value of 1 means a single acquisition with no accumulation and no frame series.
 		/// </summary>

@@ -9,13 +9,11 @@ using System.Threading;
 using PeldaRa;
 using PeldaRa.Library;
 using PeldaRa.Controls;
-using PeldaRa.ApplicationBase.Parameters;
 
 using PeldaRa.Hardware.Detector;
-using PeldaRa.Hardware.Helpers;
-using PeldaRa.Library.Results;
 using PeldaRa.Library.Tools;
 using System.IO;
+using File = System.IO.File;
 using System.Windows.Media;
 
 namespace DetectorGarrilia
@@ -59,7 +57,7 @@ namespace DetectorGarrilia
             {                				
 				// This runs before the IsOpen check, so the camera interface is set up again on
 				// every call, even when the driver is already open.
-				Boolean res = wrapper.SetupCameraInterface(wrapper.ConnectionType.USB, "", out status, 0);
+				Boolean res = wrapper.SetupCameraInterface(wrapper.ConnectionType.USB, "", ref status, 0);
 				if (res)
                 {
 					// A repeated Open returns true without reloading settings or enumerating
@@ -138,7 +136,7 @@ namespace DetectorGarrilia
                 for (int i = 0; i < numCameras; i++)
                 {
                     handle = i;
-                    res = wrapper.ConnectCamera(out h, out type, out status, handle);
+                    res = wrapper.ConnectCamera(ref h, ref type, ref status, handle);
 					if (res)
                     {
                         Logfile.AddString("garrilia_logfile.txt", string.Format("handle ({0}) - ok", handle));
@@ -183,7 +181,7 @@ namespace DetectorGarrilia
                         Detectors.Add(d);
                         // The camera is released right after enumeration. A failed disconnect is
                         // only logged, and the detector stays in the list.
-                        if (!wrapper.DisconnectCamera(out status, handle))
+                        if (!wrapper.DisconnectCamera(ref status, handle))
                         {
                             Logfile.AddString("garrilia_logfile.txt", string.Format("DisconnectCamera ({0}) - failed", handle));
                         }

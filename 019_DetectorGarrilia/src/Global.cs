@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using File = System.IO.File;
 using System.Reflection;
 
 using PeldaRa.Library.Tools;
@@ -18,6 +19,8 @@ namespace DetectorGarrilia
         /// whole object.
         /// </summary>
         public static Settings Settings = new Settings();
+        public static PeldaRa.Library.PlugInSystem.IApplication application { get { return PeldaRa.Library.Global.application; } }
+        public static string SettingsCamerasPath { get { return PeldaRa.Library.Global.SettingsCamerasPath; } }
 		
         public static void LoadSettings()
         {

@@ -6,6 +6,7 @@ using System.Windows.Threading;
 using PeldaRa.Controls.General;
 using PeldaRa.Hardware.Detector;
 using PeldaRa.Library;
+using DetectorZenvaLia.Settings;
 
 namespace DetectorZenvaLia.Controls
 {

@@ -5,7 +5,6 @@ using PeldaRa.Library.PlugInSystem;
 using DetectorGarrilia.Windows;
 using PeldaRa.Controls.General.Editors;
 using PeldaRa.Document;
-using PeldaRa.Document.Operators;
 
 
 namespace DetectorGarrilia.Controls

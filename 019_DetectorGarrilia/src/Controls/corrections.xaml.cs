@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 
 using PeldaRa.Controls.General;
+using Label = System.Windows.Controls.Label;
 using PeldaRa.Library;
 using PeldaRa.Library.PlugInSystem;
 using PeldaRa.Hardware.Detector;

@@ -7,10 +7,8 @@ using PeldaRa.Library.PlugInSystem;
 using PeldaRa.Document;
 using PeldaRa.Controls.Document;
 using PeldaRa.Controls.Document.Views;
-using PeldaRa.Controls.Document.Operators;
 using PeldaRa.Controls.General.Editors;
 using System.Windows.Controls;
-using PeldaRa.Document.Operators;
 using PeldaRa.Hardware.Detector;
 
 namespace DetectorGarrilia.Windows

@@ -290,6 +290,12 @@ namespace DetectorSYSALIO
     public static class Global
     {
         public static Settings Settings = new Settings();
+        public static PeldaRa.Library.PlugInSystem.IApplication application { get { return PeldaRa.Library.Global.application; } }
+        public static event System.Windows.RoutedEventHandler UserModeChanged
+        {
+            add { PeldaRa.Library.Global.UserModeChanged += value; }
+            remove { PeldaRa.Library.Global.UserModeChanged -= value; }
+        }
 
         /// <summary> 
         /// This function loads Settings from the DLL-XML File

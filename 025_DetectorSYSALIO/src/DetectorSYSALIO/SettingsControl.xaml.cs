@@ -3,7 +3,6 @@ using System.Windows;
 using PeldaRa.Controls.General;
 using PeldaRa.Hardware.Detector;
 using PeldaRa.Library;
-using PeldaRa.Controls.Tools;
 using PeldaRa.Library.Tools;
 using PeldaRa.Controls.Editors;
 using PeldaRa.Controls.General.Editors;

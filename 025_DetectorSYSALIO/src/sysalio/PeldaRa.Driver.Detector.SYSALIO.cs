@@ -2062,32 +2062,32 @@ namespace sysalio
 
             if(sensor_format == 0) // Standard Format
             {
-                description.max_width = Convert.ToInt32(description_null.wMaxHorzResStdDESC);
-                description.max_height = Convert.ToInt32(description_null.wMaxVertResStdDESC);
+                description.max_width = (ulong)Convert.ToInt32(description_null.wMaxHorzResStdDESC);
+                description.max_height = (ulong)Convert.ToInt32(description_null.wMaxVertResStdDESC);
                 if ((description_null.dwGeneralCapsDESC1 & 0x10000000) != 0)
                 {
-                    description.min_width = Convert.ToInt32(description_3.wMinHorzResStdDESC3);
-                    description.min_height = Convert.ToInt32(description_3.wMinVertResStdDESC3);
+                    description.min_width = (ulong)Convert.ToInt32(description_3.wMinHorzResStdDESC3);
+                    description.min_height = (ulong)Convert.ToInt32(description_3.wMinVertResStdDESC3);
                 }
                 else
                 {
-                    description.min_width = Convert.ToInt32(description_null.wMinSizeHorzDESC);
-                    description.min_height = Convert.ToInt32(description_null.wMinSizeVertDESC);
+                    description.min_width = (ulong)Convert.ToInt32(description_null.wMinSizeHorzDESC);
+                    description.min_height = (ulong)Convert.ToInt32(description_null.wMinSizeVertDESC);
                 }
             }
             else // Extended Format
             {
-                description.max_width = Convert.ToInt32(description_null.wMaxHorzResExtDESC);
-                description.max_height = Convert.ToInt32(description_null.wMaxVertResExtDESC);
+                description.max_width = (ulong)Convert.ToInt32(description_null.wMaxHorzResExtDESC);
+                description.max_height = (ulong)Convert.ToInt32(description_null.wMaxVertResExtDESC);
                 if ((description_null.dwGeneralCapsDESC1 & 0x10000000) != 0)
                 {
-                    description.min_width = Convert.ToInt32(description_3.wMinHorzResExtDESC3);
-                    description.min_height = Convert.ToInt32(description_3.wMinVertResExtDESC3);
+                    description.min_width = (ulong)Convert.ToInt32(description_3.wMinHorzResExtDESC3);
+                    description.min_height = (ulong)Convert.ToInt32(description_3.wMinVertResExtDESC3);
                 }
                 else
                 {
-                    description.min_width = Convert.ToInt32(description_null.wMinSizeHorzDESC);
-                    description.min_height = Convert.ToInt32(description_null.wMinSizeVertDESC);
+                    description.min_width = (ulong)Convert.ToInt32(description_null.wMinSizeHorzDESC);
+                    description.min_height = (ulong)Convert.ToInt32(description_null.wMinSizeVertDESC);
                 }
             }
 

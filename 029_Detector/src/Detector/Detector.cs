@@ -3,6 +3,10 @@ namespace Detector
   using System;
   using System.Collections.Generic;
   using System.IO;
+  using File = System.IO.File;
+  using FileInfo = System.IO.FileInfo;
+  using Parameter = PeldaRa.Hardware.Detector.Parameter;
+  using InfoWindow = PeldaRa.Controls.General.Windows.InfoWindow;
   using System.Linq;
   using System.Reflection;
   using System.Runtime.InteropServices;
@@ -694,7 +698,7 @@ namespace Detector
                 continiousMode = CycleBufferMode.CCS_NO_CIRC_CONTINUOUS;
                 break;
             }
-            result = PvCam32.Exp_SetupContinious(this.handle, this.usedROIs.ToArray(), (short)expMode, expMS, ref this.frameSize, continiousMode, this.Settings.ROI.UseSoftwareBinning);
+            result = PvCam32.Exp_SetupContinious(this.handle, this.usedROIs.ToArray(), (short)expMode, expMS, ref this.frameSize, (PvCam32.ENUM_CONT_MODE)continiousMode, this.Settings.ROI.UseSoftwareBinning);
             if (!result || this.frameSize == 0)
             {
               result = false;

@@ -6,10 +6,10 @@ using Microsoft.Win32;
 using PeldaRa.Hardware.Detector;
 using System.ComponentModel;
 using System.IO;
+using File = System.IO.File;
 using PeldaRa.Library.Tools;
 using System.Windows;
 using PeldaRa.Library.PlugInSystem;
-using PeldaRa.Library.Settings;
 using PeldaRa.Controls.Editors;
 using System.Threading;
 using System.Diagnostics;
@@ -456,6 +456,15 @@ namespace Detector
     public class Shutter
     {
         public EnumerationString[] Modes;
+
+        /// <summary>Shutter open modes (PARAM_SHTR_OPEN_MODE values) the settings control looks for.</summary>
+        public enum Mode { Closed = PvCam32.ENUM_SHTR_OPEN_MODE.OPEN_NEVER, Flash = PvCam32.ENUM_SHTR_OPEN_MODE.OPEN_PRE_EXPOSURE }
+    }
+
+    /// <summary>Exposure modes (PARAM_EXPOSURE_MODE values) the trigger settings look for.</summary>
+    public static class Timing
+    {
+        public enum ExposureMode { Timed = PvCam32.ENUM_EXPOSURE_MODE.TIMED_MODE, TriggerFirst = PvCam32.ENUM_EXPOSURE_MODE.TRIGGER_FIRST_MODE }
     }
 
     /// <summary>

@@ -6,6 +6,7 @@ namespace Detector
     public static class Global
     {
         public static Settings Settings = new Settings();
+        public static string SettingsCamerasPath { get { return PeldaRa.Library.Global.SettingsCamerasPath; } }
 
         public static void LoadSettings()
         {

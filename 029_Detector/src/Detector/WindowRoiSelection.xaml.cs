@@ -3,13 +3,10 @@ using System.Windows;
 using System.Windows.Controls;
 
 using PeldaRa.Controls.Document;
-using PeldaRa.Controls.Overlays;
 using PeldaRa.Document;
 using PeldaRa.Hardware.Detector;
 using PeldaRa.Resources;
 using PeldaRa.Controls.General.Editors;
-using PeldaRa.Core;
-using PeldaRa.Localization;
 using PeldaRa.Library;
 using System.Collections.Generic;
 

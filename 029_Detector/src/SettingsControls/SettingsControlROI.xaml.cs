@@ -7,12 +7,11 @@ namespace SettingsControls
     using Detector;
     using PeldaRa.Library;
     using PeldaRa.Library.Math;
-    using PeldaRa.Library.Extended;
     using PeldaRa.Library.PlugInSystem;
     using PeldaRa.Hardware.Detector;
     using PeldaRa.Controls.Document;
     using PeldaRa.Controls.Acquisition;
-    using PeldaRa.Controls.General.Converters;
+    using Global = PeldaRa.Library.Global;
 
     /// <summary>
     /// Interaction logic for SettingsControlROI.xaml

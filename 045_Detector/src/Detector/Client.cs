@@ -11,7 +11,7 @@ namespace Detector
             get
             {
                 if (pipeProxy == null) return false;
-                CommunicationState state = pipeProxy.State;
+                CommunicationState state = ((ICommunicationObject)pipeProxy).State;
                 // A channel from CreateChannel stays in Created until its first call opens it, so
                 // Created also counts as connected.
                 return state == CommunicationState.Opened || state == CommunicationState.Created;
@@ -54,7 +54,7 @@ namespace Detector
             {
                 // Abort skips the closing handshake; any exception, including one from a null
                 // proxy, is ignored.
-                pipeProxy.Abort();
+                ((ICommunicationObject)pipeProxy).Abort();
             }
             catch (Exception)
             { }

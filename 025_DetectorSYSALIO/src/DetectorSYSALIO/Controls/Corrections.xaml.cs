@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using PeldaRa.Controls.General;
-using PeldaRa.Controls.SettingsProviders;
 using PeldaRa.Library;
 using PeldaRa.Library.Tools;
 

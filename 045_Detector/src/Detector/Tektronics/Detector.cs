@@ -4,12 +4,13 @@ using System.Net.Sockets;
 using System.Xml.Serialization;
 using System.Reflection;
 using System.IO;
+using File = System.IO.File;
+using FileInfo = System.IO.FileInfo;
 using System.ServiceModel.Channels;
 using System.Linq;
 using System.Windows;
 
 using PeldaRa.Hardware.Detector;
-using PeldaRa.Hardware.Motors;
 using PeldaRa.Library.Tools;
 using PeldaRa.Document;
 using PeldaRa.Hardware;

@@ -1,11 +1,9 @@
 using System;
 using PeldaRa.Hardware;
-using PeldaRa.Hardware.Motors;
 using PeldaRa.Hardware.Detector;
 using PeldaRa.Library.PlugInSystem;
 using PeldaRa.Document;
 using System.ServiceModel;
-using PeldaRa.WPFControls;
 using System.Xml.Serialization;
 using System.Windows.Controls;
 using System.Windows;

@@ -1,6 +1,7 @@
 using System;
 using System.Xml.Serialization;
 using System.IO;
+using File = System.IO.File;
 using System.Windows;
 using System.Reflection;
 

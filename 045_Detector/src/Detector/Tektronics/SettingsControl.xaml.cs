@@ -5,7 +5,6 @@ using System.IO.Ports;
 using System.Windows;
 using System.Windows.Controls;
 
-using PeldaRa.Hardware.SerialBus;
 using PeldaRa.Hardware.Detector;
 
 namespace Detector.Tektronics

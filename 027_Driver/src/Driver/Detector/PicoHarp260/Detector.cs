@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using File = System.IO.File;
+using FileInfo = System.IO.FileInfo;
 using System.Linq;
 using System.Reflection;
 using System.Windows;
@@ -413,7 +415,7 @@ namespace Driver.Detector.PicoHarp260
                     throw new Exception("AquireStart: ");
 
                 if(Settings.Data.FlipHorizontal)
-                    countsBuffer = countsBuffer.Reverse().ToArray();
+                    countsBuffer = Enumerable.Reverse(countsBuffer).ToArray();
 
                 //Calculate Frame Size
                 int frameSize = Math.Min(Settings.AcqStopAt, countsBuffer.Length);

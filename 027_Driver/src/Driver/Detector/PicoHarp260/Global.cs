@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using File = System.IO.File;
 using System.Linq;
 using System.Reflection;
 using PeldaRa.Library;
@@ -14,6 +15,9 @@ namespace Driver.Detector.PicoHarp260
 	{
 		/// <summary>The settings for this driver.</summary>
 		public static Settings Settings = new Settings();
+		public static PeldaRa.Library.PlugInSystem.IApplication application { get { return PeldaRa.Library.Global.application; } }
+		public static string SettingsCamerasPath { get { return PeldaRa.Library.Global.SettingsCamerasPath; } }
+		public static string StartupPath { get { return PeldaRa.Library.Global.StartupPath; } }
 
 		/// <summary>
 		/// Loads the driver settings (saved as an xml file) into the the "Settings" member variable.

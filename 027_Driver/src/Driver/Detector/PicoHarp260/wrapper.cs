@@ -61,6 +61,10 @@ namespace Driver.Detector.PicoHarp260
         public const int ERROR_NONE = 0;
         public const int ERROR_UNKNOWN = 1;
 
+        public enum PH260_ERROR_CODES { PH260_ERROR_NONE = ERROR_NONE }
+        public enum PH260_Flags { PH260_FLAG_FIFOFULL = FLAG_FIFOFULL }
+        public enum MeasMode { Histogram = MODE_HIST, T2 = MODE_T2, T3 = MODE_T3 }
+
         /// <summary>
         /// Every native call returns 0 on success and a negative error code otherwise; the
         /// StringBuilder arguments must have enough capacity for the text the library writes.
