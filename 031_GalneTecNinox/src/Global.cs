@@ -12,6 +12,7 @@ namespace GalneTec.Ninox
     public static class Global
     {
         public static Classes.Settings Settings = new Classes.Settings();
+        public static PeldaRa.Library.PlugInSystem.IApplication application => PeldaRa.Library.Global.application;
 
         public static void LoadSettings()
         {

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using PeldaRa.Library.PlugInSystem.MotorizedStage;
-using PeldaRa.Controls.General.MessageBox;
 
 namespace MotorizedStage
 {

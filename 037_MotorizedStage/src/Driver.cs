@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using PeldaRa.Library;
 using PeldaRa.Library.PlugInSystem.MotorizedStage;
 using PeldaRa.Library.IO.SerialPort;
-using LF210;
 using PeldaRa.Library.PlugInSystem;
 using PeldaRa.Library.Tools;
 

@@ -4,6 +4,7 @@ using System.IO;
 using PeldaRa.Library;
 using System.Windows.Controls;
 using PeldaRa.Library.Tools;
+using File = System.IO.File;
 
 
 namespace MotorizedStage
@@ -14,6 +15,7 @@ namespace MotorizedStage
 	public static class Global
 	{
         public static Settings Settings = new Settings();
+        public static PeldaRa.Library.PlugInSystem.IApplication application => PeldaRa.Library.Global.application;
 
         // GUI Control
         public static object ControlStage = null;

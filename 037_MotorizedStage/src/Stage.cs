@@ -11,6 +11,7 @@ using PeldaRa.Library;
 using PeldaRa.Library.Tools;
 using PeldaRa.Library.PlugInSystem.MotorizedStage;
 using SolraLin;
+using Math = System.Math;
 
 namespace MotorizedStage
 {
@@ -615,7 +616,7 @@ namespace MotorizedStage
                 lf210.binning = activeAFCParamSet.Binning;
                 lf210.adjustLaserPowerAuto = activeAFCParamSet.LaserPowerAutoAdjustEnabled;
                 // Every enable starts with a fresh reference measurement.
-                SetAdFoConState(VistaControl.Remoting.AFC.AFCState.GetReference);
+                SetAdFoConState(AFCState.GetReference);
                 afcWorker.DoWork += new DoWorkEventHandler(backgroundWorker_DoWork);
                 afcWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(backgroundWorker_RunWorkerCompleted);
                 afcWorker.ProgressChanged += new ProgressChangedEventHandler(afcWorker_ProgressChanged);
@@ -668,11 +669,11 @@ namespace MotorizedStage
             }
         }
 
-        public void SetAdFoConState(VistaControl.Remoting.AFC.AFCState state)
+        public void SetAdFoConState(AFCState state)
         {
             AdFoConState = state;
             // IsInFocus always mirrors whether the state is InFocus when set through this method.
-            if (state == VistaControl.Remoting.AFC.AFCState.InFocus) IsInFocus = true;
+            if (state == AFCState.InFocus) IsInFocus = true;
             else IsInFocus = false;
         }
 

@@ -72,7 +72,7 @@ namespace MotorizedStage.Control
 			this.axis = stageAxis;
 
 			// Set axis' units according to stage axis.
-			ctrlPosition.Unit = stageAxis.UsedUnit;
+			ctrlPosition.Unit = (PeldaRa.Controls.Editors.PositionUnit)stageAxis.UsedUnit;
 
 			// set "Home"-button only to visible, if axis has a limit switch. Otherwise no absolute positioning is possible.
 			if (axis.IsLimitSwitchAvailable == true)

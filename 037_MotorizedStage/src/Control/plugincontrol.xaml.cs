@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using MotorizedStage.Efn;
 using PeldaRa.Library.PlugInSystem;
 using System.Windows.Media.Media3D;
 using PeldaRa.Library.PlugInSystem.MotorizedStage;

@@ -14,6 +14,7 @@ namespace GalneTec.Ninox.Controls.Sensor
     public partial class TemperatureSet : UserControl
     {
         internal SensorControl parentControl = null;
+        public event IntegerValueChangedEventHandler ValueChangedByReturnKey;
 
         //**************************************************************************************
 
@@ -71,6 +72,7 @@ namespace GalneTec.Ninox.Controls.Sensor
             // sent to the camera.
             SettingsValue = ctrlValue.Value;
             SetParameterInDetector();
+            ValueChangedByReturnKey?.Invoke(this, new IntegerValueChangedEventArgs((int)Value));
         }
     }
 }

@@ -118,7 +118,9 @@ namespace PeldaRa.Library.PlugInSystem.MotorizedStage
         SaveSingle = None, SpatiallyResolvedData_Spectroscopy = None,
         // the scan modes the custom (034) and PI (035) stages offer
         Forward, Reverse, FastForward, FastReverse, Wobbling, Bidirectional, FastBidirectional, Snake,
-        Single, Image2D, Image3D, ImageAuto, Mos, Wavelength, WavelengthAuto
+        Single, Image2D, Image3D, ImageAuto, Mos, Wavelength, WavelengthAuto,
+        // the modes the Tango stage (037) offers
+        DiscreteMode, LivingCellMode, RectangularWrapMode, MeanderWrapMode, Free, AutofocusSingle, AutofocusContinuos, JoystickMode
     }
 
     /// <summary>
