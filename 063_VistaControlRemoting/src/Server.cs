@@ -14,11 +14,6 @@ namespace VistaControl.Remoting
     {
         private ServiceHost host = null;
 
-        public bool IsOpen
-        {
-            get { return host != null && host.State == CommunicationState.Opened; }
-        }
-
         public void Open(string name, int port)
         {
             Close();

@@ -8,8 +8,7 @@ namespace ActiproSoftware.Windows.Controls
 {
     public enum PopupButtonDisplayMode
     {
-        Default,
-        Split,
+        Split = 1,
     }
 
     /// <summary>Button whose click opens (or closes) a popup showing PopupContent.</summary>

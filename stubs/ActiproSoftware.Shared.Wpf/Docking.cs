@@ -227,12 +227,10 @@ namespace ActiproSoftware.Windows.Controls.Docking
     public class ToolWindow : DockingWindow
     {
         public ToolWindow() { }
-        public ToolWindow(DockSite dockSite) : base(dockSite) { }
     }
 
     public class DocumentWindow : DockingWindow
     {
-        public DocumentWindow() { }
         public DocumentWindow(DockSite dockSite) : base(dockSite) { }
     }
 }

@@ -27,8 +27,7 @@ namespace ActiproSoftware.Windows.Controls.Ribbon.Controls
 
     public enum StackPanelItemVariantBehavior
     {
-        Default,
-        SmallIconsOnly,
+        SmallIconsOnly = 1,
         TextOnly,
     }
 
@@ -155,8 +154,6 @@ namespace ActiproSoftware.Windows.DocumentManagement
     public class RecentDocumentManager
     {
         readonly List<Uri> recentDocuments = new List<Uri>();
-
-        public IList<Uri> RecentDocuments { get { return recentDocuments; } }
 
         public void NotifyDocumentOpened(Uri uri)
         {

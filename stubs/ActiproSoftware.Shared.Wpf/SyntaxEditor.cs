@@ -43,13 +43,8 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor
     /// <summary>The edited document: Text is the body that stands between the header and footer text.</summary>
     public class EditorDocument
     {
-        public string HeaderText { get; private set; }
-        public string FooterText { get; private set; }
-
         public void SetHeaderAndFooterText(string header, string footer)
         {
-            HeaderText = header;
-            FooterText = footer;
         }
     }
 

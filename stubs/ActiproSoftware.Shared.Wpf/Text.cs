@@ -15,7 +15,6 @@ namespace ActiproSoftware.Text
 
     public interface ISyntaxLanguage
     {
-        string Key { get; }
     }
 }
 
@@ -25,13 +24,12 @@ namespace ActiproSoftware.Text.Implementation
     {
         public static readonly SyntaxLanguage PlainText = new SyntaxLanguage("PlainText");
 
-        public SyntaxLanguage(string key) { Key = key; }
-        public string Key { get; private set; }
+        public SyntaxLanguage(string key) { }
     }
 
     public class SyntaxLanguageDefinitionSerializer
     {
-        /// <summary>Reads a language definition (XML); the language keeps the root's Key attribute.</summary>
+        /// <summary>Reads a language definition (XML).</summary>
         public ISyntaxLanguage LoadFromStream(Stream stream)
         {
             return new SyntaxLanguage((string)XElement.Load(stream).Attribute("Key"));
@@ -59,11 +57,9 @@ namespace ActiproSoftware.Text.Languages.CSharp.Implementation
     {
         public CSharpProjectAssembly(string name)
         {
-            Name = name;
             AssemblyReferences = new AssemblyReferenceCollection();
         }
 
-        public string Name { get; private set; }
         public AssemblyReferenceCollection AssemblyReferences { get; private set; }
     }
 }

@@ -5,7 +5,6 @@ namespace ActiproSoftware.Windows
 {
     public class CancelRoutedEventArgs : RoutedEventArgs
     {
-        public CancelRoutedEventArgs() { }
         public CancelRoutedEventArgs(RoutedEvent routedEvent, object source) : base(routedEvent, source) { }
         public bool Cancel { get; set; }
     }
@@ -15,10 +14,8 @@ namespace ActiproSoftware.Windows
         public PropertyChangedRoutedEventArgs(RoutedEvent routedEvent, object source, T oldValue, T newValue)
             : base(routedEvent, source)
         {
-            OldValue = oldValue;
             NewValue = newValue;
         }
-        public T OldValue { get; private set; }
         public T NewValue { get; private set; }
     }
 

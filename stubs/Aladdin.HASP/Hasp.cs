@@ -16,15 +16,12 @@ namespace Aladdin.HASP
     {
         public HaspFeature(int feature)
         {
-            Feature = feature;
         }
 
         public static HaspFeature Default
         {
             get { return new HaspFeature(0); }
         }
-
-        public int Feature { get; }
     }
 
     public class Hasp

@@ -3,14 +3,13 @@ namespace FTD2XX_NET
 {
     public class FTDI
     {
-        public enum FT_STATUS { FT_OK, FT_INVALID_HANDLE, FT_DEVICE_NOT_FOUND, FT_DEVICE_NOT_OPENED }
+        public enum FT_STATUS { FT_OK, FT_DEVICE_NOT_FOUND = 2, FT_DEVICE_NOT_OPENED }
 
         public enum FT_DEVICE { }
 
         public class FT_PURGE
         {
             public const byte FT_PURGE_RX = 0x01;
-            public const byte FT_PURGE_TX = 0x02;
         }
 
         public class FT_DEVICE_INFO_NODE
@@ -18,8 +17,6 @@ namespace FTD2XX_NET
             public FT_DEVICE Type;
             public string SerialNumber;
         }
-
-        public bool IsOpen => false;
 
         /// <summary>No device is attached: the count is 0.</summary>
         public FT_STATUS GetNumberOfDevices(ref uint devcount)

@@ -6,7 +6,7 @@ using LightningChartLib.WPF.Charting.Views.ViewXY;
 
 namespace LightningChartLib.WPF.Charting.Annotations
 {
-    public enum AnnotationXYSizing { Automatic, AxisValuesBoundaries }
+    public enum AnnotationXYSizing { AxisValuesBoundaries = 1 }
     public enum AnnotationStyle { Rectangle, Arrow, ArrowDown }
 
     public class AnnotationResizedByUserXYEventArgs : EventArgs

@@ -26,12 +26,7 @@ namespace LightningChartLib.WPF.Charting.Axes
     {
         public CustomAxisTick(AxisBase owner, double axisValue, string labelText)
         {
-            AxisValue = axisValue;
-            LabelText = labelText;
         }
-
-        public double AxisValue { get; set; }
-        public string LabelText { get; set; }
     }
 
     /// <summary>

@@ -77,7 +77,7 @@ namespace LightningChartLib.WPF.Charting
         public bool ShowDebugData { get; set; }
     }
 
-    public enum RendererDeviceType { Auto, BitmapRendering }
+    public enum RendererDeviceType { BitmapRendering = 1 }
     public enum ActiveView { ViewXY, View3D }
     public enum ColorTheme { Light, Dark }
 
@@ -99,14 +99,14 @@ namespace LightningChartLib.WPF.Charting
     public enum TextShadowStyle { None }
     public enum CoordinateSystem { AxisValues, RelativeCoordinatesToTarget }
     public enum ScaleType { Linear, Logarithmic }
-    public enum LogLabelsType { Regular, Powers }
+    public enum LogLabelsType { Powers = 1 }
     public enum PaletteType { Gradient, Uniform }
     public enum IntensityFillStyle { Paletted, FromSurfacePoints, Toned }
-    public enum SurfaceFillStyle { Paletted, FromSurfacePoints }
-    public enum IntensitySeriesOptimization { None, DynamicValuesData }
+    public enum SurfaceFillStyle { FromSurfacePoints = 1 }
+    public enum IntensitySeriesOptimization { DynamicValuesData = 1 }
     public enum SurfaceWireframeType { None }
     public enum ContourLineTypeXY { None }
-    public enum UserInteractiveDeviceButtonAction { None, Zoom, PanAndScroll }
+    public enum UserInteractiveDeviceButtonAction { Zoom = 1, PanAndScroll }
     public enum RightToLeftZoomActionXY { ZoomOut }
 
     public class LineStyle
@@ -149,12 +149,7 @@ namespace LightningChartLib.WPF.Charting
     {
         public PointDoubleXY(double x, double y)
         {
-            X = x;
-            Y = y;
         }
-
-        public double X;
-        public double Y;
     }
 
     public struct PointDoubleXYZ
@@ -203,12 +198,7 @@ namespace LightningChartLib.WPF.Charting
     {
         public PaletteStep(ValueRangePalette owner, Color color, double maxValue)
         {
-            Color = color;
-            MaxValue = maxValue;
         }
-
-        public Color Color { get; set; }
-        public double MaxValue { get; set; }
     }
 
     public class ValueRangePalette

@@ -7,8 +7,8 @@ using LightningChartLib.WPF.Charting.Series3D;
 
 namespace LightningChartLib.WPF.Charting.Views.View3D
 {
-    public enum UserInteractiveDeviceButtonAction3D { None, Rotate, Pan, PanAndZoom }
-    public enum Axis3DBinding { Primary, Secondary }
+    public enum UserInteractiveDeviceButtonAction3D { Rotate = 1, Pan, PanAndZoom }
+    public enum Axis3DBinding { Primary }
     public enum SurfaceWireframeType3D { None }
     public enum ContourLineType3D { None }
     public enum WaterfallContourLineType { NoContourLines }

@@ -63,7 +63,7 @@ namespace LightningChartLib.WPF.Charting.Views.ViewXY
         public RightToLeftZoomActionXY RightToLeftZoomAction { get; set; }
     }
 
-    public enum AxisBinding { XAxis, YAxis }
+    public enum AxisBinding { XAxis }
 
     public class Band
     {
@@ -83,10 +83,7 @@ namespace LightningChartLib.WPF.Charting.Views.ViewXY
     {
         public PositionChangedEventArgs(double newValue)
         {
-            NewValue = newValue;
         }
-
-        public double NewValue { get; }
     }
 
     /// <summary>

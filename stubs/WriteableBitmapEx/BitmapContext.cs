@@ -1,4 +1,4 @@
-// Stand-in for WriteableBitmapEx's BitmapContext: holds the bitmap that 057's GetBitmapContext wraps.
+// Stand-in for WriteableBitmapEx's BitmapContext: the context that 057's GetBitmapContext returns; no caller reads from it.
 namespace System.Windows.Media.Imaging
 {
     public class BitmapContext
@@ -8,16 +8,10 @@ namespace System.Windows.Media.Imaging
         }
 
         /// <summary>
-        /// mode is the ReadWriteMode that 057 defines, which this assembly cannot name; null means writable.
+        /// mode is the ReadWriteMode that 057 defines, which this assembly cannot name.
         /// </summary>
         public BitmapContext(WriteableBitmap bmp, Enum mode)
         {
-            WriteableBitmap = bmp;
-            IsReadOnly = mode != null && mode.ToString() == "ReadOnly";
         }
-
-        public WriteableBitmap WriteableBitmap { get; }
-
-        public bool IsReadOnly { get; }
     }
 }

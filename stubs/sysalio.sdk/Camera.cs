@@ -24,10 +24,10 @@ namespace sysalio
     public enum HWIO_Polarity { }
 
     /// <summary>Index into Camera.hwio_status_types.</summary>
-    public enum HWIO_3_SignalType { status_busy, status_expos, status_line, status_armed }
+    public enum HWIO_3_SignalType { }
 
     /// <summary>Index into Camera.hwio_status_types.</summary>
-    public enum HWIO_4_SignalType { status_busy, status_expos, status_line, status_armed }
+    public enum HWIO_4_SignalType { status_expos = 1 }
 
     public enum HWIO_StatusExpos_Timing { undefined }
 }

@@ -58,8 +58,6 @@ namespace uEye.Types
 
     public struct Point<T>
     {
-        public T X;
-        public T Y;
     }
 
     public class Range<T>

@@ -47,7 +47,7 @@ namespace PeldaRa.Tests.Core.Hardware
         public void SetupsAreWrittenAndReadBack()
         {
             string filename = Path.Combine(dir, "configuration.setups");
-            SetupFile file = new SetupFile();
+            SetupFile file = new SetupFile(filename);
             file.Setups.Add(MakeSetup());
             file.Setups.Add(new Setup { Name = "Empty" });
             Assert.True(file.Save(filename));
@@ -86,7 +86,7 @@ namespace PeldaRa.Tests.Core.Hardware
             Assert.False(missing.Load(Path.Combine(dir, "missing.setups")));
 
             string damaged = Path.Combine(dir, "damaged.setups");
-            SetupFile file = new SetupFile();
+            SetupFile file = new SetupFile(damaged);
             file.Setups.Add(MakeSetup());
             file.Save(damaged);
             string text = File.ReadAllText(damaged);

@@ -61,11 +61,6 @@ namespace PeldaRa.Document
             InterpolationPointArray = source.InterpolationPointArray == null ? new List<Point>() : new List<Point>(source.InterpolationPointArray);
         }
 
-        public Calibration Clone()
-        {
-            return new Calibration(this);
-        }
-
         /// <summary>Back to an uncalibrated pixel axis; the document link stays.</summary>
         public void Reset()
         {
@@ -324,7 +319,7 @@ namespace PeldaRa.Document
             document = doc;
         }
 
-        public new xCalibration Clone()
+        public xCalibration Clone()
         {
             return new xCalibration(document, this);
         }

@@ -16,10 +16,6 @@ namespace PeldaRa.Hardware.Setup
         public List<Setup> Setups = new List<Setup>();
         public string Filename = "";
 
-        public SetupFile()
-        {
-        }
-
         public SetupFile(string filename)
         {
             Filename = filename;

@@ -11,6 +11,5 @@ namespace PeldaRa.Library.General
         public double Bottom { get; set; }
 
         public double Width { get { return Right - Left; } }
-        public double Height { get { return Bottom - Top; } }
     }
 }

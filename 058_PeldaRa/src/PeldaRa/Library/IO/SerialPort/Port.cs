@@ -46,16 +46,13 @@ namespace PeldaRa.Library.IO.SerialPort
 
     public class SerialErrorEventArgs : System.EventArgs
     {
-        public SerialErrors EventType { get; set; }
     }
 
     public class SerialPinChangedEventArgs : System.EventArgs
     {
-        public SerialPinChanges EventType { get; set; }
     }
 
     public class SerialReceivedEventArgs : System.EventArgs
     {
-        public SerialReceived EventType { get; set; }
     }
 }
