@@ -11,17 +11,14 @@ namespace TorleTo.SpectralDevices
     /// thread. Each command runs while CommandLock is held, so direct hardware calls that take the
     /// same lock never overlap a queued command.
     /// </summary>
-    internal sealed class CommandQueue : IDisposable
+    internal sealed class CommandQueue
     {
         private readonly object commandLock = new object();
         private readonly List<Command> pending = new List<Command>();
-        private readonly Thread worker;
-        private bool stopping;
 
         internal CommandQueue()
         {
-            worker = new Thread(Run) { IsBackground = true, Name = "SpectralDevices.CommandQueue" };
-            worker.Start();
+            new Thread(Run) { IsBackground = true, Name = "SpectralDevices.CommandQueue" }.Start();
         }
 
         /// <summary>Held while a command runs.</summary>
@@ -35,7 +32,6 @@ namespace TorleTo.SpectralDevices
             if (command == null) { throw new ArgumentNullException("command"); }
             lock (pending)
             {
-                if (stopping) { throw new ObjectDisposedException("CommandQueue"); }
                 pending.Add(command);
                 Monitor.Pulse(pending);
             }
@@ -58,17 +54,6 @@ namespace TorleTo.SpectralDevices
             }
         }
 
-        /// <summary>Lets the queued commands finish, then ends the worker thread.</summary>
-        public void Dispose()
-        {
-            lock (pending)
-            {
-                stopping = true;
-                Monitor.PulseAll(pending);
-            }
-            if (Thread.CurrentThread != worker) { worker.Join(); }
-        }
-
         private void Run()
         {
             while (true)
@@ -76,8 +61,7 @@ namespace TorleTo.SpectralDevices
                 Command next;
                 lock (pending)
                 {
-                    while (pending.Count == 0 && !stopping) { Monitor.Wait(pending); }
-                    if (pending.Count == 0) { return; }
+                    while (pending.Count == 0) { Monitor.Wait(pending); }
                     next = pending[0];
                     pending.RemoveAt(0);
                 }

@@ -24,12 +24,6 @@ namespace TorleTo.SpectralDevices
         private CommandQueue cmdQueue = new CommandQueue();
         private Builder builder;
 
-        /// <summary>Raised when a device is added to the list.</summary>
-        public event EventHandler<DeviceFoundEventArgs> DeviceFound;
-
-        /// <summary>Raised when a device is removed from the list.</summary>
-        public event EventHandler<DeviceLostEventArgs> DeviceLost;
-
         public static DeviceManager Instance()
         {
             lock (instanceLock)
@@ -94,27 +88,18 @@ namespace TorleTo.SpectralDevices
         {
             lock (devicesLock)
             {
-                if (devices.Contains(device))
-                    return;
-                devices.Add(device);
+                if (!devices.Contains(device))
+                    devices.Add(device);
             }
-            var handler = DeviceFound;
-            if (handler != null)
-                handler(this, new DeviceFoundEventArgs(device));
         }
 
         /// <summary>Removes the device that sends the event, as when a light source is lost.</summary>
         internal void RemoveDevice(object sender, EventArgs e)
         {
-            var device = sender as SpectralDevice;
-            bool removed;
             lock (devicesLock)
             {
-                removed = device != null && devices.Remove(device);
+                devices.Remove(sender as SpectralDevice);
             }
-            var handler = DeviceLost;
-            if (removed && handler != null)
-                handler(this, new DeviceLostEventArgs(device));
         }
 
         /// <summary>Takes over the in-use and connection state recorded for a known device.</summary>

@@ -14,7 +14,6 @@ namespace PeldaRa.Tests.TorleTo
 
         public void Dispose()
         {
-            queue.Dispose();
             dispatcher.Dispose();
         }
 

@@ -6,22 +6,10 @@ using PeldaRa.Hardware.Detector;
 namespace DetectorAndorCMOS
 {
     /// <summary>
-    /// Return codes of the buffer calls (AT_QueueBuffer, AT_WaitBuffer), named as in AndorSDK.
+    /// Return code of AT_QueueBuffer; its callers only cast to it.
     /// </summary>
     public enum ErrorCodes
     {
-        AT_SUCCESS = (int)AndorSDK.AT_SUCCESS,
-        AT_ERR_NOTINITIALISED = (int)AndorSDK.AT_ERR_NOTINITIALISED,
-        AT_ERR_INVALIDHANDLE = (int)AndorSDK.AT_ERR_INVALIDHANDLE,
-        AT_ERR_TIMEDOUT = (int)AndorSDK.AT_ERR_TIMEDOUT,
-        AT_ERR_BUFFERFULL = (int)AndorSDK.AT_ERR_BUFFERFULL,
-        AT_ERR_INVALIDSIZE = (int)AndorSDK.AT_ERR_INVALIDSIZE,
-        AT_ERR_INVALIDALIGNMENT = (int)AndorSDK.AT_ERR_INVALIDALIGNMENT,
-        AT_ERR_NULL_QUEUE_PTR = (int)AndorSDK.AT_ERR_NULL_QUEUE_PTR,
-        AT_ERR_NULL_WAIT_PTR = (int)AndorSDK.AT_ERR_NULL_WAIT_PTR,
-        AT_ERR_NULL_PTRSIZE = (int)AndorSDK.AT_ERR_NULL_PTRSIZE,
-        AT_ERR_NOMEMORY = (int)AndorSDK.AT_ERR_NOMEMORY,
-        AT_ERR_HARDWARE_OVERFLOW = (int)AndorSDK.AT_ERR_HARDWARE_OVERFLOW,
     }
 
     public unsafe partial class AndorSDK

@@ -4,7 +4,6 @@ namespace GalneTec.Controls
     public partial class AnalogToDigitalConversion : System.Windows.Controls.UserControl
     {
         public GalneTec.Raptor.Detector detector = null;
-        public Settings parent = null;
 
         public AnalogToDigitalConversion()
         {
@@ -14,7 +13,6 @@ namespace GalneTec.Controls
         public void Init(GalneTec.Raptor.Detector detector, Settings parentControl)
         {
             this.detector = detector;
-            parent = parentControl;
             if (this.detector == null || !this.detector.IsOpen)
                 return;
             ctrlGain.Init(this);

@@ -5,7 +5,6 @@ namespace GalneTec.Controls
     public partial class CommonAcquisitionSettings : System.Windows.Controls.UserControl
     {
         public GalneTec.Raptor.Detector detector = null;
-        public Settings parent = null;
 
         public CommonAcquisitionSettings()
         {
@@ -15,7 +14,6 @@ namespace GalneTec.Controls
         public void Init(GalneTec.Raptor.Detector detector, Settings parentControl)
         {
             this.detector = detector;
-            parent = parentControl;
             if (this.detector == null || !this.detector.IsOpen)
                 return;
 

@@ -21,17 +21,12 @@ namespace VistaControl.Library
     }
 
     /// <summary>
-    /// The embedded resources of an assembly.
+    /// The embedded resources of an assembly (its caller only constructs it).
     /// </summary>
     public class EmbeddedResources
     {
-        public readonly Assembly Assembly;
-        public readonly string[] Names;
-
         public EmbeddedResources(Assembly assembly)
         {
-            Assembly = assembly;
-            Names = assembly.GetManifestResourceNames();
         }
     }
 }
