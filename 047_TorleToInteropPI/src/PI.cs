@@ -51,14 +51,6 @@ namespace TorleTo.Interop.PI
 		LoosestError	= 1,
 		TightestError	= 2,
 		Tightest		= 3,
-		Capable = LoosestError,
-		Required = TightestError,
-		Recommended = Tightest,
-		ConstraintCategoryCapable = LoosestError,
-		ConstraintCategoryRequired = TightestError,
-		ConstraintCategoryVolatile = Tightest,
-		Error = LoosestError,
-		Warning = TightestError,
 	}
 	public enum ConstraintScope : int
 	{
@@ -78,11 +70,6 @@ namespace TorleTo.Interop.PI
 		RegionOfInterest    = 4,
 		Pulse               = 5,
 		Modulation          = 6,
-		Collection          = Collector,
-		Rois                = RegionOfInterest,
-		RegionsOfInterest   = RegionOfInterest,
-		Modulations         = Modulation,
-		ModulationsConstraint = Modulation,
 	}
 	public struct DeviceIdStruct
 	{
@@ -104,9 +91,6 @@ namespace TorleTo.Interop.PI
 		Found   = 1,
 		Lost    = 2,
         Faulted = 3,
-		Added   = Found,
-		Removed = Lost,
-		Disconnection = Faulted,
 	}
 	/// <summary>
 	/// These are bit flags and can be combined. For example, Value | Constraint is 1 + 8 = 9. None
@@ -139,8 +123,6 @@ namespace TorleTo.Interop.PI
 		CameraModel	    = 2,
 		EMCalibration	= 3,
         Accessory	    = 4,
-		Device          = CameraDevice,
-		Model           = CameraModel,
 		ReadOnlyHandle  = 5,
 	}
     public struct InteropAcquisitionBufferStruct

@@ -453,12 +453,12 @@ namespace TorleTo.SensingDevices
 			// record them there.
 			CameraComponentFactory factory = new CameraComponentFactory(deviceHandle_, settings_, missingSettings_, threadDispatcher_);
 
-			var AccessoryLampLightSourceSelected = (CollectionSetting<LightSource>)factory.CreateObject(ParameterName.LampLightSourceSelected,
+			var AccessoryLampLightSourceSelected = (CollectionSetting<LightSource>)factory.CreateObject(ParameterName.LightSource,
 																													   "Accessory.Lamp.LightSource.Selected",
 																													   typeof(LightSource),
 																													   typeof(WrapperCollectionSetting<>),
 																													   typeof(ReadWriteIntStrategy<>));
-			var AccessoryLampLightSourceStatus = (ReadOnlySetting<LightSourceStatus>)factory.CreateObject(ParameterName.LampLightSourceStatus,
+			var AccessoryLampLightSourceStatus = (ReadOnlySetting<LightSourceStatus>)factory.CreateObject(ParameterName.LightSourceStatus,
 																													   "Accessory.Lamp.LightSource.Status",
 																													   typeof(LightSourceStatus),
 																													   typeof(WrapperReadOnlySetting<>),
@@ -474,12 +474,12 @@ namespace TorleTo.SensingDevices
 																		 typeof(double),
 																		 typeof(WrapperRangeSetting<>),
 																		 typeof(ReadWriteDoubleStrategy<>));
-			var AccessoryLifetimeAge = (ReadOnlySetting<double>)factory.CreateObject(ParameterName.LifetimeAge,
+			var AccessoryLifetimeAge = (ReadOnlySetting<double>)factory.CreateObject(ParameterName.Age,
 																					"Accessory.Lifetime.Age",
 																					typeof(double),
 																					typeof(WrapperReadOnlySetting<>),
 																					typeof(ReadDoubleStrategy<>));
-			var AccessoryLifetimeLifeExpectancy = (ReadOnlySetting<double>)factory.CreateObject(ParameterName.LifetimeLifeExpectancy,
+			var AccessoryLifetimeLifeExpectancy = (ReadOnlySetting<double>)factory.CreateObject(ParameterName.LifeExpectancy,
 																					"Accessory.Lifetime.LifeExpectancy",
 																					typeof(double),
 																					typeof(WrapperReadOnlySetting<>),
@@ -489,7 +489,7 @@ namespace TorleTo.SensingDevices
 																					typeof(LaserStatus),
 																					typeof(WrapperReadOnlySetting<>),
 																					typeof(ReadIntStrategy<>));
-			var AccessoryTriggerInputStatus = (ReadOnlySetting<TriggerStatus>)factory.CreateObject(ParameterName.TriggerInputStatus,
+			var AccessoryTriggerInputStatus = (ReadOnlySetting<TriggerStatus>)factory.CreateObject(ParameterName.InputTriggerStatus,
 																					"Accessory.Trigger.InputStatus",
 																					typeof(TriggerStatus),
 																					typeof(WrapperReadOnlySetting<>),

@@ -84,7 +84,7 @@ namespace TorleTo.SensingDevices
                     // than passed to CreateAccessory, whose default case throws.
                     if (tryModelToName != null)
                     {
-                        // The dispatcher name is "model: serial", for example "QthLamp: 123". One
+                        // The dispatcher name is "model: serial", for example "FergieQTH: 123". One
                         // dispatcher is made per device.
                         String dispatcherName = String.Format("{0}: {1}", accessoryIDStruct.model.ToString(), accessoryIDStruct.serialNumber);
                         // Create new dispatcher for the device
@@ -177,14 +177,14 @@ namespace TorleTo.SensingDevices
             // filter to keep unknown models from reaching here.
             switch (accessoryID.AccessoryId.model)
             {
-                case Model.QthLamp:
+                case Model.FergieQTH:
                     return new QthLampDevice(accessoryID, threadDispatcher);
-                case Model.LaserDriver:
+                case Model.FergieLaser785:
                     return new LaserDevice(accessoryID, threadDispatcher);
-                case Model.Laser:
+                case Model.FergieLaser532:
                     // only the laser driver communicates and can provide attention commands so the list is generic of Laser if found is a driver
                     return new LaserDevice(accessoryID, threadDispatcher);
-                case Model.EmissionsLampFilterWheel:
+                case Model.FergieAEL:
                     return new AtomicEmissionsLampDevice(accessoryID, threadDispatcher);
                 default:
                     throw new InvalidOperationException("Unknown Accessory Model!");

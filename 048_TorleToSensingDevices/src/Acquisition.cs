@@ -142,94 +142,94 @@ namespace TorleTo.SensingDevices
             // Clears any callback and subscribers before the settings are built.
             Initialization();
 
-            regionsOfInterest = (RegionsOfInterestSetting)creator.CreateObject(ParameterName.ReadoutControlRegionsOfInterestResult,
+            regionsOfInterest = (RegionsOfInterestSetting)creator.CreateObject(ParameterName.RegionOfInterest,
                                            "Camera.ReadoutControl.RegionsOfInterest.Result", typeof(RegionOfInterestCollection),
                                            typeof(WrapperRegionsOfInterestSetting),
                                            typeof(ReadWriteRegionOfInterestCollectionStrategy));
-            normalizeOrientation = (CollectionSetting<Boolean>)creator.CreateObject(ParameterName.AcquisitionNormalizeOrientation,
+            normalizeOrientation = (CollectionSetting<Boolean>)creator.CreateObject(ParameterName.NormalizeOrientation,
                                             "Camera.Acquisition.NormalizeOrientation", typeof(Boolean),
                                             typeof(WrapperCollectionSetting<>),
                                             typeof(ReadWriteIntStrategy<>));
-            disableDataFormatting = (CollectionSetting<Boolean>)creator.CreateObject(ParameterName.AcquisitionDisableDataFormatting,
+            disableDataFormatting = (CollectionSetting<Boolean>)creator.CreateObject(ParameterName.DisableDataFormatting,
                                             "Camera.Acquisition.DisableDataFormatting", typeof(Boolean),
                                             typeof(WrapperCollectionSetting<>),
                                             typeof(ReadWriteIntStrategy<>));
-            readoutCount = (RangeSetting<Int64>)creator.CreateObject(ParameterName.AcquisitionReadoutCount,
+            readoutCount = (RangeSetting<Int64>)creator.CreateObject(ParameterName.ReadoutCount,
                                             "Camera.Acquisition.ReadoutCount", typeof(Int64), typeof(WrapperRangeSetting<>),
                                             typeof(ReadWriteLargeIntStrategy<>));
-            exactReadoutCountMaximum = (ReadOnlySetting<Int64>)creator.CreateObject(ParameterName.AcquisitionExactReadoutCountMaximum,
+            exactReadoutCountMaximum = (ReadOnlySetting<Int64>)creator.CreateObject(ParameterName.ExactReadoutCountMaximum,
                                            "Camera.Acquisition.ExactReadoutCountMaximum", typeof(Int64),
                                            typeof(WrapperReadOnlySetting<>), typeof(ReadLargeIntStrategy<>));
-            photonDetectionMode = (CollectionSetting<PhotonDetectionMode>)creator.CreateObject(ParameterName.AcquisitionPhotonDetectionMode,
+            photonDetectionMode = (CollectionSetting<PhotonDetectionMode>)creator.CreateObject(ParameterName.PhotonDetectionMode,
                                           "Camera.Acquisition.PhotonDetection.Mode", typeof(PhotonDetectionMode),
                                           typeof(WrapperCollectionSetting<>),
                                           typeof(ReadWriteIntStrategy<>));
-            photonDetectionThreshold = (RangeSetting<double>)creator.CreateObject(ParameterName.AcquisitionPhotonDetectionThreshold,
+            photonDetectionThreshold = (RangeSetting<double>)creator.CreateObject(ParameterName.PhotonDetectionThreshold,
                                            "Camera.Acquisition.PhotonDetection.Threshold", typeof(double),
                                            typeof(WrapperRangeSetting<>), typeof(ReadWriteDoubleStrategy<>));
-            pixelFormat = (CollectionSetting<PixelFormat>)creator.CreateObject(ParameterName.AcquisitionPixelFormat,
+            pixelFormat = (CollectionSetting<PixelFormat>)creator.CreateObject(ParameterName.PixelFormat,
                                            "Camera.Acquisition.PixelFormat", typeof(PixelFormat),
                                            typeof(WrapperCollectionSetting<>),
                                            typeof(ReadWriteIntStrategy<>));
-            frameSize = (ReadOnlySetting<Int32>)creator.CreateObject(ParameterName.AcquisitionFrameSize,
+            frameSize = (ReadOnlySetting<Int32>)creator.CreateObject(ParameterName.FrameSize,
                                            "Camera.Acquisition.FrameSize", typeof(Int32), typeof(WrapperReadOnlySetting<>),
                                            typeof(ReadIntStrategy<>));
-            frameStride = (ReadOnlySetting<Int32>)creator.CreateObject(ParameterName.AcquisitionFrameStride,
+            frameStride = (ReadOnlySetting<Int32>)creator.CreateObject(ParameterName.FrameStride,
                                            "Camera.Acquisition.FrameStride", typeof(Int32), typeof(WrapperReadOnlySetting<>),
                                            typeof(ReadIntStrategy<>));
-            framesPerReadout = (ReadOnlySetting<Int32>)creator.CreateObject(ParameterName.AcquisitionFramesPerReadout,
+            framesPerReadout = (ReadOnlySetting<Int32>)creator.CreateObject(ParameterName.FramesPerReadout,
                                            "Camera.Acquisition.FramesPerReadout", typeof(Int32), typeof(WrapperReadOnlySetting<>),
                                            typeof(ReadIntStrategy<>));
-            readoutStride = (ReadOnlySetting<Int32>)creator.CreateObject(ParameterName.AcquisitionReadoutStride,
+            readoutStride = (ReadOnlySetting<Int32>)creator.CreateObject(ParameterName.ReadoutStride,
                                            "Camera.Acquisition.ReadoutStride", typeof(Int32), typeof(WrapperReadOnlySetting<>),
                                            typeof(ReadIntStrategy<>));
-            pixelDepth = (ReadOnlySetting<Int32>)creator.CreateObject(ParameterName.AcquisitionPixelDepth,
+            pixelDepth = (ReadOnlySetting<Int32>)creator.CreateObject(ParameterName.PixelDepth,
                                            "Camera.Acquisition.PixelDepth", typeof(Int32), typeof(WrapperReadOnlySetting<>),
                                            typeof(ReadIntStrategy<>));
-            readoutRate = (ReadOnlySetting<Double>)creator.CreateObject(ParameterName.AcquisitionReadoutRate,
+            readoutRate = (ReadOnlySetting<Double>)creator.CreateObject(ParameterName.ReadoutRate,
                                            "Camera.Acquisition.ReadoutRate", typeof(Double), typeof(WrapperReadOnlySetting<>),
                                            typeof(ReadDoubleStrategy<>));
-            onlineReadoutRate = (ReadOnlySetting<Double>)creator.CreateObject(ParameterName.AcquisitionOnlineReadoutRate,
+            onlineReadoutRate = (ReadOnlySetting<Double>)creator.CreateObject(ParameterName.OnlineReadoutRate,
                                            "Camera.Acquisition.OnlineReadoutRate", typeof(Double),
                                            typeof(WrapperReadOnlySetting<>), typeof(ReadDoubleStrategy<>));
-            frameRate = (ReadOnlySetting<Double>)creator.CreateObject(ParameterName.AcquisitionFrameRate,
+            frameRate = (ReadOnlySetting<Double>)creator.CreateObject(ParameterName.FrameRate,
                                            "Camera.Acquisition.FrameRate", typeof(Double), typeof(WrapperReadOnlySetting<>),
                                            typeof(ReadDoubleStrategy<>));
-            orientation = (ReadOnlySetting<ReadoutOrientation>)creator.CreateObject(ParameterName.AcquisitionOrientation,
+            orientation = (ReadOnlySetting<ReadoutOrientation>)creator.CreateObject(ParameterName.Orientation,
                                            "Camera.Acquisition.Orientation", typeof(ReadoutOrientation),
                                            typeof(WrapperReadOnlySetting<>),
                                            typeof(ReadIntStrategy<>));
-            timeStampingStamps = (CollectionSetting<TimeStamps>)creator.CreateObject(ParameterName.AcquisitionTimeStampingStamps,
+            timeStampingStamps = (CollectionSetting<TimeStamps>)creator.CreateObject(ParameterName.TimeStamps,
                                             "Camera.Acquisition.TimeStamping.Stamps", typeof(TimeStamps),
                                             typeof(WrapperCollectionSetting<>),
                                             typeof(ReadWriteIntStrategy<>));
-            timeStampingResolution = (CollectionSetting<Int64>)creator.CreateObject(ParameterName.AcquisitionTimeStampingResolution,
+            timeStampingResolution = (CollectionSetting<Int64>)creator.CreateObject(ParameterName.TimeStampResolution,
                                             "Camera.Acquisition.TimeStamping.Resolution", typeof(Int64),
                                             typeof(WrapperCollectionSetting<>),
                                             typeof(ReadWriteLargeIntStrategy<>));
-            timeStampingBitDepth = (CollectionSetting<Int32>)creator.CreateObject(ParameterName.AcquisitionTimeStampingBitDepth,
+            timeStampingBitDepth = (CollectionSetting<Int32>)creator.CreateObject(ParameterName.TimeStampBitDepth,
                                             "Camera.Acquisition.TimeStamping.BitDepth", typeof(Int32),
                                             typeof(WrapperCollectionSetting<>), typeof(ReadWriteIntStrategy<>));
-            frameTrackingEnabled = (CollectionSetting<Boolean>)creator.CreateObject(ParameterName.AcquisitionFrameTrackingEnabled,
+            frameTrackingEnabled = (CollectionSetting<Boolean>)creator.CreateObject(ParameterName.TagFrames,
                                             "Camera.Acquisition.FrameTracking.Enabled", typeof(Boolean),
                                             typeof(WrapperCollectionSetting<>),
                                             typeof(ReadWriteIntStrategy<>));
-            frameTrackingBitDepth = (CollectionSetting<Int32>)creator.CreateObject(ParameterName.AcquisitionFrameTrackingBitDepth,
+            frameTrackingBitDepth = (CollectionSetting<Int32>)creator.CreateObject(ParameterName.FrameTagBitDepth,
                                             "Camera.Acquisition.FrameTracking.BitDepth", typeof(Int32),
                                             typeof(WrapperCollectionSetting<>), typeof(ReadWriteIntStrategy<>));
-            gateTracking = (CollectionSetting<GateTracking>)creator.CreateObject(ParameterName.AcquisitionGateTracking,
+            gateTracking = (CollectionSetting<GateTracking>)creator.CreateObject(ParameterName.GateTracking,
                                            "Camera.Acquisition.GateTracking", typeof(GateTracking),
                                            typeof(WrapperCollectionSetting<>),
                                            typeof(ReadWriteIntStrategy<>));
-            gateTrackingBitDepth = (CollectionSetting<Int32>)creator.CreateObject(ParameterName.AcquisitionGateTrackingBitDepth,
+            gateTrackingBitDepth = (CollectionSetting<Int32>)creator.CreateObject(ParameterName.GateTrackingBitDepth,
                                            "Camera.Acquisition.GateTracking.BitDepth", typeof(Int32),
                                            typeof(WrapperCollectionSetting<>), typeof(ReadWriteIntStrategy<>));
-            modulationTracking = (CollectionSetting<ModulationTracking>)creator.CreateObject(ParameterName.AcquisitionModulationTracking,
+            modulationTracking = (CollectionSetting<ModulationTracking>)creator.CreateObject(ParameterName.ModulationTracking,
                                            "Camera.Acquisition.ModulationTracking", typeof(ModulationTracking),
                                            typeof(WrapperCollectionSetting<>),
                                            typeof(ReadWriteIntStrategy<>));
             modulationTrackingBitDepth = (CollectionSetting<Int32>)creator.CreateObject(
-                ParameterName.AcquisitionModulationTrackingBitDepth, "Camera.Acquisition.ModulationTracking.BitDepth",
+                ParameterName.ModulationTrackingBitDepth, "Camera.Acquisition.ModulationTracking.BitDepth",
                 typeof(Int32), typeof(WrapperCollectionSetting<>), typeof(ReadWriteIntStrategy<>));
         }
 
@@ -386,7 +386,7 @@ namespace TorleTo.SensingDevices
             returnCode = _memoryLoader.StopDataAcquisition(_hcam);
             // A camera that can no longer be reached is treated as already stopped, so no
             // exception is thrown.
-            if (returnCode == PicamError.FailedToCommunicate) return;
+            if (returnCode == PicamError.DeviceCommunicationFailed) return;
             if (returnCode != PicamError.None)
             {
                 HandleError("SensingDevice Acquisition",
@@ -596,25 +596,25 @@ namespace TorleTo.SensingDevices
         {
             if (status.errors != PicamAcquisitionErrorMask.None)
             {
-                AcquisitionErrors errMask = AcquisitionErrors.NoError;
+                AcquisitionErrors errMask = AcquisitionErrors.None;
                 if ((status.errors & PicamAcquisitionErrorMask.AcquisitionInProgress) ==
                     PicamAcquisitionErrorMask.AcquisitionInProgress)
                 {
                     errMask |= AcquisitionErrors.AcquisitionInProgress;
                 }
-                if ((status.errors & PicamAcquisitionErrorMask.BufferOverrun) == PicamAcquisitionErrorMask.BufferOverrun)
+                if ((status.errors & PicamAcquisitionErrorMask.DataLost) == PicamAcquisitionErrorMask.DataLost)
                 {
-                    errMask |= AcquisitionErrors.BufferOverrun;
+                    errMask |= AcquisitionErrors.DataLost;
                 }
-                if ((status.errors & PicamAcquisitionErrorMask.EstimatedReadoutTimeExceeded) ==
-                    PicamAcquisitionErrorMask.EstimatedReadoutTimeExceeded)
+                if ((status.errors & PicamAcquisitionErrorMask.DataNotArriving) ==
+                    PicamAcquisitionErrorMask.DataNotArriving)
                 {
-                    errMask |= AcquisitionErrors.EstimatedReadoutTimeExceeded;
+                    errMask |= AcquisitionErrors.DataNotArriving;
                 }
-                if ((status.errors & PicamAcquisitionErrorMask.UnknownInternalError) ==
-                    PicamAcquisitionErrorMask.UnknownInternalError)
+                if ((status.errors & PicamAcquisitionErrorMask.CameraFaulted) ==
+                    PicamAcquisitionErrorMask.CameraFaulted)
                 {
-                    errMask |= AcquisitionErrors.UnknownInternalError;
+                    errMask |= AcquisitionErrors.CameraFaulted;
                 }
                 if ((status.errors & PicamAcquisitionErrorMask.StopRequested) ==
                     PicamAcquisitionErrorMask.StopRequested)

@@ -28,31 +28,31 @@ namespace TorleTo.SensingDevices
                                                                        typeof(WrapperCollectionSetting<>),
                                                                        typeof(ReadWriteDoubleStrategy<>));
 
-            adcBitWidth = (CollectionSetting<int>)creator.CreateObject(ParameterName.AdcBitDepth,
+            adcBitWidth = (CollectionSetting<int>)creator.CreateObject(ParameterName.AdcBitWidth,
                                                             "Camera.Adc.BitDepth",
                                                                        typeof(int),
                                                                        typeof(WrapperCollectionSetting<>),
                                                                        typeof(ReadWriteIntStrategy<>));
 
-            adcGain = (CollectionSetting<AdcGain>)creator.CreateObject(ParameterName.AdcAnalogGain,
+            adcGain = (CollectionSetting<AdcGain>)creator.CreateObject(ParameterName.AdcGain,
                                                             "Camera.Adc.AnalogGain",
                                                                        typeof(AdcGain),
                                                                        typeof(WrapperCollectionSetting<>),
                                                                        typeof(ReadWriteIntStrategy<>));
 
-            adcQuality = (CollectionSetting<AdcQuality>)creator.CreateObject(ParameterName.AdcQuality,
+            adcQuality = (CollectionSetting<AdcQuality>)creator.CreateObject(ParameterName.AdcMode,
                                                               "Camera.Adc.Quality",
                                                                        typeof(AdcQuality),
                                                                        typeof(WrapperCollectionSetting<>),
                                                                        typeof(ReadWriteIntStrategy<>));
 
-            adcEMGain = (RangeSetting<int>)creator.CreateObject(ParameterName.AdcEMGain,
+            adcEMGain = (RangeSetting<int>)creator.CreateObject(ParameterName.EMGain,
                                                              "Camera.Adc.EMGain",
                                                                        typeof(int),
                                                                        typeof(WrapperRangeSetting<>),
                                                                        typeof(ReadWriteIntStrategy<>));
  
-            correctPixelBias = (CollectionSetting<bool>)creator.CreateObject(ParameterName.AdcCorrectPixelBias,
+            correctPixelBias = (CollectionSetting<bool>)creator.CreateObject(ParameterName.CorrectPixelBias,
                                                              "Camera.Adc.CorrectPixelBias",
                                                                        typeof(bool),
                                                                        typeof(WrapperCollectionSetting<>),

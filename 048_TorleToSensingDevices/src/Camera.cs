@@ -225,7 +225,7 @@ namespace TorleTo.SensingDevices
                 PicamError err;
                 // Any interop error is treated as not connected rather than thrown.
                 if ((err = interopCamera.IsCameraIDConnected(this.Identification.CameraIDStruc, out state))
-                    != PicamError.PicamError_None)
+                    != PicamError.None)
                 {
                     // ignore the error
                     state = 0;
@@ -242,7 +242,7 @@ namespace TorleTo.SensingDevices
             PicamError err;
             // Any interop error is reported as not open elsewhere.
             if ((err = interopCamera.IsCameraIDOpenElsewhere(this.Identification.CameraIDStruc, out state))
-                != PicamError.PicamError_None)
+                != PicamError.None)
             {
                 // ignore the error
                 state = 0;
@@ -273,7 +273,7 @@ namespace TorleTo.SensingDevices
             {
                 PicamError err;
                 if ((err = interopCamera.OpenCameraDevice(out handle, cameraId.CameraIDStruc))
-                    != PicamError.PicamError_None)
+                    != PicamError.None)
                 {
                     // handleError always throws IOException, so a failed open never reaches
                     // InitializeCameraSettings below.
@@ -314,7 +314,7 @@ namespace TorleTo.SensingDevices
             // their settings and handle.
             if (this.IsOpen && IsCameraDeviceType)
             {
-                if ((err = interopCamera.CloseCameraDevice(handle)) != PicamError.PicamError_None)
+                if ((err = interopCamera.CloseCameraDevice(handle)) != PicamError.None)
                 {
                     handleError("CloseCameraDevice Failed", err);
                 }

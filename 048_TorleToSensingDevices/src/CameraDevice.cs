@@ -146,7 +146,7 @@ namespace TorleTo.SensingDevices {
                     // Opened and current start equal, so features are reported unavailable until a
                     // shutter's connection state moves away from its open-time value.
                     openedInternalShutterConnected_ = currentInternalShutterConnected_
-                        = internalShutterStatus.Value != ShutterStatus.OpenedNotConnected;
+                        = internalShutterStatus.Value != ShutterStatus.NotConnected;
                     // Subscribes inside the lock so a change raised right away waits for the
                     // baseline to be stored before it is compared.
                     internalShutterStatus.TypedValueChangedExtrinsically
@@ -155,7 +155,7 @@ namespace TorleTo.SensingDevices {
                 var externalShutterStatus = ShutterTiming.ExternalShutterStatus;
                 if( externalShutterStatus != null ) {
                     openedExternalShutterConnected_ = currentExternalShutterConnected_
-                        = externalShutterStatus.Value != ShutterStatus.OpenedNotConnected;
+                        = externalShutterStatus.Value != ShutterStatus.NotConnected;
                     externalShutterStatus.TypedValueChangedExtrinsically
                         += this.OnShutterStatusValueChangedExtrinsically;
                 }
@@ -182,14 +182,14 @@ namespace TorleTo.SensingDevices {
                 // shutter's last known state as it was.
                 if( internalShutterStatus.HasValue ) {
                     currentInternalShutterConnected_
-                        = internalShutterStatus != ShutterStatus.OpenedNotConnected;
+                        = internalShutterStatus != ShutterStatus.NotConnected;
                 }
                 if( externalShutterStatus.HasValue ) {
                     currentExternalShutterConnected_
-                        = externalShutterStatus != ShutterStatus.OpenedNotConnected;
+                        = externalShutterStatus != ShutterStatus.NotConnected;
                 }
                 // True while either shutter's connection state differs from its state at open.
-                // Example: internal was OpenedNotConnected at open and is now connected, so this
+                // Example: internal was NotConnected at open and is now connected, so this
                 // is true even if external is unchanged.
                 newValue = currentInternalShutterConnected_ != openedInternalShutterConnected_
                     || currentExternalShutterConnected_ != openedExternalShutterConnected_

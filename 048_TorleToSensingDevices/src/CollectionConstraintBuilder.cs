@@ -7,7 +7,7 @@ namespace TorleTo.SensingDevices
     internal class CollectionConstraintBuilder<T> : ConstraintBuilder
     {
         internal CollectionConstraintBuilder(long hcam, ParameterName paramId)
-            : base(hcam, paramId, ConstraintType.Collection)
+            : base(hcam, paramId, ConstraintType.Collector)
         {
 
         }

@@ -54,7 +54,7 @@ namespace TorleTo.SensingDevices
         {
             hcam = cameraHandle;
             paramId = parameterId;
-            constraintBuilder = new ConstraintFactory<T>(cameraHandle, paramId, ConstraintType.Collection, threadDispatcher);
+            constraintBuilder = new ConstraintFactory<T>(cameraHandle, paramId, ConstraintType.Collector, threadDispatcher);
             // These read-only views wrap the live collections, so callers see every later Clear
             // and Add.
             readOnlyCollectionConstraints = new ReadOnlyCollection<CollectionConstraint<T>>(collectionConstraints);
@@ -143,7 +143,7 @@ namespace TorleTo.SensingDevices
                 {
                     // With no dispatcher and at least one subscriber this throws an IOException on
                     // the callback thread.
-                    handleError("CollectionConstraintManager::OnCollectionConstraintChanged NULL", PicamError.InvalidArgument);
+                    handleError("CollectionConstraintManager::OnCollectionConstraintChanged NULL", PicamError.InvalidParameterValue);
                 }
 
             }
@@ -217,7 +217,7 @@ namespace TorleTo.SensingDevices
                 {
                     // The as cast yields null if the factory returns a constraint that is not a
                     // CollectionConstraint.
-                    constraint = this.constraintBuilder.BuildConstraint(ConstraintCategory.Required) as CollectionConstraint<T>;
+                    constraint = this.constraintBuilder.BuildConstraint(ConstraintCategory.TightestError) as CollectionConstraint<T>;
                 }
                 return constraint;
             }
@@ -233,7 +233,7 @@ namespace TorleTo.SensingDevices
                 CollectionConstraint<T> constraint;
                 lock (intPtrLock)
                 {
-                    constraint = this.constraintBuilder.BuildConstraint(ConstraintCategory.Error) as CollectionConstraint<T>;
+                    constraint = this.constraintBuilder.BuildConstraint(ConstraintCategory.LoosestError) as CollectionConstraint<T>;
                 }
                 return constraint;
             }
@@ -249,7 +249,7 @@ namespace TorleTo.SensingDevices
                 CollectionConstraint<T> constraint;
                 lock (intPtrLock)
                 {
-                    constraint = this.constraintBuilder.BuildConstraint(ConstraintCategory.Capable) as CollectionConstraint<T>;
+                    constraint = this.constraintBuilder.BuildConstraint(ConstraintCategory.LoosestError) as CollectionConstraint<T>;
                 }
                 return constraint;
             }

@@ -68,11 +68,11 @@ namespace TorleTo.SensingDevices
             string errTxt = string.Format("{0} Error {1}", errStr, retCode.ToString());
 
             // Any driver code whose name contains "Invalid" becomes an ArgumentException,
-            // NullParameter becomes an ArgumentNullException and every other code becomes an
+            // UnexpectedNullPointer becomes an ArgumentNullException and every other code becomes an
             // IOException; this method always throws.
             if (retCode.ToString().Contains("Invalid"))
                 throw new System.ArgumentException(errTxt);
-            else if (retCode == PicamError.NullParameter)
+            else if (retCode == PicamError.UnexpectedNullPointer)
                 throw new System.ArgumentNullException(errTxt);
             else {
                 throw new System.IO.IOException(errTxt);

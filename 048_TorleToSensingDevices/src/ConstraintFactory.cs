@@ -41,19 +41,19 @@ namespace TorleTo.SensingDevices
             ConstraintType c = constraintType;
             switch (c)
             {
-                case ConstraintType.Rois:
+                case ConstraintType.RegionOfInterest:
                     this.roiConstraintBuilder = new RegionOfInterestConstraintBuilder(hcam, paramId);
                     break;
                 case ConstraintType.Range:
                     this.rangeConstraintBuilder = new RangeConstraintBuilder<T>(hcam, paramId);
                     break;
-                case ConstraintType.Collection:
+                case ConstraintType.Collector:
                     this.collectionConstraintBuilder = new CollectionConstraintBuilder<T>(hcam, paramId);
                     break;
                 case ConstraintType.Pulse:
                     this.pulseConstraintBuilder = new PulseConstraintBuilder(hcam, paramId);
                     break;
-                case ConstraintType.Modulations:
+                case ConstraintType.Modulation:
                     this.modulationConstraintBuilder = new ModulationConstraintBuilder(hcam, paramId);
                     break;
                 // An unknown constraint type leaves every builder null, and the category overload
@@ -71,7 +71,7 @@ namespace TorleTo.SensingDevices
         {
             switch (this.constraintType)
             {
-                case ConstraintType.Rois:
+                case ConstraintType.RegionOfInterest:
                     {
                         return this.roiConstraintBuilder.GetConstraints(category);
                     }
@@ -79,7 +79,7 @@ namespace TorleTo.SensingDevices
                     {
                         return this.rangeConstraintBuilder.GetConstraints(category);
                     }
-                case ConstraintType.Collection:
+                case ConstraintType.Collector:
                     {
                         return this.collectionConstraintBuilder.GetConstraints(category);
                     }
@@ -87,7 +87,7 @@ namespace TorleTo.SensingDevices
                     {
                         return this.pulseConstraintBuilder.GetConstraints(category);
                     }
-                case ConstraintType.Modulations:
+                case ConstraintType.Modulation:
                     {
                         return this.modulationConstraintBuilder.GetConstraints(category);
                     }

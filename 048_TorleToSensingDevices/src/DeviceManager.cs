@@ -334,7 +334,7 @@ namespace TorleTo.SensingDevices
         {
             // handleError always throws, so camera is never dereferenced while it is null.
             if (camera == null) {
-                handleError("Camera DisConnectDemoCamera Failed", PicamError.NotInitializedOrNoCamera);
+                handleError("Camera DisConnectDemoCamera Failed", PicamError.NoCamerasAvailable);
             }
 
             // Nothing here changes cameraDevices or lostCameraDevices. They change only when a
@@ -365,21 +365,21 @@ namespace TorleTo.SensingDevices
         internal void CameraDetection (DeviceIdStruct cameraId, long cameraHandle, DiscoveryAction action) {
             
             switch (action) {
-                case DiscoveryAction.Added:
+                case DiscoveryAction.Found:
                     FoundCamera(cameraHandle, cameraId);
                     break;
 
-                case DiscoveryAction.Removed:
+                case DiscoveryAction.Lost:
                     LostCamera(cameraHandle, cameraId);
                     break;
 
                 // A disconnection is reported as a fault. The camera stays in cameraDevices.
-                case DiscoveryAction.Disconnection:
+                case DiscoveryAction.Faulted:
                     CameraFaulted(cameraHandle, cameraId);
                     break;
 
                 default:
-                    // Any other action, Disconnection included for accessories below, throws back
+                    // Any other action, Faulted included for accessories below, throws back
                     // to the caller of the detection method.
                     throw new NotSupportedException();
             }
@@ -390,11 +390,11 @@ namespace TorleTo.SensingDevices
 
             switch (action)
             {
-                case DiscoveryAction.Added:
+                case DiscoveryAction.Found:
                     FoundAccessory(handle, accessoryID);
                     break;
 
-                case DiscoveryAction.Removed:
+                case DiscoveryAction.Lost:
                     LostAccessory(handle, accessoryID);
                     break;
 
@@ -464,7 +464,7 @@ namespace TorleTo.SensingDevices
 
         private void AddCamera(CameraDevice CameraObj)
         {
-            // This guards against a repeated Added notification. DeviceFound is still raised for a
+            // This guards against a repeated Found notification. DeviceFound is still raised for a
             // camera that was already available.
             if (!cameraDevices.Contains(CameraObj)) {
                 cameraDevices.Add(CameraObj);
@@ -625,7 +625,7 @@ namespace TorleTo.SensingDevices
         }
 
         /// <summary>
-        /// Never returns. IncompatibleRuntime becomes IncompatibleProgramException; every other
+        /// Never returns. IncompatibleProgramRunning becomes IncompatibleProgramException; every other
         /// code becomes an IOException with a message such as "Camera Is Demo Failed Error "
         /// followed by the error name.
         /// </summary>
@@ -633,7 +633,7 @@ namespace TorleTo.SensingDevices
         {
             String str = String.Format("{0} Error {1}", errStr, retCode.ToString());
             Exception ex = null;
-            if (retCode == PicamError.IncompatibleRuntime) {
+            if (retCode == PicamError.IncompatibleProgramRunning) {
                 ex = new IncompatibleProgramException("Failed to initialize: a program incompatible with picam is running");
             } else {
                 ex = new IOException(str);
@@ -685,7 +685,7 @@ namespace TorleTo.SensingDevices
 
         private void AddAccessory(AccessoryDevice accessoryDevice)
         {
-            // Unlike AddCamera, there is no Contains check, so a repeated Added notification for
+            // Unlike AddCamera, there is no Contains check, so a repeated Found notification for
             // an available accessory puts it in the list a second time.
             this.accessoryDevices.Add(accessoryDevice);
 

@@ -86,27 +86,27 @@ namespace TorleTo.SensingDevices
         gatingMode = (CollectionSetting<GatingMode>)creator.CreateObject(ParameterName.GatingMode, "Camera.Gating.Mode", typeof(GatingMode),
                    typeof(WrapperCollectionSetting<>), typeof(ReadWriteIntStrategy<>));
 
-        repetitiveGate = (PulseSetting)creator.CreateObject(ParameterName.GatingRepetitiveGate, "Camera.Gating.RepetitiveGate", typeof(Pulse),
+        repetitiveGate = (PulseSetting)creator.CreateObject(ParameterName.RepetitiveGate, "Camera.Gating.RepetitiveGate", typeof(Pulse),
                    typeof(WrrapperPulseSetting), typeof(ReadWritePulseStrategy));
 
-        sequentialStartingGate = (PulseSetting)creator.CreateObject(ParameterName.GatingSequentialStartingGate, "Camera.Gating.Sequential.StartingGate", typeof(Pulse),
+        sequentialStartingGate = (PulseSetting)creator.CreateObject(ParameterName.SequentialStartingGate, "Camera.Gating.Sequential.StartingGate", typeof(Pulse),
                    typeof(WrrapperPulseSetting), typeof(ReadWritePulseStrategy));
 
-        sequentialEndingGate = (PulseSetting)creator.CreateObject(ParameterName.GatingSequentialEndingGate, "Camera.Gating.Sequential.EndingGate", typeof(Pulse),
+        sequentialEndingGate = (PulseSetting)creator.CreateObject(ParameterName.SequentialEndingGate, "Camera.Gating.Sequential.EndingGate", typeof(Pulse),
                    typeof(WrrapperPulseSetting), typeof(ReadWritePulseStrategy));
 
         // The step count and iterations use the large-integer strategy, so their values are long,
         // which matches RangeSetting<long>.
-        sequentialGateStepCount = (RangeSetting<long>)creator.CreateObject(ParameterName.GatingSequentialGateStepCount, "Camera.Gating.Sequential.GateStep.Count", typeof(long),
+        sequentialGateStepCount = (RangeSetting<long>)creator.CreateObject(ParameterName.SequentialGateStepCount, "Camera.Gating.Sequential.GateStep.Count", typeof(long),
                    typeof(WrapperRangeSetting<>), typeof(ReadWriteLargeIntStrategy<>));
 
-        sequentialGateStepIterations = (RangeSetting<long>)creator.CreateObject(ParameterName.GatingSequentialGateStepIterations, "Camera.Gating.Sequential.GateStep.Iterations", typeof(long),
+        sequentialGateStepIterations = (RangeSetting<long>)creator.CreateObject(ParameterName.SequentialGateStepIterations, "Camera.Gating.Sequential.GateStep.Iterations", typeof(long),
                    typeof(WrapperRangeSetting<>), typeof(ReadWriteLargeIntStrategy<>));
 
-        difStartingGate = (PulseSetting)creator.CreateObject(ParameterName.GatingDifStartingGate, "Camera.Gating.Dif.StartingGate", typeof(Pulse),
+        difStartingGate = (PulseSetting)creator.CreateObject(ParameterName.DifStartingGate, "Camera.Gating.Dif.StartingGate", typeof(Pulse),
                    typeof(WrrapperPulseSetting), typeof(ReadWritePulseStrategy));
 
-        difEndingGate = (PulseSetting)creator.CreateObject(ParameterName.GatingDifEndingGate, "Camera.Gating.Dif.EndingGate", typeof(Pulse),
+        difEndingGate = (PulseSetting)creator.CreateObject(ParameterName.DifEndingGate, "Camera.Gating.Dif.EndingGate", typeof(Pulse),
                    typeof(WrrapperPulseSetting), typeof(ReadWritePulseStrategy));
     }
 

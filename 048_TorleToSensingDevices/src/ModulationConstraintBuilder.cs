@@ -18,7 +18,7 @@ namespace TorleTo.SensingDevices
         /// The param id.
         /// </param>
         internal ModulationConstraintBuilder(long hcam, ParameterName paramId)
-            : base(hcam, paramId, ConstraintType.Modulations)
+            : base(hcam, paramId, ConstraintType.Modulation)
         {
         }
     
@@ -65,10 +65,10 @@ namespace TorleTo.SensingDevices
         {
             ModulationConstraintStruct retArray = new ModulationConstraintStruct();
             PicamError retCode = this.InteropCam.GetModulationConstraint(
-                this.handle, ParameterName.ActiveModulationIndex, constraintType, out retArray);
+                this.handle, ParameterName.CustomModulationSequence, constraintType, out retArray);
             if (retCode != PicamError.None)
             {
-                this.handleError("Constraint Factory GetConstraints - error with setting " + ParameterName.ActiveModulationIndex.ToString(), retCode);
+                this.handleError("Constraint Factory GetConstraints - error with setting " + ParameterName.CustomModulationSequence.ToString(), retCode);
             }
 
             // A new wrapper is returned on each call; nothing is cached.

@@ -48,7 +48,7 @@ namespace TorleTo.SensingDevices
 		{
 			// The factory is created before the first Initialization call below, because
 			// Initialization hands this manager to it to fill the collections.
-			constraintBuilder = new ConstraintFactory<ModulationCollection>(cameraHandle, parameterId, ConstraintType.ModulationsConstraint, threadDispatcher);
+			constraintBuilder = new ConstraintFactory<ModulationCollection>(cameraHandle, parameterId, ConstraintType.Modulation, threadDispatcher);
 			readOnlyModulationConstraint = new ReadOnlyCollection<ModulationConstraint>(this.collectionModulationConstraint);
 			readOnlyTypedConstraintCollection = new ReadOnlyCollection<Constraint<ModulationCollection>>(this.typedConstraintCollection);
 			// Collections are filled before the callback is registered, so a change reported by
@@ -85,7 +85,7 @@ namespace TorleTo.SensingDevices
 				{
 					// Each read builds a new constraint from the capable category; the result is
 					// null if the factory returns another type.
-					return constraintBuilder.BuildConstraint(ConstraintCategory.ConstraintCategoryCapable) as ModulationConstraint;
+					return constraintBuilder.BuildConstraint(ConstraintCategory.LoosestError) as ModulationConstraint;
 				}
 			}
 		}
@@ -96,7 +96,7 @@ namespace TorleTo.SensingDevices
 			{
 				lock (intPtrLock)
 				{
-					return constraintBuilder.BuildConstraint(ConstraintCategory.ConstraintCategoryRequired) as ModulationConstraint;
+					return constraintBuilder.BuildConstraint(ConstraintCategory.TightestError) as ModulationConstraint;
 				}
 			}
 		}
@@ -107,7 +107,7 @@ namespace TorleTo.SensingDevices
 			{
 				lock (intPtrLock)
 				{
-					return constraintBuilder.BuildConstraint(ConstraintCategory.ConstraintCategoryVolatile) as ModulationConstraint;
+					return constraintBuilder.BuildConstraint(ConstraintCategory.Tightest) as ModulationConstraint;
 				}
 			}
 		}
@@ -177,7 +177,7 @@ namespace TorleTo.SensingDevices
 				}
 				else
 				{
-					handleError("ThreadDispatcher NULL in OnModulationConstraintChanged()", PicamError.FailedToAcquireDataLock);
+					handleError("ThreadDispatcher NULL in OnModulationConstraintChanged()", PicamError.UnexpectedError);
 				}
 			}
 		}

@@ -65,7 +65,7 @@ namespace TorleTo.SensingDevices
         public PulseConstraint LoosestErrorConstraint
         {
             // Capable category is returned as the loosest error constraint.
-            get { lock (intPtrLock) { return (PulseConstraint)constraintBuilder.BuildConstraint(ConstraintCategory.Capable); } }
+            get { lock (intPtrLock) { return (PulseConstraint)constraintBuilder.BuildConstraint(ConstraintCategory.LoosestError); } }
         }
 
 
@@ -75,7 +75,7 @@ namespace TorleTo.SensingDevices
         public PulseConstraint TightestErrorConstraint
         {
             // Required category is returned as the tightest error constraint.
-            get { lock (intPtrLock) { return (PulseConstraint)constraintBuilder.BuildConstraint(ConstraintCategory.Required); } }
+            get { lock (intPtrLock) { return (PulseConstraint)constraintBuilder.BuildConstraint(ConstraintCategory.TightestError); } }
         }
 
 
@@ -85,7 +85,7 @@ namespace TorleTo.SensingDevices
         public PulseConstraint TightestConstraint
         {
             // Recommended category is returned as the tightest constraint.
-            get { lock (intPtrLock) { return (PulseConstraint)constraintBuilder.BuildConstraint(ConstraintCategory.Recommended); } }
+            get { lock (intPtrLock) { return (PulseConstraint)constraintBuilder.BuildConstraint(ConstraintCategory.Tightest); } }
         }
 
 

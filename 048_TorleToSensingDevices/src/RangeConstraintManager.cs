@@ -126,7 +126,7 @@ namespace TorleTo.SensingDevices
 				{
 					// Throws only when there is a public subscriber and no dispatcher; the earlier
 					// notifications have already run.
-					handleError("RangeConstraintManager::OnRangeConstraintChanged NULL", PicamError.FailedToAcquireDataLock);
+					handleError("RangeConstraintManager::OnRangeConstraintChanged NULL", PicamError.UnexpectedError);
 				}
 			}
 		}
@@ -167,7 +167,7 @@ namespace TorleTo.SensingDevices
 				{
 					// Built new on each read from the volatile category, under the lock so no
 					// Initialization runs at the same time.
-					return constraintBuilder.BuildConstraint(ConstraintCategory.ConstraintCategoryVolatile) as RangeConstraint<T>;
+					return constraintBuilder.BuildConstraint(ConstraintCategory.Tightest) as RangeConstraint<T>;
 				}
 			}
 		}
@@ -178,7 +178,7 @@ namespace TorleTo.SensingDevices
 			{
 				lock (intPtrLock)
 				{
-					return constraintBuilder.BuildConstraint(ConstraintCategory.ConstraintCategoryRequired) as RangeConstraint<T>;
+					return constraintBuilder.BuildConstraint(ConstraintCategory.TightestError) as RangeConstraint<T>;
 				}
 			}
 		}
@@ -189,7 +189,7 @@ namespace TorleTo.SensingDevices
 			{
 				lock (intPtrLock)
 				{
-					return constraintBuilder.BuildConstraint(ConstraintCategory.ConstraintCategoryCapable) as RangeConstraint<T>;
+					return constraintBuilder.BuildConstraint(ConstraintCategory.LoosestError) as RangeConstraint<T>;
 				}
 			}
 		}

@@ -129,7 +129,7 @@ namespace TorleTo.SensingDevices
                     }
                 // A timeout is reported as false so callers can poll again without catching an
                 // exception.
-                case PicamError.OperationTimedOut:
+                case PicamError.TimeOutOccurred:
                     {  
                         return false;  // not necessarily an error
                     }
@@ -224,12 +224,12 @@ namespace TorleTo.SensingDevices
         {
             String errMessage = String.Format("{0} Error {1}", errStr, retCode.ToString());
             // Any code whose name contains "Invalid" becomes ArgumentException, including
-            // InvalidArgument, so the ArgumentNullException branch below is never taken.
+            // InvalidParameterValue, so the ArgumentNullException branch below is never taken.
             if (retCode.ToString().Contains("Invalid"))
             {
                 throw new System.ArgumentException(errMessage);
             }
-            else if (PicamError.InvalidArgument == retCode)
+            else if (PicamError.InvalidParameterValue == retCode)
             {
                 throw new System.ArgumentNullException(errMessage);
             }

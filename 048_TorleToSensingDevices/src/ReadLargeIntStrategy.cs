@@ -101,11 +101,11 @@ namespace TorleTo.SensingDevices
         private void handleError(string errStr, PicamError retCode)
         {
             string errMsg = string.Format("{0} Error {1}", errStr, retCode.ToString());
-            // Error names that contain "Invalid" become ArgumentException, NullArgument becomes
+            // Error names that contain "Invalid" become ArgumentException, UnexpectedNullPointer becomes
             // ArgumentNullException, and everything else is treated as a device I/O failure.
             if (retCode.ToString().Contains("Invalid"))
                 throw new ArgumentException(errMsg);
-            else if (PicamError.NullArgument == retCode)
+            else if (PicamError.UnexpectedNullPointer == retCode)
                 throw new ArgumentNullException(errMsg);
             else
                 throw new IOException(errMsg);

@@ -92,11 +92,11 @@ namespace TorleTo.SensingDevices {
         private static void handleError( string errStr, PicamError retCode ) {
             string erroStr1 = string.Format( "{0} Error {1}", errStr, retCode.ToString() );
             // The exception type is chosen from the error name. Names containing "Invalid" map to
-            // ArgumentException, NullArgument to ArgumentNullException, and everything else to
+            // ArgumentException, UnexpectedNullPointer to ArgumentNullException, and everything else to
             // IOException.
             if( retCode.ToString().Contains( "Invalid" ) ) {
                 throw new ArgumentException( erroStr1 );
-            } else if( ( int ) PicamError.NullArgument == ( int ) retCode ) {
+            } else if( ( int ) PicamError.UnexpectedNullPointer == ( int ) retCode ) {
                 throw new ArgumentNullException( erroStr1 );
             } else {
                 throw new IOException( erroStr1 );

@@ -26,7 +26,7 @@ namespace TorleTo.SensingDevices
 		{
 			IntPtr output = IntPtr.Zero;
 			PicamError retCode = InteropCamSetting.GetParameterPulseDefaultValue(hcam, paramId, out output);
-	        if (PicamError.PicamError_None != retCode)
+	        if (PicamError.None != retCode)
 			{
 				String errStr = String.Format("ReadWritePulseStrategy ReadWriteStrategy GetDefaultValue {0}", paramId.ToString());
 				handleError(errStr, retCode);
@@ -50,7 +50,7 @@ namespace TorleTo.SensingDevices
 		{
 			IntPtr output = IntPtr.Zero;
 			PicamError retCode = InteropCamSetting.GetParameterPulseValue(hcam, paramId, out output);
-	        if (PicamError.PicamError_None != retCode)
+	        if (PicamError.None != retCode)
 			{
 				String errStr = String.Format("ReadWritePulseStrategy ReadWriteStrategy GetRWTypedValue {0}", paramId.ToString());
 				handleError(errStr, retCode);
@@ -70,7 +70,7 @@ namespace TorleTo.SensingDevices
 		private void destroyInteropPulse(IntPtr output)
 		{
 	        PicamError retCode = InteropCamSetting.DestroyPulse(output);
-	        if (PicamError.PicamError_None != retCode)
+	        if (PicamError.None != retCode)
 	        {
                  String errStr = String.Format("ReadWritePulseStrategy ReadWriteStrategy destroy {0}", paramId.ToString());
                  handleError(errStr, retCode);
@@ -83,7 +83,7 @@ namespace TorleTo.SensingDevices
 			if (null == pulse)
 			{
 				string errStr = String.Format("ReadWritePulseStrategy ReadWriteStrategy SetRWTypedValue = null {0}", paramId.ToString());
-                handleError(errStr, PicamError.PicamError_NullParameterValue );
+                handleError(errStr, PicamError.UnexpectedNullPointer );
 			}
 
 			//pulse
@@ -98,7 +98,7 @@ namespace TorleTo.SensingDevices
 			// The driver is passed the managed struct by reference, not the block filled above.
 			// That block is only written and then released.
 			PicamError retCode = InteropCamSetting.SetParameterPulseValue(hcam, paramId, ref interopPulse);
-			if (PicamError.PicamError_None != retCode)
+			if (PicamError.None != retCode)
 			{
 				string errStr = String.Format("ReadWritePulseStrategy ReadWriteStrategy SetRWTypedValue {0}", paramId.ToString());
                 handleError(errStr, retCode);
@@ -113,7 +113,7 @@ namespace TorleTo.SensingDevices
 			if (null == pulse)
 			{
 				string errStr = String.Format("ReadWritePulseStrategy ReadWriteStrategy CanSetRWTypedValue = null {0}", paramId.ToString());
-                handleError(errStr, PicamError.PicamError_NullParameterValue );
+                handleError(errStr, PicamError.UnexpectedNullPointer );
 			}
 
 			//pulse
@@ -129,7 +129,7 @@ namespace TorleTo.SensingDevices
 			// compliant is nonzero when the driver would accept this pulse. A failed query throws
 			// instead of returning false.
 			PicamError retCode = InteropCamSetting.CanSetParameterPulseValue(hcam, paramId, ref interopPulse, out compliant);
-			if (PicamError.PicamError_None != retCode)
+			if (PicamError.None != retCode)
 			{
 				string errStr = String.Format("ReadWritePulseStrategy ReadWriteStrategy CanSetRWTypedValue {0}", paramId.ToString());
                 handleError(errStr, retCode);
@@ -148,7 +148,7 @@ namespace TorleTo.SensingDevices
             string completeMessage =  String.Format("{0} Error {1}", errStr, retCode.ToString());
             if (retCode.ToString().Contains("Invalid"))
                 throw new ArgumentException(completeMessage);
-            else if (PicamError.PicamError_NullParameterValue == retCode)
+            else if (PicamError.UnexpectedNullPointer == retCode)
 	            throw new ArgumentNullException(completeMessage);
             else
                 throw new System.IO.IOException(completeMessage);

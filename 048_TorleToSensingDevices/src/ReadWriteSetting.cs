@@ -65,7 +65,7 @@ namespace TorleTo.SensingDevices
             {
                 HandleType hType;
                 interopCamera_.GetHandleType(cameraHandle, out hType);
-                if ((hType == HandleType.Model) || (hType == HandleType.Device))
+                if ((hType == HandleType.CameraModel) || (hType == HandleType.CameraDevice))
                 {
                     int online;
                     InteropCamSetting.CanSetParameterOnline(cameraHandle, paramId, out online);

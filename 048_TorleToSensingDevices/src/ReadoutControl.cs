@@ -29,35 +29,35 @@ namespace TorleTo.SensingDevices
 			// The mode is an enum carried as an integer, so it uses the integer read-write
 			// strategy inside a collection wrapper.
 			controlMode = (CollectionSetting<ReadoutControlMode>)
-				creator.CreateObject(Interop.PI.ParameterName.READOUT_CONTROL_MODE, "Camera.ReadoutControl.Mode", typeof(ReadoutControlMode), typeof(WrapperCollectionSetting<>), typeof(ReadWriteIntStrategy<>));
+				creator.CreateObject(Interop.PI.ParameterName.ReadoutMode, "Camera.ReadoutControl.Mode", typeof(ReadoutControlMode), typeof(WrapperCollectionSetting<>), typeof(ReadWriteIntStrategy<>));
 			// The orientation can only be read, so it is paired with a read-only wrapper and a
 			// read-only integer strategy.
 			readoutOrientation = (ReadOnlySetting<ReadoutOrientation>)
-				creator.CreateObject(Interop.PI.ParameterName.READOUT_ORIENTATION, "Camera.ReadoutControl.Orientation", typeof(ReadoutOrientation), typeof(WrapperReadOnlySetting<>), typeof(ReadIntStrategy<>));
+				creator.CreateObject(Interop.PI.ParameterName.ReadoutOrientation, "Camera.ReadoutControl.Orientation", typeof(ReadoutOrientation), typeof(WrapperReadOnlySetting<>), typeof(ReadIntStrategy<>));
 			// The readout time is computed from the current settings and cannot be written, so it
 			// gets a read-only double strategy.
 			timeCalculation = (ReadOnlySetting<double>)
-				creator.CreateObject(Interop.PI.ParameterName.READOUT_TIME_CALCULATION, "Camera.ReadoutControl.Time", typeof(double), typeof(WrapperReadOnlySetting<>), typeof(ReadDoubleStrategy<>));
+				creator.CreateObject(Interop.PI.ParameterName.ReadoutTimeCalculation, "Camera.ReadoutControl.Time", typeof(double), typeof(WrapperReadOnlySetting<>), typeof(ReadDoubleStrategy<>));
 			portCount = (CollectionSetting<int>)
-				creator.CreateObject(Interop.PI.ParameterName.READOUT_PORT_COUNT, "Camera.ReadoutControl.PortsUsed", typeof(int), typeof(WrapperCollectionSetting<>), typeof(ReadWriteIntStrategy<>));
+				creator.CreateObject(Interop.PI.ParameterName.ReadoutPortCount, "Camera.ReadoutControl.PortsUsed", typeof(int), typeof(WrapperCollectionSetting<>), typeof(ReadWriteIntStrategy<>));
 			kineticsWindowHeight = (RangeSetting<int>)
-				creator.CreateObject(Interop.PI.ParameterName.KINETICS_WINDOW_HEIGHT, "Camera.ReadoutControl.Kinetics.WindowHeight", typeof(int), typeof(WrapperRangeSetting<>), typeof(ReadWriteIntStrategy<>));
+				creator.CreateObject(Interop.PI.ParameterName.KineticsWindowHeight, "Camera.ReadoutControl.Kinetics.WindowHeight", typeof(int), typeof(WrapperRangeSetting<>), typeof(ReadWriteIntStrategy<>));
 			seNsRWindowHeight = (RangeSetting<int>)
-				creator.CreateObject(Interop.PI.ParameterName.SE_NSR_WINDOW_HEIGHT, "Camera.ReadoutControl.SeNsR.WindowHeight", typeof(int), typeof(WrapperRangeSetting<>), typeof(ReadWriteIntStrategy<>));
+				creator.CreateObject(Interop.PI.ParameterName.SeNsRWindowHeight, "Camera.ReadoutControl.SeNsR.WindowHeight", typeof(int), typeof(WrapperRangeSetting<>), typeof(ReadWriteIntStrategy<>));
 			verticalShiftRate = (CollectionSetting<double>)
-				creator.CreateObject(Interop.PI.ParameterName.VERTICAL_SHIFT_RATE, "Camera.ReadoutControl.VerticalShiftRate", typeof(double), typeof(WrapperCollectionSetting<>), typeof(ReadWriteDoubleStrategy<>));
+				creator.CreateObject(Interop.PI.ParameterName.VerticalShiftRate, "Camera.ReadoutControl.VerticalShiftRate", typeof(double), typeof(WrapperCollectionSetting<>), typeof(ReadWriteDoubleStrategy<>));
 			// Accumulations is a long, so it uses the large-integer strategy; the plain integer
 			// strategy would convert it through Int32.
 			accumulations = (RangeSetting<long>)
-				creator.CreateObject(Interop.PI.ParameterName.ACCUMULATIONS, "Camera.ReadoutControl.Accumulations", typeof(long), typeof(WrapperRangeSetting<>), typeof(ReadWriteLargeIntStrategy<>));
+				creator.CreateObject(Interop.PI.ParameterName.Accumulations, "Camera.ReadoutControl.Accumulations", typeof(long), typeof(WrapperRangeSetting<>), typeof(ReadWriteLargeIntStrategy<>));
             // This flag is a bool stored as a native integer; ReadWriteIntStrategy turns non-zero
             // into true when reading and true into 1 when writing.
             nondestructiveReadoutEnabled = (CollectionSetting<bool>)
-                creator.CreateObject(Interop.PI.ParameterName.NONDESTRUCTIVE_READOUT_ENABLED, "Camera.ReadoutControl.NondestructiveReadout.Enabled", typeof(bool), typeof(WrapperCollectionSetting<>), typeof(ReadWriteIntStrategy<>));
+                creator.CreateObject(Interop.PI.ParameterName.EnableNondestructiveReadout, "Camera.ReadoutControl.NondestructiveReadout.Enabled", typeof(bool), typeof(WrapperCollectionSetting<>), typeof(ReadWriteIntStrategy<>));
             // The period is a double range, and, as its own summary says, it applies only while
             // the readout is enabled.
             nondestructiveReadoutPeriod = (RangeSetting<double>)
-                creator.CreateObject(Interop.PI.ParameterName.NONDESTRUCTIVE_READOUT_PERIOD, "Camera.ReadoutControl.NondestructiveReadout.Period", typeof(double), typeof(WrapperRangeSetting<>), typeof(ReadWriteDoubleStrategy<>));
+                creator.CreateObject(Interop.PI.ParameterName.NondestructiveReadoutPeriod, "Camera.ReadoutControl.NondestructiveReadout.Period", typeof(double), typeof(WrapperRangeSetting<>), typeof(ReadWriteDoubleStrategy<>));
         }
 
 		/// <summary>

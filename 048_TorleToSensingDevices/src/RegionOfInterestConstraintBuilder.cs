@@ -10,7 +10,7 @@ namespace TorleTo.SensingDevices
     class RegionOfInterestConstraintBuilder : ConstraintBuilder
     {
         internal RegionOfInterestConstraintBuilder(long hcam, PI.ParameterName paramId)
-        :base(hcam, paramId, PI.ConstraintType.RegionsOfInterest)
+        :base(hcam, paramId, PI.ConstraintType.RegionOfInterest)
         {
             
         }
@@ -43,7 +43,7 @@ namespace TorleTo.SensingDevices
 
 
             if (result.Equals(IntPtr.Zero))
-                handleError("RegionOfInterestConstraintBuilder failed to initialize", PI.PicamError.NullParameter);
+                handleError("RegionOfInterestConstraintBuilder failed to initialize", PI.PicamError.UnexpectedNullPointer);
 
             // Dereference AF into CAF structure and save in constraint setting
             for (int i = 0; i < count; i++)

@@ -82,7 +82,7 @@ namespace TorleTo.SensingDevices
               newRules |= RegionsOfInterestValidationRules.VerticalSymmetry;
           // SymmetryBoundsBinning maps to SymmetryBounds.
           if ((rules & RegionsOfInterestConstraintRules.SymmetryBoundsBinning) != 0)
-              newRules |= RegionsOfInterestValidationRules.SymmetryBounds;
+              newRules |= RegionsOfInterestValidationRules.SymmetryBoundsBinning;
           return newRules;
       }
 

@@ -101,7 +101,7 @@ namespace TorleTo.SensingDevices
             this.hcam = cameraHandle;
             this.paramId = parameterId;
             this.constraintBuilder = new ConstraintFactory<RegionOfInterestCollection>(
-              this.hcam, this.paramId, ConstraintType.RegionsOfInterest, threadDispatcher);
+              this.hcam, this.paramId, ConstraintType.RegionOfInterest, threadDispatcher);
             // The read-only views wrap the live collections, so each later Clear and Add shows
             // through them without a new view being built.
             this.readOnlyRegionsOfInterestConstraint =
@@ -145,7 +145,7 @@ namespace TorleTo.SensingDevices
                     Monitor.Enter(this.intPtrLock, ref lockTaken);
                     // The loosest error constraint is built from the Error category on each read;
                     // nothing is cached.
-                    return (RegionsOfInterestConstraint)this.constraintBuilder.BuildConstraint(ConstraintCategory.Error);
+                    return (RegionsOfInterestConstraint)this.constraintBuilder.BuildConstraint(ConstraintCategory.LoosestError);
                 }
                 finally
                 {
@@ -169,7 +169,7 @@ namespace TorleTo.SensingDevices
                     Monitor.Enter(this.intPtrLock, ref lockTaken);
                     // The tightest error constraint is built from the Warning category, not from
                     // Error.
-                    return (RegionsOfInterestConstraint)this.constraintBuilder.BuildConstraint(ConstraintCategory.Warning);
+                    return (RegionsOfInterestConstraint)this.constraintBuilder.BuildConstraint(ConstraintCategory.TightestError);
                 }
                 finally
                 {
@@ -327,7 +327,7 @@ namespace TorleTo.SensingDevices
                     string msgErr = String.Format(CultureInfo.InvariantCulture, "ThreadDispatcher NULL in OnROIConstraintChanged()");
                     // A missing dispatcher throws on the native callback thread, and only when a
                     // client has subscribed.
-                    this.handleError(msgErr, PicamError.InvalidModel);
+                    this.handleError(msgErr, PicamError.InvalidDemoModel);
                 }
             }
         }

@@ -47,19 +47,19 @@ namespace TorleTo.SensingDevices
         /// </summary>
         internal SensorCleaning(CameraComponentFactory creator)
         {
-            FinalSectionHeight = (RangeSetting<int>)creator.CreateObject(ParameterName.CleanSectionFinalHeight, "Camera.Sensor.Cleaning.FinalSectionHeight",
+            FinalSectionHeight = (RangeSetting<int>)creator.CreateObject(ParameterName.CleanChunkParallelStrips, "Camera.Sensor.Cleaning.FinalSectionHeight",
                        typeof(Int32), typeof(WrapperRangeSetting<>), typeof(ReadWriteIntStrategy<>));
             // The setting named FinalSectionCount is driven by the CleanSectionFinalHeightCount
             // parameter.
-            FinalSectionRepeated = (RangeSetting<int>)creator.CreateObject(ParameterName.CleanSectionFinalHeightCount, "Camera.Sensor.Cleaning.FinalSectionCount",
+            FinalSectionRepeated = (RangeSetting<int>)creator.CreateObject(ParameterName.CleanChunkCount, "Camera.Sensor.Cleaning.FinalSectionCount",
                        typeof(Int32), typeof(WrapperRangeSetting<>), typeof(ReadWriteIntStrategy<>));
             // Boolean settings reuse the integer strategy, so the driver stores them as integers
             // and they are exposed as a collection of allowed values.
             CleanSerialRegister = (CollectionSetting<bool>)creator.CreateObject(ParameterName.CleanSerialRegister, "Camera.Sensor.Cleaning.CleanSerialRegister",
                        typeof(bool), typeof(WrapperCollectionSetting<>), typeof(ReadWriteIntStrategy<>));
-            CycleCount = (RangeSetting<int>)creator.CreateObject(ParameterName.CleanCycles, "Camera.Sensor.Cleaning.CycleCount",
+            CycleCount = (RangeSetting<int>)creator.CreateObject(ParameterName.CleanCycleCount, "Camera.Sensor.Cleaning.CycleCount",
                        typeof(Int32), typeof(WrapperRangeSetting<>), typeof(ReadWriteIntStrategy<>));
-            CycleHeight = (RangeSetting<int>)creator.CreateObject(ParameterName.CleanCycleHeight, "Camera.Sensor.Cleaning.CycleHeight",
+            CycleHeight = (RangeSetting<int>)creator.CreateObject(ParameterName.CleanCycleParallelStrips, "Camera.Sensor.Cleaning.CycleHeight",
                        typeof(Int32), typeof(WrapperRangeSetting<>), typeof(ReadWriteIntStrategy<>));
             CleanBeforeExposure = (CollectionSetting<bool>)creator.CreateObject(ParameterName.CleanBeforeExposure, "Camera.Sensor.Cleaning.CleanBeforeExposure",
                        typeof(bool), typeof(WrapperCollectionSetting<>), typeof(ReadWriteIntStrategy<>));
@@ -67,7 +67,7 @@ namespace TorleTo.SensingDevices
                        typeof(bool), typeof(WrapperCollectionSetting<>), typeof(ReadWriteIntStrategy<>));
             // Stop-on-pre-trigger is a sub-option of CleanUntilTrigger on the driver side, read
             // and written independently here.
-            StopCleaningOnPreTrigger = (CollectionSetting<bool>)creator.CreateObject(ParameterName.CleanUntilTriggerStopOnPreTrigger, "Camera.Sensor.Cleaning.StopCleaningOnPreTrigger",
+            StopCleaningOnPreTrigger = (CollectionSetting<bool>)creator.CreateObject(ParameterName.StopCleaningOnPreTrigger, "Camera.Sensor.Cleaning.StopCleaningOnPreTrigger",
                        typeof(bool), typeof(WrapperCollectionSetting<>), typeof(ReadWriteIntStrategy<>));
         }
     }

@@ -142,7 +142,7 @@ namespace TorleTo.SensingDevices
             sensorType = (ReadOnlySetting<SensorType>)creator.CreateObject(ParameterName.SensorType, "Camera.Sensor.Information.Type",
                 typeof(SensorType), typeof(WrapperReadOnlySetting<>), typeof(ReadIntStrategy<>));
             // Characteristics are an enum read through the integer strategy, like the sensor type.
-            ccdCharacteristics = (ReadOnlySetting<CcdCharacteristics>)creator.CreateObject(ParameterName.SensorInformationCharacteristics, "Camera.Sensor.Information.CcdCharacteristics",
+            ccdCharacteristics = (ReadOnlySetting<CcdCharacteristics>)creator.CreateObject(ParameterName.CcdCharacteristics, "Camera.Sensor.Information.CcdCharacteristics",
             typeof(CcdCharacteristics), typeof(WrapperReadOnlySetting<>), typeof(ReadIntStrategy<>));
 
             // Width and heights are read-only integers, so they reflect the sensor and not the

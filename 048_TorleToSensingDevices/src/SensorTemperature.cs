@@ -22,25 +22,25 @@ namespace TorleTo.SensingDevices
 			// The set point is a writable double range; its limits come from the range constraint
 			// manager of the setting.
 			setPoint = (RangeSetting<double>)
-				creator.CreateObject(Interop.PI.ParameterName.SENSOR_TEMPERATURE_SET_POINT, "Camera.Sensor.Temperature.SetPoint", typeof(double), typeof(WrapperRangeSetting<>), typeof(ReadWriteDoubleStrategy<>));
+				creator.CreateObject(Interop.PI.ParameterName.TemperatureSetPoint, "Camera.Sensor.Temperature.SetPoint", typeof(double), typeof(WrapperRangeSetting<>), typeof(ReadWriteDoubleStrategy<>));
 			reading = (ReadOnlySetting<double>)
-				creator.CreateObject(Interop.PI.ParameterName.SENSOR_TEMPERATURE_READING, "Camera.Sensor.Temperature.Reading", typeof(double), typeof(WrapperReadOnlySetting<>), typeof(ReadDoubleStrategy<>));
+				creator.CreateObject(Interop.PI.ParameterName.TemperatureReading, "Camera.Sensor.Temperature.Reading", typeof(double), typeof(WrapperReadOnlySetting<>), typeof(ReadDoubleStrategy<>));
 			// The status enums are read as native integers and cast to their enum type by
 			// ReadIntStrategy.
 			status = (ReadOnlySetting<SensorTemperatureStatus>)
-				creator.CreateObject(Interop.PI.ParameterName.SENSOR_TEMPERATURE_STATUS, "Camera.Sensor.Temperature.Status", typeof(SensorTemperatureStatus), typeof(WrapperReadOnlySetting<>), typeof(ReadIntStrategy<>));
+				creator.CreateObject(Interop.PI.ParameterName.TemperatureStatus, "Camera.Sensor.Temperature.Status", typeof(SensorTemperatureStatus), typeof(WrapperReadOnlySetting<>), typeof(ReadIntStrategy<>));
 			// A true value disables the fan; it is written as 1 through the integer strategy, and
 			// reading back turns any non-zero value into true.
 			disableCoolingFan = (CollectionSetting<bool>)
-				creator.CreateObject(Interop.PI.ParameterName.DISABLE_COOLING_FAN, "Camera.Sensor.Temperature.DisableCoolingFan", typeof(bool), typeof(WrapperCollectionSetting<>), typeof(ReadWriteIntStrategy<>));
+				creator.CreateObject(Interop.PI.ParameterName.DisableCoolingFan, "Camera.Sensor.Temperature.DisableCoolingFan", typeof(bool), typeof(WrapperCollectionSetting<>), typeof(ReadWriteIntStrategy<>));
 			coolingFanStatus = (ReadOnlySetting<CoolingFanStatus>)
-				creator.CreateObject(Interop.PI.ParameterName.COOLING_FAN_STATUS, "Camera.Sensor.Temperature.CoolingFanStatus", typeof(CoolingFanStatus), typeof(WrapperReadOnlySetting<>), typeof(ReadIntStrategy<>));
+				creator.CreateObject(Interop.PI.ParameterName.CoolingFanStatus, "Camera.Sensor.Temperature.CoolingFanStatus", typeof(CoolingFanStatus), typeof(WrapperReadOnlySetting<>), typeof(ReadIntStrategy<>));
 			// The heater flag is stored as a native integer; true is written as 1.
 			enableSensorWindowHeater = (CollectionSetting<bool>)
-				creator.CreateObject(Interop.PI.ParameterName.ENABLE_SENSOR_WINDOW_HEATER, "Camera.Sensor.Temperature.EnableSensorWindowHeater", typeof(bool), typeof(WrapperCollectionSetting<>), typeof(ReadWriteIntStrategy<>));
+				creator.CreateObject(Interop.PI.ParameterName.EnableSensorWindowHeater, "Camera.Sensor.Temperature.EnableSensorWindowHeater", typeof(bool), typeof(WrapperCollectionSetting<>), typeof(ReadWriteIntStrategy<>));
 			// The vacuum state can only be read; it is exposed through a read-only wrapper.
 			vacuumStatus = (ReadOnlySetting<VacuumStatus>)
-				creator.CreateObject(Interop.PI.ParameterName.VACUUM_STATUS, "Camera.Sensor.Temperature.VacuumStatus", typeof(VacuumStatus), typeof(WrapperReadOnlySetting<>), typeof(ReadIntStrategy<>));
+				creator.CreateObject(Interop.PI.ParameterName.VacuumStatus, "Camera.Sensor.Temperature.VacuumStatus", typeof(VacuumStatus), typeof(WrapperReadOnlySetting<>), typeof(ReadIntStrategy<>));
 		}
 
 		/// <summary>

@@ -91,7 +91,7 @@ namespace TorleTo.SensingDevices
 			{
 				HandleType handleType;
 				PicamError retCode = camInterop.GetHandleType(cameraHandle, out handleType);
-				if (retCode != PicamError.PicamError_None)
+				if (retCode != PicamError.None)
 				{
 					handleError("RegisterForExtrinsics failed", retCode);
 				}
@@ -112,7 +112,7 @@ namespace TorleTo.SensingDevices
 			{
 				DynamicsMask dynamics = DynamicsMask.None;
 				var retCode = InteropExtrinsic.GetParameterExtrinsicDynamics(this.cameraHandle, this.paramId, ref dynamics);
-				if (retCode != PicamError.PicamError_None)
+				if (retCode != PicamError.None)
 				{
 					handleError("GetParameterExtrinsicDynamics failed", retCode);
 				}
@@ -257,7 +257,7 @@ namespace TorleTo.SensingDevices
                 }
                 else
                 {
-                    handleError("ThreadDispatcher NULL in OnIsRelevantChanged()", PicamError.PicamError_NullParameterValue);
+                    handleError("ThreadDispatcher NULL in OnIsRelevantChanged()", PicamError.UnexpectedNullPointer);
                 }
             }
         }
@@ -275,7 +275,7 @@ namespace TorleTo.SensingDevices
                 }
                 else
                 {
-                    handleError("ThreadDispatcher NULL in OnValueAccessChanged()", PicamError.PicamError_NullParameterValue);
+                    handleError("ThreadDispatcher NULL in OnValueAccessChanged()", PicamError.UnexpectedNullPointer);
                 }
             }
 
@@ -351,7 +351,7 @@ namespace TorleTo.SensingDevices
                 }
                 else
                 {
-                    handleError("ThreadDispatcher NULL in OnValueChanged(Base ROI)", PicamError.PicamError_NullParameterValue);
+                    handleError("ThreadDispatcher NULL in OnValueChanged(Base ROI)", PicamError.UnexpectedNullPointer);
                 }
             }
         }
@@ -434,7 +434,7 @@ namespace TorleTo.SensingDevices
                 }
                 else
                 {
-                    handleError("ThreadDispatcher NULL in OnValueChanged(Enum)", PicamError.PicamError_NullParameterValue);
+                    handleError("ThreadDispatcher NULL in OnValueChanged(Enum)", PicamError.UnexpectedNullPointer);
                 }
             }
         }
@@ -453,7 +453,7 @@ namespace TorleTo.SensingDevices
                 }
                 else
                 {
-                    handleError("ThreadDispatcher NULL in OnValueChanged(double)", PicamError.PicamError_NullParameterValue);
+                    handleError("ThreadDispatcher NULL in OnValueChanged(double)", PicamError.UnexpectedNullPointer);
                 }
             }
         }
@@ -472,7 +472,7 @@ namespace TorleTo.SensingDevices
                 }
                 else
                 {
-                    handleError("ThreadDispatcher NULL in OnValueChanged(double)", PicamError.PicamError_NullParameterValue);
+                    handleError("ThreadDispatcher NULL in OnValueChanged(double)", PicamError.UnexpectedNullPointer);
                 }
             }
         }
@@ -491,7 +491,7 @@ namespace TorleTo.SensingDevices
                 }
                 else
                 {
-                    handleError("ThreadDispatcher NULL in OnValueChanged(<object> e)", PicamError.PicamError_NullParameterValue);
+                    handleError("ThreadDispatcher NULL in OnValueChanged(<object> e)", PicamError.UnexpectedNullPointer);
                 }
             }
         }
@@ -533,7 +533,7 @@ namespace TorleTo.SensingDevices
             string completeMessage = String.Format("{0} Error {1}", errStr, retCode.ToString());
             if (retCode.ToString().Contains("Invalid"))
                 throw new ArgumentException(completeMessage);
-            else if (PicamError.PicamError_NullParameterValue == retCode)
+            else if (PicamError.UnexpectedNullPointer == retCode)
                  throw new ArgumentNullException(completeMessage);
             else
                 throw new System.IO.IOException(completeMessage);

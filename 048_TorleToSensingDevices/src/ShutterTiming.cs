@@ -72,9 +72,9 @@ namespace TorleTo.SensingDevices
             // not a range.
             DelayResolution = (CollectionSetting<Double>)creator.CreateObject(ParameterName.ShutterDelayResolution, "Camera.ShutterTiming.DelayResolution",
                        typeof(Double), typeof(WrapperCollectionSetting<>), typeof(ReadWriteDoubleStrategy<>));
-            InternalShutterType = (ReadOnlySetting<ShutterType>)creator.CreateObject(ParameterName.ShutterType, "Camera.ShutterTiming.Shutter.Internal.Type",
+            InternalShutterType = (ReadOnlySetting<ShutterType>)creator.CreateObject(ParameterName.InternalShutterType, "Camera.ShutterTiming.Shutter.Internal.Type",
                       typeof(ShutterType), typeof(WrapperReadOnlySetting<>), typeof(ReadIntStrategy<>));
-            InternalShutterStatus = (ReadOnlySetting<ShutterStatus>)creator.CreateObject(ParameterName.ShutterStatus, "Camera.ShutterTiming.Shutter.Internal.Status",
+            InternalShutterStatus = (ReadOnlySetting<ShutterStatus>)creator.CreateObject(ParameterName.InternalShutterStatus, "Camera.ShutterTiming.Shutter.Internal.Status",
                       typeof(ShutterStatus), typeof(WrapperReadOnlySetting<>), typeof(ReadIntStrategy<>));
 
             ExternalShutterType = (ReadOnlySetting<ShutterType>)creator.CreateObject(ParameterName.ExternalShutterType, "Camera.ShutterTiming.Shutter.External.Type",
@@ -84,11 +84,11 @@ namespace TorleTo.SensingDevices
 
             // The active shutter setting is bound to the ShutterMode parameter, not to a parameter
             // of the same name.
-            ActiveShutter = (CollectionSetting<ActiveShutter>)creator.CreateObject(ParameterName.ShutterMode, "Camera.ShutterTiming.Shutter.Active",
+            ActiveShutter = (CollectionSetting<ActiveShutter>)creator.CreateObject(ParameterName.ActiveShutter, "Camera.ShutterTiming.Shutter.Active",
                        typeof(ActiveShutter), typeof(WrapperCollectionSetting<>), typeof(ReadWriteIntStrategy<>));
             // Reports the timing mode that results while the shutter is inactive; it can only be
             // read.
-            InactiveModeResult = (ReadOnlySetting<ShutterTimingMode>)creator.CreateObject(ParameterName.ShutterTimingModeInactiveResult, "Camera.ShutterTiming.InactiveModeResult",
+            InactiveModeResult = (ReadOnlySetting<ShutterTimingMode>)creator.CreateObject(ParameterName.InactiveShutterTimingModeResult, "Camera.ShutterTiming.InactiveModeResult",
                        typeof(ShutterTimingMode), typeof(WrapperReadOnlySetting<>), typeof(ReadIntStrategy<>));
         }
 

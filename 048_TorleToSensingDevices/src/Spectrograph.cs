@@ -63,36 +63,36 @@ namespace TorleTo.SensingDevices
         {
             // The setpoint uses the targeted wavelength, while the reading below uses the current
             // wavelength, so the two can differ while the grating moves.
-            CenterWavelengthSetpoint = (RangeSetting<double>)creator.CreateObject(ParameterName.SpectrometerTargetedWavelength, "Camera.Spectrograph.CenterWavelength.SetPoint",
+            CenterWavelengthSetpoint = (RangeSetting<double>)creator.CreateObject(ParameterName.CenterWavelengthSetPoint, "Camera.Spectrograph.CenterWavelength.SetPoint",
                        typeof(double), typeof(WrapperRangeSetting<>), typeof(ReadWriteDoubleStrategy<>));
 
-            CenterWavelengthReading = (ReadOnlySetting<double>)creator.CreateObject(ParameterName.SpectrometerCurrentWavelength, "Camera.Spectrograph.CenterWavelength.Reading",
+            CenterWavelengthReading = (ReadOnlySetting<double>)creator.CreateObject(ParameterName.CenterWavelengthReading, "Camera.Spectrograph.CenterWavelength.Reading",
                       typeof(double), typeof(WrapperReadOnlySetting<>), typeof(ReadDoubleStrategy<>));
 
             // The status is an enum read through the integer strategy, so the driver integer
             // values must match the CenterWavelengthStatus members.
-            this.CenterWavelengthStatus = (ReadOnlySetting<CenterWavelengthStatus>)creator.CreateObject(ParameterName.SpectrometerStatus, "Camera.Spectrograph.CenterWavelength.Status",
+            this.CenterWavelengthStatus = (ReadOnlySetting<CenterWavelengthStatus>)creator.CreateObject(ParameterName.CenterWavelengthStatus, "Camera.Spectrograph.CenterWavelength.Status",
                       typeof(CenterWavelengthStatus), typeof(WrapperReadOnlySetting<>), typeof(ReadIntStrategy<>));
 
-            FocalLength = (ReadOnlySetting<double>)creator.CreateObject(ParameterName.SpectrometerFocalLength, "Camera.Spectrograph.CalibrationInformation.FocalLength",
+            FocalLength = (ReadOnlySetting<double>)creator.CreateObject(ParameterName.FocalLength, "Camera.Spectrograph.CalibrationInformation.FocalLength",
                       typeof(double), typeof(WrapperReadOnlySetting<>), typeof(ReadDoubleStrategy<>));
 
             // Gamma and the detector angle are published under calibration information names
             // rather than the property names.
-            Gamma = (ReadOnlySetting<double>)creator.CreateObject(ParameterName.SpectrometerInclusionAngle, "Camera.Spectrograph.CalibrationInformation.InclusionAngle",
+            Gamma = (ReadOnlySetting<double>)creator.CreateObject(ParameterName.InclusionAngle, "Camera.Spectrograph.CalibrationInformation.InclusionAngle",
                       typeof(double), typeof(WrapperReadOnlySetting<>), typeof(ReadDoubleStrategy<>));
 
-            DetectorAngle = (ReadOnlySetting<double>)creator.CreateObject(ParameterName.SpectrometerDetectorAngle, "Camera.Spectrograph.CalibrationInformation.SensorAngle",
+            DetectorAngle = (ReadOnlySetting<double>)creator.CreateObject(ParameterName.SensorAngle, "Camera.Spectrograph.CalibrationInformation.SensorAngle",
                       typeof(double), typeof(WrapperReadOnlySetting<>), typeof(ReadDoubleStrategy<>));
 
-            Blazing = (ReadOnlySetting<double>)creator.CreateObject(ParameterName.SpectrometerGratingBlazeWavelength, "Camera.Spectrograph.Grating.BlazingWavelength",
+            Blazing = (ReadOnlySetting<double>)creator.CreateObject(ParameterName.GratingBlazingWavelength, "Camera.Spectrograph.Grating.BlazingWavelength",
                       typeof(double), typeof(WrapperReadOnlySetting<>), typeof(ReadDoubleStrategy<>));
-            GroovesPerMM = (ReadOnlySetting<double>)creator.CreateObject(ParameterName.SpectrometerGratingGrooveDensity, "Camera.Spectrograph.Grating.GrooveDensity",
+            GroovesPerMM = (ReadOnlySetting<double>)creator.CreateObject(ParameterName.GratingGrooveDensity, "Camera.Spectrograph.Grating.GrooveDensity",
                       typeof(double), typeof(WrapperReadOnlySetting<>), typeof(ReadDoubleStrategy<>));
             // Grating type and coating are also enums carried as integers by the read strategy.
-            Grating = (ReadOnlySetting<GratingType>)creator.CreateObject(ParameterName.SpectrometerGratingType, "Camera.Spectrograph.Grating.Type",
+            Grating = (ReadOnlySetting<GratingType>)creator.CreateObject(ParameterName.GratingType, "Camera.Spectrograph.Grating.Type",
                       typeof(GratingType), typeof(WrapperReadOnlySetting<>), typeof(ReadIntStrategy<>));
-            Coating = (ReadOnlySetting<GratingCoating>)creator.CreateObject(ParameterName.SpectrometerGratingCoating, "Camera.Spectrograph.Grating.Coating",
+            Coating = (ReadOnlySetting<GratingCoating>)creator.CreateObject(ParameterName.GratingCoating, "Camera.Spectrograph.Grating.Coating",
                       typeof(GratingCoating), typeof(WrapperReadOnlySetting<>), typeof(ReadIntStrategy<>));
         }
     }

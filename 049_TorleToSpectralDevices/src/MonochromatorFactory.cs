@@ -377,10 +377,10 @@ namespace TorleTo.SpectralDevices
             ApiMirror.GetDiverterPositionDescription(monoEnum, 1, divertorDescription, out errCode);
             MonoSlit.GetExitSlit(monoEnum, out exitPortLocation, out errCode);
             List<OpticalPortLocation> ports = new List<OpticalPortLocation>();
-            ports.Add(OpticalPortLocation.OPTICAL_PORT_FRONT);
-            ports.Add(OpticalPortLocation.OPTICAL_PORT_SIDE);
-            ports.Add(OpticalPortLocation.OPTICAL_PORT_BACK);
-            ports.Add(OpticalPortLocation.OPTICAL_PORT_AUXILIARY);
+            ports.Add(OpticalPortLocation.FrontEntrance);
+            ports.Add(OpticalPortLocation.SideEntrance);
+            ports.Add(OpticalPortLocation.FrontExit);
+            ports.Add(OpticalPortLocation.SideExit);
             foreach (OpticalPortLocation tempPortLoc in ports)
             {
                 if (!MonoSlit.GetDescription(tempPortLoc, portDescription, out errCode))
@@ -389,10 +389,10 @@ namespace TorleTo.SpectralDevices
                 { handleError(errCode); }
                 if (!MonoSlit.GetShutterType(monoEnum, tempPortLoc, out portShutterType, out errCode))
                 { handleError(errCode); }
-                if (portType != OpticalPortType.OPTICAL_PORT_TYPE_EMPTY)
+                if (portType != OpticalPortType.OpenSpace)
                 {
                     tempMonoSlit = new SlitInfor(tempPortLoc, portDescription.ToString(), portType, mono.tag, portShutterType);
-                    if (OpticalPortType.OPTICAL_PORT_TYPE_MOTORIZED == portType)
+                    if (OpticalPortType.ContinuouslyMotorizedSlit == portType)
                     {
                         isMotorzided = true;
                         if (!MonoSlit.GetWidth(monoEnum, tempPortLoc, out width, out errCode))
@@ -409,7 +409,7 @@ namespace TorleTo.SpectralDevices
                     }
 
                     bool Found = false;
-                    if (tempPortLoc == OpticalPortLocation.OPTICAL_PORT_SIDE || tempPortLoc == OpticalPortLocation.OPTICAL_PORT_FRONT)
+                    if (tempPortLoc == OpticalPortLocation.SideEntrance || tempPortLoc == OpticalPortLocation.FrontEntrance)
                     {
                         if (isMotorzided)
                         {

@@ -592,8 +592,8 @@ namespace TorleTo.SpectralDevices
             // communicate.
             Tag tag = new Tag(mName, serNo, "0", -1);
             //---- Setting the attribute of slits
-            SlitInfor entrSlitAttri = new SlitInfor(OpticalPortLocation.EntranceSlitAssembly, "Entrance", OpticalPortType.Slit, tag);
-            SlitInfor exitSlitAttri = new SlitInfor(OpticalPortLocation.ExitSlitAssembly, "Exit", OpticalPortType.ExitPort, tag);
+            SlitInfor entrSlitAttri = new SlitInfor(OpticalPortLocation.EntranceSlitAssembly, "Entrance", OpticalPortType.ManualSlit, tag);
+            SlitInfor exitSlitAttri = new SlitInfor(OpticalPortLocation.ExitSlitAssembly, "Exit", OpticalPortType.FocalPlane, tag);
 
               
             // Null dispatcher means these ports raise no dispatched events.

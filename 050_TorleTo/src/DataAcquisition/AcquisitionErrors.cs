@@ -24,13 +24,5 @@ namespace TorleTo.DataAcquisition
         AcquisitionInProgress   = 1 << 5,
 
         StopRequested           = 1 << 6,
-
-        NoError                 = None,
-
-        BufferOverrun           = DataLost,
-
-        EstimatedReadoutTimeExceeded = DataNotArriving,
-
-        UnknownInternalError    = CameraFaulted,
     }
 }

@@ -272,7 +272,6 @@ namespace TorleTo.SensingDevices
         NotConnected = 1,
         Connected = 2,
         Overheated = 3,
-        OpenedNotConnected = NotConnected,
     }
 
     public enum ShutterTimingMode

@@ -92,14 +92,6 @@ namespace TorleTo.SpectralDevices {
         
         FrontExit = 4,
 
-        OPTICAL_PORT_SIDE = SideEntrance,
-
-        OPTICAL_PORT_FRONT = FrontEntrance,
-
-        OPTICAL_PORT_BACK = FrontExit,
-
-        OPTICAL_PORT_AUXILIARY = SideExit,
-
         Left = 6,
 
         Right = 7,
@@ -164,14 +156,6 @@ namespace TorleTo.SpectralDevices {
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
         ContinuouslyMotorizedSlitAndFiberAdapter = 9,
-
-        OPTICAL_PORT_TYPE_EMPTY = OpenSpace,
-
-        OPTICAL_PORT_TYPE_MOTORIZED = ContinuouslyMotorizedSlit,
-
-        Slit = ManualSlit,
-
-        ExitPort = FocalPlane,
     }
     
     public enum ShutterAccessoryTimingMode {

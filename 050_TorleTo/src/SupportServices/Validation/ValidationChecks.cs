@@ -270,8 +270,6 @@ namespace TorleTo.SupportServices.Validation {
         VerticalSymmetry = 8,
   
         SymmetryBoundsBinning = 16,
-
-        SymmetryBounds = SymmetryBoundsBinning,
     }
     
     /// <summary>
