@@ -1,9 +1,12 @@
 // Stand-in for the Actipro editors: masked, colour and part-based edit boxes and the enum list box, as plain WPF controls.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
+using ActiproSoftware.Windows.Controls.Editors.Parts;
 
 namespace ActiproSoftware.Windows.Controls.Editors
 {
@@ -54,15 +57,26 @@ namespace ActiproSoftware.Windows.Controls.Editors
         public Visibility SpinnerVisibility { get; set; }
     }
 
-    /// <summary>List box that lists the values of EnumType.</summary>
+    /// <summary>List box that lists each value of EnumType once, shown by its [Description]; SelectedValue is the enum value.</summary>
     public class EnumListBox : ListBox
     {
         Type enumType;
 
+        public EnumListBox()
+        {
+            SelectedValuePath = "Key";
+            DisplayMemberPath = "Value";
+        }
+
         public Type EnumType
         {
             get { return enumType; }
-            set { enumType = value; ItemsSource = value == null ? null : Enum.GetValues(value); }
+            set
+            {
+                enumType = value;
+                ItemsSource = value == null ? null : Enum.GetValues(value).Cast<object>().Distinct()
+                    .Select(item => new KeyValuePair<object, string>(item, EnumPart.GetDisplayText(item))).ToList();
+            }
         }
     }
 }

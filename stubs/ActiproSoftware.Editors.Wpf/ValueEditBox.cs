@@ -55,15 +55,21 @@ namespace ActiproSoftware.Windows.Controls.Editors
             return value.HasValue ? value.Value.ToString(format, CultureInfo.CurrentCulture) : "";
         }
 
-        protected override void OnKeyDown(KeyEventArgs e)
+        /// <summary>Up/Down step the value here, before the TextBox's own line commands take them.</summary>
+        protected override void OnPreviewKeyDown(KeyEventArgs e)
         {
-            if (e.Key == Key.Return)
-                Commit();
-            else if ((e.Key == Key.Up || e.Key == Key.Down) && Value.HasValue)
+            if ((e.Key == Key.Up || e.Key == Key.Down) && Value.HasValue)
             {
                 Change(Step(Value.Value, e.Key == Key.Up ? 1 : -1));
                 e.Handled = true;
             }
+            base.OnPreviewKeyDown(e);
+        }
+
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            if (e.Key == Key.Return)
+                Commit();
             base.OnKeyDown(e);
         }
 
@@ -89,10 +95,8 @@ namespace ActiproSoftware.Windows.Controls.Editors
         {
             if (Minimum.HasValue && Comparer<T>.Default.Compare(value, Minimum.Value) < 0) value = Minimum.Value;
             if (Maximum.HasValue && Comparer<T>.Default.Compare(value, Maximum.Value) > 0) value = Maximum.Value;
-            var changing = new PropertyChangingRoutedEventArgs<T?>(null, this, Value, value);
-            ValueChanging?.Invoke(this, changing);
-            if (!changing.Cancel)
-                Value = value;
+            ValueChanging?.Invoke(this, new PropertyChangingRoutedEventArgs<T?>(null, this, Value, value));
+            Value = value;
             Text = FormatValue(Value);
         }
 

@@ -45,12 +45,7 @@ namespace ActiproSoftware.Windows.Controls
             set
             {
                 if (value && !popup.IsOpen)
-                {
-                    var opening = new CancelRoutedEventArgs(null, this);
-                    PopupOpening?.Invoke(this, opening);
-                    if (opening.Cancel)
-                        return;
-                }
+                    PopupOpening?.Invoke(this, new CancelRoutedEventArgs(null, this));
                 popup.IsOpen = value;
             }
         }

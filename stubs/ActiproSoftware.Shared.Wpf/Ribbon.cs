@@ -72,7 +72,7 @@ namespace ActiproSoftware.Windows.Controls.Ribbon.Controls
         public ImageSource ImageSourceSmall { get { return imageSourceSmall; } set { imageSourceSmall = value; Content = RibbonItems.Face(label, imageSourceSmall, imageSourceLarge); } }
         public ImageSource ImageSourceLarge { get { return imageSourceLarge; } set { imageSourceLarge = value; Content = RibbonItems.Face(label, imageSourceSmall, imageSourceLarge); } }
 
-        public static new readonly RoutedEvent ClickEvent = EventManager.RegisterRoutedEvent("Click", RoutingStrategy.Bubble, typeof(EventHandler<ExecuteRoutedEventArgs>), typeof(Button));
+        static new readonly RoutedEvent ClickEvent = EventManager.RegisterRoutedEvent("Click", RoutingStrategy.Bubble, typeof(EventHandler<ExecuteRoutedEventArgs>), typeof(Button));
 
         public new event EventHandler<ExecuteRoutedEventArgs> Click
         {
@@ -150,15 +150,11 @@ namespace ActiproSoftware.Windows.Controls.Ribbon.Controls
 
 namespace ActiproSoftware.Windows.DocumentManagement
 {
-    /// <summary>Keeps the documents opened, most recent first.</summary>
+    /// <summary>Told of each opened document; keeps no list, as nothing in the program reads one.</summary>
     public class RecentDocumentManager
     {
-        readonly List<Uri> recentDocuments = new List<Uri>();
-
         public void NotifyDocumentOpened(Uri uri)
         {
-            recentDocuments.Remove(uri);
-            recentDocuments.Insert(0, uri);
         }
     }
 }

@@ -6,7 +6,6 @@ namespace ActiproSoftware.Windows
     public class CancelRoutedEventArgs : RoutedEventArgs
     {
         public CancelRoutedEventArgs(RoutedEvent routedEvent, object source) : base(routedEvent, source) { }
-        public bool Cancel { get; set; }
     }
 
     public class PropertyChangedRoutedEventArgs<T> : RoutedEventArgs
@@ -23,7 +22,6 @@ namespace ActiproSoftware.Windows
     {
         public PropertyChangingRoutedEventArgs(RoutedEvent routedEvent, object source, T oldValue, T newValue)
             : base(routedEvent, source, oldValue, newValue) { }
-        public bool Cancel { get; set; }
     }
 
     public class ObjectPropertyChangedRoutedEventArgs : PropertyChangedRoutedEventArgs<object>

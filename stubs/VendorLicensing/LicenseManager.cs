@@ -11,11 +11,11 @@ namespace PrincetonInstruments.Licensing
 	{
 		public sealed class LicenseInformation
 		{
-			public int FeatureID { get; set; }
-			public TimeSpan? RemainingTime { get; set; }
-			public bool Perpetual { get; set; }
-			public bool IsHardwareKey { get; set; }
-			public bool IsDealerKey { get; set; }
+			public int FeatureID { get; }
+			public TimeSpan? RemainingTime { get; }
+			public bool Perpetual { get; }
+			public bool IsHardwareKey { get; }
+			public bool IsDealerKey { get; }
 		}
 
 		public static LicenseManager Instance { get; } = new LicenseManager();
