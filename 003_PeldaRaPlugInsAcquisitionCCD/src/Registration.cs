@@ -4,7 +4,7 @@ using PeldaRa.Library.PlugInSystem;
 namespace PeldaRa.PlugIns.Acquisition.CCD
 {
     /// <summary>
-    /// This class is used for auto registration (written like 005's: nothing registered this part's controls)
+    /// This class is used for auto registration
     /// </summary>
     public class Registration : PlugInBaseRegister
     {

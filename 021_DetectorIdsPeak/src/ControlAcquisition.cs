@@ -1,4 +1,3 @@
-// The "IDS Imaging" window that Registration opens (missing from the part, written from its caller): pick a camera, show its live image.
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -6,6 +5,9 @@ using System.Windows.Threading;
 
 namespace DetectorIdsPeak
 {
+    /// <summary>
+    /// The "IDS Imaging" window: pick a camera, show its live image.
+    /// </summary>
     public class ControlAcquisition : Window
     {
         private readonly ComboBox ctrlDetector = new ComboBox() { MinWidth = 200 };

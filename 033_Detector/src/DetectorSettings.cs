@@ -1,7 +1,9 @@
-// Settings of the SR8xx lock-in detector (missing from the part, written from Detector.cs), saved as XML per serial number.
-// The index fields are the instrument's setting indexes; the string fields hold the text the settings panel shows for them.
 namespace Detector
 {
+    /// <summary>
+    /// Settings of the SR8xx lock-in detector, saved as XML per serial number. The index fields are the
+    /// instrument's setting indexes; the string fields hold the text the settings panel shows for them.
+    /// </summary>
     public class DetectorSettings
     {
         public string Serialnumber = "";

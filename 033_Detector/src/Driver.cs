@@ -1,10 +1,12 @@
-// Driver and Registration of the SR8xx lock-in plug-in (missing from the part, written from Detector.cs as in the sibling 032): probes the serial ports.
 using PeldaRa.Hardware.Detector;
 using PeldaRa.Library.IO.SerialPort;
 using PeldaRa.Library.PlugInSystem;
 
 namespace Detector
 {
+    /// <summary>
+    /// Driver of the SR8xx lock-in amplifiers: probes the serial ports.
+    /// </summary>
     public class Driver : DetectorDriverBase
     {
         public Driver()

@@ -1,9 +1,11 @@
-// Settings panel of the SR8xx lock-in detector (missing from the part, written from Detector.cs).
 using System.Windows;
 using PeldaRa.Hardware.Detector;
 
 namespace Detector
 {
+    /// <summary>
+    /// Settings panel of the SR8xx lock-in detector.
+    /// </summary>
     public partial class SettingsControl : SettingsUIBase
     {
         private Detector detector = null;

@@ -1,10 +1,12 @@
-// The Valtato driver, written like the sibling spectrometer drivers (039, 040): lists the connected devices by serial number and creates Device objects.
 using System;
 using System.Collections.Generic;
 using PeldaRa.Hardware.Spectrometer;
 
 namespace Driver.Spectrometer.Valtato
 {
+    /// <summary>
+    /// The Valtato driver: lists the connected devices by serial number and creates Device objects.
+    /// </summary>
     public class Driver : ISpectrometerDriver
     {
         public string DriverName { get { return "Valtato"; } }

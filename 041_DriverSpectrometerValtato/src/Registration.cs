@@ -1,8 +1,10 @@
-// Plug-in registration of the Valtato driver, as its sibling spectrometer drivers (039, 040) register.
 using PeldaRa.Library.PlugInSystem;
 
 namespace Driver.Spectrometer.Valtato
 {
+    /// <summary>
+    /// Registers the Valtato driver and looks for its spectrometers.
+    /// </summary>
     public class Registration : PlugInBaseRegister
     {
         public void main()

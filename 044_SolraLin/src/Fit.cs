@@ -1,4 +1,3 @@
-// Least-squares fit of one peak, written from its callers (spot position of Device and ServiceControl), through MathNet.Numerics' Levenberg-Marquardt.
 using System.Linq;
 using MathNet.Numerics.LinearAlgebra;
 using MathNet.Numerics.Optimization;
@@ -6,6 +5,9 @@ using VistaControl.Math.Curves;
 
 namespace VistaControl.Math.NumericalMethods
 {
+    /// <summary>
+    /// Least-squares fit of one peak, through MathNet.Numerics' Levenberg-Marquardt.
+    /// </summary>
     public static class Fit
     {
         /// <summary>

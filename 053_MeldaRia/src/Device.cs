@@ -1,5 +1,3 @@
-// The camera of the library (missing from the part, written from its callers in 053 and 030): serial commands of
-// SerCmdConstants go out over the UART channel (A), frames come in over the FIFO channel (B).
 using System;
 using System.Globalization;
 using System.Linq;
@@ -8,6 +6,10 @@ using FTD2XX_NET;
 
 namespace MeldaRia
 {
+    /// <summary>
+    /// The camera: serial commands of SerCmdConstants go out over the UART channel (A), frames come in
+    /// over the FIFO channel (B).
+    /// </summary>
     public class Device
     {
         /// <summary>Channel A of the 2232H: serial commands.</summary>

@@ -1,4 +1,4 @@
-// Stand-in for the Andor SDK 2 .NET wrapper (ATMCD64CS): no camera is attached, so Initialize reports no camera and every camera call reports "not initialised".
+// Stand-in for the Andor SDK 2 .NET wrapper (ATMCD64CS): no camera is attached, so Initialize reports no camera, the camera list is empty and every camera call reports "not initialised".
 namespace ATMCD64CS
 {
     public class AndorSDK

@@ -1,4 +1,3 @@
-// Members of the partial AndorSDK (and its ErrorCodes) that its callers use and AndorSDK.cs lacks, written from those callers.
 using System;
 using System.Collections.Generic;
 using PeldaRa.Hardware.Detector;
@@ -12,6 +11,9 @@ namespace DetectorAndorCMOS
     {
     }
 
+    /// <summary>
+    /// Enumerated feature options and single-image acquisition over the SDK calls.
+    /// </summary>
     public unsafe partial class AndorSDK
     {
         /// <summary>

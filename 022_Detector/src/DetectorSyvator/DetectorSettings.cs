@@ -1,9 +1,11 @@
-// Settings classes of the Syvator detector (missing from the part, written from FrameGrabber.cs), saved as XML per camera.
 using System.Collections.Generic;
 using PeldaRa.Hardware.Detector;
 
 namespace DetectorSyvator
 {
+    /// <summary>
+    /// Settings of the Syvator detector, saved as XML per camera.
+    /// </summary>
     public class DetectorSettings : SettingsBase
     {
         /// <summary>Index into the camera's binning list; -1 until one is chosen.</summary>

@@ -1,6 +1,7 @@
-// Enums of the MUCam32 camera library that wrapper.cs marshals (missing from the part): the members the code uses, in an order the part does not give.
 namespace DetectorSyvator
 {
+    // Enums of the MUCam32 camera library that wrapper passes by value. Their members and values are
+    // this file's own, not those of the library's header.
     public enum MUCam_Type { }
 
     public enum MUCam_Format

@@ -1,8 +1,10 @@
-// Registration and Global of the Syvator plug-in (missing from the part), as in the sibling detector plug-ins.
 using PeldaRa.Library.PlugInSystem;
 
 namespace DetectorSyvator
 {
+    /// <summary>
+    /// Registers the Syvator detector driver.
+    /// </summary>
     public class Registration : PlugInBaseRegister
     {
         public void main()

@@ -1,8 +1,10 @@
-// Settings panel of the Syvator detector (missing from the part, written from FrameGrabber.cs).
 using PeldaRa.Hardware.Detector;
 
 namespace DetectorSyvator
 {
+    /// <summary>
+    /// Settings panel of the Syvator detector.
+    /// </summary>
     public partial class SettingsControl : SettingsUIBase
     {
         private Detector detector = null;

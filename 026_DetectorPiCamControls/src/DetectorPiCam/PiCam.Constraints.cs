@@ -1,8 +1,10 @@
-// The other half of the partial PiCam, written from its callers: the managed getters of the parameter constraints and of enumeration names.
 using System;
 
 namespace DetectorPiCam
 {
+    /// <summary>
+    /// Managed getters of the parameter constraints and of enumeration names.
+    /// </summary>
     public partial class PiCam
     {
         /// <summary>

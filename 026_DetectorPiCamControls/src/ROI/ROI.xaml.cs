@@ -1,4 +1,3 @@
-// The custom region's list entry that CustomRegion creates, written from its caller like the other detector plug-ins' ROI control.
 using System.Windows.Controls;
 using PeldaRa.Hardware.Detector;
 

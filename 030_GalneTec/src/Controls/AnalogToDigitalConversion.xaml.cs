@@ -1,6 +1,8 @@
-// The ADC panel that 030's Settings.xaml and AnalogGain name (missing from the part), written from their callers.
 namespace GalneTec.Controls
 {
+    /// <summary>
+    /// The analog-to-digital conversion panel of the Raptor settings.
+    /// </summary>
     public partial class AnalogToDigitalConversion : System.Windows.Controls.UserControl
     {
         public GalneTec.Raptor.Detector detector = null;

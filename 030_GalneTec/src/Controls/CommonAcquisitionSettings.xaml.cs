@@ -1,7 +1,8 @@
-// The common acquisition panel that 030's Settings.xaml and ExposureTime name (missing from the part), written from
-// their callers like the Ninox part's panel: it shows and saves Settings.Common.
 namespace GalneTec.Controls
 {
+    /// <summary>
+    /// The common acquisition panel of the Raptor settings: it shows and saves Settings.Common.
+    /// </summary>
     public partial class CommonAcquisitionSettings : System.Windows.Controls.UserControl
     {
         public GalneTec.Raptor.Detector detector = null;

@@ -1,6 +1,8 @@
-// The readout panel that 030's Settings.xaml and ReadoutControlMode name (missing from the part), written from their callers.
 namespace GalneTec.Controls
 {
+    /// <summary>
+    /// The readout panel of the Raptor settings.
+    /// </summary>
     public partial class ReadoutControl : System.Windows.Controls.UserControl
     {
         public GalneTec.Raptor.Detector detector = null;

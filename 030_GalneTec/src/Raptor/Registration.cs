@@ -1,8 +1,10 @@
-// Registration of the Raptor camera driver (missing from the part; nothing registered it), as the Ninox part registers its driver.
 using PeldaRa.Library.PlugInSystem;
 
 namespace GalneTec.Raptor
 {
+    /// <summary>
+    /// Registers the Raptor camera driver.
+    /// </summary>
     public class Registration : PlugInBaseRegister
     {
         public void main()

@@ -1,11 +1,12 @@
-// The camera type dialog that Driver.SearchDetectors opens for each found camera (missing from the part), written
-// from its caller: the chosen type is stored in the detector's properties and sets the device's chip geometry,
-// which SearchDetectors then saves.
 using System;
 using System.Windows;
 
 namespace GalneTec.Windows
 {
+    /// <summary>
+    /// Asks the type of a found camera: the chosen type is stored in the detector's properties and
+    /// sets the device's chip geometry.
+    /// </summary>
     public partial class WindowCameraType : Window
     {
         private readonly Raptor.Detector detector;

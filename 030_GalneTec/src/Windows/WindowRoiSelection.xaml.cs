@@ -1,10 +1,12 @@
-// The custom region editor that CustomRegion opens (missing from the part), written from its caller: it edits
-// the first custom region of the Raptor detector's settings (inclusive zero-based bounds, as SetupAcquisition reads them).
 using System.Windows;
 using PeldaRa.Hardware.Detector;
 
 namespace GalneTec.Windows
 {
+    /// <summary>
+    /// Edits the first custom region of the Raptor detector's settings (inclusive zero-based bounds,
+    /// as SetupAcquisition reads them).
+    /// </summary>
     public partial class WindowRoiSelection : Window
     {
         public bool isSaved = false;

@@ -1,8 +1,10 @@
-// The custom-region list entry that CustomRegion shows (missing from the part), as the Ninox part's ROI control.
 using PeldaRa.Hardware.Detector;
 
 namespace GalneTec.Controls.ROI
 {
+    /// <summary>
+    /// The list entry of one custom region: origin, raw size and bin factors.
+    /// </summary>
     public partial class ROI : System.Windows.Controls.UserControl
     {
         public ROI(RegionDefinition roi)

@@ -4,8 +4,8 @@ using System.Threading;
 namespace PeldaRa.Library.IO.ArduinoPort
 {
     /// <summary>
-    /// Serial port of the controllers that close each answer with "ok": sends commands and waits for
-    /// a given answer end instead of a fixed time (as the Solratec driver's Port does).
+    /// Serial port of the Arduino-based controllers: sends commands and reads each answer up to a given
+    /// end (ReadToOk: "ok") instead of waiting a fixed time.
     /// </summary>
     public class Port : SerialPort.Port
     {
