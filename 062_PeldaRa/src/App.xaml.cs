@@ -1,10 +1,11 @@
 using System.Windows;
+using System.Windows.Threading;
 
 namespace PeldaRa
 {
     /// <summary>
     /// The program's start: the arguments are files to open; the splash window starts the main
-    /// window.
+    /// window. An exception that reaches the dispatcher opens the report window.
     /// </summary>
     public partial class App : Application
     {
@@ -12,6 +13,18 @@ namespace PeldaRa
         {
             Global.StartupArgs.AddRange(e.Args);
             new SplashWindow().Show();
+        }
+
+        /// <summary>
+        /// Shows the exception's text in the report window, from which the user can mail it; the
+        /// program then goes on.
+        /// </summary>
+        private void Application_DispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
+        {
+            WindowExceptionSend window = new WindowExceptionSend();
+            window.ctrlMessage.Text = e.Exception.ToString();
+            window.ShowDialog();
+            e.Handled = true;
         }
     }
 }

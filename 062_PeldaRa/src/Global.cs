@@ -41,7 +41,7 @@ namespace PeldaRa
         /// Read once when the type initializes. Ports added later are not listed.
         /// </summary>
         public static string[] AvailableComPorts = System.IO.Ports.SerialPort.GetPortNames();
-        public static PeldaRa.Library.PlugInSystem.PostprocessingSetups PostprocessingSetups = Library.PlugInSystem.PostprocessingSetups.Load();
+        public static PeldaRa.Library.PlugInSystem.PostprocessingSetups PostprocessingSetups = Library.PlugInSystem.PostprocessingSetups.Load(Library.PlugInSystem.PostprocessingSetups.Filename);
         /// <summary>
         /// Shared across the program, so every caller sees and changes the same document list.
         /// </summary>

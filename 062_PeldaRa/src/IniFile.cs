@@ -5,11 +5,8 @@ namespace PeldaRa
     /// </summary>
     public class IniFile
     {
-        public string Path;
-
         public IniFile(string path)
         {
-            Path = path;
         }
     }
 }

@@ -78,17 +78,22 @@ namespace PeldaRa
         public void StartupSearchPlugins()
         {
             Library.Global.SendTextToSplashWindow("Search plug-ins");
+            // the plug-in search puts the cryostat controllers into this hardware
+            Hardware = new PeldaRa.Hardware.Hardware();
             SearchForPlugIns();
         }
 
         /// <summary>
-        /// Reads the hardware and setups of the active configuration, searches the PowerBoards and
-        /// opens the detector drivers, then adds the hardware buttons.
+        /// Reads the hardware and setups of the active configuration, keeping the cryostat
+        /// controllers of the plug-ins, searches the PowerBoards and opens the detector drivers,
+        /// then adds the hardware buttons.
         /// </summary>
         public void StartupOpenCameras()
         {
             Library.Global.SendTextToSplashWindow("Read hardware");
+            var cryostats = Hardware.Cryostats;
             PeldaRa.Hardware.Hardware.ReadHardware();
+            Hardware.Cryostats = cryostats;
             PeldaRa.Hardware.Hardware.ReadSetups();
             Hardware.Init();
 

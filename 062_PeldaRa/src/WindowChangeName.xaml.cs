@@ -5,7 +5,7 @@ namespace PeldaRa
     /// <summary>
     /// Asks for a new name; the caller reads it from TextBox after the dialog closes.
     /// </summary>
-    public partial class WindowChangeName : Window
+    public partial class WindowChangeName : PeldaRa.Controls.General.Windows.Window
     {
         public WindowChangeName()
         {

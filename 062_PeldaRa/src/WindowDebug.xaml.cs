@@ -7,7 +7,7 @@ namespace PeldaRa
     /// Debug output window, opened at the start when Ctrl is held (debug mode); DebugWrite and
     /// DebugWriteLine of the main window write into it.
     /// </summary>
-    public partial class WindowDebug : Window
+    public partial class WindowDebug : PeldaRa.Controls.General.Windows.Window
     {
         public WindowDebug()
         {

@@ -9,7 +9,7 @@ namespace PeldaRa
     /// Shows the state of the licence key and of each licensed feature, as the application's own
     /// check reports them.
     /// </summary>
-    public partial class WindowLicense : Window
+    public partial class WindowLicense : PeldaRa.Controls.General.Windows.Window
     {
         public IApplication application = null;
 

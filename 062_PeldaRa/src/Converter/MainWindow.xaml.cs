@@ -11,7 +11,7 @@ namespace PeldaRa.Converter
     /// Converts files between the formats of the file plug-ins: each file is read by the import
     /// plug-in of its extension and written beside it by the chosen export plug-in.
     /// </summary>
-    public partial class MainWindow : Window
+    public partial class MainWindow : PeldaRa.Controls.General.Windows.Window
     {
         private List<string> files = new List<string>();
 

@@ -1,13 +1,15 @@
 using System;
 using System.IO;
 using PeldaRa.Library.Math.Calibration.ZalteNix;
+using PeldaRa.Library.PlugInSystem;
 using PeldaRa.Library.Tools;
 using Xunit;
 
 namespace PeldaRa.Tests.Core.Tools
 {
     /// <summary>
-    /// XmlSerializationHelper with the ZalteNix calibration settings, which the calibration keeps as an XML string.
+    /// XmlSerializationHelper with the ZalteNix calibration settings, which the calibration keeps as an XML string,
+    /// and the post-processing setups file.
     /// </summary>
     public class SerializationTests : IDisposable
     {
@@ -52,6 +54,21 @@ namespace PeldaRa.Tests.Core.Tools
 
             Assert.Equal(700, read.Items[1].WavelengthNm);
             Assert.Equal(0.5, read.SearchNearestItem(400).FactorLeft);
+        }
+
+        [Fact]
+        public void EmptyOrOtherCalibrationsSettingsStringGivesNull()
+        {
+            Assert.Null(XmlSerializationHelper.DeserializeFromString<ZalteNixSettings>(""));
+            Assert.Null(XmlSerializationHelper.DeserializeFromString<ZalteNixSettings>("<StandardSettings />"));
+        }
+
+        [Fact]
+        public void DamagedPostprocessingSetupsFileGivesNoSetups()
+        {
+            string file = Path.Combine(folder, "PostprocessingSetups.xml");
+            System.IO.File.WriteAllText(file, "<ArrayOfPostprocessingSetup><PostprocessingSetup>");
+            Assert.Empty(PostprocessingSetups.Load(file));
         }
 
         [Fact]

@@ -19,12 +19,19 @@ namespace PeldaRa.Library.PlugInSystem
         }
 
         /// <summary>
-        /// The saved setups, or none when no file was saved yet.
+        /// The setups saved in the file (Filename), or none when no file was saved yet or the file
+        /// cannot be read.
         /// </summary>
-        public static PostprocessingSetups Load()
+        public static PostprocessingSetups Load(string filename)
         {
-            if (!System.IO.File.Exists(Filename)) return new PostprocessingSetups();
-            return XmlSerializationHelper.Deserialize<PostprocessingSetups>(Filename);
+            try
+            {
+                return XmlSerializationHelper.Deserialize<PostprocessingSetups>(filename);
+            }
+            catch (System.Exception)
+            {
+                return new PostprocessingSetups();
+            }
         }
     }
 }

@@ -5,7 +5,7 @@ namespace PeldaRa.Library.Tools
 {
     /// <summary>
     /// Saves and loads settings objects with the XmlSerializer, to a file or a string.
-    /// Errors (missing file, bad XML) are thrown to the caller.
+    /// Errors of the file methods (missing file, bad XML) are thrown to the caller.
     /// </summary>
     public static class XmlSerializationHelper
     {
@@ -30,10 +30,21 @@ namespace PeldaRa.Library.Tools
             }
         }
 
+        /// <summary>
+        /// An empty string or XML of another type gives default(T), which the callers replace
+        /// with their default settings.
+        /// </summary>
         public static T DeserializeFromString<T>(string xml)
         {
-            using (StringReader reader = new StringReader(xml))
-                return (T)new XmlSerializer(typeof(T)).Deserialize(reader);
+            try
+            {
+                using (StringReader reader = new StringReader(xml))
+                    return (T)new XmlSerializer(typeof(T)).Deserialize(reader);
+            }
+            catch (System.InvalidOperationException)
+            {
+                return default(T);
+            }
         }
     }
 }
