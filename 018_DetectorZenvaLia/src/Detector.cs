@@ -144,15 +144,14 @@ namespace DetectorZenvaLia
                     || !HandleError(SPCM.start_measurement(deviceIndex), "Start"))
                     return null;
 
+                // The measurement ends after the collection time or when Abort stops it.
                 short state = SPCM.SPC_ARMED;
-                while ((state & SPCM.SPC_ARMED) != 0 && threadLoop)
+                while ((state & SPCM.SPC_ARMED) != 0)
                 {
                     System.Threading.Thread.Sleep(10);
                     if (!HandleError(SPCM.test_state(deviceIndex, ref state), "Status"))
                         return null;
                 }
-                if ((state & SPCM.SPC_ARMED) != 0)
-                    SPCM.stop_measurement(deviceIndex);
 
                 ushort[] data = new ushort[length];
                 if (!HandleError(SPCM.read_data_block(deviceIndex, 0, 0, 1, 0, (short)(length - 1), ref data), "Read"))
@@ -293,14 +292,31 @@ namespace DetectorZenvaLia
 
         public override void GetAvailableDetectors()
         {
+            foreach (DetectorBase detector in Detectors)
+                detector.Close();
             Detectors.Clear();
             for (short module = 0; module < SPCM.MAX_NO_OF_SPC; module++)
             {
                 if (SPCM.get_init_status(module) != SPCM.INIT_SPC_OK)
                     continue;
                 Detector detector = new Detector() { Parent = this, deviceIndex = module };
-                if (detector.Open())
-                    Detectors.Add(detector);
+                if (!detector.Open())
+                    continue;
+                detector.DisplayName = detector.Name;
+
+                // A card the hardware file knows by name keeps its identity and the user's settings.
+                foreach (DetectorBase saved in Application.Hardware.Detectors)
+                {
+                    if (saved.Name == detector.Name)
+                    {
+                        detector.GUID = saved.GUID;
+                        detector.DisplayName = saved.DisplayName;
+                        detector.Usage = saved.Usage;
+                        detector.Size = saved.Size;
+                        break;
+                    }
+                }
+                Detectors.Add(detector);
             }
         }
 

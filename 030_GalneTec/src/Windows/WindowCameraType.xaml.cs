@@ -15,12 +15,15 @@ namespace GalneTec.Windows
             InitializeComponent();
             this.detector = detector;
             labelName.Text = detector.Name;
-            ctrlType.ItemsSource = Enum.GetValues(typeof(MeldaRia.CamType));
+            // The types whose chip geometry CamInfo sets up.
+            ctrlType.ItemsSource = new[] { MeldaRia.CamType.OE, MeldaRia.CamType.TOU, MeldaRia.CamType.BOA };
             ctrlType.SelectedItem = detector.Properties.CameraType;
         }
 
         private void buttonOk_Click(object sender, RoutedEventArgs e)
         {
+            if (ctrlType.SelectedItem == null)
+                return;
             detector.Properties.CameraType = (MeldaRia.CamType)ctrlType.SelectedItem;
             detector.device.CameraInfo.CamType = detector.Properties.CameraType;
             Close();

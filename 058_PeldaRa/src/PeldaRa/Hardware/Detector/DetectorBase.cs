@@ -43,35 +43,6 @@ namespace PeldaRa.Hardware.Detector
             PixelSize = pixelSize;
         }
         #endregion
-
-        /// <summary>
-        /// A synthetic spectrum for the region: a bias of 500 counts, a background and three
-        /// Gaussian lines that grow with the exposure time, plus counting noise; binned pixels
-        /// add up, and every row of the region gets the spectrum of its own noise.
-        /// </summary>
-        public PeldaRa.Document.Frame CreateFrame(RegionDefinition roi, double exposureTimeMilliseconds, Random random)
-        {
-            int width = roi.Width, height = roi.Height;
-            PeldaRa.Document.Frame frame = new PeldaRa.Document.Frame(width, height);
-            double[] center = { 0.25, 0.5, 0.7 }, sigma = { 0.004, 0.008, 0.006 }, height1ms = { 8.0, 25.0, 5.0 };
-            int pixels = roi.xbin * roi.ybin;
-            for (int x = 0; x < width; x++)
-            {
-                // position of the binned pixel on the chip, relative to the chip width
-                double pos = (roi.x1 + x * roi.xbin + (roi.xbin - 1) / 2.0) / DetectorSize.Width;
-                double signal = 0.5;
-                for (int i = 0; i < center.Length; i++)
-                    signal += height1ms[i] * Math.Exp(-(pos - center[i]) * (pos - center[i]) / (2 * sigma[i] * sigma[i]));
-                double mean = (500 + signal * exposureTimeMilliseconds) * pixels;
-                for (int y = 0; y < height; y++)
-                {
-                    // Box-Muller: Gaussian noise with the spread of the count
-                    double noise = Math.Sqrt(-2 * Math.Log(1 - random.NextDouble())) * Math.Cos(2 * Math.PI * random.NextDouble());
-                    frame.Data[y * width + x] = Math.Max(0, Math.Round(mean + noise * Math.Sqrt(mean)));
-                }
-            }
-            return frame;
-        }
     }
     #endregion
 

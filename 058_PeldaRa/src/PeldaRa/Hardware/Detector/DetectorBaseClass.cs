@@ -7,16 +7,17 @@ using System.Xml;
 
 using PeldaRa.Document;
 using PeldaRa.Library.Acquisition;
+using PeldaRa.Library.PlugInSystem;
 using PeldaRa.Library.Tools;
 
 namespace PeldaRa.Hardware.Detector
 {
     /// <summary>
     /// Base of every detector plug-in. The hardware file holds plain DetectorBase entries for the
-    /// configured cameras; a plug-in driver replaces them by its own instances. A demo camera whose
-    /// driver is not loaded stays a DetectorBase and acquires synthetic spectra (DemoDetector).
-    /// The acquisition thread (StartThread) calls AcquireFrames once per frame and reports through
-    /// the On... events.
+    /// configured cameras; a plug-in driver replaces them by its own instances. A camera whose
+    /// driver is not loaded stays a DetectorBase, which opens nothing and acquires nothing.
+    /// The acquisition thread (StartThread) calls AcquireFrames once per frame, applies the online
+    /// corrections of the setup and reports through the On... events.
     /// </summary>
     public class DetectorBase
     {
@@ -64,8 +65,8 @@ namespace PeldaRa.Hardware.Detector
         protected int cntFrames = 0;
 
         private SettingsBase baseSettings = new SettingsBase();
-        private DemoDetector demo = null;
-        private readonly Random random = new Random();
+        /// <summary>The online corrections of the setup that are applied to each frame of the running acquisition.</summary>
+        private List<OnlineCorrectionBase> onlineCorrections = new List<OnlineCorrectionBase>();
         private Thread thread = null;
         private StepGlue stepGlue = null;
         #endregion
@@ -101,21 +102,10 @@ namespace PeldaRa.Hardware.Detector
         }
         public virtual bool IsTriggerModeAvailable { get { return false; } }
 
-        /// <summary>Without a driver only a demo camera opens; it gets the standard parameters.</summary>
+        /// <summary>Without a driver there is no device to open.</summary>
         public virtual bool Open()
         {
-            if (!IsDemoCamera) return false;
-            if (demo == null)
-            {
-                demo = new DemoDetector();
-                demo.Name = Name;
-                if (Size.Width > 0 && Size.Height > 0) demo.DetectorSize = Size; else Size = demo.DetectorSize;
-                if (PixelSize.Width > 0 && PixelSize.Height > 0) demo.PixelSize = PixelSize; else PixelSize = demo.PixelSize;
-                demo.Driver = GetDriver();
-            }
-            if (Parameters.Count == 0) SetDefaultParameters();
-            IsOpen = true;
-            return true;
+            return false;
         }
 
         public virtual bool Close()
@@ -130,27 +120,8 @@ namespace PeldaRa.Hardware.Detector
         public virtual bool SetupAcquisitionTriggerMode() { return false; }
         public virtual void Abort() { threadLoop = false; }
 
-        /// <summary>One frame per region of interest; the demo camera sums the accumulations.</summary>
-        public virtual List<Frame> AcquireFrames()
-        {
-            if (demo == null || !IsOpen) return null;
-            List<RegionDefinition> rois = GetParameterValue(eParameters.ExposureRegionOfInterests) as List<RegionDefinition>;
-            if (rois == null || rois.Count == 0) return null;
-            double exposure = Convert.ToDouble(GetParameterValue(eParameters.ExposureTimeMilliseconds, 100.0));
-            int accumulations = Math.Max(1, Convert.ToInt32(GetParameterValue(eParameters.ExposureNoOfAccumulations, 1)));
-            bool average = Convert.ToBoolean(GetParameterValue(eParameters.ExposureAccumulationsCalcAverage, false));
-
-            List<Frame> frames = new List<Frame>();
-            foreach (RegionDefinition roi in rois)
-            {
-                Frame frame = demo.CreateFrame(roi, exposure, random);
-                for (int i = 1; i < accumulations; i++)
-                    frame.AddFrame(demo.CreateFrame(roi, exposure, random));
-                if (average && accumulations > 1) frame.DivideValue(accumulations);
-                frames.Add(frame);
-            }
-            return frames;
-        }
+        /// <summary>One frame per region of interest; without a driver there is none.</summary>
+        public virtual List<Frame> AcquireFrames() { return null; }
 
         public virtual Frame AcquireFrame()
         {
@@ -161,22 +132,17 @@ namespace PeldaRa.Hardware.Detector
 
         public virtual Frame AcquireSingleFrame() { return AcquireFrame(); }
 
-        /// <summary>The whole chip without binning.</summary>
-        public virtual Frame AcquireImageAsFrame()
-        {
-            if (demo == null || !IsOpen) return null;
-            RegionDefinition chip = new RegionDefinition(0, (ushort)(demo.DetectorSize.Width - 1), 1, 0, (ushort)(demo.DetectorSize.Height - 1), 1);
-            return demo.CreateFrame(chip, Convert.ToDouble(GetParameterValue(eParameters.ExposureTimeMilliseconds, 100.0)), random);
-        }
+        /// <summary>The whole chip without binning; without a driver there is none.</summary>
+        public virtual Frame AcquireImageAsFrame() { return null; }
 
         public virtual List<ushort[]> Acquire() { return null; }
         public virtual List<ushort[]> AcquireCompleteBuffer() { return new List<ushort[]>(); }
         public virtual BitmapSource AcquireImage() { return LastBitmapSource; }
 
-        /// <summary>Standard parameter set; the demo camera reads a full-vertical-binned spectrum.</summary>
+        /// <summary>Standard parameter set; the region of interest is the full-vertical-binned chip (Size).</summary>
         public virtual void SetDefaultParameters()
         {
-            Size chip = Size.Width > 0 && Size.Height > 0 ? Size : new DemoDetector().DetectorSize;
+            Size chip = Size;
             AddParameter(eParameters.PropertyXPixelSize, "Pixel-Size in µm", PixelSize.Width);
             AddParameter(eParameters.PropertyYPixelSize, "Pixel-Size in µm", PixelSize.Height);
             AddParameter(eParameters.ExposureTimeMilliseconds, "Exposure Time in Milliseconds", 100.0);
@@ -332,6 +298,7 @@ namespace PeldaRa.Hardware.Detector
         public bool StartThread(bool onlyOnce = true, bool waitForFinish = false)
         {
             if (thread != null && thread.IsAlive) return false;
+            InitOnlineCorrections();
             IsFinished = false;
             threadLoop = true;
             thread = new Thread(new ParameterizedThreadStart(ThreadWorker));
@@ -345,18 +312,35 @@ namespace PeldaRa.Hardware.Detector
             return true;
         }
 
-        /// <summary>Ends the loop after the current frame and waits for the thread.</summary>
+        /// <summary>Ends the loop after the current frame and waits for the thread; called from the thread itself, it does nothing.</summary>
         public void StopThread()
         {
-            threadLoop = false;
             Thread t = thread;
-            if (t == null || t == Thread.CurrentThread) return;
+            if (t != null && t == Thread.CurrentThread) return;
+            threadLoop = false;
+            if (t == null) return;
             Abort();
             while (t.IsAlive)
             {
                 if (Application != null) Application.DoEvents(); else Thread.Sleep(10);
             }
             thread = null;
+        }
+
+        /// <summary>
+        /// Calls Init of the setup's online corrections before the acquisition starts, on the UI thread,
+        /// as the corrections update their panels; those whose settings are valid correct each frame.
+        /// </summary>
+        private void InitOnlineCorrections()
+        {
+            List<OnlineCorrectionBase> corrections = new List<OnlineCorrectionBase>();
+            if (Setup != null)
+                System.Windows.Application.Current.Dispatcher.Invoke(() =>
+                {
+                    foreach (OnlineCorrectionBase correction in Setup.UsedOnlineCorrections)
+                        if (correction.Init()) corrections.Add(correction);
+                });
+            onlineCorrections = corrections;
         }
 
         private void ThreadWorker(object onlyOnce)
@@ -385,6 +369,14 @@ namespace PeldaRa.Hardware.Detector
                             threadLoop = false;
                             break;
                         }
+
+                        foreach (OnlineCorrectionBase correction in onlineCorrections)
+                            for (int i = 0; i < acquired.Count; i++)
+                            {
+                                Frame corrected = acquired[i];
+                                correction.DoCorrection(ref corrected);
+                                acquired[i] = corrected;
+                            }
 
                         AcquireData data = new AcquireData();
                         data.Frames = acquired;

@@ -202,6 +202,11 @@ namespace PeldaRa.Library.Acquisition
 			bool failure = false;
 			List< double > data = new List< double >();
 
+			// The continuation runs on the UI thread's context, also when this runs on the
+			// acquisition thread, which has none.
+			TaskScheduler uiScheduler = null;
+			Application.Current.Dispatcher.Invoke(new Action(() => { uiScheduler = TaskScheduler.FromCurrentSynchronizationContext(); }));
+
 			// The flags are written by the task and its continuation and read by the polling loop
 			// below.
 			Task.Factory.StartNew( () =>
@@ -249,15 +254,13 @@ namespace PeldaRa.Library.Acquisition
 				}
 			}).ContinueWith( ( t ) =>
 			{
-					// The continuation is scheduled on the caller's synchronization context.
-					// TaskScheduler.FromCurrentSynchronizationContext throws
-					// InvalidOperationException when that context is null.
+					// The continuation is scheduled on the UI thread's synchronization context.
 					isFinished = true;
 
-				}, System.Threading.Tasks.TaskScheduler.FromCurrentSynchronizationContext() );
+				}, uiScheduler );
 
-			// Events are pumped while polling so the continuation posted to the caller's context
-			// can run. Without DoEvents, isFinished would never be set.
+			// Events are pumped while polling so that, on the UI thread, the continuation posted to
+			// its context can run. Without DoEvents there, isFinished would never be set.
 			while( isFinished == false )
 				Global.application.DoEvents( false );
 
