@@ -53,7 +53,7 @@ namespace MotorizedStage.Custom
             this.ctrlWobble.IsChecked = this.stage.ShowWobbleButton;
 
             //set motor types to use
-            List<Devices.Motor> availablelMotors = PeldaRa.Library.Global.Hardware.PowerBoards.GetMotorsByType(Classes.MotorType.LINEAR_STAGE_MOTOR);
+            List<Devices.Motor> availablelMotors = PeldaRa.Library.Global.Hardware.PowerBoards.GetMotorsByType(Classes.MotorType.Linearstage);
 
             // Starts at 0, so a saved device that is no longer listed falls back to the first
             // entry (the first other stage, else the first motor) instead of no selection.

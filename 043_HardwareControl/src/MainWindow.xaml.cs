@@ -20,7 +20,7 @@ namespace HardwareControl
 
         
 
-        eDeviceTypes deviceType = eDeviceTypes.NONE;
+        eDeviceTypes deviceType = eDeviceTypes.None;
         internal Boards Boards = new Boards();
         string[]? serialPorts;
         public MainWindow()
@@ -53,7 +53,7 @@ namespace HardwareControl
             {
 
             }
-            else if (deviceType == eDeviceTypes.POWERBOARD_V4)
+            else if (deviceType == eDeviceTypes.PowerBoard)
             {
                 PowerBoardV4 ctrl = new PowerBoardV4()
                 {
@@ -61,7 +61,7 @@ namespace HardwareControl
                 };
                 dockMain.Children.Add(ctrl);
             }
-            else if (deviceType == eDeviceTypes.MOTOR_CARD)
+            else if (deviceType == eDeviceTypes.MotorControl)
             {
                 ControlMotorCard ctrl = new ControlMotorCard()
                 {
@@ -70,7 +70,7 @@ namespace HardwareControl
                 };
                 dockMain.Children.Add(ctrl);
             }
-            else if (deviceType == eDeviceTypes.MIRROR_CARD)
+            else if (deviceType == eDeviceTypes.MirrorControl)
             {
                 ControlMirrorCard ctrl = new ControlMirrorCard()
                 {
@@ -79,7 +79,7 @@ namespace HardwareControl
                 };
                 dockMain.Children.Add(ctrl);
             }
-            else if (deviceType == eDeviceTypes.LASER_SAFETY)
+            else if (deviceType == eDeviceTypes.LaserSafety)
             {
                 LaserSafetyV1 ctrl = new LaserSafetyV1()
                 {
@@ -88,7 +88,7 @@ namespace HardwareControl
                 };
                 dockMain.Children.Add(ctrl);
             }
-            else if (deviceType == eDeviceTypes.SHUTTER_CARD)
+            else if (deviceType == eDeviceTypes.ShutterControl)
             {
                 ControlShutterCard ctrl = new ControlShutterCard()
                 {
@@ -98,7 +98,7 @@ namespace HardwareControl
 
                 dockMain.Children.Add(ctrl);
             }
-            else if (deviceType == eDeviceTypes.OUTPUT_CARD)
+            else if (deviceType == eDeviceTypes.OutputControl)
             {
                 ControlOutputCard ctrl = new ControlOutputCard()
                 {
@@ -126,7 +126,7 @@ namespace HardwareControl
             {
                 btnComOpen.Visibility = Visibility.Visible;
                 btnComClose.Visibility = Visibility.Hidden;
-                deviceType = eDeviceTypes.NONE;
+                deviceType = eDeviceTypes.None;
             }
             catch (Exception ex)
             {
@@ -239,7 +239,7 @@ namespace HardwareControl
                 btnComOpen.Visibility = Visibility.Visible;
                 btnComClose.Visibility = Visibility.Hidden;
 
-                deviceType = eDeviceTypes.NONE;
+                deviceType = eDeviceTypes.None;
                 UpdateMainControl(null);
             }
             else if (sender == btnComRefreshUSB)

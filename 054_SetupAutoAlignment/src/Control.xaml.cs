@@ -186,37 +186,37 @@ namespace Setup.AutoAlignment
         {
             motorAlign1X = PeldaRa.Library.Global.Hardware.PowerBoards.GetMotors().FirstOrDefault(
                                 mot => mot.Name == Global.Settings.Align1.MirrorName
-                                        && mot.GetMotorType() == MotorType.PiezoX);
+                                        && mot.GetMotorType() == MotorType.AlignX);
             motorAlign1Y = PeldaRa.Library.Global.Hardware.PowerBoards.GetMotors().FirstOrDefault(
                                 mot => mot.Name == Global.Settings.Align1.MirrorName
-                                        && mot.GetMotorType() == MotorType.PiezoY);
+                                        && mot.GetMotorType() == MotorType.AlignY);
 
             motorAlign2X = PeldaRa.Library.Global.Hardware.PowerBoards.GetMotors().FirstOrDefault(
                               mot => mot.Name == Global.Settings.Align2.MirrorName
-                                      && mot.GetMotorType() == MotorType.PiezoX);
+                                      && mot.GetMotorType() == MotorType.AlignX);
             motorAlign2Y = PeldaRa.Library.Global.Hardware.PowerBoards.GetMotors().FirstOrDefault(
                               mot => mot.Name == Global.Settings.Align2.MirrorName
-                                      && mot.GetMotorType() == MotorType.PiezoY);
+                                      && mot.GetMotorType() == MotorType.AlignY);
 
             motorAlignPinholeX = PeldaRa.Library.Global.Hardware.PowerBoards.GetMotors().FirstOrDefault(
                                     mot => mot.Name == Global.Settings.AlignPinhole.MirrorName
-                                            && mot.GetMotorType() == MotorType.PiezoX);
+                                            && mot.GetMotorType() == MotorType.AlignX);
             motorAlignPinholeY = PeldaRa.Library.Global.Hardware.PowerBoards.GetMotors().FirstOrDefault(
                                     mot => mot.Name == Global.Settings.AlignPinhole.MirrorName
-                                            && mot.GetMotorType() == MotorType.PiezoY);
+                                            && mot.GetMotorType() == MotorType.AlignY);
 
             motorAlignEntranceX = PeldaRa.Library.Global.Hardware.PowerBoards.GetMotors().FirstOrDefault(
                                      mot => mot.Name == Global.Settings.AlignEntrance.MirrorName
-                                             && mot.GetMotorType() == MotorType.PiezoX);
+                                             && mot.GetMotorType() == MotorType.AlignX);
             motorAlignEntranceY = PeldaRa.Library.Global.Hardware.PowerBoards.GetMotors().FirstOrDefault(
                                      mot => mot.Name == Global.Settings.AlignEntrance.MirrorName
-                                             && mot.GetMotorType() == MotorType.PiezoY);
+                                             && mot.GetMotorType() == MotorType.AlignY);
 
-            // MotorType.LinearStage is also checked with as, so motorAlignLin stays null if the
+            // MotorType.Linearstage is also checked with as, so motorAlignLin stays null if the
             // found motor is not a MotorLinearStage.
             Motor tmpMotor = PeldaRa.Library.Global.Hardware.PowerBoards.GetMotors().FirstOrDefault(
                                 mot => mot.Name == Global.Settings.LinearStageMotorName
-                                        && mot.GetMotorType() == MotorType.LinearStage);
+                                        && mot.GetMotorType() == MotorType.Linearstage);
             if(tmpMotor != null)
                 motorAlignLin = tmpMotor as MotorLinearStage;
         }

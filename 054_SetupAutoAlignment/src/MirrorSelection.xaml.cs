@@ -67,7 +67,7 @@ namespace Setup.AutoAlignment
             if (PeldaRa.Library.Global.Hardware.PowerBoards == null)
                 return;
 
-            var motors = PeldaRa.Library.Global.Hardware.PowerBoards.GetMotorsByType(MotorType.Mirror);
+            var motors = PeldaRa.Library.Global.Hardware.PowerBoards.GetMotorsByType(MotorType.AlignX);
             if (motors == null)
                 return;
 

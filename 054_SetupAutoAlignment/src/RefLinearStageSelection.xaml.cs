@@ -66,7 +66,7 @@ namespace Setup.AutoAlignment
             if (PeldaRa.Library.Global.Hardware.PowerBoards == null)
                 return;
 
-            var motors = PeldaRa.Library.Global.Hardware.PowerBoards.GetMotorsByType(BRARARIO.Hardware.PowerBoard.Classes.MotorType.LinearStage);
+            var motors = PeldaRa.Library.Global.Hardware.PowerBoards.GetMotorsByType(BRARARIO.Hardware.PowerBoard.Classes.MotorType.Linearstage);
             if (motors == null)
                 return;
 

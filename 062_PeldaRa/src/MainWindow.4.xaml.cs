@@ -71,27 +71,27 @@ namespace PeldaRa
 
                 switch (motor.Parameters.GetMotorType())
                 {
-                    case MotorType.FilterWheel:
+                    case MotorType.ND_Filterwheel:
                         newButton.ImageSourceLarge = PeldaRa.Resources.Images.Motors.FilterWheel.Source;
                         break;
 
-                    case MotorType.LinearStage:
+                    case MotorType.Linearstage:
                         newButton.ImageSourceLarge = PeldaRa.Resources.Images.Motors.LinearStage.Source;
                         break;
 
-                    case MotorType.RotaryStage:
+                    case MotorType.Rotarystage:
                         newButton.ImageSourceLarge = PeldaRa.Resources.Images.Motors.RotaryStage.Source;
                         break;
 
-                    case MotorType.Polarization:
+                    case MotorType.Polarizer:
                         newButton.ImageSourceLarge = PeldaRa.Resources.Images.Motors.Polarizer.Source;
                         break;
 
-                    case MotorType.MirrorAlignment:
+                    case MotorType.AlignX:
                         newButton.ImageSourceLarge = PeldaRa.Resources.Images.Motors.MirrorAlignment.Source;
                         break;
 
-                    case MotorType.NDLinear:
+                    case MotorType.ND_Linear1:
                         newButton.ImageSourceLarge = PeldaRa.Resources.Images.Motors.ND_Linear.Source;
                         break;
 

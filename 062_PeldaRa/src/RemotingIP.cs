@@ -347,7 +347,7 @@ namespace PeldaRa
                                     double position = 0;
                                     switch (motors.First().GetMotorType())
                                     {
-                                        case MotorType.Filterwheel:
+                                        case MotorType.ND_Filterwheel:
                                             MotorFilterwheel mm4 = motors.First() as MotorFilterwheel;
                                             if (mm4 == null)
                                                 throw new Exception("no motor found with that name");
@@ -621,7 +621,7 @@ namespace PeldaRa
                                         double position = Library.Tools.XML.StringToDouble(m3);
                                         switch (motors.First().GetMotorType())
                                         {
-                                            case MotorType.Filterwheel:
+                                            case MotorType.ND_Filterwheel:
                                                 MotorFilterwheel mm4 = motors.First() as MotorFilterwheel;
                                                 if (mm4 == null)
                                                     throw new Exception("no motor found with that name");

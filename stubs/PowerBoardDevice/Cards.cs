@@ -10,7 +10,10 @@ namespace PowerBoardDevice
     /// </summary>
     public abstract class Card
     {
-        private readonly Locks locks = new Locks();
+        /// <summary>
+        /// The locks of the card and its channels; the laser-safety card shares the board's.
+        /// </summary>
+        public Locks Locks { get; set; } = new Locks();
 
         protected Card(string id, string model, string version)
         {
@@ -33,7 +36,7 @@ namespace PowerBoardDevice
                 case "?serial": return Serialnumber;
                 case "?version": return Version;
             }
-            return locks.Answer(command) ?? AnswerCard(command) ?? "error: unknown command";
+            return Locks.Answer(command) ?? AnswerCard(command) ?? "error: unknown command";
         }
 
         protected abstract string AnswerCard(string command);

@@ -37,6 +37,8 @@ namespace PowerBoardDevice
 
         public PowerBoardServer(int port = 0)
         {
+            // The laser-safety card's lock is the board's: "lock N" at the board is what "dev20[lock?]" reads.
+            Cards[0].Locks = locks;
             listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
             Task.Run(Accept);

@@ -94,6 +94,34 @@ namespace PeldaRa.Tests.PowerBoard
         }
 
         [Fact]
+        public void OutputSetToCalibrationLampIsFoundByItsType()
+        {
+            Output output = boards.GetOutputByCompleteID("dev23;output2");
+            Assert.True(output.SetType(eOutputType.CalibLamp));
+            Assert.Equal(eOutputType.CalibLamp, output.GetType());
+            Assert.Same(output, Assert.Single(boards.Connections[0].GetOutputsByType(eOutputType.CalibLamp)));
+        }
+
+        [Fact]
+        public void LaserSafetyLockedByOneConnectionIsSeenByAnother()
+        {
+            DeviceLaserSafety safety = boards.GetLaserSafety(20);
+            Assert.Equal(eLockResult.OK, safety.Lock());
+            Assert.False(safety.IsLockedByOtherConnection);
+
+            // Another computer: a second connection with another lock byte.
+            Boards other = new Boards();
+            other.ReadoutBoards(ethernet: true, usb: false);
+            DeviceLaserSafety otherSafety = other.GetLaserSafety(20);
+            otherSafety.parentBoard.LockByte = (byte)(safety.parentBoard.LockByte + 1);
+            Assert.True(otherSafety.IsLockedByOtherConnection);
+            Assert.Equal(eLockResult.Failed, otherSafety.Lock());
+
+            Assert.Equal(eLockResult.OK, safety.Unlock());
+            Assert.False(otherSafety.IsLockedByOtherConnection);
+        }
+
+        [Fact]
         public void OpeningSavedDeviceSettingsWritesThemBackToTheCards()
         {
             MotorCard motorCard = (MotorCard)server.Cards[1];

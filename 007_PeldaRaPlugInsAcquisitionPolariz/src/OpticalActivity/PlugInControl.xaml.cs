@@ -216,7 +216,7 @@ namespace PeldaRa.PlugIns.Acquisition.Polarization.OpticalActivity
                 return new List<BRARARIO.Hardware.PowerBoard.Devices.Motor>();
 
             usedSetup = acqControl.SettingsControl.SelectedSetup;
-            List<BRARARIO.Hardware.PowerBoard.Devices.Motor> lLinearStageMotors = PeldaRa.Library.Global.Hardware.PowerBoards.GetMotorsByType(BRARARIO.Hardware.PowerBoard.Classes.MotorType.LinearStage);
+            List<BRARARIO.Hardware.PowerBoard.Devices.Motor> lLinearStageMotors = PeldaRa.Library.Global.Hardware.PowerBoards.GetMotorsByType(BRARARIO.Hardware.PowerBoard.Classes.MotorType.Linearstage);
 
             return lLinearStageMotors;
         }

@@ -469,7 +469,7 @@ namespace HardwareControl.Controls
                 // type being selected, is ignored.
                 switch (MotorParams.GetMotorTypeByString(sType))
                 {
-                    case MotorType.RotaryStage:
+                    case MotorType.Rotarystage:
                         ctrlDirectionNormal.IsChecked = true;
                         ctrlAutoHome.IsChecked = false;
                         ctrlSpeed.Text = "10000";
@@ -484,7 +484,7 @@ namespace HardwareControl.Controls
                         ctrlSwapSwitches.IsChecked = false;
                         break;
 
-                    case MotorType.LinearStage:
+                    case MotorType.Linearstage:
                         ctrlDirectionNormal.IsChecked = true;
                         ctrlAutoHome.IsChecked = false;
                         ctrlSpeed.Text = "10000";
@@ -538,9 +538,9 @@ namespace HardwareControl.Controls
 
                     // ND-Filter
                     //
-                    case MotorType.NDFilterLinear1:
+                    case MotorType.ND_Linear1:
                     // Both linear ND filters share one set of defaults.
-                    case MotorType.NDFilterLinear2:
+                    case MotorType.ND_Linear2:
                         ctrlDirectionNormal.IsChecked = true;
                         ctrlAutoHome.IsChecked = false;
                         ctrlSpeed.Text = "10000";

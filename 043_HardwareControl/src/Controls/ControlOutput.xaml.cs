@@ -57,12 +57,12 @@ namespace HardwareControl.Controls
 
             // When the state is Undefined, neither button is highlighted; any other state that is
             // not Pos1 highlights Pos2.
-            if (state == eOutputState.Undefined)
+            if (state == eOutputState.None)
             {
                 btnPos1.Background = controlBackground;
                 btnPos2.Background = controlBackground;
             }
-            else if (state == eOutputState.Pos1)
+            else if (state == eOutputState.On)
             {
                 btnPos1.Background = Brushes.Lime;
                 btnPos2.Background = controlBackground;
@@ -94,11 +94,11 @@ namespace HardwareControl.Controls
         {
             if (sender == btnPos1)
             {
-                device.Outputs[index].SetState(eOutputState.Pos1);
+                device.Outputs[index].SetState(eOutputState.On);
             }
             else if (sender == btnPos2)
             {
-                device.Outputs[index].SetState(eOutputState.Pos2);
+                device.Outputs[index].SetState(eOutputState.Off);
             }
             
             // All outputs on the card are refreshed, since setting one output may change the state

@@ -53,7 +53,7 @@ namespace HardwareControl.Controls
             eShutterState position = device.Shutters[index].GetPosition();
 
             // Any position other than P1 highlights Pos2.
-            if (position == eShutterState.P1)
+            if (position == eShutterState.Open)
             {
                 btnPos1.Background = Brushes.Lime;
                 btnPos2.Background = controlBackground;
@@ -71,12 +71,12 @@ namespace HardwareControl.Controls
         {
             if (sender == btnPos1)
             {
-                device.Shutters[index].SetPosition(eShutterState.P1);
+                device.Shutters[index].SetPosition(eShutterState.Open);
             }
             else if (sender == btnPos2)
             {
                 // The Pos 2 button moves the shutter to P0, not to a state called P2.
-                device.Shutters[index].SetPosition(eShutterState.P0);
+                device.Shutters[index].SetPosition(eShutterState.Close);
             }
             
             // The whole card re-reads its positions after the move.

@@ -79,8 +79,9 @@ namespace HardwareControl.Controls
             // their own Loaded runs.
             foreach (ControlLaser cl in wrapMain.Children) cl.parentControl = this;
 
-            // The address the readout found the board at (from its settings), else the first board's.
-            if (parentBoard.OpenConnection(parentBoard.IP ?? "192.168.1.10", 5000))
+            // The address the readout found the board at, else the first board's from Board1.settings
+            // (192.168.1.10 when that file names none).
+            if (parentBoard.OpenConnection(parentBoard.IP ?? Board.LoadSettingsFromFile<Settings>("Board1.settings")?.Connection_IP ?? "192.168.1.10", 5000))
             {
                 ctrlSerialnumber.Text = parentBoard.SendAndReceive("?serial");
 

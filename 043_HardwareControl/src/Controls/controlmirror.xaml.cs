@@ -23,7 +23,7 @@ namespace HardwareControl.Controls
         private void UpdatePosition()
         {
             var pos = device.Mirrors[index].GetPosition();
-            if(pos == global::BRARARIO.Hardware.PowerBoard.eMirrorState.Position1)
+            if(pos == global::BRARARIO.Hardware.PowerBoard.eMirrorState.Open)
             {
                 btnPos1.Background = Brushes.Lime;
                 btnPos2.Background = controlBackground;
@@ -54,11 +54,11 @@ namespace HardwareControl.Controls
         {
             if(sender == this.btnPos1)
             {
-                device.Mirrors[index].SetPosition(global::BRARARIO.Hardware.PowerBoard.eMirrorState.Position1);
+                device.Mirrors[index].SetPosition(global::BRARARIO.Hardware.PowerBoard.eMirrorState.Open);
             }
             else if (sender == this.btnPos2)
             {
-                device.Mirrors[index].SetPosition(global::BRARARIO.Hardware.PowerBoard.eMirrorState.Position2);
+                device.Mirrors[index].SetPosition(global::BRARARIO.Hardware.PowerBoard.eMirrorState.Close);
             }
 
             // The highlight comes from reading the device back, not from the button that was

@@ -1269,10 +1269,10 @@ namespace PeldaRa.Controls.Acquisition
                                             switch (mytype)
                                             {
 
-                                                case MotorType.FilterWheel:
+                                                case MotorType.ND_Filterwheel:
                                                     objectsGroup.AddItem(powerBoardMotor.Name, powerBoardMotor.GetPosition().ToString(), true);
                                                     break;
-                                                case MotorType.LinearStage:
+                                                case MotorType.Linearstage:
                                                     objectsGroup.AddItem(powerBoardMotor.Name, powerBoardMotor.GetPosition().ToString(), true);
                                                     MotorLinearStage mLin = (MotorLinearStage)powerBoardMotor;
                                                     if (!string.IsNullOrEmpty(mLin.Settings.ConnectedMotorID))
@@ -1287,14 +1287,14 @@ namespace PeldaRa.Controls.Acquisition
                                                         }
                                                     }
                                                     break;
-                                                case MotorType.NDFilter:
+                                                case MotorType.ND_Linear1:
                                                     objectsGroup.AddItem(powerBoardMotor.Name, ((MotorND_Linear)powerBoardMotor).GetCurrentNDvalue().ToString("#0.00"), true);
                                                     break;
                                                 case MotorType.Polarizer:
                                                     objectsGroup.AddItem(powerBoardMotor.Name, ((MotorPolarizer)powerBoardMotor).GetCurrentAngle().ToString("#0.00"), true);
                                                     break;
-                                                case MotorType.Alignment:
-                                                case MotorType.AlignmentXY:
+                                                case MotorType.AlignX:
+                                                case MotorType.AlignY:
                                                     // The alignment motor's X and Y positions are
                                                     // written as "x;y".
                                                     long x = 0; long y = 0; ((MotorAlignment)powerBoardMotor).GetPositions(ref x, ref y);

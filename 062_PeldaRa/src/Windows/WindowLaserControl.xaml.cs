@@ -99,7 +99,7 @@ namespace PeldaRa.Windows
                 // naplň kontrolu stavem výstupů
                 this.stackOutputs.Children.Clear();
 
-                var outputs = Global.application.Hardware.PowerBoards.Connections[0].GetDevicesByType(BRARARIO.Hardware.PowerBoard.eDeviceTypes.PBIO16);
+                var outputs = Global.application.Hardware.PowerBoards.Connections[0].GetDevicesByType(BRARARIO.Hardware.PowerBoard.eDeviceTypes.OutputControl);
                 // The PBIO16 devices are opened before their calibration-lamp outputs are looked
                 // up.
                 foreach (var o in outputs)
@@ -165,7 +165,7 @@ namespace PeldaRa.Windows
                     break;
                 }
                 else
-                    laserStatusControls[i].Fill = s == BRARARIO.Hardware.PowerBoard.eLaserState.ON ? Brushes.Lime : Brushes.Transparent;
+                    laserStatusControls[i].Fill = s == BRARARIO.Hardware.PowerBoard.eLaserState.On ? Brushes.Lime : Brushes.Transparent;
 
 
                 // feature lockování laserů
@@ -196,7 +196,7 @@ namespace PeldaRa.Windows
             // order.
             int i = int.Parse(btn.Tag as string);
             
-            Global.application.Hardware.PowerBoards.Connections[0].Lasers[i].SetState(BRARARIO.Hardware.PowerBoard.eLaserState.ON);
+            Global.application.Hardware.PowerBoards.Connections[0].Lasers[i].SetState(BRARARIO.Hardware.PowerBoard.eLaserState.On);
 
             // This waits 500 ms on the UI thread before locking and reading the state back, and
             // the window does not respond meanwhile.
@@ -221,7 +221,7 @@ namespace PeldaRa.Windows
 
             int i = int.Parse(btn.Tag as string);
            
-            Global.application.Hardware.PowerBoards.Connections[0].Lasers[i].SetState(BRARARIO.Hardware.PowerBoard.eLaserState.OFF);
+            Global.application.Hardware.PowerBoards.Connections[0].Lasers[i].SetState(BRARARIO.Hardware.PowerBoard.eLaserState.Off);
             
             System.Threading.Thread.Sleep(500);
 

@@ -142,7 +142,7 @@ namespace PeldaRa.Windows
                 //enable the controls for the control type
                 switch (_motor.Parameters.GetMotorType())
                 {
-                    case MotorType.eFilterwheel:
+                    case MotorType.ND_Filterwheel:
                         stackFilterwheel.Visibility = Visibility.Visible;
                         btnMove.Visibility = Visibility.Visible;
                         _filterwheel = _motor as MotorFilterwheel;
@@ -166,7 +166,7 @@ namespace PeldaRa.Windows
                         else
                             ctrlFilterwheelPos.SelectedIndex = _filterwheel.Settings.GetNearestIndexByNDvalue(value.Value);
                         break;
-                    case MotorType.eLinearStage:
+                    case MotorType.Linearstage:
                         stackLinearstage.Visibility = Visibility.Visible;
                         _linearstage = _motor as MotorLinearStage;
                         ctrlLinearstageName.Text = _linearstage.Name;
@@ -206,7 +206,7 @@ namespace PeldaRa.Windows
                             }
                         }
                         break;
-                    case MotorType.eRotaryStage:
+                    case MotorType.Rotarystage:
                         stackRotarystage.Visibility = Visibility.Visible;
                         _rotarystage = _motor as MotorRotaryStage;
                         ctrlRotarystageName.Text = _rotarystage.Name;
@@ -230,13 +230,13 @@ namespace PeldaRa.Windows
                             }
                         }
                         break;
-                    case MotorType.eLinearPolarizer:
+                    case MotorType.Polarizer:
                         stackPolarizer.Visibility = Visibility.Visible;
                         _polarizer = _motor as MotorPolarizer;
                         ctrlPolarizerName.Text = _polarizer.Name;
                         ctrlPolarizerPos.Value = _polarizer.GetCurrentAngle();
                         break;
-                    case MotorType.ePhotonControl8302Alignment:
+                    case MotorType.AlignX:
                         stackAlignment.Visibility = Visibility.Visible;
                         _alignmentX = _motor as MotorAlignment;
                         ctrlAlignmentName.Text = _alignmentX.Name;
@@ -286,7 +286,7 @@ namespace PeldaRa.Windows
                             ctrlAlignmentPos2.Value = (int)id2;
                         }
                         break;
-                    case MotorType.eLinearNDFilter:
+                    case MotorType.ND_Linear1:
                         _ndlinear1 = _motor as MotorND_Linear;
                         stackND_Linear.Visibility = Visibility.Visible;
                         stackND_TypeLinear.Visibility = Visibility.Collapsed;
@@ -807,11 +807,11 @@ namespace PeldaRa.Windows
 
             if (sender == btnSystemShutterOpen)
             {
-                  this._laserSafety.SetShutter(eShutterState.OPEN);
+                  this._laserSafety.SetShutter(eShutterState.Open);
             }
             else if (sender == btnSystemShutterClose)
             {
-                this._laserSafety.SetShutter(eShutterState.CLOSE);
+                this._laserSafety.SetShutter(eShutterState.Close);
             }
         }
 
@@ -822,11 +822,11 @@ namespace PeldaRa.Windows
 
             if (sender == btnShutterOpen)
             {
-                this._shutter.SetPosition(eShutterState.OPEN);
+                this._shutter.SetPosition(eShutterState.Open);
             }
             else if (sender == btnShutterClose)
             {
-                this._shutter.SetPosition(eShutterState.CLOSE);
+                this._shutter.SetPosition(eShutterState.Close);
             }
         }
 

@@ -39,8 +39,8 @@ namespace PeldaRa.Controls.OutputControl
             eOutputState state2 = button2Output.GetState();
             
             // If both outputs report ON, only button1 is checked.
-            if (state1 == eOutputState.ON) button1.IsChecked = true;
-            else if (state2 == eOutputState.ON) button2.IsChecked = true;
+            if (state1 == eOutputState.On) button1.IsChecked = true;
+            else if (state2 == eOutputState.On) button2.IsChecked = true;
             else
             {
                 button1.IsChecked = false;
@@ -59,20 +59,20 @@ namespace PeldaRa.Controls.OutputControl
                 {
                     // Both outputs are switched off before the chosen one is turned on, so this
                     // control never drives the two lamps on at once.
-                    if (button1Output != null) button1Output.SetState(eOutputState.OFF);
-                    if (button2Output != null) button2Output.SetState(eOutputState.OFF);
-                    if (button1Output != null) button1Output.SetState(eOutputState.ON);
+                    if (button1Output != null) button1Output.SetState(eOutputState.Off);
+                    if (button2Output != null) button2Output.SetState(eOutputState.Off);
+                    if (button1Output != null) button1Output.SetState(eOutputState.On);
                 }
                 else if (sender == button2)
                 {
-                    if (button1Output != null) button1Output.SetState(eOutputState.OFF);
-                    if (button2Output != null) button2Output.SetState(eOutputState.OFF);
-                    if (button2Output != null) button2Output.SetState(eOutputState.ON);
+                    if (button1Output != null) button1Output.SetState(eOutputState.Off);
+                    if (button2Output != null) button2Output.SetState(eOutputState.Off);
+                    if (button2Output != null) button2Output.SetState(eOutputState.On);
                 }
                 else if (sender == btnOff)
                 {
-                    if (button1Output != null) button1Output.SetState(eOutputState.OFF);
-                    if (button2Output != null) button2Output.SetState(eOutputState.OFF);
+                    if (button1Output != null) button1Output.SetState(eOutputState.Off);
+                    if (button2Output != null) button2Output.SetState(eOutputState.Off);
                 }
                 // The radio buttons are set from the state the outputs report back, not from the
                 // click itself.

@@ -122,7 +122,7 @@ namespace PeldaRa.Controls.PowerBoard
                 btnMove.Visibility = Visibility.Collapsed;
                 switch (_motor.Parameters.GetMotorType())
                 {
-                    case MotorType.mtFilterwheel:
+                    case MotorType.ND_Filterwheel:
                         stackFilterwheel.Visibility = Visibility.Visible;
                         btnMove.Visibility = Visibility.Visible;
 
@@ -146,7 +146,7 @@ namespace PeldaRa.Controls.PowerBoard
 
                         break;
 
-                    case MotorType.mtLinear:
+                    case MotorType.Linearstage:
                         stackLinearstage.Visibility = Visibility.Visible;
                         _linearstage = _motor as MotorLinearStage;
 
@@ -185,7 +185,7 @@ namespace PeldaRa.Controls.PowerBoard
                         }
                         break;
 
-                    case MotorType.mtRotary:
+                    case MotorType.Rotarystage:
                         stackRotarystage.Visibility = Visibility.Visible;
                         _rotarystage = _motor as MotorRotaryStage;
 
@@ -210,7 +210,7 @@ namespace PeldaRa.Controls.PowerBoard
                         }
                         break;
 
-                    case MotorType.mtPolarizer:
+                    case MotorType.Polarizer:
                         stackPolarizer.Visibility = Visibility.Visible;
 
                         _polarizer = _motor as MotorPolarizer;
@@ -218,7 +218,7 @@ namespace PeldaRa.Controls.PowerBoard
                         ctrlPolarizerPos.Value = _polarizer.GetCurrentAngle();
                         break;
 
-                    case MotorType.mtAlign:
+                    case MotorType.AlignX:
                         stackAlignment.Visibility = Visibility.Visible;
 
                         _alignmentX = _motor as BRARARIO.Hardware.PowerBoard.Devices.MotorAlignment;
@@ -267,7 +267,7 @@ namespace PeldaRa.Controls.PowerBoard
 
                         break;
 
-                    case MotorType.mtNDLinear:
+                    case MotorType.ND_Linear1:
 
                         _ndlinear1 = _motor as MotorND_Linear;
                         
@@ -750,11 +750,11 @@ namespace PeldaRa.Controls.PowerBoard
             _laserSafety.Open(_laserSafety.ID);
             if (sender == btnSystemShutterOpen)
             {
-                _laserSafety.SetShutter(eShutterState.ssOpen);
+                _laserSafety.SetShutter(eShutterState.Open);
             }
             else if (sender == btnSystemShutterClose)
             {
-                _laserSafety.SetShutter(eShutterState.ssClose);
+                _laserSafety.SetShutter(eShutterState.Close);
             }
         }
     }

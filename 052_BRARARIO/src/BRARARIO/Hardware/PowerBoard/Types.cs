@@ -18,14 +18,6 @@ namespace BRARARIO.Hardware.PowerBoard
         LaserSafety = 4,
         ShutterControl = 5,
         OutputControl = 6,
-        NONE = None,
-        POWERBOARD_V4 = PowerBoard,
-        MOTOR_CARD = MotorControl,
-        MIRROR_CARD = MirrorControl,
-        LASER_SAFETY = LaserSafety,
-        SHUTTER_CARD = ShutterControl,
-        OUTPUT_CARD = OutputControl,
-        PBIO16 = OutputControl,
     }
 
     /// <summary>
@@ -35,7 +27,6 @@ namespace BRARARIO.Hardware.PowerBoard
     {
         Enabled = 0,
         Disabled = 1,
-        Close = Disabled,
     }
 
     public enum eLaser
@@ -59,8 +50,6 @@ namespace BRARARIO.Hardware.PowerBoard
         Off = 1,
         None = 2,
         Interlocked = 3,
-        ON = On,
-        OFF = Off,
     }
 
     /// <summary>
@@ -78,21 +67,14 @@ namespace BRARARIO.Hardware.PowerBoard
     {
         Open = 0,
         Close = 1,
-        None = 2,
-        Position1 = Open,
-        Position2 = Close,
+        None = 2
     }
 
     public enum eOutputState
     {
         Off = 0,
         On = 1,
-        None = 2,
-        OFF = Off,
-        ON = On,
-        Undefined = None,
-        Pos1 = On,
-        Pos2 = Off,
+        None = 2
     }
 
     public enum eOutputType
@@ -118,13 +100,7 @@ namespace BRARARIO.Hardware.PowerBoard
     {
         Open = 0,
         Close = 1,
-        None = 2,
-        P1 = Open,
-        P0 = Close,
-        OPEN = Open,
-        CLOSE = Close,
-        ssOpen = Open,
-        ssClose = Close,
+        None = 2
     }
 
     namespace Classes
@@ -175,20 +151,9 @@ namespace BRARARIO.Hardware.PowerBoard
             LinearStageImage1 = 9,
             LinearStageImage2 = 10,
             AASFilter = 11,
-            RotaryStage = Rotarystage,
-            LinearStage = Linearstage,
-            NDFilterLinear1 = ND_Linear1,
-            NDFilterLinear2 = ND_Linear2,
-            LINEAR_STAGE_MOTOR = Linearstage,   // name used by the custom stage plug-in (034)
-            FilterWheel = ND_Filterwheel, NDFilter = ND_Linear1, Alignment = AlignX, AlignmentXY = AlignY,   // names used by 056's acquisition control
-            // names used by the application (062)
-            Filterwheel = ND_Filterwheel, Polarization = Polarizer, MirrorAlignment = AlignX, NDLinear = ND_Linear1,
-            mtFilterwheel = ND_Filterwheel, mtLinear = Linearstage, mtRotary = Rotarystage, mtPolarizer = Polarizer, mtAlign = AlignX, mtNDLinear = ND_Linear1,
-            eFilterwheel = ND_Filterwheel, eLinearStage = Linearstage, eRotaryStage = Rotarystage, eLinearPolarizer = Polarizer, ePhotonControl8302Alignment = AlignX, eLinearNDFilter = ND_Linear1,
-            GratingTurret = 12, Move3to1Turret = 13,
-            // names used by the settings plug-in (055)
-            FilterWheel_ND_Wheel = ND_Filterwheel, FilterWheel_ND_Linear = ND_Linear1, Alignemnt = AlignX, FilterWheel_ND_StepModeSensor = 14,
-            PiezoX = AlignX, PiezoY = AlignY, Mirror = AlignX,   // names used by the auto alignment plug-in (054)
+            GratingTurret = 12,
+            Move3to1Turret = 13,
+            FilterWheel_ND_StepModeSensor = 14,
 
         }
     }

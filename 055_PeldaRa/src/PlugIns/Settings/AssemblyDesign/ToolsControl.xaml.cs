@@ -470,14 +470,14 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign
 
                             switch (motor.Parameters.GetMotorType())
                             {
-                                case BRARARIO.Hardware.PowerBoard.Classes.MotorType.RotaryStage:
+                                case BRARARIO.Hardware.PowerBoard.Classes.MotorType.Rotarystage:
 
                                     mobj.Type = Designer.Objects.PowerBoardObjectType.Motor_Rotarystage;
                                     this.panelSiMotors.Children.Add(new PeldaRa.Designer.Classes.WrapPanelObject(mobj.CreateContent(), mobj.HardwareID, mobj, motor, mobj.HardwareID));
 
                                     break;
 
-                                case BRARARIO.Hardware.PowerBoard.Classes.MotorType.LinearStage:
+                                case BRARARIO.Hardware.PowerBoard.Classes.MotorType.Linearstage:
 
                                     mobj.Type = Designer.Objects.PowerBoardObjectType.Motor_Linearstage;
                                     this.panelSiMotors.Children.Add(new PeldaRa.Designer.Classes.WrapPanelObject(mobj.CreateContent(), mobj.HardwareID, mobj, motor, mobj.HardwareID));
@@ -491,14 +491,14 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign
 
                                     break;
 
-                                case BRARARIO.Hardware.PowerBoard.Classes.MotorType.FilterWheel_ND_Wheel:
+                                case BRARARIO.Hardware.PowerBoard.Classes.MotorType.ND_Filterwheel:
 
                                     mobj.Type = Designer.Objects.PowerBoardObjectType.Motor_ND_Filterwheel;
                                     this.panelSiMotors.Children.Add(new PeldaRa.Designer.Classes.WrapPanelObject(mobj.CreateContent(), mobj.HardwareID, mobj, motor, mobj.HardwareID));
 
                                     break;
 
-                                case BRARARIO.Hardware.PowerBoard.Classes.MotorType.FilterWheel_ND_Linear:
+                                case BRARARIO.Hardware.PowerBoard.Classes.MotorType.ND_Linear1:
 
                                     mobj.Type = Designer.Objects.PowerBoardObjectType.Motor_ND_Linear;
                                     this.panelSiMotors.Children.Add(new PeldaRa.Designer.Classes.WrapPanelObject(mobj.CreateContent(), mobj.HardwareID, mobj, motor, mobj.HardwareID));
@@ -510,7 +510,7 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign
 
                                     break;
 
-                                case BRARARIO.Hardware.PowerBoard.Classes.MotorType.Alignemnt:
+                                case BRARARIO.Hardware.PowerBoard.Classes.MotorType.AlignX:
 
                                     mobj.Type = Designer.Objects.PowerBoardObjectType.Motor_Align;
                                     this.panelSiMotors.Children.Add(new PeldaRa.Designer.Classes.WrapPanelObject(mobj.CreateContent(), mobj.HardwareID, mobj, motor, mobj.HardwareID));

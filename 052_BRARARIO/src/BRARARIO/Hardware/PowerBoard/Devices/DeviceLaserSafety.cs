@@ -192,7 +192,7 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
             try
             {
                 // Closing the interlock sends "1", opening sends "0".
-                string target = (state == eInterlockState.Close) ? "1" : "0";
+                string target = (state == eInterlockState.Disabled) ? "1" : "0";
                 string answer = SendAndReceive("interlock " + target);
                 if (answer.Contains("ok")) return true;
                 throw new Exception(answer);

@@ -9,7 +9,6 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
     public enum MotorND_LinearType
     {
         Linear,
-        Segments,
-        ND = Linear,   // name used by the settings plug-in (055)
+        Segments
     }
 }

@@ -90,7 +90,7 @@ namespace PeldaRa.PlugIns.Settings.SystemSetup.Controls.PowerBoard
           // numeric value. Segments hides the numeric value and shows the list.
           switch (motor.Settings.Type)
           {
-            case BRARARIO.Hardware.PowerBoard.Devices.MotorND_LinearType.ND:
+            case BRARARIO.Hardware.PowerBoard.Devices.MotorND_LinearType.Linear:
               stackSegments.Visibility = Visibility.Collapsed;
               ctrlLinearValue.Value = XML.StringToDouble(paramPos1.Value);
               break;
@@ -137,7 +137,7 @@ namespace PeldaRa.PlugIns.Settings.SystemSetup.Controls.PowerBoard
         // showed.
         switch (Motor.Settings.Type)
         {
-          case BRARARIO.Hardware.PowerBoard.Devices.MotorND_LinearType.ND:
+          case BRARARIO.Hardware.PowerBoard.Devices.MotorND_LinearType.Linear:
             // For ND the number is saved as text and is also set on the designer object.
             paramPos1.Value = XML.DoubleToString(ctrlLinearValue.Value, false);
             pb.Position1 = ctrlLinearValue.Value;
