@@ -97,9 +97,9 @@ namespace PeldaRa.Tests.PowerBoard
         public void OutputSetToCalibrationLampIsFoundByItsType()
         {
             Output output = boards.GetOutputByCompleteID("dev23;output2");
-            Assert.True(output.SetType(eOutputType.CalibLamp));
-            Assert.Equal(eOutputType.CalibLamp, output.GetType());
-            Assert.Same(output, Assert.Single(boards.Connections[0].GetOutputsByType(eOutputType.CalibLamp)));
+            Assert.True(output.SetType(eOutputType.CalibLamp4));
+            Assert.Equal(eOutputType.CalibLamp4, output.GetType());
+            Assert.Same(output, Assert.Single(boards.Connections[0].GetOutputsByType(eOutputType.CalibLamp4)));
         }
 
         [Fact]

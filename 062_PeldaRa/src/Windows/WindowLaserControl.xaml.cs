@@ -105,7 +105,10 @@ namespace PeldaRa.Windows
                 foreach (var o in outputs)
                     o.Open(o.ID);
 
-                var calibOutputs = Global.application.Hardware.PowerBoards.Connections[0].GetOutputsByType(BRARARIO.Hardware.PowerBoard.eOutputType.CalibLamp);
+                // the calibration-lamp outputs are those of the types CalibLamp1 to CalibLamp4
+                var calibOutputs = new List<BRARARIO.Hardware.PowerBoard.Devices.Output>();
+                for (var type = BRARARIO.Hardware.PowerBoard.eOutputType.CalibLamp1; type <= BRARARIO.Hardware.PowerBoard.eOutputType.CalibLamp4; type++)
+                    calibOutputs.AddRange(Global.application.Hardware.PowerBoards.Connections[0].GetOutputsByType(type));
                 // The lamp control is added only for exactly two calibration outputs, so any other
                 // count shows none.
                 if (calibOutputs.Count == 2)
@@ -124,7 +127,10 @@ namespace PeldaRa.Windows
             // naplň kontrolu stavem výstupů
             if (Global.application.Hardware.PowerBoards.Connections.Count > 0)
             {
-                List<BRARARIO.Hardware.PowerBoard.Devices.Output> outputs = Global.application.Hardware.PowerBoards.Connections[0].GetOutputsByType(BRARARIO.Hardware.PowerBoard.eOutputType.Output);
+                // the switched outputs are those of the types Switch1 to Switch4
+                List<BRARARIO.Hardware.PowerBoard.Devices.Output> outputs = new List<BRARARIO.Hardware.PowerBoard.Devices.Output>();
+                for (var type = BRARARIO.Hardware.PowerBoard.eOutputType.Switch1; type <= BRARARIO.Hardware.PowerBoard.eOutputType.Switch4; type++)
+                    outputs.AddRange(Global.application.Hardware.PowerBoards.Connections[0].GetOutputsByType(type));
                 foreach (var o in outputs)
                 {
                     LaserControl lc = new LaserControl() { output = o };

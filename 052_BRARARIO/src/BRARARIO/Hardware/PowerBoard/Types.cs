@@ -89,8 +89,6 @@ namespace BRARARIO.Hardware.PowerBoard
         Switch2 = 7,
         Switch3 = 8,
         Switch4 = 9,
-        CalibLamp = 10,
-        Output = 11,
     }
 
     /// <summary>

@@ -89,9 +89,8 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
                 string cmd = $"out{ID}.type?";
                 string ret = ParentDevice.SendAndReceive(cmd, 1000, 0);
                 int type = int.Parse(ret);                
-                // Values above the last type (Output) are read as 0; negative values are cast
-                // through unchanged.
-                if (type > (int)eOutputType.Output)
+                // Values above 9 are read as 0; negative values are cast through unchanged.
+                if (type > 9)
                     type = 0;
 
                 Type = (eOutputType)type;
