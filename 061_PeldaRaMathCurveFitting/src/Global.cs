@@ -9,9 +9,19 @@ namespace PeldaRa.Math.CurveFitting
         public static void LoadSettings()
         {
             // The settings file sits beside the plug-in with the same name; without it the defaults stay.
+            // An unreadable file falls back to defaults.
             var name = System.Reflection.Assembly.GetExecutingAssembly().Location.Replace(".dll", ".xml");
             if (System.IO.File.Exists(name))
-                Settings = XmlSerializationHelper.Deserialize<Settings>(name);
+            {
+                try
+                {
+                    Settings = XmlSerializationHelper.Deserialize<Settings>(name);
+                }
+                catch
+                {
+                    Settings = new Settings();
+                }
+            }
         }
 
         public static void SaveSettings()

@@ -6,8 +6,9 @@ using SpeHeader = PeldaRa.PlugIns.ImExport.SPE.Header;
 namespace PeldaRa.Tests.ImExport
 {
     /// <summary>
-    /// The import/export formats of 042 that load without WPF: the SPE header record. (Document holds WPF
-    /// types and the other readers reach System.Drawing, so a whole import/export can't run here.)
+    /// The import/export formats of 042 that load without WPF: the SPE header record and the settings that
+    /// the registrations read. (Document holds WPF types and the other readers reach System.Drawing, so a
+    /// whole import/export can't run here.)
     /// </summary>
     public class ImExportTests
     {
@@ -32,6 +33,23 @@ namespace PeldaRa.Tests.ImExport
             Assert.Equal(1.0, BitConverter.ToDouble(bytes, 3103));
             Assert.Equal(500.5, BitConverter.ToDouble(bytes, 3183));
             Assert.Equal(7.0, BitConverter.ToDouble(bytes, 3592));
+        }
+
+        [Fact]
+        public void DamagedSettingsFileLeavesTheDefaults()
+        {
+            // TextFilePlugIn.main loads these settings first and registers the text format under their extension.
+            string name = typeof(PeldaRa.PlugIns.ImExport.Global).Assembly.Location.Replace(".dll", ".xml");
+            System.IO.File.WriteAllText(name, "<Settings><TXT><FileExtension>dat");
+            try
+            {
+                PeldaRa.PlugIns.ImExport.Global.LoadSettings();
+            }
+            finally
+            {
+                System.IO.File.Delete(name);
+            }
+            Assert.Equal("txt", PeldaRa.PlugIns.ImExport.Global.Settings.TXT.FileExtension);
         }
     }
 }

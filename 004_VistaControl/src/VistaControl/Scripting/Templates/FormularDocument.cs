@@ -4,7 +4,7 @@ using static VistaControl.Documents.Document;
 VistaControl.Documents.Document Main(VistaControl.Documents.Document input)
 {
     output = input;
-//code
+//code;
     return output;
 }
 Main(input)

@@ -351,14 +351,13 @@ namespace PeldaRa.Library.PlugInSystem.Parameters
         public Param() { }
 
         /// <summary>
-        /// Value must not be null here, since ToString is called on it; only the five-argument
-        /// constructor allows null and then leaves Value null.
+        /// A null value leaves Value null.
         /// </summary>
         public Param(string name, ParamTypes type, object value)
         {
             this.Name = name;
             this.Type = type;
-            this.Value = value.ToString();
+            this.Value = value?.ToString();
         }
 
         public Param(string name, ParamTypes type, object value, string description)
