@@ -450,10 +450,10 @@ namespace PeldaRa.PlugIns.Acquisition.AFM
                     AcquisitionIsDone = false;
                     CancelAll = false;
                     AcquisitionIsRunning = true;
-                    acqControl.SelectedDetector.SetParameterValue(eParameters.ACCUMULATIONS, Global.Settings.PointList.Count);
+                    acqControl.SelectedDetector.SetParameterValue(eParameters.ExposureNoOfAccumulations, Global.Settings.PointList.Count);
                     if (acqControl.AcquireStartRunFocus(true, true, false))
                     {
-                        acqControl.SelectedDetector.SetParameterValue(eParameters.ACCUMULATIONS, Global.Settings.PointList.Count);
+                        acqControl.SelectedDetector.SetParameterValue(eParameters.ExposureNoOfAccumulations, Global.Settings.PointList.Count);
                         acqControl.SelectedDetector.SetParameterValue(eParameters.SPECTROMETER_CENTER_WAVELENGTH, 0d);
                         acqControl.SelectedDetector.SetParameterValue(eParameters.IMAGE_READOUT_LINES, true);
                         acqControl.StartThread();

@@ -109,9 +109,9 @@ namespace PeldaRa
                         {
                             if (acqControl.SelectedDetector != null)
                             {
-                                int noOfAccumulations = (int)acqControl.SelectedDetector.GetParameterValue(eParameters.NO_OF_ACCUMULATIONS, 1);
-                                double acquisitionTime = (double)acqControl.SelectedDetector.GetParameterValue(eParameters.ACQUISITION_TIME, 0.0);
-                                bool calcAverage = (bool)acqControl.SelectedDetector.GetParameterValue(eParameters.CALC_AVERAGE, false);
+                                int noOfAccumulations = (int)acqControl.SelectedDetector.GetParameterValue(eParameters.ExposureNoOfAccumulations, 1);
+                                double acquisitionTime = (double)acqControl.SelectedDetector.GetParameterValue(eParameters.ExposureTimeMilliseconds, 0.0);
+                                bool calcAverage = (bool)acqControl.SelectedDetector.GetParameterValue(eParameters.ExposureAccumulationsCalcAverage, false);
                                 // Exposure time is compared with exact equality, so any
                                 // difference, even in the last digit, raises the warning.
                                 if ((noOfAccumulations != settings.NoOfAccumulations) || (acquisitionTime != settings.ExposureTimeMilliseconds) || (calcAverage != settings.CalcAverage))

@@ -69,9 +69,9 @@ namespace PeldaRa
                         parent.settings.IsEnabled = false;
 
                         // Update settings
-                        parent.settings.NoOfAccumulations = (int)selectedDetector.GetParameterValue(eParameters.NO_OF_ACCUMULATIONS, 1);
-                        parent.settings.ExposureTimeMilliseconds = (double)selectedDetector.GetParameterValue(eParameters.ACQUISITION_TIME, 0.0);
-                        parent.settings.CalcAverage = (bool)selectedDetector.GetParameterValue(eParameters.CALC_AVERAGE, false);
+                        parent.settings.NoOfAccumulations = (int)selectedDetector.GetParameterValue(eParameters.ExposureNoOfAccumulations, 1);
+                        parent.settings.ExposureTimeMilliseconds = (double)selectedDetector.GetParameterValue(eParameters.ExposureTimeMilliseconds, 0.0);
+                        parent.settings.CalcAverage = (bool)selectedDetector.GetParameterValue(eParameters.ExposureAccumulationsCalcAverage, false);
                         // Saves the exposure parameters before acquiring, so a failed acquisition
                         // still leaves them stored with the old file name.
                         parent.SaveSettings();
@@ -85,9 +85,9 @@ namespace PeldaRa
                         if (acqControl.AcquireStart(false, true, false, false))
                         {
                             selectedDetector.SetParameterValue(Hardware.Detector.eParameters.CAPTURE_FOCUS_IMAGE, true, true);
-                            bool flipLR = (bool)selectedDetector.GetParameterValue(Hardware.Detector.eParameters.FLIP_LR, true);
+                            bool flipLR = (bool)selectedDetector.GetParameterValue(Hardware.Detector.eParameters.DataFlipHorizontal, true);
                             // Forces a single frame; only Frames[0] is written as the reference.
-                            selectedDetector.SetParameterValue(Hardware.Detector.eParameters.NO_OF_FRAMES, 1, true);
+                            selectedDetector.SetParameterValue(Hardware.Detector.eParameters.ExposureNoOfFrames, 1, true);
                             acqControl.StartThread();
                         }
 

@@ -185,15 +185,15 @@ namespace Cryostat.CryoCon
                 string control = port.ReadLine().Replace("\r","").Replace("\n", "").Replace(" ", "").ToLower();
                 // Within 0.1 of the setpoint counts as holding, e.g. setpoint 10 and reading 10.08
                 // gives running; beyond that the sign decides heating or cooling.
-                if (control == "on" && Math.Abs(Settings.Temperature - current) <= 0.1) return CryostatStatus.running;
-                if (control == "on" && current < Settings.Temperature) return CryostatStatus.heating;
-                if (control == "on" && current > Settings.Temperature) return CryostatStatus.cooling;
-                if (control == "off") return CryostatStatus.offline;
+                if (control == "on" && Math.Abs(Settings.Temperature - current) <= 0.1) return CryostatStatus.HoldingAtLimit;
+                if (control == "on" && current < Settings.Temperature) return CryostatStatus.Heating;
+                if (control == "on" && current > Settings.Temperature) return CryostatStatus.Cooling;
+                if (control == "off") return CryostatStatus.Standby;
             }
             catch (Exception) { }
             // Any unrecognised control reply, or a NaN temperature while control is on, also ends
             // here as a communication error.
-            return CryostatStatus.communication_Error;
+            return CryostatStatus.Error;
         }
 
         public override SettingsUIBase SettingsControl

@@ -168,10 +168,10 @@ namespace Cryostat
             if (!string.IsNullOrEmpty(text))
             {
                 text = text.ToLower().Replace("\r\n", "");
-                if (text == "on" && Math.Abs(Settings.Temperature - temp) <= 0.1) return CryostatStatus.Stabilized;
+                if (text == "on" && Math.Abs(Settings.Temperature - temp) <= 0.1) return CryostatStatus.HoldingAtLimit;
                 if (text == "on" && temp < Settings.Temperature) return CryostatStatus.Heating;
                 if (text == "on" && temp > Settings.Temperature) return CryostatStatus.Cooling;
-                if (text == "off") return CryostatStatus.Off;
+                if (text == "off") return CryostatStatus.Standby;
             }
             return CryostatStatus.Error;
         }

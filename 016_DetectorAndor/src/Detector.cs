@@ -147,7 +147,7 @@ namespace DetectorAndor
                     {
                         switch (param.Type)
                         {
-                            case eParameters.Exposure_Time_in_Milliseconds:
+                            case eParameters.ExposureTimeMilliseconds:
                                 result = andor.AbortAcquisition();
                                 // The parameter is stored in milliseconds but the SDK takes
                                 // seconds, so 250 ms becomes 0.25 s.
@@ -163,12 +163,12 @@ namespace DetectorAndor
 
             // The cycle mode is read again on every call because SetupAcquisition can overwrite it
             // after the exposure or frame settings change.
-            cycleBufferMode=(CycleBufferMode)GetParameterValue(eParameters.CycleBufferMode, CycleBufferMode.SoftwareTrigger);
+            cycleBufferMode=(CycleBufferMode)GetParameterValue(eParameters.ExposureCycleBufferMode, CycleBufferMode.OVERWRITE);
 
             switch (cycleBufferMode)
             {
                 case CycleBufferMode.CycleModeDefault:
-                case CycleBufferMode.CycleModeOff:
+                case CycleBufferMode.NONE:
                     result = andor.StartAcquisition();
                     // DRV_ACQUIRING is accepted as well, so a start call made while a run is
                     // already active does not count as failure.
@@ -178,7 +178,7 @@ namespace DetectorAndor
                     if(result== AndorSDK.DRV_SUCCESS)
                         result = andor.GetMostRecentImage16(dataArray, (uint)dataArray.Length);
                     break;
-                case CycleBufferMode.SoftwareTrigger:
+                case CycleBufferMode.OVERWRITE:
                     int first = 0;
                     int last = 0;
                     int status2 = 0;
@@ -429,7 +429,7 @@ namespace DetectorAndor
 
             // Regions are taken from the parameter written by SetupAcquisition, so they match the
             // buffer that setup allocated and not the live settings.
-            var rois=(List<RegionDefinition>)GetParameterValue(eParameters.RegionOfInterests);
+            var rois=(List<RegionDefinition>)GetParameterValue(eParameters.ExposureRegionOfInterests);
 
             if (rois == null || rois.Count == 0) return null;
             RegionDefinition roi = rois[0];
@@ -451,7 +451,7 @@ namespace DetectorAndor
                     for (int i = 0; i < tmp.Length; i++)
                         frame.Data[i] = tmp[i]-b;
 
-                    if (this.Settings.ROI.AcquisitionMode == eAcquisitionMode.AreaMode)
+                    if (this.Settings.ROI.AcquisitionMode == eAcquisitionMode.Imaging)
                         frame.Binning((int)roi.xbin, (int)roi.ybin);
                     else
                         frame.Binning((int)roi.xbin, (int)roi.ybin);
@@ -493,7 +493,7 @@ namespace DetectorAndor
                                 // Outside area mode the rows are binned together, so a single bad
                                 // pixel affects its whole column and is treated as a column
                                 // defect.
-                                if (this.Settings.ROI.AcquisitionMode == eAcquisitionMode.AreaMode)
+                                if (this.Settings.ROI.AcquisitionMode == eAcquisitionMode.Imaging)
                                     pClist.Add(p);
                                 else
                                     pClist.Add(new PixelDefect() { position = p.position, type = PixelDefectType.column });
@@ -607,7 +607,7 @@ namespace DetectorAndor
             SettingsControl.SaveSettings();
 
             SaveSettings();
-            SetParameterValue(eParameters.IsTriggerCamera, false, false);
+            SetParameterValue(eParameters.AcquisitionUseExternalTrigger, false, false);
             return SetupAcquisition(null);
         }
 
@@ -623,9 +623,9 @@ namespace DetectorAndor
             // Index 1 selects the second entry of Timing_Modes. That entry is External only when
             // both Internal and External are reported by the camera.
             triggerSettings.Timing.SelectedModeIndex = 1;
-            SetParameterValue(eParameters.IsTriggerCamera, true, true);
+            SetParameterValue(eParameters.AcquisitionUseExternalTrigger, true, true);
 
-            SetParameterValue(eParameters.CycleBufferMode, CycleBufferMode.CycleModeAll, false);
+            SetParameterValue(eParameters.ExposureCycleBufferMode, CycleBufferMode.NO_OVERWRITE_COMPLETE_READOUT, false);
             return SetupAcquisition(triggerSettings);
         }
 
@@ -662,7 +662,7 @@ namespace DetectorAndor
                     {
                         switch (param.Type)
                         {
-                            case eParameters.IsUseFVB:
+                            case eParameters.ExposureFullVerticalBinning:
                                 if (param.Value != null && param.Value is bool)
                                 {
                                     if ((bool)param.Value)
@@ -672,7 +672,7 @@ namespace DetectorAndor
                                     }
                                 }
                                 break;
-                            case eParameters.NumberOfRowsForBinning:
+                            case eParameters.ExposureRowsBinnedValue:
                                 if (param.Value != null && param.Value is int)
                                 {
                                     this.usedSettings.ROI.Mode = RegionOfInterestMode.RowsBinned;
@@ -882,29 +882,29 @@ namespace DetectorAndor
                 }
             }
 
-            cycleBufferMode = (CycleBufferMode)GetParameterValue(eParameters.CycleBufferMode, CycleBufferMode.SoftwareTrigger);
+            cycleBufferMode = (CycleBufferMode)GetParameterValue(eParameters.ExposureCycleBufferMode, CycleBufferMode.OVERWRITE);
 
             // Mode 255 is left as it is. For any other mode, more than one frame or accumulation
             // forces single-shot acquisition.
             if((int) cycleBufferMode!=255){
                 if (usedSettings.General.NumberOfFrames > 1 || usedSettings.General.NumberOfAccumulations > 1)
-                    cycleBufferMode = CycleBufferMode.CycleModeOff;
+                    cycleBufferMode = CycleBufferMode.NONE;
             }
 
             switch (cycleBufferMode)
             {
                 case CycleBufferMode.CycleModeDefault:
-                case CycleBufferMode.CycleModeOff:
+                case CycleBufferMode.NONE:
                     result = andor.SetAcquisitionMode((int)AcquisitionMode.AC_ACQMODE_SINGLE);
                     break;
 
-                case CycleBufferMode.SoftwareTrigger:
+                case CycleBufferMode.OVERWRITE:
                     andor.SetAcquisitionMode((int)AcquisitionMode.AC_ACQMODE_KINETIC);
                     // Software-trigger mode runs kinetic acquisition continuously; threadLoop
                     // keeps the polling loop in AcquireFromAndor alive.
                     threadLoop = true;
                     break;
-                case CycleBufferMode.CycleModeAll:
+                case CycleBufferMode.NO_OVERWRITE_COMPLETE_READOUT:
                     result = andor.SetAcquisitionMode((int)AcquisitionMode.AC_ACQMODE_KINETIC);
                     break;
             }
@@ -913,28 +913,28 @@ namespace DetectorAndor
 
             // These parameters are the snapshot that the acquisition calls read back, so they must
             // be written after the regions and the mode are final.
-            SetParameterValue(eParameters.RegionOfInterests, ROIs_used, false);
-            SetParameterValue(eParameters.UseSoftwareBinning, this.usedSettings.ROI.UseSoftwareBinning, false);
-            SetParameterValue(eParameters.AquisitionMode, this.usedSettings.ROI.AcquisitionMode, false);
+            SetParameterValue(eParameters.ExposureRegionOfInterests, ROIs_used, false);
+            SetParameterValue(eParameters.DataUseSoftwareBinning, this.usedSettings.ROI.UseSoftwareBinning, false);
+            SetParameterValue(eParameters.DataAcquisitionMode, this.usedSettings.ROI.AcquisitionMode, false);
 
-            SetParameterValue(eParameters.Exposure_Time_in_Milliseconds, usedSettings.General.ExposureTime, false);
-            SetParameterValue(eParameters.No_Of_Frames_Delay, usedSettings.General.NumberOfFramesDelay, false);
+            SetParameterValue(eParameters.ExposureTimeMilliseconds, usedSettings.General.ExposureTime, false);
+            SetParameterValue(eParameters.ExposureNoOfFramesDelayTimeMilliSeconds, usedSettings.General.NumberOfFramesDelay, false);
 
-            SetParameterValue(eParameters.CycleBufferMode, cycleBufferMode, false);
-            SetParameterValue(eParameters.No_of_Accumulations, usedSettings.General.NumberOfAccumulations, false);
-            SetParameterValue(eParameters.Accumulations_in_Background, usedSettings.General.AccumulationsInBackground, false);
-            SetParameterValue(eParameters.Calc_average_if_Accumulations_are_used, usedSettings.General.AccumulationsCalcAverage, false);
-            SetParameterValue(eParameters.No_Of_Frames, usedSettings.General.NumberOfFrames, false);
+            SetParameterValue(eParameters.ExposureCycleBufferMode, cycleBufferMode, false);
+            SetParameterValue(eParameters.ExposureNoOfAccumulations, usedSettings.General.NumberOfAccumulations, false);
+            SetParameterValue(eParameters.ExposureAccumulationInBackground, usedSettings.General.AccumulationsInBackground, false);
+            SetParameterValue(eParameters.ExposureAccumulationsCalcAverage, usedSettings.General.AccumulationsCalcAverage, false);
+            SetParameterValue(eParameters.ExposureNoOfFrames, usedSettings.General.NumberOfFrames, false);
 
             float? temperature = GetTemperature();
             // If the temperature cannot be read, the set point is stored instead.
             if (!temperature.HasValue)
                 temperature = (float)usedSettings.General.TemperatureSetPoint;
-            SetParameterValue(eParameters.Detector_Temperature, (double)temperature.Value, false);
+            SetParameterValue(eParameters.PropertyTemperature, (double)temperature.Value, false);
             
-            SetParameterValue(eParameters.flipHorizontal, usedSettings.Image.FlipHorizontal, false);
-            SetParameterValue(eParameters.flipVertical, usedSettings.Image.FlipVertical, false);
-            SetParameterValue(eParameters.rotate90, usedSettings.Image.Rotate, false);
+            SetParameterValue(eParameters.DataFlipHorizontal, usedSettings.Image.FlipHorizontal, false);
+            SetParameterValue(eParameters.DataFlipVertical, usedSettings.Image.FlipVertical, false);
+            SetParameterValue(eParameters.DataRotate, usedSettings.Image.Rotate, false);
 
             int max = 1;
             result = andor.GetSizeOfCircularBuffer(ref max);
@@ -948,14 +948,14 @@ namespace DetectorAndor
                 ReadoutTime = rotime * 1000.0f;
             else ReadoutTime = 1f; // may be an error?
 
-            SetParameterValue(eParameters.Readout_Time_in_ms, (double)ReadoutTime, false);
+            SetParameterValue(eParameters.PropertyReadoutTime, (double)ReadoutTime, false);
 
             doLoop = true;
 
             // Continuous modes use a zero kinetic cycle time so that frames follow each other as
             // fast as possible, and they are started here; single-shot modes are started on every
             // acquire.
-            if (cycleBufferMode==CycleBufferMode.SoftwareTrigger ||(int) cycleBufferMode == 255)
+            if (cycleBufferMode==CycleBufferMode.OVERWRITE ||(int) cycleBufferMode == 255)
             {
                 result = andor.SetKineticCycleTime(0);
                 result = andor.StartAcquisition();
@@ -976,7 +976,7 @@ namespace DetectorAndor
 
             Size chipSize = new Size((int)this.Properties.ChipInfo.Size.Width, (int)this.Properties.ChipInfo.Size.Height);
 
-            Parameter p = GetParameter(eParameters.IsUseFVB);
+            Parameter p = GetParameter(eParameters.ExposureFullVerticalBinning);
 
             // The full-vertical-binning flag overrides every other region setting with one region
             // binned over the whole chip height.
@@ -997,18 +997,18 @@ namespace DetectorAndor
             {
                 case RegionOfInterestMode.FullSensor:
                     settings.ROI.UseFullChip = true;
-                    settings.ROI.AcquisitionMode = eAcquisitionMode.AreaMode;
+                    settings.ROI.AcquisitionMode = eAcquisitionMode.Imaging;
                     ROIs.Add(new RegionDefinition(0, (UInt16)(chipSize.Width - 1), 1, 0, (UInt16)(chipSize.Height - 1), 1));
                     break;
                 case RegionOfInterestMode.FullSensorBinned:
                     settings.ROI.UseFullChip = false;
-                    settings.ROI.AcquisitionMode = eAcquisitionMode.AreaMode;
+                    settings.ROI.AcquisitionMode = eAcquisitionMode.Imaging;
                     ROIs.Add(new RegionDefinition(0, (UInt16)(chipSize.Width - 1), (UInt16)settings.ROI.FullSensorBinX,
                         0, (UInt16)(chipSize.Height - 1), (UInt16)settings.ROI.FullSensorBinY));
                     break;
                 case RegionOfInterestMode.RowsBinned:
                     settings.ROI.UseFullChip = false;
-                    settings.ROI.AcquisitionMode = eAcquisitionMode.ImageMode;
+                    settings.ROI.AcquisitionMode = eAcquisitionMode.Spectroscopy;
                     // Centres the band on the chip and converts to a 0-based row, never going
                     // below row 0. Example: height 256 and band 10 give y1 = 122 and y2 = 131.
                     int y1 = (int)Math.Max(1, chipSize.Height / 2 - settings.ROI.RowsBinnedCenterHeight / 2) - 1;
@@ -1029,12 +1029,12 @@ namespace DetectorAndor
                     if(settings.ROI.ROIs[0].Height > 1)
                     {
                         settings.ROI.UseFullChip = false;
-                        settings.ROI.AcquisitionMode = eAcquisitionMode.AreaMode;
+                        settings.ROI.AcquisitionMode = eAcquisitionMode.Imaging;
                     }
                     else
                     {
                         settings.ROI.UseFullChip = false;
-                        settings.ROI.AcquisitionMode = eAcquisitionMode.ImageMode;
+                        settings.ROI.AcquisitionMode = eAcquisitionMode.Spectroscopy;
                     }
                     break;
             }
@@ -1060,49 +1060,49 @@ namespace DetectorAndor
         {
             this.SettingsControl = new Controls.Settings();
 
-            AddParameter(eParameters.Pixel_Size_In_Width, "Pixel-Size in µm", 0.0);
-            AddParameter(eParameters.Pixel_Size_In_Height, "Pixel-Size in µm", 0.0);
-            AddParameter(eParameters.Detector_Temperature, "Detector Temperature in °C", 0.0);
-            AddParameter(eParameters.Exposure_Mode, "Exposure Mode", "");
-            AddParameter(eParameters.Readout_Time_in_ms, "Readout Time in ms", 0.0);
-            AddParameter(eParameters.Calculated_Frames_Per_Second, "Calculated frames/second", 0.0);
+            AddParameter(eParameters.PropertyXPixelSize, "Pixel-Size in µm", 0.0);
+            AddParameter(eParameters.PropertyYPixelSize, "Pixel-Size in µm", 0.0);
+            AddParameter(eParameters.PropertyTemperature, "Detector Temperature in °C", 0.0);
+            AddParameter(eParameters.PropertyExposureMode, "Exposure Mode", "");
+            AddParameter(eParameters.PropertyReadoutTime, "Readout Time in ms", 0.0);
+            AddParameter(eParameters.PropertyFrameRateCalculated, "Calculated frames/second", 0.0);
 
-            AddParameter(eParameters.Readout_Port, "Readout Port", "");
-            AddParameter(eParameters.Rate_Resolution, "Rate Resolution", "");
-            AddParameter(eParameters.Gain, "Gain", "");
-            AddParameter(eParameters.RestartAcquisition, "Restart Acquisition", false);
+            AddParameter(eParameters.PropertyADCReadoutPort, "Readout Port", "");
+            AddParameter(eParameters.PropertyADCRateResolution, "Rate Resolution", "");
+            AddParameter(eParameters.PropertyGain, "Gain", "");
+            AddParameter(eParameters.AcquisitionRestart, "Restart Acquisition", false);
 
-            AddParameter(eParameters.Exposure_Time_set_in_Settings, "Exposure Time set in Settings", 0.0);
-            AddParameter(eParameters.Exposure_Time_Unit, "Exposure Time Unit", "msec");
-            AddParameter(eParameters.Exposure_Time_in_Milliseconds, "Exposure Time in Milliseconds", 0.0);
+            AddParameter(eParameters.ExposureTimeDisplay, "Exposure Time set in Settings", 0.0);
+            AddParameter(eParameters.ExposureTimeDisplayUnit, "Exposure Time Unit", "msec");
+            AddParameter(eParameters.ExposureTimeMilliseconds, "Exposure Time in Milliseconds", 0.0);
 
-            AddParameter(eParameters.No_Of_Frames, "No Of Frames", 1);
-            AddParameter(eParameters.Time_from_one_to_the_other_frame, "Time from one to the other frame", 0.0);
-            AddParameter(eParameters.Time_from_one_to_the_other_frame_unit, "Time Unit for delay", "msec");
-            AddParameter(eParameters.No_Of_Frames_Delay, "Time from one to the other frame in Milliseconds", 0.0);
+            AddParameter(eParameters.ExposureNoOfFrames, "No Of Frames", 1);
+            AddParameter(eParameters.ExposureNoOfFramesDelayTimeDisplay, "Time from one to the other frame", 0.0);
+            AddParameter(eParameters.ExposureNoOfFramesDelayTimeDisplayUnit, "Time Unit for delay", "msec");
+            AddParameter(eParameters.ExposureNoOfFramesDelayTimeMilliSeconds, "Time from one to the other frame in Milliseconds", 0.0);
 
-            AddParameter(eParameters.No_of_Accumulations, "No Of Accumulations", 1);
-            AddParameter(eParameters.Accumulations_in_Background, "Accumulations in Background", false);
-            AddParameter(eParameters.Calc_average_if_Accumulations_are_used, "Calc average if Accumulations are used", false);
+            AddParameter(eParameters.ExposureNoOfAccumulations, "No Of Accumulations", 1);
+            AddParameter(eParameters.ExposureAccumulationInBackground, "Accumulations in Background", false);
+            AddParameter(eParameters.ExposureAccumulationsCalcAverage, "Calc average if Accumulations are used", false);
 
-            AddParameter(eParameters.RegionOfInterests, "Region of Interests", new List<RegionDefinition>());
-            AddParameter(eParameters.UseSoftwareBinning, "Use Software Binning", false);
-            AddParameter(eParameters.IsUseFVB, "Use FVB", false);
-            AddParameter(eParameters.IsUseRowsBinned, "Use Rows Binned", false);
-            AddParameter(eParameters.NumberOfRowsForBinning, "Number of rows for binning", 10);
+            AddParameter(eParameters.ExposureRegionOfInterests, "Region of Interests", new List<RegionDefinition>());
+            AddParameter(eParameters.DataUseSoftwareBinning, "Use Software Binning", false);
+            AddParameter(eParameters.ExposureFullVerticalBinning, "Use FVB", false);
+            AddParameter(eParameters.ExposureRowsBinned, "Use Rows Binned", false);
+            AddParameter(eParameters.ExposureRowsBinnedValue, "Number of rows for binning", 10);
 
-            AddParameter(eParameters.IsUseCircularBuffer, "use CycleBuffer for fast acquisition", true);
-            AddParameter(eParameters.CycleBufferMode, "CycleBuffer mode for some special acquisitions", CycleBufferMode.SoftwareTrigger);
-            AddParameter(eParameters.NoOfFramesForCircularBuffer, "No Of Frames for CycleBuffer", 16);
+            AddParameter(eParameters.ExposureUseCycleBuffer, "use CycleBuffer for fast acquisition", true);
+            AddParameter(eParameters.ExposureCycleBufferMode, "CycleBuffer mode for some special acquisitions", CycleBufferMode.OVERWRITE);
+            AddParameter(eParameters.ExposureCycleBufferFrames, "No Of Frames for CycleBuffer", 16);
 
-            AddParameter(eParameters.AquisitionMode, "Acquisition Mode", eAcquisitionMode.AreaMode);
-            AddParameter(eParameters.ColorMode, "Color Mode", ColorMode.Grayscale);
-            AddParameter(eParameters.rotate90, "Rotate 90°", false);
-            AddParameter(eParameters.flipHorizontal, "Flip Horizontal", false);
-            AddParameter(eParameters.flipVertical, "Flip Vertical", false);
+            AddParameter(eParameters.DataAcquisitionMode, "Acquisition Mode", eAcquisitionMode.Imaging);
+            AddParameter(eParameters.DataColorMode, "Color Mode", ColorMode.Grayscale);
+            AddParameter(eParameters.DataRotate, "Rotate 90°", false);
+            AddParameter(eParameters.DataFlipHorizontal, "Flip Horizontal", false);
+            AddParameter(eParameters.DataFlipVertical, "Flip Vertical", false);
 
-            AddParameter(eParameters.ShutterIsOpenDuringGrabing, "Shutter is closed during acquisition", false);
-            AddParameter(eParameters.IsTriggerCamera, "The camera is triggered by an external signal", false);
+            AddParameter(eParameters.AcquisitionShutterIsClosed, "Shutter is closed during acquisition", false);
+            AddParameter(eParameters.AcquisitionUseExternalTrigger, "The camera is triggered by an external signal", false);
         }
 
         /// <summary>
@@ -1142,8 +1142,8 @@ namespace DetectorAndor
 
             if (this.Properties.ChipInfo != null)
             {
-                SetParameterValue(eParameters.Pixel_Size_In_Width, this.Properties.ChipInfo.PixelSize.Width, true);
-                SetParameterValue(eParameters.Pixel_Size_In_Height, this.Properties.ChipInfo.PixelSize.Height, true);
+                SetParameterValue(eParameters.PropertyXPixelSize, this.Properties.ChipInfo.PixelSize.Width, true);
+                SetParameterValue(eParameters.PropertyYPixelSize, this.Properties.ChipInfo.PixelSize.Height, true);
             }
 
 
@@ -1620,10 +1620,10 @@ namespace DetectorAndor
             grp.AddItem("Name", this.Properties.ChipInfo.Name);
             grp.AddItem("Serialnumber", this.Properties.Serialnumber);
             grp.AddItem("Detector_Size", XML.PointToString(new Point(this.Size.Width, this.Size.Height)));
-            grp.AddItem("Pixel_Size", XML.DoubleToString((double)GetParameterValue(eParameters.Pixel_Size_In_Width, 0.0)) + ";"
-                + XML.DoubleToString((double)GetParameterValue(eParameters.Pixel_Size_In_Height, 0.0)));
-            if (IsParameterAvailable(eParameters.Detector_Temperature))
-                grp.AddItem("Detector_Temperature", XML.DoubleToString((double)GetParameterValue(eParameters.Detector_Temperature, "0.00")));
+            grp.AddItem("Pixel_Size", XML.DoubleToString((double)GetParameterValue(eParameters.PropertyXPixelSize, 0.0)) + ";"
+                + XML.DoubleToString((double)GetParameterValue(eParameters.PropertyYPixelSize, 0.0)));
+            if (IsParameterAvailable(eParameters.PropertyTemperature))
+                grp.AddItem("Detector_Temperature", XML.DoubleToString((double)GetParameterValue(eParameters.PropertyTemperature, "0.00")));
             grp.AddItem("Exposure_Time_(ms)", XML.DoubleToString(Settings.General.ExposureTime));
             grp.AddItem("No_of_Accumulations", Settings.General.NumberOfAccumulations.ToString());
             grp.AddItem("Calc_Average", Settings.General.AccumulationsCalcAverage.ToString());
@@ -1634,9 +1634,9 @@ namespace DetectorAndor
             // Gain is written 1-based, so index 0 is saved as "1".
             grp.AddItem("ADC__Gain", (this.Settings.ADC.SelectedGainIndex + 1).ToString());
 
-            if (IsParameterAvailable(eParameters.RegionOfInterests))
+            if (IsParameterAvailable(eParameters.ExposureRegionOfInterests))
             {
-                List<RegionDefinition> lst = (List<RegionDefinition>)GetParameterValue(eParameters.RegionOfInterests);
+                List<RegionDefinition> lst = (List<RegionDefinition>)GetParameterValue(eParameters.ExposureRegionOfInterests);
                 if (lst != null && lst.Count > 0)
                 {
                     // The region string starts with the region count, followed by each region

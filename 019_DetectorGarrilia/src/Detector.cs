@@ -39,54 +39,54 @@ namespace DetectorGarrilia
         {
             this.SettingsControl = new DetectorGarrilia.Controls.Settings();
 
-            this.AddParameter(eParameters.PixelSizeX, "Pixel-Size in µm", 0.00);
-            this.AddParameter(eParameters.PixelSizeY, "Pixel-Size in µm", 0.00);
-            this.AddParameter(eParameters.Temperature, "Detector Temperature in °C", 0.00);
+            this.AddParameter(eParameters.PropertyXPixelSize, "Pixel-Size in µm", 0.00);
+            this.AddParameter(eParameters.PropertyYPixelSize, "Pixel-Size in µm", 0.00);
+            this.AddParameter(eParameters.PropertyTemperature, "Detector Temperature in °C", 0.00);
 
-            this.AddParameter(eParameters.ExposureMode, "Exposure Mode", "");
-            this.AddParameter(eParameters.ReadoutTime, "Readout Time in ms", 0.00);
-            this.AddParameter(eParameters.CalculatedFrameRate, "Calculated frames/second", 0.00);
-            this.AddParameter(eParameters.ReadoutPort, "Readout Port", "");
-            this.AddParameter(eParameters.RateResolution, "Rate Resolution", "");
-            this.AddParameter(eParameters.Gain, "Gain", "");
+            this.AddParameter(eParameters.PropertyExposureMode, "Exposure Mode", "");
+            this.AddParameter(eParameters.PropertyReadoutTime, "Readout Time in ms", 0.00);
+            this.AddParameter(eParameters.PropertyFrameRateCalculated, "Calculated frames/second", 0.00);
+            this.AddParameter(eParameters.PropertyADCReadoutPort, "Readout Port", "");
+            this.AddParameter(eParameters.PropertyADCRateResolution, "Rate Resolution", "");
+            this.AddParameter(eParameters.PropertyGain, "Gain", "");
 
-            this.AddParameter(eParameters.RestartAcquisition, "Restart Acquisition", false);
+            this.AddParameter(eParameters.AcquisitionRestart, "Restart Acquisition", false);
 
             this.AddParameter(eParameters.ExposureTimeDisplay, "Exposure Time set in Settings", 0.0);
 
-            this.AddParameter(eParameters.ExposureTimeUnit, "Exposure Time Unit", "msec");
+            this.AddParameter(eParameters.ExposureTimeDisplayUnit, "Exposure Time Unit", "msec");
             this.AddParameter(eParameters.ExposureTimeMilliseconds, "Exposure Time in Milliseconds", 0.0);
 
-            this.AddParameter(eParameters.NumberOfFrames, "No Of Frames", 1);
-            this.AddParameter(eParameters.RepititiveWaitTime, "Time from one to the other frame", 0.00);
-            this.AddParameter(eParameters.RepititiveWaitUnit, "Time Unit for delay", "msec");
+            this.AddParameter(eParameters.ExposureNoOfFrames, "No Of Frames", 1);
+            this.AddParameter(eParameters.ExposureNoOfFramesDelayTimeDisplay, "Time from one to the other frame", 0.00);
+            this.AddParameter(eParameters.ExposureNoOfFramesDelayTimeDisplayUnit, "Time Unit for delay", "msec");
             this.AddParameter(eParameters.ExposureNoOfFramesDelayTimeMilliSeconds, "Time from one to the other frame in Milliseconds", 0.00);
 
-            this.AddParameter(eParameters.NumberOfAccumulations, "No Of Accumulations", 1);
-            this.AddParameter(eParameters.AccumulationsInBackground, "Accumulations in Background", false);
-            this.AddParameter(eParameters.AccumulationsCalcAverage, "Calc average if Accumulations are used", false);
+            this.AddParameter(eParameters.ExposureNoOfAccumulations, "No Of Accumulations", 1);
+            this.AddParameter(eParameters.ExposureAccumulationInBackground, "Accumulations in Background", false);
+            this.AddParameter(eParameters.ExposureAccumulationsCalcAverage, "Calc average if Accumulations are used", false);
 
-            this.AddParameter(eParameters.ROIs, "Region of Interests", new List<RegionDefinition>());
+            this.AddParameter(eParameters.ExposureRegionOfInterests, "Region of Interests", new List<RegionDefinition>());
 
-            this.AddParameter(eParameters.UseSoftwareBinning, "Use Software Binning", false);
+            this.AddParameter(eParameters.DataUseSoftwareBinning, "Use Software Binning", false);
 
-            this.AddParameter(eParameters.UseFVB, "Use FVB", false);
+            this.AddParameter(eParameters.ExposureFullVerticalBinning, "Use FVB", false);
 
-            this.AddParameter(eParameters.UseCycleBuffer, "use CycleBuffer for fast acquisition", true);
-            this.AddParameter(eParameters.CycleBufferMode, "CycleBuffer mode for some special acquisitions", CycleBufferMode.AutomaticFromMode);
-            this.AddParameter(eParameters.NumberOfFramesCycleBuffer, "No Of Frames for CycleBuffer", 16);
+            this.AddParameter(eParameters.ExposureUseCycleBuffer, "use CycleBuffer for fast acquisition", true);
+            this.AddParameter(eParameters.ExposureCycleBufferMode, "CycleBuffer mode for some special acquisitions", CycleBufferMode.AutomaticFromMode);
+            this.AddParameter(eParameters.ExposureCycleBufferFrames, "No Of Frames for CycleBuffer", 16);
 
-            this.AddParameter(eParameters.DetectorAcquisitionMode, "Acquisition Mode", eAcquisitionMode.ContinousMode);
+            this.AddParameter(eParameters.DataAcquisitionMode, "Acquisition Mode", eAcquisitionMode.ContinousMode);
 
-            this.AddParameter(eParameters.ColorMode, "Color Mode", ColorMode.Grayscale);
+            this.AddParameter(eParameters.DataColorMode, "Color Mode", ColorMode.Grayscale);
 
-            this.AddParameter(eParameters.FlipRotation90, "Rotate 90°", false);
-            this.AddParameter(eParameters.FlipHorizontally, "Flip Horizontal", false);
-            this.AddParameter(eParameters.FlipVertically, "Flip Vertical", false);
+            this.AddParameter(eParameters.DataRotate, "Rotate 90°", false);
+            this.AddParameter(eParameters.DataFlipHorizontal, "Flip Horizontal", false);
+            this.AddParameter(eParameters.DataFlipVertical, "Flip Vertical", false);
 
-            this.AddParameter(eParameters.ShutterClosed, "Shutter is closed during acquisition", false);
+            this.AddParameter(eParameters.AcquisitionShutterIsClosed, "Shutter is closed during acquisition", false);
 
-            this.AddParameter(eParameters.UseTrigger, "The camera is triggered by an external signal", false);
+            this.AddParameter(eParameters.AcquisitionUseExternalTrigger, "The camera is triggered by an external signal", false);
         }
 
         #endregion
@@ -153,8 +153,8 @@ namespace DetectorGarrilia
             //Set Parameters
             if (this.Properties.ChipInfo != null)
             {
-                this.SetParameterValue(eParameters.PixelSizeX, this.Properties.ChipInfo.PixelSize.Width, true);
-                this.SetParameterValue(eParameters.PixelSizeY, this.Properties.ChipInfo.PixelSize.Height, true);
+                this.SetParameterValue(eParameters.PropertyXPixelSize, this.Properties.ChipInfo.PixelSize.Width, true);
+                this.SetParameterValue(eParameters.PropertyYPixelSize, this.Properties.ChipInfo.PixelSize.Height, true);
             }
 
             // The cooler set point is applied only when a settings file was loaded. Failures are
@@ -539,25 +539,25 @@ namespace DetectorGarrilia
                 this.SetParameterValue(eParameters.ExposureTimeMilliseconds, (double)settings.General.ExposureTimeMillis, true);
                 this.SetParameterValue(eParameters.ExposureNoOfFramesDelayTimeMilliSeconds, settings.General.NumberOfFramesDelay, true);
 
-                this.SetParameterValue(eParameters.NumberOfAccumulations, settings.General.NumberOfAccumulations, true);
-                this.SetParameterValue(eParameters.AccumulationsInBackground, settings.General.AccumulationsInBackground, true);
-                this.SetParameterValue(eParameters.AccumulationsCalcAverage, settings.General.AccumulationsCalcAverage, true);
+                this.SetParameterValue(eParameters.ExposureNoOfAccumulations, settings.General.NumberOfAccumulations, true);
+                this.SetParameterValue(eParameters.ExposureAccumulationInBackground, settings.General.AccumulationsInBackground, true);
+                this.SetParameterValue(eParameters.ExposureAccumulationsCalcAverage, settings.General.AccumulationsCalcAverage, true);
 
-                this.SetParameterValue(eParameters.NumberOfFrames, settings.General.NumberOfFrames, true);
+                this.SetParameterValue(eParameters.ExposureNoOfFrames, settings.General.NumberOfFrames, true);
 
                 var temp = this.GetTemperature();
                 // If the temperature cannot be read, the set point is recorded instead, so the
                 // parameter always holds a value.
                 if (temp == null) temp = (float)settings.General.TemperatureSetPoint;
-                this.SetParameterValue(eParameters.Temperature, (double)temp, true);
+                this.SetParameterValue(eParameters.PropertyTemperature, (double)temp, true);
 
-                this.SetParameterValue(eParameters.FlipHorizontally, settings.Image.FlipHorizontal, true);
-                this.SetParameterValue(eParameters.FlipVertically, settings.Image.FlipVertical, true);
-                this.SetParameterValue(eParameters.FlipRotation90, settings.Image.Rotate, true);
+                this.SetParameterValue(eParameters.DataFlipHorizontal, settings.Image.FlipHorizontal, true);
+                this.SetParameterValue(eParameters.DataFlipVertical, settings.Image.FlipVertical, true);
+                this.SetParameterValue(eParameters.DataRotate, settings.Image.Rotate, true);
 
                 // The trigger flag is read from this.Settings, not from the settings argument.
                 // Index 1 means an external trigger, the same test AcquireSingleFrame uses.
-                this.SetParameterValue(eParameters.UseTrigger, (this.Settings.Timing.SelectedTriggerModeIndex == 1), true);  //1.. external trigger
+                this.SetParameterValue(eParameters.AcquisitionUseExternalTrigger, (this.Settings.Timing.SelectedTriggerModeIndex == 1), true);  //1.. external trigger
 
                 var acqWnd = this.Application.Acquisition.OpenAcquisitionWindow(true, false) as AcquisitionWindow;
                 if (acqWnd != null) this.acqControl = acqWnd.AcquisitionControl;
@@ -659,7 +659,7 @@ namespace DetectorGarrilia
                 {
                     new RegionDefinition((ushort)x1, (ushort)x2, (ushort)xBin, (ushort)0, (ushort)0, (ushort)1)
                 };
-                this.SetParameterValue(eParameters.ROIs, list, true);
+                this.SetParameterValue(eParameters.ExposureRegionOfInterests, list, true);
             }
             else
             {
@@ -667,7 +667,7 @@ namespace DetectorGarrilia
                 {
                     new RegionDefinition((ushort)x1, (ushort)x2, (ushort)xBin, (ushort)y1, (ushort)y2, (ushort)yBin)
                 };
-                this.SetParameterValue(eParameters.ROIs, list, true);
+                this.SetParameterValue(eParameters.ExposureRegionOfInterests, list, true);
             }
 
             return true;
@@ -848,8 +848,8 @@ namespace DetectorGarrilia
             res.AddItem("Name", this.Properties.ChipInfo.Name, true);
             res.AddItem("Serialnumber", this.Properties.Serialnumber, true);
             res.AddItem("Detector_Size", XML.PointToString(new System.Windows.Point(this.Size.Width, this.Size.Height)), true);
-            res.AddItem("Pixel_Size", XML.DoubleToString((double)GetParameterValue(eParameters.PixelSizeX, 0.0), false) + ";" + XML.DoubleToString((double)GetParameterValue(eParameters.PixelSizeY, 0.0), false), true);
-            if (this.IsParameterAvailable(eParameters.Temperature)) res.AddItem("Detector_Temperature", XML.DoubleToString((double)GetParameterValue(eParameters.Temperature, "0.00"), false), true);
+            res.AddItem("Pixel_Size", XML.DoubleToString((double)GetParameterValue(eParameters.PropertyXPixelSize, 0.0), false) + ";" + XML.DoubleToString((double)GetParameterValue(eParameters.PropertyYPixelSize, 0.0), false), true);
+            if (this.IsParameterAvailable(eParameters.PropertyTemperature)) res.AddItem("Detector_Temperature", XML.DoubleToString((double)GetParameterValue(eParameters.PropertyTemperature, "0.00"), false), true);
 
             res.AddItem("Exposure_Time_(ms)", XML.DoubleToString((double)this.Settings.General.ExposureTime, false), true);
             res.AddItem("No_of_Accumulations", this.Settings.General.NumberOfAccumulations.ToString(), true);
@@ -858,9 +858,9 @@ namespace DetectorGarrilia
             // The gain index is stored counting from 1, so index 0 is saved as "1".
             res.AddItem("ADC__Gain", (this.Settings.ADC.SelectedGainIndex + 1).ToString(), true);
 
-            if (this.IsParameterAvailable(eParameters.ROIs))
+            if (this.IsParameterAvailable(eParameters.ExposureRegionOfInterests))
             {
-                var listROIs = (List<RegionDefinition>)this.GetParameterValue(eParameters.ROIs, null);
+                var listROIs = (List<RegionDefinition>)this.GetParameterValue(eParameters.ExposureRegionOfInterests, null);
                 if (listROIs != null && listROIs.Count > 0)
                 {
                     // The text starts with the region count, followed by one "|"-separated entry

@@ -90,7 +90,7 @@ namespace DetectorGarrilia
 		/// regions are defined.
 		/// </summary>
 		public bool UseFullChip = true;
-		public eAcquisitionMode AcquisitionMode = eAcquisitionMode.Spectral;
+		public eAcquisitionMode AcquisitionMode = eAcquisitionMode.Spectroscopy;
 		public bool UseSoftwareBinning = false;
 		public RegionDefinition[] ROIs = null;
 		public RegionOfInterestMode Mode = RegionOfInterestMode.FullSensor;

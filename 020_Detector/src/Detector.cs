@@ -89,10 +89,10 @@ namespace Detector
 
             // Parameters are registered with defaults here; the acquisition setup later replaces
             // Regions with one region covering the full sensor.
-            AddParameter(eParameters.ExposureTime, "Exposure Time in Milliseconds", (Double)0);
-            AddParameter(eParameters.Regions, "Region of Interests", new List<RegionDefinition>());
-            AddParameter(eParameters.ColorMode, "Color Mode", ColorMode.RGB);
-            AddParameter(eParameters.NoOfFrames, "No Of Frames", 1);
+            AddParameter(eParameters.ExposureTimeMilliseconds, "Exposure Time in Milliseconds", (Double)0);
+            AddParameter(eParameters.ExposureRegionOfInterests, "Region of Interests", new List<RegionDefinition>());
+            AddParameter(eParameters.DataColorMode, "Color Mode", ColorMode.RGB);
+            AddParameter(eParameters.ExposureNoOfFrames, "No Of Frames", 1);
         }
 
         #endregion
@@ -463,10 +463,10 @@ namespace Detector
                 // When rotating, width and height swap in the region, because rotated frames come
                 // out as height by width.
                 if (Settings.RotateImage)
-                    SetParameterValue(eParameters.Regions, new List<RegionDefinition>() { new RegionDefinition((ushort)0, (ushort)(activeResolution.Size.Height - 1),
+                    SetParameterValue(eParameters.ExposureRegionOfInterests, new List<RegionDefinition>() { new RegionDefinition((ushort)0, (ushort)(activeResolution.Size.Height - 1),
                                                                                                                 (ushort)1, 0, (ushort)(activeResolution.Size.Width - 1), (ushort)1) }, true);
                 else
-                    SetParameterValue(eParameters.Regions, new List<RegionDefinition>() { new RegionDefinition((ushort)0, (ushort)(activeResolution.Size.Width - 1),
+                    SetParameterValue(eParameters.ExposureRegionOfInterests, new List<RegionDefinition>() { new RegionDefinition((ushort)0, (ushort)(activeResolution.Size.Width - 1),
                                                                                                                 (ushort)1, 0, (ushort)(activeResolution.Size.Height - 1), (ushort)1) }, true);
                 // Flip
                 statusRet = cam.RopEffect.Set(RopEffectMode.LeftRight, Settings.FlipHorizontal);         
@@ -947,7 +947,7 @@ namespace Detector
             }
 
             // The colour mode is set to RGB to match the packed pixel values.
-            SetParameterValue(eParameters.ColorMode, ColorMode.RGB, true);
+            SetParameterValue(eParameters.DataColorMode, ColorMode.RGB, true);
             return frame;
         }
 

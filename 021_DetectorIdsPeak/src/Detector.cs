@@ -39,15 +39,15 @@ namespace DetectorIdsPeak
         {
             SettingsControl = new SettingsControl();
 
-            AddParameter(eParameters.ExposureTime, "Exposure Time in Milliseconds", 0d);
-            AddParameter(eParameters.RegionList, "Region of Interests", new List<PeldaRa.Hardware.Detector.RegionDefinition>());
-            AddParameter(eParameters.ColorMode, "Color Mode", PeldaRa.Document.ColorMode.RGB);
-            AddParameter(eParameters.NumberOfFrames, "No Of Frames", 1);
+            AddParameter(eParameters.ExposureTimeMilliseconds, "Exposure Time in Milliseconds", 0d);
+            AddParameter(eParameters.ExposureRegionOfInterests, "Region of Interests", new List<PeldaRa.Hardware.Detector.RegionDefinition>());
+            AddParameter(eParameters.DataColorMode, "Color Mode", PeldaRa.Document.ColorMode.RGB);
+            AddParameter(eParameters.ExposureNoOfFrames, "No Of Frames", 1);
         }
 
         public override eDetectorType DetectorType
         {
-            get => eDetectorType.LineDetector;
+            get => eDetectorType.CCD_Spectroscopy;
         }
 
         public override SettingsBase SettingsBase
@@ -1145,7 +1145,7 @@ namespace DetectorIdsPeak
 
                 // The region starts as the full unbinned sensor with inclusive bounds. It is
                 // narrowed below when binning or subsampling applies.
-                SetParameterValue(eParameters.RegionList, new List<PeldaRa.Hardware.Detector.RegionDefinition>() { new PeldaRa.Hardware.Detector.RegionDefinition(0, (ushort)(SensorWidth - 1), 1, 0, (ushort)(SensorHeight - 1), 1) }, true);
+                SetParameterValue(eParameters.ExposureRegionOfInterests, new List<PeldaRa.Hardware.Detector.RegionDefinition>() { new PeldaRa.Hardware.Detector.RegionDefinition(0, (ushort)(SensorWidth - 1), 1, 0, (ushort)(SensorHeight - 1), 1) }, true);
 
 
                 // TLParamsLocked must be 0 before binning, decimation or the payload size can
@@ -1170,14 +1170,14 @@ namespace DetectorIdsPeak
 
                     // The region is the sensor size divided by the factor, minus one, because the
                     // bounds are inclusive. A 2592 wide sensor with binning 2 gives 0..1295.
-                    SetParameterValue(eParameters.RegionList, new List<PeldaRa.Hardware.Detector.RegionDefinition>() { new PeldaRa.Hardware.Detector.RegionDefinition(0, (ushort)(SensorWidth/Settings.Binning - 1), 1, 0, (ushort)(SensorHeight / Settings.Binning - 1), 1) }, true);
+                    SetParameterValue(eParameters.ExposureRegionOfInterests, new List<PeldaRa.Hardware.Detector.RegionDefinition>() { new PeldaRa.Hardware.Detector.RegionDefinition(0, (ushort)(SensorWidth/Settings.Binning - 1), 1, 0, (ushort)(SensorHeight / Settings.Binning - 1), 1) }, true);
                 }
                 if (Settings.Subsampling > 1)
                 {
                     SubsamplingHorizontal = Settings.Subsampling;
                     SubsamplingVertical = Settings.Subsampling;
 
-                    SetParameterValue(eParameters.RegionList, new List<PeldaRa.Hardware.Detector.RegionDefinition>() { new PeldaRa.Hardware.Detector.RegionDefinition(0, (ushort)(SensorWidth / Settings.Subsampling - 1), 1, 0, (ushort)(SensorHeight / Settings.Subsampling - 1), 1) }, true);
+                    SetParameterValue(eParameters.ExposureRegionOfInterests, new List<PeldaRa.Hardware.Detector.RegionDefinition>() { new PeldaRa.Hardware.Detector.RegionDefinition(0, (ushort)(SensorWidth / Settings.Subsampling - 1), 1, 0, (ushort)(SensorHeight / Settings.Subsampling - 1), 1) }, true);
                 }
 
                 HorizontalFlip = Settings.FlipHorizontal;
@@ -1468,7 +1468,7 @@ namespace DetectorIdsPeak
             }
 
 
-            SetParameterValue(eParameters.ColorMode, PeldaRa.Document.ColorMode.RGB, true);
+            SetParameterValue(eParameters.DataColorMode, PeldaRa.Document.ColorMode.RGB, true);
             return frame;
         }
 

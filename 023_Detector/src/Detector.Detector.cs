@@ -280,7 +280,7 @@ namespace Detector
 			Boolean Result = base.SaveParameterValue(param, value);
 			switch (param)
 			{
-				case eParameters.ExposeTimeInMs:
+				case eParameters.ExposureTimeMilliseconds:
 					{
 						// Only the exposure time is flagged; other parameters are stored by the
 						// base class and never sent to the device here.
@@ -520,7 +520,7 @@ namespace Detector
 				List<RegionDefinition> RoisToSend = new List<RegionDefinition>();
 				// The detector always reports a single 1x1 region.
 				RoisToSend.Add(new RegionDefinition(0, 0, 1, 0, 0, 1));
-				SetParameterValue(eParameters.Roi, RoisToSend, true);
+				SetParameterValue(eParameters.ExposureRegionOfInterests, RoisToSend, true);
 
 				return true;
 			}
@@ -592,7 +592,7 @@ namespace Detector
 				{
                     // The exposure-time parameter takes precedence over Settings.IntegrationTime
                     // when it has a value. Only whole milliseconds above zero are sent.
-                    double IntegrationTime = (double)GetParameterValue(eParameters.ExposeTimeInMs, (double)Settings.IntegrationTime);
+                    double IntegrationTime = (double)GetParameterValue(eParameters.ExposureTimeMilliseconds, (double)Settings.IntegrationTime);
 
 					lock (ChangedParametersLock)
 					{
@@ -600,7 +600,7 @@ namespace Detector
 						{
 							switch (param.Type)
 							{
-								case eParameters.ExposeTimeInMs:
+								case eParameters.ExposureTimeMilliseconds:
 									{
 									}
 									break;
@@ -668,19 +668,19 @@ namespace Detector
 
 		public override void SetDefaultParameters()
 		{
-			base.AddParameter(eParameters.PixelWidth, "Pixel-Size in µm", 1.0);
-			base.AddParameter(eParameters.PixelHeight, "Pixel-Size in µm", 1.0);
-			base.AddParameter(eParameters.ExposeTimeInMs, "Exposure Time in Milliseconds", 0.0);
+			base.AddParameter(eParameters.PropertyXPixelSize, "Pixel-Size in µm", 1.0);
+			base.AddParameter(eParameters.PropertyYPixelSize, "Pixel-Size in µm", 1.0);
+			base.AddParameter(eParameters.ExposureTimeMilliseconds, "Exposure Time in Milliseconds", 0.0);
         
-			base.AddParameter(eParameters.NoOfFrames, "No Of Frames", 1);
-			base.AddParameter(eParameters.FrameRepeatDelay, "Time from one to the other frame", 0.0);
-			base.AddParameter(eParameters.FrameRepeatDelayUnit, "Time Unit for delay", "msec");
-			base.AddParameter(eParameters.FrameRepeatDelayInMs, "Time from one to the other frame in Milliseconds", 1.0);
+			base.AddParameter(eParameters.ExposureNoOfFrames, "No Of Frames", 1);
+			base.AddParameter(eParameters.ExposureNoOfFramesDelayTimeDisplay, "Time from one to the other frame", 0.0);
+			base.AddParameter(eParameters.ExposureNoOfFramesDelayTimeDisplayUnit, "Time Unit for delay", "msec");
+			base.AddParameter(eParameters.ExposureNoOfFramesDelayTimeMilliSeconds, "Time from one to the other frame in Milliseconds", 1.0);
 
-			base.AddParameter(eParameters.NumberOfAccumulationsInSensor, "No Of Accumulations", 1);
-			base.AddParameter(eParameters.AccumulationsInSysBGEnabled, "Accumulations in Background", false);
+			base.AddParameter(eParameters.ExposureNoOfAccumulations, "No Of Accumulations", 1);
+			base.AddParameter(eParameters.ExposureAccumulationInBackground, "Accumulations in Background", false);
 
-			base.AddParameter(eParameters.Roi, "Region of Interests", new List<RegionDefinition>());
+			base.AddParameter(eParameters.ExposureRegionOfInterests, "Region of Interests", new List<RegionDefinition>());
 		}
         #endregion
 

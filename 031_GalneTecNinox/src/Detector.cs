@@ -52,25 +52,25 @@ namespace GalneTec.Ninox
             // assigned before any setter runs.
             SettingsControl = new Controls.Settings();
 
-            AddParameter(eParameters.AcquisitionMode, "Acquisition Mode", eAcquisitionMode.eEdge);	
-            AddParameter(eParameters.PixelWidthInMicrons, "Pixel-Size in µm", 15.0);
-            AddParameter(eParameters.PixelHeightInMicrons, "Pixel-Size in µm", 15.0);
-            AddParameter(eParameters.ExpasureTimeInMilliseconds, "Exposure Time in Milliseconds", 0.0);
-            AddParameter(eParameters.NumberOfFrames, "No Of Frames", (Int32)1);
-            AddParameter(eParameters.FrameDelay, "Time from one to the other frame", 0.0);
-            AddParameter(eParameters.FrameDelayUnit, "Time Unit for delay", "msec");
-            AddParameter(eParameters.FrameDelayInMilliseonds, "Time from one to the other frame in Milliseconds", 0.0);
-            AddParameter(eParameters.NumberOfAccumulations, "No Of Accumulations", (Int32)1);
-            AddParameter(eParameters.AverageAccumulationsInBackground, "Accumulations in Background", false);
-            AddParameter(eParameters.CalcAverageAccumulations, "Calc average if Accumulations are used", false);
-            AddParameter(eParameters.RegionOfInterests, "Region of Interests", new List<RegionDefinition>());
-            AddParameter(eParameters.UseExternalTrigger, "The camera is triggered by an external signal", false);
+            AddParameter(eParameters.DataAcquisitionMode, "Acquisition Mode", eAcquisitionMode.eEdge);	
+            AddParameter(eParameters.PropertyXPixelSize, "Pixel-Size in µm", 15.0);
+            AddParameter(eParameters.PropertyYPixelSize, "Pixel-Size in µm", 15.0);
+            AddParameter(eParameters.ExposureTimeMilliseconds, "Exposure Time in Milliseconds", 0.0);
+            AddParameter(eParameters.ExposureNoOfFrames, "No Of Frames", (Int32)1);
+            AddParameter(eParameters.ExposureNoOfFramesDelayTimeDisplay, "Time from one to the other frame", 0.0);
+            AddParameter(eParameters.ExposureNoOfFramesDelayTimeDisplayUnit, "Time Unit for delay", "msec");
+            AddParameter(eParameters.ExposureNoOfFramesDelayTimeMilliSeconds, "Time from one to the other frame in Milliseconds", 0.0);
+            AddParameter(eParameters.ExposureNoOfAccumulations, "No Of Accumulations", (Int32)1);
+            AddParameter(eParameters.ExposureAccumulationInBackground, "Accumulations in Background", false);
+            AddParameter(eParameters.ExposureAccumulationsCalcAverage, "Calc average if Accumulations are used", false);
+            AddParameter(eParameters.ExposureRegionOfInterests, "Region of Interests", new List<RegionDefinition>());
+            AddParameter(eParameters.AcquisitionUseExternalTrigger, "The camera is triggered by an external signal", false);
 
             Size = new Size(640, 512);
             PixelSize = new Size(15.0, 15.0);
         }
 
-        public override eDetectorType DetectorType => eDetectorType.eCamera;
+        public override eDetectorType DetectorType => eDetectorType.CCD;
 
 
         #region overrides
@@ -230,14 +230,14 @@ namespace GalneTec.Ninox
 
             // Mirrors the settings into the parameter table that GetSerializableInfo and the host
             // read.
-            SetParameterValue(eParameters.ExpasureTimeInMilliseconds, Settings.Common.ExposureTimeMilliseconds, true);
-            SetParameterValue(eParameters.NumberOfFrames, Settings.Common.NumberOfFrames, true);
-            SetParameterValue(eParameters.FrameDelayInMilliseonds, Settings.Common.NumberOfFramesDelay, true);
-            SetParameterValue(eParameters.FrameDelay, Settings.Common.NumberOfFramesDelay, true);
-            SetParameterValue(eParameters.FrameDelayUnit, Settings.Common.NumberOfFramesDelayUnit, true);
-            SetParameterValue(eParameters.NumberOfAccumulations, Settings.Common.NumberOfAccumulations, true);
-            SetParameterValue(eParameters.AverageAccumulationsInBackground, Settings.Common.AccumulationsInBackground, true);
-            SetParameterValue(eParameters.CalcAverageAccumulations, Settings.Common.AccumulationsCalcAverage, true);
+            SetParameterValue(eParameters.ExposureTimeMilliseconds, Settings.Common.ExposureTimeMilliseconds, true);
+            SetParameterValue(eParameters.ExposureNoOfFrames, Settings.Common.NumberOfFrames, true);
+            SetParameterValue(eParameters.ExposureNoOfFramesDelayTimeMilliSeconds, Settings.Common.NumberOfFramesDelay, true);
+            SetParameterValue(eParameters.ExposureNoOfFramesDelayTimeDisplay, Settings.Common.NumberOfFramesDelay, true);
+            SetParameterValue(eParameters.ExposureNoOfFramesDelayTimeDisplayUnit, Settings.Common.NumberOfFramesDelayUnit, true);
+            SetParameterValue(eParameters.ExposureNoOfAccumulations, Settings.Common.NumberOfAccumulations, true);
+            SetParameterValue(eParameters.ExposureAccumulationInBackground, Settings.Common.AccumulationsInBackground, true);
+            SetParameterValue(eParameters.ExposureAccumulationsCalcAverage, Settings.Common.AccumulationsCalcAverage, true);
 
             Raptor.Ninox.SerialSetExposure(deviceID, Settings.Common.ExposureTimeMilliseconds);
             Raptor.Ninox.SerialSetGainMode(deviceID, Settings.ADC.GainIndex);
@@ -301,7 +301,7 @@ namespace GalneTec.Ninox
 
             // Values outside 0..65535 wrap on the UInt16 casts, unless the build enables overflow
             // checking.
-            SetParameterValue(eParameters.RegionOfInterests, new List<RegionDefinition>() { new RegionDefinition((UInt16)left, (UInt16)right, (UInt16)xBin, (UInt16)top, (UInt16)bottom, (UInt16)yBin) }, true);
+            SetParameterValue(eParameters.ExposureRegionOfInterests, new List<RegionDefinition>() { new RegionDefinition((UInt16)left, (UInt16)right, (UInt16)xBin, (UInt16)top, (UInt16)bottom, (UInt16)yBin) }, true);
     
             // Clears an earlier Abort so the next AcquireFrame wait can run.
             abort = false;
@@ -384,7 +384,7 @@ namespace GalneTec.Ninox
                 {
                     // Uses the ROI stored by SetupAcquisition. Before any setup the list is the
                     // empty one from the constructor, First throws, and the catch returns null.
-                    List<RegionDefinition> rois = (List<RegionDefinition>)GetParameterValue(eParameters.RegionOfInterests, null);
+                    List<RegionDefinition> rois = (List<RegionDefinition>)GetParameterValue(eParameters.ExposureRegionOfInterests, null);
                     RegionDefinition roi = rois.First();
 
                     // x2 and y2 are inclusive, so one is added for the read end. Any count other
@@ -573,11 +573,11 @@ namespace GalneTec.Ninox
             detector.AddItem("Serialnumber", SerialNumber, true);
 
             detector.AddItem("Detector_Size", XML.PointToString(new Point(Size.Width, Size.Height)), true);
-            detector.AddItem("Pixel_Size", XML.DoubleToString((Double)GetParameterValue(eParameters.PixelWidthInMicrons, (double)0.0), false) +
-                ";" + XML.DoubleToString((Double)GetParameterValue(eParameters.PixelHeightInMicrons, (double)0.0), false), true);
-            if (IsParameterAvailable(eParameters.ExpasureTimeInMilliseconds))
+            detector.AddItem("Pixel_Size", XML.DoubleToString((Double)GetParameterValue(eParameters.PropertyXPixelSize, (double)0.0), false) +
+                ";" + XML.DoubleToString((Double)GetParameterValue(eParameters.PropertyYPixelSize, (double)0.0), false), true);
+            if (IsParameterAvailable(eParameters.ExposureTimeMilliseconds))
             {
-                detector.AddItem("Exposure_Time_(ms)", XML.DoubleToString((Double)GetParameterValue(eParameters.ExpasureTimeInMilliseconds, (double)0.0), false), true);
+                detector.AddItem("Exposure_Time_(ms)", XML.DoubleToString((Double)GetParameterValue(eParameters.ExposureTimeMilliseconds, (double)0.0), false), true);
             }
             return detector;
         }

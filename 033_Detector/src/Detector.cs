@@ -56,20 +56,20 @@ namespace Detector
         {
             SettingsControl = new SettingsControl();
 
-            AddParameter(eParameters.PixelSizeX, "Pixel-Size in µm", 1.0);
-            AddParameter(eParameters.PixelSizeY, "Pixel-Size in µm", 1.0);
-            AddParameter(eParameters.ExposureTime, "Exposure Time in Milliseconds", 0.0);
-            AddParameter(eParameters.NoOfFrames, "No Of Frames", 1);
-            AddParameter(eParameters.TimeDelay, "Time from one to the other frame", 0.0);
-            AddParameter(eParameters.TimeDelayUnit, "Time Unit for delay", "msec");
-            AddParameter(eParameters.TimeDelayInMilliSeconds, "Time from one to the other frame in Milliseconds", 0.0);
-            AddParameter(eParameters.NoOfAccumulations, "No Of Accumulations", 1);
-            AddParameter(eParameters.AccumulationInBackground, "Accumulations in Background", false);
-            AddParameter(eParameters.RegionOfInterests, "Region of Interests", new System.Collections.Generic.List<RegionDefinition>());
-            AddParameter(eParameters.Spectra_ColorMode, "Color Mode", PeldaRa.Document.ColorMode.GrayScale);
-            AddParameter(eParameters.Image_Rotate, "Rotate 90°", false);
-            AddParameter(eParameters.Image_FlipHorizontal, "Flip Horizontal", false);
-            AddParameter(eParameters.Image_FlipVertical, "Flip Vertical", false);
+            AddParameter(eParameters.PropertyXPixelSize, "Pixel-Size in µm", 1.0);
+            AddParameter(eParameters.PropertyYPixelSize, "Pixel-Size in µm", 1.0);
+            AddParameter(eParameters.ExposureTimeMilliseconds, "Exposure Time in Milliseconds", 0.0);
+            AddParameter(eParameters.ExposureNoOfFrames, "No Of Frames", 1);
+            AddParameter(eParameters.ExposureNoOfFramesDelayTimeDisplay, "Time from one to the other frame", 0.0);
+            AddParameter(eParameters.ExposureNoOfFramesDelayTimeDisplayUnit, "Time Unit for delay", "msec");
+            AddParameter(eParameters.ExposureNoOfFramesDelayTimeMilliSeconds, "Time from one to the other frame in Milliseconds", 0.0);
+            AddParameter(eParameters.ExposureNoOfAccumulations, "No Of Accumulations", 1);
+            AddParameter(eParameters.ExposureAccumulationInBackground, "Accumulations in Background", false);
+            AddParameter(eParameters.ExposureRegionOfInterests, "Region of Interests", new System.Collections.Generic.List<RegionDefinition>());
+            AddParameter(eParameters.DataColorMode, "Color Mode", PeldaRa.Document.ColorMode.GrayScale);
+            AddParameter(eParameters.DataRotate, "Rotate 90°", false);
+            AddParameter(eParameters.DataFlipHorizontal, "Flip Horizontal", false);
+            AddParameter(eParameters.DataFlipVertical, "Flip Vertical", false);
         }
 
 
@@ -78,7 +78,7 @@ namespace Detector
         {
             get
             {
-                return eDetectorType.Spc;
+                return eDetectorType.SinglePointDetector;
             }
         }
 
@@ -224,10 +224,10 @@ namespace Detector
             var result = Initialize();
             // The lock-in delivers one value per reading, so the region of interest covers a
             // single pixel.
-            SetParameterValue(eParameters.RegionOfInterests, new System.Collections.Generic.List<RegionDefinition>() { new RegionDefinition(0, 0, 1, 0, 1, 1) }, true);
+            SetParameterValue(eParameters.ExposureRegionOfInterests, new System.Collections.Generic.List<RegionDefinition>() { new RegionDefinition(0, 0, 1, 0, 1, 1) }, true);
             // ExposureTime follows the time constant set by Initialize just above, so Initialize
             // must run first.
-            SetParameterValue(eParameters.ExposureTime, Settings.IntegrationTime, true);
+            SetParameterValue(eParameters.ExposureTimeMilliseconds, Settings.IntegrationTime, true);
             phase = GetPhase();
             frequency = GetReferenceFrequency();
             var acquisitionWindow = Application.Acquisition.OpenAcquisitionWindow(true, false) as PeldaRa.Controls.Acquisition.AcquisitionWindow;
@@ -409,7 +409,7 @@ namespace Detector
             // mode.
             Name = DemoMode ? "SR8xx Demo" : GetModel();
             DisplayName = Name;
-            DetectorType = eDetectorType.Spc;
+            DetectorType = eDetectorType.SinglePointDetector;
             Size = new System.Windows.Size(1, 1);
             OpenAtStartup = false;
             SerialNumber = DemoMode ? "123" : GetSerialnumber();

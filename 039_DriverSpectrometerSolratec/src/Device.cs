@@ -741,14 +741,14 @@ namespace Driver.Spectrometer.Solratec
                     // other answer or a failure is treated as fixed.
                     if (text.EndsWith("front", true, null) || text.EndsWith("side", true, null))
                     {
-                        return MirrorState.Flipping;
+                        return MirrorState.isMotorized;
                     }
-                    return MirrorState.Fixed;
+                    return MirrorState.isFixed;
                 }
             }
             catch (Exception)
             {
-                return MirrorState.Fixed;
+                return MirrorState.isFixed;
             }
         }
 		public MirrorPosition GetMirror(eMirror mirror)
@@ -762,18 +762,18 @@ namespace Driver.Spectrometer.Solratec
 					DiscardInBuffer();
 					if (Read(cmd + " ?mirror", out sResponse, true))
                     { 
-					    var m = MirrorPosition.No;
+					    var m = MirrorPosition.notAvailable;
 					    if (sResponse.ToLower().Contains("front")) m = MirrorPosition.Front;
 					    if (sResponse.ToLower().Contains("side")) m = MirrorPosition.Side;
 					    return m;
 					}
-					return MirrorPosition.No;
+					return MirrorPosition.notAvailable;
 
 				}
             }
             catch (Exception)
             {
-               return MirrorPosition.No;
+               return MirrorPosition.notAvailable;
             }
         }
         public bool SetMirror(eMirror mirror, MirrorPosition position)
@@ -819,16 +819,16 @@ namespace Driver.Spectrometer.Solratec
             string s = "";
             switch (slit)
             {
-                case eSlit.ENT_SIDE:
+                case eSlit.SideEntrance:
                     s = "side-ent-slit";
                     break;
-                case eSlit.ENT_FRONT:
+                case eSlit.FrontEntrance:
                     s = "front-ent-slit";
                     break;
-                case eSlit.EXIT_SIDE:
+                case eSlit.SideExit:
                     s = "side-exit-slit";
                     break;
-                case eSlit.EXIT_FRONT:
+                case eSlit.FrontExit:
                     s = "front-exit-slit";
                     break;
             }
@@ -848,14 +848,14 @@ namespace Driver.Spectrometer.Solratec
                     // fixed.
                     if (text.ToLower().IndexOf("no motor") >= 0)
                     {
-                        return SlitType.Fixed;
+                        return SlitType.None;
                     }
                     return SlitType.Adjustable;
                 }
             }
             catch (Exception)
             {
-                return SlitType.Fixed;
+                return SlitType.None;
             }
         }
 

@@ -417,10 +417,10 @@ namespace Driver.Spectrometer.Kymera
             string result = "";
             switch(mirror)
             {
-                case eMirror.emMirrorEntrance:
+                case eMirror.Entrance:
                     result = "ent-mirror";
                     break;
-                case eMirror.emMirrorExit:
+                case eMirror.Exit:
                     result = "exit-mirror";
                     break;
             }
@@ -437,20 +437,20 @@ namespace Driver.Spectrometer.Kymera
             {
                 int ia = 0;
 
-                if (mirror == eMirror.emMirrorEntrance)
+                if (mirror == eMirror.Entrance)
                     ia = Device.wrapper.FlipperMirrorIsPresent(this.deviceIndex, eATSpectrographFlipper.INPUT_FLIPPER);
                 else
                     ia = Device.wrapper.FlipperMirrorIsPresent(this.deviceIndex, eATSpectrographFlipper.OUTPUT_FLIPPER);
 
                 // Only a wrapper value of exactly 1 counts as present.
                 if (ia == 1)
-                    return MirrorState.msPresent;
+                    return MirrorState.isMotorized;
 
-                return MirrorState.msAbsent;
+                return MirrorState.isFixed;
             }
             catch (Exception)
             {
-                return MirrorState.msAbsent;
+                return MirrorState.isFixed;
             }
         }
         /// <summary>
@@ -465,21 +465,21 @@ namespace Driver.Spectrometer.Kymera
 
                 eATSpectrographPortPosition pos = eATSpectrographPortPosition.DIRECT;
 
-                if (mirror == eMirror.emMirrorEntrance)
+                if (mirror == eMirror.Entrance)
                     pos = Device.wrapper.GetFlipperMirror(this.deviceIndex, eATSpectrographFlipper.INPUT_FLIPPER);
                 else
                     pos = Device.wrapper.GetFlipperMirror(this.deviceIndex, eATSpectrographFlipper.OUTPUT_FLIPPER);
 
                 // Every position other than DIRECT is reported as side.
                 if (pos == eATSpectrographPortPosition.DIRECT)
-                    return MirrorPosition.mpDirect;
+                    return MirrorPosition.Front;
 
-                return MirrorPosition.mpSide;
+                return MirrorPosition.Side;
             }
             catch (Exception)
             {
                 // Unknown separates a failed read from a real position.
-                return MirrorPosition.mpUnknown;
+                return MirrorPosition.notAvailable;
             }
         }
         /// <summary>
@@ -495,11 +495,11 @@ namespace Driver.Spectrometer.Kymera
                 eATSpectrographPortPosition pos = eATSpectrographPortPosition.DIRECT;
                 switch (position)
                 {
-                    case MirrorPosition.mpDirect:
+                    case MirrorPosition.Front:
                         pos = eATSpectrographPortPosition.DIRECT;
                         break;
 
-                    case MirrorPosition.mpSide:
+                    case MirrorPosition.Side:
                         pos = eATSpectrographPortPosition.SIDE;
                         break;
 
@@ -510,7 +510,7 @@ namespace Driver.Spectrometer.Kymera
 
                 }
 
-                if (mirror == eMirror.emMirrorEntrance)
+                if (mirror == eMirror.Entrance)
                     return Device.wrapper.SetFlipperMirror(this.deviceIndex, eATSpectrographFlipper.INPUT_FLIPPER, pos);
                 else
                     return Device.wrapper.SetFlipperMirror(this.deviceIndex, eATSpectrographFlipper.OUTPUT_FLIPPER, pos);
@@ -533,16 +533,16 @@ namespace Driver.Spectrometer.Kymera
             string result = "";
             switch (slit)
             {
-                case eSlit.emSlitEntranceSide:
+                case eSlit.SideEntrance:
                     result = "side-ent-slit";
                     break;
-                case eSlit.emSlitEntranceFront:
+                case eSlit.FrontEntrance:
                     result = "front-ent-slit";
                     break;
-                case eSlit.emSlitExitSide:
+                case eSlit.SideExit:
                     result = "side-exit-slit";
                     break;
-                case eSlit.emSlitExitFront:
+                case eSlit.FrontExit:
                     result = "front-exit-slit";
                     break;
             }
@@ -552,13 +552,13 @@ namespace Driver.Spectrometer.Kymera
         {
             switch(slit)
             {
-                case eSlit.emSlitEntranceSide:
+                case eSlit.SideEntrance:
                     return eATSpectrographSlitIndex.INPUT_SIDE;
-                case eSlit.emSlitEntranceFront:
+                case eSlit.FrontEntrance:
                     return eATSpectrographSlitIndex.INPUT_DIRECT;
-                case eSlit.emSlitExitFront:
+                case eSlit.FrontExit:
                     return eATSpectrographSlitIndex.OUTPUT_DIRECT;
-                case eSlit.emSlitExitSide:
+                case eSlit.SideExit:
                     return eATSpectrographSlitIndex.OUTPUT_SIDE;
                 default:
                     // Unrecognised slits fall back to the input side slit, so a bad value moves
@@ -579,15 +579,15 @@ namespace Driver.Spectrometer.Kymera
                 eATSpectrographSlitIndex slitIndex = GetSlitIndexBySlit(slit);
                 // Only a wrapper value of exactly 1 counts as present.
                 if (Device.wrapper.SlitIsPresent(this.deviceIndex, slitIndex) == 1)
-                    return SlitType.stPresent;
+                    return SlitType.Adjustable;
 
-                return SlitType.stAbsent;
+                return SlitType.None;
 
 
             }
             catch (Exception)
             {
-                return SlitType.stAbsent;
+                return SlitType.None;
             }
         }
         /// <summary>
@@ -735,15 +735,15 @@ namespace Driver.Spectrometer.Kymera
             try
             {
                                 
-                ShutterPosition result = ShutterPosition.spClosed;
+                ShutterPosition result = ShutterPosition.Close;
                 // Without a shutter, the result is always reported as closed.
                 if (Device.wrapper.ShutterIsPresent(this.deviceIndex) == 1)
                 {
                     eATSpectrographShutterMode sp = Device.wrapper.GetShutter(this.deviceIndex);
                     if (sp == eATSpectrographShutterMode.OPEN)
-                        return ShutterPosition.spOpen;
+                        return ShutterPosition.Open;
 
-                    return ShutterPosition.spClosed;
+                    return ShutterPosition.Close;
                 }
                 else
                 {
@@ -753,7 +753,7 @@ namespace Driver.Spectrometer.Kymera
             }
             catch (Exception)
             {
-                return ShutterPosition.spClosed;
+                return ShutterPosition.Close;
             }
 
         }
@@ -770,7 +770,7 @@ namespace Driver.Spectrometer.Kymera
                 // no special case.
                 if (Device.wrapper.ShutterIsPresent(this.deviceIndex) == 1)
                 {
-                    if (position == ShutterPosition.spOpen)
+                    if (position == ShutterPosition.Open)
                         return Device.wrapper.SetShutter(this.deviceIndex, eATSpectrographShutterMode.OPEN);
                     else
                         return Device.wrapper.SetShutter(this.deviceIndex, eATSpectrographShutterMode.CLOSED);

@@ -138,10 +138,10 @@ namespace Driver.Spectrometer.Valtato
             {
                 switch (backlashDirection)
                 {
-                    case BacklashEnum.Clockwise:
+                    case BacklashEnum.ScanUp:
                         break;
 
-                    case BacklashEnum.CounterClockwise:
+                    case BacklashEnum.ScanDown:
                         break;
 
                     default:
@@ -372,11 +372,11 @@ namespace Driver.Spectrometer.Valtato
 
             switch (mirror)
             {
-                case eMirror.EntranceMirror:
+                case eMirror.Entrance:
                     mirrorName = "ent-mirror";
                     break;
 
-                case eMirror.ExitMirror:
+                case eMirror.Exit:
                     mirrorName = "exit-mirror";
                     break;
             }
@@ -392,32 +392,32 @@ namespace Driver.Spectrometer.Valtato
 
                 switch (mirror)
                 {
-                    case eMirror.EntranceMirror:
+                    case eMirror.Entrance:
                         // The wrapper numbers the entrance mirror 1 and the exit mirror 0. A
-                        // failed query is reported as NotInstalled rather than as an error.
+                        // failed query is reported as isFixed rather than as an error.
                         if (wrapper.IsMirrorInstalled(devID, 1, out isInstalled))
                         {
                             if (isInstalled)
-                                return MirrorState.Installed;
+                                return MirrorState.isMotorized;
                         }
 
                         break;
 
-                    case eMirror.ExitMirror:
+                    case eMirror.Exit:
                         if (wrapper.IsMirrorInstalled(devID, 0, out isInstalled))
                         {
                             if (isInstalled)
-                                return MirrorState.Installed;
+                                return MirrorState.isMotorized;
                         }
 
                         break;
                 }
 
-                return MirrorState.NotInstalled;
+                return MirrorState.isFixed;
             }
             catch (Exception)
             {
-                return MirrorState.NotInstalled;
+                return MirrorState.isFixed;
             }
         }
 
@@ -429,28 +429,28 @@ namespace Driver.Spectrometer.Valtato
 
                 switch (mirror)
                 {
-                    case eMirror.EntranceMirror:
+                    case eMirror.Entrance:
                         if (wrapper.GetEntranceMirrorPort(devID, out mirrorPosition))
                         {
-                            // true from the wrapper means MirrorPos1, and false means MirrorPos2.
+                            // true from the wrapper means Front, and false means Side.
                             // SetMirror uses the same mapping in reverse.
-                            return mirrorPosition ? MirrorPosition.MirrorPos1 : MirrorPosition.MirrorPos2;
+                            return mirrorPosition ? MirrorPosition.Front : MirrorPosition.Side;
                         }
                         break;
 
-                    case eMirror.ExitMirror:
+                    case eMirror.Exit:
                         if (wrapper.GetExitMirrorPort(devID, out mirrorPosition))
                         {
-                            return mirrorPosition ? MirrorPosition.MirrorPos1 : MirrorPosition.MirrorPos2;
+                            return mirrorPosition ? MirrorPosition.Front : MirrorPosition.Side;
                         }
                         break;
                 }
 
-                return MirrorPosition.Unknown;
+                return MirrorPosition.notAvailable;
             }
             catch (Exception)
             {
-                return MirrorPosition.Unknown;
+                return MirrorPosition.notAvailable;
             }
         }
 
@@ -458,16 +458,16 @@ namespace Driver.Spectrometer.Valtato
         {
             try
             {
-                var goPos1 = position == MirrorPosition.MirrorPos1 ? true : false;
+                var goPos1 = position == MirrorPosition.Front ? true : false;
 
                 switch (mirror)
                 {
-                    case eMirror.EntranceMirror:
+                    case eMirror.Entrance:
                         var setEntranceMirror = wrapper.SetEntranceMirrorPort(devID, goPos1);
 
                         return setEntranceMirror;
 
-                    case eMirror.ExitMirror:
+                    case eMirror.Exit:
                         var setExitMirror = wrapper.SetExitMirrorPort(devID, goPos1);
 
                         return setExitMirror;
@@ -490,19 +490,19 @@ namespace Driver.Spectrometer.Valtato
 
             switch (slit)
             {
-                case eSlit.SideEntranceSlit:
+                case eSlit.SideEntrance:
                     slitName = "side-ent-slit";
                     break;
 
-                case eSlit.FrontEntranceSlit:
+                case eSlit.FrontEntrance:
                     slitName = "front-ent-slit";
                     break;
 
-                case eSlit.SideExitSlit:
+                case eSlit.SideExit:
                     slitName = "side-exit-slit";
                     break;
 
-                case eSlit.FrontExitSlit:
+                case eSlit.FrontExit:
                     slitName = "front-exit-slit";
                     break;
             }
@@ -518,16 +518,16 @@ namespace Driver.Spectrometer.Valtato
         {
             switch (slit)
             {
-                case eSlit.FrontEntranceSlit:
+                case eSlit.FrontEntrance:
                     return 3;
 
-                case eSlit.SideEntranceSlit:
+                case eSlit.SideEntrance:
                     return 0;
 
-                case eSlit.FrontExitSlit:
+                case eSlit.FrontExit:
                     return 2;
 
-                case eSlit.SideExitSlit:
+                case eSlit.SideExit:
                     return 1;
 
                 default:
@@ -549,16 +549,16 @@ namespace Driver.Spectrometer.Valtato
                     {
                         if (isInstalled)
                         {
-                            return SlitType.Installed;
+                            return SlitType.Adjustable;
                         }
                     }
                 }
 
-                return SlitType.NotInstalled;
+                return SlitType.None;
             }
             catch (Exception)
             {
-                return SlitType.NotInstalled;
+                return SlitType.None;
             }
         }
 
@@ -744,19 +744,19 @@ namespace Driver.Spectrometer.Valtato
                 // With no shutter found, or a failed read, the shutter is reported as Closed
                 // rather than as an error.
                 if (index == -1)
-                    return ShutterPosition.Closed;
+                    return ShutterPosition.Close;
 
                 bool state;
                 if (wrapper.GetShutterStatus(devID, index, out state))
                 {
-                    return state ? ShutterPosition.Open : ShutterPosition.Closed;
+                    return state ? ShutterPosition.Open : ShutterPosition.Close;
                 }
 
-                return ShutterPosition.Closed;
+                return ShutterPosition.Close;
             }
             catch (Exception)
             {
-                return ShutterPosition.Closed;
+                return ShutterPosition.Close;
             }
         }
 

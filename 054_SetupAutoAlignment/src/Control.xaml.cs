@@ -451,7 +451,7 @@ namespace Setup.AutoAlignment
                 motorAlignLin.MoveTo(Global.Settings.AlignEntrance.LinearStagePositionName);
 
                 //Exposure time down
-                CurrentDetector.SetParameterValue(eParameters.ExposureTime, 5);
+                CurrentDetector.SetParameterValue(eParameters.ExposureTimeMilliseconds, 5);
                 if(!CurrentDetector.SetupAcquisition())
                     throw new Exception();
 

@@ -620,7 +620,7 @@ namespace PeldaRa
                 {
                     MotorControl mc = (MotorControl)hw;
 
-                    foreach (var mot in mc.motors.Where(mot => mot.Type != eMotorType.None && mot.ShowInToolsHardwareMenu))
+                    foreach (var mot in mc.motors.Where(mot => mot.Type != eMotorType.Disabled && mot.ShowInToolsHardwareMenu))
                     {
                         var b = CreateToolsMotorButton(mot, mot.motorNumber.ToString());
                         if (b != null)
@@ -727,14 +727,14 @@ namespace PeldaRa
             // Solratec
             foreach (var spec in Hardware.Spectrometers)
             {
-                if (spec.FilterWheel.State == FilterWheelState.Present)
+                if (spec.FilterWheel.State == FilterWheelState.available)
                 {
                     Button button = CreateToolsSolratecFilterwheelButton(spec);
                     hwpluginStandardButtons.Add(button);
 
                     visible = true;
                 }
-                if (spec.Shutter.State == ShutterState.Present)
+                if (spec.Shutter.State == ShutterState.available)
                 {
                     Button button = CreateToolsSolratecShutterButton(spec);
                     hwpluginStandardButtons.Add(button);

@@ -226,25 +226,25 @@ namespace PeldaRa
             switch (motor.Type)
             {
                 case eMotorType.FilterWheel:
-                case eMotorType.FilterWheel_Long:
+                case eMotorType.FilterWheel2:
                 // All three filter wheel lengths share one image.
-                case eMotorType.FilterWheel_Very_Long:
+                case eMotorType.FilterWheel3:
                     newButton.ImageSourceLarge = PeldaRa.Resources.Images.Motors.FilterWheel.Source; 
                     break;
                     
-                case eMotorType.Linear:
+                case eMotorType.LinearStage:
                     newButton.ImageSourceLarge = PeldaRa.Resources.Images.Motors.LinearStage.Source; 
                     break;
                 
-                case eMotorType.Linear_Long:
+                case eMotorType.LinearStageLong:
                     newButton.ImageSourceLarge = PeldaRa.Resources.Images.Motors.LinearStageLong.Source;
                     break;
 
-                case eMotorType.Rotary:
+                case eMotorType.RotaryStage:
                     newButton.ImageSourceLarge = PeldaRa.Resources.Images.Motors.RotaryStage.Source; 
                     break;
 
-                case eMotorType.Polarization_Rotary:
+                case eMotorType.Polarizer:
                     newButton.ImageSourceLarge = PeldaRa.Resources.Images.Motors.Polarizer.Source; 
                     break;
 
@@ -252,10 +252,10 @@ namespace PeldaRa
                     newButton.ImageSourceLarge = PeldaRa.Resources.Images.Motors.Shutter.Source; 
                     break;
 
-                case eMotorType.Whitelight:
-                case eMotorType.Destripe_Filter:
+                case eMotorType.UDP:
+                case eMotorType.OlympusWheel:
                     newButton.ImageSourceLarge = PeldaRa.Resources.Images.Motors.WhiteLight.Source;
-                    // Whitelight and Destripe_Filter motors both show as "Whitelight", whatever
+                    // UDP and OlympusWheel motors both show as "Whitelight", whatever
                     // their own name.
                     newButton.Label = "Whitelight";
                     break;

@@ -410,7 +410,7 @@ namespace PeldaRa
                                 // A slit counts as motorized only when it exists, is motor
                                 // controlled and reports a value. Otherwise only IsMotorized=false
                                 // is sent, and Value and MaxValue keep their defaults.
-                                if (entranceSlit != null && entranceSlit.State == PeldaRa.Hardware.Spectrometer.SlitState.MotorControlled && entranceSlitValue!=null)
+                                if (entranceSlit != null && entranceSlit.State == PeldaRa.Hardware.Spectrometer.SlitState.isMotorized && entranceSlitValue!=null)
                                 {
                                     spskstage.EntranceSlit.IsMotorized = true;
                                     spskstage.EntranceSlit.MaxValue = entranceSlit.MaxWidth;
@@ -418,7 +418,7 @@ namespace PeldaRa
                                 }
                                 else
                                     spskstage.EntranceSlit.IsMotorized = false;
-                                if (exitSlit != null && exitSlit.State == PeldaRa.Hardware.Spectrometer.SlitState.MotorControlled && exitSlitValue!=null)
+                                if (exitSlit != null && exitSlit.State == PeldaRa.Hardware.Spectrometer.SlitState.isMotorized && exitSlitValue!=null)
                                 {
                                     spskstage.ExitSlit.IsMotorized = true;
                                     spskstage.ExitSlit.MaxValue = exitSlit.MaxWidth;
@@ -465,9 +465,9 @@ namespace PeldaRa
                                 PeldaRa.Hardware.Spectrometer.Slit entranceSlit = stages[i].GetEntranceSlit();
                                 PeldaRa.Hardware.Spectrometer.Slit exitSlit = stages[i].GetExitSlit();
                                 // Values for slits that are not motor controlled are ignored.
-                                if (entranceSlit != null && entranceSlit.State == PeldaRa.Hardware.Spectrometer.SlitState.MotorControlled)
+                                if (entranceSlit != null && entranceSlit.State == PeldaRa.Hardware.Spectrometer.SlitState.isMotorized)
                                     stages[i].SetEntranceSlitValue(parameters.Stages[i].EntranceSlit.Value);
-                                if (exitSlit != null && exitSlit.State == PeldaRa.Hardware.Spectrometer.SlitState.MotorControlled)
+                                if (exitSlit != null && exitSlit.State == PeldaRa.Hardware.Spectrometer.SlitState.isMotorized)
                                     stages[i].SetExitSlitValue(parameters.Stages[i].ExitSlit.Value);
                                 
                             }

@@ -962,7 +962,7 @@ namespace PeldaRa
                             int? entslitvalue = stage.GetEntranceSlitValue();
                             int? extslitvalue = stage.GetExitSlitValue();
 
-                            if (entslit != null && entslit.State == PeldaRa.Hardware.Spectrometer.SlitState.Motorized && entslitvalue != null)
+                            if (entslit != null && entslit.State == PeldaRa.Hardware.Spectrometer.SlitState.isMotorized && entslitvalue != null)
                             {
                                 specparam_stage.EntranceSlit.IsMotorized = true;
                                 specparam_stage.EntranceSlit.MaxValue = entslit.MaxWidth;
@@ -970,7 +970,7 @@ namespace PeldaRa
                             }
                             else specparam_stage.EntranceSlit.IsMotorized = false;
 
-                            if (extslit != null && extslit.State == PeldaRa.Hardware.Spectrometer.SlitState.Motorized && extslitvalue != null)
+                            if (extslit != null && extslit.State == PeldaRa.Hardware.Spectrometer.SlitState.isMotorized && extslitvalue != null)
                             {
                                 specparam_stage.ExitSlit.IsMotorized = true;
                                 specparam_stage.ExitSlit.MaxValue = extslit.MaxWidth;
@@ -1014,10 +1014,10 @@ namespace PeldaRa
                             PeldaRa.Hardware.Spectrometer.Slit entslit = stages[i].GetEntranceSlit();
                             PeldaRa.Hardware.Spectrometer.Slit extslit = stages[i].GetExitSlit();
 
-                            if (entslit != null && entslit.State == PeldaRa.Hardware.Spectrometer.SlitState.Motorized)
+                            if (entslit != null && entslit.State == PeldaRa.Hardware.Spectrometer.SlitState.isMotorized)
                                 stages[i].SetEntranceSlitValue(parameters.Stages[i].EntranceSlit.Value);
 
-                            if (extslit != null && extslit.State == PeldaRa.Hardware.Spectrometer.SlitState.Motorized)
+                            if (extslit != null && extslit.State == PeldaRa.Hardware.Spectrometer.SlitState.isMotorized)
                                 stages[i].SetExitSlitValue(parameters.Stages[i].ExitSlit.Value);
                         }
 

@@ -116,7 +116,7 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.IVT
             {
                 double exposureTime = this.ctrlExposureTime.ValueInMilliseconds;
                 double delay = this.ctrlDelay.ValueInMilliseconds;
-                int accumulationFrames = (int)this.acqControl.SelectedDetector.GetParameterValue(eParameters.NoOfAccumulations, 1);
+                int accumulationFrames = (int)this.acqControl.SelectedDetector.GetParameterValue(eParameters.ExposureNoOfAccumulations, 1);
 
                 // With a delay set, frames start every delay ms and the last one still needs its
                 // exposure; the whole span repeats per accumulation. E.g. 5 frames, 200 ms delay,
@@ -393,8 +393,8 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.IVT
                             if (this.acqControl.SelectedDetector.DetectorType != eDetectorType.PhotonCountingCamera)
                             {
                                 // Set parameters to default values
-                                _ = this.acqControl.SelectedDetector.SetParameterValue(eParameters.ExposureTime, this.ctrlExposureTime.Value, true);
-                                _ = this.acqControl.SelectedDetector.SetParameterValue(eParameters.ExposureTimeUnit, this.ctrlExposureTime.Unit.ToString(), true);
+                                _ = this.acqControl.SelectedDetector.SetParameterValue(eParameters.ExposureTimeMilliseconds, this.ctrlExposureTime.Value, true);
+                                _ = this.acqControl.SelectedDetector.SetParameterValue(eParameters.ExposureTimeDisplayUnit, this.ctrlExposureTime.Unit.ToString(), true);
                                 _ = this.acqControl.SelectedDetector.SetParameterValue(eParameters.CorrExposureTime, exposureTime, true);
                             }
 
@@ -486,7 +486,7 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.IVT
                 object shutter = null;
 
                 // get state of shutter
-                ShutterState shutterState = ShutterState.Close;
+                ShutterState shutterState = ShutterState.closed;
 
                 if (this.acqControl is not null && this.acqControl.acquireSetup is not null)
                 {
@@ -499,7 +499,7 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.IVT
                 {
                     // The shutter must be open during autofocus so the detector sees light to
                     // focus on.
-                    _ = this.acqControl.acquireSetup.SetShutter(shutter, ShutterState.Open, true);
+                    _ = this.acqControl.acquireSetup.SetShutter(shutter, ShutterState.open, true);
                 }
 
                 // Autofocus searches around the z position saved at start, not around the last

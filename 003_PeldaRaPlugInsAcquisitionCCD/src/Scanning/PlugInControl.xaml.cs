@@ -284,7 +284,7 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.Scanning
 																		group.AddItem(			"From",							Global.Settings.Scanning.FromString, true);
 																		group.AddItem(			"To",							Global.Settings.Scanning.ToString, true);
 																		group.AddItem(			"Speed",						Global.Settings.Scanning.Speed.ToString("#0.000"), true);
-																		if (!(acqControl.SelectedDetector.DetectorType ==			eDetectorType.NoDetectorSetting))
+																		if (!(acqControl.SelectedDetector.DetectorType ==			eDetectorType.None))
 																				group.AddItem(	"Integral",						Global.Settings.Scanning.Integral.ToString(), true);
 																	}
 																	if (acqControl!= null && acqControl.acquireSetup !=			null)		Document.Serializable.Info.AddGroupsFromSetup(docControl.Document.Info, acqControl.acquireSetup, acqControl.SelectedDetector);
@@ -493,7 +493,7 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.Scanning
 																		// step is recorded in the display unit, formatted
 																		// with three decimals.
 																		group.AddItem(			"Step",							step.ToString("#0.000"), true);
-																		if (!(acqControl.SelectedDetector.DetectorType ==			eDetectorType.NoDetectorSetting))
+																		if (!(acqControl.SelectedDetector.DetectorType ==			eDetectorType.None))
 																				group.AddItem(	"Integral",						Global.Settings.Scanning.Integral.ToString(), true);
 																	}
 																	if (acqControl != null && acqControl.acquireSetup !=			null)		Document.Serializable.Info.AddGroupsFromSetup(docControl.Document.Info, acqControl.acquireSetup, acqControl.SelectedDetector);
@@ -528,7 +528,7 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.Scanning
 				acqControl.SettingsControl.SetupChanged +=										SettingsControl_SetupChanged;
 				acqControl.SettingsControl.UnitChanged +=										SettingsControl_UnitChanged;
 				if (acqControl.SelectedDetector !=												null &&
-					acqControl.SelectedDetector.DetectorType ==									eDetectorType.NoDetectorSetting)		stackIntegral.Visibility = Visibility.Collapsed;
+					acqControl.SelectedDetector.DetectorType ==									eDetectorType.None)		stackIntegral.Visibility = Visibility.Collapsed;
 																											else	stackIntegral.Visibility = Visibility.Visible;
 				// The acquisition window cannot be closed while this plug-in is loaded; Unloaded
 				// allows it again.

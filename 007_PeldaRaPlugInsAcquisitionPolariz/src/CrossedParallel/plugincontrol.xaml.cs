@@ -215,7 +215,7 @@ namespace PeldaRa.PlugIns.Acquisition.Polarization.CrossedParallel
                 return new List<Motor>();
 
             usedSetup = acqControl.SettingsControl.SelectedSetup;
-            List<Motor> found = usedSetup.GetMotorsByType(eMotorType.PolarizerMotor, true);
+            List<Motor> found = usedSetup.GetMotorsByType(eMotorType.Polarizer, true);
             //add other controllers
             List<Motor> controllers = usedSetup.GetMotorsByType(eMotorType.MotorController, true);
 
@@ -224,7 +224,7 @@ namespace PeldaRa.PlugIns.Acquisition.Polarization.CrossedParallel
                 if (!string.IsNullOrEmpty(motor.ConnectedMotorID))
                 {
                     Motor connectedMotor = ArduinoHardware.GetMotorByHardwareID(motor.ConnectedMotorID);
-                    if (connectedMotor.Type == eMotorType.PolarizerMotor)
+                    if (connectedMotor.Type == eMotorType.Polarizer)
                     {
                         PeldaRa.Hardware.Setup.Object obj=usedSetup.GetObjectByID(motor.GetHardwareID());
                         if (obj != null)
@@ -588,7 +588,7 @@ namespace PeldaRa.PlugIns.Acquisition.Polarization.CrossedParallel
                         if (acqControl.AcquireStartRunFocus(true, true, false))
                         {
                             //set accumulation
-                            acqControl.SelectedDetector.SetParameterValue(eParameters.CONTROL2_NUMBER_OF_ACCUMULATIONS, steps, true);
+                            acqControl.SelectedDetector.SetParameterValue(eParameters.ExposureNoOfAccumulations, steps, true);
                             //set use all frames
                             acqControl.SelectedDetector.SetParameterValue(eParameters.ADVANCED_TVB_ALL_FRAMES, true, true);
                             //disable settings

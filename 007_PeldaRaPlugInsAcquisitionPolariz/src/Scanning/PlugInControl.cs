@@ -530,7 +530,7 @@ namespace PeldaRa.PlugIns.Acquisition.Polarization.Scanning
                             PolarizerHome();
                             // Synchronize mode lets OnBeginAcquire move the polarizer before each
                             // frame. The frame count equals the number of positions.
-                            acqControl.SelectedDetector.SetParameterValue(eParameters.NoFrames, iLen);
+                            acqControl.SelectedDetector.SetParameterValue(eParameters.ExposureNoOfFrames, iLen);
                             acqControl.SelectedDetector.SetParameterValue(eParameters.SynchronizeMode,true);
                             acqControl.SettingsControl.IsEnabled = false;
                             acqControl.StartThread();

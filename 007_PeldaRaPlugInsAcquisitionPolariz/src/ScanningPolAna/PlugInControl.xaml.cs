@@ -239,7 +239,7 @@ namespace PeldaRa.PlugIns.Acquisition.Polarization.ScanningPolAna
 
         /// <summary>
         /// Collects polarizer motors in the selected setup, including polarizers connected to
-        /// Motor_1 drives. A connected motor is taken only if its driving motor is an object of the
+        /// Motor1C drives. A connected motor is taken only if its driving motor is an object of the
         /// setup. Returns an empty list when no setup is selected.
         /// </summary>
         private List<PeldaRa.Hardware.ArduinoHardware.Motor> SearchPolarizers()
@@ -252,7 +252,7 @@ namespace PeldaRa.PlugIns.Acquisition.Polarization.ScanningPolAna
                 List<PeldaRa.Hardware.ArduinoHardware.Motor> motors = usedSetup.GetMotorsByType(PeldaRa.Hardware.ArduinoHardware.eMotorType.Polarizer, true);
 
                 // Find all motors connected to the motors of the system with can drive polarizers
-                List<PeldaRa.Hardware.ArduinoHardware.Motor> m = usedSetup.GetMotorsByType(PeldaRa.Hardware.ArduinoHardware.eMotorType.Motor_1, true);
+                List<PeldaRa.Hardware.ArduinoHardware.Motor> m = usedSetup.GetMotorsByType(PeldaRa.Hardware.ArduinoHardware.eMotorType.Motor1C, true);
                 foreach (PeldaRa.Hardware.ArduinoHardware.Motor motorOnSetup in m)
                 {
                     if (!string.IsNullOrEmpty(motorOnSetup.ConnectedMotorID))
@@ -600,7 +600,7 @@ namespace PeldaRa.PlugIns.Acquisition.Polarization.ScanningPolAna
                         PolarizerHome(MotorAnalyzer);
 
                         // The detector is told to take exactly one frame per angle.
-                        acqControl.SelectedDetector.SetParameterValue(PeldaRa.Hardware.Detector.eParameters.NumberOfFrames, iPos);
+                        acqControl.SelectedDetector.SetParameterValue(PeldaRa.Hardware.Detector.eParameters.ExposureNoOfFrames, iPos);
                         acqControl.SelectedDetector.SetParameterValue(PeldaRa.Hardware.Detector.eParameters.DualFrame, true);
 
                         // Inputs stay disabled during the run, because the callbacks read the

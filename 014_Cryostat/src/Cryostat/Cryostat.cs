@@ -189,8 +189,8 @@ namespace Cryostat
 
         /// <summary>
         /// Bit 0x01 takes precedence over everything else. With bit 0x04 set, a target of 25.0
-        /// gives At_Temperature for a reading of 24.95, Set_Temperature for 24.8 and Cool_Down for
-        /// 25.2. Without 0x04 the result is Not_At_Temperature. Exceptions from GetStatus are not
+        /// gives HoldingAtLimit for a reading of 24.95, Heating for 24.8 and Cooling for
+        /// 25.2. Without 0x04 the result is Standby. Exceptions from GetStatus are not
         /// caught here.
         /// </summary>
         public override CryostatStatus GetStatus()
@@ -200,12 +200,12 @@ namespace Cryostat
             if ((stat & 0x01) != 0)
                 return CryostatStatus.Error;
             if ((stat & 0x04) != 0 && Math.Abs(Settings.Temperature - temp) <= 0.1)
-                return CryostatStatus.At_Temperature;
+                return CryostatStatus.HoldingAtLimit;
             if ((stat & 0x04) != 0 && temp < Settings.Temperature)
-                return CryostatStatus.Set_Temperature;
+                return CryostatStatus.Heating;
             if ((stat & 0x04) != 0 && temp > Settings.Temperature)
-                return CryostatStatus.Cool_Down;
-            return CryostatStatus.Not_At_Temperature;
+                return CryostatStatus.Cooling;
+            return CryostatStatus.Standby;
         }
 
         public override SettingsUIBase SettingsControl

@@ -843,7 +843,7 @@ namespace Cryostat
                 // MaxDifference of the target. For example, with a target of 10 and MaxDifference
                 // 1, a reading of 10.8 is on target but 11.2 is not.
                 if (status.flags.heater1RampSetPoint == 1 && Math.Abs(Settings.Temperature - temp) <= Settings.MaxDifference)
-                    return PeldaRa.Hardware.Cryostat.CryostatStatus.IsTarget;
+                    return PeldaRa.Hardware.Cryostat.CryostatStatus.HoldingAtLimit;
 
 
                 status = cr.VControllerStatus;
@@ -856,7 +856,7 @@ namespace Cryostat
                 if (status.flags.lnpCoolingPumpOn == 1 && temp > Settings.Temperature)
                     return PeldaRa.Hardware.Cryostat.CryostatStatus.Cooling;
 
-                return PeldaRa.Hardware.Cryostat.CryostatStatus.Stopped;
+                return PeldaRa.Hardware.Cryostat.CryostatStatus.Standby;
             }
         }
 
@@ -899,7 +899,7 @@ namespace Cryostat
         public int PumpSpeedMax = 100;
         public int PumpSpeed = 10;
         /// <summary>
-        /// This is the tolerance, in the unit given by Unit, that GetStatus uses for IsTarget.
+        /// This is the tolerance, in the unit given by Unit, that GetStatus uses for HoldingAtLimit.
         /// </summary>
         public double MaxDifference = 1;
     }

@@ -107,7 +107,7 @@ namespace DetectorAndor.Controls
         private void ctrlExposureTime_OnKeyReturn(object sender, DoubleValueChangedEventArgs e)
         {
             detector.Settings.General.ExposureTime = ctrlExposureTime.ValueInMilliseconds;
-            detector.SetParameterValue(PeldaRa.Hardware.Detector.eParameters.EXPOSURE_TIME, detector.Settings.General.ExposureTime, true);
+            detector.SetParameterValue(PeldaRa.Hardware.Detector.eParameters.ExposureTimeMilliseconds, detector.Settings.General.ExposureTime, true);
         }
 
         private void ctrlNumberOfFrames_ValueChanged(object sender, IntegerValueChangedEventArgs e)

@@ -43,7 +43,7 @@ namespace DetectorAndorCMOS
             if (width == null || height == null || stride == null || encodingIndex == null) return null;
             string encoding = GetEnumStringByIndex(handle, "PixelEncoding", encodingIndex.Value);
 
-            bool running = detector.cycleBufferMode == CycleBufferMode.NativeContinuous || detector.cycleBufferMode == CycleBufferMode.Flush;
+            bool running = detector.cycleBufferMode == CycleBufferMode.OVERWRITE || detector.cycleBufferMode == CycleBufferMode.NO_OVERWRITE_COMPLETE_READOUT;
             if (!running && AcquisitionStart(handle) != AT_SUCCESS) return null;
             byte* buffer;
             int size;

@@ -54,7 +54,7 @@ namespace DetectorAndorCMOS
         internal int index = 0;
         internal bool ROIMode_Changed = false;
         internal List<RegionDefinition> usedROIs = new List<RegionDefinition>();
-        internal CycleBufferMode cycleBufferMode = CycleBufferMode.None;
+        internal CycleBufferMode cycleBufferMode = CycleBufferMode.NONE;
         /// <summary>
         /// Destination for every acquired image; its length is fixed by SetupAcquisition from the
         /// chosen region and binning, and AcquireFromAndor copies only that many values into it.
@@ -209,7 +209,7 @@ namespace DetectorAndorCMOS
         {
             Logfile.AddString("andor_logfile.txt", string.Format("{0}: AcquireFrame() - start", handle));
             Frame frame = null;
-            List<RegionDefinition> allUsedROIs = (List<RegionDefinition>)GetParameterValue(eParameters.RegionOfInterestList);
+            List<RegionDefinition> allUsedROIs = (List<RegionDefinition>)GetParameterValue(eParameters.ExposureRegionOfInterests);
             // Without regions there is nothing to size the frame by, so null is returned before
             // touching the camera.
             if (allUsedROIs == null || allUsedROIs.Count == 0) return null;
@@ -226,7 +226,7 @@ namespace DetectorAndorCMOS
                 {
                     frame = new Frame(regionDefinition.WidthRaw, regionDefinition.HeightRaw);
                     for (int i = 0; i < data.Length; i++) frame.Data[i] = data[i] - BiasValue;
-                    if (Settings.ROI.AcquisitionMode == eAcquisitionMode.ImageBinned)
+                    if (Settings.ROI.AcquisitionMode == eAcquisitionMode.Imaging)
                         frame.Binning(regionDefinition.xbin, regionDefinition.ybin);
                     else
                         frame.Binning(regionDefinition.xbin, regionDefinition.ybin);
@@ -265,7 +265,7 @@ namespace DetectorAndorCMOS
                             // stays a pixel defect.
                             if (defect.position.X >= regionDefinition.x1 && defect.position.X <= regionDefinition.x2 && defect.position.Y >= regionDefinition.y1 && defect.position.Y <= regionDefinition.y2)
                             {
-                                if (Settings.ROI.AcquisitionMode == eAcquisitionMode.ImageBinned) pd.Add(defect);
+                                if (Settings.ROI.AcquisitionMode == eAcquisitionMode.Imaging) pd.Add(defect);
                                 else pd.Add(new PixelDefect() { position = defect.position, type = PixelDefectType.column });
                             }
                             break;
@@ -360,7 +360,7 @@ namespace DetectorAndorCMOS
         public override bool SetupAcquisition()
         {
             SaveSettings();
-            SetParameterValue(eParameters.TriggeredByExternalSignal, false);
+            SetParameterValue(eParameters.AcquisitionUseExternalTrigger, false);
             return SetupAcquisition(null);
         }
         /// <summary>
@@ -372,8 +372,8 @@ namespace DetectorAndorCMOS
             SaveSettings();
             DetectorSettings settings = Tools.ObjectClone.Clone(Settings);
             settings.Timing.SelectedTriggerModeIndex = 1;//External
-            SetParameterValue(eParameters.TriggeredByExternalSignal, true);
-            this.SetParameterValue(eParameters.CycleBufferMode, CycleBufferMode.Flush, true);
+            SetParameterValue(eParameters.AcquisitionUseExternalTrigger, true);
+            this.SetParameterValue(eParameters.ExposureCycleBufferMode, CycleBufferMode.NO_OVERWRITE_COMPLETE_READOUT, true);
             return SetupAcquisition(settings);
         }
 
@@ -409,7 +409,7 @@ namespace DetectorAndorCMOS
             usedROIs.Clear();
             List<RegionDefinition> regionList = GetRegionDefinitionsFromSettings(usedSettings);
             usedROIs = GetRegionDefinitionsFromSettings(usedSettings);
-            Parameter UseFVB = GetParameter(eParameters.UseFVB);
+            Parameter UseFVB = GetParameter(eParameters.ExposureFullVerticalBinning);
             // FVB overrides the chosen mode with rows-binned so the single full-height region from
             // GetRegionDefinitionsFromSettings is used.
             if (UseFVB != null && (bool)UseFVB.Value)
@@ -519,7 +519,7 @@ namespace DetectorAndorCMOS
                 }
             }
 
-            // Region copies are published as the RegionOfInterestList parameter, so later changes
+            // Region copies are published as the ExposureRegionOfInterests parameter, so later changes
             // to usedROIs do not alter what AcquireFrame reads.
             List<RegionDefinition> checkedRegions = new List<RegionDefinition>();
             foreach (RegionDefinition checkRegions in usedROIs) checkedRegions.Add(new RegionDefinition(checkRegions.x1, checkRegions.x2, checkRegions.xbin, checkRegions.y1, checkRegions.y2, checkRegions.ybin));
@@ -610,8 +610,8 @@ namespace DetectorAndorCMOS
 
             // The mode is always overwritten to UseInternalBuffers below, so only the Fixed cycle
             // mode and the single queued buffer path are reached.
-            cycleBufferMode = CycleBufferMode.NativeContinuous;
-            if (cycleBufferMode != CycleBufferMode.Flush)
+            cycleBufferMode = CycleBufferMode.OVERWRITE;
+            if (cycleBufferMode != CycleBufferMode.NO_OVERWRITE_COMPLETE_READOUT)
             {
                 if (usedSettings.General.NumberOfFrames > 1 || usedSettings.General.NumberOfAccumulations > 1) cycleBufferMode = CycleBufferMode.UseInternalBuffers;
             }
@@ -619,12 +619,12 @@ namespace DetectorAndorCMOS
             switch (cycleBufferMode)
             {
                 case CycleBufferMode.UseInternalBuffers:
-                case CycleBufferMode.NativeContinuous:
-                case CycleBufferMode.None:
+                case CycleBufferMode.OVERWRITE:
+                case CycleBufferMode.NONE:
                     CycleMode.SetIndex(handle, 0);
                     Logfile.AddString("andor_logfile.txt", string.Format("{0}: SetupAcquisition() - SetAcquisitionMode: {1}", handle, "Fixed"));
                     break;
-                case CycleBufferMode.Flush:
+                case CycleBufferMode.NO_OVERWRITE_COMPLETE_READOUT:
                     CycleMode.SetIndex(handle, 1);
                     Logfile.AddString("andor_logfile.txt", string.Format("{0}: SetupAcquisition() - SetAcquisitionMode: {1}", handle, "Continuous"));
                     break;
@@ -635,24 +635,24 @@ namespace DetectorAndorCMOS
             // narrow the allowed exposure range.
             bool ttt = this.Properties.FeatureExposureTime.SetValue(handle, usedSettings.General.ExposureTime / 1000.0);
             double? bbb = this.Properties.FeatureExposureTime.GetValue(handle);
-            SetParameterValue(eParameters.RegionOfInterestList, checkedRegions);
-            SetParameterValue(eParameters.UseSoftwareBinning, usedSettings.ROI.UseSoftwareBinning);
-            SetParameterValue(eParameters.AcquisitionMode, usedSettings.ROI.AcquisitionMode);
-            SetParameterValue(eParameters.ExposureTimeInMilliseconds, usedSettings.General.ExposureTime);
-            SetParameterValue(eParameters.NumberOfFramesDelayMilliseconds, usedSettings.General.NumberOfFramesDelay);
-            SetParameterValue(eParameters.CycleBufferMode, cycleBufferMode);
-            SetParameterValue(eParameters.Accumulations, usedSettings.General.NumberOfAccumulations);
-            SetParameterValue(eParameters.AccumulationsInBackground, usedSettings.General.AccumulationsInBackground);
-            SetParameterValue(eParameters.AccumulationsCalcMean, usedSettings.General.AccumulationsCalcAverage);
-            SetParameterValue(eParameters.NumberOfFrames, usedSettings.General.NumberOfFrames);
+            SetParameterValue(eParameters.ExposureRegionOfInterests, checkedRegions);
+            SetParameterValue(eParameters.DataUseSoftwareBinning, usedSettings.ROI.UseSoftwareBinning);
+            SetParameterValue(eParameters.DataAcquisitionMode, usedSettings.ROI.AcquisitionMode);
+            SetParameterValue(eParameters.ExposureTimeMilliseconds, usedSettings.General.ExposureTime);
+            SetParameterValue(eParameters.ExposureNoOfFramesDelayTimeMilliSeconds, usedSettings.General.NumberOfFramesDelay);
+            SetParameterValue(eParameters.ExposureCycleBufferMode, cycleBufferMode);
+            SetParameterValue(eParameters.ExposureNoOfAccumulations, usedSettings.General.NumberOfAccumulations);
+            SetParameterValue(eParameters.ExposureAccumulationInBackground, usedSettings.General.AccumulationsInBackground);
+            SetParameterValue(eParameters.ExposureAccumulationsCalcAverage, usedSettings.General.AccumulationsCalcAverage);
+            SetParameterValue(eParameters.ExposureNoOfFrames, usedSettings.General.NumberOfFrames);
             // When the sensor temperature cannot be read, the set point is published instead so
             // the parameter always holds a value.
             float? temp = GetTemperature();
             if (temp == null) temp = (float)usedSettings.General.TemperatureSetPoint;
-            SetParameterValue(eParameters.DetectorTemperature, (double)((float)temp));
-            SetParameterValue(eParameters.FlipHorizontal, usedSettings.Image.FlipHorizontal);
-            SetParameterValue(eParameters.FlipVertical, usedSettings.Image.FlipVertical);
-            SetParameterValue(eParameters.RotateImage, usedSettings.Image.Rotate);
+            SetParameterValue(eParameters.PropertyTemperature, (double)((float)temp));
+            SetParameterValue(eParameters.DataFlipHorizontal, usedSettings.Image.FlipHorizontal);
+            SetParameterValue(eParameters.DataFlipVertical, usedSettings.Image.FlipVertical);
+            SetParameterValue(eParameters.DataRotate, usedSettings.Image.Rotate);
 
             // Buffer size comes from the camera after the region is set, so it matches the image
             // the SDK will deliver.
@@ -661,7 +661,7 @@ namespace DetectorAndorCMOS
 
             // Continuous modes queue NumberOfBuffers buffers and start acquisition; otherwise one
             // buffer is queued and acquisition is not started here.
-            if ((cycleBufferMode == CycleBufferMode.NativeContinuous) || (cycleBufferMode == CycleBufferMode.Flush))
+            if ((cycleBufferMode == CycleBufferMode.OVERWRITE) || (cycleBufferMode == CycleBufferMode.NO_OVERWRITE_COMPLETE_READOUT))
             {
                 for (int n = 0; n < NumberOfBuffers; n++)
                 {
@@ -701,7 +701,7 @@ namespace DetectorAndorCMOS
         {
             List <RegionDefinition> ROIs = new List<RegionDefinition>();
             Size chipSize = new Size((int)Properties.ChipInfo.Size.Width, (int)Properties.ChipInfo.Size.Height);
-            Parameter UseFVB = GetParameter(eParameters.UseFVB);
+            Parameter UseFVB = GetParameter(eParameters.ExposureFullVerticalBinning);
             if (UseFVB != null && (bool)UseFVB.Value)
             {
                 // FVB region spans the whole width and bins all rows into one, with ybin equal to
@@ -719,19 +719,19 @@ namespace DetectorAndorCMOS
             {
                 case RegionOfInterestMode.FullSensor:
                     settings.ROI.UseFullChip = true;
-                    settings.ROI.AcquisitionMode = eAcquisitionMode.ImageBinned;
+                    settings.ROI.AcquisitionMode = eAcquisitionMode.Imaging;
                     ROIs.Add(new RegionDefinition(0, (ushort)(chipSize.Width - 1), 1, 0, (ushort)(chipSize.Height - 1), 1));
                     break;
                 case RegionOfInterestMode.FullSensorBinned:
                     settings.ROI.UseFullChip = false;
-                    settings.ROI.AcquisitionMode = eAcquisitionMode.ImageBinned;
+                    settings.ROI.AcquisitionMode = eAcquisitionMode.Imaging;
                     ROIs.Add(new RegionDefinition(0, (ushort)(chipSize.Width - 1),
                                          (ushort)settings.ROI.FullSensorBinX, 0,
                                          (ushort)(chipSize.Height - 1), (ushort)settings.ROI.FullSensorBinY));
                     break;
                 case RegionOfInterestMode.RowsBinned:
                     settings.ROI.UseFullChip = false;
-                    settings.ROI.AcquisitionMode = eAcquisitionMode.RowsBinned;
+                    settings.ROI.AcquisitionMode = eAcquisitionMode.Spectroscopy;
                     // Centres the band vertically and converts to zero-based; example: height 2048
                     // and band 100 gives y1 = 974 - 1 = 973 and y2 = 1072.
                     int y1 = (int)Math.Max(1, (double)chipSize.Height / 2 - settings.ROI.RowsBinnedCenterHeight / 2) - 1;
@@ -751,12 +751,12 @@ namespace DetectorAndorCMOS
                     if (settings.ROI.ROIs[0].Height > 1)
                     {
                         settings.ROI.UseFullChip = false;
-                        settings.ROI.AcquisitionMode = eAcquisitionMode.ImageBinned;
+                        settings.ROI.AcquisitionMode = eAcquisitionMode.Imaging;
                     }
                     else
                     {
                         settings.ROI.UseFullChip = false;
-                        settings.ROI.AcquisitionMode = eAcquisitionMode.RowsBinned;
+                        settings.ROI.AcquisitionMode = eAcquisitionMode.Spectroscopy;
                     }
                     break;
             }
@@ -783,47 +783,47 @@ namespace DetectorAndorCMOS
             //Default Parameters Builtin
             //
 
-            AddParameter(eParameters.PixelSizeWidth, "Pixel-Size in µm", 0.0);
-            AddParameter(eParameters.PixelSizeHeight, "Pixel-Size in µm", 0.0);
-            AddParameter(eParameters.DetectorTemperature, "Detector Temperature in °C", 0.0);
-            AddParameter(eParameters.ControllerStatus, "Exposure Mode", "");
-            AddParameter(eParameters.ReadoutTime, "Readout Time in ms", 0.0);
-            AddParameter(eParameters.FPS, "Calculated frames/second", 0.0);
-            AddParameter(eParameters.ReadoutPort, "Readout Port", "");
-            AddParameter(eParameters.RateResolution, "Rate Resolution", "");
-            AddParameter(eParameters.Gain, "Gain", "");
+            AddParameter(eParameters.PropertyXPixelSize, "Pixel-Size in µm", 0.0);
+            AddParameter(eParameters.PropertyYPixelSize, "Pixel-Size in µm", 0.0);
+            AddParameter(eParameters.PropertyTemperature, "Detector Temperature in °C", 0.0);
+            AddParameter(eParameters.PropertyExposureMode, "Exposure Mode", "");
+            AddParameter(eParameters.PropertyReadoutTime, "Readout Time in ms", 0.0);
+            AddParameter(eParameters.PropertyFrameRateCalculated, "Calculated frames/second", 0.0);
+            AddParameter(eParameters.PropertyADCReadoutPort, "Readout Port", "");
+            AddParameter(eParameters.PropertyADCRateResolution, "Rate Resolution", "");
+            AddParameter(eParameters.PropertyGain, "Gain", "");
 
-            AddParameter(eParameters.RestartAcquisition, "Restart Acquisition", false);
-            AddParameter(eParameters.ExposureTimeInSettings, "Exposure Time set in Settings", 0.0);
-            AddParameter(eParameters.ExposureTimeUnit, "Exposure Time Unit", "msec");
-            AddParameter(eParameters.ExposureTimeInMilliseconds, "Exposure Time in Milliseconds", 0.0);
-            AddParameter(eParameters.NumberOfFrames, "No Of Frames", 1);
-            AddParameter(eParameters.NumberOfFramesDelay, "Time from one to the other frame", 0.0);
-            AddParameter(eParameters.NumberOfFramesDelayUnit, "Time Unit for delay", "msec");
-            AddParameter(eParameters.NumberOfFramesDelayMilliseconds, "Time from one to the other frame in Milliseconds", 0.0);
-            AddParameter(eParameters.Accumulations, "No Of Accumulations", 1);
-            AddParameter(eParameters.AccumulationsInBackground, "Accumulations in Background", false);
-            AddParameter(eParameters.AccumulationsCalcMean, "Calc average if Accumulations are used", false);
-            AddParameter(eParameters.RegionOfInterestList, "Region of Interests", new List<RegionDefinition>());
-            AddParameter(eParameters.UseSoftwareBinning, "Use Software Binning", false);
-            AddParameter(eParameters.UseFVB, "Use FVB", false);
-            AddParameter(eParameters.UseCycleBufferForFastAcquisition, "use CycleBuffer for fast acquisition", true);
-            AddParameter(eParameters.CycleBufferMode, "CycleBuffer mode for some special acquisitions", CycleBufferMode.NativeContinuous);
-            AddParameter(eParameters.NumberOfFramesForCycleBuffer, "No Of Frames for CycleBuffer", 16);
-            AddParameter(eParameters.AcquisitionMode, "Acquisition Mode", eAcquisitionMode.ImageBinned);
-            AddParameter(eParameters.ColorMode, "Color Mode", ColorMode.LUTImage);
-            AddParameter(eParameters.RotateImage, "Rotate 90°", false);
-            AddParameter(eParameters.FlipHorizontal, "Flip Horizontal", false);
-            AddParameter(eParameters.FlipVertical, "Flip Vertical", false);
-            AddParameter(eParameters.LeaveShutterOpenDuringAcquisition, "Shutter is closed during acquisition", false);
-            AddParameter(eParameters.TriggeredByExternalSignal, "The camera is triggered by an external signal", false);
+            AddParameter(eParameters.AcquisitionRestart, "Restart Acquisition", false);
+            AddParameter(eParameters.ExposureTimeDisplay, "Exposure Time set in Settings", 0.0);
+            AddParameter(eParameters.ExposureTimeDisplayUnit, "Exposure Time Unit", "msec");
+            AddParameter(eParameters.ExposureTimeMilliseconds, "Exposure Time in Milliseconds", 0.0);
+            AddParameter(eParameters.ExposureNoOfFrames, "No Of Frames", 1);
+            AddParameter(eParameters.ExposureNoOfFramesDelayTimeDisplay, "Time from one to the other frame", 0.0);
+            AddParameter(eParameters.ExposureNoOfFramesDelayTimeDisplayUnit, "Time Unit for delay", "msec");
+            AddParameter(eParameters.ExposureNoOfFramesDelayTimeMilliSeconds, "Time from one to the other frame in Milliseconds", 0.0);
+            AddParameter(eParameters.ExposureNoOfAccumulations, "No Of Accumulations", 1);
+            AddParameter(eParameters.ExposureAccumulationInBackground, "Accumulations in Background", false);
+            AddParameter(eParameters.ExposureAccumulationsCalcAverage, "Calc average if Accumulations are used", false);
+            AddParameter(eParameters.ExposureRegionOfInterests, "Region of Interests", new List<RegionDefinition>());
+            AddParameter(eParameters.DataUseSoftwareBinning, "Use Software Binning", false);
+            AddParameter(eParameters.ExposureFullVerticalBinning, "Use FVB", false);
+            AddParameter(eParameters.ExposureUseCycleBuffer, "use CycleBuffer for fast acquisition", true);
+            AddParameter(eParameters.ExposureCycleBufferMode, "CycleBuffer mode for some special acquisitions", CycleBufferMode.OVERWRITE);
+            AddParameter(eParameters.ExposureCycleBufferFrames, "No Of Frames for CycleBuffer", 16);
+            AddParameter(eParameters.DataAcquisitionMode, "Acquisition Mode", eAcquisitionMode.Imaging);
+            AddParameter(eParameters.DataColorMode, "Color Mode", ColorMode.LUTImage);
+            AddParameter(eParameters.DataRotate, "Rotate 90°", false);
+            AddParameter(eParameters.DataFlipHorizontal, "Flip Horizontal", false);
+            AddParameter(eParameters.DataFlipVertical, "Flip Vertical", false);
+            AddParameter(eParameters.AcquisitionShutterIsClosed, "Shutter is closed during acquisition", false);
+            AddParameter(eParameters.AcquisitionUseExternalTrigger, "The camera is triggered by an external signal", false);
             #endregion
         }
         public override eDetectorType DetectorType
         {
             get
             {
-                return eDetectorType.AndorCMOS;
+                return eDetectorType.CMOS;
             }
         }
         public override SettingsBase SettingsBase
@@ -1139,18 +1139,18 @@ namespace DetectorAndorCMOS
             group.AddItem("Name", Properties.ChipInfo.Name, true);
             group.AddItem("Serialnumber", Properties.Serialnumber, true);
             group.AddItem("Detector_Size", XML.PointToString(new System.Windows.Point(this.Size.Width, this.Size.Height)), true);
-            group.AddItem("Pixel_Size", XML.DoubleToString((double)GetParameterValue(eParameters.PixelSizeWidth, 0.0), false) + ";" + XML.DoubleToString((double)GetParameterValue(eParameters.PixelSizeHeight, 0.0), false));
-            if (IsParameterAvailable(eParameters.DetectorTemperature))
-                group.AddItem("Detector_Temperature", XML.DoubleToString((double)GetParameterValue(eParameters.DetectorTemperature, "0.00"), false));
+            group.AddItem("Pixel_Size", XML.DoubleToString((double)GetParameterValue(eParameters.PropertyXPixelSize, 0.0), false) + ";" + XML.DoubleToString((double)GetParameterValue(eParameters.PropertyYPixelSize, 0.0), false));
+            if (IsParameterAvailable(eParameters.PropertyTemperature))
+                group.AddItem("Detector_Temperature", XML.DoubleToString((double)GetParameterValue(eParameters.PropertyTemperature, "0.00"), false));
             group.AddItem("Exposure_Time_(ms)", XML.DoubleToString(Settings.General.ExposureTime, false));
             group.AddItem("No_of_Accumulations", Settings.General.NumberOfAccumulations.ToString());
             group.AddItem("Calc_Average", Settings.General.AccumulationsCalcAverage.ToString());
             group.AddItem("No_of_Frames", Settings.General.NumberOfFrames.ToString());
             // The gain is written one-based, so index 0 is stored as 1.
             group.AddItem("ADC__Gain", (Settings.ADC.SelectedGainIndex + 1).ToString());
-            if (IsParameterAvailable(eParameters.RegionOfInterestList))
+            if (IsParameterAvailable(eParameters.ExposureRegionOfInterests))
             {
-                List<RegionDefinition> currentROIs = (List<RegionDefinition>)GetParameterValue(eParameters.RegionOfInterestList);
+                List<RegionDefinition> currentROIs = (List<RegionDefinition>)GetParameterValue(eParameters.ExposureRegionOfInterests);
                 if (currentROIs != null && currentROIs.Count > 0)
                 {
                     string roiString = currentROIs.Count.ToString();

@@ -260,10 +260,10 @@ namespace DetectorSyvator {
 		public Detector() : base() {
             SettingsControl = new SettingsControl();
 
-            AddParameter(eParameters.DET_EXPOSURE_TIME, "Exposure Time in Milliseconds", 0.0);
-            AddParameter(eParameters.REGION_OF_INTEREST, "Region of Interests", new List<RegionDefinition>());
-            AddParameter(eParameters.DET_COLOR_MODE, "Color Mode", ColorMode.RGB);
-            AddParameter(eParameters.DET_SET_NUMBER_OF_FRAMES, "No Of Frames", 1);
+            AddParameter(eParameters.ExposureTimeMilliseconds, "Exposure Time in Milliseconds", 0.0);
+            AddParameter(eParameters.ExposureRegionOfInterests, "Region of Interests", new List<RegionDefinition>());
+            AddParameter(eParameters.DataColorMode, "Color Mode", ColorMode.RGB);
+            AddParameter(eParameters.ExposureNoOfFrames, "No Of Frames", 1);
 
         }
 
@@ -488,7 +488,7 @@ namespace DetectorSyvator {
 
         public override eDetectorType DetectorType {
             get {
-                return eDetectorType.CCD_FRAME;
+                return eDetectorType.CCD_Imaging;
             }
         }
 
@@ -708,17 +708,17 @@ namespace DetectorSyvator {
 
             //Set default ROI
             if (Settings.RotateImageLeft || Settings.RotateImageRight)
-                SetParameterValue(eParameters.REGION_OF_INTEREST, new List<RegionDefinition> { new RegionDefinition(0,(ushort)(activeBinning.Size.Height - 1),1,0,(ushort)(activeBinning.Size.Width - 1),1) }, true);
+                SetParameterValue(eParameters.ExposureRegionOfInterests, new List<RegionDefinition> { new RegionDefinition(0,(ushort)(activeBinning.Size.Height - 1),1,0,(ushort)(activeBinning.Size.Width - 1),1) }, true);
             else
-                SetParameterValue(eParameters.REGION_OF_INTEREST, new List<RegionDefinition> { new RegionDefinition(0,(ushort)(activeBinning.Size.Width - 1),1,0,(ushort)(activeBinning.Size.Height - 1),1) }, true);
+                SetParameterValue(eParameters.ExposureRegionOfInterests, new List<RegionDefinition> { new RegionDefinition(0,(ushort)(activeBinning.Size.Width - 1),1,0,(ushort)(activeBinning.Size.Height - 1),1) }, true);
 
             //Color Mode
             if (pixelSize == 3)
-                SetParameterValue(eParameters.DET_COLOR_MODE, ColorMode.RGB, true);
+                SetParameterValue(eParameters.DataColorMode, ColorMode.RGB, true);
             if (pixelSize== 1)
-                SetParameterValue(eParameters.DET_COLOR_MODE, ColorMode.Grayscale, true);
+                SetParameterValue(eParameters.DataColorMode, ColorMode.Grayscale, true);
 
-            SetParameterValue(eParameters.DET_EXPOSURE_TIME, (double)time, true);
+            SetParameterValue(eParameters.ExposureTimeMilliseconds, (double)time, true);
 
             return returnValue;
         }
@@ -743,7 +743,7 @@ namespace DetectorSyvator {
                 // FrameWidth and FrameHeight were set by GrabImage and include any rotation.
                 BitmapSource bmp = BitmapSource.Create(FrameWidth, FrameHeight, 96, 96, System.Windows.Media.PixelFormats.Bgr24, null, b, FrameWidth * 3);
 
-                SetParameterValue(eParameters.DET_COLOR_MODE, ColorMode.BGR, true);
+                SetParameterValue(eParameters.DataColorMode, ColorMode.BGR, true);
 
                 if (Settings.GammaCorrection.useSeperateColors && Settings.UseWhiteBalance) {
                     //Refresh Control
@@ -764,7 +764,7 @@ namespace DetectorSyvator {
         public override Frame AcquireImageAsFrame() {
             BitmapSource bmp = AcquireImage();
 
-            SetParameterValue(eParameters.DET_COLOR_MODE, ColorMode.BGR, true);
+            SetParameterValue(eParameters.DataColorMode, ColorMode.BGR, true);
 
             Frame frame = new Frame(FrameWidth, FrameHeight);
 
@@ -802,7 +802,7 @@ namespace DetectorSyvator {
                             yPos++;
                         }
                     }
-                    SetParameterValue(eParameters.DET_COLOR_MODE, ColorMode.Grayscale, true);
+                    SetParameterValue(eParameters.DataColorMode, ColorMode.Grayscale, true);
                 }
                 else
                 {
@@ -823,7 +823,7 @@ namespace DetectorSyvator {
                             yPos++;
                         }
                     }
-                    SetParameterValue(eParameters.DET_COLOR_MODE, ColorMode.RGB, true);
+                    SetParameterValue(eParameters.DataColorMode, ColorMode.RGB, true);
                     if (Settings.GammaCorrection.useSeperateColors && Settings.UseWhiteBalance) {
                         //Refresh Control
                         System.Windows.Application.Current.Dispatcher.Invoke(new Action(() => {
@@ -986,7 +986,7 @@ namespace DetectorSyvator {
                     }
                     else {
                         det.DisplayName = det.Name;
-						det.DetectorType = eDetectorType.CCD_FRAME;
+						det.DetectorType = eDetectorType.CCD_Imaging;
 					}
 
                     newCounter++;

@@ -36,19 +36,19 @@ namespace DetectorSYSALIO
         public Detector()
         {
             SettingsControl = new SettingsControl();
-            AddParameter(eParameters.Acquisition_Mode, "Acquisition Mode", eAcquisitionMode.Video);
-            AddParameter(eParameters.Pixel_Size_X, "Pixel-Size in µm", (double)6.5);
-            AddParameter(eParameters.Pixel_Size_Y, "Pixel-Size in µm", (double)6.5);
-            AddParameter(eParameters.Exposure_Time, "Exposure Time in Milliseconds", (double)0);
-            AddParameter(eParameters.NumberOfFrames, "No Of Frames", 1);
-            AddParameter(eParameters.NumberOfFramesDelay, "Time from one to the other frame" , (double)0);
-            AddParameter(eParameters.NumberOfFramesDelayUnitValue, "Time Unit for delay", "msec");
-            AddParameter(eParameters.NumberOfFramesDelay_Millisec, "Time from one to the other frame in Milliseconds", (double)0);
-            AddParameter(eParameters.Accumulations, "No Of Accumulations", 1);
-            AddParameter(eParameters.AccumulationInBackground, "Accumulations in Background", (bool)false);
-            AddParameter(eParameters.AccumulationCalcAverage, "Calc average if Accumulations are used", (bool)false);
-            AddParameter(eParameters.ROIs, "Region of Interests", (List<RegionDefinition>)new List<RegionDefinition>());
-            AddParameter(eParameters.ExternalTriggerMode, "The camera is triggered by an external signal", (bool)false);
+            AddParameter(eParameters.DataAcquisitionMode, "Acquisition Mode", eAcquisitionMode.Video);
+            AddParameter(eParameters.PropertyXPixelSize, "Pixel-Size in µm", (double)6.5);
+            AddParameter(eParameters.PropertyYPixelSize, "Pixel-Size in µm", (double)6.5);
+            AddParameter(eParameters.ExposureTimeMilliseconds, "Exposure Time in Milliseconds", (double)0);
+            AddParameter(eParameters.ExposureNoOfFrames, "No Of Frames", 1);
+            AddParameter(eParameters.ExposureNoOfFramesDelayTimeDisplay, "Time from one to the other frame" , (double)0);
+            AddParameter(eParameters.ExposureNoOfFramesDelayTimeDisplayUnit, "Time Unit for delay", "msec");
+            AddParameter(eParameters.ExposureNoOfFramesDelayTimeMilliSeconds, "Time from one to the other frame in Milliseconds", (double)0);
+            AddParameter(eParameters.ExposureNoOfAccumulations, "No Of Accumulations", 1);
+            AddParameter(eParameters.ExposureAccumulationInBackground, "Accumulations in Background", (bool)false);
+            AddParameter(eParameters.ExposureAccumulationsCalcAverage, "Calc average if Accumulations are used", (bool)false);
+            AddParameter(eParameters.ExposureRegionOfInterests, "Region of Interests", (List<RegionDefinition>)new List<RegionDefinition>());
+            AddParameter(eParameters.AcquisitionUseExternalTrigger, "The camera is triggered by an external signal", (bool)false);
 
         }
 
@@ -344,15 +344,15 @@ namespace DetectorSYSALIO
             // matches.
             if (Name.ToLower().Contains("dicam c1"))
             {
-                SetParameterValue(eParameters.Pixel_Size_X, 6.5, false);
-                SetParameterValue(eParameters.Pixel_Size_Y, 6.5, false);
+                SetParameterValue(eParameters.PropertyXPixelSize, 6.5, false);
+                SetParameterValue(eParameters.PropertyYPixelSize, 6.5, false);
                 Settings.SensorControl.MinTemp = 10;
                 Settings.SensorControl.MaxTemp = 40;
             }
             else if (Name.ToLower().Replace(" ", "").Contains("sysalio.edge4.2"))
             {
-                SetParameterValue(eParameters.Pixel_Size_X, 4.5, false);
-                SetParameterValue(eParameters.Pixel_Size_Y, 4.5, false);
+                SetParameterValue(eParameters.PropertyXPixelSize, 4.5, false);
+                SetParameterValue(eParameters.PropertyYPixelSize, 4.5, false);
                 Settings.SensorControl.MinTemp = -25;
                 Settings.SensorControl.MaxTemp = 20;
             }
@@ -433,24 +433,24 @@ namespace DetectorSYSALIO
             double exptime = Settings.General.ExposureTimeMilliseconds;
 
 
-            SetParameterValue(eParameters.Exposure_Time, exptime, true);
-            SetParameterValue(eParameters.NumberOfFrames, Settings.General.NumberOfFrames, true);
-            SetParameterValue(eParameters.NumberOfFramesDelay_Millisec, Settings.General.NumberOfFramesDelay, true);
-            SetParameterValue(eParameters.NumberOfFramesDelay, Settings.General.NumberOfFramesDelay, true);
-            SetParameterValue(eParameters.NumberOfFramesDelayUnitValue, Settings.General.NumberOfFramesDelayUnit, true);
+            SetParameterValue(eParameters.ExposureTimeMilliseconds, exptime, true);
+            SetParameterValue(eParameters.ExposureNoOfFrames, Settings.General.NumberOfFrames, true);
+            SetParameterValue(eParameters.ExposureNoOfFramesDelayTimeMilliSeconds, Settings.General.NumberOfFramesDelay, true);
+            SetParameterValue(eParameters.ExposureNoOfFramesDelayTimeDisplay, Settings.General.NumberOfFramesDelay, true);
+            SetParameterValue(eParameters.ExposureNoOfFramesDelayTimeDisplayUnit, Settings.General.NumberOfFramesDelayUnit, true);
 
-            SetParameterValue(eParameters.Accumulations, Settings.General.NumberOfAccumulations, true);
+            SetParameterValue(eParameters.ExposureNoOfAccumulations, Settings.General.NumberOfAccumulations, true);
 
-            SetParameterValue(eParameters.AccumulationInBackground, Settings.General.AccumulationsInBackground, true);
-            SetParameterValue(eParameters.AccumulationCalcAverage, Settings.General.AccumulationsCalcAverage, true);
+            SetParameterValue(eParameters.ExposureAccumulationInBackground, Settings.General.AccumulationsInBackground, true);
+            SetParameterValue(eParameters.ExposureAccumulationsCalcAverage, Settings.General.AccumulationsCalcAverage, true);
 
 
-            // The ROIs parameter holds the region in binned image coordinates
+            // The ExposureRegionOfInterests parameter holds the region in binned image coordinates
             // (GetRegionDefinition), not the raw region that AcquireFrame crops.
             RegionDefinition rd = Settings.ROI.GetRegionDefinition(this);
 
 
-            SetParameterValue(eParameters.ROIs, new List<RegionDefinition>() { rd }, true);
+            SetParameterValue(eParameters.ExposureRegionOfInterests, new List<RegionDefinition>() { rd }, true);
 
             // acqControl stays null when the host does not return an AcquisitionWindow.
             PeldaRa.Controls.Acquisition.AcquisitionWindow? window = Application.Acquisition.OpenAcquisitionWindow(true, false) as PeldaRa.Controls.Acquisition.AcquisitionWindow;
@@ -606,10 +606,10 @@ namespace DetectorSYSALIO
             ret.AddItem("Serialnumber", SerialNumber);
             ret.AddItem("Detector_Size", PeldaRa.Library.Tools.XML.PointToString(new System.Windows.Point(Size.Width, Size.Height)));
             // Stored as "x;y" in the XML number format.
-            ret.AddItem("Pixel_Size", PeldaRa.Library.Tools.XML.DoubleToString((double)GetParameterValue(eParameters.Pixel_Size_X, (double)0), false) + ";" + PeldaRa.Library.Tools.XML.DoubleToString((double)GetParameterValue(eParameters.Pixel_Size_Y, (double)0), false));
-            if(IsParameterAvailable(eParameters.Exposure_Time))
+            ret.AddItem("Pixel_Size", PeldaRa.Library.Tools.XML.DoubleToString((double)GetParameterValue(eParameters.PropertyXPixelSize, (double)0), false) + ";" + PeldaRa.Library.Tools.XML.DoubleToString((double)GetParameterValue(eParameters.PropertyYPixelSize, (double)0), false));
+            if(IsParameterAvailable(eParameters.ExposureTimeMilliseconds))
             {
-                ret.AddItem("Exposure_Time_(ms)", PeldaRa.Library.Tools.XML.DoubleToString((double)GetParameterValue(eParameters.Exposure_Time, (double)0), false));
+                ret.AddItem("Exposure_Time_(ms)", PeldaRa.Library.Tools.XML.DoubleToString((double)GetParameterValue(eParameters.ExposureTimeMilliseconds, (double)0), false));
             }
             return ret;
         }

@@ -57,7 +57,7 @@ namespace DetectorPiCam
 		/// Read again from the parameter on every setup and acquire. SetupTrigger can reset it to
 		/// none.
 		/// </summary>
-		internal CycleBufferMode cycleBufferMode = CycleBufferMode.none;
+		internal CycleBufferMode cycleBufferMode = CycleBufferMode.NONE;
 		internal IntPtr bufferPtr = IntPtr.Zero;
 		internal int bufferSize = 0;
 		private UnmanagedMemory bufferMemory = new UnmanagedMemory();
@@ -167,7 +167,7 @@ namespace DetectorPiCam
 		public override bool SetupAcquisition()
 		{
 			SaveSettings();
-			SetParameterValue(eParameters.Exposure_UseSimpleTriggering, false);
+			SetParameterValue(eParameters.AcquisitionUseExternalTrigger, false);
 			return SetupAcquisition(null, null);
 		}
 
@@ -178,8 +178,8 @@ namespace DetectorPiCam
 			var setting = this.Settings.Clone<Classes.Settings>();
 			setting.Common.UseSafeMode = false;
 
-			SetParameterValue(eParameters.Exposure_UseSimpleTriggering, true);
-			SetParameterValue(eParameters.UseCycleBufferAndFrameAppendingForFastAcquisition, CycleBufferMode.triggered);
+			SetParameterValue(eParameters.AcquisitionUseExternalTrigger, true);
+			SetParameterValue(eParameters.ExposureUseCycleBuffer, CycleBufferMode.Trigger);
 			return SetupAcquisition(null, null);
 		}
 
@@ -234,25 +234,25 @@ namespace DetectorPiCam
 				usedSettings = this.Settings.Clone<Classes.Settings>();
 
 			// Full vertical binning overrides the configured region mode.
-			var fvbParam = GetParameter(eParameters.Exposure_UseFVB);
+			var fvbParam = GetParameter(eParameters.ExposureFullVerticalBinning);
 			if (fvbParam != null && (bool)fvbParam.Value)
 			{
 				usedSettings.RegionOfInterest.Mode = Classes.RegionOfInterestMode.RowsBinned;
 			}
 
-			cycleBufferMode = (CycleBufferMode)GetParameterValue(eParameters.UseCycleBufferAndFrameAppendingForFastAcquisition, CycleBufferMode.none);
+			cycleBufferMode = (CycleBufferMode)GetParameterValue(eParameters.ExposureUseCycleBuffer, CycleBufferMode.NONE);
 
 			// Safe mode forces the append loop unless triggered mode was requested, and writes
 			// that choice back to the parameter.
-			if (usedSettings.Common.UseSafeMode && !(cycleBufferMode == CycleBufferMode.triggered))
+			if (usedSettings.Common.UseSafeMode && !(cycleBufferMode == CycleBufferMode.Trigger))
 			{
-				cycleBufferMode = CycleBufferMode.appendLoop;
-				SetParameterValue(eParameters.UseCycleBufferAndFrameAppendingForFastAcquisition, CycleBufferMode.appendLoop);
+				cycleBufferMode = CycleBufferMode.OVERWRITE;
+				SetParameterValue(eParameters.ExposureUseCycleBuffer, CycleBufferMode.OVERWRITE);
 			}
 
 			// Outside the append loop a running acquisition is stopped. Then one short wait
 			// collects a pending update before parameters change.
-			if (cycleBufferMode != CycleBufferMode.appendLoop)
+			if (cycleBufferMode != CycleBufferMode.OVERWRITE)
 			{
 				if (PiCam.IsAcquisitionRunning(handle))
 				{
@@ -267,7 +267,7 @@ namespace DetectorPiCam
 			}
 
 			double temperatureVal = ReadTemperature();
-			SetParameterValue(eParameters.Detector_Temperature, temperatureVal);
+			SetParameterValue(eParameters.PropertyTemperature, temperatureVal);
 
 			if (!SetupDetectorParameters(usedSettings))
 				return false;
@@ -279,7 +279,7 @@ namespace DetectorPiCam
 
 			// Only the continuous modes start acquisition here. The append loop starts a short
 			// acquisition in each Acquire call.
-			if (cycleBufferMode != CycleBufferMode.appendLoop)
+			if (cycleBufferMode != CycleBufferMode.OVERWRITE)
 			{
 				error = PiCam.StartAcquisition(handle);
 
@@ -320,13 +320,13 @@ namespace DetectorPiCam
 				double? evalTime = PiCam.GetParameterFloatingPointValue(handle, PiCam.PicamParameter.PicamParameter_ReadoutTimeCalculation);
 
 				// -1 marks a value the camera could not report.
-				if (evalTime.HasValue) SetParameterValue(eParameters.Speed_CalculatedReadoutTimeInMs, evalTime.Value);
-				else SetParameterValue(eParameters.Speed_CalculatedReadoutTimeInMs, -1);
+				if (evalTime.HasValue) SetParameterValue(eParameters.PropertyReadoutTime, evalTime.Value);
+				else SetParameterValue(eParameters.PropertyReadoutTime, -1);
 
 				double? fps = PiCam.GetParameterFloatingPointValue(handle, PiCam.PicamParameter.PicamParameter_FrameRateCalculation);
 
-				if (fps.HasValue) SetParameterValue(eParameters.Speed_CalculatedFramesPerSecond, fps.Value);
-				else SetParameterValue(eParameters.Speed_CalculatedFramesPerSecond, -1);
+				if (fps.HasValue) SetParameterValue(eParameters.PropertyFrameRateCalculated, fps.Value);
+				else SetParameterValue(eParameters.PropertyFrameRateCalculated, -1);
 
 				if (fps.HasValue)
 				{
@@ -393,16 +393,16 @@ namespace DetectorPiCam
 				// ReadoutCount is set to 0 directly, bypassing the availability check.
 				PiCam.SetParameterLargeIntegerValue(handle, PiCam.PicamParameter.PicamParameter_ReadoutCount, 0);
 
-				SetParameterValue(eParameters.Common_ExposureTimeInMs, settings.Common.ExposureTimeMilliseconds);
-				SetParameterValue(eParameters.Common_NumberOfFramesBackground, settings.Common.FramesInBackground);
-				SetParameterValue(eParameters.Common_NumberOfFrames, settings.Common.NumberOfFrames);
-				SetParameterValue(eParameters.Common_NumberOfFramesDelay, settings.Common.NumberOfFramesDelay);
+				SetParameterValue(eParameters.ExposureTimeMilliseconds, settings.Common.ExposureTimeMilliseconds);
+				SetParameterValue(eParameters.ExposureFramesInBackground, settings.Common.FramesInBackground);
+				SetParameterValue(eParameters.ExposureNoOfFrames, settings.Common.NumberOfFrames);
+				SetParameterValue(eParameters.ExposureNoOfFramesDelayTimeMilliSeconds, settings.Common.NumberOfFramesDelay);
 				// The delay value fills both delay parameters; the unit is stored separately.
-				SetParameterValue(eParameters.Common_NumberOfFramesDelayMilliseconds, settings.Common.NumberOfFramesDelay);
-				SetParameterValue(eParameters.Common_NumberOfFramesDelayUnit, settings.Common.NumberOfFramesDelayUnit);
-				SetParameterValue(eParameters.Common_NumberOfAccumulations, settings.Common.NumberOfAccumulations);
-				SetParameterValue(eParameters.Common_NumberOfAccumulationsBackground, settings.Common.AccumulationsInBackground);
-				SetParameterValue(eParameters.Common_NumberOfAccumulationsCalcAverage, settings.Common.AccumulationsCalcAverage);
+				SetParameterValue(eParameters.ExposureNoOfFramesDelayTimeDisplay, settings.Common.NumberOfFramesDelay);
+				SetParameterValue(eParameters.ExposureNoOfFramesDelayTimeDisplayUnit, settings.Common.NumberOfFramesDelayUnit);
+				SetParameterValue(eParameters.ExposureNoOfAccumulations, settings.Common.NumberOfAccumulations);
+				SetParameterValue(eParameters.ExposureAccumulationInBackground, settings.Common.AccumulationsInBackground);
+				SetParameterValue(eParameters.ExposureAccumulationsCalcAverage, settings.Common.AccumulationsCalcAverage);
 
 				setupCommon = false;
 				return true;
@@ -424,11 +424,11 @@ namespace DetectorPiCam
 				if ((Properties.AvailableParameters.Contains(PiCam.PicamParameter.PicamParameter_AdcQuality)) && (mode.Index > -1))
 				{
 					SetParameterValue(PiCam.PicamParameter.PicamParameter_AdcQuality, mode.Index);
-					SetParameterValue(eParameters.ADC_Quality, Properties.ADC.Qualities[settings.ADC.AdcIndex].Name);
+					SetParameterValue(eParameters.PropertyADCReadoutPort, Properties.ADC.Qualities[settings.ADC.AdcIndex].Name);
 				}
 
 				SetParameterValue(PiCam.PicamParameter.PicamParameter_AdcSpeed, (double)mode.Speeds[settings.ADC.SpeedIndex].Value);
-				SetParameterValue(eParameters.ADC_Speed, mode.Speeds[settings.ADC.SpeedIndex].Name);
+				SetParameterValue(eParameters.PropertyADCRateResolution, mode.Speeds[settings.ADC.SpeedIndex].Name);
 
 				// Bias is reset first, so it stays 0 when no gain is selected (GainIndex below 0).
 				BIASValue = 0;
@@ -436,7 +436,7 @@ namespace DetectorPiCam
 				if (settings.ADC.GainIndex >= 0)
 				{
 					SetParameterValue(PiCam.PicamParameter.PicamParameter_AdcAnalogGain, mode.Speeds[settings.ADC.SpeedIndex].Gains[settings.ADC.GainIndex].Value);
-					SetParameterValue(eParameters.ADC_Gain, mode.Speeds[settings.ADC.SpeedIndex].Gains[settings.ADC.GainIndex].Name);
+					SetParameterValue(eParameters.PropertyADCGain, mode.Speeds[settings.ADC.SpeedIndex].Gains[settings.ADC.GainIndex].Name);
 					// BIASValues are kept per speed and gain, in the same order as Gains.
 					BIASValue = mode.Speeds[settings.ADC.SpeedIndex].BIASValues[settings.ADC.GainIndex];
 				}
@@ -485,7 +485,7 @@ namespace DetectorPiCam
 
 				// The regions are also stored as a parameter. Acquire and frame assembly read them
 				// from there.
-				SetParameterValue(eParameters.RegionOfsInterest, rois);
+				SetParameterValue(eParameters.ExposureRegionOfInterests, rois);
 
 				setupRegionOfInterest = false;
 				return true;
@@ -558,7 +558,7 @@ namespace DetectorPiCam
 				if (Properties.AvailableParameters.Contains(PiCam.PicamParameter.PicamParameter_CleanCycleCount))
 				{
 					result = SetParameterValue(PiCam.PicamParameter.PicamParameter_CleanCycleCount, settings.Sensor.CleanCycles);
-					result = SetParameterValue(eParameters.Sensor_Cleans, settings.Sensor.CleanCycles);
+					result = SetParameterValue(eParameters.PropertyClearingCounts, settings.Sensor.CleanCycles);
 				}
 
 
@@ -583,7 +583,7 @@ namespace DetectorPiCam
 				if (Properties.AvailableParameters.Contains(PiCam.PicamParameter.PicamParameter_ShutterTimingMode))
 				{
 					// The background flag forces the shutter closed for this acquisition.
-					bool isBgWhileAcq = (bool)GetParameterValue(eParameters.Shutter_IsClosedDontOpenDuringAcq, false);
+					bool isBgWhileAcq = (bool)GetParameterValue(eParameters.AcquisitionShutterIsClosed, false);
 
 					if (isBgWhileAcq)
 						result = SetParameterValue(PiCam.PicamParameter.PicamParameter_ShutterTimingMode, (int)PiCam.PicamShutterTimingMode.PicamShutterTimingMode_AlwaysClosed);
@@ -592,7 +592,7 @@ namespace DetectorPiCam
 				}
 
 				// The flag is cleared after use, so it applies to one setup only.
-				SetParameterValue(eParameters.Shutter_IsClosedDontOpenDuringAcq, false);
+				SetParameterValue(eParameters.AcquisitionShutterIsClosed, false);
 				result = SetParameterValue(PiCam.PicamParameter.PicamParameter_ShutterOpeningDelay, settings.Shutter.OpeningDelay);
 				result = SetParameterValue(PiCam.PicamParameter.PicamParameter_ShutterClosingDelay, settings.Shutter.ClosingDelay);
 
@@ -615,8 +615,8 @@ namespace DetectorPiCam
 					// back on.
 					if (Properties.Trigger.Response[settings.Trigger.TriggerResponseIndex].Value != 1)
 					{
-						SetParameterValue(eParameters.Exposure_UseSimpleTriggering, true);
-						cycleBufferMode = CycleBufferMode.none;
+						SetParameterValue(eParameters.AcquisitionUseExternalTrigger, true);
+						cycleBufferMode = CycleBufferMode.NONE;
 						this.Settings.Common.UseSafeMode = false;
 					}
 					else
@@ -637,13 +637,13 @@ namespace DetectorPiCam
 				// The horizontal flip is inverted for every ADC quality except index 0. The code
 				// reads usedSettings, not the settings argument.
 				if (usedSettings.ADC.AdcIndex == 0)
-					SetParameterValue(eParameters.Data_FlipHorizontal, usedSettings.Data.FlipHorizontal);
+					SetParameterValue(eParameters.DataFlipHorizontal, usedSettings.Data.FlipHorizontal);
 				else
-					SetParameterValue(eParameters.Data_FlipHorizontal, !usedSettings.Data.FlipHorizontal);
+					SetParameterValue(eParameters.DataFlipHorizontal, !usedSettings.Data.FlipHorizontal);
 
-				SetParameterValue(eParameters.Data_FlipVertical, usedSettings.Data.FlipVertical);
+				SetParameterValue(eParameters.DataFlipVertical, usedSettings.Data.FlipVertical);
 
-				SetParameterValue(eParameters.Data_Rotate, usedSettings.Data.Rotate);
+				SetParameterValue(eParameters.DataRotate, usedSettings.Data.Rotate);
 				return true;
 			}
 			catch (Exception ex)
@@ -659,7 +659,7 @@ namespace DetectorPiCam
 
 			// Only the continuous modes need stopping, draining and freeing. The append loop holds
 			// no running acquisition.
-			if (cycleBufferMode != CycleBufferMode.appendLoop)
+			if (cycleBufferMode != CycleBufferMode.OVERWRITE)
 			{
 				if (PiCam.IsAcquisitionRunning(handle))
 				{
@@ -680,7 +680,7 @@ namespace DetectorPiCam
 		{
 			try
 			{
-				bool simpleTriggering = (bool)GetParameterValue(eParameters.Exposure_UseSimpleTriggering, false);
+				bool simpleTriggering = (bool)GetParameterValue(eParameters.AcquisitionUseExternalTrigger, false);
 
 				// Queued parameter changes are applied only outside simple triggering. Under
 				// external triggering they stay queued.
@@ -696,7 +696,7 @@ namespace DetectorPiCam
 							{
 								// An exposure change is written to the camera and to the settings,
 								// and always forces a full restart.
-								case eParameters.Common_ExposureTimeInMs:
+								case eParameters.ExposureTimeMilliseconds:
 									double current = this.Settings.Common.ExposureTimeMilliseconds;
 									if (param.Value != null && param.Value is double)
 										current = (double)param.Value;
@@ -710,20 +710,20 @@ namespace DetectorPiCam
 										restart = true;
 									}
 									break;
-								case eParameters.Restart:
+								case eParameters.AcquisitionRestart:
 									restart = true;
 									break;
-								case eParameters.UseFullChip:
+								case eParameters.ExposureUseFullChip:
 									restart = true;
 									break;
 								// Applies the background-shutter toggle: always closed while the
 								// flag is set, otherwise the configured timing mode. A restart
 								// follows in either case.
-								case eParameters.Shutter_IsClosedDontOpenDuringAcq:
+								case eParameters.AcquisitionShutterIsClosed:
 									if (Properties.AvailableParameters.Contains(PiCam.PicamParameter.PicamParameter_ShutterTimingMode))
 									{
 
-										bool isBgWhileAcq = (bool)GetParameterValue(eParameters.Shutter_IsClosedDontOpenDuringAcq, false);
+										bool isBgWhileAcq = (bool)GetParameterValue(eParameters.AcquisitionShutterIsClosed, false);
 
 										if (isBgWhileAcq)
 											SetParameterValue(PiCam.PicamParameter.PicamParameter_ShutterTimingMode, (int)PiCam.PicamShutterTimingMode.PicamShutterTimingMode_AlwaysClosed);
@@ -742,7 +742,7 @@ namespace DetectorPiCam
 						{
 							if (CommitParameters())
 							{
-								if (cycleBufferMode != CycleBufferMode.appendLoop)
+								if (cycleBufferMode != CycleBufferMode.OVERWRITE)
 								{
 									PiCam.PicamError error = PiCam.StartAcquisition(handle);
 									if (error != PiCam.PicamError.PicamError_None)
@@ -781,9 +781,9 @@ namespace DetectorPiCam
 
 				exposureTime = PiCam.GetParameterFloatingPointValue(handle, PiCam.PicamParameter.PicamParameter_ExposureTime);
 
-				cycleBufferMode = (CycleBufferMode)GetParameterValue(eParameters.UseCycleBufferAndFrameAppendingForFastAcquisition, CycleBufferMode.none);
+				cycleBufferMode = (CycleBufferMode)GetParameterValue(eParameters.ExposureUseCycleBuffer, CycleBufferMode.NONE);
 
-				double shutterOpenTime = (double)GetParameterValue(eParameters.Common_ExposureTimeInMs, 0);
+				double shutterOpenTime = (double)GetParameterValue(eParameters.ExposureTimeMilliseconds, 0);
 
 				double? evalTimeMs = PiCam.GetParameterFloatingPointValue(handle, PiCam.PicamParameter.PicamParameter_ReadoutTimeCalculation);
 				// The timeout tolerance is at least 5000 ms, or exposure plus 1000 ms if that is
@@ -810,7 +810,7 @@ namespace DetectorPiCam
 					evalTimeMs = -1;
 				}
 
-				var regionDefs = (List<RegionDefinition>)GetParameterValue(eParameters.RegionOfsInterest, null);
+				var regionDefs = (List<RegionDefinition>)GetParameterValue(eParameters.ExposureRegionOfInterests, null);
 
 				if (regionDefs == null) return null;
 
@@ -861,7 +861,7 @@ namespace DetectorPiCam
 				}
 				else
 				{
-					if (cycleBufferMode == CycleBufferMode.appendLoop)
+					if (cycleBufferMode == CycleBufferMode.OVERWRITE)
 					{
 						PiCam.PicamAcquisitionErrorsMask readError;
 						// Up to three attempts. Only a DataLost result leads to another try; any
@@ -963,19 +963,19 @@ namespace DetectorPiCam
 
 		public override unsafe List<ushort[]> AcquireCompleteBuffer()
 		{
-			bool simpleTriggering = (bool)GetParameterValue(eParameters.Exposure_UseSimpleTriggering, false);
+			bool simpleTriggering = (bool)GetParameterValue(eParameters.AcquisitionUseExternalTrigger, false);
 
 			double? exposureTime;
 
 			exposureTime = PiCam.GetParameterFloatingPointValue(handle, PiCam.PicamParameter.PicamParameter_ExposureTime);
 
-			cycleBufferMode = (CycleBufferMode)GetParameterValue(eParameters.UseCycleBufferAndFrameAppendingForFastAcquisition, CycleBufferMode.none);
+			cycleBufferMode = (CycleBufferMode)GetParameterValue(eParameters.ExposureUseCycleBuffer, CycleBufferMode.NONE);
 
 			// The append loop keeps no running acquisition to drain, so there is nothing to
 			// collect.
-			if (cycleBufferMode == CycleBufferMode.appendLoop) return null;
+			if (cycleBufferMode == CycleBufferMode.OVERWRITE) return null;
 
-			double shutterOpenTime = (double)GetParameterValue(eParameters.Common_ExposureTimeInMs, 0);
+			double shutterOpenTime = (double)GetParameterValue(eParameters.ExposureTimeMilliseconds, 0);
 
 			double? evalTimeMs = PiCam.GetParameterFloatingPointValue(handle, PiCam.PicamParameter.PicamParameter_ReadoutTimeCalculation);
 			// This wait uses exposure plus 500 ms, unlike the larger tolerance in Acquire.
@@ -993,7 +993,7 @@ namespace DetectorPiCam
 				evalTimeMsDouble = -1;
 			}
 
-			var regionDefs = (List<RegionDefinition>)GetParameterValue(eParameters.RegionOfsInterest, null);
+			var regionDefs = (List<RegionDefinition>)GetParameterValue(eParameters.ExposureRegionOfInterests, null);
 
 			if (regionDefs == null) return null;
 
@@ -1036,7 +1036,7 @@ namespace DetectorPiCam
 
 			if (dat == null || dat.Count == 0) return null;
 
-			var regionDefs = (List<RegionDefinition>)GetParameterValue(eParameters.RegionOfsInterest, null);
+			var regionDefs = (List<RegionDefinition>)GetParameterValue(eParameters.ExposureRegionOfInterests, null);
 
 			List<Frame> result = new List<Frame>();
 
@@ -1259,7 +1259,7 @@ namespace DetectorPiCam
 
 			if (dat == null || dat.Count == 0) return null;
 
-			var regionDefs = (List<RegionDefinition>)GetParameterValue(eParameters.RegionOfsInterest, null);
+			var regionDefs = (List<RegionDefinition>)GetParameterValue(eParameters.ExposureRegionOfInterests, null);
 
 			List<Frame> result = new List<Frame>();
 
@@ -1541,7 +1541,7 @@ namespace DetectorPiCam
 			PiCam.PicamError error;
 
 			// Both branches stop the acquisition.
-			if (cycleBufferMode != CycleBufferMode.appendLoop)
+			if (cycleBufferMode != CycleBufferMode.OVERWRITE)
 				error = PiCam.StopAcquisition(handle);
 			else
 				error = PiCam.StopAcquisition(handle);
@@ -1745,61 +1745,61 @@ namespace DetectorPiCam
 		{
 			SettingsControl = new Controls.Settings();
 
-			AddParameter(eParameters.Sensor_PixelWidth, "Pixel-Size in µm", 0.0);
-			AddParameter(eParameters.Sensor_PixelHeight, "Pixel-Size in µm", 0.0);
-			AddParameter(eParameters.Detector_Temperature, "Detector Temperature in °C", 0.0);
+			AddParameter(eParameters.PropertyXPixelSize, "Pixel-Size in µm", 0.0);
+			AddParameter(eParameters.PropertyYPixelSize, "Pixel-Size in µm", 0.0);
+			AddParameter(eParameters.PropertyTemperature, "Detector Temperature in °C", 0.0);
 			// The parameters below are the ones other methods read through GetParameterValue, each
 			// with its default.
-			AddParameter(eParameters.ADC_ExposureMode, "Exposure Mode", "");
+			AddParameter(eParameters.PropertyExposureMode, "Exposure Mode", "");
 
-			AddParameter(eParameters.Speed_CalculatedReadoutTimeInMs, "Readout Time in ms", 0.0);
-			AddParameter(eParameters.Speed_CalculatedFramesPerSecond, "Calculated frames/second", 0.0);
-			AddParameter(eParameters.ADC_Quality, "Readout Port", "");
-			AddParameter(eParameters.ADC_Speed, "Rate Resolution", "");
-			AddParameter(eParameters.ADC_Gain, "Gain", "");
+			AddParameter(eParameters.PropertyReadoutTime, "Readout Time in ms", 0.0);
+			AddParameter(eParameters.PropertyFrameRateCalculated, "Calculated frames/second", 0.0);
+			AddParameter(eParameters.PropertyADCReadoutPort, "Readout Port", "");
+			AddParameter(eParameters.PropertyADCRateResolution, "Rate Resolution", "");
+			AddParameter(eParameters.PropertyADCGain, "Gain", "");
 
-			AddParameter(eParameters.Sensor_ClearingMode, "Clearing Mode", "");
-			AddParameter(eParameters.Sensor_Cleans, "No of Cleans", "0");
+			AddParameter(eParameters.PropertyClearingMode, "Clearing Mode", "");
+			AddParameter(eParameters.PropertyClearingCounts, "No of Cleans", "0");
 
-			AddParameter(eParameters.Restart, "Restart Acquisition", false);
+			AddParameter(eParameters.AcquisitionRestart, "Restart Acquisition", false);
 
-			AddParameter(eParameters.Exposure_Time_ms, "Exposure Time set in Settings", 0.0);
-			AddParameter(eParameters.Common_ExposureTimeUnit, "Exposure Time Unit", "msec");
-			AddParameter(eParameters.Common_ExposureTimeInMs, "Exposure Time in Milliseconds", 0.0);
-			AddParameter(eParameters.Common_NumberOfFrames, "No Of Frames", 1);
+			AddParameter(eParameters.ExposureTimeDisplay, "Exposure Time set in Settings", 0.0);
+			AddParameter(eParameters.ExposureTimeDisplayUnit, "Exposure Time Unit", "msec");
+			AddParameter(eParameters.ExposureTimeMilliseconds, "Exposure Time in Milliseconds", 0.0);
+			AddParameter(eParameters.ExposureNoOfFrames, "No Of Frames", 1);
 
-			AddParameter(eParameters.Common_NumberOfFramesBackground, "Frames in Background", false);
+			AddParameter(eParameters.ExposureFramesInBackground, "Frames in Background", false);
 
-			AddParameter(eParameters.Common_NumberOfFramesDelayMilliseconds, "Time from one to the other frame", 0.0);
-			AddParameter(eParameters.Common_NumberOfFramesDelayUnit, "Time Unit for delay", "msec");
-			AddParameter(eParameters.Common_NumberOfFramesDelay, "Time from one to the other frame in Milliseconds", 0.0);
+			AddParameter(eParameters.ExposureNoOfFramesDelayTimeDisplay, "Time from one to the other frame", 0.0);
+			AddParameter(eParameters.ExposureNoOfFramesDelayTimeDisplayUnit, "Time Unit for delay", "msec");
+			AddParameter(eParameters.ExposureNoOfFramesDelayTimeMilliSeconds, "Time from one to the other frame in Milliseconds", 0.0);
 
-			AddParameter(eParameters.Common_NumberOfAccumulations, "No Of Accumulations", 1);
-			AddParameter(eParameters.Common_NumberOfAccumulationsBackground, "Accumulations in Background", false);
-			AddParameter(eParameters.Common_NumberOfAccumulationsCalcAverage, "Calc average if Accumulations are used", false);
+			AddParameter(eParameters.ExposureNoOfAccumulations, "No Of Accumulations", 1);
+			AddParameter(eParameters.ExposureAccumulationInBackground, "Accumulations in Background", false);
+			AddParameter(eParameters.ExposureAccumulationsCalcAverage, "Calc average if Accumulations are used", false);
 
-			AddParameter(eParameters.RegionOfsInterest, "Region of Interests", new List<RegionDefinition>());
-			AddParameter(eParameters.UseFullChip, "Use Full Chip", false);
-			AddParameter(eParameters.Binning_xDirection, "Binning in x-Direction", 1);
+			AddParameter(eParameters.ExposureRegionOfInterests, "Region of Interests", new List<RegionDefinition>());
+			AddParameter(eParameters.ExposureUseFullChip, "Use Full Chip", false);
+			AddParameter(eParameters.ExposureBinningX, "Binning in x-Direction", 1);
 
-			AddParameter(eParameters.UseSoftwareBinning, "Use Software Binning", false);
+			AddParameter(eParameters.DataUseSoftwareBinning, "Use Software Binning", false);
 
-			AddParameter(eParameters.Exposure_UseFVB, "Use FVB", false);
+			AddParameter(eParameters.ExposureFullVerticalBinning, "Use FVB", false);
 
-			AddParameter(eParameters.CycleBufferMode, "use CycleBuffer for fast acquisition", true);
-			AddParameter(eParameters.UseCycleBufferAndFrameAppendingForFastAcquisition, "CycleBuffer mode for some special acquisitions", CycleBufferMode.none);
-			AddParameter(eParameters.CycleBufferNoOfFrames, "No Of Frames for CycleBuffer", 16);
+			AddParameter(eParameters.ExposureCycleBufferMode, "use CycleBuffer for fast acquisition", true);
+			AddParameter(eParameters.ExposureUseCycleBuffer, "CycleBuffer mode for some special acquisitions", CycleBufferMode.NONE);
+			AddParameter(eParameters.ExposureCycleBufferFrames, "No Of Frames for CycleBuffer", 16);
 			
-			AddParameter(eParameters.Acquisition_Mode, "Acquisition Mode", eAcquisitionMode.Image);
-			AddParameter(eParameters.Acquisition_Color_Mode, "Color Mode", ColorMode.Greyscale);
+			AddParameter(eParameters.DataAcquisitionMode, "Acquisition Mode", eAcquisitionMode.Imaging);
+			AddParameter(eParameters.DataColorMode, "Color Mode", ColorMode.Greyscale);
 
-			AddParameter(eParameters.Data_Rotate, "Rotate 90°", false);
-			AddParameter(eParameters.Data_FlipHorizontal, "Flip Horizontal", false);
-			AddParameter(eParameters.Data_FlipVertical, "Flip Vertical", false);
+			AddParameter(eParameters.DataRotate, "Rotate 90°", false);
+			AddParameter(eParameters.DataFlipHorizontal, "Flip Horizontal", false);
+			AddParameter(eParameters.DataFlipVertical, "Flip Vertical", false);
 
-			AddParameter(eParameters.Shutter_IsClosedDontOpenDuringAcq, "Shutter is closed during acquisition", false);
+			AddParameter(eParameters.AcquisitionShutterIsClosed, "Shutter is closed during acquisition", false);
 
-			AddParameter(eParameters.Exposure_UseSimpleTriggering, "The camera is triggered by an external signal", false);
+			AddParameter(eParameters.AcquisitionUseExternalTrigger, "The camera is triggered by an external signal", false);
 		}
 
 		#endregion
@@ -1917,7 +1917,7 @@ namespace DetectorPiCam
 		{
 			var rois = GetRegionDefinitionsFromSettings(Settings);
 
-			SetParameterValue(eParameters.RegionOfsInterest, rois);
+			SetParameterValue(eParameters.ExposureRegionOfInterests, rois);
 		}
 
 		#region Person Specific Read/Write-Methoden
@@ -2008,7 +2008,7 @@ namespace DetectorPiCam
 
 			Size completeSensorSize = new Size(settings.Sensor.ActiveAreaWidth, settings.Sensor.ActiveAreaHeight);
 
-			var fvbParam = GetParameter(eParameters.Exposure_UseFVB);
+			var fvbParam = GetParameter(eParameters.ExposureFullVerticalBinning);
 			if (fvbParam != null && (bool)fvbParam.Value)
 			{
 				// Full vertical binning uses one region covering every row, with ybin equal to the
@@ -2192,8 +2192,8 @@ namespace DetectorPiCam
 				});
 
 
-				SetParameterValue(eParameters.Sensor_PixelWidth, Properties.Sensor.PixelSize.Width, false);
-				SetParameterValue(eParameters.Sensor_PixelHeight, Properties.Sensor.PixelSize.Height, false);
+				SetParameterValue(eParameters.PropertyXPixelSize, Properties.Sensor.PixelSize.Width, false);
+				SetParameterValue(eParameters.PropertyYPixelSize, Properties.Sensor.PixelSize.Height, false);
 
 				WriteTemperature(this.Settings.Sensor.TemperatureSetPoint);
 				IsOpen = true;
@@ -2261,17 +2261,17 @@ namespace DetectorPiCam
 			info.AddItem("Name", Name, true);
 			info.AddItem("Serialnumber", SerialNumber, true);
 			info.AddItem("Detector_Size", XML.PointToString(new Point(Size.Width, Size.Height)), true);
-			info.AddItem("Pixel_Size", XML.DoubleToString((double)GetParameterValue(eParameters.Sensor_PixelWidth, 0.0), false) + ";" + XML.DoubleToString((double)GetParameterValue(eParameters.Sensor_PixelHeight, 0.0), false), true);
-			if (IsParameterAvailable(eParameters.Detector_Temperature)) info.AddItem("Detector_Temperature", XML.DoubleToString((double)GetParameterValue(eParameters.Detector_Temperature, "0.00"), false), true);
-			if (IsParameterAvailable(eParameters.Common_ExposureTimeInMs))
+			info.AddItem("Pixel_Size", XML.DoubleToString((double)GetParameterValue(eParameters.PropertyXPixelSize, 0.0), false) + ";" + XML.DoubleToString((double)GetParameterValue(eParameters.PropertyYPixelSize, 0.0), false), true);
+			if (IsParameterAvailable(eParameters.PropertyTemperature)) info.AddItem("Detector_Temperature", XML.DoubleToString((double)GetParameterValue(eParameters.PropertyTemperature, "0.00"), false), true);
+			if (IsParameterAvailable(eParameters.ExposureTimeMilliseconds))
 			{
-				info.AddItem("Exposure_Time_(ms)", XML.DoubleToString((double)GetParameterValue(eParameters.Common_ExposureTimeInMs, 0.0), false), true);
+				info.AddItem("Exposure_Time_(ms)", XML.DoubleToString((double)GetParameterValue(eParameters.ExposureTimeMilliseconds, 0.0), false), true);
 			}
-			if (IsParameterAvailable(eParameters.ADC_ExposureMode)) info.AddItem("Exposure_Mode", (string)GetParameterValue(eParameters.ADC_ExposureMode, ""), true);
-			if (IsParameterAvailable(eParameters.Common_NumberOfAccumulations)) info.AddItem("No_of_Accumulations", ((int)GetParameterValue(eParameters.Common_NumberOfAccumulations, "1")).ToString(), true);
-			if (IsParameterAvailable(eParameters.Common_NumberOfAccumulationsCalcAverage)) info.AddItem("Calc_Average", ((bool)GetParameterValue(eParameters.Common_NumberOfAccumulationsCalcAverage, "False")).ToString(), true);
+			if (IsParameterAvailable(eParameters.PropertyExposureMode)) info.AddItem("Exposure_Mode", (string)GetParameterValue(eParameters.PropertyExposureMode, ""), true);
+			if (IsParameterAvailable(eParameters.ExposureNoOfAccumulations)) info.AddItem("No_of_Accumulations", ((int)GetParameterValue(eParameters.ExposureNoOfAccumulations, "1")).ToString(), true);
+			if (IsParameterAvailable(eParameters.ExposureAccumulationsCalcAverage)) info.AddItem("Calc_Average", ((bool)GetParameterValue(eParameters.ExposureAccumulationsCalcAverage, "False")).ToString(), true);
 
-			if (IsParameterAvailable(eParameters.Common_NumberOfFrames)) info.AddItem("No_of_Frames", ((int)GetParameterValue(eParameters.Common_NumberOfFrames, "1")).ToString(), true);
+			if (IsParameterAvailable(eParameters.ExposureNoOfFrames)) info.AddItem("No_of_Frames", ((int)GetParameterValue(eParameters.ExposureNoOfFrames, "1")).ToString(), true);
 
 			int ADCIndex = 0;
 
@@ -2314,9 +2314,9 @@ namespace DetectorPiCam
 					info.AddItem("Shutter-Mode", "open", true);
 			}
 
-			if (IsParameterAvailable(eParameters.RegionOfsInterest))
+			if (IsParameterAvailable(eParameters.ExposureRegionOfInterests))
 			{
-				var regions = (List<RegionDefinition>)GetParameterValue(eParameters.RegionOfsInterest, null);
+				var regions = (List<RegionDefinition>)GetParameterValue(eParameters.ExposureRegionOfInterests, null);
 				if (regions != null && regions.Count > 0)
 				{
 					// Written as the region count followed by each region, all separated by '|'.

@@ -128,21 +128,21 @@ namespace Detector.PicoHarp300
             // Otherwise the device would be configured with stale values.
             SettingsControl.SaveSettings();
             SaveSettings();
-            SetParameterValue(eParameters.ExposureTimeInMilliseconds, Settings.ExposureTimeMilliseconds);
-            SetParameterValue(eParameters.FramesInBackground, Settings.FramesInBackground);
-            SetParameterValue(eParameters.NoOfFrames, Settings.NumberOfFrames);
-            SetParameterValue(eParameters.TimeFromOneToOtherFrameInMs, Settings.NumberOfFramesDelay);
-            SetParameterValue(eParameters.TimeFromOneToOtherFrame, Settings.NumberOfFramesDelay);
-            SetParameterValue(eParameters.TimeUnitForDelay, Settings.NumberOfFramesDelayUnit);
-            SetParameterValue(eParameters.NoOfAccumulations, Settings.NumberOfAccumulations);
-            SetParameterValue(eParameters.AccumulationsInBackground, Settings.AccumulationsInBackground);
-            SetParameterValue(eParameters.CalcAverageUsedAccumulations, Settings.AccumulationsCalcAverage);
+            SetParameterValue(eParameters.ExposureTimeMilliseconds, Settings.ExposureTimeMilliseconds);
+            SetParameterValue(eParameters.ExposureFramesInBackground, Settings.FramesInBackground);
+            SetParameterValue(eParameters.ExposureNoOfFrames, Settings.NumberOfFrames);
+            SetParameterValue(eParameters.ExposureNoOfFramesDelayTimeMilliSeconds, Settings.NumberOfFramesDelay);
+            SetParameterValue(eParameters.ExposureNoOfFramesDelayTimeDisplay, Settings.NumberOfFramesDelay);
+            SetParameterValue(eParameters.ExposureNoOfFramesDelayTimeDisplayUnit, Settings.NumberOfFramesDelayUnit);
+            SetParameterValue(eParameters.ExposureNoOfAccumulations, Settings.NumberOfAccumulations);
+            SetParameterValue(eParameters.ExposureAccumulationInBackground, Settings.AccumulationsInBackground);
+            SetParameterValue(eParameters.ExposureAccumulationsCalcAverage, Settings.AccumulationsCalcAverage);
 
             double exposureTimeInMs = Settings.ExposureTimeMilliseconds;
-            SetParameterValue(eParameters.ExposureTimeInMilliseconds, exposureTimeInMs);
+            SetParameterValue(eParameters.ExposureTimeMilliseconds, exposureTimeInMs);
             // One ROI row spans pixels 0 to AcqStopAt-1. If AcqStopAt is 0, the subtraction wraps
             // in the ushort cast to 65535.
-            SetParameterValue(eParameters.Roi, new List<RegionDefinition> { new RegionDefinition(0, (ushort)(Settings.AcqStopAt - 1), 1, 0, 0, 1) });
+            SetParameterValue(eParameters.ExposureRegionOfInterests, new List<RegionDefinition> { new RegionDefinition(0, (ushort)(Settings.AcqStopAt - 1), 1, 0, 0, 1) });
 
             try
             {
@@ -693,28 +693,28 @@ namespace Detector.PicoHarp300
         {
             SettingsControl = new SettingsControl();
             #region Parameters
-            AddParameter(eParameters.AcquisitionMode, "Acquisition Mode", eAcquisitionMode.Snap);
-            AddParameter(eParameters.PixelSizeInMicrometerHoriziontal, "Pixel-Size in µm", 1d);
-            AddParameter(eParameters.PixelSizeInMicrometerVertical, "Pixel-Size in µm", 1d);
-            AddParameter(eParameters.ExposureTimeInMilliseconds, "Exposure Time in Milliseconds", 0d);
-            AddParameter(eParameters.NoOfFrames, "No Of Frames", 1);
-            AddParameter(eParameters.TimeFromOneToOtherFrame, "Time from one to the other frame", 0d);
-            AddParameter(eParameters.TimeUnitForDelay, "Time Unit for delay", "msec");
-            AddParameter(eParameters.TimeFromOneToOtherFrameInMs, "Time from one to the other frame in Milliseconds", 0.0);
-            AddParameter(eParameters.NoOfAccumulations, "No Of Accumulations", 1);
-            AddParameter(eParameters.AccumulationsInBackground, "Accumulations in Background", false);
-            AddParameter(eParameters.CalcAverageUsedAccumulations, "Calc average if Accumulations are used", false);
-            AddParameter(eParameters.Roi, "Region of Interests", new List<RegionDefinition>());
-            AddParameter(eParameters.ExternalTriggerEnabled, "The camera is triggered by an external signal", false);
-            AddParameter(eParameters.ColorMode, "Color Mode", ColorMode.Grayscale);
-            AddParameter(eParameters.Rotate90Degrees, "Rotate 90°", false);
-            AddParameter(eParameters.FlipHorizontal, "Flip Horizontal", false);
-            AddParameter(eParameters.FlipVertical, "Flip Vertical", false);
+            AddParameter(eParameters.DataAcquisitionMode, "Acquisition Mode", eAcquisitionMode.Snap);
+            AddParameter(eParameters.PropertyXPixelSize, "Pixel-Size in µm", 1d);
+            AddParameter(eParameters.PropertyYPixelSize, "Pixel-Size in µm", 1d);
+            AddParameter(eParameters.ExposureTimeMilliseconds, "Exposure Time in Milliseconds", 0d);
+            AddParameter(eParameters.ExposureNoOfFrames, "No Of Frames", 1);
+            AddParameter(eParameters.ExposureNoOfFramesDelayTimeDisplay, "Time from one to the other frame", 0d);
+            AddParameter(eParameters.ExposureNoOfFramesDelayTimeDisplayUnit, "Time Unit for delay", "msec");
+            AddParameter(eParameters.ExposureNoOfFramesDelayTimeMilliSeconds, "Time from one to the other frame in Milliseconds", 0.0);
+            AddParameter(eParameters.ExposureNoOfAccumulations, "No Of Accumulations", 1);
+            AddParameter(eParameters.ExposureAccumulationInBackground, "Accumulations in Background", false);
+            AddParameter(eParameters.ExposureAccumulationsCalcAverage, "Calc average if Accumulations are used", false);
+            AddParameter(eParameters.ExposureRegionOfInterests, "Region of Interests", new List<RegionDefinition>());
+            AddParameter(eParameters.AcquisitionUseExternalTrigger, "The camera is triggered by an external signal", false);
+            AddParameter(eParameters.DataColorMode, "Color Mode", ColorMode.Grayscale);
+            AddParameter(eParameters.DataRotate, "Rotate 90°", false);
+            AddParameter(eParameters.DataFlipHorizontal, "Flip Horizontal", false);
+            AddParameter(eParameters.DataFlipVertical, "Flip Vertical", false);
             #endregion
         }
         public override eDetectorType DetectorType
         {
-            get { return eDetectorType.Camera_1D; }
+            get { return eDetectorType.CCD_Spectroscopy; }
         }
         private bool doLoop = true;
         public override Size Size
@@ -877,10 +877,10 @@ namespace Detector.PicoHarp300
             item.AddItem("Name", Name, true);
             item.AddItem("Serialnumber", SerialNumber, true);
             item.AddItem("Detector_Size", XML.PointToString(new System.Windows.Point(Size.Width, Size.Height)), true);
-            item.AddItem("Exposure_Time_(ms)", XML.DoubleToString((double)GetParameterValue(eParameters.ExposureTimeInMilliseconds, 0d), false), true);
-            item.AddItem("No_of_Accumulations", ((int)GetParameterValue(eParameters.NoOfAccumulations, "1")).ToString(), true);
-            item.AddItem("Calc_Average", ((bool)GetParameterValue(eParameters.CalcAverageUsedAccumulations, "False")).ToString(), true);
-            item.AddItem("No_of_Frames", ((int)GetParameterValue(eParameters.NoOfFrames, "1")).ToString(), true);
+            item.AddItem("Exposure_Time_(ms)", XML.DoubleToString((double)GetParameterValue(eParameters.ExposureTimeMilliseconds, 0d), false), true);
+            item.AddItem("No_of_Accumulations", ((int)GetParameterValue(eParameters.ExposureNoOfAccumulations, "1")).ToString(), true);
+            item.AddItem("Calc_Average", ((bool)GetParameterValue(eParameters.ExposureAccumulationsCalcAverage, "False")).ToString(), true);
+            item.AddItem("No_of_Frames", ((int)GetParameterValue(eParameters.ExposureNoOfFrames, "1")).ToString(), true);
 
             item.AddItem("Resolution", Settings.AcqResolutionInPS.ToString() + " ps", true);
             item.AddItem("Offset", Settings.AcqOffset.ToString() + " ns", true);

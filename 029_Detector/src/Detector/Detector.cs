@@ -34,7 +34,7 @@ namespace Detector
     internal short handle = 0;
     public DetectorSettings Settings = new DetectorSettings();
     internal DetectorSettings usedSettings = null;
-    internal CycleBufferMode cycleBufferMode = CycleBufferMode.CCS_CLEAR_CONTINUOUS;
+    internal CycleBufferMode cycleBufferMode = CycleBufferMode.OVERWRITE;
     internal uint frameSize = 0;
     internal uint bufferSize = 0;
     internal unsafe ushort* buffer = null;
@@ -307,8 +307,8 @@ namespace Detector
       // The camera reports pixel size in nanometres, and the division by 1000 gives µm. For
       // example 16000 becomes 16.
       chip.PixelSize = new Size(((double)this.GetPvCamParamValue(PvCam32.eParameters.PARAM_PIX_SER_SIZE)) / 1000, ((double)this.GetPvCamParamValue(PvCam32.eParameters.PARAM_PIX_PAR_SIZE)) / 1000);
-      this.SetParameterValue(eParameters.pixelX, chip.PixelSize.Width);
-      this.SetParameterValue(eParameters.pixelY, chip.PixelSize.Height);
+      this.SetParameterValue(eParameters.PropertyXPixelSize, chip.PixelSize.Width);
+      this.SetParameterValue(eParameters.PropertyYPixelSize, chip.PixelSize.Height);
       return chip;
     }
 
@@ -319,7 +319,7 @@ namespace Detector
     internal unsafe bool StartContinious()
     {
       // start continious acquisition
-      if (this.cycleBufferMode != CycleBufferMode.none)
+      if (this.cycleBufferMode != CycleBufferMode.NONE)
         return PvCam32.Exp_StartContinious(this.handle, this.buffer, (uint)this.bufferSize);
 
       return true;
@@ -331,7 +331,7 @@ namespace Detector
     /// <returns>true = ok. false = error</returns>
     internal bool StopContinious()
     {
-      if (this.cycleBufferMode != CycleBufferMode.none)
+      if (this.cycleBufferMode != CycleBufferMode.NONE)
         return PvCam32.Exp_StopContinious(this.handle, PvCam32.ENUM_ABORT_EXPOSURE.CCS_HALT);
 
       return true;
@@ -533,7 +533,7 @@ namespace Detector
         {
           switch (this.usedSettings.ROI.AcquisitionMode)
           {
-            case eAcquisitionMode.Frames:
+            case eAcquisitionMode.Imaging:
               this.usedROIs.Add(new RegionDefinition()
               {
                 x1 = 0,
@@ -544,7 +544,7 @@ namespace Detector
                 ybin = 1,
               });
               break;
-            case eAcquisitionMode.SpectralImage:
+            case eAcquisitionMode.Spectroscopy:
               this.usedROIs.Add(new RegionDefinition()
               {
                 x1 = 0,
@@ -565,7 +565,7 @@ namespace Detector
 
           switch (this.usedSettings.ROI.AcquisitionMode)
           {
-            case eAcquisitionMode.Frames:
+            case eAcquisitionMode.Imaging:
               this.usedROIs.Add(new RegionDefinition()
               {
                 x1 = (ushort)(rois[0].x1 - 1),
@@ -576,7 +576,7 @@ namespace Detector
                 ybin = rois[0].ybin,
               });
               break;
-            case eAcquisitionMode.SpectralImage:
+            case eAcquisitionMode.Spectroscopy:
 
               // In spectral imaging every region shares the x-range and x-binning of the first
               // ROI, and only the y-range comes from each ROI.
@@ -614,24 +614,24 @@ namespace Detector
       foreach (RegionDefinition roi in this.usedROIs)
         ROIsToHardware.Add(new RegionDefinition(roi.x1, roi.x2, roi.xbin, roi.y1, roi.y2, roi.ybin));
 
-      this.SetParameterValue(eParameters.region_of_interests, ROIsToHardware, true);
+      this.SetParameterValue(eParameters.ExposureRegionOfInterests, ROIsToHardware, true);
 
       // acquisition modes
-      this.SetParameterValue(eParameters.softwarebinning, this.Settings.ROI.UseSoftwareBinning, true);
-      this.SetParameterValue(eParameters.acquisitionMode, this.Settings.ROI.AcquisitionMode, true);
+      this.SetParameterValue(eParameters.DataUseSoftwareBinning, this.Settings.ROI.UseSoftwareBinning, true);
+      this.SetParameterValue(eParameters.DataAcquisitionMode, this.Settings.ROI.AcquisitionMode, true);
 
       // pvcam cycle buffers, only if we dont need any software sided binning and correction
       if (this.isDemoCamera == false)
       {
-        bool usePVCamCycleBuffer = (bool)this.GetParameterValue(eParameters.useCycleBuffer, true);
-        this.cycleBufferMode = (CycleBufferMode)this.GetParameterValue(eParameters.cycleBufferMode, CycleBufferMode.CCS_NO_CIRC_CONTINUOUS);
-        int cycleBufferFrames = (int)this.GetParameterValue(eParameters.NoOfFramesCyclebuffer, 16);
+        bool usePVCamCycleBuffer = (bool)this.GetParameterValue(eParameters.ExposureUseCycleBuffer, true);
+        this.cycleBufferMode = (CycleBufferMode)this.GetParameterValue(eParameters.ExposureCycleBufferMode, CycleBufferMode.CCS_NO_CIRC_CONTINUOUS);
+        int cycleBufferFrames = (int)this.GetParameterValue(eParameters.ExposureCycleBufferFrames, 16);
 
         // no cycle buffer if multiple return frames, set cycleBufferMode
         if (this.Settings.General.NumberOfFrames > 1 || this.Settings.General.NumberOfAccumulations > 1)
         {
-          this.SetParameterValue(eParameters.cycleBufferMode, CycleBufferMode.none, true);
-          this.cycleBufferMode = CycleBufferMode.none;
+          this.SetParameterValue(eParameters.ExposureCycleBufferMode, CycleBufferMode.NONE, true);
+          this.cycleBufferMode = CycleBufferMode.NONE;
         }
 
         // no cycle buffer mode possible for this sensor? use normal mode
@@ -641,7 +641,7 @@ namespace Detector
         if (usePVCamCycleBuffer)
         {
           // The no-overwrite circular mode always runs in strobed exposure mode.
-          if (this.cycleBufferMode == CycleBufferMode.CCS_CIRC_NO_OVERWRITE)
+          if (this.cycleBufferMode == CycleBufferMode.NO_OVERWRITE)
           {
             expMode = PvCam32.ENUM_EXPOSURE_MODE.STROBED_MODE;
           }
@@ -649,17 +649,17 @@ namespace Detector
           // no overwrite mode should be used for vertical fast cycle imaging
           if (this.Settings.Properties.ChipInfo.Name.Contains("CF-") || getImage)
           {
-            this.cycleBufferMode = CycleBufferMode.none;
+            this.cycleBufferMode = CycleBufferMode.NONE;
           } // end of fast cycle bufer special modes
         }
         else
-          this.cycleBufferMode = CycleBufferMode.none;
+          this.cycleBufferMode = CycleBufferMode.NONE;
 
         // setup PVCam sequence or continious run
         switch (this.cycleBufferMode)
         {
           // Setup sequence
-          case CycleBufferMode.none:
+          case CycleBufferMode.NONE:
 
             result = PvCam32.Exp_SetupSequence(this.handle, this.usedROIs.ToArray(), (short)expMode, expMS, ref this.frameSize, this.Settings.ROI.UseSoftwareBinning);
             if (!result || this.frameSize == 0)
@@ -691,10 +691,10 @@ namespace Detector
             CycleBufferMode continiousMode = this.cycleBufferMode;
             switch (this.cycleBufferMode)
             {
-              case CycleBufferMode.CCS_CIRC_NO_OVERWRITE:
-                continiousMode = CycleBufferMode.CIRC_NO_OVERWRITE;
+              case CycleBufferMode.NO_OVERWRITE:
+                continiousMode = CycleBufferMode.NO_OVERWRITE;
                 break;
-              case CycleBufferMode.CCS_CLEAR_CONTINUOUS:
+              case CycleBufferMode.OVERWRITE:
                 continiousMode = CycleBufferMode.CCS_NO_CIRC_CONTINUOUS;
                 break;
             }
@@ -737,7 +737,7 @@ namespace Detector
             this.SetPvCamParamValue(PvCam32.eParameters.PARAM_CONT_CLEARS, false);
 
           // if nocirc buffer continious start now
-          if (this.cycleBufferMode != CycleBufferMode.none && this.cycleBufferMode != CycleBufferMode.CCS_CLEAR_CONTINUOUS)
+          if (this.cycleBufferMode != CycleBufferMode.NONE && this.cycleBufferMode != CycleBufferMode.OVERWRITE)
             result = this.StartContinious();
 
           if (!result)
@@ -757,52 +757,52 @@ namespace Detector
         if (this.IsPvCamParamAvailable(PvCam32.eParameters.PARAM_READOUT_TIME) && !this.isDemoCamera)
         {
           double readoutTime = (double)this.GetPvCamParamValue(PvCam32.eParameters.PARAM_READOUT_TIME);
-          this.SetParameterValue(eParameters.readoutTime, readoutTime);
+          this.SetParameterValue(eParameters.PropertyReadoutTime, readoutTime);
         }
 
         // Global acqusition settings
-        this.SetParameterValue(eParameters.exposureTimeMsValue, this.Settings.General.ExposureTime);
-        this.SetParameterValue(eParameters.framesDelayMsValue, this.Settings.General.NumberOfFramesDelay);
-        this.SetParameterValue(eParameters.exposureTimeValue, this.Settings.General.ExposureTime);
-        this.SetParameterValue(eParameters.exposureTimeUnit, this.Settings.General.ExposureTimeUnit);
+        this.SetParameterValue(eParameters.ExposureTimeMilliseconds, this.Settings.General.ExposureTime);
+        this.SetParameterValue(eParameters.ExposureNoOfFramesDelayTimeMilliSeconds, this.Settings.General.NumberOfFramesDelay);
+        this.SetParameterValue(eParameters.ExposureTimeDisplay, this.Settings.General.ExposureTime);
+        this.SetParameterValue(eParameters.ExposureTimeDisplayUnit, this.Settings.General.ExposureTimeUnit);
         this.SetPvCamParamValue(PvCam32.eParameters.PARAM_EXP_RES_INDEX, (double)expRes);
 
         // accumulations
-        this.SetParameterValue(eParameters.accumulations, this.Settings.General.NumberOfAccumulations);
-        this.SetParameterValue(eParameters.accumulationsInBackground, this.Settings.General.AccumulationsInBackground);
-        this.SetParameterValue(eParameters.averageAccumulations, this.Settings.General.AccumulationsCalcAverage);
-        this.SetParameterValue(eParameters.numFrames, this.Settings.General.NumberOfFrames);
+        this.SetParameterValue(eParameters.ExposureNoOfAccumulations, this.Settings.General.NumberOfAccumulations);
+        this.SetParameterValue(eParameters.ExposureAccumulationInBackground, this.Settings.General.AccumulationsInBackground);
+        this.SetParameterValue(eParameters.ExposureAccumulationsCalcAverage, this.Settings.General.AccumulationsCalcAverage);
+        this.SetParameterValue(eParameters.ExposureNoOfFrames, this.Settings.General.NumberOfFrames);
 
         if (!this.isDemoCamera && this.Settings.Properties.ADC.Modes.Length > 0 && this.Settings.ADC.AdcIndex > -1)
         {
-          this.SetParameterValue(eParameters.adcPortState, this.Settings.Properties.ADC.Modes[this.Settings.ADC.AdcIndex].Name);
-          this.SetParameterValue(eParameters.readoutRate, this.Settings.Properties.ADC.Modes[this.Settings.ADC.AdcIndex].Speeds[this.Settings.ADC.SpeedIndex].ReadoutRate);
+          this.SetParameterValue(eParameters.PropertyADCReadoutPort, this.Settings.Properties.ADC.Modes[this.Settings.ADC.AdcIndex].Name);
+          this.SetParameterValue(eParameters.PropertyADCRateResolution, this.Settings.Properties.ADC.Modes[this.Settings.ADC.AdcIndex].Speeds[this.Settings.ADC.SpeedIndex].ReadoutRate);
           // The displayed gain uses the same +1 offset that is written to PARAM_GAIN_INDEX.
-          this.SetParameterValue(eParameters.readoutGain, (this.Settings.ADC.GainIndex + 1).ToString());
+          this.SetParameterValue(eParameters.PropertyADCGain, (this.Settings.ADC.GainIndex + 1).ToString());
         }
 
-        this.SetParameterValue(eParameters.clearCounts, this.Settings.Timing.ClearCounts.ToString());
+        this.SetParameterValue(eParameters.PropertyClearingCounts, this.Settings.Timing.ClearCounts.ToString());
 
         // set display flip and rotate for unc camera
         if (this.Settings.ADC.AdcIndex == 0)
-          this.SetParameterValue(eParameters.imageVerticalFlip, this.Settings.Image.FlipHorizontal, true);
+          this.SetParameterValue(eParameters.DataFlipHorizontal, this.Settings.Image.FlipHorizontal, true);
         else
         {
           if (this.Settings.Image.FlipHorizontal)
-            this.SetParameterValue(eParameters.imageVerticalFlip, false, true);
+            this.SetParameterValue(eParameters.DataFlipHorizontal, false, true);
           else
-            this.SetParameterValue(eParameters.imageVerticalFlip, true, true);
+            this.SetParameterValue(eParameters.DataFlipHorizontal, true, true);
         }
 
-        this.SetParameterValue(eParameters.imageHorizontalFlip, this.Settings.Image.FlipVertical, true);
-        this.SetParameterValue(eParameters.imageRotate90Degrees, this.Settings.Image.Rotate, true);
+        this.SetParameterValue(eParameters.DataFlipVertical, this.Settings.Image.FlipVertical, true);
+        this.SetParameterValue(eParameters.DataRotate, this.Settings.Image.Rotate, true);
 
         // This mirrors the earlier rule: more than one frame or accumulation is published as
         // having no cycle buffer.
         if (this.Settings.General.NumberOfFrames > 1 || this.Settings.General.NumberOfAccumulations > 1)
-          this.SetParameterValue(eParameters.cycleBufferMode, CycleBufferMode.none, true);
+          this.SetParameterValue(eParameters.ExposureCycleBufferMode, CycleBufferMode.NONE, true);
         else
-          this.SetParameterValue(eParameters.cycleBufferMode, this.cycleBufferMode, true);
+          this.SetParameterValue(eParameters.ExposureCycleBufferMode, this.cycleBufferMode, true);
       }
 
       this.ChangedParameters.Clear();
@@ -861,13 +861,13 @@ namespace Detector
     /// <returns>the frames</returns>
     internal unsafe bool AcquireLastFrame()
     {
-      this.cycleBufferMode = (CycleBufferMode)this.GetParameterValue(eParameters.cycleBufferMode, CycleBufferMode.CCS_NO_CIRC_CONTINUOUS);
+      this.cycleBufferMode = (CycleBufferMode)this.GetParameterValue(eParameters.ExposureCycleBufferMode, CycleBufferMode.CCS_NO_CIRC_CONTINUOUS);
       bool result = true;
       PvCam32.ENUM_READOUT_STATUS status = PvCam32.ENUM_READOUT_STATUS.READOUT_NOT_ACTIVE;
 
       // Pending parameter changes are not applied in no-overwrite FIFO mode, which keeps that
       // stream running.
-      if (this.cycleBufferMode != CycleBufferMode.CCS_CIRC_NO_OVERWRITE)
+      if (this.cycleBufferMode != CycleBufferMode.NO_OVERWRITE)
       {
         // Changes, alreay buffered and therefore avoid multiple pvcam_stops and pvcam_starts. important under slow system conditions
         lock (ChangedParametersLock)
@@ -878,17 +878,17 @@ namespace Detector
             switch (param.Type)
             {
               // new setup foir stability. but not for this inherited camera settings
-              case eParameters.restartAcquisition:
+              case eParameters.AcquisitionRestart:
                 changedExposureTime = null;
                 dochanges = true;
                 break;
               // we need no new intialisation in this cases, becuase we reach "restart acquisition" below
-              case eParameters.exposureTimeMsValue:
+              case eParameters.ExposureTimeMilliseconds:
                 changedExposureTime = (double)param.Value;
                 dochanges = true;
                 break;
               // we need no new intialisation in this cases, becuase we reach "restart acquisition" below
-              case eParameters.useFullChip:
+              case eParameters.ExposureUseFullChip:
                 changedExposureTime = null;
                 dochanges = true;
                 this.Settings.ROI.UseFullChip = (bool)param.Value;
@@ -910,7 +910,7 @@ namespace Detector
               // finishes.
               if (this.SetupAcquisition())
               {
-                if (this.cycleBufferMode != CycleBufferMode.none && this.cycleBufferMode != CycleBufferMode.CCS_CLEAR_CONTINUOUS)
+                if (this.cycleBufferMode != CycleBufferMode.NONE && this.cycleBufferMode != CycleBufferMode.OVERWRITE)
                 {
                   if (this.StartContinious())
                     this.threadLoop = true;
@@ -935,7 +935,7 @@ namespace Detector
       switch (this.cycleBufferMode)
       {
         // sequence
-        case CycleBufferMode.none:
+        case CycleBufferMode.NONE:
           {
             PvCam32.Exp_StartSequence(this.handle, this.buffer);
             // The loop busy-polls until readout completes or fails, or until the acquisition is
@@ -953,7 +953,7 @@ namespace Detector
           }
           break;
         // fastest mode
-        case CycleBufferMode.CCS_CLEAR_CONTINUOUS:
+        case CycleBufferMode.OVERWRITE:
           {
             // Clear-continuous mode starts and stops the continuous run for every frame and keeps
             // only the latest frame.
@@ -984,7 +984,7 @@ namespace Detector
           }
           break;
         // no overwrite mode, fifo, buffer cycle needs polling
-        case CycleBufferMode.CCS_CIRC_NO_OVERWRITE:
+        case CycleBufferMode.NO_OVERWRITE:
           {
             result = false;
             // The loop also stops at ACQUISITION_IN_PROGRESS. That state is treated as "no frame
@@ -1031,7 +1031,7 @@ namespace Detector
       {
         // The raw temperature is in hundredths of a degree, so -7000 becomes -70.0 °C.
         short temp = (short)(double)this.GetPvCamParamValue(PvCam32.eParameters.PARAM_TEMP);
-        this.SetParameterValue(eParameters.temperature, temp / 100.0);
+        this.SetParameterValue(eParameters.PropertyTemperature, temp / 100.0);
       }
 
       // correct strange first pixel error
@@ -1199,8 +1199,8 @@ namespace Detector
           if (this.Settings.Properties.ChipInfo != null)
           {
             // define pixel (for now exactly one pixel). In future support pixel binning
-            this.SetParameterValue(eParameters.pixelX, this.Settings.Properties.ChipInfo.PixelSize.Width);
-            this.SetParameterValue(eParameters.pixelY, this.Settings.Properties.ChipInfo.PixelSize.Height);
+            this.SetParameterValue(eParameters.PropertyXPixelSize, this.Settings.Properties.ChipInfo.PixelSize.Width);
+            this.SetParameterValue(eParameters.PropertyYPixelSize, this.Settings.Properties.ChipInfo.PixelSize.Height);
           }
 
           // write settings to camera
@@ -1439,7 +1439,7 @@ namespace Detector
 
       // Aquire from PVCam
       result = false;
-      this.cycleBufferMode = (CycleBufferMode)this.GetParameterValue(eParameters.cycleBufferMode, CycleBufferMode.CCS_NO_CIRC_CONTINUOUS);
+      this.cycleBufferMode = (CycleBufferMode)this.GetParameterValue(eParameters.ExposureCycleBufferMode, CycleBufferMode.CCS_NO_CIRC_CONTINUOUS);
 
       result = this.AcquireLastFrame();
       if (result)
@@ -1517,7 +1517,7 @@ namespace Detector
           for (int dataPos = 0; dataPos < frameData.Length; dataPos++)
             newFrameTemp.Data[dataPos] = frameData[dataPos];
 
-          if (this.usedSettings.ROI.AcquisitionMode == eAcquisitionMode.Frames)
+          if (this.usedSettings.ROI.AcquisitionMode == eAcquisitionMode.Imaging)
             newFrameTemp.Binning((int)this.usedROIs[i].xbin, (int)this.usedROIs[i].ybin);
           else
             newFrameTemp.Binning((int)this.usedROIs[i].xbin, this.usedROIs[i].Height); // = spectralimging
@@ -1552,7 +1552,7 @@ namespace Detector
       // acqExit stops the polling loops in AcquireLastFrame. After this the buffers are freed, so
       // SetupAcquisition must run before the next acquisition.
       this.acqExit = true;
-      if (this.cycleBufferMode != CycleBufferMode.none)
+      if (this.cycleBufferMode != CycleBufferMode.NONE)
         PvCam32.Exp_StopContinious(this.handle, PvCam32.ENUM_ABORT_EXPOSURE.CCS_HALT);
       else
         PvCam32.Exp_Abort(this.handle, PvCam32.ENUM_ABORT_EXPOSURE.CCS_HALT);
@@ -1901,39 +1901,39 @@ namespace Detector
     public override void SetDefaultParameters()
     {
       // Description of the parameters
-      this.AddParameter(eParameters.pixelX, "Pixel-Size in µm", 0d);
-      this.AddParameter(eParameters.pixelY, "Pixel-Size in µm", 0d);
-      this.AddParameter(eParameters.temperature, "Detector Temperature in °C", 0d);
-      this.AddParameter(eParameters.exposureMode, "Exposure Mode", "");
-      this.AddParameter(eParameters.readoutTime, "Readout Time in ms", 0d);
-      this.AddParameter(eParameters.adcPortState, "Readout Port", "");
-      this.AddParameter(eParameters.readoutRate, "Rate Resolution", "");
-      this.AddParameter(eParameters.readoutGain, "Gain", "");
-      this.AddParameter(eParameters.clearCycles, "Clearing Mode", "");
-      this.AddParameter(eParameters.clearCounts, "No of Cleans", "0");
-      this.AddParameter(eParameters.restartAcquisition, "Restart Acquisition", false);
-      this.AddParameter(eParameters.exposureTimeValue, "Exposure Time set in Settings", 0d);
-      this.AddParameter(eParameters.exposureTimeUnit, "Exposure Time Unit", "msec");
-      this.AddParameter(eParameters.exposureTimeMsValue, "Exposure Time in Milliseconds", 0d);
-      this.AddParameter(eParameters.numFrames, "No Of Frames", 1);
-      this.AddParameter(eParameters.framesDelay, "Time from one to the other frame", 0d);
-      this.AddParameter(eParameters.framesDelayUnit, "Time Unit for delay", "msec");
-      this.AddParameter(eParameters.framesDelayMsValue, "Time from one to the other frame in Milliseconds", 0d);
-      this.AddParameter(eParameters.accumulations, "No Of Accumulations", 1);
-      this.AddParameter(eParameters.accumulationsInBackground, "Accumulations in Background", false);
-      this.AddParameter(eParameters.averageAccumulations, "Calc average if Accumulations are used", false);
-      this.AddParameter(eParameters.region_of_interests, "Region of Interests", new List<RegionDefinition>());
-      this.AddParameter(eParameters.useFullChip, "Use Full Chip", false);
-      this.AddParameter(eParameters.xAxisBinning, "Binning in x-Direction", 1);
-      this.AddParameter(eParameters.softwarebinning, "Use Software Binning", false);
-      this.AddParameter(eParameters.useCycleBuffer, "use CycleBuffer for fast acquisition", true);
-      this.AddParameter(eParameters.cycleBufferMode, "CycleBuffer mode for some special acquisitions", CycleBufferMode.CCS_NO_CIRC_CONTINUOUS);
-      this.AddParameter(eParameters.NoOfFramesCyclebuffer, "No Of Frames for CycleBuffer", 16);
-      this.AddParameter(eParameters.acquisitionMode, "Acquisition Mode", eAcquisitionMode.Frames);
-      this.AddParameter(eParameters.ColorMode, "Color Mode", ColorMode.grayscale);
-      this.AddParameter(eParameters.imageRotate90Degrees, "Rotate 90°", false);
-      this.AddParameter(eParameters.imageVerticalFlip, "Flip Horizontal", false);
-      this.AddParameter(eParameters.imageHorizontalFlip, "Flip Vertical", false);
+      this.AddParameter(eParameters.PropertyXPixelSize, "Pixel-Size in µm", 0d);
+      this.AddParameter(eParameters.PropertyYPixelSize, "Pixel-Size in µm", 0d);
+      this.AddParameter(eParameters.PropertyTemperature, "Detector Temperature in °C", 0d);
+      this.AddParameter(eParameters.PropertyExposureMode, "Exposure Mode", "");
+      this.AddParameter(eParameters.PropertyReadoutTime, "Readout Time in ms", 0d);
+      this.AddParameter(eParameters.PropertyADCReadoutPort, "Readout Port", "");
+      this.AddParameter(eParameters.PropertyADCRateResolution, "Rate Resolution", "");
+      this.AddParameter(eParameters.PropertyADCGain, "Gain", "");
+      this.AddParameter(eParameters.PropertyClearingMode, "Clearing Mode", "");
+      this.AddParameter(eParameters.PropertyClearingCounts, "No of Cleans", "0");
+      this.AddParameter(eParameters.AcquisitionRestart, "Restart Acquisition", false);
+      this.AddParameter(eParameters.ExposureTimeDisplay, "Exposure Time set in Settings", 0d);
+      this.AddParameter(eParameters.ExposureTimeDisplayUnit, "Exposure Time Unit", "msec");
+      this.AddParameter(eParameters.ExposureTimeMilliseconds, "Exposure Time in Milliseconds", 0d);
+      this.AddParameter(eParameters.ExposureNoOfFrames, "No Of Frames", 1);
+      this.AddParameter(eParameters.ExposureNoOfFramesDelayTimeDisplay, "Time from one to the other frame", 0d);
+      this.AddParameter(eParameters.ExposureNoOfFramesDelayTimeDisplayUnit, "Time Unit for delay", "msec");
+      this.AddParameter(eParameters.ExposureNoOfFramesDelayTimeMilliSeconds, "Time from one to the other frame in Milliseconds", 0d);
+      this.AddParameter(eParameters.ExposureNoOfAccumulations, "No Of Accumulations", 1);
+      this.AddParameter(eParameters.ExposureAccumulationInBackground, "Accumulations in Background", false);
+      this.AddParameter(eParameters.ExposureAccumulationsCalcAverage, "Calc average if Accumulations are used", false);
+      this.AddParameter(eParameters.ExposureRegionOfInterests, "Region of Interests", new List<RegionDefinition>());
+      this.AddParameter(eParameters.ExposureUseFullChip, "Use Full Chip", false);
+      this.AddParameter(eParameters.ExposureBinningX, "Binning in x-Direction", 1);
+      this.AddParameter(eParameters.DataUseSoftwareBinning, "Use Software Binning", false);
+      this.AddParameter(eParameters.ExposureUseCycleBuffer, "use CycleBuffer for fast acquisition", true);
+      this.AddParameter(eParameters.ExposureCycleBufferMode, "CycleBuffer mode for some special acquisitions", CycleBufferMode.CCS_NO_CIRC_CONTINUOUS);
+      this.AddParameter(eParameters.ExposureCycleBufferFrames, "No Of Frames for CycleBuffer", 16);
+      this.AddParameter(eParameters.DataAcquisitionMode, "Acquisition Mode", eAcquisitionMode.Imaging);
+      this.AddParameter(eParameters.DataColorMode, "Color Mode", ColorMode.grayscale);
+      this.AddParameter(eParameters.DataRotate, "Rotate 90°", false);
+      this.AddParameter(eParameters.DataFlipHorizontal, "Flip Horizontal", false);
+      this.AddParameter(eParameters.DataFlipVertical, "Flip Vertical", false);
     }
 
     /// <summary>
@@ -1948,9 +1948,9 @@ namespace Detector
       switch (param)
       {
         // Image settings
-        case eParameters.imageVerticalFlip:
-          // The imageVerticalFlip parameter is stored in the FlipHorizontal setting.
-          // SetupAcquisition uses the same cross-mapping.
+        case eParameters.DataFlipHorizontal:
+          // The DataFlipHorizontal parameter is stored in the FlipHorizontal setting;
+          // SetupAcquisition sets it from there.
           this.Settings.Image.FlipHorizontal = (bool)value;
           break;
       }
@@ -2023,47 +2023,47 @@ namespace Detector
       deviceInfos.AddItem("Name", this.Name, true);
       deviceInfos.AddItem("Serialnumber", this.SerialNumber, true);
       deviceInfos.AddItem("Detector_Size", XML.PointToString(new System.Windows.Point(this.Size.Width, this.Size.Height)), true);
-      deviceInfos.AddItem("Pixel_Size", XML.DoubleToString((double)this.GetParameterValue(eParameters.pixelX, 0d), false) + ";" + XML.DoubleToString((double)this.GetParameterValue(eParameters.pixelY, 0d), false), true);
+      deviceInfos.AddItem("Pixel_Size", XML.DoubleToString((double)this.GetParameterValue(eParameters.PropertyXPixelSize, 0d), false) + ";" + XML.DoubleToString((double)this.GetParameterValue(eParameters.PropertyYPixelSize, 0d), false), true);
 
       // Global CCD Settings
-      if (this.IsParameterAvailable(eParameters.temperature))
-        deviceInfos.AddItem("Detector_Temperature", XML.DoubleToString((double)this.GetParameterValue(eParameters.temperature, "0.00"), false), true);
-      if (this.IsParameterAvailable(eParameters.exposureTimeMsValue))
+      if (this.IsParameterAvailable(eParameters.PropertyTemperature))
+        deviceInfos.AddItem("Detector_Temperature", XML.DoubleToString((double)this.GetParameterValue(eParameters.PropertyTemperature, "0.00"), false), true);
+      if (this.IsParameterAvailable(eParameters.ExposureTimeMilliseconds))
       {
-        deviceInfos.AddItem("Exposure_Time_(ms)", XML.DoubleToString((double)this.GetParameterValue(eParameters.exposureTimeMsValue, 0d), false), true);
+        deviceInfos.AddItem("Exposure_Time_(ms)", XML.DoubleToString((double)this.GetParameterValue(eParameters.ExposureTimeMilliseconds, 0d), false), true);
       }
 
-      if (this.IsParameterAvailable(eParameters.exposureMode))
-        deviceInfos.AddItem("Exposure_Mode", (string)this.GetParameterValue(eParameters.exposureMode, ""), true);
+      if (this.IsParameterAvailable(eParameters.PropertyExposureMode))
+        deviceInfos.AddItem("Exposure_Mode", (string)this.GetParameterValue(eParameters.PropertyExposureMode, ""), true);
 
-      if (this.IsParameterAvailable(eParameters.accumulations))
-        deviceInfos.AddItem("No_of_Accumulations", ((int)this.GetParameterValue(eParameters.accumulations, "1")).ToString(), true);
-      if (this.IsParameterAvailable(eParameters.averageAccumulations))
-        deviceInfos.AddItem("Calc_Average", ((bool)this.GetParameterValue(eParameters.averageAccumulations, "False")).ToString(), true);
+      if (this.IsParameterAvailable(eParameters.ExposureNoOfAccumulations))
+        deviceInfos.AddItem("No_of_Accumulations", ((int)this.GetParameterValue(eParameters.ExposureNoOfAccumulations, "1")).ToString(), true);
+      if (this.IsParameterAvailable(eParameters.ExposureAccumulationsCalcAverage))
+        deviceInfos.AddItem("Calc_Average", ((bool)this.GetParameterValue(eParameters.ExposureAccumulationsCalcAverage, "False")).ToString(), true);
 
-      if (this.IsParameterAvailable(eParameters.numFrames))
-        deviceInfos.AddItem("No_of_Frames", ((int)this.GetParameterValue(eParameters.numFrames, "1")).ToString(), true);
+      if (this.IsParameterAvailable(eParameters.ExposureNoOfFrames))
+        deviceInfos.AddItem("No_of_Frames", ((int)this.GetParameterValue(eParameters.ExposureNoOfFrames, "1")).ToString(), true);
 
       // ADC
-      if (this.IsParameterAvailable(eParameters.adcPortState))
-        deviceInfos.AddItem("ADC__Readout_Port", (string)this.GetParameterValue(eParameters.adcPortState, ""), true);
-      if (this.IsParameterAvailable(eParameters.readoutRate))
-        deviceInfos.AddItem("ADC__Rate_Resolution", (string)this.GetParameterValue(eParameters.readoutRate, ""), true);
-      if (this.IsParameterAvailable(eParameters.readoutGain))
-        deviceInfos.AddItem("ADC__Gain", (string)this.GetParameterValue(eParameters.readoutGain, ""), true);
+      if (this.IsParameterAvailable(eParameters.PropertyADCReadoutPort))
+        deviceInfos.AddItem("ADC__Readout_Port", (string)this.GetParameterValue(eParameters.PropertyADCReadoutPort, ""), true);
+      if (this.IsParameterAvailable(eParameters.PropertyADCRateResolution))
+        deviceInfos.AddItem("ADC__Rate_Resolution", (string)this.GetParameterValue(eParameters.PropertyADCRateResolution, ""), true);
+      if (this.IsParameterAvailable(eParameters.PropertyADCGain))
+        deviceInfos.AddItem("ADC__Gain", (string)this.GetParameterValue(eParameters.PropertyADCGain, ""), true);
 
       // Clear
-      if (this.IsParameterAvailable(eParameters.clearCycles))
-        deviceInfos.AddItem("Clearing__Mode", (string)this.GetParameterValue(eParameters.clearCycles, ""), true);
-      if (this.IsParameterAvailable(eParameters.clearCounts) && this.GetParameter(eParameters.clearCounts) != null)
+      if (this.IsParameterAvailable(eParameters.PropertyClearingMode))
+        deviceInfos.AddItem("Clearing__Mode", (string)this.GetParameterValue(eParameters.PropertyClearingMode, ""), true);
+      if (this.IsParameterAvailable(eParameters.PropertyClearingCounts) && this.GetParameter(eParameters.PropertyClearingCounts) != null)
       {
-        deviceInfos.AddItem("Clearing__No_of_Cleans", this.GetParameter(eParameters.clearCounts).ValueAsString, true);
+        deviceInfos.AddItem("Clearing__No_of_Cleans", this.GetParameter(eParameters.PropertyClearingCounts).ValueAsString, true);
       }
 
       // Region of Interest
-      if (this.IsParameterAvailable(eParameters.region_of_interests))
+      if (this.IsParameterAvailable(eParameters.ExposureRegionOfInterests))
       {
-        List<RegionDefinition> currentROIs = (List<PeldaRa.Hardware.Detector.RegionDefinition>)this.GetParameterValue(eParameters.region_of_interests, null);
+        List<RegionDefinition> currentROIs = (List<PeldaRa.Hardware.Detector.RegionDefinition>)this.GetParameterValue(eParameters.ExposureRegionOfInterests, null);
         if (currentROIs != null && currentROIs.Count > 0)
         {
           // The format is the count followed by one "|"-separated entry per ROI, for example

@@ -177,9 +177,9 @@ namespace Detector
             det.Settings.ROI.UseFullChip = (bool)rbROIUseFullChip.IsChecked;
 
             if (rbROIModeImaging.IsChecked==true)
-                det.Settings.ROI.AcquisitionMode = eAcquisitionMode.ACQUISITION_IMAGING;
+                det.Settings.ROI.AcquisitionMode = eAcquisitionMode.Imaging;
             else
-                det.Settings.ROI.AcquisitionMode = eAcquisitionMode.ACQUISITION_SPECTROSCOPY;
+                det.Settings.ROI.AcquisitionMode = eAcquisitionMode.Spectroscopy;
 
             det.Settings.ROI.UseSoftwareBinning = (bool)roiSoftwareBinning.IsChecked;
 
@@ -220,14 +220,14 @@ namespace Detector
                 groupImaging.Visibility = Visibility.Collapsed;
                 groupManual.Visibility = Visibility.Collapsed;
 
-                eAcquisitionMode am = (eAcquisitionMode)detector.GetParameterValue(eParameters.AcquisitionMode, null);
+                eAcquisitionMode am = (eAcquisitionMode)detector.GetParameterValue(eParameters.DataAcquisitionMode, null);
                 switch (am)
                 {
-                    case eAcquisitionMode.ACQUISITION_SPECTROSCOPY:
+                    case eAcquisitionMode.Spectroscopy:
                         ctrlModeSelection.SelectedIndex = 0;
                         ctrlModeSelection_SelectionChanged(ctrlModeSelection, null);
                         break;
-                    case eAcquisitionMode.ACQUISITION_IMAGING:
+                    case eAcquisitionMode.Imaging:
                         ctrlModeSelection.SelectedIndex = 1;
                         ctrlModeSelection_SelectionChanged(ctrlModeSelection, null);
                         break;

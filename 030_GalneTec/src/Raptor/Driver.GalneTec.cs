@@ -41,24 +41,24 @@ namespace GalneTec.Raptor
 
             // These parameters are registered with placeholder values. Open fills in the pixel
             // sizes, and SetupAcquisition copies the rest from Settings.
-            AddParameter(eParameters.AcquisitionMode, "Acquisition Mode", eAcquisitionMode.StandardCCDMode);
-            AddParameter(eParameters.PixelSizeX, "Pixel-Size in µm", 0d);
-            AddParameter(eParameters.PixelSizeY, "Pixel-Size in µm", 0d);
-            AddParameter(eParameters.ExposureTimeInMilliseconds, "Exposure Time in Milliseconds", 0d);
-            AddParameter(eParameters.FrameCount, "No Of Frames", 1);
-            AddParameter(eParameters.FrameDelayInTimeUnit, "Time from one to the other frame", 0d);
-            AddParameter(eParameters.FrameDelayTimeUnit, "Time Unit for delay", "msec");
-            AddParameter(eParameters.FrameDelayInMilliseconds, "Time from one to the other frame in Milliseconds", 0d);
-            AddParameter(eParameters.AccumulationCount, "No Of Accumulations", 1);
-            AddParameter(eParameters.AccumulationInBackground, "Accumulations in Background", false);
-            AddParameter(eParameters.AccumulationNeedsAdding, "Calc average if Accumulations are used", false);
-            AddParameter(eParameters.RegionsOfInterest, "Region of Interests", new List<RegionDefinition>());
-            AddParameter(eParameters.ExternalTriggerActive, "The camera is triggered by an external signal", false);
+            AddParameter(eParameters.DataAcquisitionMode, "Acquisition Mode", eAcquisitionMode.StandardCCDMode);
+            AddParameter(eParameters.PropertyXPixelSize, "Pixel-Size in µm", 0d);
+            AddParameter(eParameters.PropertyYPixelSize, "Pixel-Size in µm", 0d);
+            AddParameter(eParameters.ExposureTimeMilliseconds, "Exposure Time in Milliseconds", 0d);
+            AddParameter(eParameters.ExposureNoOfFrames, "No Of Frames", 1);
+            AddParameter(eParameters.ExposureNoOfFramesDelayTimeDisplay, "Time from one to the other frame", 0d);
+            AddParameter(eParameters.ExposureNoOfFramesDelayTimeDisplayUnit, "Time Unit for delay", "msec");
+            AddParameter(eParameters.ExposureNoOfFramesDelayTimeMilliSeconds, "Time from one to the other frame in Milliseconds", 0d);
+            AddParameter(eParameters.ExposureNoOfAccumulations, "No Of Accumulations", 1);
+            AddParameter(eParameters.ExposureAccumulationInBackground, "Accumulations in Background", false);
+            AddParameter(eParameters.ExposureAccumulationsCalcAverage, "Calc average if Accumulations are used", false);
+            AddParameter(eParameters.ExposureRegionOfInterests, "Region of Interests", new List<RegionDefinition>());
+            AddParameter(eParameters.AcquisitionUseExternalTrigger, "The camera is triggered by an external signal", false);
         }
 
         public override eDetectorType DetectorType
         {
-            get { return eDetectorType.SPEC; }
+            get { return eDetectorType.CCD_Spectroscopy; }
         }
 
         /// <summary>
@@ -146,8 +146,8 @@ namespace GalneTec.Raptor
                 Properties.SaveToFile(propertiesFileName);
             }
 
-            SetParameterValue(eParameters.PixelSizeX, Properties.PixelSize.Width, false);
-            SetParameterValue(eParameters.PixelSizeY, Properties.PixelSize.Height, false);
+            SetParameterValue(eParameters.PropertyXPixelSize, Properties.PixelSize.Width, false);
+            SetParameterValue(eParameters.PropertyYPixelSize, Properties.PixelSize.Height, false);
             // The stored camera type overrides whatever the device reported, and it also decides
             // whether the SWIR row replacement runs.
             device.CameraInfo.CamType = Properties.CameraType;
@@ -182,14 +182,14 @@ namespace GalneTec.Raptor
             SettingsControl.SaveSettings();
             Settings.SaveToFile(settingsFileName);
 
-            SetParameterValue(eParameters.ExposureTimeInMilliseconds, Settings.Common.ExposureTimeMilliseconds, true);
-            SetParameterValue(eParameters.FrameCount, Settings.Common.NumberOfFrames, true);
-            SetParameterValue(eParameters.FrameDelayInMilliseconds, Settings.Common.NumberOfFramesDelay, true);
-            SetParameterValue(eParameters.FrameDelayInTimeUnit, Settings.Common.NumberOfFramesDelay, true);
-            SetParameterValue(eParameters.FrameDelayTimeUnit, Settings.Common.NumberOfFramesDelayUnit, true);
-            SetParameterValue(eParameters.AccumulationCount, Settings.Common.NumberOfAccumulations, true);
-            SetParameterValue(eParameters.AccumulationInBackground, Settings.Common.AccumulationsInBackground, true);
-            SetParameterValue(eParameters.AccumulationNeedsAdding, Settings.Common.AccumulationsCalcAverage, true);
+            SetParameterValue(eParameters.ExposureTimeMilliseconds, Settings.Common.ExposureTimeMilliseconds, true);
+            SetParameterValue(eParameters.ExposureNoOfFrames, Settings.Common.NumberOfFrames, true);
+            SetParameterValue(eParameters.ExposureNoOfFramesDelayTimeMilliSeconds, Settings.Common.NumberOfFramesDelay, true);
+            SetParameterValue(eParameters.ExposureNoOfFramesDelayTimeDisplay, Settings.Common.NumberOfFramesDelay, true);
+            SetParameterValue(eParameters.ExposureNoOfFramesDelayTimeDisplayUnit, Settings.Common.NumberOfFramesDelayUnit, true);
+            SetParameterValue(eParameters.ExposureNoOfAccumulations, Settings.Common.NumberOfAccumulations, true);
+            SetParameterValue(eParameters.ExposureAccumulationInBackground, Settings.Common.AccumulationsInBackground, true);
+            SetParameterValue(eParameters.ExposureAccumulationsCalcAverage, Settings.Common.AccumulationsCalcAverage, true);
 
             // Setup
             device.ClearDeviceBuffer();
@@ -268,7 +268,7 @@ namespace GalneTec.Raptor
             device.SetReadoutTriggerMode(MeldaRia.ReadoutTriggerMode.TriggerEMX4);
 
             // The ushort casts wrap negative values or values above 65535.
-            SetParameterValue(eParameters.RegionsOfInterest,
+            SetParameterValue(eParameters.ExposureRegionOfInterests,
                 new List<RegionDefinition>()
                     { new RegionDefinition((ushort)x1, (ushort)x2, (ushort)xbin, (ushort)y1, (ushort)y2, (ushort)ybin) },
                 true);
@@ -427,15 +427,15 @@ namespace GalneTec.Raptor
             group.AddItem("Detector_Size", XML.PointToString(new Point(Size.Width, Size.Height)), true);
             // Pixel size is written as "x;y".
             group.AddItem("Pixel_Size",
-                XML.DoubleToString((double)GetParameterValue(eParameters.PixelSizeX, 0d), false) + ";" +
-                XML.DoubleToString((double)GetParameterValue(eParameters.PixelSizeY, 0d), false),
+                XML.DoubleToString((double)GetParameterValue(eParameters.PropertyXPixelSize, 0d), false) + ";" +
+                XML.DoubleToString((double)GetParameterValue(eParameters.PropertyYPixelSize, 0d), false),
                 true);
 
             // Add the exposure time if it is available
-            if (IsParameterAvailable(eParameters.ExposureTimeInMilliseconds))
+            if (IsParameterAvailable(eParameters.ExposureTimeMilliseconds))
             {
                 group.AddItem("Exposure_Time_(ms)",
-                    XML.DoubleToString((double)GetParameterValue(eParameters.ExposureTimeInMilliseconds, 0d), false),
+                    XML.DoubleToString((double)GetParameterValue(eParameters.ExposureTimeMilliseconds, 0d), false),
                     true);
             }
 

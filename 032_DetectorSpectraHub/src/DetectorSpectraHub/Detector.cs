@@ -425,7 +425,7 @@ namespace DetectorSpectraHub
                 ChangedParameters.Clear();
                 List<RegionDefinition> roiList = new List<RegionDefinition>();
                 roiList.Add(new RegionDefinition(0, 0, 1, 0, 0, 1));
-                SetParameterValue(eParameters.ROIS, roiList, true);
+                SetParameterValue(eParameters.ExposureRegionOfInterests, roiList, true);
 
 
                 //If the Acquisition window is not open, we need to open them in order to run the acquisition
@@ -434,7 +434,7 @@ namespace DetectorSpectraHub
                 {
                     acqControl = acqWindow.AcquisitionControl;
 
-                    if ((eScanningMode)Settings.AcquisitionMode == eScanningMode.SingleShot)
+                    if ((eScanningMode)Settings.AcquisitionMode == eScanningMode.Single)
                     {
                         acqControl.ProgressBar.Visibility = Visibility.Hidden;
                     }
@@ -489,7 +489,7 @@ namespace DetectorSpectraHub
 
         public override Frame AcquireFrame()
         {
-            if ((eScanningMode)Settings.AcquisitionMode == eScanningMode.SingleShot)
+            if ((eScanningMode)Settings.AcquisitionMode == eScanningMode.Single)
             {
                 return AcquireSingleShot();
             }
@@ -668,8 +668,8 @@ namespace DetectorSpectraHub
 
                 // Reads the exposure time that was set last, falling back to the integration time
                 // from the settings. It goes to the device only while paramIsChanged is set, which
-                // SaveParameterValue does for EXPOSURE_TIME.
-                double iTimeNew = (double)GetParameterValue(eParameters.EXPOSURE_TIME, (double)Settings.IntegrationTime);
+                // SaveParameterValue does for ExposureTimeMilliseconds.
+                double iTimeNew = (double)GetParameterValue(eParameters.ExposureTimeMilliseconds, (double)Settings.IntegrationTime);
 
                 // The pending list is cleared under the lock so changes made at the same time by
                 // other threads are not lost in the middle of being enumerated.
@@ -681,7 +681,7 @@ namespace DetectorSpectraHub
                         switch (param.Type)
                         {
 
-                            case eParameters.EXPOSURE_TIME:
+                            case eParameters.ExposureTimeMilliseconds:
                             break;
                         }
                     }
@@ -842,22 +842,22 @@ namespace DetectorSpectraHub
         public override void SetDefaultParameters()
         {
 
-            AddParameter(eParameters.XCCD_PIXEL_SIZE, "Pixel-Size in µm", (double)1);
-            AddParameter(eParameters.YCCD_PIXEL_SIZE, "Pixel-Size in µm", (double)1);
-            AddParameter(eParameters.EXPOSURE_TIME, "Exposure Time in Milliseconds", (double)0);
+            AddParameter(eParameters.PropertyXPixelSize, "Pixel-Size in µm", (double)1);
+            AddParameter(eParameters.PropertyYPixelSize, "Pixel-Size in µm", (double)1);
+            AddParameter(eParameters.ExposureTimeMilliseconds, "Exposure Time in Milliseconds", (double)0);
 
-            AddParameter(eParameters.FRAMES, "No Of Frames", (int)1);
-            AddParameter(eParameters.INTERFRAME_DELAY, "Time from one to the other frame", (double)0);
-            AddParameter(eParameters.INTERFRAME_DELAY_UNIT, "Time Unit for delay", "msec");
-            AddParameter(eParameters.INTERFRAME_DELAY_MSEC, "Time from one to the other frame in Milliseconds", (double)1);
+            AddParameter(eParameters.ExposureNoOfFrames, "No Of Frames", (int)1);
+            AddParameter(eParameters.ExposureNoOfFramesDelayTimeDisplay, "Time from one to the other frame", (double)0);
+            AddParameter(eParameters.ExposureNoOfFramesDelayTimeDisplayUnit, "Time Unit for delay", "msec");
+            AddParameter(eParameters.ExposureNoOfFramesDelayTimeMilliSeconds, "Time from one to the other frame in Milliseconds", (double)1);
 
-            AddParameter(eParameters.ACCUMULATIONS, "No Of Accumulations", (int)1);
-            AddParameter(eParameters.ACCUMULATIONS_IN_BACK, "Accumulations in Background", (bool)false);
-            AddParameter(eParameters.ROIS, "Region of Interests", new List<RegionDefinition>());
+            AddParameter(eParameters.ExposureNoOfAccumulations, "No Of Accumulations", (int)1);
+            AddParameter(eParameters.ExposureAccumulationInBackground, "Accumulations in Background", (bool)false);
+            AddParameter(eParameters.ExposureRegionOfInterests, "Region of Interests", new List<RegionDefinition>());
 
             //not stored in Settings atm
-            AddParameter(eParameters.HIGH_VOLTAGE_NEW, "High Voltage", (int)400);
-            AddParameter(eParameters.HIGH_VOLTAGE_ENABLE_NEW, "Use High Voltage", (bool)false);
+            AddParameter(eParameters.SpectraHubHighVoltage, "High Voltage", (int)400);
+            AddParameter(eParameters.SpectraHubUseHighVoltage, "Use High Voltage", (bool)false);
 
         }
 
@@ -867,7 +867,7 @@ namespace DetectorSpectraHub
 
             switch (param)
             {
-                case eParameters.EXPOSURE_TIME:
+                case eParameters.ExposureTimeMilliseconds:
                     paramIsChanged = true;
                     break;
             }
@@ -931,24 +931,24 @@ namespace DetectorSpectraHub
 
                 switch (param)
                 {
-                    case eParameters.SCANNING_MODE:
-                           ((SettingsControl)SettingsControl).ctrlAcquisitionMode.SelectedIndex = (eScanningMode)value == eScanningMode.SingleShot ? 0 : 1;
+                    case eParameters.ScanningMode:
+                           ((SettingsControl)SettingsControl).ctrlAcquisitionMode.SelectedIndex = (eScanningMode)value == eScanningMode.Single ? 0 : 1;
                         break;
-                    case eParameters.EXPERIMENT_WAVELENGTH_FROM:
+                    case eParameters.ScanningModeFrom:
                         ((SettingsControl)SettingsControl).ctrlExperimentWavelengthFrom.Value = (double)value;
                         break;
-                    case eParameters.EXPERIMENT_WAVELENGTH_TO:
+                    case eParameters.ScanningModeTo:
                         ((SettingsControl)SettingsControl).ctrlExperimentWavelengthTo.Value = (double)value;
                         break;
-                    case eParameters.EXPERIMENT_WAVELENGTH_STEP:
+                    case eParameters.ScanningModeStep:
                         ((SettingsControl)SettingsControl).ctrlWavelengthStep.Value = (double)value;
                         break;
                     // High voltage changes go to the device at once. A failure is reported but
                     // does not make this method return false.
-                    case eParameters.HIGH_VOLTAGE_NEW:
+                    case eParameters.SpectraHubHighVoltage:
                         SetHighVoltage((int)value);
                         break;
-                    case eParameters.HIGH_VOLTAGE_ENABLE_NEW:
+                    case eParameters.SpectraHubUseHighVoltage:
                         EnableHighVoltage((bool)value);
                         break;
                     default:

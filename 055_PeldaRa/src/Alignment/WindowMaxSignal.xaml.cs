@@ -70,7 +70,7 @@ namespace Alignment
         {
             try
             {
-                List<Motor> alignMotors = acqControl.SettingsControl.SelectedSetup.GetMotorsByType(eMotorType.AlignmentMirror, true);
+                List<Motor> alignMotors = acqControl.SettingsControl.SelectedSetup.GetMotorsByType(eMotorType.Alignment, true);
                 if (alignMotors == null || alignMotors.Count == 0)
                     throw new Exception("There is no alignment mirror in the beampath");
 

@@ -184,7 +184,7 @@ namespace PeldaRa.Controls.Acquisition
             if (detector.DetectorType == eDetectorType.MCT)
                 return;
 
-            acquireSetup.SetSystemShutter(ShutterState.Disabled);
+            acquireSetup.SetSystemShutter(ShutterState.none);
         }
 
         public void ShutterOpen()
@@ -192,7 +192,7 @@ namespace PeldaRa.Controls.Acquisition
             if (detector.DetectorType == eDetectorType.MCT)
                 return;
 
-            acquireSetup.SetSystemShutter(ShutterState.Closed);
+            acquireSetup.SetSystemShutter(ShutterState.closed);
         }
 
         public bool CanClose
@@ -334,7 +334,7 @@ namespace PeldaRa.Controls.Acquisition
 
         public bool AcquireStart()
         {
-            return AcquireStart(CycleBufferMode.On);
+            return AcquireStart(CycleBufferMode.OVERWRITE);
         }
 
         public bool AcquireSingleShot(bool wait = false)
@@ -363,12 +363,12 @@ namespace PeldaRa.Controls.Acquisition
         public bool AcquireStartRunFocus(bool forceSaveMode, bool initThread = true, bool startThread = true)
         {
             if (forceSaveMode)
-                return AcquireStartRunFocus(CycleBufferMode.Save, initThread, startThread);
+                return AcquireStartRunFocus(CycleBufferMode.OVERWRITE_SAVE_MODE, initThread, startThread);
             else
-                return AcquireStartRunFocus(CycleBufferMode.On, initThread, startThread);
+                return AcquireStartRunFocus(CycleBufferMode.OVERWRITE, initThread, startThread);
         }
 
-        public bool AcquireStartRunFocus(CycleBufferMode bufferMode = CycleBufferMode.On, bool initThread = true, bool startThread = true)
+        public bool AcquireStartRunFocus(CycleBufferMode bufferMode = CycleBufferMode.OVERWRITE, bool initThread = true, bool startThread = true)
         {
             runFocus = true;
             return AcquireStart(bufferMode, initThread, startThread);
@@ -378,12 +378,12 @@ namespace PeldaRa.Controls.Acquisition
         {
             runFocus = runFocusMode;
             if (forceSaveMode)
-                return AcquireStart(CycleBufferMode.Save, initThread, startThread);
+                return AcquireStart(CycleBufferMode.OVERWRITE_SAVE_MODE, initThread, startThread);
             else
-                return AcquireStart(CycleBufferMode.On, initThread, startThread);
+                return AcquireStart(CycleBufferMode.OVERWRITE, initThread, startThread);
         }
 
-        public bool AcquireStart(CycleBufferMode bufferMode = CycleBufferMode.On, bool initThread = true, bool startThread = true)
+        public bool AcquireStart(CycleBufferMode bufferMode = CycleBufferMode.OVERWRITE, bool initThread = true, bool startThread = true)
         {
             System.Drawing.Icon icon = System.Drawing.SystemIcons.Error;
 
@@ -402,7 +402,7 @@ namespace PeldaRa.Controls.Acquisition
 
                 // The buffer mode is written here and again in AcquireStartDetector, which is also
                 // callable on its own.
-                detector.SetParameterValue(eParameters.paEnableCycleBuffer, bufferMode);
+                detector.SetParameterValue(eParameters.ExposureUseCycleBuffer, bufferMode);
 
                 // MCT detectors are only displayed as an XY image.
                 if (detector.DetectorType == eDetectorType.MCT && DisplayMode != DisplayMode.ImageXY)
@@ -434,7 +434,7 @@ namespace PeldaRa.Controls.Acquisition
             SetAcquireButtons(true);
         }
 
-        public bool AcquireStartDetector(CycleBufferMode bufferMode = CycleBufferMode.On, bool initThread = true, bool startThread = true)
+        public bool AcquireStartDetector(CycleBufferMode bufferMode = CycleBufferMode.OVERWRITE, bool initThread = true, bool startThread = true)
         {
             acquireSetup = SettingsControl.SelectedSetup;
 
@@ -449,7 +449,7 @@ namespace PeldaRa.Controls.Acquisition
             if (detector.SettingsControl != null)
                 detector.SettingsControl.SaveSettings();
 
-            detector.SetParameterValue(eParameters.paEnableCycleBuffer, bufferMode); //Still write value to camera
+            detector.SetParameterValue(eParameters.ExposureUseCycleBuffer, bufferMode); //Still write value to camera
 
             //Settup Camera
             if (bufferMode == CycleBufferMode.Trigger)
@@ -475,14 +475,14 @@ namespace PeldaRa.Controls.Acquisition
                 }
             }
 
-            List<RegionDefinition> ROI = (List<RegionDefinition>)detector.GetParameterValue(eParameters.paRegionDefinition);
+            List<RegionDefinition> ROI = (List<RegionDefinition>)detector.GetParameterValue(eParameters.ExposureRegionOfInterests);
             if (ROI == null || ROI.Count < 1)
             {
                 Global.application.UserInterface.AddMessage(System.Drawing.SystemIcons.Error, "Error in acquire-setup. Please check your Region of Interest!", "ROI Error", detector.DriverName);
                 throw new Exception("camera.setup");
             }
 
-            int frames = (int)detector.GetParameterValue(eParameters.paFrames, 1);
+            int frames = (int)detector.GetParameterValue(eParameters.ExposureNoOfFrames, 1);
 
             numberOfFrame = 1;
 
@@ -707,9 +707,9 @@ namespace PeldaRa.Controls.Acquisition
 
             System.Windows.Application.Current.Dispatcher.Invoke(() =>
             {
-                double expTime = ((double)e.Detector.GetParameterValue(eParameters.paExposureTime, 0.0)) * e.NoOfAccumulations;
+                double expTime = ((double)e.Detector.GetParameterValue(eParameters.ExposureTimeMilliseconds, 0.0)) * e.NoOfAccumulations;
                 double completeTime = (double)e.Detector.GetParameterValue(eParameters.paExpectedAcqTime, 0.0);
-                int frames = (int)e.Detector.GetParameterValue(eParameters.paFrames, 1);
+                int frames = (int)e.Detector.GetParameterValue(eParameters.ExposureNoOfFrames, 1);
 
                 // The magenta timer is shown only for cosmic-ray removal. That mode makes an extra
                 // exposure before the regular one, which switches back to lime.
@@ -745,9 +745,9 @@ namespace PeldaRa.Controls.Acquisition
             if (AcquisitionState != AcquisitionState.NewFrameAvailable)
                 AcquisitionState = AcquisitionState.InProgress;
 
-            double expTime = ((double)e.Detector.GetParameterValue(eParameters.paExposureTime, 0.0)) * e.NoOfAccumulations;
+            double expTime = ((double)e.Detector.GetParameterValue(eParameters.ExposureTimeMilliseconds, 0.0)) * e.NoOfAccumulations;
             double completeTime = (double)e.Detector.GetParameterValue(eParameters.paExpectedAcqTime, 0.0);
-            int frames = (int)e.Detector.GetParameterValue(eParameters.paFrames, 1);
+            int frames = (int)e.Detector.GetParameterValue(eParameters.ExposureNoOfFrames, 1);
 
             // This subscriber runs on the detector's calling thread. Only the timer UI below is
             // marshalled to the dispatcher.
@@ -1188,7 +1188,7 @@ namespace PeldaRa.Controls.Acquisition
                                             {
                                                 switch (motor.Type)
                                                 {
-                                                    case eMotorType.PolarizerMotor:
+                                                    case eMotorType.Polarizer:
                                                     case eMotorType.GenericMotor:
                                                     case eMotorType.CustomMotor:
                                                         int? position;
@@ -1212,7 +1212,7 @@ namespace PeldaRa.Controls.Acquisition
                                                         // through ConnectedMotorID is reported at its named
                                                         // position, followed by the filter's own polarizer
                                                         // position.
-                                                        List<Motor> polarizer = ArduinoHardware.GetMotorsByType(eMotorType.PolarizerMotor);
+                                                        List<Motor> polarizer = ArduinoHardware.GetMotorsByType(eMotorType.Polarizer);
                                                         foreach (Motor m in polarizer)
                                                         {
                                                             if (m.ConnectedMotorID == motorID.Value)
@@ -1322,11 +1322,11 @@ namespace PeldaRa.Controls.Acquisition
 
                     int r1Index = 0;
                     int r2Index = 0;
-                    List<Motor> ndFilters = acquireSetup.GetMotorsByType(eMotorType.NDfilterWheel, true);
-                    ndFilters.AddRange(acquireSetup.GetMotorsByType(eMotorType.DoubleNDfilterWheel, true));
+                    List<Motor> ndFilters = acquireSetup.GetMotorsByType(eMotorType.FilterWheel, true);
+                    ndFilters.AddRange(acquireSetup.GetMotorsByType(eMotorType.FilterWheel2, true));
                     ndFilters.AddRange(acquireSetup.GetMotorsByType(eMotorType.FilterWheel, true));
-                    // Only the first wheel found is read, in the order NDfilterWheel,
-                    // DoubleNDfilterWheel, FilterWheel. An empty list throws here, and the catch
+                    // Only the first wheel found is read, in the order FilterWheel,
+                    // FilterWheel2, FilterWheel. An empty list throws here, and the catch
                     // below then skips both the ND-filter and the laser-power entries.
                     Motor ndFilter = ndFilters[0];
                     if (((ArduinoHardware)ndFilter.parent).Open())
@@ -1538,9 +1538,9 @@ namespace PeldaRa.Controls.Acquisition
             if (System.Windows.Application.Current == null)
                 return;
 
-            double expTime = ((double)e.Detector.GetParameterValue(eParameters.paExposureTime, 0.0)) * e.NoOfAccumulations;
+            double expTime = ((double)e.Detector.GetParameterValue(eParameters.ExposureTimeMilliseconds, 0.0)) * e.NoOfAccumulations;
             double completeTime = (double)e.Detector.GetParameterValue(eParameters.paExpectedAcqTime, 0.0);
-            int frames = (int)e.Detector.GetParameterValue(eParameters.paFrames, 1);
+            int frames = (int)e.Detector.GetParameterValue(eParameters.ExposureNoOfFrames, 1);
 
 
             System.Windows.Application.Current.Dispatcher.Invoke(() =>

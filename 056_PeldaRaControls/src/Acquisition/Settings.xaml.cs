@@ -179,7 +179,7 @@ namespace PeldaRa.Controls.Acquisition
         }
 
         object systemShutter = null;
-        ShutterState systemShutterState = ShutterState.Unknown;
+        ShutterState systemShutterState = ShutterState.none;
         bool isHeightBinConnected = true;
 
         public event SetupChangedEventHandler SetupChanged;
@@ -664,8 +664,8 @@ namespace PeldaRa.Controls.Acquisition
 
                     switch (mode)
                     {
-                        case eShutterMode.Auto: this.ctrlSetupSelection.SelectedSetup.SetShutter(this.systemShutter, ShutterState.Open, false); break;
-                        case eShutterMode.Manual: this.ctrlSetupSelection.SelectedSetup.SetShutter(this.systemShutter, ShutterState.Close, false); break;
+                        case eShutterMode.AlwaysOpen: this.ctrlSetupSelection.SelectedSetup.SetShutter(this.systemShutter, ShutterState.open, false); break;
+                        case eShutterMode.AlwaysClosed: this.ctrlSetupSelection.SelectedSetup.SetShutter(this.systemShutter, ShutterState.closed, false); break;
                     }
                 }
                 catch (Exception)

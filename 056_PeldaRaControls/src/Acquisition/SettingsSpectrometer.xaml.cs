@@ -425,8 +425,8 @@ namespace PeldaRa.Controls.Acquisition
 
                 // A slit is edited only when the mirror points to a side or front slit that is
                 // present. Otherwise entranceSlit is null and its row is hidden.
-                if (stage.MirrorEntranceState == MirrorPosition.Front && spec.SlitEntranceFront.State == State.Present ||
-                    stage.MirrorEntranceState == MirrorPosition.Side && spec.SlitEntranceSide.State == State.Present)
+                if (stage.MirrorEntranceState == MirrorPosition.Front && spec.SlitEntranceFront.State == State.isMotorized ||
+                    stage.MirrorEntranceState == MirrorPosition.Side && spec.SlitEntranceSide.State == State.isMotorized)
                 {
 
                     switch (stage.MirrorEntranceState)
@@ -450,8 +450,8 @@ namespace PeldaRa.Controls.Acquisition
                     stackSlitEntrance.Visibility = Visibility.Collapsed;
                 }
 
-                if (stage.MirrorExitState == MirrorPosition.Front && spec.SlitExitFront.State == State.Present ||
-                    stage.MirrorExitState == MirrorPosition.Side && spec.SlitExitSide.State == State.Present)
+                if (stage.MirrorExitState == MirrorPosition.Front && spec.SlitExitFront.State == State.isMotorized ||
+                    stage.MirrorExitState == MirrorPosition.Side && spec.SlitExitSide.State == State.isMotorized)
                 {
 
                     switch (stage.MirrorExitState)

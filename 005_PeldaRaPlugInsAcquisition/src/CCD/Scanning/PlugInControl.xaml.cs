@@ -324,7 +324,7 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.Scanning
                                 double focusFVB = (double)acqControl.SelectedDetector.GetParameterValue(eParameters.FocusFrameHeightBin);
 
                                 // Prepare detector
-                                acqControl.SelectedDetector.SetParameterValue(eParameters.ABSoluteNumberOfFrames, tempArray.Length, true);
+                                acqControl.SelectedDetector.SetParameterValue(eParameters.ExposureNoOfFrames, tempArray.Length, true);
                                 acqControl.SelectedDetector.SetParameterValue(eParameters.ManualExposeSequence, true, true);
 
                                 // PrepareAutofocus
@@ -383,9 +383,9 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.Scanning
 
             // Wait until the new temperature has been reached for at least 3 s
             DateTime tempReachedTime = DateTime.Now;
-            CryostatStatus current = 0, last = CryostatStatus.ERROR;
+            CryostatStatus current = 0, last = CryostatStatus.Error;
             bool waitTimeReached = false;
-            // Waits until the cryostat has reported TARGET_TEMPERATURE_REACHED continuously for at
+            // Waits until the cryostat has reported HoldingAtLimit continuously for at
             // least 3 s. Any other status in between restarts the timer the next time the target
             // is reported, because last then differs from current.
             do
@@ -393,7 +393,7 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.Scanning
                 current = cryostat.GetStatus();
 
                 // Check if this is the first time that the state is Target_Temperature_Reached
-                if (current != last && current == CryostatStatus.TARGET_TEMPERATURE_REACHED)
+                if (current != last && current == CryostatStatus.HoldingAtLimit)
                 {
                     tempReachedTime = DateTime.Now;
                 }
@@ -410,7 +410,7 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.Scanning
                 }));
 
                 // Check whether wait time is reached after temperature is reached
-                if (current == CryostatStatus.TARGET_TEMPERATURE_REACHED)
+                if (current == CryostatStatus.HoldingAtLimit)
                 {
                     TimeSpan t = DateTime.Now.Subtract(tempReachedTime);
                     if (t.TotalSeconds >= 3)
@@ -445,13 +445,13 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.Scanning
             if (Global.Settings.Scanning.IsAutofocusEnabled && Stage != null && zPosAutofocus.HasValue)
             {
                 object shutter = null;                                                                      // Set shutter to hardware setup
-                ShutterState state = ShutterState.Open;
+                ShutterState state = ShutterState.open;
                 if (acqControl != null && acqControl.acquireSetup != null)
                 {
                     shutter = acqControl.acquireSetup.GetSystemShutter();
                     state = acqControl.acquireSetup.GetShutterState(shutter);
                 }
-                if (shutter != null) acqControl.acquireSetup.SetShutter(shutter, ShutterState.Closed);
+                if (shutter != null) acqControl.acquireSetup.SetShutter(shutter, ShutterState.closed);
 
                 Stage.DoAutofocus(zPosAutofocus.Value);
 

@@ -39,18 +39,18 @@ namespace Detector.Tektronics
         {
             // define settings window
             this.SettingsControl = new SettingsControl();
-            this.AddParameter(eParameters.NoOfFrames, "No Of Frames", 1);
-            this.AddParameter(eParameters.TimeDelayBetweenFramesInSec, "Time from one to the other frame", 0.0);
-            this.AddParameter(eParameters.TimeDelayBetweenFramesUnit, "Time Unit for delay", @"msec");
-            this.AddParameter(eParameters.TimeDelayBetweenFramesInMSec, "Time from one to the other frame in Milliseconds", 0.0);
+            this.AddParameter(eParameters.ExposureNoOfFrames, "No Of Frames", 1);
+            this.AddParameter(eParameters.ExposureNoOfFramesDelayTimeDisplay, "Time from one to the other frame", 0.0);
+            this.AddParameter(eParameters.ExposureNoOfFramesDelayTimeDisplayUnit, "Time Unit for delay", @"msec");
+            this.AddParameter(eParameters.ExposureNoOfFramesDelayTimeMilliSeconds, "Time from one to the other frame in Milliseconds", 0.0);
 
-            this.AddParameter(eParameters.NoOfAccumulations, "No Of Accumulations", 1);
-            this.AddParameter(eParameters.AccumulateInBackground, "Accumulations in Background", false);
-            this.AddParameter(eParameters.CalcAverageIfAccumulation, "Calc average if Accumulations are used", false);
-            this.AddParameter(eParameters.Region_of_Interest, "Region of Interests", new List<RegionDefinition>());
+            this.AddParameter(eParameters.ExposureNoOfAccumulations, "No Of Accumulations", 1);
+            this.AddParameter(eParameters.ExposureAccumulationInBackground, "Accumulations in Background", false);
+            this.AddParameter(eParameters.ExposureAccumulationsCalcAverage, "Calc average if Accumulations are used", false);
+            this.AddParameter(eParameters.ExposureRegionOfInterests, "Region of Interests", new List<RegionDefinition>());
               
-            this.AddParameter(PeldaRa.Hardware.Detector.eParameters.AcquisitionMode, "Acquisition Mode", PeldaRa.Hardware.Detector.eAcquisitionMode.SingleFrame);
-            this.AddParameter(PeldaRa.Hardware.Detector.eParameters.ColorMode, "Color Mode", PeldaRa.Document.ColorMode.Grayscale);
+            this.AddParameter(PeldaRa.Hardware.Detector.eParameters.DataAcquisitionMode, "Acquisition Mode", PeldaRa.Hardware.Detector.eAcquisitionMode.Single);
+            this.AddParameter(PeldaRa.Hardware.Detector.eParameters.DataColorMode, "Color Mode", PeldaRa.Document.ColorMode.Grayscale);
 
         }
 
@@ -60,7 +60,7 @@ namespace Detector.Tektronics
 
         public override PeldaRa.Hardware.Detector.eDetectorType DetectorType
         {
-            get { return PeldaRa.Hardware.Detector.eDetectorType.LineDetector; }
+            get { return PeldaRa.Hardware.Detector.eDetectorType.CCD_Spectroscopy; }
         }
 
         /// <summary>
@@ -199,7 +199,7 @@ namespace Detector.Tektronics
                 displayInfo = oszi.GetDisplayInfo();
 
                 // One region covering the whole line, columns 0 to FrameWidth - 1, e.g. 0 to 9999.
-                SetParameterValue(eParameters.Region_of_Interest, new List<RegionDefinition>()
+                SetParameterValue(eParameters.ExposureRegionOfInterests, new List<RegionDefinition>()
                 {
                     new RegionDefinition((ushort)0, (ushort)(FrameWidth - 1), (ushort)1, (ushort)0, (ushort)1, (ushort)1)
                 }, true);

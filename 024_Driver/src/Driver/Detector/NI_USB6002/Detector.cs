@@ -256,7 +256,7 @@ namespace Driver.Detector.NI_USB6002
 				List<RegionDefinition> roisNew = new List<RegionDefinition>();
 				// A single region covering the one pixel of the 1 x 1 frame.
 				roisNew.Add(new RegionDefinition(0, 0, 1, 0, 0, 1));
-				SetParameterValue(eParameters.ROI, roisNew, true);
+				SetParameterValue(eParameters.ExposureRegionOfInterests, roisNew, true);
 
 				return true;
 			}
@@ -335,13 +335,13 @@ namespace Driver.Detector.NI_USB6002
 		public override void SetDefaultParameters()
 		{
 			// default value of parameter_x1
-			this.AddParameter(eParameters.PixelSizeX, "Pixel-Size in µm", 1.0);
+			this.AddParameter(eParameters.PropertyXPixelSize, "Pixel-Size in µm", 1.0);
 
 			// default value of parameter_y1
-			this.AddParameter(eParameters.PixelSizeY, "Pixel-Size in µm", 1.0);
+			this.AddParameter(eParameters.PropertyYPixelSize, "Pixel-Size in µm", 1.0);
 
 			// regions
-			this.AddParameter(eParameters.ROI, "Region of Interests", new List<RegionDefinition>());
+			this.AddParameter(eParameters.ExposureRegionOfInterests, "Region of Interests", new List<RegionDefinition>());
 		}
 
 		public override bool SaveParameterValue(eParameters param, object value)

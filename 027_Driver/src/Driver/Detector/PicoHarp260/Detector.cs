@@ -130,27 +130,27 @@ namespace Driver.Detector.PicoHarp260
         {
             SettingsControl = new SettingsControl();
 
-            AddParameter(eParameters.ACQUISITION_MODE, "Acquisition Mode", eAcquisitionMode.SpectralImaging);
-            AddParameter(eParameters.INTENSIFIER_GAIN, "Pixel-Size in µm", 1.0);
-            AddParameter(eParameters.READOUT_RATE, "Pixel-Size in µm", 1.0);
-            AddParameter(eParameters.EXPOSURE_TIME, "Exposure Time in Milliseconds", 0.0d);
-            AddParameter(eParameters.FRAME_COUNT, "No Of Frames", 1);
-            AddParameter(eParameters.TRIGGER_DELAY, "Time from one to the other frame", 0.0);
-            AddParameter(eParameters.TRIGGER_DELAY_UNIT, "Time Unit for delay", "msec");
+            AddParameter(eParameters.DataAcquisitionMode, "Acquisition Mode", eAcquisitionMode.SpectralImaging);
+            AddParameter(eParameters.PropertyXPixelSize, "Pixel-Size in µm", 1.0);
+            AddParameter(eParameters.PropertyYPixelSize, "Pixel-Size in µm", 1.0);
+            AddParameter(eParameters.ExposureTimeMilliseconds, "Exposure Time in Milliseconds", 0.0d);
+            AddParameter(eParameters.ExposureNoOfFrames, "No Of Frames", 1);
+            AddParameter(eParameters.ExposureNoOfFramesDelayTimeDisplay, "Time from one to the other frame", 0.0);
+            AddParameter(eParameters.ExposureNoOfFramesDelayTimeDisplayUnit, "Time Unit for delay", "msec");
 
-            AddParameter(eParameters.FRAME_DELAY, "Time from one to the other frame in Milliseconds", 0.0d);
-            AddParameter(eParameters.NO_OF_ACCUMULATIONS, "No Of Accumulations", 1);
-            AddParameter(eParameters.ACCUMULATIONS_IN_BACKGROUND, "Accumulations in Background", false);
-            AddParameter(eParameters.AVERAGE_ACCUMULATIONS, "Calc average if Accumulations are used", false);
+            AddParameter(eParameters.ExposureNoOfFramesDelayTimeMilliSeconds, "Time from one to the other frame in Milliseconds", 0.0d);
+            AddParameter(eParameters.ExposureNoOfAccumulations, "No Of Accumulations", 1);
+            AddParameter(eParameters.ExposureAccumulationInBackground, "Accumulations in Background", false);
+            AddParameter(eParameters.ExposureAccumulationsCalcAverage, "Calc average if Accumulations are used", false);
 
-            AddParameter(eParameters.REGION_OF_INTERESTS, "Region of Interests", new List<RegionDefinition>());
+            AddParameter(eParameters.ExposureRegionOfInterests, "Region of Interests", new List<RegionDefinition>());
 
-            AddParameter(eParameters.IS_EXTERNAL_TRIGGERED, "The camera is triggered by an external signal", false);
+            AddParameter(eParameters.AcquisitionUseExternalTrigger, "The camera is triggered by an external signal", false);
 
-            AddParameter(eParameters.COLOR_MODE, "Color Mode", ColorMode.BW);
-            AddParameter(eParameters.ROTATE_90, "Rotate 90°", false);
-            AddParameter(eParameters.FLIP_H, "Flip Horizontal", false);
-            AddParameter(eParameters.FLIP_V, "Flip Vertical", false);
+            AddParameter(eParameters.DataColorMode, "Color Mode", ColorMode.BW);
+            AddParameter(eParameters.DataRotate, "Rotate 90°", false);
+            AddParameter(eParameters.DataFlipHorizontal, "Flip Horizontal", false);
+            AddParameter(eParameters.DataFlipVertical, "Flip Vertical", false);
         }
 
         /// <summary>
@@ -171,26 +171,26 @@ namespace Driver.Detector.PicoHarp260
             SaveSettingsFromAcquisitionMode();
 
             //Store Settings from user interface
-            base.SetParameterValue(eParameters.EXPOSURE_TIME, Settings.ExposureTimeMilliseconds, true);
-            base.SetParameterValue(eParameters.FRAMES_IN_BACKGROUND, Settings.FramesInBackground, true);
-            base.SetParameterValue(eParameters.FRAME_COUNT, Settings.NumberOfFrames, true);
-            base.SetParameterValue(eParameters.FRAME_DELAY, Settings.NumberOfFramesDelay, true);
-            base.SetParameterValue(eParameters.TRIGGER_DELAY, Settings.NumberOfFramesDelay, true);
-            base.SetParameterValue(eParameters.TRIGGER_DELAY_UNIT, Settings.NumberOfFramesDelayUnit, true);
-            base.SetParameterValue(eParameters.NO_OF_ACCUMULATIONS, Settings.NumberOfAccumulations, true);
-            base.SetParameterValue(eParameters.ACCUMULATIONS_IN_BACKGROUND, Settings.AccumulationsInBackground, true);
-            base.SetParameterValue(eParameters.AVERAGE_ACCUMULATIONS, Settings.AccumulationsCalcAverage, true);
+            base.SetParameterValue(eParameters.ExposureTimeMilliseconds, Settings.ExposureTimeMilliseconds, true);
+            base.SetParameterValue(eParameters.ExposureFramesInBackground, Settings.FramesInBackground, true);
+            base.SetParameterValue(eParameters.ExposureNoOfFrames, Settings.NumberOfFrames, true);
+            base.SetParameterValue(eParameters.ExposureNoOfFramesDelayTimeMilliSeconds, Settings.NumberOfFramesDelay, true);
+            base.SetParameterValue(eParameters.ExposureNoOfFramesDelayTimeDisplay, Settings.NumberOfFramesDelay, true);
+            base.SetParameterValue(eParameters.ExposureNoOfFramesDelayTimeDisplayUnit, Settings.NumberOfFramesDelayUnit, true);
+            base.SetParameterValue(eParameters.ExposureNoOfAccumulations, Settings.NumberOfAccumulations, true);
+            base.SetParameterValue(eParameters.ExposureAccumulationInBackground, Settings.AccumulationsInBackground, true);
+            base.SetParameterValue(eParameters.ExposureAccumulationsCalcAverage, Settings.AccumulationsCalcAverage, true);
             double exposureTime = Settings.ExposureTimeMilliseconds;
-            base.SetParameterValue(eParameters.EXPOSURE_TIME, exposureTime, true);
+            base.SetParameterValue(eParameters.ExposureTimeMilliseconds, exposureTime, true);
 
             //Set the ROI to the whole array
             if (Settings.DetecorModeIndex == 0)
             {
-                SetParameterValue(eParameters.REGION_OF_INTERESTS, new List<RegionDefinition>() { new RegionDefinition(0, (ushort)(Settings.AcqStopAt - 1), 1, 0, 0, 1) }, true);
+                SetParameterValue(eParameters.ExposureRegionOfInterests, new List<RegionDefinition>() { new RegionDefinition(0, (ushort)(Settings.AcqStopAt - 1), 1, 0, 0, 1) }, true);
             }
             else
             {
-                SetParameterValue(eParameters.REGION_OF_INTERESTS, new List<RegionDefinition>() { new RegionDefinition(0, 0, 1, 0, 0, 1) }, true);
+                SetParameterValue(eParameters.ExposureRegionOfInterests, new List<RegionDefinition>() { new RegionDefinition(0, 0, 1, 0, 0, 1) }, true);
             }
 
             try
@@ -848,10 +848,10 @@ namespace Driver.Detector.PicoHarp260
             group.AddItem("Name", Name);
             group.AddItem("Serialnumber", SerialNumber);
             group.AddItem("Detector_Size", XML.PointToString(new Point(Size.Width, Size.Height)));
-            group.AddItem("Exposure_Time_(ms)", XML.DoubleToString((double)(GetParameterValue(eParameters.EXPOSURE_TIME, 0.0d)), false));
-            group.AddItem("No_of_Accumulations", ((int)GetParameterValue(eParameters.NO_OF_ACCUMULATIONS, "1")).ToString());
-            group.AddItem("Calc_Average", ((bool)GetParameterValue(eParameters.AVERAGE_ACCUMULATIONS, "False")).ToString());
-            group.AddItem("No_of_Frames", ((int)GetParameterValue(eParameters.FRAME_COUNT, "1")).ToString());
+            group.AddItem("Exposure_Time_(ms)", XML.DoubleToString((double)(GetParameterValue(eParameters.ExposureTimeMilliseconds, 0.0d)), false));
+            group.AddItem("No_of_Accumulations", ((int)GetParameterValue(eParameters.ExposureNoOfAccumulations, "1")).ToString());
+            group.AddItem("Calc_Average", ((bool)GetParameterValue(eParameters.ExposureAccumulationsCalcAverage, "False")).ToString());
+            group.AddItem("No_of_Frames", ((int)GetParameterValue(eParameters.ExposureNoOfFrames, "1")).ToString());
             group.AddItem("Resolution", Settings.AcqResolutionInPS.ToString() + " ps");
             group.AddItem("Offset", Settings.AcqOffset.ToString() + " ns");
 

@@ -119,12 +119,12 @@ namespace PeldaRa.PlugIns.Settings.Alignment
                     // The light source is taken from the label, which the setup selection handler
                     // fills in.
                     Settings.Laser = ctrlLaserName.Text;
-                    var motors = ctrlSetupSelection.SelectedSetup.GetMotorsByType(eMotorType.Filter,true);
-                    var motors2 = ctrlSetupSelection.SelectedSetup.GetMotorsByType(eMotorType.Filter2,true);
+                    var motors = ctrlSetupSelection.SelectedSetup.GetMotorsByType(eMotorType.FilterWheel,true);
+                    var motors2 = ctrlSetupSelection.SelectedSetup.GetMotorsByType(eMotorType.FilterWheel2,true);
                     motors.AddRange(motors2);
 
-                    // The filter position is recorded only when exactly one motor of type Filter
-                    // or Filter2 exists. With none or several, the previous FilterPosition is
+                    // The filter position is recorded only when exactly one motor of type FilterWheel
+                    // or FilterWheel2 exists. With none or several, the previous FilterPosition is
                     // kept.
                     if (motors.Count == 1)
                     {

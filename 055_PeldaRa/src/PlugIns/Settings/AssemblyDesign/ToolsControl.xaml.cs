@@ -157,7 +157,7 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign
             {
                 if (sp.UsedAsLightsource == false)
                 {
-                    if (sp.FilterWheel.State == PeldaRa.Hardware.Spectrometer.FilterWheelState.Enabled)
+                    if (sp.FilterWheel.State == PeldaRa.Hardware.Spectrometer.FilterWheelState.available)
                     {
                         var spectrometerObject = new PeldaRa.Designer.Objects.SpectrometerObject();
                         // The ";filterwheel" and ";shutter" suffixes keep these HardwareIDs
@@ -170,7 +170,7 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign
                         this.panelSpectrometers.Children.Add(new PeldaRa.Designer.Classes.WrapPanelObject(grid, sp.Serialnumber + "\n" + sp.ComPortSpec, spectrometerObject, sp));
                     }
 
-                    if (sp.Shutter.State == PeldaRa.Hardware.Spectrometer.ShutterState.Enabled)
+                    if (sp.Shutter.State == PeldaRa.Hardware.Spectrometer.ShutterState.available)
                     {
                         var spectrometerObject = new PeldaRa.Designer.Objects.SpectrometerObject();
                         spectrometerObject.HardwareID = sp.Serialnumber + ";" + sp.ComPortSpec + ";shutter";
@@ -219,7 +219,7 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign
                 // The enum type overrides the name check above: a light source typed Lamp is
                 // always a calibration lamp, even without "Lamp" in its name. Any other source is
                 // a laser only if its name lacks "Lamp".
-                if(ls.Type == PeldaRa.Hardware.LightSource.Type.Lamp)
+                if(ls.Type == PeldaRa.Hardware.LightSource.Type.CalibrationLamp)
                     lightsourceObject.Type = Designer.Objects.LightsourceType.CalibrationLamp;
 
                 var grid = (lightsourceObject.CreateContent()) as Grid;
@@ -314,9 +314,9 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign
 
                             switch (motor.Type)
                             {
-                                case PeldaRa.Hardware.ArduinoHardware.eMotorType.FilterWheel_1:
-                                case PeldaRa.Hardware.ArduinoHardware.eMotorType.FilterWheel_2:
-                                case PeldaRa.Hardware.ArduinoHardware.eMotorType.FilterWheel_3:
+                                case PeldaRa.Hardware.ArduinoHardware.eMotorType.FilterWheel:
+                                case PeldaRa.Hardware.ArduinoHardware.eMotorType.FilterWheel2:
+                                case PeldaRa.Hardware.ArduinoHardware.eMotorType.FilterWheel3:
 
                                     mobj.Type = Designer.Objects.MotorType.FilterWheel;
                                     this.panelSiMotors.Children.Add(new PeldaRa.Designer.Classes.WrapPanelObject(mobj.CreateContent(), arduinoHardware.Serialnumber + "\nMotor " + (motor.motorNumber + 1).ToString(), mobj, arduinoHardware, port));
@@ -330,7 +330,7 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign
 
                                     break;
 
-                                case PeldaRa.Hardware.ArduinoHardware.eMotorType.LinearStage_V2:
+                                case PeldaRa.Hardware.ArduinoHardware.eMotorType.LinearStageLong:
 
                                     mobj.Type = Designer.Objects.MotorType.LinearStageLong;
                                     this.panelSiMotors.Children.Add(new PeldaRa.Designer.Classes.WrapPanelObject(mobj.CreateContent(), arduinoHardware.Serialnumber + "\nMotor " + (motor.motorNumber + 1).ToString(), mobj, arduinoHardware, port));

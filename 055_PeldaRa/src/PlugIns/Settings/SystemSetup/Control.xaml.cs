@@ -719,16 +719,16 @@ namespace PeldaRa.PlugIns.Settings.SystemSetup
                                     // Output "out 1" means the left mirror position; any other
                                     // output means right.
                                     if (connectorCamera.Info.Name == "out 1")
-                                        spec.StateEntrance = MirrorPosition.Left;
+                                        spec.StateEntrance = MirrorPosition.Front;
                                     else
-                                        spec.StateEntrance = MirrorPosition.Right;
+                                        spec.StateEntrance = MirrorPosition.Side;
                                 }
                                 else
                                 {
                                     if (connectorCamera.Info.Name == "out 1")
-                                        spec.StateExit = MirrorPosition.Left;
+                                        spec.StateExit = MirrorPosition.Front;
                                     else
-                                        spec.StateExit = MirrorPosition.Right;
+                                        spec.StateExit = MirrorPosition.Side;
                                 }
                             }
                         }
@@ -740,7 +740,7 @@ namespace PeldaRa.PlugIns.Settings.SystemSetup
                 case "MirrorObject":
                     MirrorObject mirror = e.Source as MirrorObject;
                     // Each click toggles the mirror between its two states.
-                    if (mirror.State == MirrorState.State1) mirror.State = MirrorState.State2; else mirror.State = MirrorState.State1;
+                    if (mirror.State == MirrorState.Opened) mirror.State = MirrorState.Closed; else mirror.State = MirrorState.Opened;
 
                     bool? result = checkBoxSetMirrors.IsChecked;
                     // Hardware is moved only when "Set mirrors on click" is checked; an unchecked
@@ -764,11 +764,11 @@ namespace PeldaRa.PlugIns.Settings.SystemSetup
                                 int channel = Int32.Parse(i[1].TrimStart('m'));
                                 switch (mirror.State)
                                 {
-                                    case MirrorState.State1:
-                                        // State1 is sent as 0 and State2 as 1.
+                                    case MirrorState.Opened:
+                                        // Opened is sent as 0 and Closed as 1.
                                         c1.SetMirror(channel, 0);
                                         break;
-                                    case MirrorState.State2:
+                                    case MirrorState.Closed:
                                         c1.SetMirror(channel, 1);
                                         break;
                                 }
@@ -782,10 +782,10 @@ namespace PeldaRa.PlugIns.Settings.SystemSetup
                                 int channel = Int32.Parse(i[1].TrimStart('m'));
                                 switch (mirror.State)
                                 {
-                                    case MirrorState.State1:
+                                    case MirrorState.Opened:
                                         c2.SetMirror(channel, 0);
                                         break;
-                                    case MirrorState.State2:
+                                    case MirrorState.Closed:
                                         c2.SetMirror(channel, 1);
                                         break;
                                 }
@@ -799,10 +799,10 @@ namespace PeldaRa.PlugIns.Settings.SystemSetup
                                 int channel = Int32.Parse(i[1].TrimStart('m'));
                                 switch (mirror.State)
                                 {
-                                    case MirrorState.State1:
+                                    case MirrorState.Opened:
                                         c3.SetMirror(channel, 0);
                                         break;
-                                    case MirrorState.State2:
+                                    case MirrorState.Closed:
                                         c3.SetMirror(channel, 1);
                                         break;
                                 }
@@ -863,10 +863,10 @@ namespace PeldaRa.PlugIns.Settings.SystemSetup
                     break;
                 case "PowerBoardMirrorObject":
                     PowerBoardMirrorObject mirrorObject = e.Source as PowerBoardMirrorObject;
-                    if (mirrorObject.State == MirrorState.State1)
-                        mirrorObject.State = MirrorState.State2;
+                    if (mirrorObject.State == MirrorState.Opened)
+                        mirrorObject.State = MirrorState.Closed;
                     else
-                        mirrorObject.State = MirrorState.State1;
+                        mirrorObject.State = MirrorState.Opened;
                     break;
             }
             // Every click redraws the route, since clicks can change mirror states or the light

@@ -103,7 +103,7 @@ namespace PeldaRa.PlugIns.Settings.SystemSetup
                         ModeIndex = 0;
                 }
                 // Only a Direct drive shows the mode combo box. Its row stays visible either way.
-                if(spectrometer.DriveDirection == Hardware.Spectrometer.DriveDirection.Direct)
+                if(spectrometer.DriveDirection == Hardware.Spectrometer.DriveDirection.Normal)
                     ctrlMode.Visibility = Visibility.Visible;
                 else
                     ctrlMode.Visibility = Visibility.Collapsed;
@@ -155,21 +155,21 @@ namespace PeldaRa.PlugIns.Settings.SystemSetup
 
             // Each slit row is hidden when that slit is not motorized. Rows are never made visible
             // again here, so a row hidden once stays hidden on later updates.
-            if (spectrometer.SlitEntranceFront.State != Hardware.Spectrometer.SlitState.Motorized)
+            if (spectrometer.SlitEntranceFront.State != Hardware.Spectrometer.SlitState.isMotorized)
                 stackSlitEntranceFront.Visibility = Visibility.Collapsed;
 
-            if (spectrometer.SlitEntranceSide.State != Hardware.Spectrometer.SlitState.Motorized)
+            if (spectrometer.SlitEntranceSide.State != Hardware.Spectrometer.SlitState.isMotorized)
                 stackSlitEntranceSide.Visibility = Visibility.Collapsed;
 
-            if (spectrometer.SlitExitFront.State != Hardware.Spectrometer.SlitState.Motorized)
+            if (spectrometer.SlitExitFront.State != Hardware.Spectrometer.SlitState.isMotorized)
                 stackSlitExitFront.Visibility = Visibility.Collapsed;
 
-            if (spectrometer.SlitExitSide.State != Hardware.Spectrometer.SlitState.Motorized)
+            if (spectrometer.SlitExitSide.State != Hardware.Spectrometer.SlitState.isMotorized)
                 stackSlitExitSide.Visibility = Visibility.Collapsed;
 
             // The whole group is hidden only when none of the four slits is motorized.
-            if (spectrometer.SlitEntranceFront.State != Hardware.Spectrometer.SlitState.Motorized && spectrometer.SlitEntranceSide.State != Hardware.Spectrometer.SlitState.Motorized &&
-                spectrometer.SlitExitFront.State != Hardware.Spectrometer.SlitState.Motorized && spectrometer.SlitExitSide.State != Hardware.Spectrometer.SlitState.Motorized)
+            if (spectrometer.SlitEntranceFront.State != Hardware.Spectrometer.SlitState.isMotorized && spectrometer.SlitEntranceSide.State != Hardware.Spectrometer.SlitState.isMotorized &&
+                spectrometer.SlitExitFront.State != Hardware.Spectrometer.SlitState.isMotorized && spectrometer.SlitExitSide.State != Hardware.Spectrometer.SlitState.isMotorized)
                 groupSlits.Visibility = Visibility.Collapsed;
 
             //  Filters
@@ -182,7 +182,7 @@ namespace PeldaRa.PlugIns.Settings.SystemSetup
 
             ctrlFilterwheel.SelectedIndex = Stage.FilterIndex;
 
-            if (spectrometer.FilterWheel.State == Hardware.Spectrometer.FilterWheelState.Absent)
+            if (spectrometer.FilterWheel.State == Hardware.Spectrometer.FilterWheelState.disabled)
                 stackFilterwheel.Visibility = Visibility.Collapsed;
 
             // Custom Settings
@@ -201,9 +201,9 @@ namespace PeldaRa.PlugIns.Settings.SystemSetup
             stage.GratingIndex = GratingIndex;
             stage.Order = OrderIndex;
             stage.Offset = Offset;
-            // Only the Normal item (index 0) saves Mode.none. Any other selection, including none
-            // (-1), saves Mode.change.
-            stage.Mode = (ModeIndex == 0) ? Mode.none : Mode.change;
+            // Only the Normal item (index 0) saves Mode.Additive. Any other selection, including none
+            // (-1), saves Mode.Subtractive.
+            stage.Mode = (ModeIndex == 0) ? Mode.Additive : Mode.Subtractive;
 
             // The slit getters truncate the editor values to int, so a fractional width loses its
             // fraction when saved.

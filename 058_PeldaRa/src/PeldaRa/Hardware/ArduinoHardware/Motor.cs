@@ -727,7 +727,7 @@ namespace PeldaRa.Hardware.ArduinoHardware
             int? offset = ReadOffset();
             if(offset.HasValue)
             {
-                int o = (path == eFilterWheelPath.Path1 ? (int)FilterOffset1 : (int)FilterOffset2);
+                int o = (path == eFilterWheelPath.right ? (int)FilterOffset1 : (int)FilterOffset2);
                 if (offset.Value != o)
                 {
                     SetOffset(o);

@@ -14,9 +14,7 @@ namespace PeldaRa.Hardware.Detector
 		/// <summary>Single Point Detector (PMT PDA, e.g.)</summary>
 		SinglePointDetector,
 
-		// Names and further types the detector plug-ins use.
-		NoDetectorSetting = None, eCamera = CCD, CCD_FRAME = CCD_Imaging, SPEC = CCD_Spectroscopy, Camera_1D = CCD_Spectroscopy,
-		LineDetector = CCD_Spectroscopy, Spc = SinglePointDetector,
-		CMOS, AndorCMOS = CMOS, InGaAs, MCT, PhotonCountingCamera, PrincetonInstruments, TimeCorrelatedSinglePhotonCounting, DataAcquisition, otNCL
+		// Further types the detector plug-ins use.
+		CMOS, InGaAs, MCT, PhotonCountingCamera, PrincetonInstruments, TimeCorrelatedSinglePhotonCounting, DataAcquisition, otNCL
 	}
 }

@@ -26,11 +26,11 @@ namespace PeldaRa.Hardware.Setup
     /// <summary>
     /// Additive is 0, so an unassigned Mode reads as Additive.
     /// </summary>
-    public enum Mode { Additive, Subtractive, none = Additive, change = Subtractive }
+    public enum Mode { Additive, Subtractive }
 
     /// <summary>
     /// Inside this namespace this type takes precedence over the imported
     /// PeldaRa.Hardware.SinglePointDetector.ShutterState, which has different members.
     /// </summary>
-    public enum ShutterState { open, closed, none, Open = open, Close = closed, Closed = closed, Unknown = none, Disabled = none }
+    public enum ShutterState { open, closed, none }
 }

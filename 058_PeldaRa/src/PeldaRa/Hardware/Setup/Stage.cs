@@ -14,7 +14,7 @@ namespace PeldaRa.Hardware.Setup
         public string HardwareID = "";
         /// <summary>A stage of the excitation path (spectrometer used as light source).</summary>
         public bool IsExcistationStage = false;
-        public Mode Mode = Mode.none;
+        public Mode Mode = Mode.Additive;
 
         public int GratingIndex = 0;
         public int Order = 1;

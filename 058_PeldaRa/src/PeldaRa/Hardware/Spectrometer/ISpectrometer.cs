@@ -65,59 +65,44 @@ namespace PeldaRa.Hardware.Spectrometer
         public double Maximum = 0;
     }
 
-    /// <summary>Backlash direction; the drivers name it ScanUp/ScanDown, Clockwise/CounterClockwise.</summary>
+    /// <summary>Backlash direction: ScanUp, ScanDown or both (Full).</summary>
     public enum BacklashEnum
     {
-        NotUsed = 0, ScanUp = 1, ScanDown = 2, Full = 3,
-        Off = NotUsed, Additive = ScanUp, Subtractive = ScanDown, OnlyIncrement = ScanUp,
-        Clockwise = ScanUp, CounterClockwise = ScanDown
+        NotUsed = 0, ScanUp = 1, ScanDown = 2, Full = 3
     }
 
-    /// <summary>Whether a mirror can be switched; None is a mirror without motor.</summary>
+    /// <summary>Whether a mirror can be switched; isFixed is a mirror without motor.</summary>
     public enum MirrorState
     {
-        isFixed, isMotorized, off,
-        None = isFixed, Fixed = isFixed, msAbsent = isFixed, NotInstalled = isFixed,
-        Flipping = isMotorized, Motorized = isMotorized, msPresent = isMotorized, Installed = isMotorized
+        isFixed, isMotorized, off
     }
 
     public enum MirrorPosition
     {
-        Front, Side, notAvailable,
-        No = notAvailable, Unknown = notAvailable, mpUnknown = notAvailable,
-        mpDirect = Front, MirrorPos1 = Front, Left = Front, Exit1FrontPort = Front, mpSide = Side, MirrorPos2 = Side, Right = Side
+        Front, Side, notAvailable
     }
 
     public enum eMirror
     {
-        Entrance, Exit,
-        direct = Entrance, emMirrorEntrance = Entrance, EntranceMirror = Entrance,
-        selectable = Exit, emMirrorExit = Exit, ExitMirror = Exit
+        Entrance, Exit
     }
 
     /// <summary>Whether a slit has a motor; None is a fixed slit.</summary>
     public enum SlitType
     {
-        None, Adjustable,
-        Fixed = None, stAbsent = None, NotInstalled = None,
-        stPresent = Adjustable, Installed = Adjustable
+        None, Adjustable
     }
 
     public enum eSlit
     {
-        FrontEntrance, SideEntrance, FrontExit, SideExit,
-        Entry = FrontEntrance, ENT_FRONT = FrontEntrance, emSlitEntranceFront = FrontEntrance, FrontEntranceSlit = FrontEntrance,
-        SideEntry = SideEntrance, ENT_SIDE = SideEntrance, emSlitEntranceSide = SideEntrance, SideEntranceSlit = SideEntrance,
-        Exit = FrontExit, EXIT_FRONT = FrontExit, emSlitExitFront = FrontExit, FrontExitSlit = FrontExit,
-        EXIT_SIDE = SideExit, emSlitExitSide = SideExit, SideExitSlit = SideExit
+        FrontEntrance, SideEntrance, FrontExit, SideExit
     }
 
     public enum ShutterPosition
     {
-        Open, Close,
-        Closed = Close, spOpen = Open, spClosed = Close
+        Open, Close
     }
 
     /// <summary>Whether the spectrometer has a shutter.</summary>
-    public enum ShutterState { disabled, available, Enabled = available, Present = available }
+    public enum ShutterState { disabled, available }
 }

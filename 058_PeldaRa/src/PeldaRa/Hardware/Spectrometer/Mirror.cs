@@ -78,9 +78,9 @@ namespace PeldaRa.Hardware.Spectrometer
         private eMirror GetMirrorByName()
         {
             if (Name == "M1")
-                return eMirror.direct;
+                return eMirror.Entrance;
             else
-                return eMirror.selectable;
+                return eMirror.Exit;
         }
 
         #endregion

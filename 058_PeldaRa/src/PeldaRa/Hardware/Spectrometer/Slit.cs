@@ -113,14 +113,14 @@ namespace PeldaRa.Hardware.Spectrometer
             switch (AccessName)
             {
                 case "side-ent-slit":
-                    return eSlit.SideEntry;
+                    return eSlit.SideEntrance;
                 default:
                 // Unknown or empty access names, including the empty default before Initialize
                 // runs, fall through to the front entrance slit.
                 case "front-ent-slit":
-                    return eSlit.Entry;
+                    return eSlit.FrontEntrance;
                 case "front-exit-slit":
-                    return eSlit.Exit;
+                    return eSlit.FrontExit;
                 case "side-exit-slit":
                     return eSlit.SideExit;
             }

@@ -5,14 +5,14 @@ using PeldaRa.Library;
 namespace PeldaRa.Hardware.Spectrometer
 {
 	public enum EnumMode { Stage1Only, Stage2Only, SpectrographOnly  }
-	public enum DriveDirection { Normal, Reversed, Direct = Normal, LeftToRight = Normal, RightToLeft = Reversed }
+	public enum DriveDirection { Normal, Reversed }
 
-	public enum FilterWheelState { disabled, available, Absent = disabled, Enabled = available, Present = available }
+	public enum FilterWheelState { disabled, available }
 
 	/// <summary>
 	/// Same members as PeldaRa.Library.Hardware.Spectrometer.Base.SlitState but a distinct type.
 	/// </summary>
-	public enum SlitState { disabled, manual, isMotorized, Disabled = disabled, Manual = manual, Motorized = isMotorized, MotorControlled = isMotorized, Present = isMotorized }
+	public enum SlitState { disabled, manual, isMotorized }
 	public delegate void NewMessageEventDelegate(object sender, string message);
 
 	/// <summary>

@@ -42,7 +42,7 @@ namespace PeldaRa.Hardware.Spectrometer
         private double detectorAngle = 0;
         private double pixelWidthExitFront = -1;
         private double pixelWidthExitSide = -1;
-        private BacklashEnum backlashCompensation = BacklashEnum.Additive;
+        private BacklashEnum backlashCompensation = BacklashEnum.ScanUp;
         internal string portSpec = "";
         private bool demoMode = false;
 
@@ -540,9 +540,9 @@ namespace PeldaRa.Hardware.Spectrometer
                 if (!DemoMode)
                 {
                     if (IsAdditive)
-                        device.SetBacklashCompensation(BacklashEnum.Additive);
+                        device.SetBacklashCompensation(BacklashEnum.ScanUp);
                     else
-                        device.SetBacklashCompensation(BacklashEnum.Subtractive);
+                        device.SetBacklashCompensation(BacklashEnum.ScanDown);
                 }
 
                 return true;
@@ -759,12 +759,12 @@ namespace PeldaRa.Hardware.Spectrometer
                     gratings.Add(new Grating { GrooveDensity = gInfo.GrooveDensity, Blaze = gInfo.Blaze, Turret = gInfo.Turret, MinValue = gInfo.Minimum, MaxValue = gInfo.Maximum });
                 }
 
-                if (device.GetMirrorType(eMirror.Entrance) != MirrorType.None)
+                if (device.GetMirrorType(eMirror.Entrance) != MirrorType.isFixed)
                     MirrorEntrance.State = MirrorState.isMotorized;
                 else
                     MirrorEntrance.State = MirrorState.off;
 
-                if (device.GetMirrorType(eMirror.Exit) != MirrorType.None)
+                if (device.GetMirrorType(eMirror.Exit) != MirrorType.isFixed)
                     MirrorExit.State = MirrorState.isMotorized;
                 else
                     MirrorExit.State = MirrorState.off;

@@ -76,7 +76,7 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign.Microscope {
             // The split result is never read; the match below compares the whole stored ID string.
             string[] sSplit = obj.RamanBoxLinearStage.ConnectedHarwareID.Split(';');
             foreach (PeldaRa.Hardware.ArduinoHardware.MotorControl ctrl in lst) {
-                foreach(var motor in ctrl.motors.Where((mot) => mot.Type == PeldaRa.Hardware.ArduinoHardware.eMotorType.Linear)) {
+                foreach(var motor in ctrl.motors.Where((mot) => mot.Type == PeldaRa.Hardware.ArduinoHardware.eMotorType.LinearStage)) {
                     var o = new System.Windows.Controls.ComboBoxItem();
                     o.Content = ctrl.Serialnumber + ";Motor " + motor.motorNumber.ToString();
                     // The Tag format "serial;motorNumber" is the exact form stored in
@@ -92,7 +92,7 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign.Microscope {
 
             sSplit = obj.RamanBoxFilterWheel.ConnectedHarwareID.Split(';');
             foreach (PeldaRa.Hardware.ArduinoHardware.MotorControl ctrl in lst) {
-                foreach (var motor in ctrl.motors.Where((mot) => mot.Type == PeldaRa.Hardware.ArduinoHardware.eMotorType.Filterwheel)) {
+                foreach (var motor in ctrl.motors.Where((mot) => mot.Type == PeldaRa.Hardware.ArduinoHardware.eMotorType.FilterWheel)) {
                     var o = new System.Windows.Controls.ComboBoxItem();
                     o.Content = ctrl.Serialnumber + ";Motor " + motor.motorNumber.ToString();
                     o.Tag = ctrl.Serialnumber + ";" + motor.motorNumber;
@@ -105,7 +105,7 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign.Microscope {
             // own ComboBoxItem because a WPF item can belong to only one ItemsControl. The same
             // motor may therefore be picked for both.
             foreach (PeldaRa.Hardware.ArduinoHardware.MotorControl ctrl in lst) {
-                foreach (var motor in ctrl.motors.Where((mot) => mot.Type == PeldaRa.Hardware.ArduinoHardware.eMotorType.Rotary)) {
+                foreach (var motor in ctrl.motors.Where((mot) => mot.Type == PeldaRa.Hardware.ArduinoHardware.eMotorType.RotaryStage)) {
                     sSplit = obj.RamanBoxBeamSplitter.ConnectedHarwareID.Split(';');
                     System.Windows.Controls.ComboBoxItem o = new System.Windows.Controls.ComboBoxItem();
                     o.Content = ctrl.Serialnumber + ";Motor " + motor.motorNumber.ToString();

@@ -14,7 +14,7 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign.Spectrometer
     /// </summary>
     public class ComboBoxSlit : ComboBox
     {
-        private SlitState state = SlitState.Disabled;
+        private SlitState state = SlitState.disabled;
 
         public ComboBoxSlit()
         {
@@ -44,15 +44,15 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign.Spectrometer
                 // that state.
                 switch (this.state)
                 {
-                    case SlitState.Disabled:
+                    case SlitState.disabled:
                         this.SelectedIndex = 0;
                         break;
 
-                    case SlitState.Manual:
+                    case SlitState.manual:
                         this.SelectedIndex = 1;
                         break;
 
-                    case SlitState.Motorized:
+                    case SlitState.isMotorized:
                         this.SelectedIndex = 2;
                         break;
                 }
@@ -66,15 +66,15 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign.Spectrometer
             switch (this.SelectedIndex)
             {
                 case 0:
-                    this.state = SlitState.Disabled;
+                    this.state = SlitState.disabled;
                     break;
 
                 case 1:
-                    this.state = SlitState.Manual;
+                    this.state = SlitState.manual;
                     break;
 
                 case 2:
-                    this.state = SlitState.Motorized;
+                    this.state = SlitState.isMotorized;
                     break;
             }
 

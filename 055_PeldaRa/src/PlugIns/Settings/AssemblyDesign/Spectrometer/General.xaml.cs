@@ -60,15 +60,15 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign.Spectrometer
                 case BacklashEnum.Full:
                     ctrlBacklash.SelectedIndex = 0;
                     break;
-                case BacklashEnum.OnlyIncrement:
+                case BacklashEnum.ScanUp:
                     ctrlBacklash.SelectedIndex = 1;
                     break;
-                case BacklashEnum.Off:
+                case BacklashEnum.NotUsed:
                     ctrlBacklash.SelectedIndex = 2;
                     break;
             }
 
-            if (spectrometer.DriveDirection == DriveDirection.RightToLeft)
+            if (spectrometer.DriveDirection == DriveDirection.Reversed)
                 ctrlDriveDirection.SelectedIndex = 0;
             else
                 ctrlDriveDirection.SelectedIndex = 1;
@@ -97,18 +97,18 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign.Spectrometer
                     spectrometer.BacklashCompensation = BacklashEnum.Full;
                     break;
                 case 1:
-                    spectrometer.BacklashCompensation = BacklashEnum.OnlyIncrement;
+                    spectrometer.BacklashCompensation = BacklashEnum.ScanUp;
                     break;
                 case 2:
-                    spectrometer.BacklashCompensation = BacklashEnum.Off;
+                    spectrometer.BacklashCompensation = BacklashEnum.NotUsed;
                     break;
             }
 
-            // Any other index, including no selection, stores LeftToRight.
+            // Any other index, including no selection, stores Normal.
             if (ctrlDriveDirection.SelectedIndex == 0)
-                spectrometer.DriveDirection = DriveDirection.RightToLeft;
+                spectrometer.DriveDirection = DriveDirection.Reversed;
             else
-                spectrometer.DriveDirection = DriveDirection.LeftToRight;
+                spectrometer.DriveDirection = DriveDirection.Normal;
 
             PeldaRa.Hardware.Hardware.SaveHardware();
         }

@@ -187,7 +187,7 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign.Spectrometer
         /// <summary>
         /// Holds the state until a selection or a Value assignment changes it.
         /// </summary>
-        private MirrorState state = MirrorState.Fixed;
+        private MirrorState state = MirrorState.isFixed;
 
         public ComboBoxMirror()
         {
@@ -217,7 +217,7 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign.Spectrometer
             {
                 this.state = value;
                 // Any state other than Fixed is shown as Motorized.
-                if (this.state == MirrorState.Fixed)
+                if (this.state == MirrorState.isFixed)
                     this.SelectedIndex = 0;
                 else
                     this.SelectedIndex = 1;
@@ -231,9 +231,9 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign.Spectrometer
         protected override void OnSelectionChanged(SelectionChangedEventArgs e)
         {
             if (this.SelectedIndex == 0)
-                this.state = MirrorState.Fixed;
+                this.state = MirrorState.isFixed;
             else
-                this.state = MirrorState.Motorized;
+                this.state = MirrorState.isMotorized;
 
 
             base.OnSelectionChanged(e);

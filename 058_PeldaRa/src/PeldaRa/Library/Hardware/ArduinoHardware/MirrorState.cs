@@ -5,7 +5,6 @@ namespace PeldaRa.Library.Hardware.ArduinoHardware
 	/// </summary>
 	public enum MirrorState
 	{
-		Undefined, Opened, Closed,
-		State1 = Opened, State2 = Closed	// names used by another version of the program
+		Undefined, Opened, Closed
 	}
 }

@@ -69,7 +69,7 @@ namespace PeldaRa.PlugIns.Acquisition.StageControl.Dummy
 			{
 			// One frame per acquisition with auto save, so each triggered line lands as its own
 			// stored result.
-			acqControl.SelectedDetector.SetParameterValue(eParameters.DET_DATA_FRAMES_ACQ, 1, true);//Nb of accumulations
+			acqControl.SelectedDetector.SetParameterValue(eParameters.ExposureNoOfAccumulations, 1, true);//Nb of accumulations
 			acqControl.SelectedDetector.SetParameterValue(eParameters.DET_DATA_AUTO_SAVE, true, true);
 			acqControl.StartThread();
 			return true;

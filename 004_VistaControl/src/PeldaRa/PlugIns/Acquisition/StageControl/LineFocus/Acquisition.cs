@@ -195,8 +195,8 @@ namespace PeldaRa.PlugIns.Acquisition.StageControl.LineFocus
 			double detTime = 0;
 			double detLen = 0;
 			double onChipReadoutTime = (double)e.Detector.GetParameterValue(eParameters.DET_ON_CHIP_ACQ_TIME, -1.0);
-			double actualTemperature = (double)e.Detector.GetParameterValue(eParameters.DET_Temperature_Actual, -1.0);
-			double actualAdcSpeed = (double)e.Detector.GetParameterValue(eParameters.DET_ACTUAL_ADC_SPEED, -1.0);
+			double actualTemperature = (double)e.Detector.GetParameterValue(eParameters.PropertyTemperature, -1.0);
+			double actualAdcSpeed = (double)e.Detector.GetParameterValue(eParameters.PropertyADCRateResolution, -1.0);
 
 			Point3D tempPosition;
 			switch (triggerStage.Name.ToLower())

@@ -42,7 +42,7 @@ namespace PeldaRa.Library.Math.Calibration.ZalteNix {
     private double GetPixelWidthValue(Stage stage, Spectrometer spec) {
       if (stage == null) return -1;
       if (spec == null) return -1;
-      if (stage.MirrorExitState == MirrorPosition.Exit1FrontPort) {
+      if (stage.MirrorExitState == MirrorPosition.Front) {
         return spec.PixelWidthExitFront;
       } else {
         return spec.PixelWidthExitSide;
