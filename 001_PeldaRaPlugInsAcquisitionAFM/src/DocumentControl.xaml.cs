@@ -70,7 +70,7 @@ namespace PeldaRa.PlugIns.Acquisition.AFM
             Library.Global.application.ApplicationSettings.Settings.DocControlView.ViewStage.DataViewIndex = 0;
             Analysis a = new Analysis(ParentDocumentControl.Document, false);
             // The cursor X is truncated to an integer position index.
-            PeldaRa.Document.Document doc = a.CreatePositionDocument((int)ParentDocumentControl.CursorPosition.X, AcquisitionMode.SpatiallyResolvedData_Spectroscopy);
+            PeldaRa.Document.Document doc = a.CreatePositionDocument((int)ParentDocumentControl.CursorPosition.X, AcquisitionMode.None);
             if (doc == null)
                 return;
             if (setNanToZero)

@@ -678,7 +678,7 @@ namespace PeldaRa.PlugIns.Acquisition.AFM
                 docAFM = new Document.Document(PointGridWidth, PointGridHeight);
                 docAFM.ViewDisplayMode = "Image";
                 docAFM.xCalibration = new Document.xCalibration(docAFM);
-                docAFM.xCalibration.Type = CalibType.Interpolated;
+                docAFM.xCalibration.Type = CalibType.Linear;
                 docAFM.xCalibration.InterpolationPointArray.Clear();
                 docAFM.xCalibration.InterpolationPointArray.Add(new Point(1, x));
                 docAFM.xCalibration.InterpolationPointArray.Add(new Point(PointGridWidth,Global.Settings.PointList[Global.Settings.PointList.Count-1].X));
@@ -687,7 +687,7 @@ namespace PeldaRa.PlugIns.Acquisition.AFM
                 docAFM.xCalibration.Label = "µm";
 
                 docAFM.yCalibration = new Document.Calibration();
-                docAFM.yCalibration.Type = CalibType.Interpolated;
+                docAFM.yCalibration.Type = CalibType.Linear;
                 docAFM.yCalibration.InterpolationPointArray.Clear();
                 docAFM.yCalibration.InterpolationPointArray.Add(new Point(1, y));
                 docAFM.yCalibration.InterpolationPointArray.Add(new Point(PointGridHeight, Global.Settings.PointList[Global.Settings.PointList.Count - 1].Y));

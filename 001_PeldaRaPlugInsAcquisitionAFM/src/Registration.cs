@@ -21,7 +21,7 @@ namespace PeldaRa.PlugIns.Acquisition.AFM
             if (!Application.IsKeyAvailable)
                 return;
 
-            if (!Application.IsFeatureAvailable(eKeyFeature.ACQUISITION))
+            if (!Application.IsFeatureAvailable(eKeyFeature.AFM))
                 return;
 
             //Register a new acquisition plugin

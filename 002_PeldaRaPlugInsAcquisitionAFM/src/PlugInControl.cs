@@ -571,12 +571,12 @@ namespace PeldaRa.PlugIns.Acquisition.AFM
         private void SelectedDetector_OnEndAcquire(AcquireEventArgs e)
         {
             PeldaRa.Document.Document doc = acqControl.Document;
-            if (doc.Frames[0].Type != FrameType.ExValue)
+            if (doc.Frames[0].Type != FrameType.Position)
             {
                 for (int z = 0; z < doc.Frames.Count; z++)
                 {
                     doc.Frames[z].ValuePosition = new Point3D(PointList[z].X, PointList[z].Y, 0);
-                    doc.Frames[z].Type = FrameType.ExValue;
+                    doc.Frames[z].Type = FrameType.Position;
                 }
             }
             UpdateProgressBar(((double)frameCnt+1) / (double)PointList.Count);

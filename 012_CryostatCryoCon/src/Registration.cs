@@ -43,7 +43,7 @@ namespace Cryostat.CryoCon
                 // as user data so Method3 receives it.
                 RegisteredPlugIn tmp = RegisterPlugIn(pm.Name, "Cryostat", "panelControl", "Control the Cryostat", false, true, Method3, pm);
 
-                tmp.ShowIn = PlugInType.ImageAnalysis;
+                tmp.ShowIn = PlugInType.Analysis;
             }
         }
 

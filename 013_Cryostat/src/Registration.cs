@@ -31,8 +31,8 @@ namespace Cryostat
             RegisterDriverCryostatPlugIn(cryo);
             foreach (var c in cryo.Cryostats)
             {
-                var plugin = RegisterPlugIn(c.Name, "Cryostat", "panelControl", "Control the Cryostat", false, true, Method3, c, PlugInType.Add, true);
-                plugin.ShowIn = PlugInType.Spectral;
+                var plugin = RegisterPlugIn(c.Name, "Cryostat", "panelControl", "Control the Cryostat", false, true, Method3, c, PlugInType.Tools, true);
+                plugin.ShowIn = PlugInType.Tools;
             }
         }
 

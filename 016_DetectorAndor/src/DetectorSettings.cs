@@ -49,7 +49,7 @@ namespace DetectorAndor
         /// <summary>
         /// Exoposure Time unit (Default: 'Second')
         /// </summary>
-        public TimeUnit ExposureTimeUnit = TimeUnit.Second;
+        public TimeUnit ExposureTimeUnit = TimeUnit.second;
         /// <summary>
         /// Number of accumlations; default: 1
         /// </summary>
@@ -73,7 +73,7 @@ namespace DetectorAndor
         /// <summary>
         /// Unit of the Delay between frames. Default is 'Second'
         /// </summary>
-        public TimeUnit NumberOfFramesDelayUnit = TimeUnit.Second;
+        public TimeUnit NumberOfFramesDelayUnit = TimeUnit.second;
         /// <summary>
         /// Current TemperatureSetPoint
         /// </summary>

@@ -32,7 +32,7 @@ namespace DetectorGarrilia
 	public class SettingsGeneral
 	{
 		public double ExposureTime = 0;
-        public TimeUnit ExposureTimeUnit = TimeUnit.ms;
+        public TimeUnit ExposureTimeUnit = TimeUnit.millisecond;
         /// <summary>ExposureTime (ms) as the whole milliseconds the camera takes.</summary>
         [XmlIgnore] public int ExposureTimeMillis { get { return (int)Math.Round(ExposureTime); } }
 		/// <summary>
@@ -43,7 +43,7 @@ namespace DetectorGarrilia
 		public bool AccumulationsCalcAverage = false;
 		public int NumberOfFrames = 1;
 		public double NumberOfFramesDelay = 0;
-		public TimeUnit NumberOfFramesDelayUnit = TimeUnit.ms;
+		public TimeUnit NumberOfFramesDelayUnit = TimeUnit.millisecond;
 		public double TemperatureSetPoint = 0;
         public double TemperatureLastValue = 0;
         public int CoolingFanModeIndex = 0;

@@ -91,7 +91,7 @@ namespace Detector
             // Regions with one region covering the full sensor.
             AddParameter(eParameters.ExposureTime, "Exposure Time in Milliseconds", (Double)0);
             AddParameter(eParameters.Regions, "Region of Interests", new List<RegionDefinition>());
-            AddParameter(eParameters.ColorMode, "Color Mode", ColorMode.RGB);
+            AddParameter(eParameters.ColorMode, "Color Mode", ColorMode.Color_RGB);
             AddParameter(eParameters.NoOfFrames, "No Of Frames", 1);
         }
 
@@ -947,7 +947,7 @@ namespace Detector
             }
 
             // The colour mode is set to RGB to match the packed pixel values.
-            SetParameterValue(eParameters.ColorMode, ColorMode.RGB, true);
+            SetParameterValue(eParameters.ColorMode, ColorMode.Color_RGB, true);
             return frame;
         }
 

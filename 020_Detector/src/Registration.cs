@@ -34,7 +34,7 @@ namespace Detector
             // Register acquisition method
             RegisteredPlugIn ok = RegisterPlugIn("IDS Imaging", "Standard", "CCD", "Imaging with IDS cameras", false, true, MethodAcquisition, null, PlugInType.Acquisition);
             // Shown in the main menu and usable without an open document.
-            ok.ShowIn = PlugInType.MainMenu;
+            ok.ShowIn = PlugInType.Acquisition;
             ok.IsDocumentNeeded = false;
         }
 

@@ -559,7 +559,7 @@ namespace Detector
                 PeldaRa.Document.Frame frame = detector.AcquireFrame();
 
                 // Converted to grayscale so the stored flatfield holds a single channel.
-                frame.Data = frame.GetDataAsGrayscale(PeldaRa.Document.ColorMode.Gray);
+                frame.Data = frame.GetDataAsGrayscale(PeldaRa.Document.ColorMode.Grayscale);
 
                 // Möglichst starkes Binning für im Anschluss möglichst schnelle Smoothing Befehle
                 // Den größten Faktor aus 8, 4, 2 suchen, der X und Y der Frame Größe teilt

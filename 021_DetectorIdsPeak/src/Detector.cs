@@ -41,7 +41,7 @@ namespace DetectorIdsPeak
 
             AddParameter(eParameters.ExposureTime, "Exposure Time in Milliseconds", 0d);
             AddParameter(eParameters.RegionList, "Region of Interests", new List<PeldaRa.Hardware.Detector.RegionDefinition>());
-            AddParameter(eParameters.ColorMode, "Color Mode", PeldaRa.Document.ColorMode.RGB);
+            AddParameter(eParameters.ColorMode, "Color Mode", PeldaRa.Document.ColorMode.Color_RGB);
             AddParameter(eParameters.NumberOfFrames, "No Of Frames", 1);
         }
 
@@ -1468,7 +1468,7 @@ namespace DetectorIdsPeak
             }
 
 
-            SetParameterValue(eParameters.ColorMode, PeldaRa.Document.ColorMode.RGB, true);
+            SetParameterValue(eParameters.ColorMode, PeldaRa.Document.ColorMode.Color_RGB, true);
             return frame;
         }
 

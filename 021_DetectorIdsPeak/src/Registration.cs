@@ -32,7 +32,7 @@ namespace DetectorIdsPeak
 
             // The acquisition entry calls MethodAcquisition and needs no open document.
             p = RegisterPlugIn("IDS Imaging", "Standard", "CCD", "Imaging with IDS cameras", false, true, MethodAcquisition);
-            p.ShowIn = PlugInType.Navigation;
+            p.ShowIn = PlugInType.Acquisition;
             p.IsDocumentNeeded = false;
 		}
 

@@ -48,7 +48,7 @@ namespace Detector
             if (detector == null) return false;
 
 			// Show the demo mode check box only at administrator level
-			if (Application.UserLevel == PeldaRa.Library.PlugInSystem.UserLevels.Administrator)
+			if (Application.UserLevel == PeldaRa.Library.PlugInSystem.UserLevels.System)
 				ctrlCheckDemoMode.Visibility = Visibility.Visible;
 
 			ctrlChannel.SelectedIndex = this.detector.Settings.ChannelIndex;

@@ -112,7 +112,7 @@ namespace DetectorPiCam.Controls
                 parent.ctrlADC.ctrlSpeed.SelectHighestSpeed();
                 if (acquisitionControl != null)
                 {
-                    acquisitionControl.DisplayMode = DisplayMode.FullChip;
+                    acquisitionControl.DisplayMode = DisplayMode.ImageXY;
                 }
             }
             else if (sender == ctrlFullSensorBinned)
@@ -123,7 +123,7 @@ namespace DetectorPiCam.Controls
                 parent.ctrlADC.ctrlSpeed.SelectHighestSpeed();
                 if (acquisitionControl != null)
                 {
-                    acquisitionControl.DisplayMode = DisplayMode.FullChip;
+                    acquisitionControl.DisplayMode = DisplayMode.ImageXY;
                 }
             }
             else if (sender == ctrlRowsBinned)
@@ -134,7 +134,7 @@ namespace DetectorPiCam.Controls
                 parent.ctrlADC.ctrlSpeed.SelectLowestSpeed();
                 if (acquisitionControl != null)
                 {
-                    acquisitionControl.DisplayMode = DisplayMode.Line;
+                    acquisitionControl.DisplayMode = DisplayMode.Graph;
                 }
             }
             else if (sender == ctrlCustom)
@@ -145,7 +145,7 @@ namespace DetectorPiCam.Controls
                 parent.ctrlADC.ctrlSpeed.SelectLowestSpeed();
                 if (acquisitionControl != null)
                 {
-                    acquisitionControl.DisplayMode = DisplayMode.Line;
+                    acquisitionControl.DisplayMode = DisplayMode.Graph;
                 }
             }
         }

@@ -66,7 +66,7 @@ namespace Detector
             AddParameter(eParameters.NoOfAccumulations, "No Of Accumulations", 1);
             AddParameter(eParameters.AccumulationInBackground, "Accumulations in Background", false);
             AddParameter(eParameters.RegionOfInterests, "Region of Interests", new System.Collections.Generic.List<RegionDefinition>());
-            AddParameter(eParameters.Spectra_ColorMode, "Color Mode", PeldaRa.Document.ColorMode.GrayScale);
+            AddParameter(eParameters.Spectra_ColorMode, "Color Mode", PeldaRa.Document.ColorMode.Grayscale);
             AddParameter(eParameters.Image_Rotate, "Rotate 90°", false);
             AddParameter(eParameters.Image_FlipHorizontal, "Flip Horizontal", false);
             AddParameter(eParameters.Image_FlipVertical, "Flip Vertical", false);

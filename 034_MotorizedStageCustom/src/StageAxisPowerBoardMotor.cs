@@ -46,7 +46,7 @@ namespace MotorizedStage.Custom
             linearStageMotor = motor;
         }
 
-        public override MicroscopeAxisUnit UsedUnit { get { return MicroscopeAxisUnit.MILLIMETER; } }
+        public override MicroscopeAxisUnit UsedUnit { get { return MicroscopeAxisUnit.mm; } }
 
         public override bool CanSetToZero { get { return true; } }
 

@@ -34,7 +34,7 @@ namespace MotorizedStage
             this.xSpeedFast = 10;
             this.xSpeedJoystick = 10;
             this.xLimitSwitch = MicroscopeLimitSwitchType.NormallyClosed;
-            this.xUnit = MicroscopeAxisUnit.Micrometer;
+            this.xUnit = MicroscopeAxisUnit.microm;
 
             this.yIsAvailable = true;
             this.yClosedLoopMode = false;
@@ -44,7 +44,7 @@ namespace MotorizedStage
             this.ySpeedFast = 10;
             this.ySpeedJoystick = 10;
             this.yLimitSwitch = MicroscopeLimitSwitchType.NormallyClosed;
-            this.yUnit = MicroscopeAxisUnit.Micrometer;
+            this.yUnit = MicroscopeAxisUnit.microm;
 
             this.zIsAvailable = true;
             this.zClosedLoopMode = true;
@@ -54,7 +54,7 @@ namespace MotorizedStage
             this.zSpeedFast = 2;
             this.zSpeedJoystick = 1;
             this.zLimitSwitch = MicroscopeLimitSwitchType.NormallyOpened;
-            this.zUnit = MicroscopeAxisUnit.Micrometer;
+            this.zUnit = MicroscopeAxisUnit.microm;
         }
 
         public Guid GUID = Guid.Empty;

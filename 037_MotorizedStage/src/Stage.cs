@@ -28,7 +28,7 @@ namespace MotorizedStage
         public AdFoConParams afcParams = new AdFoConParams();
         public AdFoConSettings AfcSettings = new AdFoConSettings();
         public AdFoConParamSet activeAFCParamSet = new AdFoConParamSet();
-        public AFCWaitMode AFCWaitMode = AFCWaitMode.NoWait;
+        public AFCWaitMode AFCWaitMode = AFCWaitMode.None;
         public bool AFCContinueAfterExternal = false;
         internal PlugInControl control = null;
 
@@ -616,7 +616,7 @@ namespace MotorizedStage
                 lf210.binning = activeAFCParamSet.Binning;
                 lf210.adjustLaserPowerAuto = activeAFCParamSet.LaserPowerAutoAdjustEnabled;
                 // Every enable starts with a fresh reference measurement.
-                SetAdFoConState(AFCState.GetReference);
+                SetAdFoConState(AFCState.SearchReference);
                 afcWorker.DoWork += new DoWorkEventHandler(backgroundWorker_DoWork);
                 afcWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(backgroundWorker_RunWorkerCompleted);
                 afcWorker.ProgressChanged += new ProgressChangedEventHandler(afcWorker_ProgressChanged);
@@ -663,9 +663,9 @@ namespace MotorizedStage
         public override void StagePositionChanged()
         {
             // Any stage move outside the reference step sends the loop back to coarse search.
-            if (AdFoConState != AFCState.GetReference)
+            if (AdFoConState != AFCState.SearchReference)
             {
-                AdFoConState = AFCState.LostFocusInternal;
+                AdFoConState = AFCState.StartSearching;
             }
         }
 
@@ -713,7 +713,7 @@ namespace MotorizedStage
                     int targetCounter = 0;
                     switch (AdFoConState)
                     {
-                        case AFCState.GetReference:
+                        case AFCState.SearchReference:
                             string debug;
                             lf210.ClearBuffer();
                             debug = lf210.SetTarget();
@@ -755,22 +755,22 @@ namespace MotorizedStage
                                 afcParams.paramDown.inFocusRangeRough = (int)(Math.Abs(afcParams.paramDown.deltaLaser) / fact1);
                                 afcParams.paramDown.inFocusRangeFine = (int)(Math.Abs(afcParams.paramDown.deltaLaser) / fact2);
                                 lstZ = new List<double>();
-                                AdFoConState = AFCState.CoarseSearch;
+                                AdFoConState = AFCState.Searching;
                             }
                             else
                             {
                                 // The state is set before throwing so the loop does not retry the
-                                // reference. No case handles ReferenceFailure, so later passes
+                                // reference. No case handles ReferenceNotFound, so later passes
                                 // only sleep.
-                                AdFoConState = AFCState.ReferenceFailure;
+                                AdFoConState = AFCState.ReferenceNotFound;
                                 throw new Exception("error reference");
                             }
                             break;
-                        case AFCState.LostFocusInternal:
+                        case AFCState.StartSearching:
                             lstZ.Clear();
-                            AdFoConState = AFCState.CoarseSearch;
+                            AdFoConState = AFCState.Searching;
                             break;
-                        case AFCState.CoarseSearch:
+                        case AFCState.Searching:
                             // The wait before each reading is Rough_Damping milliseconds plus
                             // targetCounter.
                             System.Threading.Thread.Sleep(activeAFCParamSet.Rough_Damping + targetCounter);
@@ -787,7 +787,7 @@ namespace MotorizedStage
                                 baseSteps = 1;
                                 targetCounter = 0;
                                 lstZ.Clear();
-                                if (activeAFCParamSet.Fine_IsEnabled) AdFoConState = AFCState.FineSearch;
+                                if (activeAFCParamSet.Fine_IsEnabled) AdFoConState = AFCState.SearchingFine;
                                 else AdFoConState = AFCState.InFocus;
                             }
                             else
@@ -862,13 +862,13 @@ namespace MotorizedStage
                                 }
                                 else
                                 {
-                                    // Abort mode stops at FocusFailure. Otherwise a Failure_Range
+                                    // Stop mode stops at NotFound. Otherwise a Failure_Range
                                     // breach returns to the reference height and counts as in
                                     // focus. A Complete_Range breach only waits as
                                     // LostFocusExternal.
-                                    if (afcParams.failureMode == AFCFailureMode.Abort)
+                                    if (afcParams.failureMode == AFCFailureMode.Stop)
                                     {
-                                        AdFoConState = AFCState.FocusFailure;
+                                        AdFoConState = AFCState.NotFound;
                                     }
                                     else
                                     {
@@ -886,7 +886,7 @@ namespace MotorizedStage
                                 }
                             }
                             break;
-                        case AFCState.FineSearch:
+                        case AFCState.SearchingFine:
                             System.Threading.Thread.Sleep(activeAFCParamSet.Fine_Damping);
                             lf210.ClearBuffer();
                             delta = lf210.GetDelta(2);
@@ -938,13 +938,13 @@ namespace MotorizedStage
                                 }
                                 if (tooBig)
                                 {
-                                    if (afcParams.failureMode == AFCFailureMode.Abort)
+                                    if (afcParams.failureMode == AFCFailureMode.Stop)
                                     {
-                                        AdFoConState = AFCState.FocusFailure;
+                                        AdFoConState = AFCState.NotFound;
                                     }
                                     else
                                     {
-                                        if (afcParams.mode == AFCMode.Raman && AFCWaitMode == AFCWaitMode.WaitForStart)
+                                        if (afcParams.mode == AFCMode.Raman && AFCWaitMode == AFCWaitMode.WaitForExternal)
                                         {
                                             double oldZ = zAxis.PositionInMillimeter.Value;
                                             // AFC_RamanOffset is in microns. Example: 5 gives
@@ -981,7 +981,7 @@ namespace MotorizedStage
                             // In Raman wait mode each focus hold moves to the offset and waits for
                             // the external go-ahead. Then it moves back, and the loop keeps
                             // re-entering this state.
-                            if (afcParams.mode == AFCMode.Raman && AFCWaitMode == AFCWaitMode.WaitForStart)
+                            if (afcParams.mode == AFCMode.Raman && AFCWaitMode == AFCWaitMode.WaitForExternal)
                             {
                                 double oldZ = zAxis.PositionInMillimeter.Value;
                                 double newZ = oldZ + Settings.AFC_RamanOffset / 1000.0;

@@ -296,19 +296,19 @@ namespace MotorizedStage
                 switch (Name)
                 {
                     case "X":
-                        if (StageParent.Settings.xLimitSwitch == MicroscopeLimitSwitchType.Normal)
+                        if (StageParent.Settings.xLimitSwitch == MicroscopeLimitSwitchType.Available)
                         {
                             return true;
                         }
                         break;
                     case "Y":
-                        if (StageParent.Settings.yLimitSwitch == MicroscopeLimitSwitchType.Normal)
+                        if (StageParent.Settings.yLimitSwitch == MicroscopeLimitSwitchType.Available)
                         {
                             return true;
                         }
                         break;
                     case "Z":
-                        if (StageParent.Settings.zLimitSwitch == MicroscopeLimitSwitchType.Normal)
+                        if (StageParent.Settings.zLimitSwitch == MicroscopeLimitSwitchType.Available)
                         {
                             return true;
                         }

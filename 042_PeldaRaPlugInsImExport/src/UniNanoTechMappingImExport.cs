@@ -88,7 +88,7 @@ namespace PeldaRa.PlugIns.ImExport
                         frames = xDim * yDim * zDim;
 
                         var doc = new Document.Document(xData, yData, frames);
-                        doc.xCalibration = new xCalibration(doc, CalibType.Spectrum, Unit.Raman);
+                        doc.xCalibration = new xCalibration(doc, CalibType.Spectrum, Unit.relWavenumber);
                         
                         double[] xAxis = new double[xData];
                         for (int i = 0; i < xData; ++i)
@@ -97,8 +97,8 @@ namespace PeldaRa.PlugIns.ImExport
                         }
                         doc.xCalibration.ValueArray = xAxis;
                         doc.xCalibration.LaserWave = laserWave;
-                        doc.xCalibration.Unit = Unit.RamanCm;
-                        doc.xCalibration.DisplayUnit = Unit.RamanCm;
+                        doc.xCalibration.Unit = Unit.relWavenumber;
+                        doc.xCalibration.DisplayUnit = Unit.relWavenumber;
 
                         for (int i = 0; i < frames; ++i)
                         {
@@ -125,7 +125,7 @@ namespace PeldaRa.PlugIns.ImExport
                             }
                             doc.Frames[i].ValuePosition = new Point3D(xPos, yPos, zPos);
                             
-                            doc.Frames[i].Type = FrameType.Map;
+                            doc.Frames[i].Type = FrameType.Position;
                             for (int j = 0; j < xData; ++j)
                             {
                                 doc.Frames[i].Data[j] = XML.StringToDouble(tmp[j + 4]);

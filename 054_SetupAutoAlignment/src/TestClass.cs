@@ -46,13 +46,13 @@ namespace Setup.AutoAlignment
             // Settings must be loaded before registration, because the pinhole port used below
             // comes from them.
             Global.LoadSettings();
-            RegisteredPlugIn pi = RegisterPlugIn("Auto Alignment", "Alignment", "panel3", "Auto Alignment", false, true, MethodAutoAlignment, null, PlugInType.AcquisitionDocument, false);
+            RegisteredPlugIn pi = RegisterPlugIn("Auto Alignment", "Alignment", "panel3", "Auto Alignment", false, true, MethodAutoAlignment, null, PlugInType.Acquisition, false);
 
             // The pinhole panel is registered only when the wheel opens on the configured serial
             // port, so it is absent from the menu without the device.
             if (Global.ThorlabsPinhole.Open(Global.Settings.PinholeComPort))
             {
-                RegisteredPlugIn pich = RegisterPlugIn("Pinhole", "Additionals", "panel3", "Pinhole", false, true, MethodPinhole, null, PlugInType.ApplicationPanel, false);
+                RegisteredPlugIn pich = RegisterPlugIn("Pinhole", "Additionals", "panel3", "Pinhole", false, true, MethodPinhole, null, PlugInType.Tools, false);
             }
         }
     

@@ -39,7 +39,7 @@ namespace PeldaRa.Math.CurveFitting
     public double HeightLimits = 1;
     public bool IsHeightFixed = false;
 
-    public CurveType CurveType = CurveType.Gaussian;
+    public CurveType CurveType = CurveType.Gauss;
 
     /// <summary>
     /// Evaluates this peak at every integer pixel index from 0 to xDim - 1, so the result has one

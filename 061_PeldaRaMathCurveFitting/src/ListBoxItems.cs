@@ -29,7 +29,7 @@ namespace PeldaRa.Math.CurveFitting
         public ListBoxItemCurve()
         {
             Loaded += (s, e) => Content = string.Format("Curve: position {0:#0.00}, height {1:#0.0}, width {2:#0.0} px",
-                Conversion.ChangeUnit(PositionWavelength, Unit.nm, PositionUnit, PositionLaserWavelength), CurveHeight, CurveWidthInPixels);
+                Conversion.ChangeUnit(PositionWavelength, Unit.Nanometer, PositionUnit, PositionLaserWavelength), CurveHeight, CurveWidthInPixels);
         }
     }
 

@@ -10,7 +10,7 @@ namespace PeldaRa.Math.CurveFitting
         public void main()
         {
             Global.LoadSettings();
-            RegisterPlugIn("Curve Fitting", "Analysis", "CurveFitting", "Fit curves to the spectrum of the active document", false, true, ShowUI, null, PlugInType.Window);
+            RegisterPlugIn("Curve Fitting", "Analysis", "CurveFitting", "Fit curves to the spectrum of the active document", false, true, ShowUI, null, PlugInType.Analysis);
         }
 
         public bool ShowUI(PeldaRa.Document.Document doc, IDocumentControl docWindow, object data)

@@ -177,7 +177,7 @@ namespace PeldaRa.Math.CurveFitting
 			UpdateDocumentsView();
 		}
 
-		private double[] Optimize(PeldaRa.Document.Frame frame, double offset, List<double[]> parameters, mp_par[] pars, CurveType curveType = CurveType.Default)
+		private double[] Optimize(PeldaRa.Document.Frame frame, double offset, List<double[]> parameters, mp_par[] pars, CurveType curveType = CurveType.Lorentz)
 		{
 			if(Document == null)
 				return null;
@@ -309,7 +309,7 @@ namespace PeldaRa.Math.CurveFitting
 			if(viewGraph == null)
 				return null;
 
-			this.xCalibrationWavelengthArray = this.Document.GetCalibrationArray(Unit.Wavelength);
+			this.xCalibrationWavelengthArray = this.Document.GetCalibrationArray(Unit.Nanometer);
 			double[] xCalibration = ((PeldaRa.Document.Calibration)this.Document.xCalibration).ValueArray;
 
 			GenerateItemList();
@@ -450,7 +450,7 @@ namespace PeldaRa.Math.CurveFitting
 			if(viewGraph == null)
 				return null;
 
-			this.xCalibrationWavelengthArray = this.Document.GetCalibrationArray(Unit.Wavelength);
+			this.xCalibrationWavelengthArray = this.Document.GetCalibrationArray(Unit.Nanometer);
 			double[] xCalibration = ((PeldaRa.Document.Calibration)this.Document.xCalibration).ValueArray;
 
 			GenerateItemList();

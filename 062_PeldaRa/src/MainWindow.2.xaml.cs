@@ -95,7 +95,7 @@ namespace PeldaRa
     {
       get
       {
-        if ((userLevel == UserLevels.Undefined || userLevel == UserLevels.ReadOnly) && File.Exists(Global.StartupPath + "\\NoPassword.txt"))
+        if (userLevel == UserLevels.None && File.Exists(Global.StartupPath + "\\NoPassword.txt"))
           return UserLevels.Admin;
         else
           return userLevel;

@@ -442,8 +442,8 @@ namespace PeldaRa
 
                         switch (postproc.Behavior)
                         {
-                            case PostprocessingBehavior.MenuItem:
-                            case PostprocessingBehavior.Button: 
+                            case PostprocessingBehavior.IsChild:
+                            case PostprocessingBehavior.None: 
                                 if (postproc.ShowName)
                                     button.Label = postproc.Name;
 
@@ -465,7 +465,7 @@ namespace PeldaRa
 
                                 button.Click += buttonRegisteredPostprocessing_Click;
 
-                                if (postproc.Behavior == PostprocessingBehavior.Button || postproc.Parent == null)
+                                if (postproc.Behavior == PostprocessingBehavior.None || postproc.Parent == null)
                                 {
                                     if (panel != null)
                                         panel.Children.Add(button);
@@ -474,7 +474,7 @@ namespace PeldaRa
                                 }
                                 else
                                 {
-                                    // A MenuItem with a Parent is not placed in the ribbon but
+                                    // An IsChild entry with a Parent is not placed in the ribbon but
                                     // becomes the PopupContent of the parent's SplitButton. This
                                     // only works if the parent came earlier in
                                     // Postprocessing.PlugIns, because its ApplicationButton is set
@@ -495,7 +495,7 @@ namespace PeldaRa
 
                                 break;
 
-                            case PostprocessingBehavior.SplitButton:
+                            case PostprocessingBehavior.HasChildren:
 
                                 if (postproc.ShowName)
                                     Splitbutton.Label = postproc.Name;

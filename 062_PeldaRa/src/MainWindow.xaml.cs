@@ -51,10 +51,10 @@ namespace PeldaRa
         private void OnAppMenuOptions(object sender, RoutedEventArgs e)
         {
             // With beginner/expert mode turned off, options open without any check. With it on,
-            // Specialist level is required.
+            // System level is required.
             bool checkUserLevelTrueFalse = !Global.application.ApplicationSettings.Settings.General.UseBeginnerExpertMode;
             if (!checkUserLevelTrueFalse)
-                checkUserLevelTrueFalse = CheckUserLevel(UserLevels.Specialist, true);
+                checkUserLevelTrueFalse = CheckUserLevel(UserLevels.System, true);
 
             if (checkUserLevelTrueFalse)
             {
@@ -81,17 +81,17 @@ namespace PeldaRa
 
             IniFile iniFile = new IniFile(Global.StartupPath + "\\PlugIns\\plugins.ini");
 
-            // Plug-in buttons are refreshed only when the level changes away from FactoryDefault.
-            if (userLevel == UserLevels.FactoryDefault)
+            // Plug-in buttons are refreshed only when the level changes away from None.
+            if (userLevel == UserLevels.None)
             {
             }
-            else if (oldLevel == UserLevels.FactoryDefault)
+            else if (oldLevel == UserLevels.None)
             {
                 UpdateRegisteredPlugInButtons();
             }
 
             // The level is remembered so the next call can detect a change away from
-            // FactoryDefault.
+            // None.
             oldLevel = userLevel;
         }
 
@@ -496,8 +496,8 @@ namespace PeldaRa
                         // every frame qualifies. The time view goes off if any frame has a zero
                         // timestamp or there is only one frame.
                         if (frame.TimeStamp == 0 || doc.Frames.Count == 1) ctrlAnalysisViewsTime.IsEnabled = false;
-                        if (frame.Type != FrameType.Stage) ctrlAnalysisViewsStage.IsEnabled = false;
-                        if (frame.Type != FrameType.Temperatore) ctrlAnalysisViewsTemperature.IsEnabled = false;
+                        if (frame.Type != FrameType.Position) ctrlAnalysisViewsStage.IsEnabled = false;
+                        if (frame.Type != FrameType.Temperature) ctrlAnalysisViewsTemperature.IsEnabled = false;
                         if (frame.Type != FrameType.Angle) ctrlAnalysisViewsAngle.IsEnabled = false;
                         if (frame.ValueCustom == null) ctrlAnalysisViewsCustom.IsEnabled = false;
                     }

@@ -132,7 +132,7 @@ namespace PeldaRa
             if (ActiveDocumentControl == null) return;
             if (sender == ctrlAnalysisViewsTime)
             {
-                Controls.AnalysisWindows.AnalysisWindow wnd = new Controls.AnalysisWindows.AnalysisWindow(PeldaRa.Document.AnalysisType.TimeProfile);
+                Controls.AnalysisWindows.AnalysisWindow wnd = new Controls.AnalysisWindows.AnalysisWindow(PeldaRa.Document.AnalysisType.Time);
                 wnd.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                 wnd.Owner = this;
                 wnd.Show();
@@ -159,7 +159,7 @@ namespace PeldaRa
             }
             else if (sender == ctrlAnalysisViewsAngle)
             {
-                Controls.AnalysisWindows.AnalysisWindow wnd = new Controls.AnalysisWindows.AnalysisWindow(PeldaRa.Document.AnalysisType.AngularProfile);
+                Controls.AnalysisWindows.AnalysisWindow wnd = new Controls.AnalysisWindows.AnalysisWindow(PeldaRa.Document.AnalysisType.Angle);
                 wnd.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                 wnd.Owner = this;
                 wnd.Show();
@@ -213,14 +213,14 @@ namespace PeldaRa
             wnd.ShowDialog();
         }
         /// <summary>
-        /// Expert mode needs the Authorised level. When the check fails, the button is reset to
+        /// Expert mode needs the System level. When the check fails, the button is reset to
         /// unchecked instead of leaving the UI in expert state.
         /// </summary>
         private void btnBeginnerExpert_OnCheckedChanged(object sender, RoutedEventArgs e)
         {
             if (btnBeginnerExpert.IsChecked)
             {
-                if (CheckUserLevel(UserLevels.Authorised, true))
+                if (CheckUserLevel(UserLevels.System, true))
                 {
                     Library.Global.CurrentUserMode = Library.UserMode.Expert;
                     Library.Global.UserModeHasChanged();

@@ -131,7 +131,7 @@ namespace PeldaRa
                         {
                             switch (d.Type)
                             {
-                                case Document.DocType.Spectrum:
+                                case Document.DocType.Spectra:
                                     // Example: an unlabelled spectrum with dimensions 1024, 1, 1
                                     // shows "Spectra (1024, 1, 1)"; labelled "Raman" it shows
                                     // "Raman (1024, 1, 1)". Only this case leaves Tag unset when
@@ -146,7 +146,7 @@ namespace PeldaRa
                                     node.Items.Add(item);
                                     AddChilds(item, d.ChildDocuments);
                                     break;
-                                case Document.DocType.PixelImage:
+                                case Document.DocType.Image:
                                     if (d.Label == "") label = "Image (" + d.xDim.ToString() + ", " + d.yDim.ToString() + ", " + d.zDim.ToString() + ")";
                                     else label = d.Label + " (" + d.xDim.ToString() + ", " + d.yDim.ToString() + ", " + d.zDim.ToString() + ")";
                                     item = CreateItem(label, "pack://application:,,,/VistaControl;component/images/navigator/treeview/image.png");
@@ -323,7 +323,7 @@ namespace PeldaRa
             // File nodes show the name without extension, carry the full path as tooltip and use
             // FileContextMenu. The method returns the node's index among the top-level items.
             TreeViewItem item = CreateItem(System.IO.Path.GetFileNameWithoutExtension(docFile.Filename), "images/navigator/treeview/file.png");
-            item.Tag = CreateTag(docFile.Filename, Document.DocType.None, docFile);
+            item.Tag = CreateTag(docFile.Filename, Document.DocType.NotDefined, docFile);
             item.ContextMenu = FileContextMenu;
             item.ToolTip = docFile.Filename;
             item.MouseRightButtonDown += new MouseButtonEventHandler(new_MouseRightButtonDown);
@@ -483,11 +483,11 @@ namespace PeldaRa
             {
                 switch (doc.Type)
                 {
-                    case Document.DocType.Spectrum:
+                    case Document.DocType.Spectra:
                         if (doc.Label == "") label = "Spectra (" + doc.xDim.ToString() + ", " + doc.yDim.ToString() + ", " + doc.zDim.ToString() + ")";
                         else label = doc.Label + " (" + doc.xDim.ToString() + ", " + doc.yDim.ToString() + ", " + doc.zDim.ToString() + ")";
                         break;
-                    case Document.DocType.PixelImage:
+                    case Document.DocType.Image:
                         if (doc.Label == "") label = "Image (" + doc.xDim.ToString() + ", " + doc.yDim.ToString() + ", " + doc.zDim.ToString() + ")";
                         else label = doc.Label + " (" + doc.xDim.ToString() + ", " + doc.yDim.ToString() + ", " + doc.zDim.ToString() + ")";
                         break;
@@ -680,11 +680,11 @@ namespace PeldaRa
             TreeViewItem item = (TreeViewItem)sender;
             // A double-click also reaches each enclosing document item, which has the same handler
             // attached. Only the selected item raises the event, so it fires once. File nodes,
-            // tagged DocType.None, never raise it.
+            // tagged DocType.NotDefined, never raise it.
             if (item.IsSelected)
             {
                 NavigatorItemTag tag = (NavigatorItemTag)item.Tag;
-                if (tag.Type != Document.DocType.None)
+                if (tag.Type != Document.DocType.NotDefined)
                 {
                     RoutedEventArgs newEventArgs = new RoutedEventArgs();
                     newEventArgs.RoutedEvent = Navigator.OnSelectedDocumentChangedEvent;

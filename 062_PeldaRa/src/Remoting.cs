@@ -619,7 +619,7 @@ namespace PeldaRa
                 if (OpenAcquisitionWindow())
                 {
                     AcquisitionControl acqControl = acqWindow.Content as AcquisitionControl;
-                    acqControl.AcquisitionState = PeldaRa.Controls.Acquisition.AcquisitionState.Idle;
+                    acqControl.AcquisitionState = PeldaRa.Controls.Acquisition.AcquisitionState.None;
                 }
             }
             catch (Exception e)

@@ -142,7 +142,7 @@ namespace PeldaRa
 
                 switch (param.Type)
                 {
-                    case Library.PlugInSystem.Parameters.ParamTypes.Bool:
+                    case Library.PlugInSystem.Parameters.ParamTypes.ppBool:
 
                         CheckBox checkbox = new CheckBox();
                         checkbox.HorizontalContentAlignment = HorizontalAlignment.Left;
@@ -154,8 +154,8 @@ namespace PeldaRa
 
                         break;
 
-                    case Library.PlugInSystem.Parameters.ParamTypes.Double:
-                    case Library.PlugInSystem.Parameters.ParamTypes.Generic:
+                    case Library.PlugInSystem.Parameters.ParamTypes.ppDouble:
+                    case Library.PlugInSystem.Parameters.ParamTypes.ppFloat:
                         panel = new StackPanel();
                         panel.Orientation = Orientation.Horizontal;
                         panel.Children.Add(new TextBlock() { Text = param.Name, Width = 120 });
@@ -164,7 +164,7 @@ namespace PeldaRa
                         this.ctrlSettings.Children.Add(panel);
                         break;
 
-                    case Library.PlugInSystem.Parameters.ParamTypes.Integer:
+                    case Library.PlugInSystem.Parameters.ParamTypes.ppInt:
                         panel = new StackPanel();
                         panel.Orientation = Orientation.Horizontal;
                         panel.Children.Add(new TextBlock() { Text = param.Name, Width = 120 });
@@ -173,7 +173,7 @@ namespace PeldaRa
                         this.ctrlSettings.Children.Add(panel);
                         break;
 
-                    case Library.PlugInSystem.Parameters.ParamTypes.String:
+                    case Library.PlugInSystem.Parameters.ParamTypes.ppString:
                         panel = new StackPanel();
                         panel.Orientation = Orientation.Horizontal;
                         panel.ToolTip = param.Description;
@@ -194,7 +194,7 @@ namespace PeldaRa
 
                         break;
 
-                    case Library.PlugInSystem.Parameters.ParamTypes.Filename:
+                    case Library.PlugInSystem.Parameters.ParamTypes.ppFilename:
 
                         StackPanel panelFilename = new StackPanel();
                         panelFilename.Orientation = Orientation.Horizontal;
@@ -298,21 +298,21 @@ namespace PeldaRa
                             Library.PlugInSystem.Parameters.Param function = control2.Tag as Library.PlugInSystem.Parameters.Param;
                             switch (function.Type)
                             {
-                                case Library.PlugInSystem.Parameters.ParamTypes.Bool:
+                                case Library.PlugInSystem.Parameters.ParamTypes.ppBool:
                                     function.SetValue(((CheckBox)control2).IsChecked);
                                     break;
 
-                                case Library.PlugInSystem.Parameters.ParamTypes.Double:
-                                case Library.PlugInSystem.Parameters.ParamTypes.Generic:
+                                case Library.PlugInSystem.Parameters.ParamTypes.ppDouble:
+                                case Library.PlugInSystem.Parameters.ParamTypes.ppFloat:
                                     function.SetValue(((DoubleEditBox)((StackPanel)control2).Children[1]).Value);
                                     break;
 
-                                case Library.PlugInSystem.Parameters.ParamTypes.Integer:
+                                case Library.PlugInSystem.Parameters.ParamTypes.ppInt:
                                     function.SetValue(((IntegerEditBox)((StackPanel)control2).Children[1]).Value);
                                     break;
 
-                                case Library.PlugInSystem.Parameters.ParamTypes.String:
-                                case Library.PlugInSystem.Parameters.ParamTypes.Filename:
+                                case Library.PlugInSystem.Parameters.ParamTypes.ppString:
+                                case Library.PlugInSystem.Parameters.ParamTypes.ppFilename:
                                     {
                                         StackPanel stackPanel = control2 as StackPanel;
 

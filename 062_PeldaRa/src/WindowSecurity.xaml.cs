@@ -32,28 +32,28 @@ namespace PeldaRa
             switch (TextPassword.Password)
             {
                 case "system":
-                    this.level = UserLevels.Administrator;
+                    this.level = UserLevels.System;
                     this.Close();
                     break;
 
                 case "si_admin":
-                    this.level = UserLevels.GarlerioService;
+                    this.level = UserLevels.SuperAdmin;
                     this.Close();
                     break;
 
 
                 case "admin":
-                    this.level = UserLevels.SuperUser;
+                    this.level = UserLevels.Admin;
                     this.Close();
                     break;
 
                 case "installation":
-                    this.level = UserLevels.Installation;
+                    this.level = UserLevels.Installer;
                     this.Close();
                     break;
 
                 case "developer":
-                    this.level = UserLevels.Developement;
+                    this.level = UserLevels.Developer;
                     this.Close();
                     break;
 

@@ -422,7 +422,7 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.IVT
                             PeldaRa.Document.Document newDocument = new(noOfFrames, 1, 1);
 
                             // Zeitkalibration einrichten
-                            xCalibration timeCalibration = new(newDocument, CalibType.InterpolationPoints, Unit.None);
+                            xCalibration timeCalibration = new(newDocument, CalibType.Linear, Unit.None);
 
                             timeCalibration.Label = this.ctrlTotalTime.GetUnitText();
                             timeCalibration.UseAutoLabel = false;

@@ -22,7 +22,7 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.Scanning
 		private double[] specPositionArray =													null;
 		private Document.Document newDoc =														null;
 		private int posCnt =																	0;
-		private Math.Unit unit =																Math.Unit.wavelengthNM;
+		private Math.Unit unit =																Math.Unit.Nanometer;
 
 		private double start;
 		private double end;
@@ -157,12 +157,12 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.Scanning
 			// For a non-nanometre display unit, the step is recomputed as the nanometre distance
 			// between From and From plus one step, since the same step covers a different
 			// nanometre range at each point in those units.
-			if (ctrlExperimentWavelengthFrom.Unit !=											Math.Unit.wavelengthNM)
+			if (ctrlExperimentWavelengthFrom.Unit !=											Math.Unit.Nanometer)
 			{
 				double from =																	Global.Settings.Scanning.From;
 				double to =																		Math.Conversion.ChangeUnit(ctrlExperimentWavelengthFrom.Value + ctrlWavelengthStep.Value,
 																									ctrlExperimentWavelengthFrom.Unit,
-																									Math.Unit.wavelengthNM,
+																									Math.Unit.Nanometer,
 																									ctrlExperimentWavelengthFrom.Laserwave);
 				Global.Settings.Scanning.Step =													System.Math.Abs(to - from);
 			}
@@ -304,12 +304,12 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.Scanning
 		private bool PointByPoint_Start()
 		{
 			acqControl.SettingsControl.SelectedSetup.UseSpecSpecial = true;
-			if (ctrlExperimentWavelengthFrom.Unit !=											Math.Unit.wavelengthNM)
+			if (ctrlExperimentWavelengthFrom.Unit !=											Math.Unit.Nanometer)
 			{
 				double from =																	Global.Settings.Scanning.From;
 				double to =																		Math.Conversion.ChangeUnit(ctrlExperimentWavelengthFrom.Value + ctrlWavelengthStep.Value,
 																									ctrlExperimentWavelengthFrom.Unit,
-																									Math.Unit.wavelengthNM,
+																									Math.Unit.Nanometer,
 																									ctrlExperimentWavelengthFrom.Laserwave);
 				Global.Settings.Scanning.Step =													System.Math.Abs(to - from);
 			}
@@ -369,11 +369,11 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.Scanning
 					double val =																start + i * step;
 					specPositionArray[i] =														Math.Conversion.ChangeUnit(val,
 																									ctrlExperimentWavelengthFrom.Unit,
-																									Math.Unit.wavelengthNM,
+																									Math.Unit.Nanometer,
 																									ctrlExperimentWavelengthFrom.Laserwave);
 				}
 				newDoc =																		new Document.Document(intSum, 1);
-				Document.xCalibration xcal =													new Document.xCalibration(newDoc, Document.CalibType.InterpolationPoints, Math.Unit.wavelengthNM);
+				Document.xCalibration xcal =													new Document.xCalibration(newDoc, Document.CalibType.Linear, Math.Unit.Nanometer);
 				xcal.DisplayUnit =																ctrlExperimentWavelengthFrom.Unit;
 				xcal.LaserWave =																ctrlExperimentWavelengthFrom.Laserwave;
 				xcal.InterpolationPointArray =													new System.Collections.Generic.List<System.Windows.Point>();

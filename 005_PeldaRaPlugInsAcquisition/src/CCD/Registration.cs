@@ -29,7 +29,7 @@ namespace PeldaRa.PlugIns.Acquisition.CCD
             // Registration is skipped unless a key is available and the plug-in window feature is
             // licensed.
             if (!Application.IsKeyAvailableWithoutCameraCheck) return;
-            if (!Application.IsFeatureAvailable(eKeyFeature.PlugInWindow)) return;
+            if (!Application.IsFeatureAvailable(eKeyFeature.Cryostat)) return;
             RegisterAcquisitionPlugIn("Scanning", "Cryostat", "panel1", "Scanning", true, true, MethodScanning);
         }
 

@@ -759,7 +759,7 @@ namespace PeldaRa.PlugIns.Acquisition.Polarization.OpticalActivity
                 {
                     for (int i = 0; i < posArray.Count; i++)
                     {
-                        doc.Frames[i].Type = FrameType.Angle_Measurement;
+                        doc.Frames[i].Type = FrameType.Angle;
                         doc.Frames[i].ValueAngle = posArray[i];
                     }
                     // The stage is moved in between the two frames, so the second (left-handed)
@@ -808,7 +808,7 @@ namespace PeldaRa.PlugIns.Acquisition.Polarization.OpticalActivity
                     if (acqControl != null && acqControl.Document != null)
                     {
                         // Create Document info
-                        acqControl.Document.zCalibration.DisplayUnit = PeldaRa.Library.Math.Unit.Angle_degree;
+                        acqControl.Document.zCalibration.DisplayUnit = PeldaRa.Library.Math.Unit.Degrees;
                         acqControl.Document.zCalibration.InterpolationPointArray = new List<System.Windows.Point>();
                         acqControl.Document.zCalibration.InterpolationPointArray.Add(new System.Windows.Point(1, Global.Settings.Scanning.From));
                         acqControl.Document.zCalibration.InterpolationPointArray.Add(new System.Windows.Point(acqControl.Document.zDim, Global.Settings.Scanning.To));

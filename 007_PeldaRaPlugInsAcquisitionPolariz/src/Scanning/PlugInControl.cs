@@ -114,7 +114,7 @@ namespace PeldaRa.PlugIns.Acquisition.Polarization.Scanning
             bool isSrcAcquisition = true;
             foreach (Document.Frame frm in docSrc.Frames)
             {
-                if (frm.Type != FrameType.Acquisition)
+                if (frm.Type != FrameType.Angle)
                 {
                     isSrcAcquisition = false;
                     break;
@@ -501,7 +501,7 @@ namespace PeldaRa.PlugIns.Acquisition.Polarization.Scanning
                         // (From) and point iLen (To). For example, From 0, To 90 and five
                         // positions give 0, 22.5, 45, 67.5 and 90. This matches the real angles
                         // only when the step divides the range evenly.
-                        xCalibration xCalib = new xCalibration(newDoc,CalibType.Log,Unit.none);
+                        xCalibration xCalib = new xCalibration(newDoc,CalibType.Log,Unit.None);
                         xCalib.DisplayUnit = Unit.Degrees;
                         xCalib.InterpolationPointArray = new List<System.Windows.Point>();
                         xCalib.InterpolationPointArray.Add(new System.Windows.Point(1, from));
@@ -595,7 +595,7 @@ namespace PeldaRa.PlugIns.Acquisition.Polarization.Scanning
             {
                 for(int z=0;z<posArray.Count;z++)
                 {
-                    docSrc.Frames[z].Type = FrameType.Acquisition;
+                    docSrc.Frames[z].Type = FrameType.Angle;
                     docSrc.Frames[z].ValueAngle = posArray[z];
                 }
             }

@@ -208,7 +208,7 @@ namespace PeldaRa.PlugIns.Acquisition.Polarization.ScanningPolAna
             bool isAngleArray = true;
             foreach (PeldaRa.Document.Frame frame in srcDoc.Frames)
             {
-                if (frame.Type != PeldaRa.Document.FrameType.AngleArray)
+                if (frame.Type != PeldaRa.Document.FrameType.Angle)
                 {
                     isAngleArray = false;
                     break;  
@@ -568,8 +568,8 @@ namespace PeldaRa.PlugIns.Acquisition.Polarization.ScanningPolAna
                     newDoc = new PeldaRa.Document.Document(iPos, 1);
                     // The x axis maps index 1 to From and index iPos to To linearly. For example,
                     // 0 to 90 in steps of 10 gives 10 points, with point 10 at 90.
-                    PeldaRa.Document.xCalibration xCalib = new PeldaRa.Document.xCalibration(newDoc, PeldaRa.Document.CalibType.Interpolation, PeldaRa.Library.Math.Unit.Angle);
-                    xCalib.DisplayUnit = PeldaRa.Library.Math.Unit.AbsoluteValue;
+                    PeldaRa.Document.xCalibration xCalib = new PeldaRa.Document.xCalibration(newDoc, PeldaRa.Document.CalibType.Interpolation, PeldaRa.Library.Math.Unit.Degrees);
+                    xCalib.DisplayUnit = PeldaRa.Library.Math.Unit.None;
                     xCalib.InterpolationPointArray = new System.Collections.Generic.List<System.Windows.Point>();
                     xCalib.InterpolationPointArray.Add(new System.Windows.Point(1, from));
                     xCalib.InterpolationPointArray.Add(new System.Windows.Point(iPos, to));
@@ -692,13 +692,13 @@ namespace PeldaRa.PlugIns.Acquisition.Polarization.ScanningPolAna
 
                 // Angle tags are written to every source frame once, after the first frame
                 // arrives. UpdateDestDocument copies data only when all frames are tagged as
-                // AngleArray, so this must run before the curve can fill.
+                // Angle, so this must run before the curve can fill.
                 if (posCnt == 0)
                 {
                     // Write angle information to source document
                     for (int i = 0; i < posArray.Count; i++)
                     {
-                        docSrc.Frames[i].Type = PeldaRa.Document.FrameType.AngleArray;
+                        docSrc.Frames[i].Type = PeldaRa.Document.FrameType.Angle;
                         docSrc.Frames[i].ValueAngle = posArray[i];
                     }
                 }
@@ -765,7 +765,7 @@ namespace PeldaRa.PlugIns.Acquisition.Polarization.ScanningPolAna
                 // same linear mapping as the result x axis.
                 if (acqControl != null && acqControl.Document != null)
                 {
-                    acqControl.Document.zCalibration.DisplayUnit = PeldaRa.Library.Math.Unit.AbsoluteValue;
+                    acqControl.Document.zCalibration.DisplayUnit = PeldaRa.Library.Math.Unit.None;
                     acqControl.Document.zCalibration.InterpolationPointArray = new System.Collections.Generic.List<System.Windows.Point>();
                     acqControl.Document.zCalibration.InterpolationPointArray.Add(new System.Windows.Point(1, Global.Settings.ScanningPolAna.From));
                     acqControl.Document.zCalibration.InterpolationPointArray.Add(new System.Windows.Point(acqControl.Document.zDim, Global.Settings.ScanningPolAna.To));

@@ -126,14 +126,14 @@ namespace Analysis.DataView.Peakshift_BalancePoint
                 }
                 else
                 {
-                    double wave2 = PeldaRa.Library.Math.Conversion.ChangeUnit(value, PeldaRa.Library.Math.Unit.Wave, ParentDocument.xCalibration.DisplayUnit, ParentDocument.xCalibration.LaserWave);
-                    double wave1 = PeldaRa.Library.Math.Conversion.ChangeUnit(valueRef, PeldaRa.Library.Math.Unit.Wave, ParentDocument.xCalibration.DisplayUnit, ParentDocument.xCalibration.LaserWave);
+                    double wave2 = PeldaRa.Library.Math.Conversion.ChangeUnit(value, PeldaRa.Library.Math.Unit.Nanometer, ParentDocument.xCalibration.DisplayUnit, ParentDocument.xCalibration.LaserWave);
+                    double wave1 = PeldaRa.Library.Math.Conversion.ChangeUnit(valueRef, PeldaRa.Library.Math.Unit.Nanometer, ParentDocument.xCalibration.DisplayUnit, ParentDocument.xCalibration.LaserWave);
                     return wave2 - wave1;
                 }
             }
             else //absolute
             {
-                return PeldaRa.Library.Math.Conversion.ChangeUnit(value, PeldaRa.Library.Math.Unit.Wave, ParentDocument.xCalibration.DisplayUnit, ParentDocument.xCalibration.LaserWave);
+                return PeldaRa.Library.Math.Conversion.ChangeUnit(value, PeldaRa.Library.Math.Unit.Nanometer, ParentDocument.xCalibration.DisplayUnit, ParentDocument.xCalibration.LaserWave);
             }
         }
     }

@@ -62,7 +62,7 @@ namespace Analysis.DataView.Peakshift_CurveFit
             // offset is still 0 here, so the start height is the raw value at the peak pixel.
             parameters[i][3] = Height - offset;
 
-            double[] p_local = Optimize(frame, 0, parameters, pars, CurveType.Gaussian);
+            double[] p_local = Optimize(frame, 0, parameters, pars, CurveType.Gauss);
             offset = p_local[0];
         }
 
@@ -72,7 +72,7 @@ namespace Analysis.DataView.Peakshift_CurveFit
         /// stores it in the field p. Returns null when frame is null, and then p keeps its earlier
         /// value.
         /// </summary>
-        private double[] Optimize(PeldaRa.Document.Frame frame, double offset, List<double[]> parameters, mp_par[] pars, CurveType curveType = CurveType.Gaussian)
+        private double[] Optimize(PeldaRa.Document.Frame frame, double offset, List<double[]> parameters, mp_par[] pars, CurveType curveType = CurveType.Gauss)
         {
             if (frame == null) return null;
             int xStart = 0;
@@ -267,8 +267,8 @@ namespace Analysis.DataView.Peakshift_CurveFit
                     {
                         return double.NaN;
                     }
-                    double wave2 = PeldaRa.Library.Math.Conversion.ChangeUnit(value2, PeldaRa.Library.Math.Unit.Wave, ParentDocument.xCalibration.DisplayUnit, ParentDocument.xCalibration.LaserWave);
-                    double wave1 = PeldaRa.Library.Math.Conversion.ChangeUnit(value1, PeldaRa.Library.Math.Unit.Wave, ParentDocument.xCalibration.DisplayUnit, ParentDocument.xCalibration.LaserWave);
+                    double wave2 = PeldaRa.Library.Math.Conversion.ChangeUnit(value2, PeldaRa.Library.Math.Unit.Nanometer, ParentDocument.xCalibration.DisplayUnit, ParentDocument.xCalibration.LaserWave);
+                    double wave1 = PeldaRa.Library.Math.Conversion.ChangeUnit(value1, PeldaRa.Library.Math.Unit.Nanometer, ParentDocument.xCalibration.DisplayUnit, ParentDocument.xCalibration.LaserWave);
                     // Both positions are converted to the display unit before subtracting, because
                     // a shift in wavelength is not the same as a shift in wavenumber or Raman
                     // units.
@@ -276,7 +276,7 @@ namespace Analysis.DataView.Peakshift_CurveFit
                 }
                 else //absolute
                 {
-                    return PeldaRa.Library.Math.Conversion.ChangeUnit(value2, PeldaRa.Library.Math.Unit.Wave, ParentDocument.xCalibration.DisplayUnit, ParentDocument.xCalibration.LaserWave);
+                    return PeldaRa.Library.Math.Conversion.ChangeUnit(value2, PeldaRa.Library.Math.Unit.Nanometer, ParentDocument.xCalibration.DisplayUnit, ParentDocument.xCalibration.LaserWave);
                 }
             }
         }

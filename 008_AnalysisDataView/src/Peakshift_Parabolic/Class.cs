@@ -89,15 +89,15 @@ namespace Analysis.DataView.Peakshift_Parabolic
                     return double.NaN;
                 else
                 {
-                    double pos1 = PeldaRa.Library.Math.Conversion.ChangeUnit(positionCurrent, PeldaRa.Library.Math.Unit.PIXEL, ParentDocument.xCalibration.DisplayUnit, ParentDocument.xCalibration.LaserWave);
-                    double pos2 = PeldaRa.Library.Math.Conversion.ChangeUnit(positionReference, PeldaRa.Library.Math.Unit.PIXEL, ParentDocument.xCalibration.DisplayUnit, ParentDocument.xCalibration.LaserWave);
+                    double pos1 = PeldaRa.Library.Math.Conversion.ChangeUnit(positionCurrent, ParentDocument.xCalibration.Unit, ParentDocument.xCalibration.DisplayUnit, ParentDocument.xCalibration.LaserWave);
+                    double pos2 = PeldaRa.Library.Math.Conversion.ChangeUnit(positionReference, ParentDocument.xCalibration.Unit, ParentDocument.xCalibration.DisplayUnit, ParentDocument.xCalibration.LaserWave);
 
                     return pos1 - pos2;
                 }
             }
             else
             {
-                double pos1 = PeldaRa.Library.Math.Conversion.ChangeUnit(positionCurrent, PeldaRa.Library.Math.Unit.PIXEL, ParentDocument.xCalibration.DisplayUnit, ParentDocument.xCalibration.LaserWave);
+                double pos1 = PeldaRa.Library.Math.Conversion.ChangeUnit(positionCurrent, ParentDocument.xCalibration.Unit, ParentDocument.xCalibration.DisplayUnit, ParentDocument.xCalibration.LaserWave);
                 return pos1;
             }
 
@@ -119,7 +119,7 @@ namespace Analysis.DataView.Peakshift_Parabolic
             double ymin = Double.MaxValue;
             int xy_max = 0;
             double xMax = 0;
-            double[] argx = ParentDocument.xCalibration.GetArray(PeldaRa.Library.Math.Unit.PIXEL);
+            double[] argx = ParentDocument.xCalibration.GetArray(PeldaRa.Library.Math.Unit.Pixel);
             double[] argy = frame.Data;
             int argCount = argx.Length;
 

@@ -38,8 +38,8 @@ namespace Analysis.DataView.Ratio
 
             // Pos1 and Pos2 are stored in nanometres and converted to the pixel unit using the
             // document's laser wavelength.
-            double quote1 = PeldaRa.Library.Math.Conversion.ChangeUnit(Global.Settings.Ratio.Pos1, PeldaRa.Library.Math.Unit.NANOMETER, PeldaRa.Library.Math.Unit.PIXEL, ParentDocument.xCalibration.LaserWave);
-            double quote2 = PeldaRa.Library.Math.Conversion.ChangeUnit(Global.Settings.Ratio.Pos2, PeldaRa.Library.Math.Unit.NANOMETER, PeldaRa.Library.Math.Unit.PIXEL, ParentDocument.xCalibration.LaserWave);
+            double quote1 = PeldaRa.Library.Math.Conversion.ChangeUnit(Global.Settings.Ratio.Pos1, PeldaRa.Library.Math.Unit.Nanometer, PeldaRa.Library.Math.Unit.Pixel, ParentDocument.xCalibration.LaserWave);
+            double quote2 = PeldaRa.Library.Math.Conversion.ChangeUnit(Global.Settings.Ratio.Pos2, PeldaRa.Library.Math.Unit.Nanometer, PeldaRa.Library.Math.Unit.Pixel, ParentDocument.xCalibration.LaserWave);
 
             x1InPixel = (int)PeldaRa.Library.Tools.Arrays.GetCorrectArrayPosition(xCalibArray, quote1);
             x2InPixel = (int)PeldaRa.Library.Tools.Arrays.GetCorrectArrayPosition(xCalibArray, quote2);

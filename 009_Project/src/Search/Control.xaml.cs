@@ -94,7 +94,7 @@ namespace Project.Search
 						{
 							docLinearized = documentOriginal.Clone();
 							docLinearized.Peaks.Clear();
-							docLinearized.xCalibration.DisplayUnit = PeldaRa.Library.Math.Unit.CCM;
+							docLinearized.xCalibration.DisplayUnit = PeldaRa.Library.Math.Unit.relWavenumber;
 
 							docLinearized.Linearize((int)library.SpectrumFile.Header.NoOfDataPoints, false);
 							// Normalizing to 0..1 puts the measured and library peak heights on
@@ -123,7 +123,7 @@ namespace Project.Search
 			double overPercent = ctrlPeakSearchResultOverPercent.Value;
 
 			// Get search peaks
-			double[] values = doc.GetCalibrationArray(PeldaRa.Library.Math.Unit.CCM);
+			double[] values = doc.GetCalibrationArray(PeldaRa.Library.Math.Unit.relWavenumber);
 			// The spectrum is scaled up before automatic peak detection and normalized again
 			// afterwards. This changes doc itself, so the caller's linearized document is
 			// modified.
@@ -304,12 +304,12 @@ namespace Project.Search
 			double result = 0;
 
 			// Convert values of document 1 into a list for linear document for better performance
-			double[] xValues1 = doc1.GetCalibrationArray(PeldaRa.Library.Math.Unit.CCM);
+			double[] xValues1 = doc1.GetCalibrationArray(PeldaRa.Library.Math.Unit.relWavenumber);
 			PeldaRa.Library.Math.Interpolation.Linear lv1 = new PeldaRa.Library.Math.Interpolation.Linear();
 			for (int i = 0; i < doc1.xDim; i++) lv1.Points.Add(new Point(xValues1[i], doc1.Frames[0].GetValueAt(i, 0, double.NaN)));
 
 			// Convert values of document 2 into a list for linear document for better performance
-			double[] xValues2 = doc2.GetCalibrationArray(PeldaRa.Library.Math.Unit.CCM);
+			double[] xValues2 = doc2.GetCalibrationArray(PeldaRa.Library.Math.Unit.relWavenumber);
 			PeldaRa.Library.Math.Interpolation.Linear lv2 = new PeldaRa.Library.Math.Interpolation.Linear();
 			for (int i = 0; i < doc2.xDim; i++) lv2.Points.Add(new Point(xValues2[i], doc2.Frames[0].GetValueAt(i, 0, double.NaN)));
 
@@ -452,7 +452,7 @@ namespace Project.Search
 		#region SearchByMethod
 		private void SearchBy(PeldaRa.Document.Document doc)
 		{
-			double[] values = doc.GetCalibrationArray(PeldaRa.Library.Math.Unit.CCM);
+			double[] values = doc.GetCalibrationArray(PeldaRa.Library.Math.Unit.relWavenumber);
 			List<System.Windows.Point> points = doc.Frames[0].SearchAllPeaks(0);
 
 			// Change peaks to Project.library.Peak

@@ -517,7 +517,7 @@ namespace Project.library
 
                     // Peak pixel positions are looked up in this waveshift array, so each position
                     // must be within the spectrum length.
-                    double[] wavenumbers = document.GetCalibrationArray(PeldaRa.Library.Math.Unit.Waveshift, false, false, 1);
+                    double[] wavenumbers = document.GetCalibrationArray(PeldaRa.Library.Math.Unit.relWavenumber, false, false, 1);
 
                     int size = SpectrumFile.AddToFile(document);
                     if (size > 0) p += (uint)size;

@@ -118,20 +118,20 @@ namespace Project.library
                 for (int i = 0; i < DataPoints.Count; i++)
                     doc.Frames[0].SetValueAt(i, 0, DataPoints[i]);
 
-                doc.xCalibration = new xCalibration(doc, PeldaRa.Document.CalibType.coefficient, PeldaRa.Library.Math.Unit.WaveNumber);
-                doc.xCalibration.DisplayUnit = PeldaRa.Library.Math.Unit.WaveNumber;
+                doc.xCalibration = new xCalibration(doc, PeldaRa.Document.CalibType.Polynomial, PeldaRa.Library.Math.Unit.absWavenumber);
+                doc.xCalibration.DisplayUnit = PeldaRa.Library.Math.Unit.absWavenumber;
                 // Calibration points are 1-based. For 1000 points from 200 to 3200, point 1 maps
                 // to 200 and point 1000 maps to 3200.
                 doc.xCalibration.InterpolationPointArray.Add(new System.Windows.Point(1, Header.FromWavenumbers));
                 doc.xCalibration.InterpolationPointArray.Add(new System.Windows.Point(Header.NoOfDataPoints, Header.ToWavenumbers));
-                doc.xCalibration.Unit = Unit.WaveNumber;
+                doc.xCalibration.Unit = Unit.absWavenumber;
                 doc.xCalibration.LaserWave = Header.LaserWavelength;
                 doc.xCalibration.ValueArray = doc.GetCalibrationArray();
 
                 // This runs only after ValueArray has been computed. The interpolation points set
                 // below then map an index to a wavenumber taken from the full-length array.
                 doc.xCalibration.Type = CalibType.spline;
-                doc.xCalibration.Unit = Unit.Index;
+                doc.xCalibration.Unit = Unit.Pixel;
 
                 // Cut data
                 DataPoints = cutData;
@@ -204,7 +204,7 @@ namespace Project.library
         {
             // Interpolate frame
             Frame linearFrame = document.Frames[0].Clone();
-            double[] wavenumbers = document.GetCalibrationArray(Unit.WaveNumber, false, false);
+            double[] wavenumbers = document.GetCalibrationArray(Unit.absWavenumber, false, false);
 
             bool result = linearFrame.Linearize(wavenumbers, library.LibraryFile.xResolution, false);
             if (result == false)

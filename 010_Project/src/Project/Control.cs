@@ -287,7 +287,7 @@ namespace Project
                 // The cursor value is in the axis display unit; it is converted to nm (using the
                 // laser wavelength for relative units) before being looked up in the calibration
                 // array, so the index matches the frame positions stored in nm.
-                int pos = (int)Arrays.GetCorrectArrayPosition(docInput.Document.xCalibration.ValueArray, PeldaRa.Library.Math.Conversion.ChangeUnit(cursor.ValueAtXAxis, docInput.Document.xCalibration.DisplayUnit, Unit.nm, docInput.Document.xCalibration.LaserWave));
+                int pos = (int)Arrays.GetCorrectArrayPosition(docInput.Document.xCalibration.ValueArray, PeldaRa.Library.Math.Conversion.ChangeUnit(cursor.ValueAtXAxis, docInput.Document.xCalibration.DisplayUnit, Unit.Nanometer, docInput.Document.xCalibration.LaserWave));
                 document = GetDocumentFromInput(docInput, pos, false);
 
                 // When the new image has the same number of values, only the data array is swapped
@@ -347,7 +347,7 @@ namespace Project
                 {
                     try
                     {
-                        PeldaRa.Document.Document doc = analyser.CreatePositionDocument(pos, AcquisitionMode.SaveSingle);
+                        PeldaRa.Document.Document doc = analyser.CreatePositionDocument(pos, AcquisitionMode.None);
                         tempDoc = doc;
                     }
                     catch (Exception)
@@ -370,7 +370,7 @@ namespace Project
             }
             else
             {
-                tempDoc = analyser.CreatePositionDocument(pos, AcquisitionMode.SaveSingle); 
+                tempDoc = analyser.CreatePositionDocument(pos, AcquisitionMode.None); 
             }
             return tempDoc;
         }

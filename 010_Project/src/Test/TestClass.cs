@@ -28,7 +28,7 @@ namespace Test
             // opens.
             Global.LoadSettings();
 
-            RegisterPlugIn("Multivariant Analysis", "Analysis", "Multivariant", "", false, true, this.ShowUI, null, PlugInType.Window);
+            RegisterPlugIn("Multivariant Analysis", "Analysis", "Multivariant", "", false, true, this.ShowUI, null, PlugInType.Analysis);
         }
 
         public bool ShowUI(PeldaRa.Document.Document doc, IDocumentControl docWindow, object data)

@@ -26,7 +26,7 @@ namespace Test
             // Settings are loaded before registration so they are in place when the window is
             // first opened.
             Project.Global.LoadSettings();
-            this.RegisterPlugIn("TCSPC", "Analysis", "TCSPC", "", false, true, this.ShowUI, null, PlugInType.Window);            
+            this.RegisterPlugIn("TCSPC", "Analysis", "TCSPC", "", false, true, this.ShowUI, null, PlugInType.Analysis);            
         }
 
         public bool ShowUI(Document doc, IDocumentControl docWindow, Object data)

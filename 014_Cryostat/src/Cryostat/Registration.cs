@@ -25,7 +25,7 @@ namespace Cryostat
         {
             //check if License is available
             if (Application.IsKeyAvailableWithoutCameraCheck == false) return;
-            if (!Application.IsFeatureAvailable(eKeyFeature.AddOn_Cryostats))
+            if (!Application.IsFeatureAvailable(eKeyFeature.Cryostat))
                 return;
 
             //Create the driver instance
@@ -36,7 +36,7 @@ namespace Cryostat
             foreach (var controller in driver.Cryostats)
             {
                 var Plugin = base.RegisterPlugIn(controller.Name, "Cryostat", "panelControl", "Control the Cryostat", false, true, (f, q, w) => Method3(f, q, w), controller);
-                Plugin.ShowIn = PlugInType.Panel;
+                Plugin.ShowIn = PlugInType.Tools;
             }
         }
 

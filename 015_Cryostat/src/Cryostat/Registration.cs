@@ -25,7 +25,7 @@ namespace Cryostat
         }
 
         /// <summary>
-        /// Without a key and the EnvironmentalControl feature, nothing is registered. The driver is
+        /// Without a key and the Cryostat feature, nothing is registered. The driver is
         /// not even created, so its settings are never loaded.
         /// </summary>
         public void main()
@@ -34,7 +34,7 @@ namespace Cryostat
             if (!Application.IsKeyAvailableWithoutCameraCheck)
                 return;
 
-            if (!Application.IsFeatureAvailable(eKeyFeature.EnvironmentalControl))
+            if (!Application.IsFeatureAvailable(eKeyFeature.Cryostat))
                 return;
 
             var drv = new Driver();
@@ -46,8 +46,8 @@ namespace Cryostat
             // found later by a search get none until the plug-in is registered again.
             foreach (var item in drv.Cryostats)
             {
-                var pl = RegisterPlugIn(item.Name, "Cryostat", "panelControl", "Control the Cryostat", false, true, Method3, item, PlugInType.Flyout, true);
-                pl.ShowIn = PlugInType.Floating;
+                var pl = RegisterPlugIn(item.Name, "Cryostat", "panelControl", "Control the Cryostat", false, true, Method3, item, PlugInType.Tools, true);
+                pl.ShowIn = PlugInType.Tools;
             }
         }
 

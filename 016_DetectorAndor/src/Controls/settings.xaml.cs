@@ -94,7 +94,7 @@ namespace DetectorAndor.Controls
             expanderCorrections.Visibility = Visibility.Visible;
 
             // If not expert mode, collapse the expanders
-            if (PeldaRa.Library.Global.UseBeginnerExpertMode && PeldaRa.Library.Global.CurrentUserMode == UserMode.Basic)
+            if (PeldaRa.Library.Global.UseBeginnerExpertMode && PeldaRa.Library.Global.CurrentUserMode == UserMode.Beginner)
             {
                 // The panel is only reduced when the beginner/expert feature is enabled and the
                 // user is Basic; with the feature off, everything listed above stays visible.

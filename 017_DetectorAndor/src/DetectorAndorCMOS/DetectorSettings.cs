@@ -64,7 +64,7 @@ namespace DetectorAndorCMOS
         /// NumberOfFramesDelay.
         /// </summary>
         public double ExposureTime = 0.0;
-        public TimeUnit ExposureTimeUnit = TimeUnit.Miliseconds;
+        public TimeUnit ExposureTimeUnit = TimeUnit.millisecond;
         /// <summary>
         /// With one accumulation and one frame, the default is a single acquisition.
         /// </summary>
@@ -73,7 +73,7 @@ namespace DetectorAndorCMOS
         public bool AccumulationsCalcAverage = false;
         public int NumberOfFrames = 1;
         public double NumberOfFramesDelay = 0;
-        public TimeUnit NumberOfFramesDelayUnit = TimeUnit.Miliseconds;
+        public TimeUnit NumberOfFramesDelayUnit = TimeUnit.millisecond;
 
         public double TemperatureSetPoint = 0.0;
         public double TemperatureLastValue = 0.0;

@@ -262,7 +262,7 @@ namespace DetectorSyvator {
 
             AddParameter(eParameters.DET_EXPOSURE_TIME, "Exposure Time in Milliseconds", 0.0);
             AddParameter(eParameters.REGION_OF_INTEREST, "Region of Interests", new List<RegionDefinition>());
-            AddParameter(eParameters.DET_COLOR_MODE, "Color Mode", ColorMode.RGB);
+            AddParameter(eParameters.DET_COLOR_MODE, "Color Mode", ColorMode.Color_RGB);
             AddParameter(eParameters.DET_SET_NUMBER_OF_FRAMES, "No Of Frames", 1);
 
         }
@@ -714,7 +714,7 @@ namespace DetectorSyvator {
 
             //Color Mode
             if (pixelSize == 3)
-                SetParameterValue(eParameters.DET_COLOR_MODE, ColorMode.RGB, true);
+                SetParameterValue(eParameters.DET_COLOR_MODE, ColorMode.Color_RGB, true);
             if (pixelSize== 1)
                 SetParameterValue(eParameters.DET_COLOR_MODE, ColorMode.Grayscale, true);
 
@@ -823,7 +823,7 @@ namespace DetectorSyvator {
                             yPos++;
                         }
                     }
-                    SetParameterValue(eParameters.DET_COLOR_MODE, ColorMode.RGB, true);
+                    SetParameterValue(eParameters.DET_COLOR_MODE, ColorMode.Color_RGB, true);
                     if (Settings.GammaCorrection.useSeperateColors && Settings.UseWhiteBalance) {
                         //Refresh Control
                         System.Windows.Application.Current.Dispatcher.Invoke(new Action(() => {

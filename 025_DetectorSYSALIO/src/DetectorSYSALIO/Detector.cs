@@ -316,11 +316,11 @@ namespace DetectorSYSALIO
         {
             switch (destUnit)
             {
-                case PeldaRa.Controls.Editors.TimeUnitShortTime.Millisecond:
+                case PeldaRa.Controls.Editors.TimeUnitShortTime.millisecond:
                     return value;
-                case PeldaRa.Controls.Editors.TimeUnitShortTime.Microsecond:
+                case PeldaRa.Controls.Editors.TimeUnitShortTime.microsecond:
                     return value * 1000;
-                case PeldaRa.Controls.Editors.TimeUnitShortTime.Nanosecond:
+                case PeldaRa.Controls.Editors.TimeUnitShortTime.nanosecond:
                     return value * 1000000;
             }
             return double.NaN;

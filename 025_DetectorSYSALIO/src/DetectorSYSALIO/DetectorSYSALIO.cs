@@ -51,13 +51,13 @@ namespace DetectorSYSALIO
         /// Always milliseconds, whatever ExposureTimeUnit holds. SetTiming divides by 1000.
         /// </summary>
         public double ExposureTimeMilliseconds = 50;
-        public TimeUnitShortTime ExposureTimeUnit = TimeUnitShortTime.Microsecond;
+        public TimeUnitShortTime ExposureTimeUnit = TimeUnitShortTime.microsecond;
         public int NumberOfAccumulations = 1;
         public bool AccumulationsInBackground = false;
         public bool AccumulationsCalcAverage = false;
         public int NumberOfFrames = 1;
         public double NumberOfFramesDelay = 0;
-        public TimeUnit NumberOfFramesDelayUnit = TimeUnit.Millisecond;
+        public TimeUnit NumberOfFramesDelayUnit = TimeUnit.millisecond;
     }
     public class DetectorSettingsTiming
     {
@@ -65,7 +65,7 @@ namespace DetectorSYSALIO
         /// Milliseconds, converted to seconds in SetTiming.
         /// </summary>
         public double DelayMilliseconds = 0;
-        public TimeUnitShortTime DelayUnit = TimeUnitShortTime.Microsecond;
+        public TimeUnitShortTime DelayUnit = TimeUnitShortTime.microsecond;
         /// <summary>
         /// Sent unchanged as the SDK trigger mode.
         /// </summary>

@@ -358,20 +358,20 @@ namespace DetectorPiCam
 						{
 							case RegionOfInterestMode.FullSensor:
 							case RegionOfInterestMode.FullSensorBinned:
-								control.DisplayMode = PeldaRa.Controls.Document.DisplayMode.imageAutoStretch;
+								control.DisplayMode = PeldaRa.Controls.Document.DisplayMode.ImageXY;
 								break;
 							case RegionOfInterestMode.RowsBinned:
-								control.DisplayMode = PeldaRa.Controls.Document.DisplayMode.shiftRegister;
+								control.DisplayMode = PeldaRa.Controls.Document.DisplayMode.Graph;
 								break;
 							case RegionOfInterestMode.Custom:
-								if (settings.RegionOfInterest.CustomRegionOfInterests == null || settings.RegionOfInterest.CustomRegionOfInterests.Count < 1) control.DisplayMode = PeldaRa.Controls.Document.DisplayMode.shiftRegister;
+								if (settings.RegionOfInterest.CustomRegionOfInterests == null || settings.RegionOfInterest.CustomRegionOfInterests.Count < 1) control.DisplayMode = PeldaRa.Controls.Document.DisplayMode.Graph;
 								else
 								{
 									var roi = settings.RegionOfInterest.CustomRegionOfInterests[0];
 									// A custom region whose height equals its y-binning collapses
 									// to one row, so it is shown as a line, not an image.
-									if (roi.Height == roi.ybin) control.DisplayMode = PeldaRa.Controls.Document.DisplayMode.shiftRegister;
-									else control.DisplayMode = PeldaRa.Controls.Document.DisplayMode.imageAutoStretch;
+									if (roi.Height == roi.ybin) control.DisplayMode = PeldaRa.Controls.Document.DisplayMode.Graph;
+									else control.DisplayMode = PeldaRa.Controls.Document.DisplayMode.ImageXY;
 								}
 
 								break;
@@ -1791,7 +1791,7 @@ namespace DetectorPiCam
 			AddParameter(eParameters.CycleBufferNoOfFrames, "No Of Frames for CycleBuffer", 16);
 			
 			AddParameter(eParameters.Acquisition_Mode, "Acquisition Mode", eAcquisitionMode.Image);
-			AddParameter(eParameters.Acquisition_Color_Mode, "Color Mode", ColorMode.Greyscale);
+			AddParameter(eParameters.Acquisition_Color_Mode, "Color Mode", ColorMode.Grayscale);
 
 			AddParameter(eParameters.Data_Rotate, "Rotate 90°", false);
 			AddParameter(eParameters.Data_FlipHorizontal, "Flip Horizontal", false);

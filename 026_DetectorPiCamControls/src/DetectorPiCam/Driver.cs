@@ -101,7 +101,7 @@ namespace DetectorPiCam
             List<PicamCameraID> availableCameras = PiCam.GetAvailableCameraIDs();
             // Demo cameras are added only when no real camera is found and the user is at Service
             // level, so normal users never see them.
-            if (availableCameras.Count == 0 && Application.UserLevel == UserLevels.Service) // add demo camera
+            if (availableCameras.Count == 0 && Application.UserLevel == UserLevels.SuperAdmin) // add demo camera
             {
                 isDemoCamera = true;
                 PiCam.ConnectDemoCamera(PicamModel.PicamModel_Pixis1024BRExcelon, "0008675306");

@@ -196,7 +196,7 @@ namespace Detector.PicoHarp300
         /// </summary>
         public override Frame AcquireFrame()
         {
-            bool debugmode = Global.application.UserLevel == PlugInSystem.UserLevels.Debug_Super;
+            bool debugmode = Global.application.UserLevel == PlugInSystem.UserLevels.Developer;
             int retcode = 0;
             lock (lockObject)
             {
@@ -298,7 +298,7 @@ namespace Detector.PicoHarp300
         /// </summary>
         public Frame AquireTTTRMode()
         {
-            bool debug = Global.application.UserLevel == PlugInSystem.UserLevels.Debug_Super;
+            bool debug = Global.application.UserLevel == PlugInSystem.UserLevels.Developer;
             int retcode = 0;
             int flags = 0;
             int nactual = 0;

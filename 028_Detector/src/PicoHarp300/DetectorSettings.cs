@@ -11,7 +11,7 @@ namespace Detector.PicoHarp300
 
         public double ExposureTimeMilliseconds = 0;
 
-        public TimeUnit ExposureTimeUnit = TimeUnit.ms;
+        public TimeUnit ExposureTimeUnit = TimeUnit.millisecond;
 
         /// <summary>
         /// Accumulation and frame counts start at 1, not 0.
@@ -28,7 +28,7 @@ namespace Detector.PicoHarp300
 
         public double NumberOfFramesDelay = 0;
 
-        public TimeUnit NumberOfFramesDelayUnit = TimeUnit.ms;
+        public TimeUnit NumberOfFramesDelayUnit = TimeUnit.millisecond;
 
         public int DetecorModeIndex = 0;
 

@@ -388,7 +388,7 @@ namespace Detector
 
           switch (this.Settings.General.ExposureTimeUnit)
           {
-            case TimeUnit.microSeconds:
+            case TimeUnit.microsecond:
               expRes = PvCam32.ENUM_EXP_RES.EXP_RES_ONE_MICROSEC;
               // In microsecond resolution the stored exposure time, which is in milliseconds, is
               // multiplied by 1000. For example 0.25 becomes 250. The cast to uint drops any
@@ -405,7 +405,7 @@ namespace Detector
               // as 12.
               expMS = (uint)this.Settings.General.ExposureTime;
               break;
-            case TimeUnit.milliSeconds:
+            case TimeUnit.millisecond:
               expRes = PvCam32.ENUM_EXP_RES.EXP_RES_ONE_MILLISEC;
               expMS = (uint)this.Settings.General.ExposureTime;
               break;
@@ -1930,7 +1930,7 @@ namespace Detector
       this.AddParameter(eParameters.cycleBufferMode, "CycleBuffer mode for some special acquisitions", CycleBufferMode.CCS_NO_CIRC_CONTINUOUS);
       this.AddParameter(eParameters.NoOfFramesCyclebuffer, "No Of Frames for CycleBuffer", 16);
       this.AddParameter(eParameters.acquisitionMode, "Acquisition Mode", eAcquisitionMode.Frames);
-      this.AddParameter(eParameters.ColorMode, "Color Mode", ColorMode.grayscale);
+      this.AddParameter(eParameters.ColorMode, "Color Mode", ColorMode.Grayscale);
       this.AddParameter(eParameters.imageRotate90Degrees, "Rotate 90°", false);
       this.AddParameter(eParameters.imageVerticalFlip, "Flip Horizontal", false);
       this.AddParameter(eParameters.imageHorizontalFlip, "Flip Vertical", false);

@@ -264,13 +264,13 @@ namespace Detector
     public class SettingsGeneral
     {
         public double ExposureTime = 0;
-        public TimeUnit ExposureTimeUnit = TimeUnit.Milliseconds;
+        public TimeUnit ExposureTimeUnit = TimeUnit.millisecond;
         public int NumberOfAccumulations = 1;
         public bool AccumulationsInBackground = false;
         public bool AccumulationsCalcAverage = false;
         public int NumberOfFrames = 1;
         public double NumberOfFramesDelay = 0;
-        public TimeUnit NumberOfFramesDelayUnit = TimeUnit.Milliseconds;
+        public TimeUnit NumberOfFramesDelayUnit = TimeUnit.millisecond;
         public double TemperatureSetPoint = 0;
         public double TemperatureLastValue = 0;
         public bool IsCoolingFanEnabled = true;

@@ -201,7 +201,7 @@ namespace Detector
         /// </summary>
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            docControl.DisplayMode = DisplayMode.MultiDocument;
+            docControl.DisplayMode = DisplayMode.ImageXY;
 
             if (detector != null)
             {

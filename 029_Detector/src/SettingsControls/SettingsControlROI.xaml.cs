@@ -132,7 +132,7 @@ namespace SettingsControls
                     throw new Exception("No Acquisition window found!");
 
                 // Rectangle selection coordinates only map to chip pixels in image display mode.
-                if (((DocumentControl)aw.AcquisitionControl).DisplayMode != DisplayMode.Image)
+                if (((DocumentControl)aw.AcquisitionControl).DisplayMode != DisplayMode.ImageXY)
                     throw new Exception("To use ROI selection you have to switch to Image-Mode");
 
                 Selection selectedRectangle = ((DocumentControl)aw.AcquisitionControl).SelectedRectangle;

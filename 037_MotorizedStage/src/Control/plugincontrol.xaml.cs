@@ -112,12 +112,12 @@ namespace MotorizedStage.Control
         // AFC
         switch (stage.AdFoConState)
         {
-          case AFCState.off: break; // do nothing
+          case AFCState.None: break; // do nothing
           case AFCState.Searching: ctrlAFCStatus.Text = "Searching"; break;
-          case AFCState.Reference: ctrlAFCStatus.Text = "Reference"; break;
+          case AFCState.SearchReference: ctrlAFCStatus.Text = "Reference"; break;
           // The state is reset to off after stopping, so AFC_Stop runs once per Stop state and not
           // on every tick.
-          case AFCState.Stop: AFC_Stop(); ctrlAFCStatus.Text = "Stopped"; stage.AdFoConState = AFCState.off; break;
+          case AFCState.Stop: AFC_Stop(); ctrlAFCStatus.Text = "Stopped"; stage.AdFoConState = AFCState.None; break;
           case AFCState.OutOfRange: ctrlAFCStatus.Text = "Out of Range"; break;
           case AFCState.InFocus: ctrlAFCStatus.Text = "In Focus"; break;
         }
@@ -293,15 +293,15 @@ namespace MotorizedStage.Control
       try
       {
         // get selected control mode
-        AFCMode mode = AFCMode.raman;
+        AFCMode mode = AFCMode.Raman;
         // IsChecked is a nullable bool, so comparing with true treats null as unchecked. Raman and
         // Stop are the defaults.
         if (ctrlAFC_ModeWhitelight.IsChecked == true)
-          mode = AFCMode.standard;
+          mode = AFCMode.Whitelight;
         // get OOR behavior
-        AFCFailureMode failuremode = AFCFailureMode.stop;
+        AFCFailureMode failuremode = AFCFailureMode.Stop;
         if (ctrlAFC_FailureSearchReference.IsChecked == true)
-          failuremode = AFCFailureMode.search_reference;
+          failuremode = AFCFailureMode.Reference;
 
         stage.EnableAFC(stage.zAxis.PositionInMillimeter.Value, setup.LaserWavelength, mode, failuremode, PeldaRa.Library.Global.Hardware.SelectedObjective.Magnification);
 

@@ -74,19 +74,19 @@ namespace PeldaRa.PlugIns.ImExport.NAO
                                 {
                                     Document.Document doc1 = new Document.Document(df1.width, df1.height, 1);
                                     doc1.Label = df1.name;
-                                    doc1.Type = DocType.RAW_Data;
-                                    doc1.ColorMode = ColorMode.greyscale;
+                                    doc1.Type = DocType.Image;
+                                    doc1.ColorMode = ColorMode.Grayscale;
                                     for (int j1 = 0; j1 < df1.data.Length; j1++)
                                     {
                                         doc1.FirstFrame.Data[j1] = df1.data[j1];
                                     }
-                                    doc1.xCalibration = new xCalibration(doc1, CalibType.linear, PeldaRa.Library.Math.Unit.Micro); // data are import to the micro scale anyway!
+                                    doc1.xCalibration = new xCalibration(doc1, CalibType.Linear, PeldaRa.Library.Math.Unit.Micrometer); // data are import to the micro scale anyway!
                                     doc1.xCalibration.Label = "x-position [µm]";
                                     // The axis spans 0 to the scan width already converted to µm,
                                     // with one value per column. For example, Size 2e-5 m gives 20
                                     // µm, and 256 columns give 256 positions from 0 to 20.
                                     doc1.xCalibration.ValueArray = doc1.yCalibration.GetLinearArray( 0, reader.Params.Size.Width, reader.dataWidth);
-                                    doc1.yCalibration = new Calibration(CalibType.linear, PeldaRa.Library.Math.Unit.Micro); // data are import to the micro scale anyway!
+                                    doc1.yCalibration = new Calibration(CalibType.Linear, PeldaRa.Library.Math.Unit.Micrometer); // data are import to the micro scale anyway!
                                     doc1.yCalibration.document = doc1;
                                     doc1.yCalibration.Label = "y-position [µm]";
                                     doc1.yCalibration.ValueArray = doc1.yCalibration.GetLinearArray(0, reader.Params.Size.Height, reader.dataHeight);
@@ -119,18 +119,18 @@ namespace PeldaRa.PlugIns.ImExport.NAO
                                 {
                                     Document.Document doc1 = new Document.Document(df1.width, df1.height, 1);
                                     doc1.Label = df1.name;
-                                    doc1.Type = DocType.RAW_Data;
-                                    doc1.ColorMode = ColorMode.greyscale;
+                                    doc1.Type = DocType.Image;
+                                    doc1.ColorMode = ColorMode.Grayscale;
                                     for (int j1 = 0; j1 < df1.data.Length; j1++)
                                     {
                                         doc1.FirstFrame.Data[j1] = df1.data[j1];
                                     }
-                                    doc1.xCalibration = new xCalibration(doc1, CalibType.linear, PeldaRa.Library.Math.Unit.Micro); // data are import to the micro scale anyway!
+                                    doc1.xCalibration = new xCalibration(doc1, CalibType.Linear, PeldaRa.Library.Math.Unit.Micrometer); // data are import to the micro scale anyway!
                                     doc1.xCalibration.Label = "x-position [µm]";
                                     // In 1.33 the axis length comes from each channel's own width
                                     // and height, not from a shared Streams attribute.
                                     doc1.xCalibration.ValueArray = doc1.yCalibration.GetLinearArray(0, sz.Width, df1.width);
-                                    doc1.yCalibration = new Calibration(CalibType.linear, PeldaRa.Library.Math.Unit.Micro); // data are import to the micro scale anyway!
+                                    doc1.yCalibration = new Calibration(CalibType.Linear, PeldaRa.Library.Math.Unit.Micrometer); // data are import to the micro scale anyway!
                                     doc1.yCalibration.document = doc1;
                                     doc1.yCalibration.Label = "y-position [µm]";
                                     doc1.yCalibration.ValueArray = doc1.yCalibration.GetLinearArray(0, sz.Height, df1.height);

@@ -171,29 +171,29 @@ namespace PeldaRa.PlugIns.ImExport.SPE
                     switch (spe_header.xCalibration.input_unit)
                     {
                         case 1:
-                            _levels.xCalibration.Unit = Library.Math.Unit.Raman;
+                            _levels.xCalibration.Unit = Library.Math.Unit.relWavenumber;
                             break;
                         case 4:
-                            _levels.xCalibration.Unit = Library.Math.Unit.Nanometers;
+                            _levels.xCalibration.Unit = Library.Math.Unit.Nanometer;
                             break;
                         case 5:
-                            _levels.xCalibration.Unit = Library.Math.Unit.Wavenumbers;
+                            _levels.xCalibration.Unit = Library.Math.Unit.absWavenumber;
                             break;
                         case 6:
-                            _levels.xCalibration.Unit = Library.Math.Unit.Electrovolt;
+                            _levels.xCalibration.Unit = Library.Math.Unit.ElectronVolt;
                             break;
                         default:
-                            _levels.xCalibration.Unit = Library.Math.Unit.Raman;
+                            _levels.xCalibration.Unit = Library.Math.Unit.relWavenumber;
                             break;
                     }
                     if (calib == 0)
-                        _levels.xCalibration.Type = CalibType.NONE;
+                        _levels.xCalibration.Type = CalibType.None;
                     else
                     {
                         // Order 1 gives linear interpolation; every other order, including 0, is
                         // handled as Interpolation3D.
                         if (poly == 1)
-                            _levels.xCalibration.Type = CalibType.LinearInterpol;
+                            _levels.xCalibration.Type = CalibType.Linear;
                         else
                             _levels.xCalibration.Type = CalibType.Interpolation3D;
                         _levels.xCalibration.InterpolationPointArray = new List<Point>();
@@ -208,24 +208,24 @@ namespace PeldaRa.PlugIns.ImExport.SPE
                             // eV and wavenumber values are converted to nm with the laser
                             // wavelength while Unit still holds the source unit; Raman and nm
                             // values are kept as read.
-                            if (_levels.xCalibration.Unit == Library.Math.Unit.Electrovolt || _levels.xCalibration.Unit == Library.Math.Unit.Wavenumbers)
+                            if (_levels.xCalibration.Unit == Library.Math.Unit.ElectronVolt || _levels.xCalibration.Unit == Library.Math.Unit.absWavenumber)
                             {
-                                interpolationPoint.Y = Library.Math.Conversion.ChangeUnit(interpolationPoint.Y, _levels.xCalibration.Unit, Library.Math.Unit.Nanometers, _levels.xCalibration.LaserWave);
+                                interpolationPoint.Y = Library.Math.Conversion.ChangeUnit(interpolationPoint.Y, _levels.xCalibration.Unit, Library.Math.Unit.Nanometer, _levels.xCalibration.LaserWave);
                             }
                             _levels.xCalibration.InterpolationPointArray.Add(interpolationPoint);
                         }
                         // Switched only after the loop, since the conversion above depends on the
                         // source unit.
-                        if (_levels.xCalibration.Unit == Library.Math.Unit.Electrovolt || _levels.xCalibration.Unit == Library.Math.Unit.Wavenumbers)
-                            _levels.xCalibration.Unit = Library.Math.Unit.Nanometers;
+                        if (_levels.xCalibration.Unit == Library.Math.Unit.ElectronVolt || _levels.xCalibration.Unit == Library.Math.Unit.absWavenumber)
+                            _levels.xCalibration.Unit = Library.Math.Unit.Nanometer;
                         // Computed last, once type, unit and points are final.
                         _levels.xCalibration.ValueArray = _levels.GetCalibrationArray();
                     }
                 }
                 else
                 {
-                    _levels.xCalibration.Unit = Library.Math.Unit.Nanometers;
-                    _levels.xCalibration.Type = CalibType.LinearInterpol;
+                    _levels.xCalibration.Unit = Library.Math.Unit.Nanometer;
+                    _levels.xCalibration.Type = CalibType.Linear;
                     // Glued spectra use 1-based pixels: pixel 1 at the start wavelength and pixel
                     // wfm at the end wavelength.
                     _levels.xCalibration.InterpolationPointArray.Add(new Point(1, spe_header.SpecGlueStartWlNm));
@@ -236,19 +236,19 @@ namespace PeldaRa.PlugIns.ImExport.SPE
                 switch (spe_header.xCalibration.current_unit)
                 {
                     case 1:
-                        _levels.xCalibration.DisplayUnit = Library.Math.Unit.Raman;
+                        _levels.xCalibration.DisplayUnit = Library.Math.Unit.relWavenumber;
                         break;
                     case 4:
-                        _levels.xCalibration.DisplayUnit = Library.Math.Unit.Nanometers;
+                        _levels.xCalibration.DisplayUnit = Library.Math.Unit.Nanometer;
                         break;
                     case 5:
-                        _levels.xCalibration.DisplayUnit = Library.Math.Unit.Wavenumbers;
+                        _levels.xCalibration.DisplayUnit = Library.Math.Unit.absWavenumber;
                         break;
                     case 6:
-                        _levels.xCalibration.DisplayUnit = Library.Math.Unit.Electrovolt;
+                        _levels.xCalibration.DisplayUnit = Library.Math.Unit.ElectronVolt;
                         break;
                     default:
-                        _levels.xCalibration.DisplayUnit = Library.Math.Unit.Raman;
+                        _levels.xCalibration.DisplayUnit = Library.Math.Unit.relWavenumber;
                         break;
                 }
                 //Read y calibration
@@ -256,11 +256,11 @@ namespace PeldaRa.PlugIns.ImExport.SPE
                 poly = spe_header.yCalibration.polynom_order;
                 calib = spe_header.yCalibration.calib_count;
                 if (calib == 0)
-                    _levels.yCalibration.Type = CalibType.NONE;
+                    _levels.yCalibration.Type = CalibType.None;
                 else
                 {
                     if (poly == 1)
-                        _levels.yCalibration.Type = CalibType.LinearInterpol;
+                        _levels.yCalibration.Type = CalibType.Linear;
                     else
                         _levels.yCalibration.Type = CalibType.Interpolation3D;
                     _levels.yCalibration.InterpolationPointArray = new List<Point>();
@@ -528,7 +528,7 @@ namespace PeldaRa.PlugIns.ImExport.SPE
                         {
                             // Two points, pixel 1 and pixel xDim, with all unit fields set to code
                             // 4, which Import reads as nanometres.
-                            case CalibType.LinearInterpol:
+                            case CalibType.Linear:
                                 spe_header.xCalibration.polynom_order = 1;
                                 spe_header.xCalibration.calib_count = 2;
                                 spe_header.xCalibration.pixel_position01 = 1;
@@ -581,16 +581,16 @@ namespace PeldaRa.PlugIns.ImExport.SPE
                                 // current_unit at 0, which Import reads back as Raman.
                                 switch (doc.xCalibration.DisplayUnit)
                                 {
-                                    case Library.Math.Unit.Raman:
+                                    case Library.Math.Unit.relWavenumber:
                                         spe_header.xCalibration.current_unit = 1;
                                         break;
-                                    case Library.Math.Unit.Nanometers:
+                                    case Library.Math.Unit.Nanometer:
                                         spe_header.xCalibration.current_unit = 4;
                                         break;
-                                    case Library.Math.Unit.Wavenumbers:
+                                    case Library.Math.Unit.absWavenumber:
                                         spe_header.xCalibration.current_unit = 5;
                                         break;
-                                    case Library.Math.Unit.Electrovolt:
+                                    case Library.Math.Unit.ElectronVolt:
                                         spe_header.xCalibration.current_unit = 6;
                                         break;
                                 }

@@ -71,10 +71,10 @@ namespace PeldaRa.PlugIns.ImExport.STP
                 {
                     switch (header.DataType)
                     {
-                        case DataType.doubleType:
+                        case DataType.Double:
                             frame1.Data[i] = br.ReadDouble();
                             break;
-                        case DataType.shortType:
+                        case DataType.Gray16:
                             short dummy1 = br.ReadInt16();
                             frame1.Data[i] = dummy1;
                             break;
@@ -102,7 +102,7 @@ namespace PeldaRa.PlugIns.ImExport.STP
                 // 2 to 12, labelled "nm".
                 if (item11 != null && item21 != null)
                 {
-                    doc.xCalibration = new xCalibration(doc, CalibType.LateralDimension, Unit.LateralDimension);
+                    doc.xCalibration = new xCalibration(doc, CalibType.LateralDimension, Unit.Micrometer);
                         string[] tmp1 = item11.Value.Split(new char[] { ' ' });
                         string[] tmp2 = item21.Value.Split(new char[] { ' ' });
                     // Only an amplitude written as "value unit" with exactly one space is used;
@@ -112,14 +112,14 @@ namespace PeldaRa.PlugIns.ImExport.STP
                         double x = XML.StringToDouble(tmp2[0]);
                         doc.xCalibration.Label = tmp1[1];
                         doc.xCalibration.UseAutoLabel = false;
-                        doc.xCalibration.DisplayUnit = Unit.LateralDimension;
+                        doc.xCalibration.DisplayUnit = Unit.Micrometer;
                         doc.xCalibration.InterpolationPointArray.Add(new System.Windows.Point(1, x));
                         doc.xCalibration.InterpolationPointArray.Add(new System.Windows.Point(header.xDim, x + XML.StringToDouble(tmp1[0])));
                     }
                 };
                     if (item12 != null && item22 != null)
                     {
-                        doc.yCalibration = new Calibration(CalibType.LateralDimension, Unit.LateralDimension); doc.yCalibration.document = doc;
+                        doc.yCalibration = new Calibration(CalibType.LateralDimension, Unit.Micrometer); doc.yCalibration.document = doc;
                         string[] tmp1 = item12.Value.Split(new char[] { ' ' });
                         string[] tmp2 = item22.Value.Split(new char[] { ' ' });
                     if (tmp1.Length == 2)
@@ -127,7 +127,7 @@ namespace PeldaRa.PlugIns.ImExport.STP
                             double y = XML.StringToDouble(tmp2[0]);
                             doc.yCalibration.Label = tmp1[1];
                             doc.yCalibration.UseAutoLabel = false;
-                            doc.yCalibration.DisplayUnit = Unit.LateralDimension;
+                            doc.yCalibration.DisplayUnit = Unit.Micrometer;
                             doc.yCalibration.InterpolationPointArray.Add(new System.Windows.Point(1, y));
                             doc.yCalibration.InterpolationPointArray.Add(new System.Windows.Point(header.yDim, y + XML.StringToDouble(tmp1[0])));
                         }
@@ -168,7 +168,7 @@ namespace PeldaRa.PlugIns.ImExport.STP
     {
         public List<string> Comments = new List<string>();
         public int Size = 0;
-        public DataType DataType = DataType.shortType;
+        public DataType DataType = DataType.Gray16;
         public int xDim = 0;
         public int yDim = 0;
         public List<Group> Groups = new List<Group>();
@@ -235,11 +235,11 @@ namespace PeldaRa.PlugIns.ImExport.STP
                                         // Any value other than "short" is read as double.
                                         if (item.Value == "short")
                                         {
-                                            header.DataType = DataType.shortType;
+                                            header.DataType = DataType.Gray16;
                                         }
                                         else
                                         {
-                                            header.DataType = DataType.doubleType;
+                                            header.DataType = DataType.Double;
                                         }
                                         break;
                                     case "Number of columns":

@@ -79,11 +79,11 @@ namespace PeldaRa.PlugIns.ImExport.TXT_Export
             {
               switch (_document.Frames[pos].Type) 
               {
-                case FrameType.Rotation:
+                case FrameType.Angle:
                   if (_document.Frames[pos].ValueAngle != null) text += " (Angle: " + Global.Settings.TXT.GetValueString((double)_document.Frames[pos].ValueAngle) + ")"; 
                   break;
                 
-                case FrameType.XYZ_Stage:
+                case FrameType.Position:
                   if (_document.Frames[pos].ValuePosition != null) 
                   {
                     text += " (Position: ";
@@ -93,7 +93,7 @@ namespace PeldaRa.PlugIns.ImExport.TXT_Export
                   }
                   break;
                 
-                case FrameType.Thermal:
+                case FrameType.Temperature:
                   if (_document.Frames[pos].ValueTemperature != null) text += " (Temperature: " + Global.Settings.TXT.GetValueString((double)_document.Frames[pos].ValueTemperature) + ")"; 
                   break;
               }

@@ -74,8 +74,8 @@ namespace PeldaRa.PlugIns.ImExport.TXT_Export
           // The result is a single-frame document whose x calibration is the read x values, with
           // no unit.
           d.Frames[0].Data = data.ToArray();
-          ((Calibration)d.xCalibration).Unit = Library.Math.Unit.none;
-          ((Calibration)d.xCalibration).DisplayUnit = Library.Math.Unit.none;
+          ((Calibration)d.xCalibration).Unit = Library.Math.Unit.None;
+          ((Calibration)d.xCalibration).DisplayUnit = Library.Math.Unit.None;
           ((Calibration)d.xCalibration).Type = CalibType.Calibration;
           ((Calibration)d.xCalibration).ValueArray = xAxis.ToArray();
 

@@ -51,10 +51,10 @@ namespace Project.Arithmetic
         public Processing()
         {
             Parameters = new Params(new Param[] {
-                new Param("UseFormular", ParamTypes.Bool, false),
-                new Param("Function", ParamTypes.String, "+"),
-                new Param("Value", ParamTypes.Double, 1.0),
-                new Param("Formular", ParamTypes.String, "")});
+                new Param("UseFormular", ParamTypes.ppBool, false),
+                new Param("Function", ParamTypes.ppString, "+"),
+                new Param("Value", ParamTypes.ppDouble, 1.0),
+                new Param("Formular", ParamTypes.ppString, "")});
 
         }
 
@@ -104,9 +104,9 @@ namespace Project.Arithmetic
                 // Inserted after the comma replacement; an int's text has no decimal separator.
                 expression = expression.Replace("xdim", uc.document.xDim.ToString());
                 SimplificationReturnValue result = parser.Simplify(expression);
-                if (result.ReturnType == SimplificationReturnValue.ReturnTypes.ValueDouble)
+                if (result.ReturnType == SimplificationReturnValue.ReturnTypes.DOUBLE)
                     return result.DoubleValue;
-                if (result.ReturnType == SimplificationReturnValue.ReturnTypes.ValueInt)
+                if (result.ReturnType == SimplificationReturnValue.ReturnTypes.INTEGER)
                     return result.IntValue;
             }
             catch
@@ -134,7 +134,7 @@ namespace Project.Arithmetic
         #region Overrided Properties
         public override string Name { get { return "Arithmetic"; } }
         public override string Description { get { return "Arithmetic functions and Formular editor"; } }
-        public override PlugInTab Tab { get { return PlugInTab.PostProcessing; } }
+        public override PlugInTab Tab { get { return PlugInTab.Postprocessing; } }
         public override string GroupName { get { return "General"; } }
         public override string PanelName { get { return "panel4"; } }
         public override Image Icon { get { return GetImageFromResource("Project.images.Arithmetic.png"); } }

@@ -10,13 +10,13 @@ namespace Project.ArithmeticFile
         public Processing()
         {
             this.Parameters = new PeldaRa.Library.PlugInSystem.Parameters.Params(new PeldaRa.Library.PlugInSystem.Parameters.Param[] {
-                new PeldaRa.Library.PlugInSystem.Parameters.Param("UseFormular", PeldaRa.Library.PlugInSystem.Parameters.ParamTypes.Boolean, false),
-                new PeldaRa.Library.PlugInSystem.Parameters.Param("Filename", PeldaRa.Library.PlugInSystem.Parameters.ParamTypes.String, ""),
-                new PeldaRa.Library.PlugInSystem.Parameters.Param("DocumentBackground", PeldaRa.Library.PlugInSystem.Parameters.ParamTypes.Document, null, "", false),
-                new PeldaRa.Library.PlugInSystem.Parameters.Param("FitSize", PeldaRa.Library.PlugInSystem.Parameters.ParamTypes.Boolean, false),
-                new PeldaRa.Library.PlugInSystem.Parameters.Param("Function", PeldaRa.Library.PlugInSystem.Parameters.ParamTypes.String, "+"),
-                new PeldaRa.Library.PlugInSystem.Parameters.Param("Value", PeldaRa.Library.PlugInSystem.Parameters.ParamTypes.Double, 1.0),
-                new PeldaRa.Library.PlugInSystem.Parameters.Param("Formular", PeldaRa.Library.PlugInSystem.Parameters.ParamTypes.String, "")
+                new PeldaRa.Library.PlugInSystem.Parameters.Param("UseFormular", PeldaRa.Library.PlugInSystem.Parameters.ParamTypes.ppBool, false),
+                new PeldaRa.Library.PlugInSystem.Parameters.Param("Filename", PeldaRa.Library.PlugInSystem.Parameters.ParamTypes.ppString, ""),
+                new PeldaRa.Library.PlugInSystem.Parameters.Param("DocumentBackground", PeldaRa.Library.PlugInSystem.Parameters.ParamTypes.ppDocument, null, "", false),
+                new PeldaRa.Library.PlugInSystem.Parameters.Param("FitSize", PeldaRa.Library.PlugInSystem.Parameters.ParamTypes.ppBool, false),
+                new PeldaRa.Library.PlugInSystem.Parameters.Param("Function", PeldaRa.Library.PlugInSystem.Parameters.ParamTypes.ppString, "+"),
+                new PeldaRa.Library.PlugInSystem.Parameters.Param("Value", PeldaRa.Library.PlugInSystem.Parameters.ParamTypes.ppDouble, 1.0),
+                new PeldaRa.Library.PlugInSystem.Parameters.Param("Formular", PeldaRa.Library.PlugInSystem.Parameters.ParamTypes.ppString, "")
                 });
         }
 
@@ -78,7 +78,7 @@ namespace Project.ArithmeticFile
 
                 if (val.ReturnType == PeldaRa.Library.Math.Parser.SimplificationReturnValue.ReturnTypes.DOUBLE)
                     return val.DoubleValue;
-                if (val.ReturnType == PeldaRa.Library.Math.Parser.SimplificationReturnValue.ReturnTypes.INT)
+                if (val.ReturnType == PeldaRa.Library.Math.Parser.SimplificationReturnValue.ReturnTypes.INTEGER)
                     return val.IntValue;
             }
             catch (Exception)
@@ -91,7 +91,7 @@ namespace Project.ArithmeticFile
 
         public override string Name { get { return "File Arithmetic"; } }
         public override string Description { get { return "File-Arithmetic functions and Formular editor"; } }
-        public override PeldaRa.Library.PlugInSystem.PlugInTab Tab { get { return PeldaRa.Library.PlugInSystem.PlugInTab.PostProcessingTab; } }
+        public override PeldaRa.Library.PlugInSystem.PlugInTab Tab { get { return PeldaRa.Library.PlugInSystem.PlugInTab.Postprocessing; } }
         public override string GroupName { get { return "General"; } }
         public override string PanelName { get { return "panel4"; } }
         public override System.Windows.Controls.Image Icon { get { return GetImageFromResource("Project.images.ArithmeticFile.png"); } }

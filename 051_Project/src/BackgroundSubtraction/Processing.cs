@@ -20,11 +20,11 @@ namespace Project.BackgroundSubtraction
 			Parameters = new Params(
 				new Param[]
 				{
-					new Param("Radius", ParamTypes.Int, 5),
-					new Param("UseSmoothing", ParamTypes.Bool, true),
-					new Param("SmoothingRadius", ParamTypes.Int ,5),
-					new Param("SmoothingIterations", ParamTypes.Int ,1, ""),
-					new Param("CalcBackgroundOnly", ParamTypes.Bool ,false),
+					new Param("Radius", ParamTypes.ppInt, 5),
+					new Param("UseSmoothing", ParamTypes.ppBool, true),
+					new Param("SmoothingRadius", ParamTypes.ppInt ,5),
+					new Param("SmoothingIterations", ParamTypes.ppInt ,1, ""),
+					new Param("CalcBackgroundOnly", ParamTypes.ppBool ,false),
 				}
 			);
 		}
@@ -41,7 +41,7 @@ namespace Project.BackgroundSubtraction
 
 		public override PlugInTab Tab
 		{
-			get { return PlugInTab.Spectra; }
+			get { return PlugInTab.Postprocessing; }
 		}
 
 		public override string GroupName

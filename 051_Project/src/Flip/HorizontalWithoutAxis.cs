@@ -24,7 +24,7 @@ namespace Project.Flip
 
         public override PlugInTab Tab
         {
-            get { return PlugInTab.Spectra; }
+            get { return PlugInTab.Postprocessing; }
         }
 
         public override string GroupName
@@ -53,11 +53,11 @@ namespace Project.Flip
         }
 
         /// <summary>
-        /// Unlike Vertical, this plug-in overrides Behavior and reports AlwaysActive.
+        /// Unlike Vertical, this plug-in overrides Behavior; it reports None, the base class default.
         /// </summary>
         public override PostprocessingBehavior Behavior
         {
-            get { return PostprocessingBehavior.AlwaysActive; }
+            get { return PostprocessingBehavior.None; }
         }
 
         public override bool Process(ref Document doc, bool showProcess = false)

@@ -24,7 +24,7 @@ namespace Project.Flip
 
         public override PlugInTab Tab
         {
-            get { return PlugInTab.Spectra; }
+            get { return PlugInTab.Postprocessing; }
         }
 
         public override string GroupName

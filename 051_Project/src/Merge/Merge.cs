@@ -12,7 +12,7 @@ namespace Project.Merge
 
         public override string Name { get => "Merge"; }
         public override string Description { get => "Merge Documents with Linearization"; }
-        public override PeldaRa.Library.PlugInSystem.PlugInTab Tab { get => PeldaRa.Library.PlugInSystem.PlugInTab.General; }
+        public override PeldaRa.Library.PlugInSystem.PlugInTab Tab { get => PeldaRa.Library.PlugInSystem.PlugInTab.Postprocessing; }
         public override string GroupName { get => "General"; }
         public override string PanelName { get => "panelFrames"; }
         public override System.Windows.Controls.Image Icon { get => GetImageFromResource("Project.images.merge.png"); }

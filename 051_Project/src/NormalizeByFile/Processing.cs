@@ -15,15 +15,15 @@ namespace Project.NormalizeByFile
     {
         public Processing() : base()
         {
-            Parameters = new Params(new Param[] {new Param("FilenameReference", ParamTypes.Filename, ""),
-                                    new Param("DocumentReference", ParamTypes.Document, null),
-                                    new Param("FilenameCalibration", ParamTypes.Filename, ""),
-                                    new Param("DocumentCalibration", ParamTypes.Document, null)}); 
+            Parameters = new Params(new Param[] {new Param("FilenameReference", ParamTypes.ppFilename, ""),
+                                    new Param("DocumentReference", ParamTypes.ppDocument, null),
+                                    new Param("FilenameCalibration", ParamTypes.ppFilename, ""),
+                                    new Param("DocumentCalibration", ParamTypes.ppDocument, null)}); 
         }
 
         public override string Name { get => "Normalize With Reference"; }
         public override string Description { get => "Normalize with reference files"; }
-        public override PlugInTab Tab { get => PlugInTab.General; }
+        public override PlugInTab Tab { get => PlugInTab.Postprocessing; }
 
         public override string GroupName { get => "General"; }
 
@@ -89,7 +89,7 @@ namespace Project.NormalizeByFile
                 Linear linear = new Linear();
                 // The reference is interpolated linearly over wavelength. For example, reference
                 // points 500 and 502 with values 10 and 20 give 15 at 501.
-                linear.Initialize(targetDoc.GetCalibrationArray(PeldaRa.Library.Math.Unit.Wavelength, false, false), targetFrame.Data);
+                linear.Initialize(targetDoc.GetCalibrationArray(PeldaRa.Library.Math.Unit.Nanometer, false, false), targetFrame.Data);
 
                 double[] valueArray = new double[workingArrayLength];
 
@@ -130,7 +130,7 @@ namespace Project.NormalizeByFile
                 // The x axis is rewritten as wavelength using the positions the reference was
                 // sampled at.
                 doc.xCalibration.Type = CalibType.Wavelength;
-                doc.xCalibration.Unit = PeldaRa.Library.Math.Unit.Wavelength;
+                doc.xCalibration.Unit = PeldaRa.Library.Math.Unit.Nanometer;
                 doc.xCalibration.ValueArray = workingArray;
             }
             else
@@ -147,7 +147,7 @@ namespace Project.NormalizeByFile
                 double[] workingArray = doc.GetCalibrationArray(false, true);
                 int workingArrayLength = workingArray.Length;
                 Linear linear = new Linear();
-                linear.Initialize(targetDoc.GetCalibrationArray(PeldaRa.Library.Math.Unit.Wavelength, false, false), targetFrame.Data);
+                linear.Initialize(targetDoc.GetCalibrationArray(PeldaRa.Library.Math.Unit.Nanometer, false, false), targetFrame.Data);
 
                 double[] valueArray = new double[workingArrayLength];
 
@@ -179,7 +179,7 @@ namespace Project.NormalizeByFile
                 doc.Frames = framesNew;
 
                 doc.xCalibration.Type = CalibType.Wavelength;
-                doc.xCalibration.Unit = PeldaRa.Library.Math.Unit.Wavelength;
+                doc.xCalibration.Unit = PeldaRa.Library.Math.Unit.Nanometer;
                 doc.xCalibration.ValueArray = workingArray;
             }
 

@@ -10,7 +10,7 @@ namespace Project.Remove
 
         public override string Name { get => "Remove Frame"; }
         public override string Description { get => "Removes the current frame from document"; }
-        public override PeldaRa.Library.PlugInSystem.PlugInTab Tab { get => PeldaRa.Library.PlugInSystem.PlugInTab.General; }
+        public override PeldaRa.Library.PlugInSystem.PlugInTab Tab { get => PeldaRa.Library.PlugInSystem.PlugInTab.Postprocessing; }
         public override string GroupName { get => "General"; }
         public override string PanelName { get => "panelFrames"; }
         public override System.Windows.Controls.Image Icon { get => GetImageFromResource("Project.images.RemoveFrame.png"); }

@@ -956,8 +956,8 @@ namespace PeldaRa.Controls.Acquisition
                 Document.xCalibration = new xCalibration(Document);
                 Document.xCalibration.UseAutoLabel = false;
                 Document.xCalibration.Label = detector.Calibration.xCalibrationLabel;
-                Document.xCalibration.Unit = Unit.pixel;
-                Document.xCalibration.DisplayUnit = Unit.pixel;
+                Document.xCalibration.Unit = Unit.Pixel;
+                Document.xCalibration.DisplayUnit = Unit.Pixel;
                 // This spreads the detector's From..To range linearly over the document's xDim
                 // pixels.
                 Document.xCalibration.ValueArray = Document.xCalibration.GetLinearArray((double)detector.Calibration.xCalibrationRangeFrom, (double)detector.Calibration.xCalibrationRangeTo, Document.xDim);
@@ -975,8 +975,8 @@ namespace PeldaRa.Controls.Acquisition
                     {
                         Document.xCalibration.UseAutoLabel = false;
                         Document.xCalibration.Label = detector.Calibration.xCalibrationLabel;
-                        Document.xCalibration.Unit = Unit.pixel;
-                        Document.xCalibration.DisplayUnit = Unit.pixel;
+                        Document.xCalibration.Unit = Unit.Pixel;
+                        Document.xCalibration.DisplayUnit = Unit.Pixel;
                     }
                     else
                     {
@@ -990,12 +990,12 @@ namespace PeldaRa.Controls.Acquisition
                 Document.yCalibration.UseAutoLabel = false;
                 Document.yCalibration.Label = detector.Calibration.yCalibrationLabel;
                 Document.DataLabel = detector.Calibration.yCalibrationLabel;
-                Document.yCalibration.Unit = Unit.pixel;
-                Document.yCalibration.DisplayUnit = Unit.pixel;
+                Document.yCalibration.Unit = Unit.Pixel;
+                Document.yCalibration.DisplayUnit = Unit.Pixel;
             }
 
             if (CurrentView is ViewGraph)
-                Document.Type = DocType.Graph;
+                Document.Type = DocType.Spectra;
             else if (CurrentView is ViewImage)
                 Document.Type = DocType.Image;
             else if (CurrentView is View3DXY)

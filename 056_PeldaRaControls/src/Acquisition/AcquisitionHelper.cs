@@ -10,7 +10,7 @@ namespace PeldaRa.Controls.Acquisition
     /// Reported to acquisition listeners; NewFrameAvailable can repeat before Finished or Error
     /// ends a run.
     /// </summary>
-    public enum AcquisitionState { None, InProgress, NewFrameAvailable, Finished, Error, Idle = None };
+    public enum AcquisitionState { None, InProgress, NewFrameAvailable, Finished, Error };
 
     //////////////////////////////////////////////////////////////////////
 

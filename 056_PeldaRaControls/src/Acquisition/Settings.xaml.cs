@@ -95,8 +95,8 @@ namespace PeldaRa.Controls.Acquisition
                     else
                         this.ctrlSetupSelection.SelectedSetup.WavelengthCalculation = this.ctrlWavelength.Wavelength;
 
-                    double low = Conversion.ChangeUnit(this.ctrlSetupSelection.SelectedSetup.LowWavelength, PeldaRa.Library.Math.Unit.Nm, this.ctrlWavelength.Unit, this.ctrlWavelength.Laserwave);
-                    double high = Conversion.ChangeUnit(this.ctrlSetupSelection.SelectedSetup.HighWavelength, PeldaRa.Library.Math.Unit.Nm, this.ctrlWavelength.Unit, this.ctrlWavelength.Laserwave);
+                    double low = Conversion.ChangeUnit(this.ctrlSetupSelection.SelectedSetup.LowWavelength, PeldaRa.Library.Math.Unit.Nanometer, this.ctrlWavelength.Unit, this.ctrlWavelength.Laserwave);
+                    double high = Conversion.ChangeUnit(this.ctrlSetupSelection.SelectedSetup.HighWavelength, PeldaRa.Library.Math.Unit.Nanometer, this.ctrlWavelength.Unit, this.ctrlWavelength.Laserwave);
                     this.ctrlRangeFrom.Value = low;
                     this.ctrlRangeTo.Value = high;
 
@@ -544,11 +544,11 @@ namespace PeldaRa.Controls.Acquisition
         {
             switch (e.Unit)
             {
-                case PeldaRa.Library.Math.Unit.Nm: this.ctrlWavelengthText.Text = "Wavelength"; break;
-                case PeldaRa.Library.Math.Unit.Wavenumber: this.ctrlWavelengthText.Text = "Wavenumbers"; break;
-                case PeldaRa.Library.Math.Unit.Wavenumber_Cm: this.ctrlWavelengthText.Text = "Wavenumbers"; break;
-                case PeldaRa.Library.Math.Unit.eV: this.ctrlWavelengthText.Text = "Energy"; break;
-                case PeldaRa.Library.Math.Unit.Numbers: this.ctrlWavelengthText.Text = "Numbers"; break;
+                case PeldaRa.Library.Math.Unit.Nanometer: this.ctrlWavelengthText.Text = "Wavelength"; break;
+                case PeldaRa.Library.Math.Unit.absWavenumber: this.ctrlWavelengthText.Text = "Wavenumbers"; break;
+                case PeldaRa.Library.Math.Unit.relWavenumber: this.ctrlWavelengthText.Text = "Wavenumbers"; break;
+                case PeldaRa.Library.Math.Unit.ElectronVolt: this.ctrlWavelengthText.Text = "Energy"; break;
+                case PeldaRa.Library.Math.Unit.Manual: this.ctrlWavelengthText.Text = "Numbers"; break;
             }
             this.ctrlExitationWavelength.Unit = e.Unit;
             this.ctrlWavelength2.Unit = e.Unit;
@@ -580,11 +580,11 @@ namespace PeldaRa.Controls.Acquisition
         {
             switch (e.Unit)
             {
-                case PeldaRa.Library.Math.Unit.Nm: this.ctrlExitationWavelengthText.Text = "Exitation Wavelength"; break;
-                case PeldaRa.Library.Math.Unit.Wavenumber: this.ctrlExitationWavelengthText.Text = "Wavenumbers"; break;
-                case PeldaRa.Library.Math.Unit.Wavenumber_Cm: this.ctrlExitationWavelengthText.Text = "Wavenumbers"; break;
-                case PeldaRa.Library.Math.Unit.eV: this.ctrlExitationWavelengthText.Text = "Energy"; break;
-                case PeldaRa.Library.Math.Unit.Numbers: this.ctrlExitationWavelengthText.Text = "Numbers"; break;
+                case PeldaRa.Library.Math.Unit.Nanometer: this.ctrlExitationWavelengthText.Text = "Exitation Wavelength"; break;
+                case PeldaRa.Library.Math.Unit.absWavenumber: this.ctrlExitationWavelengthText.Text = "Wavenumbers"; break;
+                case PeldaRa.Library.Math.Unit.relWavenumber: this.ctrlExitationWavelengthText.Text = "Wavenumbers"; break;
+                case PeldaRa.Library.Math.Unit.ElectronVolt: this.ctrlExitationWavelengthText.Text = "Energy"; break;
+                case PeldaRa.Library.Math.Unit.Manual: this.ctrlExitationWavelengthText.Text = "Numbers"; break;
             }
         }
 
@@ -640,7 +640,7 @@ namespace PeldaRa.Controls.Acquisition
             // This runs while the value is still being edited. It converts to nm and previews the
             // range without moving hardware; the actual move happens in ValueChanged.
             double x = e.Value;
-            UpdateRangeValues(Conversion.ChangeUnit(x, this.ctrlWavelength.Unit, PeldaRa.Library.Math.Unit.Nm, this.ctrlWavelength.Laserwave));
+            UpdateRangeValues(Conversion.ChangeUnit(x, this.ctrlWavelength.Unit, PeldaRa.Library.Math.Unit.Nanometer, this.ctrlWavelength.Laserwave));
         }
 
         private void btnSaveLaserWavelength_Click(object sender, RoutedEventArgs e)
@@ -680,7 +680,7 @@ namespace PeldaRa.Controls.Acquisition
                 // Range boxes show values in the display unit, but the search works in nm. The
                 // laser wavelength is passed along because relative units such as wavenumber
                 // shifts depend on it.
-                double low = Conversion.ChangeUnit(this.ctrlRangeFrom.Value, this.ctrlWavelength.Unit, PeldaRa.Library.Math.Unit.Nm, this.ctrlWavelength.Laserwave);
+                double low = Conversion.ChangeUnit(this.ctrlRangeFrom.Value, this.ctrlWavelength.Unit, PeldaRa.Library.Math.Unit.Nanometer, this.ctrlWavelength.Laserwave);
 
                 int cycles = 100;
                 double validWavelength = low;
@@ -717,7 +717,7 @@ namespace PeldaRa.Controls.Acquisition
             }
             else if (sender == this.ctrlRangeTo)
             {
-                double high = Conversion.ChangeUnit(this.ctrlRangeTo.Value, this.ctrlWavelength.Unit, PeldaRa.Library.Math.Unit.Nm, this.ctrlWavelength.Laserwave);
+                double high = Conversion.ChangeUnit(this.ctrlRangeTo.Value, this.ctrlWavelength.Unit, PeldaRa.Library.Math.Unit.Nanometer, this.ctrlWavelength.Laserwave);
 
                 int cycles = 100;
                 double validWavelength = high;

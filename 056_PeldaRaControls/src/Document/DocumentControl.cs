@@ -26,9 +26,7 @@ namespace PeldaRa.Controls.Document
         [Description("3D XZ")]
         Image3DXZ = 0x011,
         [Description("3D XYZ")]
-        XYZ3D = 0x012,
-        // names used by detector plug-ins for their regions of interest
-        Image = ImageXY, FullChip = ImageXY, imageAutoStretch = ImageXY, MultiDocument = ImageXY, Line = Graph, shiftRegister = Graph
+        XYZ3D = 0x012
 
     }
 

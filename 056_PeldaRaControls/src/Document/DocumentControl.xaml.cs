@@ -439,7 +439,7 @@ namespace PeldaRa.Controls.Document
             // mode is selected.
             if (Document != null)
             {
-                if (Document.Type == DocType.Spectrum)
+                if (Document.Type == DocType.Spectra)
                     DisplayMode = DisplayMode.Graph;
                 else if (Document.Type == DocType.Image)
                     DisplayMode = DisplayMode.ImageXY;
@@ -639,7 +639,7 @@ namespace PeldaRa.Controls.Document
 
             if (Document != null)
             {
-                if (Document.Type == DocType.Spectrum)
+                if (Document.Type == DocType.Spectra)
                     DisplayMode = DisplayMode.Graph;
                 else if (Document.Type == DocType.Image)
                     DisplayMode = DisplayMode.ImageXY;
@@ -1052,7 +1052,7 @@ namespace PeldaRa.Controls.Document
                     displayModeSelection.DocumentControl = this;
                     if (Document != null)
                     {
-                        if (Document.Type == DocType.Spectrum)
+                        if (Document.Type == DocType.Spectra)
                             DisplayMode = DisplayMode.Graph;
                         else if (Document.Type == DocType.Image)
                             DisplayMode = DisplayMode.ImageXY;
@@ -1440,7 +1440,7 @@ namespace PeldaRa.Controls.Document
                             // saved, as a one-row spectrum.
                             double[] line =
                                 displayed.GetLine((int) cursorPosition.Y);//save the currently selected not all frames
-                            saveDoc.Type = DocType.Spectrum;
+                            saveDoc.Type = DocType.Spectra;
                             PeldaRa.Document.Frame newFrame = displayed.CloneAsNull();
                             newFrame.Data = line;
                             newFrame.yDim = 1;

@@ -36,8 +36,6 @@ namespace PeldaRa.Controls.Editors
         minute = 3,
         [Description("hour")]
         hour = 4,
-        Millisecond = millisecond, Second = second, ms = millisecond, Miliseconds = millisecond, Milliseconds = millisecond,   // names used by detector plug-ins
-        microSeconds = microsecond, milliSeconds = millisecond,
         microSecondsGreaterEqualThanMilliSeconds = 5, microSecondsAndMilliSeconds = 6,   // exposure resolutions of the PvCam plug-in
     }
 
@@ -53,7 +51,6 @@ namespace PeldaRa.Controls.Editors
         microsecond = 1,
         [Description("ms")]
         millisecond = 2,
-        Nanosecond = nanosecond, Microsecond = microsecond, Millisecond = millisecond,   // names used by detector plug-ins
     }
     #endregion
 }

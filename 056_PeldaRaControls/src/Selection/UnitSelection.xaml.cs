@@ -37,8 +37,8 @@ namespace PeldaRa.Controls.Selection
 			get
 			{
 				ComboBoxItem item = control.SelectedItem as ComboBoxItem;
-				// Count stands for "nothing selected".
-				if (item == null) return Library.Math.Unit.Count;
+				// None stands for "nothing selected".
+				if (item == null) return Library.Math.Unit.None;
 				return (Library.Math.Unit)item.Tag;
 			}
 			set

@@ -23,11 +23,11 @@ namespace PeldaRa.Tests.Core.Tools
 
             // "val" is replaced by the value as text before the formula is parsed
             SimplificationReturnValue result = parser.Simplify("(250.0000000000000000 - min) / (max - min) * x");
-            Assert.Equal(SimplificationReturnValue.ReturnTypes.INT, result.ReturnType);
+            Assert.Equal(SimplificationReturnValue.ReturnTypes.INTEGER, result.ReturnType);
             Assert.Equal(3, result.IntValue);
 
             result = parser.Simplify("x / 8");
-            Assert.Equal(SimplificationReturnValue.ReturnTypes.ValueDouble, result.ReturnType);
+            Assert.Equal(SimplificationReturnValue.ReturnTypes.DOUBLE, result.ReturnType);
             Assert.Equal(0.5, result.DoubleValue);
 
             parser.RemoveAllVariables();
@@ -58,7 +58,7 @@ namespace PeldaRa.Tests.Core.Tools
         {
             double shift = Conversion.ChangeUnit(550, Unit.Nanometer, Unit.relWavenumber, 532);
             Assert.Equal(1e7 / 532 - 1e7 / 550, shift, 9);
-            Assert.Equal(550, Conversion.ChangeUnit(shift, Unit.Raman, Unit.Nm, 532), 9);
+            Assert.Equal(550, Conversion.ChangeUnit(shift, Unit.relWavenumber, Unit.Nanometer, 532), 9);
             Assert.Equal(20000, Conversion.ChangeUnit(500, Unit.Nanometer, Unit.absWavenumber, 532), 9);
             Assert.Equal(2.4796840, Conversion.ChangeUnit(20000, Unit.absWavenumber, Unit.ElectronVolt, 532), 6);
             Assert.Equal(3.97289, Conversion.ChangeUnit(500, Unit.Nanometer, Unit.Joule, 532) * 1e19, 5);

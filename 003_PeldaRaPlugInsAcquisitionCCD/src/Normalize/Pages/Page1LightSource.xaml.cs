@@ -51,8 +51,8 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.Normalize.Pages
                 int count = CalibLampFile.DataPoints.Count;
 
                 PeldaRa.Document.Document doc = new PeldaRa.Document.Document(count, 1, 1);
-                doc.xCalibration.Unit = Library.Math.Unit.nm;
-                doc.xCalibration.Type = Document.CalibType.ArbitraryLinearAxis;
+                doc.xCalibration.Unit = Library.Math.Unit.Nanometer;
+                doc.xCalibration.Type = Document.CalibType.Linear;
                 // Each point's X becomes the axis value and its Y the intensity at the same index,
                 // so axis and data stay the same length.
                 doc.xCalibration.ValueArray = new double[count];

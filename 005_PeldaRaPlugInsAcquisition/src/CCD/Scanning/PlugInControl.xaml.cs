@@ -83,7 +83,7 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.Scanning
                     bool isTempDocument = true;
                     foreach (Frame f in docSource.Frames)
                     {
-                        if (f.Type != FrameType.Data_Temperature)
+                        if (f.Type != FrameType.Temperature)
                         {
                             isTempDocument = false;
                             break;
@@ -469,7 +469,7 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.Scanning
             {
                 for (int i = 0; i < tempArray.Length; i++)
                 {
-                    docSource.Frames[i].Type = FrameType.Data_Temperature;
+                    docSource.Frames[i].Type = FrameType.Temperature;
                     docSource.Frames[i].ValueTemperature = tempArray[i];
                 }
             }

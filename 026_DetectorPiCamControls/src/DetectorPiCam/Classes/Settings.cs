@@ -80,7 +80,7 @@ namespace DetectorPiCam.Classes
         /// Despite its name, the unit shown to the user comes from ExposureTimeUnit.
         /// </summary>
         public double ExposureTimeMilliseconds = 0;
-        public PeldaRa.Controls.Editors.TimeUnit ExposureTimeUnit = PeldaRa.Controls.Editors.TimeUnit.Millisecond;
+        public PeldaRa.Controls.Editors.TimeUnit ExposureTimeUnit = PeldaRa.Controls.Editors.TimeUnit.millisecond;
         public int NumberOfAccumulations = 1;
         public int OnCCDAccumulations = 1;
         public bool AccumulationsInBackground = false;
@@ -89,7 +89,7 @@ namespace DetectorPiCam.Classes
         public int NumberOfFrames = 1;
         public bool FramesInBackground = false;
         public double NumberOfFramesDelay = 0;
-        public PeldaRa.Controls.Editors.TimeUnit NumberOfFramesDelayUnit = PeldaRa.Controls.Editors.TimeUnit.Millisecond;
+        public PeldaRa.Controls.Editors.TimeUnit NumberOfFramesDelayUnit = PeldaRa.Controls.Editors.TimeUnit.millisecond;
 
         public bool UseSafeMode = false;
 

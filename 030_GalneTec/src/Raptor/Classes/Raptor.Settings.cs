@@ -89,14 +89,14 @@ public enum PixelDefectType
 public class SettingsCommon
 {
     public double ExposureTimeMilliseconds = 1;
-    public TimeUnit ExposureTimeUnit = TimeUnit.Milliseconds;
+    public TimeUnit ExposureTimeUnit = TimeUnit.millisecond;
     public int NumberOfAccumulations = 1;
     public bool AccumulationsInBackground = false;
     public bool AccumulationsCalcAverage = false;
     public int NumberOfFrames = 1;
     public bool FramesInBackground = false;
     public double NumberOfFramesDelay = 0;
-    public TimeUnit NumberOfFramesDelayUnit = TimeUnit.Milliseconds;
+    public TimeUnit NumberOfFramesDelayUnit = TimeUnit.millisecond;
 }
 
 [Serializable]

@@ -40,7 +40,7 @@ namespace PeldaRa.Controls.Document.Views
                 // Surface mode is used only with no filter and a grey or false-colour document,
                 // where samples already carry colours. Any other combination is drawn through a
                 // palette.
-                if (filterName == "None" && (this.Document.ColorMode == ColorMode.GREY || this.Document.ColorMode == ColorMode.FALSE_COLOR))
+                if (filterName == "None" && (this.Document.ColorMode == ColorMode.Grayscale || this.Document.ColorMode == ColorMode.FALSE_COLOR))
                     return Mode.Surface;
                 else
                     return Mode.Paletted;

@@ -115,10 +115,7 @@ namespace PeldaRa.Document
 		Wavelength,
 		Angle,
 		ZIndependentDerivedSpectrum,
-		Image,
-		Rotation = Angle, Angle_Measurement = Angle, AngleArray = Angle, Acquisition = Angle,
-		Thermal = Temperature, Data_Temperature = Temperature, Temperatore = Temperature,
-		XYZ_Stage = Position, Stage = Position, Map = Position, VS_6000 = Position, ExValue = Position
+		Image
 	}
 	/// <summary>
 	/// The values are implicit (0 to 2); inserting a member renumbers every member after it.
@@ -128,8 +125,6 @@ namespace PeldaRa.Document
 		Double,     /// 8 bytes per point
 		RGB36,      /// 6*4 bytes per point
 		Gray16,     /// 2 bytes per point
-		doubleType = Double,
-		shortType = Gray16
 	}
 	public enum ColorMode
 	{
@@ -142,10 +137,7 @@ namespace PeldaRa.Document
 		Blue,
 		LUTImage,
 		FALSE_COLOR,
-		NONE,
-		RGB = Color_RGB, Colors = Color_RGB,
-		GrayScale = Grayscale, Gray = Grayscale, GREY = Grayscale, Greyscale = Grayscale, greyscale = Grayscale,
-		grayscale = Grayscale, BW = Grayscale
+		NONE
 	}
 
 	/// <summary>Minimum, Maximum or Unknown statement type enumeration.</summary>

@@ -30,8 +30,7 @@ namespace PeldaRa.Document
     /// <summary>
     /// defines the type of a document
     /// </summary>
-    public enum DocType { NotDefined, Spectra, Image, Bitmap, ManualCalibration, PeldaraView, Report, Map,
-        None = NotDefined, Spectrum = Spectra, Graph = Spectra, PixelImage = Image, RAW_Data = Image, Stack = Image };
+    public enum DocType { NotDefined, Spectra, Image, Bitmap, ManualCalibration, PeldaraView, Report, Map };
 
     /// <summary>
 	/// a document is a container for spectral or image data

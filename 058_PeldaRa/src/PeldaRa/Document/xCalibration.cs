@@ -28,9 +28,7 @@ namespace PeldaRa.Document
 		/// </summary>
 		None, Counts, Points, ValueArray, Linear, Polynomial, ByExperiment, Standard,
 		Interpolation, Interpolation2D, Interpolation3D, spline, Log, Spectrum, LateralDimension, Detector,
-		PixelItem, DefaultLambda, Temperature, Wavelength, Calibration,
-		NONE = None, linear = Linear, LinearInterpol = Linear, Interpolated = Linear, InterpolationPoints = Linear,
-		ArbitraryLinearAxis = Linear, coefficient = Polynomial
+		PixelItem, DefaultLambda, Temperature, Wavelength, Calibration
 	}
 
 	/// <summary>Analysis type enumeration.</summary>
@@ -42,7 +40,6 @@ namespace PeldaRa.Document
 		Angle,       // Angle-type axis analysis mode
 		Custom,      // Custom unit axis analysis mode
 		CrossSection, // Cross-section 2D document axis mode
-		Frame,
-		TimeProfile = Time, AngularProfile = Angle
+		Frame
 	}
 }

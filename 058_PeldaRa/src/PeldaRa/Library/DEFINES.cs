@@ -25,6 +25,6 @@ namespace PeldaRa.Library
 	/// <summary>
 	/// Beginner is 0, so an unassigned UserMode reads as Beginner.
 	/// </summary>
-	public enum UserMode { Beginner, Expert, Basic = Beginner }
+	public enum UserMode { Beginner, Expert }
 	#endregion
 }

@@ -61,7 +61,7 @@ namespace PeldaRa.Controls.AnalysisWindows
             {
                 try
                 {
-                    newDoc = anal.CreatePositionDocument((int)ParentDocumentControl.CursorPosition.X, AcquisitionMode.XY);
+                    newDoc = anal.CreatePositionDocument((int)ParentDocumentControl.CursorPosition.X, AcquisitionMode.MappingXY);
                 }
                 catch(Exception)
                 { 
@@ -187,24 +187,24 @@ namespace PeldaRa.Controls.AnalysisWindows
                 // stay where they were sent.
                 switch (am)
                 {
-                    case AcquisitionMode.X:
+                    case AcquisitionMode.LineScanX:
                         // Each calibration value is divided by 1000 before it is set; a value of
                         // 2500 sets 2.5.
                         positionMm = DocumentControl.Document.xCalibration.GetValueAtPositionInDisplayUnit((int)DocumentControl.CursorPosition.X);
 
                         stage.xAxis.PositionInMillimeter = positionMm / 1000;                  
                         break;
-                    case AcquisitionMode.Y:
+                    case AcquisitionMode.LineScanY:
                         // Single-axis modes always take the position from the x calibration at
                         // cursor X, whichever stage axis moves.
                         positionMm = DocumentControl.Document.xCalibration.GetValueAtPositionInDisplayUnit((int)DocumentControl.CursorPosition.X);
                         stage.yAxis.PositionInMillimeter = positionMm / 1000;
                         break;
-                    case AcquisitionMode.Z:
+                    case AcquisitionMode.LineScanZ:
                         positionMm = DocumentControl.Document.xCalibration.GetValueAtPositionInDisplayUnit((int)DocumentControl.CursorPosition.X);
                         stage.zAxis.PositionInMillimeter = positionMm / 1000;
                         break;
-                    case AcquisitionMode.XZ:
+                    case AcquisitionMode.MappingXZ:
                         positionMm = DocumentControl.Document.xCalibration.GetValueAtPositionInDisplayUnit((int)DocumentControl.CursorPosition.X);
                         stage.xAxis.PositionInMillimeter = positionMm / 1000;
                         // The second and third axes use the raw calibration array indexed by the
@@ -212,7 +212,7 @@ namespace PeldaRa.Controls.AnalysisWindows
                         positionMm = DocumentControl.Document.yCalibration.ValueArray[((int)DocumentControl.CursorPosition.Y)];
                         stage.yAxis.PositionInMillimeter = positionMm / 1000;
                         break;
-                    case AcquisitionMode.XYZ:
+                    case AcquisitionMode.MappingXYZ:
                         positionMm = DocumentControl.Document.xCalibration.GetValueAtPositionInDisplayUnit((int)DocumentControl.CursorPosition.X);
                         stage.xAxis.PositionInMillimeter = positionMm / 1000;
                         positionMm = DocumentControl.Document.yCalibration.ValueArray[((int)DocumentControl.CursorPosition.Y)];

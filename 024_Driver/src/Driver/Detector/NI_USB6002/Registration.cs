@@ -43,7 +43,7 @@ namespace Driver.Detector.NI_USB6002
 			var acqControl = RegisterPlugIn("Acquire add. Data", "Additionals", "addData",
 											"Acquire additional data with NI USB6002 device",
 											false, true, ShowUI);
-			acqControl.ShowIn = PlugInType.ACQControl;
+			acqControl.ShowIn = PlugInType.Acquisition;
 		}
 
 		public bool ShowUI(Document doc, IDocumentControl docWindow, object data)

@@ -147,7 +147,7 @@ namespace Driver.Detector.PicoHarp260
 
             AddParameter(eParameters.IS_EXTERNAL_TRIGGERED, "The camera is triggered by an external signal", false);
 
-            AddParameter(eParameters.COLOR_MODE, "Color Mode", ColorMode.BW);
+            AddParameter(eParameters.COLOR_MODE, "Color Mode", ColorMode.Grayscale);
             AddParameter(eParameters.ROTATE_90, "Rotate 90°", false);
             AddParameter(eParameters.FLIP_H, "Flip Horizontal", false);
             AddParameter(eParameters.FLIP_V, "Flip Vertical", false);
@@ -488,7 +488,7 @@ namespace Driver.Detector.PicoHarp260
         /// </summary>
         public Frame AquireTTTRMode()
         {
-            bool bDebugMode = Global.application.UserLevel == PeldaRa.Library.PlugInSystem.UserLevels.Debugger;
+            bool bDebugMode = Global.application.UserLevel == PeldaRa.Library.PlugInSystem.UserLevels.Developer;
             int retCode = 0;
             int ctcdone = 0;
             int flags = 0;

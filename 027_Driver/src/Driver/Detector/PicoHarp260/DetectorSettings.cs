@@ -66,7 +66,7 @@ namespace Driver.Detector.PicoHarp260
         public int ModeIndex = 0;
 
         public double ExposureTimeMilliseconds = 0.0;
-        public TimeUnit ExposureTimeUnit = TimeUnit.Milliseconds;
+        public TimeUnit ExposureTimeUnit = TimeUnit.millisecond;
 
         public int NumberOfAccumulations = 1;
         public bool AccumulationsInBackground = false;
@@ -75,7 +75,7 @@ namespace Driver.Detector.PicoHarp260
         public int NumberOfFrames = 1;
         public bool FramesInBackground = false;
         public double NumberOfFramesDelay = 0.0;
-        public TimeUnit NumberOfFramesDelayUnit = TimeUnit.Milliseconds;
+        public TimeUnit NumberOfFramesDelayUnit = TimeUnit.millisecond;
 
         public int DetecorModeIndex = 0;
         public bool UseLowRes = false;

@@ -74,7 +74,7 @@ namespace PeldaRa.PlugIns.Settings.Alignment
                 ctrlSetupSelection.SelectedSetupByName = Application.ApplicationSettings.Settings.General.ActiveSetup;
             }
 
-            if (!Application.CheckUserLevel(UserLevels.Engineer, false))
+            if (!Application.CheckUserLevel(UserLevels.Installer, false))
             {
             }
         }

@@ -66,7 +66,7 @@ namespace PeldaRa.PlugIns.Settings.Configurations
 
             // Only super users may create, delete or rename configurations; everyone can still
             // activate.
-            if (!this.Application.CheckUserLevel(UserLevels.SuperUser, false))
+            if (!this.Application.CheckUserLevel(UserLevels.Admin, false))
             {
                 btnRemove.Visibility = Visibility.Collapsed;
                 btnNew.Visibility = Visibility.Collapsed;

@@ -438,21 +438,21 @@ namespace PeldaRa.PlugIns.Settings.SystemSetup
             int usedBits = 0;
             switch (usage.Mode)
             {
-                case ModeEnum.SpectrometerMirrorEntrance:
+                case ModeEnum.Stage_1:
                     usedBits = 0x01;
                     break;
-                case ModeEnum.SpectrometerMirrorExit:
+                case ModeEnum.Stage_2:
                     usedBits = 0x02;
                     break;
-                case ModeEnum.SpectrometerMirrorEntranceExit:
+                case ModeEnum.Stage_3:
                     usedBits = 0x04;
                     break;
-                case ModeEnum.MonochromatorMirrorEntrance:
-                case ModeEnum.MonochromatorMirrorEntranceMirrorPort:
+                case ModeEnum.Double_Additive:
+                case ModeEnum.Double_Subtractive:
                     usedBits = 0x03;
                     break;
-                case ModeEnum.FFAMirrorEntrance:
-                case ModeEnum.FFAMirrorExit:
+                case ModeEnum.Triple_Additive:
+                case ModeEnum.Triple_Subtractive:
                     usedBits = 0x07;
                     break;
             }

@@ -313,9 +313,9 @@ namespace PeldaRa.PlugIns.Settings.SystemSetup {
         setup.DetectorName = ctrlDetector.Text;
 
         DetectorBase detectorBase = Global.application.Hardware.GetDetectorByName(setup.DetectorName);
-        // Only imaging detectors resolve by name, so choosing one switches the method to Imaging.
+        // Only imaging detectors resolve by name, so choosing one switches the method to CCD.
         // Single-point detectors and "Not defined" leave Method unchanged.
-        if (detectorBase != null) setup.Method = MethodEnum.Imaging;
+        if (detectorBase != null) setup.Method = MethodEnum.CCD;
       }
 
       // Writes to the Setup field, not the setup parameter, which differ if the caller passes
@@ -435,19 +435,19 @@ namespace PeldaRa.PlugIns.Settings.SystemSetup {
 
     /// <summary>
     /// Maps the used stages to a mode, e.g. stages 1, 2 and 3 with stage 2 subtractive give
-    /// Tri_Subtractive. Stage 4 (index 3) is ignored. Combinations not listed, including none used,
-    /// fall back to Stage1.
+    /// Triple_Subtractive. Stage 4 (index 3) is ignored. Combinations not listed, including none used,
+    /// fall back to Stage_1.
     /// </summary>
     private ModeEnum GetMode(bool[] stagesUsed, bool stage2Subtractive)
     {
-      ModeEnum mode = ModeEnum.Stage1;
-      if (stagesUsed[0] && !stagesUsed[1] && !stagesUsed[2]) mode = ModeEnum.Stage1;
-      else if (!stagesUsed[0] && stagesUsed[1] && !stagesUsed[2]) mode = ModeEnum.Stage2;
-      else if (!stagesUsed[0] && !stagesUsed[1] && stagesUsed[2]) mode = ModeEnum.Stage3;
-      else if (stagesUsed[0] && stagesUsed[1] && !stagesUsed[2] && stage2Subtractive == false) mode = ModeEnum.Additive;
-      else if (stagesUsed[0] && stagesUsed[1] && !stagesUsed[2] && stage2Subtractive == true) mode = ModeEnum.Subtractive;
-      else if (stagesUsed[0] && stagesUsed[1] && stagesUsed[2] && stage2Subtractive == false) mode = ModeEnum.Tri_Additive;
-      else if (stagesUsed[0] && stagesUsed[1] && stagesUsed[2] && stage2Subtractive == true) mode = ModeEnum.Tri_Subtractive;
+      ModeEnum mode = ModeEnum.Stage_1;
+      if (stagesUsed[0] && !stagesUsed[1] && !stagesUsed[2]) mode = ModeEnum.Stage_1;
+      else if (!stagesUsed[0] && stagesUsed[1] && !stagesUsed[2]) mode = ModeEnum.Stage_2;
+      else if (!stagesUsed[0] && !stagesUsed[1] && stagesUsed[2]) mode = ModeEnum.Stage_3;
+      else if (stagesUsed[0] && stagesUsed[1] && !stagesUsed[2] && stage2Subtractive == false) mode = ModeEnum.Double_Additive;
+      else if (stagesUsed[0] && stagesUsed[1] && !stagesUsed[2] && stage2Subtractive == true) mode = ModeEnum.Double_Subtractive;
+      else if (stagesUsed[0] && stagesUsed[1] && stagesUsed[2] && stage2Subtractive == false) mode = ModeEnum.Triple_Additive;
+      else if (stagesUsed[0] && stagesUsed[1] && stagesUsed[2] && stage2Subtractive == true) mode = ModeEnum.Triple_Subtractive;
       return mode;
     }
 

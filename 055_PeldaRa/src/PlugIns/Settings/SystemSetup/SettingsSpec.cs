@@ -90,14 +90,14 @@ namespace PeldaRa.PlugIns.Settings.SystemSetup
                 {
                     // Subtractive and Additive both map to Reversed (index 1). Every other mode
                     // maps to Normal (index 0).
-                    if (setup.ExcitationMode == ModeEnum.Subtractive || setup.ExcitationMode == ModeEnum.Additive)
+                    if (setup.ExcitationMode == ModeEnum.Double_Subtractive || setup.ExcitationMode == ModeEnum.Double_Additive)
                         ModeIndex = 1;
                     else
                         ModeIndex = 0;
                 }
                 else
                 {
-                    if (setup.Mode == ModeEnum.Subtractive || setup.Mode == ModeEnum.Additive)
+                    if (setup.Mode == ModeEnum.Double_Subtractive || setup.Mode == ModeEnum.Double_Additive)
                         ModeIndex = 1;
                     else
                         ModeIndex = 0;
@@ -135,7 +135,7 @@ namespace PeldaRa.PlugIns.Settings.SystemSetup
 
             //  Offset
             ctrlOffset.Value = Stage.Offset;
-            if (Global.application.CheckUserLevel(Library.PlugInSystem.UserLevels.Advanced, false))
+            if (Global.application.CheckUserLevel(Library.PlugInSystem.UserLevels.Admin, false))
                 stackOffset.Visibility = Visibility.Visible;
             else
                 stackOffset.Visibility = Visibility.Collapsed;

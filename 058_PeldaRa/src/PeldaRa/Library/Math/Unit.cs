@@ -37,17 +37,6 @@ namespace PeldaRa.Library.Math
         [Description("")]
         None = 11,
         [Description("cts")]
-        cts = 12,
-
-        // names used by other versions of the program
-        Nm = Nanometer, NANOMETER = Nanometer, Nanometers = Nanometer, nm = Nanometer, Wave = Nanometer, Wavelength = Nanometer, wavelengthNM = Nanometer,
-        Wavenumber = absWavenumber, WaveNumber = absWavenumber, Wavenumbers = absWavenumber,
-        Wavenumber_Cm = relWavenumber, CCM = relWavenumber, Raman = relWavenumber, RamanCm = relWavenumber, Waveshift = relWavenumber,
-        eV = ElectronVolt, Electrovolt = ElectronVolt,
-        Numbers = Manual,
-        pixel = Pixel, PIXEL = Pixel, Index = Pixel,
-        Micro = Micrometer, LateralDimension = Micrometer,
-        Angle = Degrees, Angle_degree = Degrees,
-        none = None, AbsoluteValue = None, Count = None
+        cts = 12
     }
 }

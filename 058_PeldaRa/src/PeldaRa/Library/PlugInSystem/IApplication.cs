@@ -578,9 +578,7 @@ public interface IApplicationAcquisition
         Setup, 
         Tools,
         View,
-        Help,
-        // names used by other versions of the program
-        PostProcessing = Postprocessing, PostProcessingTab = Postprocessing, General = Postprocessing, Spectra = Postprocessing
+        Help
     }
 
     /// <summary>
@@ -604,11 +602,7 @@ public interface IApplicationAcquisition
         DriverMotorizedStage,
         DriverSinglePointDetector,
         ComboBoxSelection,
-        Init,
-        // names used by other versions of the program
-        Window = Analysis, ImageAnalysis = Analysis,
-        Add = Tools, Flyout = Tools, Spectral = Tools, Panel = Tools, Floating = Tools, ApplicationPanel = Tools,
-        MainMenu = Acquisition, Navigation = Acquisition, ACQControl = Acquisition, AcquisitionDocument = Acquisition, PlugInWindow = Acquisition
+        Init
     }
 
     /// <summary>
@@ -619,8 +613,6 @@ public interface IApplicationAcquisition
         None,
         HasChildren,
         IsChild,
-        // names used by other versions of the program
-        Button = None, AlwaysActive = None, SplitButton = HasChildren, MenuItem = IsChild
     }
 
     /// <summary>
@@ -634,14 +626,7 @@ public interface IApplicationAcquisition
         Admin = 3, 
         SuperAdmin = 4,
         Installer = 5,
-        Developer = 6,
-        // names used by other versions of the program
-        Undefined = None, ReadOnly = None, FactoryDefault = None,
-        Administrator = System, Authorised = System, Specialist = System,
-        SuperUser = Admin, Advanced = Admin,
-        GarlerioService = SuperAdmin, Service = SuperAdmin,
-        Installation = Installer, Engineer = Installer,
-        Developement = Developer, Debugger = Developer, Debug_Super = Developer
+        Developer = 6
     }
 
     /// <summary>
@@ -654,9 +639,7 @@ public interface IApplicationAcquisition
         Cryostat = 3,
         Polarization = 4,
         AFM = 5,
-        PvCamNet = 6,
-        // names used by other versions of the program
-        AcquisitionCommander = StageControl, AddOn_Cryostats = Cryostat, EnvironmentalControl = Cryostat, PlugInWindow = Cryostat, ACQUISITION = AFM
+        PvCamNet = 6
     }
 
     /// <summary>

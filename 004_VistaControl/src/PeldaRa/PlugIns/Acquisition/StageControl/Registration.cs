@@ -55,12 +55,12 @@ namespace PeldaRa.PlugIns.Acquisition.StageControl
 
         public void main()
         {
-            // Without a key, or without the AcquisitionCommander feature, nothing is registered at
+            // Without a key, or without the StageControl feature, nothing is registered at
             // all, not even the stage buttons.
             if (!Application.IsKeyAvailable)
                 return;
 
-            if (!Application.IsFeatureAvailable(eKeyFeature.AcquisitionCommander))
+            if (!Application.IsFeatureAvailable(eKeyFeature.StageControl))
                 return;
             
             // Settings are loaded before any tool is registered, because the open methods read
@@ -117,7 +117,7 @@ namespace PeldaRa.PlugIns.Acquisition.StageControl
 
                     RegisteredPlugIn_UI odPlugin = CreatePlugInControl("Objective", "Stage Control", "objective", tip, null, UpdateObjectives);
                     odPlugin.UserData = od;
-                    odPlugin.ShowIn = PlugInType.PlugInWindow;
+                    odPlugin.ShowIn = PlugInType.Acquisition;
                     odPlugin.Control = stackPanel;
                     // The selector is added to the UI list only when UpdateObjectives succeeds,
                     // which needs at least one microscope and a matched one.

@@ -20,7 +20,7 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign.Spectrometer
         {
             // Hidden rows are only collapsed, so AcceptChanges still writes back their loaded
             // values for ordinary users.
-            if (Global.application.CheckUserLevel(UserLevels.SuperUser, false))
+            if (Global.application.CheckUserLevel(UserLevels.Admin, false))
             {
                 stackPanelDemoMode.Visibility = System.Windows.Visibility.Visible;
                 stackBacklash.Visibility = System.Windows.Visibility.Visible;

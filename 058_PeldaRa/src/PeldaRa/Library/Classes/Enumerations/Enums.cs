@@ -10,8 +10,7 @@ namespace PeldaRa.Library.Classes.Enumerations
 	public enum MethodEnum
 	{
 		CCD,
-		PMT,
-		Imaging = CCD	// name used by another version of the program
+		PMT
 	}
 	public enum ModeEnum
 	{
@@ -21,12 +20,6 @@ namespace PeldaRa.Library.Classes.Enumerations
 		Double_Additive,
 		Double_Subtractive,
 		Triple_Additive,
-		Triple_Subtractive,
-		// names used by other versions of the program
-		Stage1 = Stage_1, Stage2 = Stage_2, Stage3 = Stage_3,
-		Additive = Double_Additive, Subtractive = Double_Subtractive, Tri_Additive = Triple_Additive, Tri_Subtractive = Triple_Subtractive,
-		SpectrometerMirrorEntrance = Stage_1, SpectrometerMirrorExit = Stage_2, SpectrometerMirrorEntranceExit = Stage_3,
-		MonochromatorMirrorEntrance = Double_Additive, MonochromatorMirrorEntranceMirrorPort = Double_Subtractive,
-		FFAMirrorEntrance = Triple_Additive, FFAMirrorExit = Triple_Subtractive
+		Triple_Subtractive
 	}
 }

@@ -9,8 +9,6 @@ namespace PeldaRa.Library.Math.Curves
         Lorentz = 0,
         Gauss = 1,
         ExpDecay = 2,
-        Sinus = 3,
-        Default = Lorentz,  // name used by another version of the program
-        Gaussian = Gauss
+        Sinus = 3
     }
 }

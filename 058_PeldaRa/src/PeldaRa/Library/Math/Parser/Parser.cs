@@ -12,10 +12,7 @@ namespace PeldaRa.Library.Math.Parser
         public enum ReturnTypes
         {
             DOUBLE,
-            INTEGER,
-            ValueDouble = DOUBLE,
-            INT = INTEGER,
-            ValueInt = INTEGER
+            INTEGER
         }
 
         public ReturnTypes ReturnType;

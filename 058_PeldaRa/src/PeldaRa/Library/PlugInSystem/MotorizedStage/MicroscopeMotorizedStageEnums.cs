@@ -12,7 +12,6 @@ namespace PeldaRa.Library.PlugInSystem.MotorizedStage
         microm,
         mm,
         cm,
-        Micrometer = microm, MILLIMETER = mm,   // names used by other versions of the program
     }
 
     /// <summary>
@@ -32,9 +31,6 @@ namespace PeldaRa.Library.PlugInSystem.MotorizedStage
         StartSearching,
         LostFocusExternal,
         ManualIntervention,
-        // names used by other versions of the program
-        off = None, GetReference = SearchReference, Reference = SearchReference, CoarseSearch = Searching, FineSearch = SearchingFine,
-        ReferenceFailure = ReferenceNotFound, FocusFailure = NotFound, LostFocusInternal = StartSearching,
     }
 
     /// <summary>
@@ -45,22 +41,19 @@ namespace PeldaRa.Library.PlugInSystem.MotorizedStage
         Reference,
         Stop,
         MoveToMiddle,
-        search_reference = Reference, stop = Stop, Abort = Stop,   // names used by other versions of the program
     }
 
     public enum AFCMode
     {
         Whitelight,
         Raman,
-        Up,
-        standard = Whitelight, raman = Raman   // names used by other versions of the program
+        Up
     }
 
     public enum AFCWaitMode
     {
         None,
         WaitForExternal,
-        NoWait = None, WaitForStart = WaitForExternal,   // names used by other versions of the program
     }
 
     public enum MicroscopeLimitSwitchType
@@ -69,7 +62,6 @@ namespace PeldaRa.Library.PlugInSystem.MotorizedStage
         Available,
         NormallyClosed,
         NormallyOpened,
-        Normal = Available,   // name used by another version of the program
     }
 
     public enum LimitSwitchStatus
@@ -111,11 +103,6 @@ namespace PeldaRa.Library.PlugInSystem.MotorizedStage
         [Description("Point-Mapping")]
         PointMapping,
         None,
-        // names used by other versions of the program
-        X = LineScanX, Y = LineScanY, Z = LineScanZ, XY = MappingXY, XZ = MappingXZ, XYZ = MappingXYZ,
-        AcquisitionX = LineScanX, AcquisitionY = LineScanY, AcquisitionZ = LineScanZ,
-        AcquisitionXX = MappingXY, AcquisitionX_Z = MappingXZ, AcquisitionXXX = MappingXYZ,
-        SaveSingle = None, SpatiallyResolvedData_Spectroscopy = None,
         // the scan modes the custom (034) and PI (035) stages offer
         Forward, Reverse, FastForward, FastReverse, Wobbling, Bidirectional, FastBidirectional, Snake,
         Single, Image2D, Image3D, ImageAuto, Mos, Wavelength, WavelengthAuto,

@@ -14,10 +14,7 @@ namespace PeldaRa.Library.PlugInSystem.Parameters
         ppBool,
         ppString,
         ppFilename,
-        ppDocument,
-        // names used by other versions of the program
-        Int = ppInt, Integer = ppInt, Double = ppDouble, Generic = ppFloat, Bool = ppBool, Boolean = ppBool,
-        String = ppString, Filename = ppFilename, Document = ppDocument
+        ppDocument
     }
 
     /// <summary>

@@ -70,7 +70,7 @@ namespace PeldaRa.PlugIns.Acquisition.StageControl.LineFocus
 
 			switch (Global.Settings.FastMode.AcquisitionMode)
 				{
-				case MotorizedStage.AcquisitionMode.AcquisitionX:
+				case MotorizedStage.AcquisitionMode.LineScanX:
 					pointTmp = new PointsFromTo() {From = new Point3D(settings.xAxis.From, currentPosition.Y, currentPosition.Z)};
 					for (xPosition = settings.xAxis.From; xPosition < settings.xAxis.To + settings.xAxis.Step / 2; xPosition += settings.xAxis.Step)
 						{
@@ -83,7 +83,7 @@ namespace PeldaRa.PlugIns.Acquisition.StageControl.LineFocus
 					PointsMovement.Add(pointTmp);
 					triggerStage = Stage.xAxis;
 					break;
-				case MotorizedStage.AcquisitionMode.AcquisitionY:
+				case MotorizedStage.AcquisitionMode.LineScanY:
 					pointTmp = new PointsFromTo() {From = new Point3D(currentPosition.X, settings.yAxis.From, currentPosition.Z)};
 					for (yPosition = settings.yAxis.From; yPosition < settings.yAxis.To + settings.yAxis.Step / 2; yPosition += settings.yAxis.Step)
 						{
@@ -94,7 +94,7 @@ namespace PeldaRa.PlugIns.Acquisition.StageControl.LineFocus
 					PointsMovement.Add(pointTmp);
 					triggerStage = Stage.yAxis;
 					break;
-				case MotorizedStage.AcquisitionMode.AcquisitionZ:
+				case MotorizedStage.AcquisitionMode.LineScanZ:
 					pointTmp = new PointsFromTo() {From = new Point3D(currentPosition.X, currentPosition.Y, settings.zAxis.From)};
 					for (zPosition = settings.zAxis.From; zPosition < settings.zAxis.To + settings.zAxis.Step / 2; zPosition += settings.zAxis.Step)
 						{
@@ -106,7 +106,7 @@ namespace PeldaRa.PlugIns.Acquisition.StageControl.LineFocus
 					triggerStage = Stage.zAxis;
 					break;
 				// Raster: one x line for each y value, always starting from xAxis.From.
-				case MotorizedStage.AcquisitionMode.AcquisitionXX:
+				case MotorizedStage.AcquisitionMode.MappingXY:
 					for (yPosition = settings.yAxis.From; yPosition < settings.yAxis.To + settings.yAxis.Step / 2; yPosition += settings.yAxis.Step)
 						{
 						pointTmp = new PointsFromTo() {From = new Point3D(settings.xAxis.From, yPosition, currentPosition.Z)};
@@ -121,7 +121,7 @@ namespace PeldaRa.PlugIns.Acquisition.StageControl.LineFocus
 					triggerStage = Stage.xAxis;
 					break;
 				// Volume: x lines over y, then over z, so each fast line runs along x.
-				case MotorizedStage.AcquisitionMode.AcquisitionXXX:
+				case MotorizedStage.AcquisitionMode.MappingXYZ:
 					for (zPosition = settings.zAxis.From; zPosition < settings.zAxis.To + settings.zAxis.Step / 2; zPosition += settings.zAxis.Step)
 						{
 						for (yPosition = settings.yAxis.From; yPosition < settings.yAxis.To + settings.yAxis.Step / 2; yPosition += settings.yAxis.Step)
@@ -138,7 +138,7 @@ namespace PeldaRa.PlugIns.Acquisition.StageControl.LineFocus
 						}
 					triggerStage = Stage.xAxis;
 					break;
-				case MotorizedStage.AcquisitionMode.AcquisitionX_Z:
+				case MotorizedStage.AcquisitionMode.MappingXZ:
 					for (zPosition = settings.zAxis.From; zPosition < settings.zAxis.To + settings.zAxis.Step / 2; zPosition += settings.zAxis.Step)
 						{
 						pointTmp = new PointsFromTo() {From = new Point3D(settings.xAxis.From, currentPosition.Y, zPosition)};
@@ -201,7 +201,7 @@ namespace PeldaRa.PlugIns.Acquisition.StageControl.LineFocus
 			Point3D tempPosition;
 			switch (triggerStage.Name.ToLower())
 				{
-				case "x"://AcquisitionMode.AcquisitionX
+				case "x"://AcquisitionMode.LineScanX
 					tempPosition = PointsMovement[pointListIndex].From;
 					tempPosition.X -= PointsMovement[pointListIndex].Step;
 					Stage.SetPositions(tempPosition, true);
@@ -211,7 +211,7 @@ namespace PeldaRa.PlugIns.Acquisition.StageControl.LineFocus
 					detTime = (Global.Settings.PointByPoint.xAxis.NoOfPoints + 2) / actualTemperature;
 					detLen = (Global.Settings.PointByPoint.xAxis.NoOfPoints + 2) * Global.Settings.PointByPoint.xAxis.Step;
 					break;
-				case "y"://AcquisitionMode.AcquisitionY
+				case "y"://AcquisitionMode.LineScanY
 					tempPosition = PointsMovement[pointListIndex].From;
 					tempPosition.Y -= PointsMovement[pointListIndex].Step;
 					Stage.SetPositions(tempPosition, true);
@@ -219,7 +219,7 @@ namespace PeldaRa.PlugIns.Acquisition.StageControl.LineFocus
 					detTime = (Global.Settings.PointByPoint.yAxis.NoOfPoints + 2) / actualTemperature;
 					detLen = (Global.Settings.PointByPoint.yAxis.NoOfPoints + 2) * Global.Settings.PointByPoint.yAxis.Step;
 					break;
-				case "z"://AcquisitionMode.AcquisitionZ
+				case "z"://AcquisitionMode.LineScanZ
 					tempPosition = PointsMovement[pointListIndex].From;
 					tempPosition.Z -= PointsMovement[pointListIndex].Step;
 					Stage.SetPositions(tempPosition, true);
@@ -254,15 +254,15 @@ namespace PeldaRa.PlugIns.Acquisition.StageControl.LineFocus
 
 			switch (triggerStage.Name.ToLower())
 				{
-				case "x"://AcquisitionMode.AcquisitionX
+				case "x"://AcquisitionMode.LineScanX
 					// Default speed is restored before leaving trigger mode so the next
 					// repositioning move goes fast.
 					triggerStage.Speed = Stage.xAxis.DefaultSpeed;
 					break;
-				case "y"://AcquisitionMode.AcquisitionY
+				case "y"://AcquisitionMode.LineScanY
 					triggerStage.Speed = Stage.yAxis.DefaultSpeed;
 					break;
-				case "z"://AcquisitionMode.AcquisitionZ
+				case "z"://AcquisitionMode.LineScanZ
 					triggerStage.Speed = Stage.zAxis.DefaultSpeed;
 					break;
 				}
@@ -289,7 +289,7 @@ namespace PeldaRa.PlugIns.Acquisition.StageControl.LineFocus
 						{
 						for (int tempI = 0; tempI < PointList.Count; ++tempI)
 							{
-							document.Frames[tempI].Type = PeldaRa.Document.FrameType.VS_6000;
+							document.Frames[tempI].Type = PeldaRa.Document.FrameType.Position;
 							document.Frames[tempI].ValuePosition = new Point3D(PointList[tempI].X * 1000, PointList[tempI].Y * 1000, PointList[tempI].Z * 1000);
 							}
 						}

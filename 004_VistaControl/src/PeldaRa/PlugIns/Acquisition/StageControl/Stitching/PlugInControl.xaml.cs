@@ -158,7 +158,7 @@ namespace PeldaRa.PlugIns.Acquisition.StageControl.Stitching
                                         // low 24 bits, red in the lowest byte. Each channel is
                                         // averaged on its own, because averaging the packed number
                                         // would carry bits between channels.
-                                        case ColorMode.Colors:
+                                        case ColorMode.Color_RGB:
                                             uint argbStack = (uint)vStack;
                                             byte r1 = (byte)(argbStack & 0x000000ff);
                                             byte g1 = (byte)((argbStack & 0x0000ff00) >> 8);
@@ -218,7 +218,7 @@ namespace PeldaRa.PlugIns.Acquisition.StageControl.Stitching
                 sumImageFrame.FlipVertical();
 
                 var doc = new PeldaRa.Document.Document(sumImageFrame);
-                doc.xCalibration = new xCalibration(doc, CalibType.Interpolated, Library.Math.Unit.µm);
+                doc.xCalibration = new xCalibration(doc, CalibType.Linear, Library.Math.Unit.µm);
                 doc.xCalibration.Label = "x-Position (µm)";
                 doc.xCalibration.InterpolationPointArray.Clear();
                 // Calibration points are 1-based: pixel 1 maps to the minimum position and pixel
@@ -230,7 +230,7 @@ namespace PeldaRa.PlugIns.Acquisition.StageControl.Stitching
                 // interpolation points.
                 doc.xCalibration.Type = CalibType.Linear;
 
-                doc.yCalibration = new xCalibration(doc, CalibType.Interpolated, Library.Math.Unit.µm);
+                doc.yCalibration = new xCalibration(doc, CalibType.Linear, Library.Math.Unit.µm);
                 doc.yCalibration.Label = "y-Position (µm)";
                 doc.yCalibration.InterpolationPointArray.Clear();
                 doc.yCalibration.InterpolationPointArray.Add(new System.Windows.Point(1, tMinY));
@@ -239,7 +239,7 @@ namespace PeldaRa.PlugIns.Acquisition.StageControl.Stitching
                 doc.yCalibration.Type = CalibType.Linear;
                 doc.ColorMode = ColorMode;
                 doc.ViewDisplayMode = "Image";
-                doc.Type = DocType.Stack;
+                doc.Type = DocType.Image;
                 string name2 = Global.Settings.Stitching.filename;
                 doc.WriteBinaryFile(name2);
             }
