@@ -91,7 +91,7 @@ namespace Detector
             // Regions with one region covering the full sensor.
             AddParameter(eParameters.ExposureTimeMilliseconds, "Exposure Time in Milliseconds", (Double)0);
             AddParameter(eParameters.ExposureRegionOfInterests, "Region of Interests", new List<RegionDefinition>());
-            AddParameter(eParameters.DataColorMode, "Color Mode", ColorMode.RGB);
+            AddParameter(eParameters.DataColorMode, "Color Mode", ColorMode.Color_RGB);
             AddParameter(eParameters.ExposureNoOfFrames, "No Of Frames", 1);
         }
 
@@ -947,7 +947,7 @@ namespace Detector
             }
 
             // The colour mode is set to RGB to match the packed pixel values.
-            SetParameterValue(eParameters.DataColorMode, ColorMode.RGB, true);
+            SetParameterValue(eParameters.DataColorMode, ColorMode.Color_RGB, true);
             return frame;
         }
 

@@ -41,7 +41,7 @@ namespace DetectorIdsPeak
 
             AddParameter(eParameters.ExposureTimeMilliseconds, "Exposure Time in Milliseconds", 0d);
             AddParameter(eParameters.ExposureRegionOfInterests, "Region of Interests", new List<PeldaRa.Hardware.Detector.RegionDefinition>());
-            AddParameter(eParameters.DataColorMode, "Color Mode", PeldaRa.Document.ColorMode.RGB);
+            AddParameter(eParameters.DataColorMode, "Color Mode", PeldaRa.Document.ColorMode.Color_RGB);
             AddParameter(eParameters.ExposureNoOfFrames, "No Of Frames", 1);
         }
 
@@ -1468,7 +1468,7 @@ namespace DetectorIdsPeak
             }
 
 
-            SetParameterValue(eParameters.DataColorMode, PeldaRa.Document.ColorMode.RGB, true);
+            SetParameterValue(eParameters.DataColorMode, PeldaRa.Document.ColorMode.Color_RGB, true);
             return frame;
         }
 

@@ -66,7 +66,7 @@ namespace Detector
             AddParameter(eParameters.ExposureNoOfAccumulations, "No Of Accumulations", 1);
             AddParameter(eParameters.ExposureAccumulationInBackground, "Accumulations in Background", false);
             AddParameter(eParameters.ExposureRegionOfInterests, "Region of Interests", new System.Collections.Generic.List<RegionDefinition>());
-            AddParameter(eParameters.DataColorMode, "Color Mode", PeldaRa.Document.ColorMode.GrayScale);
+            AddParameter(eParameters.DataColorMode, "Color Mode", PeldaRa.Document.ColorMode.Grayscale);
             AddParameter(eParameters.DataRotate, "Rotate 90°", false);
             AddParameter(eParameters.DataFlipHorizontal, "Flip Horizontal", false);
             AddParameter(eParameters.DataFlipVertical, "Flip Vertical", false);

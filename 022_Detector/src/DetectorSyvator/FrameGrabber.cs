@@ -262,7 +262,7 @@ namespace DetectorSyvator {
 
             AddParameter(eParameters.ExposureTimeMilliseconds, "Exposure Time in Milliseconds", 0.0);
             AddParameter(eParameters.ExposureRegionOfInterests, "Region of Interests", new List<RegionDefinition>());
-            AddParameter(eParameters.DataColorMode, "Color Mode", ColorMode.RGB);
+            AddParameter(eParameters.DataColorMode, "Color Mode", ColorMode.Color_RGB);
             AddParameter(eParameters.ExposureNoOfFrames, "No Of Frames", 1);
 
         }
@@ -714,7 +714,7 @@ namespace DetectorSyvator {
 
             //Color Mode
             if (pixelSize == 3)
-                SetParameterValue(eParameters.DataColorMode, ColorMode.RGB, true);
+                SetParameterValue(eParameters.DataColorMode, ColorMode.Color_RGB, true);
             if (pixelSize== 1)
                 SetParameterValue(eParameters.DataColorMode, ColorMode.Grayscale, true);
 
@@ -823,7 +823,7 @@ namespace DetectorSyvator {
                             yPos++;
                         }
                     }
-                    SetParameterValue(eParameters.DataColorMode, ColorMode.RGB, true);
+                    SetParameterValue(eParameters.DataColorMode, ColorMode.Color_RGB, true);
                     if (Settings.GammaCorrection.useSeperateColors && Settings.UseWhiteBalance) {
                         //Refresh Control
                         System.Windows.Application.Current.Dispatcher.Invoke(new Action(() => {

@@ -147,7 +147,7 @@ namespace Driver.Detector.PicoHarp260
 
             AddParameter(eParameters.AcquisitionUseExternalTrigger, "The camera is triggered by an external signal", false);
 
-            AddParameter(eParameters.DataColorMode, "Color Mode", ColorMode.BW);
+            AddParameter(eParameters.DataColorMode, "Color Mode", ColorMode.Grayscale);
             AddParameter(eParameters.DataRotate, "Rotate 90°", false);
             AddParameter(eParameters.DataFlipHorizontal, "Flip Horizontal", false);
             AddParameter(eParameters.DataFlipVertical, "Flip Vertical", false);
@@ -488,7 +488,7 @@ namespace Driver.Detector.PicoHarp260
         /// </summary>
         public Frame AquireTTTRMode()
         {
-            bool bDebugMode = Global.application.UserLevel == PeldaRa.Library.PlugInSystem.UserLevels.Debugger;
+            bool bDebugMode = Global.application.UserLevel == PeldaRa.Library.PlugInSystem.UserLevels.Developer;
             int retCode = 0;
             int ctcdone = 0;
             int flags = 0;
