@@ -23,7 +23,7 @@ namespace PeldaRa.Hardware.ArduinoHardware
 		OlympusWheel,
 		Pinhole,
 
-		// further types used by other versions of the program
+		// backpack motors and further motor controllers
 		backpack_Focus, backpack_Filterslide, backpack_Polarizer, backpack_Shutter,
 		GenericMotor, CustomMotor, CopyMotor, NDfilter, MotorController, ExternalControlAdapter, Motor1C
 	}

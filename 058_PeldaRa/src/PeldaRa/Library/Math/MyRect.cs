@@ -1,7 +1,7 @@
 namespace PeldaRa.Library.Math
 {
     /// <summary>
-    /// Name of <see cref="General.Rect"/> in another version of the program.
+    /// A pixel region (<see cref="General.Rect"/>) under the name that Setup and Document import.
     /// </summary>
     public class MyRect : General.Rect
     {
