@@ -179,7 +179,7 @@ namespace DetectorPiCam
 			setting.Common.UseSafeMode = false;
 
 			SetParameterValue(eParameters.AcquisitionUseExternalTrigger, true);
-			SetParameterValue(eParameters.ExposureUseCycleBuffer, CycleBufferMode.Trigger);
+			SetParameterValue(eParameters.ExposureCycleBufferMode, CycleBufferMode.Trigger);
 			return SetupAcquisition(null, null);
 		}
 
@@ -240,14 +240,14 @@ namespace DetectorPiCam
 				usedSettings.RegionOfInterest.Mode = Classes.RegionOfInterestMode.RowsBinned;
 			}
 
-			cycleBufferMode = (CycleBufferMode)GetParameterValue(eParameters.ExposureUseCycleBuffer, CycleBufferMode.NONE);
+			cycleBufferMode = (CycleBufferMode)GetParameterValue(eParameters.ExposureCycleBufferMode, CycleBufferMode.NONE);
 
 			// Safe mode forces the append loop unless triggered mode was requested, and writes
 			// that choice back to the parameter.
 			if (usedSettings.Common.UseSafeMode && !(cycleBufferMode == CycleBufferMode.Trigger))
 			{
 				cycleBufferMode = CycleBufferMode.OVERWRITE;
-				SetParameterValue(eParameters.ExposureUseCycleBuffer, CycleBufferMode.OVERWRITE);
+				SetParameterValue(eParameters.ExposureCycleBufferMode, CycleBufferMode.OVERWRITE);
 			}
 
 			// Outside the append loop a running acquisition is stopped. Then one short wait
@@ -781,7 +781,7 @@ namespace DetectorPiCam
 
 				exposureTime = PiCam.GetParameterFloatingPointValue(handle, PiCam.PicamParameter.PicamParameter_ExposureTime);
 
-				cycleBufferMode = (CycleBufferMode)GetParameterValue(eParameters.ExposureUseCycleBuffer, CycleBufferMode.NONE);
+				cycleBufferMode = (CycleBufferMode)GetParameterValue(eParameters.ExposureCycleBufferMode, CycleBufferMode.NONE);
 
 				double shutterOpenTime = (double)GetParameterValue(eParameters.ExposureTimeMilliseconds, 0);
 
@@ -969,7 +969,7 @@ namespace DetectorPiCam
 
 			exposureTime = PiCam.GetParameterFloatingPointValue(handle, PiCam.PicamParameter.PicamParameter_ExposureTime);
 
-			cycleBufferMode = (CycleBufferMode)GetParameterValue(eParameters.ExposureUseCycleBuffer, CycleBufferMode.NONE);
+			cycleBufferMode = (CycleBufferMode)GetParameterValue(eParameters.ExposureCycleBufferMode, CycleBufferMode.NONE);
 
 			// The append loop keeps no running acquisition to drain, so there is nothing to
 			// collect.
@@ -1786,8 +1786,8 @@ namespace DetectorPiCam
 
 			AddParameter(eParameters.ExposureFullVerticalBinning, "Use FVB", false);
 
-			AddParameter(eParameters.ExposureCycleBufferMode, "use CycleBuffer for fast acquisition", true);
-			AddParameter(eParameters.ExposureUseCycleBuffer, "CycleBuffer mode for some special acquisitions", CycleBufferMode.NONE);
+			AddParameter(eParameters.ExposureUseCycleBuffer, "use CycleBuffer for fast acquisition", true);
+			AddParameter(eParameters.ExposureCycleBufferMode, "CycleBuffer mode for some special acquisitions", CycleBufferMode.NONE);
 			AddParameter(eParameters.ExposureCycleBufferFrames, "No Of Frames for CycleBuffer", 16);
 			
 			AddParameter(eParameters.DataAcquisitionMode, "Acquisition Mode", eAcquisitionMode.Imaging);

@@ -687,18 +687,16 @@ namespace Detector
           // Setup continious run
           default:
             // The internal buffer modes are mapped to the mode values that Exp_SetupContinious
-            // expects.
-            CycleBufferMode continiousMode = this.cycleBufferMode;
+            // expects: the no-overwrite mode reads the oldest frame, the others the latest one of
+            // an overwriting circular buffer.
+            PvCam32.ENUM_CONT_MODE continiousMode = PvCam32.ENUM_CONT_MODE.CIRC_OVERWRITE;
             switch (this.cycleBufferMode)
             {
               case CycleBufferMode.NO_OVERWRITE:
-                continiousMode = CycleBufferMode.NO_OVERWRITE;
-                break;
-              case CycleBufferMode.OVERWRITE:
-                continiousMode = CycleBufferMode.CCS_NO_CIRC_CONTINUOUS;
+                continiousMode = PvCam32.ENUM_CONT_MODE.CIRC_NO_OVERWRITE;
                 break;
             }
-            result = PvCam32.Exp_SetupContinious(this.handle, this.usedROIs.ToArray(), (short)expMode, expMS, ref this.frameSize, (PvCam32.ENUM_CONT_MODE)continiousMode, this.Settings.ROI.UseSoftwareBinning);
+            result = PvCam32.Exp_SetupContinious(this.handle, this.usedROIs.ToArray(), (short)expMode, expMS, ref this.frameSize, continiousMode, this.Settings.ROI.UseSoftwareBinning);
             if (!result || this.frameSize == 0)
             {
               result = false;

@@ -402,7 +402,7 @@ namespace PeldaRa.Controls.Acquisition
 
                 // The buffer mode is written here and again in AcquireStartDetector, which is also
                 // callable on its own.
-                detector.SetParameterValue(eParameters.ExposureUseCycleBuffer, bufferMode);
+                detector.SetParameterValue(eParameters.ExposureCycleBufferMode, bufferMode);
 
                 // MCT detectors are only displayed as an XY image.
                 if (detector.DetectorType == eDetectorType.MCT && DisplayMode != DisplayMode.ImageXY)
@@ -449,7 +449,7 @@ namespace PeldaRa.Controls.Acquisition
             if (detector.SettingsControl != null)
                 detector.SettingsControl.SaveSettings();
 
-            detector.SetParameterValue(eParameters.ExposureUseCycleBuffer, bufferMode); //Still write value to camera
+            detector.SetParameterValue(eParameters.ExposureCycleBufferMode, bufferMode); //Still write value to camera
 
             //Settup Camera
             if (bufferMode == CycleBufferMode.Trigger)

@@ -268,7 +268,7 @@ namespace PeldaRa.Hardware.Detector
         /// </summary>
         public Frame AcquireStepGlueFrame(PeldaRa.Hardware.Setup.Setup setup, SettingsBase settings)
         {
-            if (stepGlue == null && !InitStepGlue(setup, settings)) return null;
+            if (!InitStepGlue(setup, settings)) return null;
             bool enabled = settings.StepGlue.IsEnabled;
             settings.StepGlue.IsEnabled = false;
             try
@@ -298,7 +298,7 @@ namespace PeldaRa.Hardware.Detector
         public bool StartThread(bool onlyOnce = true, bool waitForFinish = false)
         {
             if (thread != null && thread.IsAlive) return false;
-            InitOnlineCorrections();
+            onlineCorrections = Setup != null ? new List<OnlineCorrectionBase>(Setup.UsedOnlineCorrections) : new List<OnlineCorrectionBase>();
             IsFinished = false;
             threadLoop = true;
             thread = new Thread(new ParameterizedThreadStart(ThreadWorker));
@@ -327,22 +327,6 @@ namespace PeldaRa.Hardware.Detector
             thread = null;
         }
 
-        /// <summary>
-        /// Calls Init of the setup's online corrections before the acquisition starts, on the UI thread,
-        /// as the corrections update their panels; those whose settings are valid correct each frame.
-        /// </summary>
-        private void InitOnlineCorrections()
-        {
-            List<OnlineCorrectionBase> corrections = new List<OnlineCorrectionBase>();
-            if (Setup != null)
-                System.Windows.Application.Current.Dispatcher.Invoke(() =>
-                {
-                    foreach (OnlineCorrectionBase correction in Setup.UsedOnlineCorrections)
-                        if (correction.Init()) corrections.Add(correction);
-                });
-            onlineCorrections = corrections;
-        }
-
         private void ThreadWorker(object onlyOnce)
         {
             cntFrames = 0;
@@ -360,6 +344,7 @@ namespace PeldaRa.Hardware.Detector
                         OnStartAcquire?.Invoke(begin);
                         OnBeginAcquire?.Invoke(begin);
                         if (begin.Cancel) { threadLoop = false; break; }
+                        OnAcquisitionStatusUpdate?.Invoke(begin);
 
                         List<Frame> acquired = AcquireFrames();
                         if (!threadLoop && (acquired == null || acquired.Count == 0)) break;
