@@ -75,26 +75,27 @@ namespace PeldaRa
             UpdateUI();
         }
 
+        /// <summary>
+        /// Reads the hardware and setups of the active configuration, then searches the plug-ins:
+        /// they put their cryostat controllers into that hardware and their detector drivers find
+        /// its detectors. The registered spectrometer drivers are then initialized.
+        /// </summary>
         public void StartupSearchPlugins()
         {
+            Library.Global.SendTextToSplashWindow("Read hardware");
+            PeldaRa.Hardware.Hardware.ReadHardware();
+            PeldaRa.Hardware.Hardware.ReadSetups();
+
             Library.Global.SendTextToSplashWindow("Search plug-ins");
-            // the plug-in search puts the cryostat controllers into this hardware
-            Hardware = new PeldaRa.Hardware.Hardware();
             SearchForPlugIns();
+            PeldaRa.Hardware.Hardware.InitializeSpectrometerDrivers();
         }
 
         /// <summary>
-        /// Reads the hardware and setups of the active configuration, keeping the cryostat
-        /// controllers of the plug-ins, searches the PowerBoards and opens the detector drivers,
-        /// then adds the hardware buttons.
+        /// Searches the PowerBoards and opens the detector drivers, then adds the hardware buttons.
         /// </summary>
         public void StartupOpenCameras()
         {
-            Library.Global.SendTextToSplashWindow("Read hardware");
-            var cryostats = Hardware.Cryostats;
-            PeldaRa.Hardware.Hardware.ReadHardware();
-            Hardware.Cryostats = cryostats;
-            PeldaRa.Hardware.Hardware.ReadSetups();
             Hardware.Init();
 
             Library.Global.SendTextToSplashWindow("Open cameras");

@@ -76,6 +76,14 @@ namespace PeldaRa.Hardware
         /// </summary>
         public Hardware()
         {
+            InitializeSpectrometerDrivers();
+        }
+
+        /// <summary>
+        /// Initializes every registered spectrometer driver.
+        /// </summary>
+        public static void InitializeSpectrometerDrivers()
+        {
             // Startup Spectrometer PlugIns
             foreach (ISpectrometerDriver driver in PlugIns.PlugInsRegisteredDriversSpectrometers)
             {
