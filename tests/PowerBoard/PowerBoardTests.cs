@@ -22,12 +22,13 @@ namespace PeldaRa.Tests.PowerBoard
         private readonly PowerBoardServer server = new PowerBoardServer();
         private readonly string settingsPath = Path.Combine(Path.GetTempPath(), "powerboard-" + Guid.NewGuid().ToString("N"));
         private readonly Boards boards = new Boards();
+        private readonly int closedPort;
 
         public PowerBoardTests()
         {
             TcpListener unused = new TcpListener(IPAddress.Loopback, 0);
             unused.Start();
-            int closedPort = ((IPEndPoint)unused.LocalEndpoint).Port;
+            closedPort = ((IPEndPoint)unused.LocalEndpoint).Port;
             unused.Stop();
 
             Directory.CreateDirectory(settingsPath);
@@ -63,6 +64,17 @@ namespace PeldaRa.Tests.PowerBoard
             Assert.IsType<MotorLinearStage>(boards.GetMotorByCompleteID("dev21;motor2"));
             Assert.Equal(4, boards.GetShutters().Count);
             Assert.Equal(2, boards.GetMirrors().Count);
+        }
+
+        [Fact]
+        public void BoardThatCouldNotConnectAnswersItsLasers()
+        {
+            // As the board screen: the connection fails, then its tiles (the last is IPS 3) read the lasers.
+            Board board = new Board { Port = closedPort };
+            Assert.False(board.OpenConnection("127.0.0.1", 1000));
+            Assert.Equal("", board.Lasers[6].GetName());
+            Assert.Equal(eLaserState.None, board.Lasers[6].GetState());
+            Assert.True(double.IsNaN(board.Lasers[6].GetOperationHours()));
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -18,6 +19,9 @@ namespace HardwareControl.Controls
         public ControlOutput()
         {
             InitializeComponent();
+
+            // Lists the values of eOutputType in their order.
+            ctrlTypeSelection.ItemsSource = Enum.GetValues(typeof(eOutputType));
 
             // Keeps the default button brush so a highlight can be cleared later.
             controlBackground = btnPos1.Background;

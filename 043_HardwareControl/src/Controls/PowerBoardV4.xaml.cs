@@ -79,9 +79,11 @@ namespace HardwareControl.Controls
             // their own Loaded runs.
             foreach (ControlLaser cl in wrapMain.Children) cl.parentControl = this;
 
-            // The address the readout found the board at, else the first board's from Board1.settings
-            // (192.168.1.10 when that file names none).
-            if (parentBoard.OpenConnection(parentBoard.IP ?? Board.LoadSettingsFromFile<Settings>("Board1.settings")?.Connection_IP ?? "192.168.1.10", 5000))
+            // The address and port the readout found the board at, else the first board's from
+            // Board1.settings (192.168.1.10 and 5000 when that file names none).
+            Settings settings = Board.LoadSettingsFromFile<Settings>("Board1.settings");
+            if (parentBoard.IP == null) parentBoard.Port = settings?.Connection_Port > 0 ? settings.Connection_Port : Board.DefaultPort;
+            if (parentBoard.OpenConnection(parentBoard.IP ?? settings?.Connection_IP ?? "192.168.1.10", 5000))
             {
                 ctrlSerialnumber.Text = parentBoard.SendAndReceive("?serial");
 

@@ -60,7 +60,20 @@ namespace BRARARIO.Hardware.PowerBoard
         public event MessageEventHandler OnMessage;
         public event MessageEventHandler OnError;
 
-        public void SendMessage(string text) => OnMessage?.Invoke(new MessageEventArgs(text));
+        /// <summary>
+        /// Holds the board's laser channels from its creation; without a connection their calls answer
+        /// as the board's other calls do (empty, None, NaN).
+        /// </summary>
+        public Board()
+        {
+            foreach (string id in laserIDs)
+                Lasers.Add(new Laser(id) { parentBoard = this });
+        }
+
+        public void SendMessage(string text)
+        {
+            OnMessage?.Invoke(new MessageEventArgs(text));
+        }
 
         public void SendErrorMessage(string text)
         {
@@ -86,7 +99,7 @@ namespace BRARARIO.Hardware.PowerBoard
 
         /// <summary>
         /// Connects to the board at ip on Port, waits up to milliSecondsTimeout for its greeting,
-        /// then reads its model, lock feature, lasers and cards.
+        /// then reads its model, lock feature and cards.
         /// </summary>
         public bool OpenConnection(string ip, int milliSecondsTimeout)
         {
@@ -104,10 +117,6 @@ namespace BRARARIO.Hardware.PowerBoard
                 LockByte = ((IPEndPoint)client.Client.LocalEndPoint).Address.MapToIPv4().GetAddressBytes()[3];
                 Model = SendAndReceive("?model");
                 IsLockFeatureAvailable = SendAndReceive("lock?").ToLower().Contains("ok");
-
-                Lasers = new List<Laser>();
-                foreach (string id in laserIDs)
-                    Lasers.Add(new Laser(id) { parentBoard = this });
 
                 ConnectedDevices = new List<DeviceBase>();
                 foreach (string id in SendAndReceive("?devices").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
@@ -227,9 +236,15 @@ namespace BRARARIO.Hardware.PowerBoard
         {
         }
 
-        public double GetTemperature() => ReadDouble("?temperature");
+        public double GetTemperature()
+        {
+            return ReadDouble("?temperature");
+        }
 
-        public double GetHumidity() => ReadDouble("?humidity");
+        public double GetHumidity()
+        {
+            return ReadDouble("?humidity");
+        }
 
         /// <summary>
         /// NaN when the answer is no number.
@@ -239,11 +254,20 @@ namespace BRARARIO.Hardware.PowerBoard
             return double.TryParse(SendAndReceive(query), NumberStyles.Float, CultureInfo.InvariantCulture, out double value) ? value : double.NaN;
         }
 
-        public List<DeviceBase> GetDevicesByType(eDeviceTypes type) => new Boards { Connections = { this } }.GetDevicesByType(type);
+        public List<DeviceBase> GetDevicesByType(eDeviceTypes type)
+        {
+            return new Boards { Connections = { this } }.GetDevicesByType(type);
+        }
 
-        public List<Output> GetOutputsByType(eOutputType type) => new Boards { Connections = { this } }.GetOutputsByType(type);
+        public List<Output> GetOutputsByType(eOutputType type)
+        {
+            return new Boards { Connections = { this } }.GetOutputsByType(type);
+        }
 
-        public List<Motor> GetMotorsByName(string name) => new Boards { Connections = { this } }.GetMotorsByName(name);
+        public List<Motor> GetMotorsByName(string name)
+        {
+            return new Boards { Connections = { this } }.GetMotorsByName(name);
+        }
 
         /// <summary>
         /// Writes settings as JSON to SettingsPath + filename.
