@@ -1,8 +1,10 @@
-// The other half of the partial Device: the one spectrograph library instance that all devices and the driver share.
 namespace Driver.Spectrometer.Kymera
 {
     public partial class Device
     {
+        /// <summary>
+        /// The one spectrograph library instance, shared by every device and the driver.
+        /// </summary>
         internal static readonly ATSpectrograph wrapper = new ATSpectrograph();
     }
 }

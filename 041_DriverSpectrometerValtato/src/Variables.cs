@@ -1,8 +1,10 @@
-// Settings of one device (as the Solratec driver's Variables): the serial number it was opened with and the drive direction.
 using PeldaRa.Hardware.Spectrometer;
 
 namespace Driver.Spectrometer.Valtato
 {
+    /// <summary>
+    /// Settings of one device: the serial number it was opened with and the drive direction.
+    /// </summary>
     public class Variables
     {
         public string ComPortSpec = "";

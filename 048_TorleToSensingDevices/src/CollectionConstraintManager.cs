@@ -225,7 +225,7 @@ namespace TorleTo.SensingDevices
         /// <summary>
         /// TightestErrorConstraint.
         /// </summary>
-        /// <returns>The collection constraint built for the Error category</returns>
+        /// <returns>The collection constraint built for the TightestError category</returns>
         public CollectionConstraint<T> TightestErrorConstraint
         {
             get
@@ -233,7 +233,7 @@ namespace TorleTo.SensingDevices
                 CollectionConstraint<T> constraint;
                 lock (intPtrLock)
                 {
-                    constraint = this.constraintBuilder.BuildConstraint(ConstraintCategory.LoosestError) as CollectionConstraint<T>;
+                    constraint = this.constraintBuilder.BuildConstraint(ConstraintCategory.TightestError) as CollectionConstraint<T>;
                 }
                 return constraint;
             }

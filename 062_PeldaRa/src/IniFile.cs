@@ -1,7 +1,7 @@
 namespace PeldaRa
 {
     /// <summary>
-    /// An INI file named by its path (the plug-ins' plugins.ini); its callers only open it by name.
+    /// An INI file named by its path; constructing it neither reads nor writes the file.
     /// </summary>
     public class IniFile
     {

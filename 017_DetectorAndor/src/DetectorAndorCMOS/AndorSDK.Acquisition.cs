@@ -5,7 +5,7 @@ using PeldaRa.Hardware.Detector;
 namespace DetectorAndorCMOS
 {
     /// <summary>
-    /// Return code of AT_QueueBuffer; its callers only cast to it.
+    /// Return code of an SDK call, as a number; no codes are named.
     /// </summary>
     public enum ErrorCodes
     {

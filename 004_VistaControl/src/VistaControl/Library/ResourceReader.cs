@@ -21,7 +21,7 @@ namespace VistaControl.Library
     }
 
     /// <summary>
-    /// The embedded resources of an assembly (its caller only constructs it).
+    /// The embedded resources of an assembly; constructing it reads none of them.
     /// </summary>
     public class EmbeddedResources
     {

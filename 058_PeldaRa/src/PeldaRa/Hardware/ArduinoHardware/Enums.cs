@@ -28,7 +28,7 @@ namespace PeldaRa.Hardware.ArduinoHardware
 		GenericMotor, CustomMotor, CopyMotor, NDfilter, MotorController, ExternalControlAdapter, Motor1C
 	}
 	/// <summary>
-	/// The values run 0 to 6; None is last, so the default is AlwaysOpen.
+	/// The values run 0 to 8, None being 6; the default is AlwaysOpen.
 	/// </summary>
 	public enum eShutterMode { AlwaysOpen, AlwaysClosed, OpenForExposure, OpenForExperiment, Open, Closed, None, AcquireStart, AcquireStop }
 	#endregion
