@@ -87,31 +87,31 @@ namespace Detector
 
             // Only the horizontal capability bit is tested for each factor, and the entry then
             // carries the combined binning mode value.
-            if ((this.detector.Properties.Binnings & uEye.Defines.BinningMode.Horizontal2X) != 0)
+            if ((this.detector.Properties.Binnings & uEye.Defines.BinningMode.Horizontal2) != 0)
                 ctrlBinnings.Items.Add(new ComboBoxItem()
                 { Content = "2x", Tag = uEye.Defines.BinningMode.Binning2X });
 
-            if ((this.detector.Properties.Binnings & uEye.Defines.BinningMode.Horizontal3X) != 0)
+            if ((this.detector.Properties.Binnings & uEye.Defines.BinningMode.Horizontal3) != 0)
                 ctrlBinnings.Items.Add(new ComboBoxItem()
                 { Content = "3x", Tag = uEye.Defines.BinningMode.Binning3X });
 
-            if ((this.detector.Properties.Binnings & uEye.Defines.BinningMode.Horizontal4X) != 0)
+            if ((this.detector.Properties.Binnings & uEye.Defines.BinningMode.Horizontal4) != 0)
                 ctrlBinnings.Items.Add(new ComboBoxItem()
                 { Content = "4x", Tag = uEye.Defines.BinningMode.Binning4X });
 
-            if ((this.detector.Properties.Binnings & uEye.Defines.BinningMode.Horizontal5X) != 0)
+            if ((this.detector.Properties.Binnings & uEye.Defines.BinningMode.Horizontal5) != 0)
                 ctrlBinnings.Items.Add(new ComboBoxItem()
                 { Content = "5x", Tag = uEye.Defines.BinningMode.Binning5X });
 
-            if ((this.detector.Properties.Binnings & uEye.Defines.BinningMode.Horizontal6X) != 0)
+            if ((this.detector.Properties.Binnings & uEye.Defines.BinningMode.Horizontal6) != 0)
                 ctrlBinnings.Items.Add(new ComboBoxItem()
                 { Content = "6x", Tag = uEye.Defines.BinningMode.Binning6X });
 
-            if ((this.detector.Properties.Binnings & uEye.Defines.BinningMode.Horizontal8X) != 0)
+            if ((this.detector.Properties.Binnings & uEye.Defines.BinningMode.Horizontal8) != 0)
                 ctrlBinnings.Items.Add(new ComboBoxItem()
                 { Content = "8x", Tag = uEye.Defines.BinningMode.Binning8X });
 
-            if ((this.detector.Properties.Binnings & uEye.Defines.BinningMode.Horizontal16X) != 0)
+            if ((this.detector.Properties.Binnings & uEye.Defines.BinningMode.Horizontal16) != 0)
                 ctrlBinnings.Items.Add(new ComboBoxItem()
                 { Content = "16x", Tag = uEye.Defines.BinningMode.Binning16X });
 
@@ -133,31 +133,31 @@ namespace Detector
             ctrlSubsamplings.Items.Add(new ComboBoxItem()
             { Content = "None", Tag = uEye.Defines.SubsamplingMode.Disable });
 
-            if ((this.detector.Properties.Subsamplings & uEye.Defines.SubsamplingMode.Horizontal2X) != 0)
+            if ((this.detector.Properties.Subsamplings & uEye.Defines.SubsamplingMode.Horizontal2) != 0)
                 ctrlSubsamplings.Items.Add(new ComboBoxItem()
                 { Content = "2x", Tag = uEye.Defines.SubsamplingMode.Subsampling2X });
 
-            if ((this.detector.Properties.Subsamplings & uEye.Defines.SubsamplingMode.Horizontal3X) != 0)
+            if ((this.detector.Properties.Subsamplings & uEye.Defines.SubsamplingMode.Horizontal3) != 0)
                 ctrlSubsamplings.Items.Add(new ComboBoxItem()
                 { Content = "3x", Tag = uEye.Defines.SubsamplingMode.Subsampling3X });
 
-            if ((this.detector.Properties.Subsamplings & uEye.Defines.SubsamplingMode.Horizontal4X) != 0)
+            if ((this.detector.Properties.Subsamplings & uEye.Defines.SubsamplingMode.Horizontal4) != 0)
                 ctrlSubsamplings.Items.Add(new ComboBoxItem()
                 { Content = "4x", Tag = uEye.Defines.SubsamplingMode.Subsampling4X });
 
-            if ((this.detector.Properties.Subsamplings & uEye.Defines.SubsamplingMode.Horizontal5X) != 0)
+            if ((this.detector.Properties.Subsamplings & uEye.Defines.SubsamplingMode.Horizontal5) != 0)
                 ctrlSubsamplings.Items.Add(new ComboBoxItem()
                 { Content = "5x", Tag = uEye.Defines.SubsamplingMode.Subsampling5X });
 
-            if ((this.detector.Properties.Subsamplings & uEye.Defines.SubsamplingMode.Horizontal6X) != 0)
+            if ((this.detector.Properties.Subsamplings & uEye.Defines.SubsamplingMode.Horizontal6) != 0)
                 ctrlSubsamplings.Items.Add(new ComboBoxItem()
                 { Content = "6x", Tag = uEye.Defines.SubsamplingMode.Subsampling6X });
 
-            if ((this.detector.Properties.Subsamplings & uEye.Defines.SubsamplingMode.Horizontal8X) != 0)
+            if ((this.detector.Properties.Subsamplings & uEye.Defines.SubsamplingMode.Horizontal8) != 0)
                 ctrlSubsamplings.Items.Add(new ComboBoxItem()
                 { Content = "8x", Tag = uEye.Defines.SubsamplingMode.Subsampling8X });
 
-            if ((this.detector.Properties.Subsamplings & uEye.Defines.SubsamplingMode.Horizontal16X) != 0)
+            if ((this.detector.Properties.Subsamplings & uEye.Defines.SubsamplingMode.Horizontal16) != 0)
                 ctrlSubsamplings.Items.Add(new ComboBoxItem()
                 { Content = "16x", Tag = uEye.Defines.SubsamplingMode.Subsampling16X });
                        

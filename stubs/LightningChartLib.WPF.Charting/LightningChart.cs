@@ -85,7 +85,6 @@ namespace LightningChartLib.WPF.Charting
     public enum WheelZooming
     {
         Off = 0,
-        None = Off,
         Horizontal = 1,
         Vertical = 2,
         HorizontalAndVertical = Horizontal | Vertical
@@ -95,7 +94,7 @@ namespace LightningChartLib.WPF.Charting
     public enum LinePattern { Solid, Dot, Dash }
     public enum GradientFill { Solid, Linear }
     public enum RectFillStyle { ColorOnly }
-    public enum Highlight { None, Off = None }
+    public enum Highlight { Off }
     public enum TextShadowStyle { None }
     public enum CoordinateSystem { AxisValues, RelativeCoordinatesToTarget }
     public enum ScaleType { Linear, Logarithmic }

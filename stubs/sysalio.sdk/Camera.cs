@@ -3,7 +3,7 @@ namespace sysalio
 {
     public enum CameraInterface { Any }
 
-    public enum DataFormat { Undefined, Mono8, Mono16, BGR8, BGRA8, BGR16, CompressedMono8, BE16 = Mono16 }
+    public enum DataFormat { Undefined, Mono8, Mono16, BGR8, BGRA8, BGR16, CompressedMono8 }
 
     public enum RawFormat { Byte, UInt16 }
 

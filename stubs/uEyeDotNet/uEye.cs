@@ -17,8 +17,6 @@ namespace uEye.Defines
         Vertical3 = 0x10, Horizontal3 = 0x20, Vertical5 = 0x40, Horizontal5 = 0x80,
         Vertical6 = 0x100, Horizontal6 = 0x200, Vertical8 = 0x400, Horizontal8 = 0x800,
         Vertical16 = 0x1000, Horizontal16 = 0x2000,
-        Horizontal2X = Horizontal2, Horizontal3X = Horizontal3, Horizontal4X = Horizontal4, Horizontal5X = Horizontal5,
-        Horizontal6X = Horizontal6, Horizontal8X = Horizontal8, Horizontal16X = Horizontal16,
         Binning2X = Vertical2 | Horizontal2, Binning3X = Vertical3 | Horizontal3, Binning4X = Vertical4 | Horizontal4,
         Binning5X = Vertical5 | Horizontal5, Binning6X = Vertical6 | Horizontal6, Binning8X = Vertical8 | Horizontal8,
         Binning16X = Vertical16 | Horizontal16
@@ -32,8 +30,6 @@ namespace uEye.Defines
         Vertical3 = 0x10, Horizontal3 = 0x20, Vertical5 = 0x40, Horizontal5 = 0x80,
         Vertical6 = 0x100, Horizontal6 = 0x200, Vertical8 = 0x400, Horizontal8 = 0x800,
         Vertical16 = 0x1000, Horizontal16 = 0x2000,
-        Horizontal2X = Horizontal2, Horizontal3X = Horizontal3, Horizontal4X = Horizontal4, Horizontal5X = Horizontal5,
-        Horizontal6X = Horizontal6, Horizontal8X = Horizontal8, Horizontal16X = Horizontal16,
         Subsampling2X = Vertical2 | Horizontal2, Subsampling3X = Vertical3 | Horizontal3, Subsampling4X = Vertical4 | Horizontal4,
         Subsampling5X = Vertical5 | Horizontal5, Subsampling6X = Vertical6 | Horizontal6, Subsampling8X = Vertical8 | Horizontal8,
         Subsampling16X = Vertical16 | Horizontal16

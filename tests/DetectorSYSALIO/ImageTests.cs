@@ -15,12 +15,12 @@ namespace PeldaRa.Tests.DetectorSYSALIO
         {
             Roi roi = new Roi(0, 0, 9, 4);   // 10 x 5 pixels, rows padded to 12
             Image image = new Image();
-            Assert.False(image.validAllocation(roi, DataFormat.BE16, RawFormat.UInt16));
+            Assert.False(image.validAllocation(roi, DataFormat.Mono16, RawFormat.UInt16));
 
-            image.resize(roi, DataFormat.BE16, RawFormat.UInt16);
+            image.resize(roi, DataFormat.Mono16, RawFormat.UInt16);
             Assert.Equal(50, image.raw_vector_16bit().Length);
             Assert.Same(image.raw_vector_16bit(), image.vector_16bit());
-            Assert.True(image.validAllocation(new Roi(0, 0, 4, 9), DataFormat.BE16, RawFormat.UInt16));
+            Assert.True(image.validAllocation(new Roi(0, 0, 4, 9), DataFormat.Mono16, RawFormat.UInt16));
 
             image.resize(roi, DataFormat.BGR8, RawFormat.UInt16);
             Assert.Equal(180, image.vector_8bit().Length);

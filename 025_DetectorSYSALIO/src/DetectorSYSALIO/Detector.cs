@@ -493,7 +493,7 @@ namespace DetectorSYSALIO
 
             if (cam.waitForNewImage(true, 0))
             {
-                cam.image(camImage, uint.MaxValue, null, sysalio.DataFormat.BE16);
+                cam.image(camImage, uint.MaxValue, null, sysalio.DataFormat.Mono16);
                 // Because SetROI always configures the full chip, a valid image has width times
                 // height values, e.g. 2048 x 2048 = 4,194,304.
                 if (ret.Data.Length == camImage.raw_vector_16bit().Length)

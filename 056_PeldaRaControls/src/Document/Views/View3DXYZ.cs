@@ -179,7 +179,7 @@ namespace PeldaRa.Controls.Document.Views
 			poly.YMin = center.Y - y;
 
 			poly.AllowUserInteraction = false;
-			poly.Highlight = Highlight.None;
+			poly.Highlight = Highlight.Off;
 
 			// The unscaled color is kept so that UpdatePolygonVisibility can reapply threshold and
 			// intensity later.

@@ -1271,7 +1271,7 @@ namespace PeldaRa.Controls.Document.Views {
             }
 
             if (sender == zoomToolBar.fixHorizontal || sender == zoomToolBar.fixVertical) {
-                ChartControl.ViewXY.ZoomPanOptions.WheelZooming = LightningChartLib.WPF.Charting.WheelZooming.None;
+                ChartControl.ViewXY.ZoomPanOptions.WheelZooming = LightningChartLib.WPF.Charting.WheelZooming.Off;
                 if (zoomToolBar.fixHorizontal.IsChecked == false) ChartControl.ViewXY.ZoomPanOptions.WheelZooming |= LightningChartLib.WPF.Charting.WheelZooming.Horizontal;
                 if (zoomToolBar.fixVertical.IsChecked == false) ChartControl.ViewXY.ZoomPanOptions.WheelZooming |= LightningChartLib.WPF.Charting.WheelZooming.Vertical;
             }

@@ -376,7 +376,7 @@ namespace PeldaRa.Controls.Document.Views
                     AllowRotate = false,
                     Visible = false,
                     Tag = "selection",
-                    Highlight = LightningChartLib.WPF.Charting.Highlight.None
+                    Highlight = LightningChartLib.WPF.Charting.Highlight.Off
                 };
                 this.annotationSelection = annot_selection;
                 this.annotationSelection.Shadow.Visible = false;
