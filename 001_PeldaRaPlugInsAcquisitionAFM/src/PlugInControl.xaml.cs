@@ -465,7 +465,13 @@ namespace PeldaRa.PlugIns.Acquisition.AFM
                         acqControl.OnBeginAcquire -= SelectedDetector_OnBeginAcquire;
                         acqControl.OnEndAcquire -= SelectedDetector_OnEndAcquire;
                         acqControl.OnExitAcquire -= SelectedDetector_OnExitAcquire;
+                        AcquisitionIsRunning = false;
+                        CancelAll = true;
                     }
+                }
+                else
+                {
+                    CancelAll = true;
                 }
             });
         }
@@ -533,7 +539,7 @@ namespace PeldaRa.PlugIns.Acquisition.AFM
                 if (System.IO.File.Exists(fileName))
                 {
                     System.IO.FileInfo info = new System.IO.FileInfo(fileName);
-                    string currentTime = DateTime.Now.ToString().Replace(":", "_").Replace(".", "_");
+                    string currentTime = DateTime.Now.ToString().Replace(":", "_").Replace(".", "_").Replace("/", "_");
                     fileName = fileName.Replace(info.Extension, currentTime + info.Extension);
                 }
 
@@ -629,6 +635,12 @@ namespace PeldaRa.PlugIns.Acquisition.AFM
             {
                 sUnit = "um";
             }
+
+            double unitScale = sUnit == "nm" ? 0.001 : sUnit == "mm" ? 1000 : sUnit == "m" ? 1000000 : 1;
+            x *= unitScale;
+            y *= unitScale;
+            stepX *= unitScale;
+            stepY *= unitScale;
 
             switch (sAlg)
             {
