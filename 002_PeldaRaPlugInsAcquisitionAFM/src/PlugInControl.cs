@@ -542,7 +542,12 @@ namespace PeldaRa.PlugIns.Acquisition.AFM
                         acqControl.OnBeginAcquire -= new AcquireBeginEventHandler(SelectedDetector_OnBeginAcquire);
                         acqControl.OnEndAcquire -= new AcquireEndEventHandler(SelectedDetector_OnEndAcquire);
                         acqControl.OnExitAcquire -= new DefaultEventHandler(SelectedDetector_OnExitAcquire);
+                        CancelAll = true;
                     }
+                }
+                else
+                {
+                    CancelAll = true;
                 }
             }));
         }
@@ -550,6 +555,7 @@ namespace PeldaRa.PlugIns.Acquisition.AFM
         private void StopExperiment()
         {
             CancelAll = true;
+            if (acqControl == null) return;
             acqControl.AcquireStop();
             acqControl.SettingsControl.IsEnabled = true;
         }
@@ -681,7 +687,7 @@ namespace PeldaRa.PlugIns.Acquisition.AFM
             int x = Int32.Parse(words[6]);
             int y = Int32.Parse(words[7]);
 
-            double alpha = Double.Parse(words[8]);
+            double alpha = Double.Parse(words[8].Replace(".", realSeparator));
 
             string rasterId = words[9];
 
@@ -714,7 +720,7 @@ namespace PeldaRa.PlugIns.Acquisition.AFM
             docAFM.yCalibration.Type = CalibType.Interpolation;
             docAFM.yCalibration.InterpolationPointArray.Clear();
             docAFM.yCalibration.InterpolationPointArray.Add(new Point(1, yref));
-            docAFM.yCalibration.InterpolationPointArray.Add(new Point(PointGridWidth, PointList[PointList.Count - 1].Y));
+            docAFM.yCalibration.InterpolationPointArray.Add(new Point(PointGridHeight, PointList[PointList.Count - 1].Y));
             docAFM.yCalibration.DisplayUnit = PeldaRa.Library.Math.Unit.Micrometer;
             docAFM.yCalibration.Unit = PeldaRa.Library.Math.Unit.Micrometer;
             docAFM.yCalibration.Label = "µm";
