@@ -147,10 +147,11 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.Dummy
                 this.btnStopExperiment.IsEnabled = false;
                 this.btnFileSave.IsEnabled = true;
 
-                // These removals target the selected detector, while InitExperiment attached the
-                // handlers to the acquisition control itself.
-                this.acqControl.SelectedDetector.OnEndAcquire -= new AcquireEndEventHandler(this.SelectedDetector_OnEndAcquire);
-                this.acqControl.SelectedDetector.OnExitAcquire -= new DefaultEventHandler(this.SelectedCamera_OnExitAcquire);
+                // These removals target the acquisition control, where InitExperiment attached the
+                // handlers.
+                this.acqControl.OnBeginAcquire -= new AcquireBeginEventHandler(this.SelectedCamera_OnBeginAcquire);
+                this.acqControl.OnEndAcquire -= new AcquireEndEventHandler(this.SelectedDetector_OnEndAcquire);
+                this.acqControl.OnExitAcquire -= new DefaultEventHandler(this.SelectedCamera_OnExitAcquire);
 
                 // The settings panel is re-enabled here as well as on Stop, so it is also restored
                 // when a run ends without Stop being pressed.
@@ -290,6 +291,12 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.Dummy
 
         private void btnExperiment_Click(object sender, RoutedEventArgs e)
         {
+            // Without an acquisition window there is nothing to start or stop.
+            if (this.acqControl == null)
+            {
+                return;
+            }
+
             if (sender == this.btnStartExperiment)
             {
                 this.statusProgressBar.Value = 0;
