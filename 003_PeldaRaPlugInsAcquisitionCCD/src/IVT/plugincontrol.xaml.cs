@@ -140,7 +140,7 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.IVT
         {
             // Value change events can fire during InitializeComponent before every editor exists,
             // so missing controls end the update early.
-            if (this.detector is null || this.ctrlDelay is null || this.ctrlExposureTime is null || this.ctrlNoOfFrames is null)
+            if (this.ctrlTotalTime is null || this.ctrlDelay is null || this.ctrlExposureTime is null || this.ctrlNoOfFrames is null)
             {
                 return;
             }
@@ -148,13 +148,13 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.IVT
             double delay = this.ctrlDelay.ValueInMilliseconds;
             if (this.ctrlDelay.Value == 0)
             {
-                this.ctrlNoOfFrames.Value = (int)(this.GetTotalTimeInSeconds() / delay);
+                this.ctrlNoOfFrames.Value = (int)(this.ctrlTotalTime.ValueInMilliseconds / this.ctrlExposureTime.ValueInMilliseconds);
             }
             else
             {
                 // Inverts the delay formula without the accumulation factor; the result is
                 // truncated toward zero.
-                this.ctrlNoOfFrames.Value = (int)((this.GetTotalTimeInSeconds()-this.GetExposureTimeInSeconds()) / delay + 1);
+                this.ctrlNoOfFrames.Value = (int)((this.ctrlTotalTime.ValueInMilliseconds - this.ctrlExposureTime.ValueInMilliseconds) / delay + 1);
             }
 
             // Truncation or a total shorter than one exposure can give zero or less, so at least
@@ -298,8 +298,11 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.IVT
             if ((bool)this.ctrlAutofocusIsEnabled.IsChecked)
             {
                 this.Application.ApplicationSettings.Settings.Hardware.MotorizedStageAutofocusSettings = this.ctrlAutofocus.GetSettings();
-                // CanClose is released only on this path; with autofocus off the acquisition
-                // window stays blocked from closing.
+            }
+
+            if (this.acqControl is not null)
+            {
+                // The acquisition window may close again once this plug-in is unloaded.
                 this.acqControl.CanClose = true;
             }
 
