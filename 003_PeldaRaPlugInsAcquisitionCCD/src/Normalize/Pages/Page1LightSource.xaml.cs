@@ -131,6 +131,7 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.Normalize.Pages
                     CalibLampFile.DataPoints = points;
 
                     ctrlLightSourceChart.Update(CalibLampFile.DataPoints);
+                    ctrlLightSourceChart.Visibility = Visibility.Visible;
 
                     ctrRange.Text = points[0].X.ToString("#0") + " - " + points[points.Count - 1].X.ToString("#0");
                 }
@@ -138,8 +139,7 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.Normalize.Pages
             }
             catch (Exception)
             {
-                // The chart is not made visible again here, so it stays hidden after a later
-                // successful update.
+                // The chart is hidden here and made visible again by a later successful update.
                 ctrlLightSourceChart.Visibility = Visibility.Hidden;
             }
             
@@ -246,15 +246,16 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.Normalize.Pages
                 if (ctrlFileSelection.Filename.EndsWith(".clf"))
                 {
                     CalibLampFile = CalibrationLampFile.LoadFromFile(ctrlFileSelection.Filename);
-                    // A file that cannot be read or parsed leaves the old preview and settings in
-                    // place.
-                    if (CalibLampFile == null) return;
+                    // A file that cannot be read or parsed, or holds no data points, leaves the old
+                    // preview and settings in place.
+                    if (CalibLampFile == null || CalibLampFile.DataPoints == null || CalibLampFile.DataPoints.Count == 0) return;
 
                     ctrLightsourceSerialnumber.Text = CalibLampFile.SerialNumber;
 
                     ctrlLightSourceChart.Update(CalibLampFile.DataPoints);
+                    ctrlLightSourceChart.Visibility = Visibility.Visible;
 
-                    // Assumes at least one data point; an empty list throws out of this handler.
+                    // At least one data point is present here.
                     ctrRange.Text = CalibLampFile.DataPoints[0].X.ToString("#0") + " - " +  CalibLampFile.DataPoints[CalibLampFile.DataPoints.Count-1].X.ToString("#0");
 
                     Global.Settings.Normalize.CalibrationLampFilename = ctrlFileSelection.Filename;
@@ -275,6 +276,7 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.Normalize.Pages
                          ctrRange.Text = ar[0].ToString("#0") + " - " + ar[ar.Length - 1].ToString("#0");
 
                         ctrlLightSourceChart.Update(ar, doc.FirstFrame.Data);
+                        ctrlLightSourceChart.Visibility = Visibility.Visible;
                     }
                 }
                 
