@@ -215,8 +215,8 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.Normalize.Pages
                     // With no source file both name and directory are empty, so the dialog opens
                     // with no suggestion.
                     String saveFileName = FileDialogs.SaveFileDialog(OldFileName, "*.tvb", "PeldaRa Binary File", OldDirectory);
-                    if (!string.IsNullOrEmpty(saveFileName))
-                        parentControl.docControl.Document.WriteBinaryFile(saveFileName);
+                    if (!string.IsNullOrEmpty(saveFileName) && !parentControl.docControl.Document.WriteBinaryFile(saveFileName))
+                        MessageBox.Show("Saving the result failed!", "Error Saving");
                 }
             }
             catch (Exception)
