@@ -304,15 +304,6 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.Scanning
 		private bool PointByPoint_Start()
 		{
 			acqControl.SettingsControl.SelectedSetup.UseSpecSpecial = true;
-			if (ctrlExperimentWavelengthFrom.Unit !=											Math.Unit.Nanometer)
-			{
-				double from =																	Global.Settings.Scanning.From;
-				double to =																		Math.Conversion.ChangeUnit(ctrlExperimentWavelengthFrom.Value + ctrlWavelengthStep.Value,
-																									ctrlExperimentWavelengthFrom.Unit,
-																									Math.Unit.Nanometer,
-																									ctrlExperimentWavelengthFrom.Laserwave);
-				Global.Settings.Scanning.Step =													System.Math.Abs(to - from);
-			}
 
 			Global.Settings.Scanning.FromString =												ctrlExperimentWavelengthFrom.ToString();
 			Global.Settings.Scanning.ToString =													ctrlExperimentWavelengthTo.ToString();
@@ -326,10 +317,11 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.Scanning
 				// position loop.
 				start =																			this.ctrlExperimentWavelengthFrom.Value;
 				end =																			this.ctrlExperimentWavelengthTo.Value;
-				step =																			Global.Settings.Scanning.Step;
+				step =																			System.Math.Abs(Global.Settings.Scanning.Step);
 				unit =																			this.ctrlExperimentWavelengthFrom.Unit;
 
-				// From may be above To; swapping keeps step positive and the positions ascending.
+				// From may be above To; swapping, with the step's sign ignored, keeps the positions
+				// ascending.
 				if (start >																		end)
 				{
 					double tmp =																start;
@@ -377,11 +369,11 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.Scanning
 				xcal.DisplayUnit =																ctrlExperimentWavelengthFrom.Unit;
 				xcal.LaserWave =																ctrlExperimentWavelengthFrom.Laserwave;
 				xcal.InterpolationPointArray =													new System.Collections.Generic.List<System.Windows.Point>();
-				// Calibration points are 1-based pixel positions: the first point maps to From and
-				// the last (xDim) to To, both in nanometres, and GetLinearArray fills the values
-				// in between.
-				xcal.InterpolationPointArray.Add(												new System.Windows.Point(1, ctrlExperimentWavelengthFrom.Wavelength));
-				xcal.InterpolationPointArray.Add(												new System.Windows.Point(newDoc.xDim, ctrlExperimentWavelengthTo.Wavelength));
+				// Calibration points are 1-based pixel positions: the first point maps to the first
+				// scan position and the last (xDim) to the last one, both in nanometres, and
+				// GetLinearArray fills the values in between.
+				xcal.InterpolationPointArray.Add(												new System.Windows.Point(1, specPositionArray[0]));
+				xcal.InterpolationPointArray.Add(												new System.Windows.Point(newDoc.xDim, specPositionArray[intSum - 1]));
 				xcal.ValueArray =																xcal.GetLinearArray(true);
 				newDoc.xCalibration =															xcal;
 
