@@ -50,6 +50,8 @@ namespace PeldaRa.PlugIns.Acquisition.StageControl.Dummy
 
 		private bool InitExperiment()
 			{
+			if (acqControl == null)
+				return false;
 			// Handlers are attached before the run starts so the first begin event is not missed;
 			// they are detached again when the start is refused.
 			acqControl.OnBeginAcquire += new AcquireBeginEventHandler(SelectedCamera_OnBeginAcquire);
@@ -211,7 +213,8 @@ namespace PeldaRa.PlugIns.Acquisition.StageControl.Dummy
 			}
 			else if (sender == btnStopExperiment)
 			{
-				acqControl.AcquireStop();
+				if (acqControl != null)
+					acqControl.AcquireStop();
 			}
 		}
 		private void SelectedCamera_OnBeginAcquire(AcquireBeginEventArgs e)
@@ -239,8 +242,9 @@ namespace PeldaRa.PlugIns.Acquisition.StageControl.Dummy
 				btnStopExperiment.IsEnabled = false;
 				btnFileSave.IsEnabled = true;
 
-				acqControl.SelectedDetector.OnEndAcquire -= new AcquireEndEventHandler(SelectedDetector_OnEndAcquire);
-				acqControl.SelectedDetector.OnExitAcquire -= new DefaultEventHandler(SelectedCamera_OnExitAcquire);
+				acqControl.OnBeginAcquire -= new AcquireBeginEventHandler(SelectedCamera_OnBeginAcquire);
+				acqControl.OnEndAcquire -= new AcquireEndEventHandler(SelectedDetector_OnEndAcquire);
+				acqControl.OnExitAcquire -= new DefaultEventHandler(SelectedCamera_OnExitAcquire);
 
 				this.OnExitAcquire();
 				} ));
