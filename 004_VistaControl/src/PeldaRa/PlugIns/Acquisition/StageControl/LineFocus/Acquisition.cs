@@ -208,7 +208,7 @@ namespace PeldaRa.PlugIns.Acquisition.StageControl.LineFocus
 
 					// The +2 allows for the extra step taken before the line and the one after it.
 					// Example: 10 points at step 0.1 gives detLen = 1.2.
-					detTime = (Global.Settings.PointByPoint.xAxis.NoOfPoints + 2) / actualTemperature;
+					detTime = (Global.Settings.PointByPoint.xAxis.NoOfPoints + 2) * onChipReadoutTime;
 					detLen = (Global.Settings.PointByPoint.xAxis.NoOfPoints + 2) * Global.Settings.PointByPoint.xAxis.Step;
 					break;
 				case "y"://AcquisitionMode.LineScanY
@@ -216,7 +216,7 @@ namespace PeldaRa.PlugIns.Acquisition.StageControl.LineFocus
 					tempPosition.Y -= PointsMovement[pointListIndex].Step;
 					Stage.SetPositions(tempPosition, true);
 
-					detTime = (Global.Settings.PointByPoint.yAxis.NoOfPoints + 2) / actualTemperature;
+					detTime = (Global.Settings.PointByPoint.yAxis.NoOfPoints + 2) * onChipReadoutTime;
 					detLen = (Global.Settings.PointByPoint.yAxis.NoOfPoints + 2) * Global.Settings.PointByPoint.yAxis.Step;
 					break;
 				case "z"://AcquisitionMode.LineScanZ
@@ -224,7 +224,7 @@ namespace PeldaRa.PlugIns.Acquisition.StageControl.LineFocus
 					tempPosition.Z -= PointsMovement[pointListIndex].Step;
 					Stage.SetPositions(tempPosition, true);
 
-					detTime = (Global.Settings.PointByPoint.zAxis.NoOfPoints + 2) / actualTemperature;
+					detTime = (Global.Settings.PointByPoint.zAxis.NoOfPoints + 2) * onChipReadoutTime;
 					detLen = (Global.Settings.PointByPoint.zAxis.NoOfPoints + 2) * Global.Settings.PointByPoint.zAxis.Step;
 					break;
 				}
