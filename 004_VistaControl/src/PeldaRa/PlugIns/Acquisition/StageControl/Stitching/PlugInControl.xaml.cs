@@ -429,6 +429,12 @@ namespace PeldaRa.PlugIns.Acquisition.StageControl.Stitching
                     double posY = Global.Settings.Stitching.fromPos.Y + newHStep / 2;
                     double posZ = usedStage.zAxis.PositionInMillimeter.Value * 1000;
 
+                    if (Global.Settings.Stitching.ModeIndex != 0 && Global.Settings.Stitching.zStep <= 0)
+                    {
+                        MessageBox.Show("The Z step must be greater than zero!", "Error acquire", MessageBoxButton.OK, MessageBoxImage.Error);
+                        return;
+                    }
+
                     PositionList.Clear();
                     // The first centre sits half a pitch inside the start. Positions are generated
                     // while the centre is below the end, so Y must run from smaller to larger
@@ -438,7 +444,7 @@ namespace PeldaRa.PlugIns.Acquisition.StageControl.Stitching
                         for (double x = Global.Settings.Stitching.fromPos.X + newWStep / 2; x < Global.Settings.Stitching.toPos.X; x += newWStep)
                         {
                             // In XYZ mode every XY tile repeats for each Z from posZ - zRange to
-                            // posZ + zRange. A zStep of zero or less never ends this loop.
+                            // posZ + zRange. A zStep of zero or less is rejected before this loop.
                             if (Global.Settings.Stitching.ModeIndex == 0)
                             {
                                 PositionList.Add(new Point3D(x, y, posZ));
@@ -461,6 +467,12 @@ namespace PeldaRa.PlugIns.Acquisition.StageControl.Stitching
                                 }
                             }
                         }
+                    }
+
+                    if (PositionList.Count == 0)
+                    {
+                        MessageBox.Show("The selected area contains no positions!", "Error acquire", MessageBoxButton.OK, MessageBoxImage.Error);
+                        return;
                     }
 
                     System.Windows.Size size = result.CalcImageSize();
@@ -597,10 +609,12 @@ namespace PeldaRa.PlugIns.Acquisition.StageControl.Stitching
                 // The mosaic is built on a worker task while this loop keeps pumping UI messages,
                 // so the info window stays responsive. The continuation sets the flag on the UI
                 // context, which the pump then processes.
+                Exception saveError = null;
                 System.Threading.Tasks.Task.Factory.StartNew(new Action(() => { result.CalculateImage(true); }))
-                .ContinueWith(t => { isFinished = true; }, System.Threading.Tasks.TaskScheduler.FromCurrentSynchronizationContext());
+                .ContinueWith(t => { saveError = t.Exception; isFinished = true; }, System.Threading.Tasks.TaskScheduler.FromCurrentSynchronizationContext());
                 while (!isFinished) { base.Application.DoEvents(false); }
                 wnd.Close();
+                if (saveError != null) MessageBox.Show(saveError.GetBaseException().Message, "Error saving", MessageBoxButton.OK, MessageBoxImage.Error);
 
             }));
         }
