@@ -479,17 +479,16 @@ public class main
                             Text = param.Name,
                             ToolTip = param.Description
                         };
-                        // A wavelength control is only added once a setup is known, because it
-                        // needs the laser wavelength and unit.
+                        // The laser wavelength and unit are set here when a setup is known, and
+                        // otherwise by UnitChanged once one is chosen.
                         if (selectedSetup != null)
                         {
                             
                             ctrlWL.ctrlValue.Laserwave = selectedSetup.LaserWavelength;
                             ctrlWL.ctrlValue.Unit = selectedUnit;
                             ctrlWL.ctrlValue.Value = 0;
-
-                            ctrlParameters.Children.Add(ctrlWL);
                         }
+                        ctrlParameters.Children.Add(ctrlWL);
                         break;
                 }
 
@@ -545,9 +544,7 @@ public class main
                 //Insert function without brakets
                 line += names[0];
                 line += "(";
-                // Arguments follow the order of the parameter controls. A Wavelength parameter
-                // adds no control when no setup has been chosen, so in that case the line has one
-                // argument fewer.
+                // Arguments follow the order of the parameter controls.
                 for (int i = 0; i < ctrlParameters.Children.Count; i++)
                 {
                     if (i > 0)
@@ -599,7 +596,7 @@ public class main
         public List<string> GetVars(string code)
         {
             // Finds names declared with "var " at the start of a line, after leading spaces only.
-            // Names come back lowercased. For example "  var Sum=a+b" gives "sum". Lines are split
+            // Names keep their case. For example "  var Sum=a+b" gives "Sum". Lines are split
             // only on CR or CRLF, so text using bare LF counts as one line.
             List<string> vars = new List<string>();
 
@@ -612,7 +609,7 @@ public class main
                 if (isVariableDeclaration)
                 {
                     //find var name
-                    string[] splits = lower.Split(new char[] { ' ', '=' });
+                    string[] splits = line.TrimStart(' ').Split(new char[] { ' ', '=' });
                     if (splits.Length >= 2)
                     {
                         vars.Add(splits[1]);
