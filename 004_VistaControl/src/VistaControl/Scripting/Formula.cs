@@ -45,8 +45,8 @@ namespace VistaControl.Scripting
             var globals = new FormularDocumentObject { input = doc };
             var options = Microsoft.CodeAnalysis.Scripting.ScriptOptions.Default.WithImports(new string[] { "System", "System.IO", "System.Windows", "System.Windows.Media", "System.Math", "VistaControl.Documents", "VistaControl.Documents.Document", }).AddReferences(Assembly.GetAssembly(typeof(PeldaRa.Document.Document)));
             script = CSharpScript.Create(template, options, typeof(FormularDocumentObject));
-            var result = script.Compile();
-            // No diagnostics means it compiled, and the empty list tells the caller that.
+            var result = script.Compile().Where(d => d.Severity == Microsoft.CodeAnalysis.DiagnosticSeverity.Error);
+            // No error diagnostics means it compiled, and the empty list tells the caller that.
             if (result.Count() == 0) return results;
             foreach(var r in result)
             {
