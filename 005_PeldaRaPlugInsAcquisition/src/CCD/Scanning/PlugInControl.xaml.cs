@@ -251,7 +251,7 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.Scanning
 
                             start = Global.Settings.Scanning.From;
                             end = Global.Settings.Scanning.To;
-                            step = Global.Settings.Scanning.Step;
+                            step = Math.Abs(Global.Settings.Scanning.Step);
 
                             // The range is always scanned upward, so a From above To is swapped
                             // rather than rejected; the saved settings keep the order the user
@@ -276,7 +276,7 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.Scanning
                             // The count includes both end points: from 10 to 12 with step 0.5
                             // gives (2 / 0.5) + 1 = 5 setpoints. The cast truncates, so 10 to 12
                             // with step 0.3 gives 7.67 and 7 setpoints, the last at 11.8 rather
-                            // than 12. A negative step gives a count below one.
+                            // than 12. The step's sign is ignored, since the range runs upward.
                             double size = ((end - start) / step) + 1;
                             int intSize = (int)size;
 
@@ -291,12 +291,12 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.Scanning
                             // Prepare new document for temperature experiment
                             newDoc = new Document.Document(intSize, 1);
                             // Values are stored in °C and displayed in K. The axis runs linearly
-                            // from start at point 1 to end at point xDim.
+                            // from start at point 1 to the last setpoint at point xDim.
                             xCalibration temperatureCalibration = new xCalibration(newDoc, CalibType.Temperature, Unit.C);
                             temperatureCalibration.DisplayUnit = Unit.K;
                             temperatureCalibration.InterpolationPointArray = new System.Collections.Generic.List<System.Windows.Point>();
                             temperatureCalibration.InterpolationPointArray.Add(new System.Windows.Point(1, start));
-                            temperatureCalibration.InterpolationPointArray.Add(new System.Windows.Point(newDoc.xDim, end));
+                            temperatureCalibration.InterpolationPointArray.Add(new System.Windows.Point(newDoc.xDim, tempArray[intSize - 1]));
                             temperatureCalibration.ValueArray = temperatureCalibration.GetLinearArray(true);
                             temperatureCalibration.Label = "Temperature in °C";
                             newDoc.xCalibration = temperatureCalibration;
