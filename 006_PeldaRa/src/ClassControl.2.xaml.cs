@@ -90,6 +90,8 @@ namespace PeldaRa
                             selectedDetector.SetParameterValue(Hardware.Detector.eParameters.ExposureNoOfFrames, 1, true);
                             acqControl.StartThread();
                         }
+                        else
+                            acqControl.OnExitAcquire -= acqControl_OnExitAcquire;
 
                         // Runs immediately, before the acquisition finishes.
                         parent.CheckSettings();
