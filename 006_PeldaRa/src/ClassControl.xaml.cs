@@ -90,6 +90,11 @@ namespace PeldaRa
                             selectedDetector.SetParameterValue(Hardware.Detector.eParameters.ExposureNoOfFrames, 1, true);
                             acqControl.StartThread();
                         }
+                        else
+                        {
+                            parent.settings.IsEnabled = ctrlEnabled.IsChecked.Value;
+                            parent.SaveSettings();
+                        }
 
                         // Runs immediately, before the acquisition finishes.
                         parent.CheckSettings();
@@ -126,6 +131,13 @@ namespace PeldaRa
                                     parent.settings.Filename = filename;
                                     // Restores the enablement from the checkbox, undoing the
                                     // temporary disable made before acquiring.
+                                    parent.settings.IsEnabled = ctrlEnabled.IsChecked.Value;
+                                    parent.SaveSettings();
+                                }
+                                else
+                                {
+                                    if (selectedDetector != null)
+                                        selectedDetector.SetParameterValue(Hardware.Detector.eParameters.CAPTURE_FOCUS_IMAGE, false, true);
                                     parent.settings.IsEnabled = ctrlEnabled.IsChecked.Value;
                                     parent.SaveSettings();
                                 }
