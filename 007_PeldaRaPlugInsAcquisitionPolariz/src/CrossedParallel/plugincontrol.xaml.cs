@@ -578,8 +578,8 @@ namespace PeldaRa.PlugIns.Acquisition.Polarization.CrossedParallel
                         acqControl.OnEndAcquire += new AcquireEndEventHandler(SelectedDetector_OnEndAcquire);
                         acqControl.OnExitAcquire += new DefaultEventHandler(SelectedCamera_OnExitAcquire);
                         PolarizerHome(MotorPolarizer);
-                        PolarizerSetPosition(MotorPolarizer, polarizerValue);
                         PolarizerHome(MotorPolarizer);
+                        PolarizerSetPosition(MotorPolarizer, polarizerValue);
                         PolarizerHome(MotorAnalyzer);
                         // The frame counter is reset before the acquisition thread starts, because
                         // the begin-acquire handler reads posArray[posCnt] straight away.
@@ -722,8 +722,8 @@ namespace PeldaRa.PlugIns.Acquisition.Polarization.CrossedParallel
                     }
                     acqControl.Document.zCalibration.DisplayUnit=PeldaRa.Library.Math.Unit.None;
                     acqControl.Document.zCalibration.InterpolationPointArray = new List<Point>();
-                    acqControl.Document.zCalibration.InterpolationPointArray.Add(new Point(1, Global.Settings.Scanning.From));
-                    acqControl.Document.zCalibration.InterpolationPointArray.Add(new Point(acqControl.Document.zDim, Global.Settings.Scanning.To));
+                    acqControl.Document.zCalibration.InterpolationPointArray.Add(new Point(1, analyzerCrossedValue));
+                    acqControl.Document.zCalibration.InterpolationPointArray.Add(new Point(acqControl.Document.zDim, analyzerParallelValue));
                     acqControl.Document.zCalibration.ValueArray = acqControl.Document.zCalibration.GetLinearArray(true);
                     acqControl.Document.zCalibration.Label = "Angle in °";
                     // This adds an "Experiment" group to the document info that records which
