@@ -909,6 +909,7 @@ namespace PeldaRa.PlugIns.Acquisition.Polarization.OpticalActivity
             Global.Settings.OpticalActivity.CalculationModeIndex = ctrlCalculationMode.SelectedIndex;
             Global.SaveSettings();
 
+            if (acqControl == null || acqControl.Document == null || acqControl.Document.Frames.Count < 2) return;
             CalcValues();
         }
 
