@@ -70,9 +70,13 @@ namespace Analysis.DataView
 
             if (System.IO.File.Exists(fileName))
             {
-                   // This replaces the default instance as a whole. Exceptions from reading the
-                   // file are not caught here.
-                   Settings = XmlSerializationHelper.Deserialize<Settings>(fileName);
+                   // This replaces the default instance as a whole. If the file cannot be read,
+                   // the current settings are kept.
+                   try
+                   {
+                       Settings = XmlSerializationHelper.Deserialize<Settings>(fileName);
+                   }
+                   catch { }
             }
         }
 
