@@ -104,7 +104,8 @@ namespace Analysis.DataView.Peakshift_BalancePoint
                 double refInUserUnit = Global.Settings.Peakshift.ReferencePosition;
                 // The user reference is converted into the unit of the backward map and then into
                 // a pixel position, which is truncated to an int for the balance-point search.
-                double refPixel = interpolationBackwards.GetValue(PeldaRa.Library.Math.Conversion.ChangeUnit(refInUserUnit, ParentDocument.xCalibration.Unit, ParentDocument.xCalibration.DisplayUnit, ParentDocument.xCalibration.LaserWave));
+                double refInCalibrationUnit = PeldaRa.Library.Math.Conversion.ChangeUnit(refInUserUnit, ParentDocument.xCalibration.DisplayUnit, ParentDocument.xCalibration.Unit, ParentDocument.xCalibration.LaserWave);
+                double refPixel = interpolationBackwards.GetValue(refInCalibrationUnit);
 
                 refPixel = frame.GetStressPoint((int)refPixel, yPos);
                 double refBalancePos = interpolation.GetValue(refPixel);
@@ -112,7 +113,7 @@ namespace Analysis.DataView.Peakshift_BalancePoint
                 // Offset between the entered reference and the measured balance point. Subtracting
                 // it from both values moves the absolute result onto the reference, while relative
                 // differences stay the same.
-                double diffRef = refInUserUnit - refBalancePos;
+                double diffRef = refInCalibrationUnit - refBalancePos;
                 valueRef = valueRef - diffRef;
                 value = value - diffRef;
             }
