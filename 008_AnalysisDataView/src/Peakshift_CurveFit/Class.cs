@@ -145,9 +145,8 @@ namespace Analysis.DataView.Peakshift_CurveFit
                 for (int opar = 0; opar < count; opar++)
                 {
                     int pStart = opar * 3 + 1;
-                    // The curve is evaluated at the zero-based index i, while X in Optimize is
-                    // one-based.
-                    dy[i] -= Methods.GetValue(i, p[pStart], p[pStart + 1], p[pStart + 2], mod.type);
+                    // The curve is evaluated at the one-based X value set up in Optimize.
+                    dy[i] -= Methods.GetValue(mod.X[i], p[pStart], p[pStart + 1], p[pStart + 2], mod.type);
                 }
             }
             return 0;
