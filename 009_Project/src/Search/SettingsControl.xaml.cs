@@ -36,14 +36,14 @@ namespace Project.Search
             FileInfo fIW = new FileInfo(name); //Informationen zur Datei
             // The suffix goes before the extension, e.g. "C:\x\data.lib" becomes
             // "C:\x\data_new.lib".
-            string nameNew = fIW.FullName.Replace(fIW.Extension, "_new" + fIW.Extension);
+            string nameNew = Path.Combine(fIW.DirectoryName, Path.GetFileNameWithoutExtension(fIW.Name) + "_new" + fIW.Extension);
 
             Project.library.STJ_Library stj_library = new Project.library.STJ_Library();
            
             // The copy is only written when the library reader opens the file.
             if (stj_library.Open(name))
             {
-                FileStream writeFile =new FileStream(nameNew, FileMode.OpenOrCreate);
+                FileStream writeFile =new FileStream(nameNew, FileMode.Create);
                 byte[] daten = stj_library.ReadBytes((int)(count));
                 writeFile.Write(daten, 0, (int)(count));
                 writeFile.Close();
