@@ -128,9 +128,9 @@ namespace Project.library
         {
             System.Text.Encoding encoding = System.Text.Encoding.Unicode;
             // The length is halved because UTF-16 uses two bytes per character, so 160 becomes 80
-            // characters and 160 bytes. A longer string is not cut, which would shift every later
-            // header field.
-            var b = encoding.GetBytes(s.PadRight(nNumberOfCharsToWrite / 2, '\0').ToCharArray());
+            // characters and 160 bytes. A longer string is cut to that length so that every later
+            // header field keeps its place.
+            var b = encoding.GetBytes(s.PadRight(nNumberOfCharsToWrite / 2, '\0').Substring(0, nNumberOfCharsToWrite / 2).ToCharArray());
             bw .Write(b);
         }
     }
@@ -436,9 +436,10 @@ namespace Project.library
             if (IndexFile == null)
                 IndexFile = new IndexFile(this);
 
-            // Only the spectrum list is cleared; existing peak and text pointers stay and come
-            // before the new ones.
+            // The spectrum, peak and text pointer lists are cleared before the new ones are added.
             IndexFile.pointersSpectrum.Clear();
+            IndexFile.pointersPeaks.Clear();
+            IndexFile.pointersTextInformation.Clear();
 
             IndexFile.Header = LibraryFile.Header;
             IndexFile.Header.isEditable = 1; ;
@@ -503,14 +504,18 @@ namespace Project.library
 
 
 
-                    // This continue skips adding data but the pointers were already added, so the
-                    // slot points where the next entry begins.
+                    // This continue skips adding data; the pointers already added for this slot are
+                    // removed first so the next entry gets its own.
                     if (document.xCalibration.LaserWave == 0)
                     {
                         PeldaRa.Library.Global.application.UserInterface.AddMessage(System.Drawing.SystemIcons.Information,
                             "No Laser-Wavelength",
                             "There is no laser wavelength defined in file '" + dF.Filename + "'",
-                            "Library-Create"); continue;
+                            "Library-Create");
+                        IndexFile.pointersSpectrum.RemoveAt(IndexFile.pointersSpectrum.Count - 1);
+                        IndexFile.pointersPeaks.RemoveAt(IndexFile.pointersPeaks.Count - 1);
+                        IndexFile.pointersTextInformation.RemoveAt(IndexFile.pointersTextInformation.Count - 1);
+                        continue;
                     }
 
 
