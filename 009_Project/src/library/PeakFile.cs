@@ -80,13 +80,13 @@ namespace Project.library
                 max = System.Math.Max(p.Value, max);
             }
 
-            // Values are rescaled to 0..1. If all values are equal, dif is 0 and the result is
-            // NaN.
+            // Values are rescaled to 0..1. If all values are equal, dif is 0 and every value is
+            // set to 1.
             double dif = max - min;
 
             for (int i = 0; i < Peaks.Count; i++)
             {
-                Peaks[i].Value = (Peaks[i].Value - min) / dif;
+                Peaks[i].Value = dif == 0 ? 1 : (Peaks[i].Value - min) / dif;
             }
             return true;
         }
