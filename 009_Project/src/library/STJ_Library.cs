@@ -161,6 +161,8 @@ namespace Project.library
                     fs.Close();
 
                     var data = ReadBytesFromFile(length);
+                    if (data == null)
+                        return false;
 
                     memoryStream = new MemoryStream(data);
 
