@@ -101,6 +101,7 @@ namespace Cryostat.CryoCon
                 }
                 catch (Exception)
                 {
+                    if (port != null && port.IsOpen) port.Close();
                     return false;
                 }
             }
