@@ -81,6 +81,7 @@ namespace Cryostat
             }
             catch (Exception)
             {
+                if (port != null && port.IsOpen) port.Close();
                 return false;
             }
         }
