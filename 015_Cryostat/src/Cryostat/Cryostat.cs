@@ -182,6 +182,10 @@ namespace Cryostat
 
             foreach (var item in ports)
             {
+                // The handle is shared, so probing would reconnect over a stage that is in use.
+                if (Cryostats.Any(c => c.IsOpen))
+                    continue;
+
                 var newC = new Cryostat(this);
 
                 newC.Settings.CommunicationPort = item;
