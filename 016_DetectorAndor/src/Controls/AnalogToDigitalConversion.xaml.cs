@@ -87,9 +87,10 @@ namespace DetectorAndor.Controls
                     });
                 }
                 // Setting the speed index raises SelectionChanged, which fills the gain list and
-                // selects the stored gain; an index out of range falls into the catch and selects
-                // the first entries.
+                // selects the stored gain; an index out of range leaves no selection, so the first
+                // speed is selected.
                 this.ctrlSpeed.SelectedIndex = detector.Settings.ADC.SelectedSpeedIndex;
+                if (ctrlSpeed.SelectedIndex < 0 && ctrlSpeed.Items.Count > 0) ctrlSpeed.SelectedIndex = 0;
             }
 
             catch { if (ctrlSpeed.Items.Count > 0) ctrlSpeed.SelectedIndex = 0; if (ctrlGain.Items.Count > 0) ctrlGain.SelectedIndex = 0; }
@@ -134,9 +135,9 @@ namespace DetectorAndor.Controls
                     });
                 }
 
-                // Selecting the stored gain raises SelectionChanged again, which calls
-                // SaveSettings, so both indices are written back immediately.
-                this.ctrlGain.SelectedIndex = detector.Settings.ADC.SelectedGainIndex;
+                // Selecting the stored gain (or the highest one available) raises SelectionChanged
+                // again, which calls SaveSettings, so both indices are written back immediately.
+                this.ctrlGain.SelectedIndex = System.Math.Min(detector.Settings.ADC.SelectedGainIndex, n - 1);
             }
 
             else if (sender == this.ctrlGain)
