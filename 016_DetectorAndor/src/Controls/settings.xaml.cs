@@ -196,13 +196,13 @@ namespace DetectorAndor.Controls
                 if (ctrlShutter.ctrlMode.SelectedIndex < 0)
                     return false;
 
-                // Index 1 is the "Open" item of the shutter combo box (0 Auto, 1 Open, 2 Closed).
-                return ctrlShutter.ctrlMode.SelectedIndex == 1;  // 2 = Closed, 1 = Open
+                // Index 2 is the "Closed" item of the shutter combo box (0 Auto, 1 Open, 2 Closed).
+                return ctrlShutter.ctrlMode.SelectedIndex == 2;  // 2 = Closed, 1 = Open
             }
             set
             {
-                // The value passed in is not used; any assignment selects index 1.
-                ctrlShutter.ctrlMode.SelectedIndex = 1;  // 2 = Closed, 1 = Open
+                // True selects Closed (index 2); false selects Open (index 1).
+                ctrlShutter.ctrlMode.SelectedIndex = value ? 2 : 1;  // 2 = Closed, 1 = Open
             }
         }
 
