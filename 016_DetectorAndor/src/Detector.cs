@@ -787,7 +787,7 @@ namespace DetectorAndor
                                 else
                                 {
                                     andor.SetReadMode((int)ReadModeList.AC_READMODE_FULLIMAGE);
-                                    result = andor.SetIsolatedCropMode(1, usedROIs[0].y1 + 1, 1, (int)usedROIs[0].ybin, 1);           
+                                    result = andor.SetIsolatedCropMode(1, usedROIs[0].HeightRaw, usedROIs[0].WidthRaw, (int)usedROIs[0].ybin, (int)usedROIs[0].xbin);           
                                 }
                                 dataArray = new UInt16[usedROIs[0].Width];// 1 row
                             }
@@ -1472,10 +1472,10 @@ namespace DetectorAndor
                 if (File.Exists(file))
                 {
                     var tmpfile = PeldaRa.Library.Global.SettingsCamerasPath + fi.Name;
-                    if(File.Exists(file)) File.Delete(file);
+                    File.Move(file, tmpfile);
                 }
                 file = PeldaRa.Library.Global.SettingsCamerasPath + fi.Name;
-                this.Properties = null;
+                this.Properties = new DetectorProperties();
                 // A JSON file takes priority over an XML file; in both cases each channel's bias
                 // array is resized to its gain count.
                 if (File.Exists(file+".json"))
