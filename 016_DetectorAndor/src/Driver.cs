@@ -100,6 +100,7 @@ namespace DetectorAndor
             // The SDK instance is static and shared by every detector of this driver, so this
             // shuts it down for all of them. Close reports true whatever the SDK returns.
             andor.ShutDown();
+            IsOpen = false;
             return true;
         }
 
