@@ -16,10 +16,10 @@ namespace DetectorAndor
     public class wrapper
     {
         #region "External functions"
-        [DllImport("coredll.dll")]
+        [DllImport("kernel32.dll")]
         static extern void GetSystemTime(ref SYSTEMTIME lpSystemTime);
 
-        [DllImport("coredll.dll")]
+        [DllImport("kernel32.dll")]
         static extern uint SetSystemTime(ref SYSTEMTIME lpSystemTime);
 
 
@@ -624,8 +624,12 @@ namespace DetectorAndor
         [DllImport("atmcd64d.dll", CharSet = CharSet.Unicode, SetLastError = true, CallingConvention = CallingConvention.StdCall, ExactSpelling = true)]
         public static unsafe extern uint Initialize(char* dir);
 
-        [DllImport("atmcd64d.dll", CharSet = CharSet.Unicode, SetLastError = true, CallingConvention = CallingConvention.StdCall, ExactSpelling = true)]
-        public static unsafe extern uint Initialize();
+        public static unsafe uint Initialize()
+        {
+            char* dir = stackalloc char[1];
+            dir[0] = '\0';
+            return Initialize(dir);
+        }
 
         [DllImport("atmcd64d.dll", CharSet = CharSet.Unicode, SetLastError = true, CallingConvention = CallingConvention.StdCall, ExactSpelling = true)]
         public static unsafe extern uint InitializeDevice(char* dir);
@@ -1261,14 +1265,10 @@ namespace DetectorAndor
         #endregion
 
         /// <summary>
-        /// The SYSTEMTIME argument is passed to GetSystemTime by reference, which overwrites its
-        /// fields before the DateTime is built. The returned value therefore comes from that call,
-        /// not from the contents passed in.
+        /// The DateTime is built from the fields of the SYSTEMTIME argument passed in.
         /// </summary>
         public static DateTime GetDateTimeFromSystemTime(SYSTEMTIME stime)
         {
-            //Read the current system time.
-            GetSystemTime(ref stime);
             // The DateTime constructor throws ArgumentOutOfRangeException if any field is out of
             // range, for example a month of 0 in an all-zero SYSTEMTIME.
             DateTime temp = new DateTime(stime.wYear, stime.wMonth, stime.wDay, stime.wHour, stime.wMinute, stime.wSecond, stime.wMilliseconds);
@@ -1309,6 +1309,7 @@ namespace DetectorAndor
             // The native struct is written into unmanaged memory and then marshalled into a
             // managed copy. That copy stays valid after FreeAll.
             var pCap = (AndorCaps*)unmanagedMemory.Allocate(sizeof(AndorCaps));
+            pCap->ulSize = (UInt32)sizeof(AndorCaps);
             var ret = GetCapabilities(pCap);
 
             if (ret == DRV_SUCCESS)
@@ -1378,8 +1379,8 @@ namespace DetectorAndor
             ret = wrapper.GetNumberNewImages(&first, &last);
 
             // Throws instead of returning a status when the index query fails or reports fewer
-            // than two frames (last - first < 1). Callers must catch this.
-            if (ret != DRV_SUCCESS || ((last - first) < 1)) throw new Exception("No frames acquired");
+            // than one frame (last - first < 0). Callers must catch this.
+            if (ret != DRV_SUCCESS || ((last - first) < 0)) throw new Exception("No frames acquired");
                       
             // Inclusive frame count. For example, first = 5 and last = 9 gives 5 frames.
             l_First = last - first + 1;
@@ -1394,13 +1395,13 @@ namespace DetectorAndor
             Int64 validfirst = 0;
             Int64 validlast = 0;
 
-            ret = GetImages16(first, last, pBuffer, (ulong)maxArrSize, &validfirst, &validlast);
+            ret = GetImages16(first, last, pBuffer, (ulong)(imageLength * l_First), &validfirst, &validlast);
 
             if (ret == DRV_SUCCESS)
             {
                 // The number of frames copied out is taken from the valid range reported by the
                 // driver, not from the requested range.
-                int numScans = (int)(validlast - validfirst);
+                int numScans = (int)(validlast - validfirst + 1);
                 arr = new List<ushort[]>(numScans);
                 for (int s = 0; s < numScans; s++)
                 {
