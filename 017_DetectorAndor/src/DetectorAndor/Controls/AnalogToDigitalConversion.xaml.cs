@@ -47,9 +47,11 @@ namespace DetectorAndor.Controls
                 {
                     ctrlQuality.Items.Add(new ComboBoxItem() { Content = o.Name, VerticalContentAlignment = VerticalAlignment.Center, Tag = o });
                 }
-                // A stored index outside the list throws, and the catch falls back to the first
+                // A stored index outside the list leaves no selection, so fall back to the first
                 // entry.
                 ctrlQuality.SelectedIndex = detector.Settings.ADC.SelectedReadoutIndex;
+                if (ctrlQuality.SelectedIndex < 0 && ctrlQuality.Items.Count > 0)
+                    ctrlQuality.SelectedIndex = 0;
             }
             catch
             {
@@ -66,6 +68,8 @@ namespace DetectorAndor.Controls
                     ctrlSpeed.Items.Add(new ComboBoxItem() { Content = o.Name, VerticalContentAlignment = VerticalAlignment.Center, Tag = o });
                 }
                 ctrlSpeed.SelectedIndex = detector.Settings.ADC.SelectedSpeedIndex;
+                if (ctrlSpeed.SelectedIndex < 0 && ctrlSpeed.Items.Count > 0)
+                    ctrlSpeed.SelectedIndex = 0;
             }
             catch
             {
