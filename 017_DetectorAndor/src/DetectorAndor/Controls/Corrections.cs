@@ -48,8 +48,12 @@ namespace DetectorAndor.Controls
                 pixelDefects = new List<DetectorAndorCMOS.PixelDefect>( this.detector.Properties.PixelDefects );
                 listDefects.Items.Clear();
             }
+            else
+            {
+                pixelDefects = new List<DetectorAndorCMOS.PixelDefect>();
+            }
 
-            // Runs even when the detector has no defects, so the list shows the previous working
+            // Runs even when the detector has no defects, so the list shows the empty working
             // copy.
             UpdateListDefects();
         }
@@ -102,6 +106,7 @@ namespace DetectorAndor.Controls
             {
                 // Defects are saved straight to the detector, separately from the panel's
                 // SaveSettings.
+                if ( detector == null ) return;
                 detector.Properties.PixelDefects = pixelDefects.ToArray();
                 detector.SaveSettings();
             }
