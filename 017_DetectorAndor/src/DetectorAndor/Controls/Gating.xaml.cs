@@ -130,10 +130,9 @@ namespace DetectorAndor.Controls
       // The gater's Enabled tick follows whether its delay is writable, not a stored setting.
       ctrlDDGGaterEnabled.IsChecked = fInt.IsWritable;
       ctrlDDGGaterDelayValue.IsEnabled = fInt.IsWritable;
-      // Delay limits go to the inner editor, width limits go through the picosecond properties of
-      // the TimeEdit.
-      ctrlDDGGaterDelayValue.ctrlEdit.Minimum = fInt.Minimum;
-      ctrlDDGGaterDelayValue.ctrlEdit.Maximum = fInt.Maximum;
+      // Delay and width limits go through the picosecond properties of the TimeEdit.
+      ctrlDDGGaterDelayValue.MinimumValueInPicoseconds = fInt.Minimum;
+      ctrlDDGGaterDelayValue.MaximumValueInPicoseconds = fInt.Maximum;
 
       fInt = AndorSDK.GetFeatureInt(detector.handle, "DDGOutputWidth");
       ctrlDDGGaterWidthValue.IsEnabled = fInt.IsWritable;
@@ -244,6 +243,7 @@ namespace DetectorAndor.Controls
     private void ctrlMCPGainSlider_DragCompleted(object sender, System.Windows.Controls.Primitives.DragCompletedEventArgs e)
     {
       detector.Properties.FeatureMCPGain.SetValue(detector.handle, (int)ctrlMCPGainSlider.Value);
+      ctrlMCPGain.Value = (int)ctrlMCPGainSlider.Value;
       detector.Settings.Gating.MCPGain = ctrlMCPGain.Value;
       detector.SaveSettings();
     }
