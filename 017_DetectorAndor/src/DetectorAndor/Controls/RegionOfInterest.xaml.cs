@@ -175,6 +175,8 @@ namespace DetectorAndor.Controls
         /// </summary>
         private void popupRowsBinnedCenter_PopupOpening(object sender, CancelRoutedEventArgs e)
         {
+            if (detector == null) return;
+
             int height = (int)detector.Properties.ChipInfo.Size.Height;
 
             ctrlRowsBinnedCenterListBox.Items.Clear();
