@@ -62,6 +62,7 @@ namespace DetectorAndor.Controls
             }
 
             ctrlSensorCleaning.Init(this.detector);
+            ctrlCustomSensor.Init(this.detector);
 
             UpdateCurrentTemperature();
         }
