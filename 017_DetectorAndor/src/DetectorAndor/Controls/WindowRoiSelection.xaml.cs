@@ -110,6 +110,7 @@ namespace DetectorAndor.Controls
 
             // define selection
             ViewImage view = docControl.CurrentView as ViewImage;
+            if (view == null) return;
             Selection selection = new Selection();
             Point topLeft = new Point(0, rowBegin.Value);
             Point topRight = new Point(frame.xDim - 1, rowEnd.Value - 1);
@@ -366,7 +367,7 @@ namespace DetectorAndor.Controls
             else
             {
                 ctrlROIStartY.Value = roi.y1;
-                ctrlROIEndY.Value = roi.y1 + roi.ybin;
+                ctrlROIEndY.Value = roi.y1 + roi.ybin - 1;
                 ctrlROIBinningY.Value = roi.ybin;
                 ctrlROIHeight.Value = roi.ybin;
             }
