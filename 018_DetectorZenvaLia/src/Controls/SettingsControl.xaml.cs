@@ -67,7 +67,7 @@ namespace DetectorZenvaLia.Controls
             // The cast assumes the base object is this card's Detector. The property is assigned
             // before the null check, so a null argument still clears the sub-panels' settings.
             this.detector = (Detector)detector;
-            Settings = this.detector.Settings;
+            Settings = this.detector != null ? this.detector.Settings : null;
             if (detector == null)
                 return false;
 
