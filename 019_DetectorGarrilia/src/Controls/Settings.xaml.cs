@@ -102,8 +102,9 @@ namespace DetectorGarrilia.Controls
       }
       set
       {
-        // Always selects "Closed" and ignores value, so setting false does not open the shutter.
-        ctrlShutter.ctrlMode.SelectedIndex = 0;
+        // True selects "Closed"; false moves off "Closed" and keeps any other mode already selected.
+        if (value) ctrlShutter.ctrlMode.SelectedIndex = 0;
+        else if (ctrlShutter.ctrlMode.SelectedIndex == 0) ctrlShutter.ctrlMode.SelectedIndex = 1;
       }
     }
 
