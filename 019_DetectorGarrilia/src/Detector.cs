@@ -141,7 +141,13 @@ namespace DetectorGarrilia
 
             status = wrapper.InitCamera(ref statusMSG, this.handle);
             if (status) Logfile.AddString("garrilia_logfile.txt", string.Format("Open().Initialize ({0}) - ok",  this.handle));
-            else Logfile.AddString("garrilia_logfile.txt", string.Format("Open().Initialize ({0}) - failed",  this.handle));
+            else
+            {
+                Logfile.AddString("garrilia_logfile.txt", string.Format("Open().Initialize ({0}) - failed",  this.handle));
+                wrapper.DisconnectCamera(ref statusMSG, this.handle);
+                this.IsOpen = false;
+                return false;
+            }
 
             // Chip properties come from the cached properties file when it exists. Only if it is
             // missing are they read from the camera, which also writes the file.
@@ -349,7 +355,7 @@ namespace DetectorGarrilia
             // part is kept later.
             fileName = fileName.Replace(":", ""); //remove invalid chars
 
-            if (!string.IsNullOrEmpty(this.SettingsFilename)) fileName = this.SettingsFilename;
+            if (!string.IsNullOrEmpty(this.SettingsFilename)) fileName = Path.ChangeExtension(this.SettingsFilename, ".properties");
 
             FileInfo fileInfo = new FileInfo(fileName);
             // A properties file found at the old path is deleted, not moved. The cached copy under
@@ -376,7 +382,7 @@ namespace DetectorGarrilia
             string fileName = System.Reflection.Assembly.GetExecutingAssembly().Location.Replace(".dll", "_" + this.Name + ".properties");
             fileName = fileName.Replace(":", ""); //remove invalid chars
 
-            if (!string.IsNullOrEmpty(this.SettingsFilename)) fileName = this.SettingsFilename;
+            if (!string.IsNullOrEmpty(this.SettingsFilename)) fileName = Path.ChangeExtension(this.SettingsFilename, ".properties");
             FileInfo fileInfo = new FileInfo(fileName);
 
             fileName = Global.SettingsCamerasPath + fileInfo.Name;
@@ -581,12 +587,13 @@ namespace DetectorGarrilia
             }
         }
         /// <summary>
-        /// This probes a readout speed by actually setting it on the camera. It does not update
-        /// lastReadoutSpeed.
+        /// This probes a readout speed by actually setting it on the camera. It resets
+        /// lastReadoutSpeed so the next setup sends its speed again.
         /// </summary>
         internal bool IsReadoutSpeedAvailable(int speed)
         {
             var res = wrapper.SetReadOutSpeed(speed, ref statusMSG, this.handle);
+            this.lastReadoutSpeed = -1;
             return res;
         }
 
