@@ -682,6 +682,7 @@ namespace Detector
                     {
                         byte rMax = 0, gMax = 0, bMax = 0;
                         UInt32 maxVal = 0;
+                        object maxLock = new object();
 
                         Parallel.For(0, pixelCount, i =>
                         {
@@ -693,18 +694,25 @@ namespace Detector
                             // (255,255,255) gives 254 after truncation.
                             UInt32 value = (UInt32)((red * 0.2989) + (green * 0.587) + (blue * 0.114));
 
-                            if (value > maxVal)
+                            lock (maxLock)
                             {
-                                maxVal = value;
-                                rMax = red;
-                                gMax = green;
-                                bMax = blue;
+                                if (value > maxVal)
+                                {
+                                    maxVal = value;
+                                    rMax = red;
+                                    gMax = green;
+                                    bMax = blue;
+                                }
                             }
                         });
 
                         // The dominant channel of the brightest pixel scales the others up to its
                         // level, for example (200,100,50) gives factors 1, 2 and 4.
-                        if (rMax > gMax && rMax > bMax)
+                        if (rMax == 0 || gMax == 0 || bMax == 0)
+                        {
+                            // A zero channel gives no usable ratio, so the current factors are kept.
+                        }
+                        else if (rMax > gMax && rMax > bMax)
                         {
                             whiteBalanceRed = (double)rMax / rMax;
                             whiteBalanceGreen = (double)rMax / gMax;
@@ -766,9 +774,8 @@ namespace Detector
                         Parallel.For(0, bytes.Length, i =>
                         {
                             int value = bytes[i];
-                            // The subtracted amount is the background byte divided by its maximum,
-                            // so it lies between 0 and 1.
-                            double factor = rgbValuesBackground[i] / maxValueBackground;
+                            // The subtracted amount is the background byte itself.
+                            double factor = rgbValuesBackground[i];
                             double newValue = value - factor;
 
                             newValue = Math.Min(newValue, 255);
