@@ -480,8 +480,13 @@ namespace Detector
             // The slider value is truncated to int and scaled by 10 before being sent as the
             // master gain factor, e.g. 3.7 becomes 3 and is sent as 30.
             var res = detector.cam.Gain.Hardware.Factor.SetMaster((int)ctrlGain.Value * 10);
-            SaveSettings();
-            detector.SaveSettings();
+            try
+            {
+                SaveSettings();
+                detector.SaveSettings();
+            }
+            catch
+            { }
         }
         
         private void ctrlPixelclockValue_ValueChanged(object sender, PeldaRa.Controls.General.Editors.DoubleValueChangedEventArgs e)
@@ -490,8 +495,13 @@ namespace Detector
             // The pixel clock is applied to the camera immediately with the slider value truncated
             // to whole MHz, then persisted.
             var res = detector.cam.Timing.PixelClock.Set((int)ctrlPixelclock.Value);
-            SaveSettings();
-            detector.SaveSettings();
+            try
+            {
+                SaveSettings();
+                detector.SaveSettings();
+            }
+            catch
+            { }
         }
         
         private void ctrlBinnings_SelectionChanged(object sender, SelectionChangedEventArgs e)
