@@ -1153,8 +1153,10 @@ namespace DetectorIdsPeak
                 nodeMapRemoteDevice.FindNode<IntegerNode>("TLParamsLocked").SetValue(0);
                 // Binning and decimation are reset to 1 first, so the sensor size and the payload
                 // size start from the full resolution before the stored factors are applied.
+                int storedBinning = Settings.Binning;
                 BinningHorizontal = 1;
                 BinningVertical = 1;
+                Settings.Binning = storedBinning;
                 SubsamplingHorizontal = 1;
                 SubsamplingVertical = 1;
 
@@ -1235,6 +1237,8 @@ namespace DetectorIdsPeak
                 {
                     // The stream is stopped before buffers are revoked; announced buffers cannot
                     // be revoked while acquisition is running.
+                    nodeMapRemoteDevice.FindNode<CommandNode>("AcquisitionStop").Execute();
+                    nodeMapRemoteDevice.FindNode<CommandNode>("AcquisitionStop").WaitUntilDone();
                     dataStream.StopAcquisition(AcquisitionStopMode.Default);
                     dataStream.Flush(DataStreamFlushMode.DiscardAll);
 
@@ -1425,10 +1429,10 @@ namespace DetectorIdsPeak
                 {
                     for (xx = 0; xx < w; xx++)
                     {
-                        // The source index skips Subsampling pixels horizontally but advances only
-                        // one source row per output row. Each output row is therefore taken from
-                        // source row yy, not from yy times the factor.
-                        int indx = yy * stride + xx * Settings.Subsampling * 4;
+                        // The source index skips Subsampling pixels horizontally and Subsampling
+                        // rows vertically. Each output row is therefore taken from source row yy
+                        // times the factor.
+                        int indx = yy * Settings.Subsampling * stride + xx * Settings.Subsampling * 4;
                         int indxDst = yy * strideSubsampling + xx * 4;
                         dst[indxDst++] = (byte)rbg[indx++];
                         dst[indxDst++] = (byte)rbg[indx++];
