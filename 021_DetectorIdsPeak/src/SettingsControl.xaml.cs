@@ -264,6 +264,7 @@ namespace DetectorIdsPeak
             ctrlBinnings.SelectionChanged -= ctrlBinnings_SelectionChanged;
             ctrlSubsamplings.SelectionChanged -= ctrlSubsamplings_SelectionChanged;
             ctrlSubsamplings.SelectedIndex = 0;
+            detector.Settings.Subsampling = 0;
             detector.Settings.Binning = ctrlBinnings.SelectedIndex;
             ctrlBinnings.SelectionChanged += ctrlBinnings_SelectionChanged;
             ctrlSubsamplings.SelectionChanged += ctrlSubsamplings_SelectionChanged;
@@ -274,6 +275,7 @@ namespace DetectorIdsPeak
             ctrlBinnings.SelectionChanged -= ctrlBinnings_SelectionChanged;
             ctrlSubsamplings.SelectionChanged -= ctrlSubsamplings_SelectionChanged;
             ctrlBinnings.SelectedIndex = 0;
+            detector.Settings.Binning = 0;
             detector.Settings.Subsampling = ctrlSubsamplings.SelectedIndex;
             ctrlBinnings.SelectionChanged += ctrlBinnings_SelectionChanged;
             ctrlSubsamplings.SelectionChanged += ctrlSubsamplings_SelectionChanged;
@@ -358,6 +360,8 @@ namespace DetectorIdsPeak
             SaveSettings();
             // Binning and subsampling are reset to index 0 before acquisition so the flatfield is
             // taken from an unbinned, unsubsampled frame.
+            var oldBinning = detector.Settings.Binning;
+            var oldSubsampling = detector.Settings.Subsampling;
             detector.Settings.Binning = 0;
             detector.Settings.Subsampling = 0;
             if (detector.SetupAcquisition(false, false))
@@ -391,6 +395,8 @@ namespace DetectorIdsPeak
                 doc.WriteBinaryFile(detector.Settings.Flatfield.Filename);
                 CheckFlatfieldFile();
             }
+            detector.Settings.Binning = oldBinning;
+            detector.Settings.Subsampling = oldSubsampling;
         }
 
 
