@@ -306,6 +306,10 @@ namespace DetectorSyvator {
                         case MUCam_Format.MUCAM_FORMAT_COLOR_RGB:
                             bitmapSource = BitmapSource.Create(FrameWidth, FrameHeight, 96, 96, PixelFormats.Rgb24, null, imageArray, FrameWidth * 3);
                             break;
+                        case MUCam_Format.MUCAM_FORMAT_MONOCHROME:
+                            bitmapSource = new FormatConvertedBitmap(BitmapSource.Create(FrameWidth, FrameHeight, 96, 96, PixelFormats.Gray8, null, imageArray, FrameWidth), PixelFormats.Bgr24, null, 0);
+                            imageArray = new byte[FrameWidth * FrameHeight * 3];
+                            break;
                         default:
                             bitmapSource = BitmapSource.Create(FrameWidth, FrameHeight, 96, 96, PixelFormats.Bgr24, null, imageArray, FrameWidth * 3);
                             break;
@@ -406,7 +410,7 @@ namespace DetectorSyvator {
                             byte rMax = 0, gMax = 0, bMax = 0;
                             uint maxVal = 0;
 
-                            Parallel.For(0, size, i => {
+                            for (int i = 0; i < size; i++) {
                                 int idx = i * 3;
                                 byte r = imageArray[idx + 2];
                                 byte g = imageArray[idx + 1];
@@ -419,12 +423,15 @@ namespace DetectorSyvator {
                                     gMax = g;
                                     bMax = b;
                                 }
-                            });
+                            }
                             // White-balance gains scale the brightest pixel to 255 in each
-                            // channel; e.g. a brightest red of 200 gives 255 / 200 = 1.275.
-                            gr = 255.0 / (rMax);
-                            gg = 255.0 / (gMax);
-                            gb = 255.0 / (bMax);
+                            // channel; e.g. a brightest red of 200 gives 255 / 200 = 1.275. A zero
+                            // channel gives no usable gain, so the current gains are kept.
+                            if (rMax > 0 && gMax > 0 && bMax > 0) {
+                                gr = 255.0 / (rMax);
+                                gg = 255.0 / (gMax);
+                                gb = 255.0 / (bMax);
+                            }
                             Settings.GammaCorrection.ValueRed = gr;
                             Settings.GammaCorrection.ValueGreen = gg;
                             Settings.GammaCorrection.ValueBlue = gb;
@@ -588,11 +595,10 @@ namespace DetectorSyvator {
 
         public override bool Close() {
             if (Handle != IntPtr.Zero) {
-                // Abort closes the camera and frees the buffer. The handle is cleared afterwards,
-                // so a second Close does nothing.
+                // Abort closes the camera and frees the buffer. The handle is kept so the camera
+                // can be reopened and released later.
                 Abort();
                 Syvator.CloseCamera(Handle);
-                Handle = IntPtr.Zero;
                 IsOpen = false;
             }
             return true;
@@ -620,9 +626,11 @@ namespace DetectorSyvator {
             var fileInfo = new FileInfo(filename);
 
             //check for old location...
-            if (File.Exists(filename)) {
+            if (File.Exists(filename) && !String.Equals(System.IO.Path.GetFullPath(filename), System.IO.Path.GetFullPath(PeldaRa.Library.Global.SettingsCamerasPath + fileInfo.Name), StringComparison.OrdinalIgnoreCase)) {
                 string newFilename = PeldaRa.Library.Global.SettingsCamerasPath + fileInfo.Name;
-                File.Move(filename, newFilename);
+                // A file already in the settings folder is kept; the old copy is deleted.
+                if (!File.Exists(newFilename))
+                    File.Move(filename, newFilename);
                 if (File.Exists(filename))
                     File.Delete(filename);
             }
