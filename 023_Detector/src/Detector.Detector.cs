@@ -64,10 +64,12 @@ namespace Detector
             FileInfo Fi = new FileInfo(Filename);
             // A settings file still beside the assembly is moved into the cameras settings folder,
             // and only that folder is read from then on.
-            if (File.Exists(Filename))
+            if (File.Exists(Filename) && !String.Equals(System.IO.Path.GetFullPath(Filename), System.IO.Path.GetFullPath(PeldaRa.Library.Global.SettingsCamerasPath + Fi.Name), StringComparison.OrdinalIgnoreCase))
             {
                 String path = PeldaRa.Library.Global.SettingsCamerasPath + Fi.Name;
-                File.Move(Filename, path);
+                // A file already in the settings folder is kept; the old copy is deleted.
+                if (!File.Exists(path))
+                    File.Move(Filename, path);
                 if (File.Exists(Filename))
                 {
                     File.Delete(Filename);
@@ -369,8 +371,8 @@ namespace Detector
 				if (SerialPort.IsOpen)
 				{
 					// Two empty command and read round trips flush the controller's input and
-					// output before the model query. A timeout here goes to the catch block and
-					// leaves the port open.
+					// output before the model query. A timeout here goes to the catch block, which
+					// closes the port.
 					SerialPort.WriteLine("");
                     SerialPort.ReadLine();
                     SerialPort.WriteLine("");
@@ -404,6 +406,7 @@ namespace Detector
 			{
 				string Error = Ex.Message;
 				AddErrorMessage(Error, "");
+				this.Close();
 				return false;
 			}
 		}
@@ -479,13 +482,12 @@ namespace Detector
 								SerialPort.WriteLine("voltage");
 								Rep = SerialPort.ReadToOk();
 								if (!Rep.Contains("ok")) throw new Exception(Rep);
-
-								// Polarity and range are only re-sent when the input type actually
-								// changes. If the input already matches, edited polarity or range
-								// settings are not applied. Photon mode has neither.
-								SetPolarity();
-								SetRange();
 							}
+
+							// Polarity and range are checked for voltage and current input and
+							// re-sent when they differ. Photon mode has neither.
+							SetPolarity();
+							SetRange();
 							break;
 						case 1: // current
 							if (!Rep.ToLower().Contains("current"))
@@ -493,10 +495,10 @@ namespace Detector
 								SerialPort.WriteLine("current");
 								Rep = SerialPort.ReadToOk();
 								if (!Rep.Contains("ok")) throw new Exception(Rep);
-
-								SetPolarity();
-								SetRange();
 							}
+
+							SetPolarity();
+							SetRange();
 							break;
 						case 2: // Photon
 							if (!Rep.ToLower().Contains("photon"))
@@ -625,7 +627,7 @@ namespace Detector
 								SerialPort.WriteLine(Ta.ToString() + " itime");
 								Rep = SerialPort.ReadToOk();
 								if (!Rep.Contains("ok")) throw new Exception();
-								SerialPort.ReadTimeout = 500;
+								SerialPort.ReadTimeout = Math.Max(1000, Ta * 2);
 							}
 						}
 
