@@ -38,12 +38,15 @@ namespace NationalInstruments.DAQmx
         public string[] AIPhysicalChannels { get; }
     }
 
-    public class Task
+    public class Task : IDisposable
     {
         public Task()
         {
             Stream = new DaqStream();
         }
+
+        /// <summary>Releases the task; the stand-in holds no device resources.</summary>
+        public void Dispose() { }
 
         public AIChannelCollection AIChannels { get; } = new AIChannelCollection();
 

@@ -66,12 +66,14 @@ namespace Driver.Detector.NI_USB6002
 			var fn = new FileInfo(path);
 
 			// check whether to move file to new location ( in settings folder)
-			if(File.Exists(path))
+			if(File.Exists(path) && !string.Equals(System.IO.Path.GetFullPath(path), System.IO.Path.GetFullPath(PeldaRa.Library.Global.SettingsCamerasPath + fn.Name), StringComparison.OrdinalIgnoreCase))
 			{
 				// A settings file found beside the assembly is moved into the camera settings
 				// folder, and only the folder copy is read afterwards.
 				var newPath = PeldaRa.Library.Global.SettingsCamerasPath + fn.Name;
-				File.Move(path, newPath);
+				// A file already in the settings folder is kept; the old copy is deleted.
+				if(!File.Exists(newPath))
+					File.Move(path, newPath);
 
 				if(File.Exists(path))
 					File.Delete(path);
@@ -216,6 +218,11 @@ namespace Driver.Detector.NI_USB6002
 
 			try
 			{
+				if(this.deviceTask != null)
+				{
+					this.deviceTask.Dispose();
+					this.deviceTask = null;
+				}
 				return true;
 			}
 			catch
@@ -239,6 +246,8 @@ namespace Driver.Detector.NI_USB6002
 
 				// A new task is created on every call, so each "Apply Settings" builds a fresh
 				// channel from the current settings.
+				if(this.deviceTask != null)
+					this.deviceTask.Dispose();
 				this.deviceTask = new Task();
 				switch (Settings.InputSignalIndex) {
 					// InputChannelIndex is an index into the device's physical channel list, and
