@@ -67,11 +67,11 @@ namespace SaveAdditionalData
 
 		private void OnUnloaded(object sender, RoutedEventArgs e)
 		{
-			// remove all methods from move control
-			AcquisitionControl.MethodsAfterInit.Clear();
-			// These lists are static and shared, so clearing them also drops hooks added by any
-			// other plug-in.
-			AcquisitionControl.MethodsAfterAcquisition.Clear();
+			// remove this panel's methods from move control
+			AcquisitionControl.MethodsAfterInit.Remove(this.AfterInit);
+			// These lists are static and shared, so only this panel's hooks are removed and hooks
+			// added by any other plug-in stay.
+			AcquisitionControl.MethodsAfterAcquisition.Remove(this.AfterAcquisition);
 
 			// remove control for visualization
 			if(this.dockSettings.Content != null)
@@ -104,9 +104,9 @@ namespace SaveAdditionalData
 			}
 			else
 			{
-				// remove all methods from move control
-				AcquisitionControl.MethodsAfterInit.Clear();
-				AcquisitionControl.MethodsAfterAcquisition.Clear();
+				// remove this panel's methods from move control
+				AcquisitionControl.MethodsAfterInit.Remove(this.AfterInit);
+				AcquisitionControl.MethodsAfterAcquisition.Remove(this.AfterAcquisition);
 			}
 		}
 
