@@ -377,9 +377,9 @@ namespace DetectorSYSALIO
         /// <summary>
         /// The default file is "&lt;assembly path without .dll&gt;_&lt;Name&gt;.xml", and
         /// SettingsFilename overrides it. Only the file name is kept, and a file found at that
-        /// location is moved into the cameras settings folder, where File.Move throws if a file
-        /// with that name already exists. With no file, it returns false and keeps the current
-        /// Settings.
+        /// location outside the cameras settings folder is moved into it, or deleted if a file
+        /// with that name already exists there. With no file, it returns false and keeps the
+        /// current Settings.
         /// </summary>
         public override bool LoadSettings()
         {
@@ -387,10 +387,10 @@ namespace DetectorSYSALIO
             if(!string.IsNullOrEmpty(SettingsFilename)) filename = SettingsFilename;
 
             System.IO.FileInfo file = new System.IO.FileInfo(filename);
-            if (System.IO.File.Exists(filename))
+            if (System.IO.File.Exists(filename) && !String.Equals(System.IO.Path.GetFullPath(filename), System.IO.Path.GetFullPath(PeldaRa.Library.Global.SettingsCamerasPath + file.Name), StringComparison.OrdinalIgnoreCase))
             {
                 string destFile = PeldaRa.Library.Global.SettingsCamerasPath + file.Name;
-                System.IO.File.Move(filename, destFile);
+                if (!System.IO.File.Exists(destFile)) System.IO.File.Move(filename, destFile);
                 if (System.IO.File.Exists(filename)) System.IO.File.Delete(filename);
             }
 
