@@ -166,9 +166,9 @@ namespace etc
             if (type != XCiteType.Any)
             {
 
-                // _index stays 0 if no device has the requested type, so without a COM port the
-                // first scanned device is used even if its type differs.
-                int _index = 0;
+                // _index stays count if no device has the requested type, so the check before
+                // opening throws; with a COM port only the device on that port is considered.
+                int _index = (int)count;
                 for (int i = 0; i < count; i++)
                 {
                     IntPtr ptr = ptrs[i];
@@ -179,7 +179,7 @@ namespace etc
                     etc.Xcite_export.XCITE_GetDeviceInfo(ptr, ref devtype_, IntPtr.Zero, 0, ref err_);
 
 
-                    if (err_ == 0 && devtype_ == ((int)type))
+                    if (err_ == 0 && devtype_ == ((int)type) && (comPort == "" || i == index))
                     {
                         _index = i;
                         break;
@@ -189,8 +189,8 @@ namespace etc
                 }
 
 
-                // With both a COM port and a type, the first device of that type must be the one
-                // on that port; otherwise the constructor throws.
+                // With both a COM port and a type, the device on that port must have that type;
+                // otherwise the constructor throws.
                 if (comPort != "" && _index != index)
                     throw new xcite_Exception("XCiteType does not match connected device at specific COM port", 0xA0163013);
                 else
