@@ -26,6 +26,12 @@ namespace PeldaRa.Tests.DetectorSYSALIO
             Assert.Equal(180, image.vector_8bit().Length);
             Assert.False(image.validAllocation(roi, DataFormat.BGR8, RawFormat.Byte));
             Assert.Throws<Camera_Exception>(() => image.vector_16bit());
+
+            // An 8-bit camera's Mono8 image gets its padded buffer, so the next frame reuses it.
+            Image mono8 = new Image();
+            mono8.resize(roi, DataFormat.Mono8, RawFormat.Byte);
+            Assert.Equal(60, mono8.vector_8bit().Length);
+            Assert.True(mono8.validAllocation(roi, DataFormat.Mono8, RawFormat.Byte));
         }
     }
 }

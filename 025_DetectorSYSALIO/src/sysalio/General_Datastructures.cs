@@ -258,7 +258,7 @@ namespace sysalio
                 throw new Camera_Exception("Unkown Raw Format in Image Constructor");
             }
 
-            data_.format = raw_format;
+            data_.format = is8Bit() ? RawFormat.Byte : RawFormat.UInt16;
             // Converted buffer sizes: Mono8, BGR8 and BGR16 use padded rows, while Mono16, BGRA8
             // and CompressedMono8 do not. For example, BGR8 on a 10 x 5 ROI needs 3 * 60 = 180
             // bytes.
@@ -382,11 +382,8 @@ namespace sysalio
                 case DataFormat.Undefined:
                     break;
                 case DataFormat.Mono8:
-                    if (raw_format != RawFormat.Byte)
-                    {
-                        this.data_.image8_t = new byte[roi.paddedSize()];
-                        data_.format = RawFormat.Byte;
-                    }
+                    this.data_.image8_t = new byte[roi.paddedSize()];
+                    data_.format = RawFormat.Byte;
                     break;
                 case DataFormat.Mono16:
                     this.data_.image16_t = new UInt16[roi.size()];
