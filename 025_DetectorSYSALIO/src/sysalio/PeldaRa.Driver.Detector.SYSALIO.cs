@@ -691,6 +691,7 @@ namespace sysalio
 
                 err = sysalio.recorder.SYSALIO_RECORDER.SYSALIO_RecorderCopyImageCompressed(_rec, _sdk, image_index, (ushort)roi.x0, (ushort)roi.y0, (ushort)roi.x1, (ushort)roi.y1,
                     image.vector_8bit(), imageNr, pMetadata, pTimestamp);
+                Marshal.FreeHGlobal(imageNr);
 
                 if (err != sysalio_err.SYSALIO_NOERROR)
                 {
@@ -703,6 +704,15 @@ namespace sysalio
                         Marshal.FreeHGlobal(pTimestamp);
                     }
                     throw new Camera_Exception(err);
+                }
+
+                if (metadata.initialized)
+                {
+                    Marshal.FreeHGlobal(pMetadata);
+                }
+                if (timestamp.initialized)
+                {
+                    Marshal.FreeHGlobal(pTimestamp);
                 }
 
                 image.setRecorderImageNumber(_current_image_number);
