@@ -171,7 +171,7 @@ namespace sysalio.recorder {
             ushort wArrLength,
             ushort wRecMode,
             [MarshalAs(UnmanagedType.LPStr)] string szDrive,
-            ref UInt32[] dwMaxImgCountArr);
+            [In, Out] UInt32[] dwMaxImgCountArr);
 
 
 
@@ -376,8 +376,8 @@ namespace sysalio.recorder {
             ushort wRoiY1,
             IntPtr bImgBuf,
             IntPtr dwImgNumber,
-            SYSALIO_SDK_STRUCTURES._SYSALIO_METADATA_STRUCT strMetadata,
-            SYSALIO_SDK_STRUCTURES._SYSALIO_TIMESTAMP_STRUCT strTimestamp);
+            ref SYSALIO_SDK_STRUCTURES._SYSALIO_METADATA_STRUCT strMetadata,
+            ref SYSALIO_SDK_STRUCTURES._SYSALIO_TIMESTAMP_STRUCT strTimestamp);
 
         /// <summary>
         /// Here the image buffer, image number, metadata and timestamp all go as raw addresses, so
