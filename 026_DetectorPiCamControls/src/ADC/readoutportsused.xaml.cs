@@ -96,7 +96,6 @@ namespace DetectorPiCam.Controls.ADC
                 if (this.SettingsValueReadoutPortsUsed == -1)
                 {
                     int? defaultValue = PiCam.GetParameterIntegerDefaultValue(parentControl.detector.handle, parameter);
-                    MessageBox.Show(defaultValue.ToString());
                     if (defaultValue != null)
                     {
                         SelectedValue = defaultValue.Value;
