@@ -73,9 +73,9 @@ namespace DetectorPiCam.Controls.Common
 
                 if (SettingsValue == -1) 
                 {
-                    int? defaultIntValue = PiCam.GetParameterIntegerDefaultValue(parentControl.detector.handle, parameter);
-                    if (defaultIntValue != null)
-                        SettingsValue = defaultIntValue.Value;
+                    double? defaultValue = PiCam.GetParameterFloatingPointDefaultValue(parentControl.detector.handle, parameter);
+                    if (defaultValue != null)
+                        SettingsValue = defaultValue.Value;
                 }
                 // Init leaves the panel collapsed and only Update can show it.
                 ctrlValue.Value = SettingsValue;
