@@ -136,6 +136,9 @@ namespace DetectorPiCam.Controls
             }
             else if (sender == btnPixelDefectsSave)
             {
+                if (detector == null || !detector.IsOpen)
+                    return;
+
                 // The detector receives an array snapshot of the working list, and that snapshot
                 // is then written out.
                 detector.Settings.Corrections.PixelDefects = pixelDefects.ToArray();
