@@ -192,6 +192,18 @@ namespace DetectorPiCam
 				if (!SetupCommon(usedSettings))
 					throw new Exception();
 
+				if (!SetupReadout(usedSettings))
+					throw new Exception();
+
+				if (!SetupADC(usedSettings))
+					throw new Exception();
+
+				if (!SetupSensorCleaning(usedSettings))
+					throw new Exception();
+
+				if (!SetupShutter(usedSettings))
+					throw new Exception();
+
 				if (!SetupRegionOfInterest(usedSettings))
 					throw new Exception();
 
@@ -270,6 +282,9 @@ namespace DetectorPiCam
 			SetParameterValue(eParameters.PropertyTemperature, temperatureVal);
 
 			if (!SetupDetectorParameters(usedSettings))
+				return false;
+
+			if (extRois != null && (!SetupRegionOfInterest(usedSettings, extRois) || !CommitParameters() || !CalcFPS(usedSettings)))
 				return false;
 
 			// The buffer is sized after SetupDetectorParameters because the stride depends on the
@@ -417,14 +432,14 @@ namespace DetectorPiCam
 		{
 			try
 			{
-				// AdcIndex must be a valid index into Qualities, otherwise the catch returns
-				// false.
-				Classes.Mode mode = Properties.ADC.Qualities[settings.ADC.AdcIndex];
+				// A negative AdcIndex (no quality chosen, as on cameras without AdcQuality) uses
+				// quality 0; any other invalid index makes the catch return false.
+				Classes.Mode mode = Properties.ADC.Qualities[Math.Max(settings.ADC.AdcIndex, 0)];
 
 				if ((Properties.AvailableParameters.Contains(PiCam.PicamParameter.PicamParameter_AdcQuality)) && (mode.Index > -1))
 				{
 					SetParameterValue(PiCam.PicamParameter.PicamParameter_AdcQuality, mode.Index);
-					SetParameterValue(eParameters.PropertyADCReadoutPort, Properties.ADC.Qualities[settings.ADC.AdcIndex].Name);
+					SetParameterValue(eParameters.PropertyADCReadoutPort, mode.Name);
 				}
 
 				SetParameterValue(PiCam.PicamParameter.PicamParameter_AdcSpeed, (double)mode.Speeds[settings.ADC.SpeedIndex].Value);
@@ -1813,9 +1828,9 @@ namespace DetectorPiCam
 			string locFileName = System.Reflection.Assembly.GetExecutingAssembly().Location.Replace(".dll", "_" + Name + ".properties");
 			locFileName = locFileName.Replace(":", "");
 
-			// An explicit SettingsFilename replaces the derived name; only its file name part is
-			// used below.
-			if (!string.IsNullOrEmpty(SettingsFilename)) locFileName = SettingsFilename;
+			// An explicit SettingsFilename, with its extension changed to ".properties", replaces
+			// the derived name; only its file name part is used below.
+			if (!string.IsNullOrEmpty(SettingsFilename)) locFileName = Path.ChangeExtension(SettingsFilename, ".properties");
 
 			FileInfo fi = new FileInfo(locFileName);
 
@@ -1850,7 +1865,7 @@ namespace DetectorPiCam
 			string locFileName = System.Reflection.Assembly.GetExecutingAssembly().Location.Replace(".dll", "_" + Name + ".properties");
 			locFileName = locFileName.Replace(":", "");
 
-			if (!string.IsNullOrEmpty(SettingsFilename)) locFileName = SettingsFilename;
+			if (!string.IsNullOrEmpty(SettingsFilename)) locFileName = Path.ChangeExtension(SettingsFilename, ".properties");
 
 			FileInfo fi = new FileInfo(locFileName);
 
@@ -1873,13 +1888,16 @@ namespace DetectorPiCam
 
 			FileInfo fi = new FileInfo(locFileName);
 
-			// As with the properties, a settings file at the derived location is deleted, and only
-			// the cameras folder copy is loaded.
+			// A settings file at the derived location is copied to the cameras folder when no copy
+			// exists there, then deleted, and only the cameras folder copy is loaded.
 			if (File.Exists(locFileName))
 			{
 				string s = Global.SettingsCamerasPath + fi.Name;
 
-				if (File.Exists(locFileName))
+				if (!File.Exists(s))
+					File.Copy(locFileName, s);
+
+				if (File.Exists(locFileName) && !string.Equals(Path.GetFullPath(locFileName), Path.GetFullPath(s), StringComparison.OrdinalIgnoreCase))
 					File.Delete(locFileName);
 			}
 
@@ -1993,7 +2011,7 @@ namespace DetectorPiCam
 
 			// The kinetics check reads the readout mode from this.Settings, not from the settings
 			// argument.
-			bool isCropMode = this.Properties.Readout.Modes[Settings.Readout.ModeIndex].Value == (int)PiCam.PicamReadoutControlMode.PicamReadoutControlMode_Kinetics;
+			bool isCropMode = Settings.Readout.ModeIndex >= 0 && this.Properties.Readout.Modes[Settings.Readout.ModeIndex].Value == (int)PiCam.PicamReadoutControlMode.PicamReadoutControlMode_Kinetics;
 
 			// The active area is written back into the passed settings. In kinetics mode it is set
 			// to the recommended ROI maximum.
@@ -2013,7 +2031,7 @@ namespace DetectorPiCam
 			{
 				// Full vertical binning uses one region covering every row, with ybin equal to the
 				// sensor height.
-				regions.Add(new RegionDefinition(0, (UInt16)(completeSensorSize.Width - 1), 1, 0, (UInt16)(completeSensorSize.Height), (UInt16)completeSensorSize.Height));
+				regions.Add(new RegionDefinition(0, (UInt16)(completeSensorSize.Width - 1), 1, 0, (UInt16)(completeSensorSize.Height - 1), (UInt16)completeSensorSize.Height));
 				return regions;
 			}
 
