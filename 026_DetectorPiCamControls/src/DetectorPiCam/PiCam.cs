@@ -737,6 +737,7 @@ namespace DetectorPiCam
             // read still goes ahead.
             if (pvt != PicamValueType.PicamValueType_Integer &&
                 pvt != PicamValueType.PicamValueType_Enumeration &&
+                pvt != PicamValueType.PicamValueType_Boolean &&
                 pvt > 0)
                 return null;
 
@@ -1079,16 +1080,20 @@ namespace DetectorPiCam
             // data.
             Picam_CanSetParameterRoisValue(handle, PicamParameter.PicamParameter_Rois, &actual, &settable);
 
+            bool                                                                applied     = false;
+
             if (settable != 0)
             {
                 var                                                             rc  = Picam_SetParameterRoisValue(handle, PicamParameter.PicamParameter_Rois, &actual);
+
+                applied                                                         = rc == PicamError.PicamError_None;
             }
 
             // The native copy is freed after the call. From here the library's own ROI value is
             // what counts.
             unmanaged.FreeAll();
 
-            return true;
+            return applied;
         }
 
         /// <summary>
