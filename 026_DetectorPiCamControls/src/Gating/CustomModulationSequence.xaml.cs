@@ -68,22 +68,22 @@ namespace DetectorPiCam.Controls.Gating
 					ctrlValueFrequency.Maximum = (int)parameterConstraint.Value.frequency_constraint.maximum;
 				}
 
-				// -1 marks an unset duration, which then takes the constraint minimum; this reads
-				// the constraint even when it was null above.
-				if (this.SettingsValueDuration == -1)
+				// -1 marks an unset duration, which then takes the constraint minimum when a
+				// constraint is available.
+				if (this.SettingsValueDuration == -1 && parameterConstraint != null)
 				{
 					// The int is never null, so the minimum is always taken.
 					int? parameterDefaultValueMode = (int)parameterConstraint.Value.duration_constraint.minimum;
 					if (parameterDefaultValueMode != null) this.SettingsValueDuration = (int)parameterDefaultValueMode;
 				}
-				if (this.SettingsValueFrequency == -1)
+				if (this.SettingsValueFrequency == -1 && parameterConstraint != null)
 				{
 					int? parameterDefaultValueMode = (int)parameterConstraint.Value.frequency_constraint.minimum;
 					if (parameterDefaultValueMode != null) this.SettingsValueFrequency = (int)parameterDefaultValueMode;
 				}
 
-				// Only the frequency box is filled from the settings; the duration box keeps its
-				// own value.
+				// The duration and frequency boxes are filled from the settings.
+				ctrlValueDuration.Value = (int)this.SettingsValueDuration;
 				ctrlValueFrequency.Value = (int)this.SettingsValueFrequency;
 				this.SetParameterInDetector();
 			}
