@@ -136,7 +136,7 @@ namespace DetectorPiCam.Controls.ROI
                     new PiCam.PicamRoi()
                     {
                         x = 0,
-                        y = offset - 1,
+                        y = offset,
                         width = (int)recConstraint.Value.width_constraint.maximum,
                         height = this.ctrlRowsBinnedCenter.Value,
                         x_binning = 1,
