@@ -120,16 +120,16 @@ namespace Detector.Controls
 
                 // The setting is stored before the wrapper call, because the call reads its
                 // arguments from Settings.
-                this.detector.Settings.CH0Edge = this.ctrlChEdge.Value;
+                this.detector.Settings.ChannelSettings[channelSettingsIndex].Edge = this.ctrlChEdge.Value;
 
                 if (this.detector.Type.Contains("260 P"))
                 {
-                    ret = wrapper.TH260_SetSyncCFD(this.detector.deviceIndex, this.detector.Settings.CH0Level, this.detector.Settings.CH0ZeroCross);
+                    ret = wrapper.TH260_SetInputCFD(this.detector.deviceIndex, channelSettingsIndex, this.detector.Settings.ChannelSettings[channelSettingsIndex].Level, this.detector.Settings.ChannelSettings[channelSettingsIndex].ZeroCross);
                     ((SettingsControl)this.detector.SettingsControl).HandleError(ret, string.Format("Channel{0} ZeroCross: ", channelSettingsIndex));
                 }
                 if (this.detector.Type.Contains("260 N"))
                 {
-                    ret = wrapper.TH260_SetSyncEdgeTrg(this.detector.deviceIndex, this.detector.Settings.CH0Level, this.detector.Settings.CH0Edge);
+                    ret = wrapper.TH260_SetInputEdgeTrg(this.detector.deviceIndex, channelSettingsIndex, this.detector.Settings.ChannelSettings[channelSettingsIndex].Level, this.detector.Settings.ChannelSettings[channelSettingsIndex].Edge);
                     ((SettingsControl)this.detector.SettingsControl).HandleError(ret, string.Format("Channel{0} Edge: ", channelSettingsIndex));
                 }
             }
@@ -144,16 +144,16 @@ namespace Detector.Controls
             {
                 var ret = 0;
 
-                this.detector.Settings.CH0ZeroCross = this.ctrlChZero.Value;
+                this.detector.Settings.ChannelSettings[channelSettingsIndex].ZeroCross = this.ctrlChZero.Value;
 
                 if (this.detector.Type.Contains("260 P"))
                 {
-                    ret = wrapper.TH260_SetSyncCFD(this.detector.deviceIndex, this.detector.Settings.CH0Level, this.detector.Settings.CH0ZeroCross);
+                    ret = wrapper.TH260_SetInputCFD(this.detector.deviceIndex, channelSettingsIndex, this.detector.Settings.ChannelSettings[channelSettingsIndex].Level, this.detector.Settings.ChannelSettings[channelSettingsIndex].ZeroCross);
                     ((SettingsControl)this.detector.SettingsControl).HandleError(ret, string.Format("Channel{0} ZeroCross: ", channelSettingsIndex));
                 }
                 if (this.detector.Type.Contains("260 N"))
                 {
-                    ret = wrapper.TH260_SetSyncEdgeTrg(this.detector.deviceIndex, this.detector.Settings.CH0Level, this.detector.Settings.CH0Edge);
+                    ret = wrapper.TH260_SetInputEdgeTrg(this.detector.deviceIndex, channelSettingsIndex, this.detector.Settings.ChannelSettings[channelSettingsIndex].Level, this.detector.Settings.ChannelSettings[channelSettingsIndex].Edge);
                     ((SettingsControl)this.detector.SettingsControl).HandleError(ret, string.Format("Channel{0} Edge: ", channelSettingsIndex));
                 }
             }
@@ -168,16 +168,16 @@ namespace Detector.Controls
             {
                 var ret = 0;
 
-                this.detector.Settings.CH1Level = this.ctrlChLevel.Value;
+                this.detector.Settings.ChannelSettings[channelSettingsIndex].Level = this.ctrlChLevel.Value;
 
                 if (this.detector.Type.Contains("260 P"))
                 {
-                    ret = wrapper.TH260_SetInputCFD(this.detector.deviceIndex, 1, this.detector.Settings.CH1Level, this.detector.Settings.CH1ZeroCross);
+                    ret = wrapper.TH260_SetInputCFD(this.detector.deviceIndex, channelSettingsIndex, this.detector.Settings.ChannelSettings[channelSettingsIndex].Level, this.detector.Settings.ChannelSettings[channelSettingsIndex].ZeroCross);
                     ((SettingsControl)this.detector.SettingsControl).HandleError(ret, string.Format("Channel{0} Level: ", channelSettingsIndex));
                 }
                 if (this.detector.Type.Contains("260 N"))
                 {
-                    ret = wrapper.TH260_SetInputEdgeTrg(this.detector.deviceIndex, 1, this.detector.Settings.CH1Level, this.detector.Settings.CH1Edge);
+                    ret = wrapper.TH260_SetInputEdgeTrg(this.detector.deviceIndex, channelSettingsIndex, this.detector.Settings.ChannelSettings[channelSettingsIndex].Level, this.detector.Settings.ChannelSettings[channelSettingsIndex].Edge);
                     ((SettingsControl)this.detector.SettingsControl).HandleError(ret, string.Format("Channel{0} Level: ", channelSettingsIndex));
                 }
             }
@@ -190,10 +190,10 @@ namespace Detector.Controls
         {
             try
             {
-                this.detector.Settings.CH1Offset = this.ctrlChOffset.Value;
+                this.detector.Settings.ChannelSettings[channelSettingsIndex].Offset = this.ctrlChOffset.Value;
 
                 // The offset is sent the same way for both models, without checking the type.
-                var ret = wrapper.TH260_SetInputChannelOffset(this.detector.deviceIndex, 1, this.detector.Settings.CH1Offset);
+                var ret = wrapper.TH260_SetInputChannelOffset(this.detector.deviceIndex, channelSettingsIndex, this.detector.Settings.ChannelSettings[channelSettingsIndex].Offset);
                 ((SettingsControl)this.detector.SettingsControl).HandleError(ret, string.Format("Channel{0} Offset: ", channelSettingsIndex));
             }
             catch (System.Exception)
