@@ -211,18 +211,22 @@ namespace Driver.Detector.PicoHarp260.Controls
             this.detector.Settings.CH1Level = this.ctrlCh1Level.Value;
             this.detector.Settings.CH1Offset = this.ctrlCh1Offset.Value;
 
-            // Low-resolution and normal resolution indices are kept separately, so switching modes
-            // restores each one's own selection.
-            if (this.detector.Settings.UseLowRes)
-                this.detector.Settings.AcqResolutionIndexLowRes = this.ctrlAcqResolution.SelectedIndex;
-            else
-                this.detector.Settings.AcqResolutionIndex = this.ctrlAcqResolution.SelectedIndex;
+            // With no resolution listed, the stored resolution and its index are kept.
+            if (this.ctrlAcqResolution.SelectedItem is ComboBoxItem)
+            {
+                // Low-resolution and normal resolution indices are kept separately, so switching modes
+                // restores each one's own selection.
+                if (this.detector.Settings.UseLowRes)
+                    this.detector.Settings.AcqResolutionIndexLowRes = this.ctrlAcqResolution.SelectedIndex;
+                else
+                    this.detector.Settings.AcqResolutionIndex = this.ctrlAcqResolution.SelectedIndex;
 
-            // The resolution in ps comes from parsing the displayed text back, so it depends on
-            // the Content format written in UpdateResolution. Both the format and the parse use
-            // the current culture. For example, a base resolution of 25 at index 3 is shown as
-            // "0.2" and stored as 200.
-            this.detector.Settings.AcqResolutionInPS = (int)(double.Parse((this.ctrlAcqResolution.SelectedItem as ComboBoxItem).Content as string) * 1000.0);
+                // The resolution in ps comes from parsing the displayed text back, so it depends on
+                // the Content format written in UpdateResolution. Both the format and the parse use
+                // the current culture. For example, a base resolution of 25 at index 3 is shown as
+                // "0.2" and stored as 200.
+                this.detector.Settings.AcqResolutionInPS = (int)(double.Parse((this.ctrlAcqResolution.SelectedItem as ComboBoxItem).Content as string) * 1000.0);
+            }
 
             this.detector.Settings.AcqOffset = this.ctrlAcqOffset.Value;
 
@@ -368,10 +372,10 @@ namespace Driver.Detector.PicoHarp260.Controls
         {
             try
             {
-                // The stored and sent offset is the editor value times 1000. An entry of 5 becomes
-                // 5000. SetSettings replays this handler, so the multiplication is applied to
-                // whatever the editor holds at that moment.
-                this.detector.Settings.AcqOffset = this.ctrlAcqOffset.Value * 1000;
+                // The editor value is stored and sent as it is, as SetupAcquisition sends it.
+                // SetSettings replays this handler, so the value sent follows whatever the editor
+                // holds at that moment.
+                this.detector.Settings.AcqOffset = this.ctrlAcqOffset.Value;
 
                 lock (this.detector.lockObject)
                 {
