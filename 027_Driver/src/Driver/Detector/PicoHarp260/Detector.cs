@@ -124,6 +124,10 @@ namespace Driver.Detector.PicoHarp260
         /// interleave with setup or acquisition.
         /// </summary>
         internal object lockObject = "";
+        /// <summary>
+        /// Set by Abort without taking the lock, so a running acquisition loop can end early.
+        /// </summary>
+        private volatile bool abortRequested = false;
 
         public Detector()
             : base()
@@ -297,6 +301,7 @@ namespace Driver.Detector.PicoHarp260
 
         public override void Abort()
         {
+            abortRequested = true;
             lock (lockObject)
             {
                 int errorCode = wrapper.TH260_StopMeas(deviceIndex);
@@ -314,6 +319,7 @@ namespace Driver.Detector.PicoHarp260
 
             lock (lockObject)
             {
+                abortRequested = false;
                 try
                 {
                     if (Settings.DetecorModeIndex == 1)
@@ -388,8 +394,8 @@ namespace Driver.Detector.PicoHarp260
                 bool bAquisitionRunning = true;
 
 
-                // Polls until the measurement timer reports completion. There is no timeout, so
-                // the wait lasts as long as the board reports the timer running.
+                // Polls until the measurement timer reports completion or Abort is requested.
+                // There is no timeout otherwise.
                 while (bAquisitionRunning == true)
                 {
 
@@ -400,7 +406,7 @@ namespace Driver.Detector.PicoHarp260
                         throw new Exception("AcquireFrame: ");
                     }
 
-                    if (ctcdone > 0)
+                    if (ctcdone > 0 || abortRequested)
                         bAquisitionRunning = false;
 
                 }
@@ -511,10 +517,16 @@ namespace Driver.Detector.PicoHarp260
                 FileStream fileStream = null;
                 BinaryWriter bw = null;
 
-                // Stops only when a FIFO read returns no records and the timer reports completion,
-                // so data still buffered after the timer ends is drained first.
+                // Stops when a FIFO read returns no records and the timer reports completion,
+                // so data still buffered after the timer ends is drained first, or on Abort.
                 while (bAquisitionRunning == true)
                 {
+                    if (abortRequested)
+                    {
+                        if (bw != null) bw.Close();
+                        break;
+                    }
+
                     if (fileStream == null && bDebugMode)
                     {
                         fileStream = new FileStream(Global.StartupPath + @"PlugIns\tttrmode.bin", FileMode.Create);
