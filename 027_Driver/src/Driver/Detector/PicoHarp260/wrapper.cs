@@ -200,7 +200,7 @@ namespace Driver.Detector.PicoHarp260
 
             try
             {
-                StringBuilder s = new StringBuilder();
+                StringBuilder s = new StringBuilder(40);
                 int retcode = wrapper.TH260_GetErrorString(s, errcode);
                 if (retcode == 0)
                     return s.ToString();
