@@ -644,12 +644,12 @@ namespace Detector.PicoHarp300
                             currentT3Timetags = oflcorrection + (UInt32)vt.NumSync;
 
                             double currentTime = (currentT3Timetags * totalDataRecordResolution);
-                            double currentTimeMs = (currentT3Timetags * totalDataRecordResolution) / 1000.0;
+                            double currentTimeMs = (vt.DTime * baseResolution * Math.Pow(2, Settings.AcqResolutionIndex)) / 1000.0;
 
                             channel1List.Add(new ValueTTTR { Channel = vt.ChannelNumber, TimeTagInPS = currentT3Timetags * totalDataRecordResolution });
                             channelMixedList.Add(new ValueTTTR { Channel = vt.ChannelNumber, TimeTagInPS = currentT3Timetags * totalDataRecordResolution });
 
-                            // The index compares tag × resolution / 1000 with timeBin. Entries
+                            // The index compares DTime × resolution / 1000 with timeBin. Entries
                             // beyond the last bin are dropped.
                             int index = (int)(currentTimeMs / timeBin);
                             if (index < histogram_size)
@@ -660,7 +660,7 @@ namespace Detector.PicoHarp300
                     }
                 }
             }
-            MessageBox.Show(string.Format("markersCount: {0}   channel1ListCount: {1}", debugCountMarker, channel1List.Count));
+            System.Diagnostics.Debug.WriteLine(string.Format("markersCount: {0}   channel1ListCount: {1}", debugCountMarker, channel1List.Count));
             Calibration.UseDetector_xCalibration = true;
             Calibration.xCalibrationLabel = "time/ns";
             Calibration.xCalibrationRangeFrom = 0;
