@@ -140,10 +140,14 @@ namespace Detector.PicoHarp300
             detector.Settings.CH0Offset                 = ctrlCh0Offset.Value;
             detector.Settings.CH1ZeroCross              = ctrlCh1Zero.Value;
             detector.Settings.CH1Discriminator          = ctrlCh1Discr.Value;
-            detector.Settings.AcqResolutionIndex        = ctrlAcqResolution.SelectedIndex;
-            // This depends on the Content being a whole-number string. A fractional width such as
-            // "4.5" makes int.Parse throw, and no item selected gives a null reference.
-            detector.Settings.AcqResolutionInPS         = int.Parse((ctrlAcqResolution.SelectedItem as ComboBoxItem).Content as string);
+            ComboBoxItem resolutionItem = ctrlAcqResolution.SelectedItem as ComboBoxItem;
+            if (resolutionItem != null)
+            {
+                detector.Settings.AcqResolutionIndex        = ctrlAcqResolution.SelectedIndex;
+                // This depends on the Content being a whole-number string. A fractional width such as
+                // "4.5" makes int.Parse throw. With no item selected, the stored resolution is kept.
+                detector.Settings.AcqResolutionInPS         = int.Parse(resolutionItem.Content as string);
+            }
             detector.Settings.AcqOffset                 = ctrlAcqOffset.Value;
             detector.Settings.AcqStopAt                 = ctrlAcqStopAt.Value;
             detector.Settings.AcqStopOnOverflow         = ctrlAcqStopOverflow.IsChecked.Value;
