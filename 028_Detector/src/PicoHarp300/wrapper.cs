@@ -287,7 +287,7 @@ namespace Detector.PicoHarp300
         /// </summary>
         public static string GetErrorString(int errcode)
         {
-            StringBuilder libversion = new StringBuilder();
+            StringBuilder libversion = new StringBuilder(40);
             if (PH_GetErrorString(libversion, errcode) == ERROR_NONE)
             {
                 return libversion.ToString();
