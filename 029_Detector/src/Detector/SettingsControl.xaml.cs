@@ -461,6 +461,9 @@ namespace Detector
         {
             set
             {
+                if (detector.Settings.Properties.Trigger.Response == null)
+                    return;
+
                 // Same rule as UseClosedShutter: TriggerFirst when true, Timed when false, first
                 // match wins, and no match leaves the selection as it is.
                 for (int i = 0; i < detector.Settings.Properties.Trigger.Response.Length; i++)
