@@ -90,9 +90,9 @@ namespace SettingsControls
             else
             {
                 ctrlROIStartY.Value = newROI.y1;
-                // In spectroscopy mode ybin holds the row height, so End Y shows y1 + height, not
-                // the stored y2.
-                ctrlROIEndY.Value = newROI.y1 + newROI.ybin;
+                // In spectroscopy mode ybin holds the row height, so End Y shows the inclusive end
+                // row y1 + height - 1, not the stored y2.
+                ctrlROIEndY.Value = newROI.y1 + newROI.ybin - 1;
                 ctrlROIBinningY.Value = newROI.ybin;
                 ctrlROIHeight.Value = newROI.ybin;
             }
