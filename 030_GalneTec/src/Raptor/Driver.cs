@@ -46,6 +46,14 @@ public class Driver : DetectorDriverBase
 	public override bool Close()
 	{
 		// Close driver
+		try
+		{
+			foreach (Detector det in Detectors)
+				if (det.IsOpen)
+					det.Close();
+		}
+		catch { }
+
 		isOpen = false;
 		return true;
 	}
