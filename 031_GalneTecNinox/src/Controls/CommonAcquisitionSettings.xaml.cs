@@ -70,7 +70,9 @@ namespace GalneTec.Ninox.Controls
                     {
                         // The loaded settings replace the detector's settings before the settings
                         // control is re-initialised, so every panel rereads the imported values.
-                        detector.Settings = Classes.Settings.LoadFromFile(tFileRead);
+                        var tLoadedSettings = Classes.Settings.LoadFromFile(tFileRead);
+                        if (tLoadedSettings == null) { MessageBox.Show("Failed to load settings!"); break; }
+                        detector.Settings = tLoadedSettings;
                         detector.SettingsControl.Init(detector);
                     }
                     catch (Exception) { MessageBox.Show("Failed to load settings!"); }
@@ -82,7 +84,7 @@ namespace GalneTec.Ninox.Controls
                     {
                         // Export writes the detector's stored settings, not the values currently
                         // in the editors, so unsaved edits are not included.
-                        detector.Settings.SaveToFile(tFileWrite);
+                        if (!detector.Settings.SaveToFile(tFileWrite)) MessageBox.Show("Failed to save settings!");
                     }
                     catch (Exception) { MessageBox.Show("Failed to save settings!"); }
                     break;
