@@ -269,9 +269,8 @@ namespace Raptor
         {
             try
             {
-                // Calibration is always read through unitmap 1, whatever unitmap the caller
-                // passed.
-                ManufacurersData? md = SerialGetManufacturersData(1);
+                // Calibration is read through the same unitmap the caller passed.
+                ManufacurersData? md = SerialGetManufacturersData(unitmap);
                 if (!md.HasValue) throw new System.Exception();
                 double cal0p = md.Value.DACcal0Point;
                 double cal40p = md.Value.DACcal40Point;
@@ -460,7 +459,7 @@ namespace Raptor
         {
             try
             {
-                ManufacurersData? md = SerialGetManufacturersData(1);
+                ManufacurersData? md = SerialGetManufacturersData(unitmap);
                 if (!md.HasValue) return double.NaN;
                 ulong val = 0;
                 byte[] valarray = new byte[2];
@@ -560,9 +559,9 @@ namespace Raptor
         }
         public static double SerialGetSensorTemperature(Int32 unitmap)
         {
-            // Calibration is always read through unitmap 1. A failed read gives NaN before any
+            // Calibration is read through the caller's unitmap. A failed read gives NaN before any
             // temperature register is queried.
-            ManufacurersData? md = SerialGetManufacturersData(1);
+            ManufacurersData? md = SerialGetManufacturersData(unitmap);
             if (!md.HasValue) return double.NaN;
             byte[] response1 = SerialSendReceive(unitmap, new byte[] { (byte)'S', 0x01, (byte)0x03, (byte)0x01, (byte)0x05, (byte)0x6e, (byte)'P' });
             byte[] response2 = SerialSendReceive(unitmap, new byte[] { (byte)'S', 0x01, (byte)0x03, (byte)0x01, (byte)0x05, (byte)0x6f, (byte)'P' });
