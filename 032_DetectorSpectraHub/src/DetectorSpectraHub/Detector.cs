@@ -18,6 +18,7 @@ using PeldaRa.Hardware.Detector;
 using PeldaRa.Library;
 using PeldaRa.Library.Tools;
 using System.IO;
+using System.Globalization;
 using PeldaRa.Controls.General.Charts;
 using DetectorSpectraHub;
 using System.Threading;
@@ -704,13 +705,13 @@ namespace DetectorSpectraHub
                         if (!answer.ToLower().Contains("?itime " + itime.ToString() + " "))
                         {
                             // The timeout is raised because the device answers only after the
-                            // current integration ends. It is set back to 500 afterwards, not to
-                            // the value SetupAcquisition chose.
+                            // current integration ends. It is set back afterwards to twice the new
+                            // integration time, but at least 1 s, as in SetupAcquisition.
                             SerialPort.ReadTimeout = 5000; //wait for integration end
                             SerialPort.WriteLine(itime.ToString() + " itime");
                             answer = SerialPort.ReadToOk(false);
                             if (!answer.Contains("ok")) throw new Exception();
-                            SerialPort.ReadTimeout = 500;
+                            SerialPort.ReadTimeout = Math.Max(1000, itime * 2);
                         }
                     }
                     paramIsChanged = false;
@@ -728,13 +729,13 @@ namespace DetectorSpectraHub
                     if (answer == "") throw new Exception();
 
                     // The expected answer is three space separated fields: a word, the value, then
-                    // ok. The value is parsed with the current culture, so a decimal separator
-                    // that does not match the culture fails or gives a wrong number.
+                    // ok. The value is parsed with the invariant culture, so a dot is the decimal
+                    // separator.
                     string[] strspl = answer.Split(' ');
                     if (strspl.Length < 3) throw new Exception();
                     if (!strspl[2].Contains("ok")) throw new Exception();
                     string str = strspl[2];
-                    value = double.Parse(strspl[1]);
+                    value = double.Parse(strspl[1], CultureInfo.InvariantCulture);
                 }
                 else //trigger
                 {
@@ -750,7 +751,7 @@ namespace DetectorSpectraHub
                     if (strspl.Length < 3) throw new Exception();
                     if (!strspl[2].Contains("ok")) throw new Exception();
                     string str = strspl[2];
-                    value = double.Parse(strspl[1]);
+                    value = double.Parse(strspl[1], CultureInfo.InvariantCulture);
                 }
 
                 return value;
