@@ -139,6 +139,8 @@ namespace Detector
             catch (Exception ex)
             {
                 string s = ex.Message;
+                if (SerialPort != null && SerialPort.IsOpen)
+                    SerialPort.Close();
                 return false;
             }
         }
