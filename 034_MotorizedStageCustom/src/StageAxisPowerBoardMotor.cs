@@ -177,6 +177,7 @@ namespace MotorizedStage.Custom
                         PositionInMillimeter += step;
                         if ((double)PositionInMillimeter <= position) isAxisMoving = false;
                     }
+                    else isAxisMoving = false;
                         Thread.Sleep(10);
                 }
                 // Writes the exact target, since the last increment can pass it.
