@@ -50,6 +50,7 @@ namespace MotorizedStage.Custom
             this.ctrlModel.Text = this.stage.Model;
             this.ctrlSerialnumber.Text = this.stage.Serialnumber;
             this.ctrlShowButton.IsChecked = this.stage.ShowButton;
+            this.ctrlAutofocusAvailable.IsChecked = this.stage.AutofocusAvailable;
             this.ctrlWobble.IsChecked = this.stage.ShowWobbleButton;
 
             //set motor types to use
