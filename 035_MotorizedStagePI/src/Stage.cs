@@ -75,14 +75,16 @@ namespace MotorizedStage.PI
         }
 
         /// <summary>
-        /// Leaves only when the first entry of the all-axes query reads 0; a failed query throws,
-        /// and there is no timeout.
+        /// Leaves only when no entry of the all-axes query reads 1, so every axis has stopped;
+        /// entries of axes the controller does not have stay 0. A failed query throws, and there
+        /// is no timeout.
         /// </summary>
         private void WaitForEndOfMovement()
         {
             int[] isMoving = new int[] { 1, 1, 1 };
-            while (isMoving[0] == 1)
+            while (isMoving[0] == 1 || isMoving[1] == 1 || isMoving[2] == 1)
             {
+                isMoving = new int[3];
                 if (GCS2_64.IsMoving(id, String.Empty, isMoving) == 0)
                 {
                     throw new Exception();
@@ -323,7 +325,7 @@ namespace MotorizedStage.PI
                                         {
                                             _xAxis.IsAvailable = true;
                                         }
-                                        if (GCS2_64.SVO(id, "2", new int[] { 2 }) == 0)
+                                        if (GCS2_64.SVO(id, "2", new int[] { 1 }) == 0)
                                         {
                                             Int32 bufferSize = 1024;
                                             Int32 errorCode = GCS2_64.GetError(id);
@@ -335,7 +337,7 @@ namespace MotorizedStage.PI
                                         {
                                             _yAxis.IsAvailable = true;
                                         }
-                                        if (GCS2_64.SVO(id, "3", new int[] { 3 }) == 0)
+                                        if (GCS2_64.SVO(id, "3", new int[] { 1 }) == 0)
                                         {
                                             Int32 bufferSize = 1024;
                                             Int32 errorCode = GCS2_64.GetError(id);
@@ -532,7 +534,7 @@ namespace MotorizedStage.PI
                 Boolean isFinished = false;
                 if (useOwnTask)
                 {
-                    Task.Factory.StartNew(() =>
+                    Task task = Task.Factory.StartNew(() =>
                     {
                         xAxis.PositionInMillimeter = position.X;
                         yAxis.PositionInMillimeter = position.Y;
@@ -543,7 +545,9 @@ namespace MotorizedStage.PI
                     do
                     {
                         PeldaRa.Library.Global.application.DoEvents(false);
-                    } while (!isFinished);
+                    } while (!isFinished && !task.IsCompleted);
+                    if (task.IsFaulted)
+                        throw task.Exception.InnerException;
                 }
                 else
                 {
