@@ -54,7 +54,7 @@ namespace MotorizedStage.PI
         #region Private methods
 
         /// <summary>
-        /// Polls IsMoving for all axes but leaves only when the first entry reads 0. The array
+        /// Polls IsMoving for this axis and leaves when its entry reads 0. The array
         /// starts at 1 so the loop runs at least once; a failed query throws, and there is no
         /// timeout or pause.
         /// </summary>
@@ -63,11 +63,25 @@ namespace MotorizedStage.PI
             int[] isMoving = new int[] { 1, 1, 1 };
             while (isMoving[0] == 1)
             {
-                if (GCS2_64.IsMoving(((Stage)parent).id, String.Empty, isMoving) == 0)
+                if (GCS2_64.IsMoving(((Stage)parent).id, AxisNumber, isMoving) == 0)
                 {
                     throw new Exception();
                 }
             }
+        }
+
+        private double GetFactor(StageSettings settings)
+        {
+            switch (Name)
+            {
+                case "X":
+                    return settings.xFactor;
+                case "Y":
+                    return settings.yFactor;
+                case "Z":
+                    return settings.zFactor;
+            }
+            return 1;
         }
 
         #endregion 
@@ -116,7 +130,8 @@ namespace MotorizedStage.PI
             }
             // Blocking move: adds the offset, clamps to the limits, sends MOV and waits for the
             // end of movement while holding the stage lock, so other locked calls on the stage
-            // wait. Only the offset is applied here; the factor is used by the getter alone.
+            // wait. The offset is added and the result taken back to controller units (times 1000,
+            // divided by the axis factor, the inverse of the getter) before MOV.
             set
             {
                 // Demo mode stores the value as given, with no offset or limits; null is accepted.
@@ -146,7 +161,7 @@ namespace MotorizedStage.PI
                                 break;
                         }
                         this.position = position;
-                        position = Math.Max(minValue, position);
+                        position = Math.Max(minValue, position * 1000 / GetFactor(settings));
                         position = Math.Min(maxValue, position);
                         StringBuilder sb = new StringBuilder(1024);
                         wrapper.GCS2_64.qSAI(((Stage)parent).id, sb, 1024);
@@ -370,7 +385,7 @@ namespace MotorizedStage.PI
                             break;
                     }
                     this.position = position;
-                    position = Math.Max(minValue, position);
+                    position = Math.Max(minValue, position * 1000 / GetFactor(settings));
                     position = Math.Min(maxValue, position);
                     StringBuilder sb = new StringBuilder(1024);
                     wrapper.GCS2_64.qSAI(((Stage)parent).id, sb, 1024);
@@ -395,7 +410,7 @@ namespace MotorizedStage.PI
         }
 
         /// <summary>
-        /// Reports only the first entry of the all-axes query, whichever axis this is; a failed
+        /// Reports the moving state of this axis from the controller query; a failed
         /// query reports false.
         /// </summary>
         public override bool IsAxisMoving
@@ -407,7 +422,7 @@ namespace MotorizedStage.PI
                     try
                     {
                         int[] isMoving = new int[3];
-                        if (GCS2_64.IsMoving(((Stage)parent).id, "", isMoving) == 0)
+                        if (GCS2_64.IsMoving(((Stage)parent).id, AxisNumber, isMoving) == 0)
                         {
                             Int32 bufferSize = 1024;
                             Int32 errorCode = GCS2_64.GetError(((Stage)parent).id);
