@@ -72,14 +72,14 @@ namespace MotorizedStage.PI
         }
 
         /// <summary>
-        /// Same unbounded busy-wait as the axis version: it ends when the first axis stops and
+        /// Same unbounded busy-wait as the axis version: it ends when all three axes have stopped and
         /// throws if the query fails.
         /// </summary>
         private void WaitForEndOfMovement()
         {
             int[] isMoving = new int[] { 1, 1, 1 };
 
-            while (isMoving[0] == 1)
+            while (isMoving[0] == 1 || isMoving[1] == 1 || isMoving[2] == 1)
             {
 
                 
@@ -296,8 +296,8 @@ namespace MotorizedStage.PI
                                 }
 
 
-                                // Runs ATZ on axes 1–3; Open then blocks until the first axis
-                                // stops.
+                                // Runs ATZ on axes 1–3; Open then blocks until all three axes
+                                // stop.
                                 if (GCS2_64.ATZ(id, "1 2 3", new double[] { 0, 0, 0 }, new int[] { 1, 1, 1 }) == 0)
                                 {
                                     // Error
