@@ -50,7 +50,7 @@ namespace MotorizedStage.PI
         }
 
         /// <summary>
-        /// Busy-polls with no delay and no timeout until the controller reports the first axis
+        /// Busy-polls with no delay and no timeout until the controller reports all axes
         /// stopped; a failed IsMoving call throws.
         /// </summary>
         private void WaitForEndOfMovement()
@@ -58,7 +58,7 @@ namespace MotorizedStage.PI
             // Starts as "moving" so the controller is queried at least once.
             int[] isMoving = new int[] { 1, 1, 1 };
 
-            while (isMoving[0] == 1)
+            while (isMoving.Any(m => m == 1))
             {                
                 if (GCS2_64.IsMoving(((Stage)parent).id, string.Empty, isMoving) == 0)
                 {
@@ -103,13 +103,14 @@ namespace MotorizedStage.PI
                             switch (this.Name)
                             {
                                 case "X":
-                                    // Division binds first, so only the offset is scaled: position
-                                    // 0.05, offset 10, factor 1 gives -9.95.
-                                    return _pos.X-OffsetInMicrons / set.xFactor;
+                                    // The controller position (GetPositions divides it by
+                                    // 1000) is divided by the factor the setter multiplies by,
+                                    // and the micron offset is removed in millimetres.
+                                    return _pos.X * 1000 / set.xFactor - OffsetInMicrons / 1000d;
                                 case "Y":
-                                    return _pos.Y-OffsetInMicrons / set.yFactor;
+                                    return _pos.Y * 1000 / set.yFactor - OffsetInMicrons / 1000d;
                                 case "Z":
-                                    return _pos.Z-OffsetInMicrons / set.zFactor;
+                                    return _pos.Z * 1000 / set.zFactor - OffsetInMicrons / 1000d;
                                 default:
                                     break;
                             }
@@ -274,7 +275,7 @@ namespace MotorizedStage.PI
         {
             try
             {
-                // Halts all three axes, not only this one, then waits for the first axis to stop.
+                // Halts all three axes, not only this one, then waits for all axes to stop.
                 if (GCS2_64.HLT(((Stage)parent).id, "1 2 3") == 0)
                 {
                     // Error
@@ -343,9 +344,10 @@ namespace MotorizedStage.PI
                     _value += OffsetInMicrons / 1000d;
 
                     position = _value;
-                    // Unlike the setter, the target is multiplied by 1000 rather than by the axis
-                    // factor, so 0.05 mm becomes 50 before clamping to 0–100.
-                    _value = _value*1000;
+                    // As in the setter, the target is multiplied by the axis factor before
+                    // clamping to 0–100.
+                    StageSettings set = ((Stage)parent).Settings;
+                    _value = _value * (this.Name == "X" ? set.xFactor : this.Name == "Y" ? set.yFactor : this.Name == "Z" ? set.zFactor : 1);
 
                     _value = Math.Max(minValue, _value);
                     _value = Math.Min(maxValue, _value);
@@ -379,7 +381,7 @@ namespace MotorizedStage.PI
             }
         }
         /// <summary>
-        /// Reports only the first axis's state, whichever axis this is.
+        /// Reports the state of this axis; an unknown axis name reports the first axis.
         /// </summary>
         public override bool IsAxisMoving
         {
@@ -401,7 +403,7 @@ namespace MotorizedStage.PI
                             throw new Exception("IsAxisMoving: " + _errorStr.ToString());
                         }
 
-                        return isMoving[0] == 1;
+                        return isMoving[Math.Max(0, int.Parse(this.AxisNumber) - 1)] == 1;
                     }
                     catch (Exception _e)
                     {
