@@ -312,6 +312,7 @@ namespace MotorizedStage.Control
       catch (Exception escan)
       {
         string scanErr = escan.Message;
+        MessageBox.Show(scanErr, "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
       }
 
     }
