@@ -151,6 +151,7 @@ namespace MotorizedStage
                         }
 
                         if (!isAvailable) MotorizedStages.Add(stage);
+                        else stage.Close();
                     }
                 }
             
