@@ -159,10 +159,10 @@ namespace MotorizedStage
                         if (Tango.GetPosSingleAxis(StageParent.id, AxisFromName, ref a) == 0)
                         {
                             // Example: raw 20 with Factor 2 gives 10, which is cached. An offset
-                            // of 500 µm then returns 9.5.
+                            // of 500 µm then returns 9.75.
                             a = a / Factor;
                             position = a;
-                            a = a - ((double)OffsetInMicrons / 1000);
+                            a = a - ((double)OffsetInMicrons / 1000 / Factor);
                             return a;
                         }
                     }
@@ -266,7 +266,7 @@ namespace MotorizedStage
             {
                 if (parent.IsDemoMode)
                 {
-                    return true;
+                    return false;
                 }
 
                 try
