@@ -455,22 +455,25 @@ namespace Driver.Spectrometer.Solratec
         }
 
         /// <summary>
-        /// Runs outside lockObject and returns true even when "goto" fails or times out
+        /// Runs inside lockObject and returns true even when "goto" fails or times out
         /// (readTimeout, 35000 ms). Only an exception thrown before the Read gives false.
         /// </summary>
         public bool SetWavelength(double value)
         {
             try
             {
-                double result = 0;
-                if (vars.DriveDirection == DriveDirection.Reversed) value *= -1; //set drivedirecion reversed...!!!!
-                DiscardInBuffer();
-                string s;
-                // The value is formatted with three decimals and forced to a point decimal
-                // separator whatever the culture, for example 532.1 gives "532.100 goto".
-                string p = value.ToString("#0.000").Replace(",", ".");
-                if (Read(p + " goto", out s, readTimeout,true)) result = value;
-                return true; //should use result, but works not......!!!
+                lock (lockObject)
+                {
+                    double result = 0;
+                    if (vars.DriveDirection == DriveDirection.Reversed) value *= -1; //set drivedirecion reversed...!!!!
+                    DiscardInBuffer();
+                    string s;
+                    // The value is formatted with three decimals and forced to a point decimal
+                    // separator whatever the culture, for example 532.1 gives "532.100 goto".
+                    string p = value.ToString("#0.000").Replace(",", ".");
+                    if (Read(p + " goto", out s, readTimeout,true)) result = value;
+                    return true; //should use result, but works not......!!!
+                }
             }
             catch (Exception e)
             {
@@ -673,9 +676,9 @@ namespace Driver.Spectrometer.Solratec
                     if (Read("?turret", out s, true))
                     {
                         var x = int.Parse(s.Split(' ')[0], System.Globalization.NumberStyles.Integer);
-                        // Unlike GetGrating, the raw device number is returned here, while
+                        // Like GetGrating, the device number minus 1 is returned here, while
                         // SetTurret adds 1 to its argument.
-                        return x;
+                        return x - 1;
                     }
                     else
                     {
