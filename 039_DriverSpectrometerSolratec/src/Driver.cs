@@ -59,7 +59,7 @@ namespace Driver.Spectrometer.Solratec
             catch (Exception e)
             {
                 // spectrometer is null here if GetPortNames throws before the first port is tried.
-                spectrometer.Close(); //if open is countered wih error...!!!
+                if (spectrometer != null) spectrometer.Close(); //if open is countered wih error...!!!
                 string text = e.Message;
                 if (e.InnerException != null) text += "\r\n" + e.InnerException.Message;
                 // The first error shows a message box and ends the scan, so later ports are not
