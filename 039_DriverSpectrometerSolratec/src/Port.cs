@@ -134,7 +134,7 @@ namespace Driver.Spectrometer.Solratec
         }
 
     /// <summary>
-    /// Sendet einen Befehl und liest bis zum Line-Umbruch oder bis timeout erreicht wird
+    /// Sendet einen Befehl und liest bis zum endString oder bis timeout erreicht wird
     /// </summary>
     public string Command(string command, string endString, int timeout, int waitTime = 0)
         {
@@ -143,8 +143,8 @@ namespace Driver.Spectrometer.Solratec
             DiscardInBuffer();
             WriteLine(command);
             if (waitTime > 0) Thread.Sleep(waitTime);
-            // This reads up to NewLine, not up to "ok", and endString is never used.
-            string retval = ReadLine(timeout);
+            // This reads up to endString.
+            string retval = ReadTo(endString, timeout);
             return retval;
         }
     }
