@@ -44,8 +44,7 @@ namespace Driver.Spectrometer.Valtato
 
                 devID = wrapper.DeviceOpen(serialnumber);
 
-                // A negative devID skips the checks below and still falls through to isOpen =
-                // true, so Open reports success without any hardware check.
+                // A negative devID means the device could not be opened, and Open fails.
                 if (devID >= 0)
                 {
                     if (wrapper.IsDeviceOpen(devID) && CheckHardware())
@@ -74,6 +73,11 @@ namespace Driver.Spectrometer.Valtato
                         lastErrorString = "Spectrometer( " + vars.ComPortSpec + ") Open " + vars.ComPortSpec + "=failed";
                         return false;
                     }
+                }
+                else
+                {
+                    lastErrorString = "Spectrometer( " + vars.ComPortSpec + ") Open " + vars.ComPortSpec + "=failed";
+                    return false;
                 }
 
                 isOpen = true;
@@ -300,9 +304,10 @@ namespace Driver.Spectrometer.Valtato
                 float maxWL;
                 int grooveDensity;
                 long blaze;
-                // Each turret is selected in turn, so after this loop the hardware is left on the
-                // last turret that accepted the selection. The position the caller had before is
-                // not restored.
+                // Each turret is selected in turn. The turret the caller had before is restored
+                // after the loop when it could be read.
+                int prevTurret;
+                bool hadTurret = wrapper.GetCurrentTurret(devID, out prevTurret);
                 for (int turreti = 1; turreti <= 3; turreti++) //1,2,3
                 {
                     if (wrapper.SetCurrentTurret(devID, turreti))
@@ -322,6 +327,9 @@ namespace Driver.Spectrometer.Valtato
                         }
                     }
                 }
+
+                if (hadTurret)
+                    wrapper.SetCurrentTurret(devID, prevTurret);
 
                 return gratings;
             }
@@ -656,9 +664,8 @@ namespace Driver.Spectrometer.Valtato
             try
             {
                 bool isInstalled = false;
-                // The installed flag is never read. Six positions are reported whenever the query
-                // itself succeeds, even if no wheel is fitted.
-                if (!wrapper.IsFilterwheelInstalled(devID, 0, out isInstalled))
+                // Six positions are reported only when the query succeeds and a wheel is fitted.
+                if (!wrapper.IsFilterwheelInstalled(devID, 0, out isInstalled) || !isInstalled)
                     return 0;
 
                 return 6;
