@@ -611,7 +611,7 @@ namespace Driver.Spectrometer.Valtato
             {
                 UnmanagedMemory mem = new UnmanagedMemory();
 
-                IntPtr buf = mem.Allocate(sizeof(SPEC_INFO));
+                IntPtr buf = mem.Allocate(Marshal.SizeOf(typeof(SPEC_INFO)));
 
                 // fDeleteOld is false because the buffer is fresh and holds no earlier marshalled
                 // structure whose strings would need releasing.
