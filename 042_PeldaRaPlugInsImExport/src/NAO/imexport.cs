@@ -339,11 +339,11 @@ namespace PeldaRa.PlugIns.ImExport.NAO
         public void GetDocData()
         {
             #region // get all data-file names
-            // Every entry whose path starts with the data folder is taken as one channel,
-            // including any entry in subfolders below it.
+            // Every file entry whose path starts with the data folder is taken as one channel,
+            // including any file entry in subfolders below it. Folder entries are skipped.
             foreach (ZipArchiveEntry entry1 in this.archive.Entries)
             {
-                if (entry1.FullName.StartsWith("Scan/Data/"))
+                if (entry1.FullName.StartsWith("Scan/Data/") && !String.IsNullOrEmpty(entry1.Name))
                 {
                     DataFile df = new DataFile()
                     {
@@ -646,7 +646,7 @@ namespace PeldaRa.PlugIns.ImExport.NAO
             {
                 // The channel entries are found by path prefix. Their names must contain a channel
                 // name from ChannelList to get a unit.
-                if (entry1.FullName.StartsWith("Data/Streams/"))
+                if (entry1.FullName.StartsWith("Data/Streams/") && !String.IsNullOrEmpty(entry1.Name))
                 {
                     DataFile df = new DataFile()
                     {
