@@ -288,8 +288,8 @@ namespace PeldaRa.PlugIns.ImExport
             }
             else if (ctrlFramesSelection.IsChecked == true)
             {
-                // If the selection text does not parse, nothing is written, yet true is still
-                // returned further down.
+                // If the selection text does not parse, nothing is written and false is
+                // returned.
                 if (GenerateValueList() == true)
                 {
                     var doc = docWindow.Document;
@@ -320,6 +320,8 @@ namespace PeldaRa.PlugIns.ImExport
 
                     docFile2.Save(filename, true, true);
                 }
+                else
+                    return false;
             }
 
             return true;
