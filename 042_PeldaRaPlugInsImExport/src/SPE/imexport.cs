@@ -339,6 +339,7 @@ namespace PeldaRa.PlugIns.ImExport.SPE
             // address; freeing afterwards is fine because the result is a copy.
             int size = System.Runtime.InteropServices.Marshal.SizeOf(typeof(Header));
             byte[] bytes = reader.ReadBytes(size);
+            if (bytes.Length < size) throw new EndOfStreamException();
             System.Runtime.InteropServices.GCHandle handle = System.Runtime.InteropServices.GCHandle.Alloc(bytes, System.Runtime.InteropServices.GCHandleType.Pinned);
             Header theStructure = (Header)System.Runtime.InteropServices.Marshal.PtrToStructure(handle.AddrOfPinnedObject(), typeof(Header));
             handle.Free();
