@@ -39,9 +39,9 @@ namespace PeldaRa.PlugIns.ImExport.TXT_Export
         string s = "";
         FileInfo info = new FileInfo(filename);
 
-        // Puts the configured extension in place of the existing one. String.Replace swaps every
-        // match of the extension text inside the name, not only the one at the end.
-        string newFilename = info.DirectoryName + "\\" + info.Name.Replace(info.Extension, "." + Global.Settings.TXT.FileExtension);
+        // Puts the configured extension in place of the existing one, or adds it when the name has
+        // none.
+        string newFilename = info.DirectoryName + "\\" + Path.GetFileNameWithoutExtension(info.Name) + "." + Global.Settings.TXT.FileExtension;
 
         //Open
         using (StreamWriter sw = new StreamWriter(newFilename))
@@ -152,7 +152,7 @@ namespace PeldaRa.PlugIns.ImExport.TXT_Export
         {
           // Per-frame files get a zero-padded number, for example pos 4 gives "name_0005.ext". No
           // report and no frame data are written in this mode.
-          string newFilename = info.DirectoryName + "\\" + info.Name.Replace(info.Extension, "");
+          string newFilename = info.DirectoryName + "\\" + Path.GetFileNameWithoutExtension(info.Name);
           newFilename += "_" + (pos + 1).ToString("#0000") + "." + Global.Settings.TXT.FileExtension;
 
           using (StreamWriter sw = new StreamWriter(newFilename))
