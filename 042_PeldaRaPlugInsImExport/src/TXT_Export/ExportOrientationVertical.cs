@@ -37,7 +37,7 @@ namespace PeldaRa.PlugIns.ImExport.TXT_Export
       {
         FileInfo info = new FileInfo(filename);
 
-        string newFilename = info.DirectoryName + "\\" + info.Name.Replace(info.Extension, "." + Global.Settings.TXT.FileExtension);
+        string newFilename = info.DirectoryName + "\\" + Path.GetFileNameWithoutExtension(info.Name) + "." + Global.Settings.TXT.FileExtension;
 
         //Open
         using (StreamWriter sw = new StreamWriter(newFilename))
@@ -156,7 +156,7 @@ namespace PeldaRa.PlugIns.ImExport.TXT_Export
 
         foreach(int pos in list)
         {
-          string newFilename = info.DirectoryName + "\\" + info.Name.Replace(info.Extension, "");
+          string newFilename = info.DirectoryName + "\\" + Path.GetFileNameWithoutExtension(info.Name);
           newFilename += "_" + (pos + 1).ToString("#0000") + "." + Global.Settings.TXT.FileExtension;
 
           s = "";
