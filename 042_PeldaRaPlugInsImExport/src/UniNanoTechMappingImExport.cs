@@ -110,8 +110,8 @@ namespace PeldaRa.PlugIns.ImExport
                             // Positions are scaled differently depending on whether the file name
                             // ends in "ump" or not: X and Y are divided by 10 and Z by 100 for
                             // "ump", while all three are multiplied by 1000 otherwise. The check
-                            // is case-sensitive.
-                            if (filename.EndsWith("ump"))
+                            // ignores case.
+                            if (filename.EndsWith("ump", StringComparison.OrdinalIgnoreCase))
                             {
                                 xPos = xPos / 10;
                                 yPos = yPos / 10;
