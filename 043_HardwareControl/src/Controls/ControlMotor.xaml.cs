@@ -283,9 +283,24 @@ namespace HardwareControl.Controls
         private void SaveToMotor()
         {
             // The buttons stay disabled while saving and are re-enabled whether or not the save
-            // succeeds. An exception from SaveValues leaves them disabled.
+            // succeeds. A value that cannot be read restores the previous name and parameters.
             SetButtonsState(false);
-            SaveValues();
+            string oldName = device.Motors[motIndex].Name;
+            MotorParams oldParameters = (MotorParams)device.Motors[motIndex].Parameters.Clone();
+            try
+            {
+                SaveValues();
+            }
+            catch (FormatException)
+            {
+                device.Motors[motIndex].SetName(oldName);
+                if (Parameters == device.Motors[motIndex].Parameters)
+                    Parameters = oldParameters;
+                device.Motors[motIndex].Parameters = oldParameters;
+                device.Motors[motIndex].ParentDevice.parentBoard.SendErrorMessage("Save Parameters failed");
+                SetButtonsState(true);
+                return;
+            }
 
             if (device.Motors[motIndex].Parameters.SaveParameters(device, "mot" + (motIndex + 1)))
                 device.Motors[motIndex].ParentDevice.parentBoard.SendMessage("Save Parameters ok");
@@ -357,6 +372,7 @@ namespace HardwareControl.Controls
             {
                 // paste
                 device.Motors[motIndex].Parameters = (MotorParams)card.ParametersToCopy.Clone();
+                Parameters = device.Motors[motIndex].Parameters;
                 UpdateControls();
             }
 
@@ -393,9 +409,12 @@ namespace HardwareControl.Controls
 
             if (sender == btnPositionMove)
             {
-                // The position box must hold an integer. A decimal such as the text from
-                // GetPosition, or an empty box, throws here.
-                int moveToPosition = int.Parse(ctrlPositionValue.Text);
+                // The position box may hold a decimal such as the text from GetPosition; it is
+                // rounded to a whole step. Text that is not a number is ignored.
+                double typedPosition;
+                if (!double.TryParse(ctrlPositionValue.Text, out typedPosition))
+                    return;
+                int moveToPosition = (int)Math.Round(typedPosition);
 
                 if (device.Motors[motIndex].MoveTo(moveToPosition, false))
                 {
