@@ -74,6 +74,9 @@ namespace HardwareControl.Controls
             {
                 Device.Close();
             }
+
+            Loaded -= Control_Loaded;
+            Loaded += Control_Loaded;
         }
         #endregion
 
@@ -107,11 +110,18 @@ namespace HardwareControl.Controls
                 if (openFileDlg.ShowDialog() == true)
                 {
                     string str = File.ReadAllText(openFileDlg.FileName);
-                    List<MotorParams>? param = JsonSerializer.Deserialize<List<MotorParams>>(str);
+                    List<MotorParams>? param = null;
+                    try
+                    {
+                        param = JsonSerializer.Deserialize<List<MotorParams>>(str);
+                    }
+                    catch (JsonException)
+                    {
+                    }
 
                     // A file is applied only if it holds exactly one entry per motor tab;
                     // otherwise nothing changes and no message appears.
-                    if (param.Count == tabControl.Items.Count)
+                    if (param != null && param.Count == tabControl.Items.Count)
                     {
                         int index = 0;
                         foreach (TabItem tab in tabControl.Items)
