@@ -23,6 +23,7 @@ namespace HardwareControl
         eDeviceTypes deviceType = eDeviceTypes.None;
         internal Boards Boards = new Boards();
         string[]? serialPorts;
+        DeviceBase? openedDevice;
         public MainWindow()
         {
             InitializeComponent();
@@ -218,6 +219,7 @@ namespace HardwareControl
 
                         // Must be set before UpdateMainControl, which switches on this field.
                         deviceType = device.GetDeviceType();
+                        openedDevice = device;
 
 
                         UpdateMainControl(device);
@@ -229,8 +231,9 @@ namespace HardwareControl
             }
             else if (sender == btnComClose)
             {
-                // The device to close is taken from the current selection.
-                DeviceBase device = (ctrlComPort.SelectedItem as ComboBoxItem)?.Tag as DeviceBase;
+                // The device to close is the one that was opened, whatever is selected now.
+                DeviceBase? device = openedDevice;
+                openedDevice = null;
                 if (device != null)
                 {
                     device.Close();
