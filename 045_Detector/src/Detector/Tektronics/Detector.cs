@@ -123,9 +123,9 @@ namespace Detector.Tektronics
             if (!string.IsNullOrEmpty(SettingsFilename)) filename = SettingsFilename;
 
             FileInfo fi = new FileInfo(filename);
-            // A file still at the old location is moved into the camera settings folder; only its
-            // file name is kept.
-            if (File.Exists(filename))
+            // A file still at the old location is moved into the camera settings folder, unless one
+            // of that name is already there; only its file name is kept.
+            if (File.Exists(filename) && !File.Exists(PeldaRa.Library.Global.SettingsCamerasPath + fi.Name))
             {
                 string temp = PeldaRa.Library.Global.SettingsCamerasPath + fi.Name;
                 File.Move(filename, temp);
