@@ -130,7 +130,10 @@ namespace Tektronix
                 if (client.Connect(this, "localhost", 9001, "TekVisa") == true)
                 {
                     if (client.pipeProxy.Open("TCPIP::" + IPAddress + "::INSTR") == true)
+                    {
+                        SendCommandTekVISA("DAT:ENC ASCII");
                         return true;
+                    }
                 }
             }
             return false;
@@ -300,7 +303,7 @@ namespace Tektronix
             {
                 SendCommand("ACQUIRE:STATE RUN");
                 Wait(TimimgDelay);
-                // The curve arrives as comma-separated ASCII because OpenConnectionHTML set
+                // The curve arrives as comma-separated ASCII because both connection paths set
                 // DAT:ENC ASCII. Fields that fail to parse stay 0.
                 string[] s = SendCommandWithResult("CURVe?").Split(',');
                 int len = s.Length;
