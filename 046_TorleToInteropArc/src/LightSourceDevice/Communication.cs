@@ -38,6 +38,7 @@ namespace TorleTo.Interop.Arc.LightSourceDevice
         private static extern bool ARC_FindLightSourceDevices(out int numFound, StringBuilder SerialList, out int Error_Code);
 
         [DllImport("ARC_Instrument_x64.dll", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Ansi)]
+        [return: MarshalAs(UnmanagedType.I1)]
         private static extern bool ARC_PreTestFindLightSourceDevices(out int numFound, StringBuilder SerialList, out int Error_Code);
 
         [DllImport("ARC_Instrument_x64.dll", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Ansi)]
