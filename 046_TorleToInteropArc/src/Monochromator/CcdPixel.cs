@@ -22,7 +22,7 @@ namespace TorleTo.Interop.Arc.Monochromator
                                     double Left_Adj_Percent,
                                     double Center_Adj_Pixels,
                                     double Right_Adj_Percent,
-                                    out double Pixel_Map,
+                                    [Out] double[] Pixel_Map,
                                     out int Error_Code);
 
         /// <summary>
@@ -36,7 +36,7 @@ namespace TorleTo.Interop.Arc.Monochromator
                                     double Left_Adj_Percent,
                                     double Center_Adj_Pixels,
                                     double Right_Adj_Percent,
-                                    out double Pixel_Map,
+                                    [Out] double[] Pixel_Map,
                                     out int Error_Code);
 
         /// <summary>
@@ -50,7 +50,7 @@ namespace TorleTo.Interop.Arc.Monochromator
                                     double Left_Adj_Percent,
                                     double Center_Adj_Pixels,
                                     double Right_Adj_Percent,
-                                    out double Pixel_Map,
+                                    [Out] double[] Pixel_Map,
                                     out int Error_Code);
 
         /// <summary>
@@ -64,7 +64,7 @@ namespace TorleTo.Interop.Arc.Monochromator
                                     double Left_Adj_Percent,
                                     double Center_Adj_Pixels,
                                     double Right_Adj_Percent,
-                                    out double Pixel_Map,
+                                    [Out] double[] Pixel_Map,
                                     out int Error_Code);
 
         /// <summary>
@@ -78,7 +78,7 @@ namespace TorleTo.Interop.Arc.Monochromator
                                     double Left_Adj_Percent,
                                     double Center_Adj_Pixels,
                                     double Right_Adj_Percent,
-                                    out double Pixel_Map,
+                                    [Out] double[] Pixel_Map,
                                     out int Error_Code);
 
         /// <summary>
@@ -94,7 +94,7 @@ namespace TorleTo.Interop.Arc.Monochromator
                                     double Left_Adj_Percent,
                                     double Center_Adj_Pixels,
                                     double Right_Adj_Percent,
-                                    out double Pixel_Map,
+                                    [Out] double[] Pixel_Map,
                                     out int Error_Code);
         #endregion
 
@@ -111,9 +111,10 @@ namespace TorleTo.Interop.Arc.Monochromator
                                         double leftAdjustPercentage, 
                                         double centerAdjustPixels,
                                         double rightAdjustPercentage,
-                                        out double pixelMap,
+                                        out double[] pixelMap,
                                         out int errorCode)
         {
+           pixelMap = new double[numberOfXPixels];
            ARC_get_Mono_Pixel_Map_nm(
                                     monoEnum, 
                                     pixelSizeMicrons, 
@@ -121,7 +122,7 @@ namespace TorleTo.Interop.Arc.Monochromator
                                     leftAdjustPercentage,
                                     centerAdjustPixels, 
                                     rightAdjustPercentage,
-                                    out pixelMap,
+                                    pixelMap,
                                     out errorCode);
         }
 
@@ -132,9 +133,10 @@ namespace TorleTo.Interop.Arc.Monochromator
                                         double leftAdjustPercentage,
                                         double centerAdjustPixels,
                                         double rightAdjustPercentage,
-                                        out double pixelMap,
+                                        out double[] pixelMap,
                                         out int errorCode)
         {
+            pixelMap = new double[numberOfXPixels];
             ARC_get_Mono_Pixel_Map_ang(
                                     monoEnum,
                                     pixelSizeMicrons,
@@ -142,7 +144,7 @@ namespace TorleTo.Interop.Arc.Monochromator
                                     leftAdjustPercentage,
                                     centerAdjustPixels,
                                     rightAdjustPercentage,
-                                    out pixelMap,
+                                    pixelMap,
                                     out errorCode);
         }
 
@@ -153,9 +155,10 @@ namespace TorleTo.Interop.Arc.Monochromator
                                             double leftAdjustPercentage, 
                                             double centerAdjustPixels, 
                                             double rightAdjustPercentage,
-                                            out double pixelMap, 
+                                            out double[] pixelMap, 
                                             out int errorCode)
         {
+            pixelMap = new double[numberOfXPixels];
             ARC_get_Mono_Pixel_Map_eV(
                                         monoEnum, 
                                         pixelSizeMicrons, 
@@ -163,7 +166,7 @@ namespace TorleTo.Interop.Arc.Monochromator
                                         leftAdjustPercentage,
                                         centerAdjustPixels, 
                                         rightAdjustPercentage, 
-                                        out pixelMap,
+                                        pixelMap,
                                         out errorCode);
         }
 
@@ -173,9 +176,10 @@ namespace TorleTo.Interop.Arc.Monochromator
                                         double leftAdjustPercentage,
                                         double centerAdjustPixels,
                                         double rightAdjustPercentage,
-                                        out double pixelMap,
+                                        out double[] pixelMap,
                                         out int errorCode)
         {
+            pixelMap = new double[numberOfXPixels];
             ARC_get_Mono_Pixel_Map_micron(
                                         monoEnum, 
                                         pixelSizeMicrons, 
@@ -183,7 +187,7 @@ namespace TorleTo.Interop.Arc.Monochromator
                                         leftAdjustPercentage,
                                         centerAdjustPixels, 
                                         rightAdjustPercentage, 
-                                        out pixelMap,
+                                        pixelMap,
                                         out errorCode);
         }
 
@@ -197,9 +201,10 @@ namespace TorleTo.Interop.Arc.Monochromator
                                         double leftAdjustPercentage,
                                         double centerAdjustPixels,
                                         double rightAdjustPercentage,
-                                        out double pixelMap,
+                                        out double[] pixelMap,
                                         out int errorCode)
         {
+            pixelMap = new double[numberOfXPixels];
             ARC_get_Mono_Pixel_Map_absCM(
                                         monoEnum, 
                                         pixelSizeMicrons, 
@@ -207,7 +212,7 @@ namespace TorleTo.Interop.Arc.Monochromator
                                         leftAdjustPercentage,
                                         centerAdjustPixels, 
                                         rightAdjustPercentage, 
-                                        out pixelMap,
+                                        pixelMap,
                                         out errorCode);
         }
 
@@ -222,9 +227,10 @@ namespace TorleTo.Interop.Arc.Monochromator
                                             double leftAdjustPercentage,
                                             double centerAdjustPixels,
                                             double rightAdjustPercentage,
-                                            out double pixelMap,
+                                            out double[] pixelMap,
                                             out int errorCode)
         {
+            pixelMap = new double[numberOfXPixels];
             return ARC_get_Mono_Pixel_Map_relCM(
                                                 monoEnum, 
                                                 pixelSizeMicrons, 
@@ -233,7 +239,7 @@ namespace TorleTo.Interop.Arc.Monochromator
                                                 leftAdjustPercentage,
                                                 centerAdjustPixels,
                                                 rightAdjustPercentage,
-                                                out pixelMap,
+                                                pixelMap,
                                                 out errorCode);
         }
 
