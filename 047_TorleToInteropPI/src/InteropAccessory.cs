@@ -220,8 +220,7 @@ namespace TorleTo.Interop.PI
                     errResult = PicamAccessory_GetUnavailableAccessoryIDs(out accessoryPtr, out accessoryCount);
                     break;
                 case AccessoryGroups.AccessoriesOpen:
-                    errResult = PicamAccessory_GetOpenAccessories(out accessoryPtr, out accessoryCount);
-                    break;
+                    return GetOpenAccessoryIDList(out accessories);
                 default:
                     throw new InvalidOperationException("Unsupported Accessory Group!");
             }
@@ -249,6 +248,29 @@ namespace TorleTo.Interop.PI
             // reported even though the array was already filled.
             errResult = PicamAccessory_DestroyAccessoryIDs(accessoryPtr);
 
+            return errResult;
+        }
+
+        /// <summary>
+        /// The native open-accessories call returns handles, so each handle is resolved to its ID.
+        /// </summary>
+        private static PicamError GetOpenAccessoryIDList(out AccessoryIDStruct[] accessories)
+        {
+            accessories = null;
+            Int64[] handles;
+            PicamError errResult = GetOpenAccessoryDevices(out handles);
+            if (errResult != PicamError.None || handles.Length == 0)
+                return errResult;
+
+            var ids = new AccessoryIDStruct[handles.Length];
+            for (int i = 0; i < handles.Length; i++)
+            {
+                errResult = PicamAccessory_GetAccessoryID(handles[i], out ids[i]);
+                if (errResult != PicamError.None)
+                    return errResult;
+            }
+
+            accessories = ids;
             return errResult;
         }
 
