@@ -203,13 +203,16 @@ namespace TorleTo.Interop.PI
             int valCount = interopStruc.valueCount;
 
             result.valueCount = valCount;
-            // With a value count of zero this gives an empty array, and the copy below transfers
-            // nothing.
+            // With a value count of zero this gives an empty array, and the copy below is
+            // skipped.
             result.valuesArray = new double[valCount];
 
             // Copies valCount doubles from the native value list. valCount must not exceed what
             // the driver allocated.
-            Marshal.Copy(interopStruc.valuesArray, result.valuesArray, 0, valCount);
+            if (valCount > 0)
+            {
+                Marshal.Copy(interopStruc.valuesArray, result.valuesArray, 0, valCount);
+            }
 
             result.scope = interopStruc.scope;
             result.severity = interopStruc.severity;
