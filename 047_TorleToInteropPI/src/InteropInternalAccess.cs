@@ -102,7 +102,7 @@ namespace TorleTo.Interop.PI
             System.Int64 hcam,
             InteropNvramSection section,
             uint offset,
-            [In, MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.U1, SizeParamIndex = 3)]byte[] data,
+            [In, MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.U1, SizeParamIndex = 4)]byte[] data,
             int byte_count
             );
 
