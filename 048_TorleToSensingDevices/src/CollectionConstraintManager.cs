@@ -55,8 +55,8 @@ namespace TorleTo.SensingDevices
             hcam = cameraHandle;
             paramId = parameterId;
             constraintBuilder = new ConstraintFactory<T>(cameraHandle, paramId, ConstraintType.Collector, threadDispatcher);
-            // These read-only views wrap the live collections, so callers see every later Clear
-            // and Add.
+            // These read-only views wrap the live collections; the properties hand out copies of
+            // them, so a later Clear and Add does not reach a caller's enumeration.
             readOnlyCollectionConstraints = new ReadOnlyCollection<CollectionConstraint<T>>(collectionConstraints);
             ReadOnlyTypedConstraintCollection = new ReadOnlyCollection<Constraint<T>>(typedConstraintCollection);
             // Initialization must run after the builder and views exist, because it fills the
@@ -187,10 +187,13 @@ namespace TorleTo.SensingDevices
         {
             get
             {
-                // Every read rebuilds the collections from the device, so the returned view
+                // Every read rebuilds the collections from the device, so the returned copy
                 // reflects the current constraints.
-                Initialization();
-                return readOnlyCollectionConstraints;
+                lock (intPtrLock)
+                {
+                    Initialization();
+                    return new ReadOnlyCollection<CollectionConstraint<T>>(readOnlyCollectionConstraints.ToList());
+                }
             }
         }
 
@@ -200,8 +203,11 @@ namespace TorleTo.SensingDevices
         /// <returns>Return Typed Constraints</returns>
         protected override ReadOnlyCollection<Constraint<T>> GetTypedConstraintCollection()
         {
-            Initialization();
-            return ReadOnlyTypedConstraintCollection;
+            lock (intPtrLock)
+            {
+                Initialization();
+                return new ReadOnlyCollection<Constraint<T>>(ReadOnlyTypedConstraintCollection.ToList());
+            }
         }
 
         /// <summary>
