@@ -91,6 +91,7 @@ namespace TorleTo.SensingDevices
             PI.RegionsOfInterestConstraintStruct roiConstraint = new PI.RegionsOfInterestConstraintStruct();
             roiConstraint.scope = result.scope;
             roiConstraint.severity = result.severity;
+            roiConstraint.emptySet = result.emptySet;
 
             roiConstraint.serialOffsetConstraint = result.serialOffsetConstraint;
             roiConstraint.serialLengthConstraint = result.serialLengthConstraint;

@@ -62,5 +62,15 @@ namespace PeldaRa.Tests.TorleTo
             Assert.False(gate.IsValid(new Pulse(100, 5)));
             Assert.False(gate.IsValid(new Pulse(1000, 1000)));
         }
+
+        [Fact]
+        public void ARegionConstraintTheDeviceReportsEmptyStaysEmpty()
+        {
+            var builder = new RegionOfInterestConstraintBuilder(0, PI.ParameterName.RegionOfInterest);
+
+            var regions = builder.GetConstraints(new PI.InteropRegionsOfInterestConstraint { emptySet = 1, serialLengthConstraint = Range(1, 1024, 1), parallelLengthConstraint = Range(1, 256, 1) });
+
+            Assert.True(regions.IsEmptySet);
+        }
     }
 }
