@@ -78,7 +78,7 @@ namespace TorleTo.SpectralDevices
             set
             {
                 // atomic checks test->set
-                if (Interlocked.CompareExchange(ref this.busy, 0, 0) == 1)
+                if (Interlocked.CompareExchange(ref this.busy, 1, 0) == 1)
                 {
                     InvalidOperationException e =
                         new InvalidOperationException();
@@ -93,6 +93,7 @@ namespace TorleTo.SpectralDevices
                     {
                         ArgumentNullException e =
                             new ArgumentNullException();
+                        Interlocked.Exchange(ref this.busy, 0);
                         Logger.ReportException("ActionProperty::ActionValue ", e);
                         throw e;
                     }
@@ -125,7 +126,7 @@ namespace TorleTo.SpectralDevices
         public void SetActionValueAsync(T value)
         {
             // atomic checks test->set
-            if (Interlocked.CompareExchange(ref this.busy, 0, 0) == 1)
+            if (Interlocked.CompareExchange(ref this.busy, 1, 0) == 1)
             {
                 InvalidOperationException e =
                     new InvalidOperationException();
@@ -140,6 +141,7 @@ namespace TorleTo.SpectralDevices
                 {
                     ArgumentNullException e =
                         new ArgumentNullException("Action Property", "Input Error");
+                    Interlocked.Exchange(ref this.busy, 0);
                     Logger.ReportException("ActionProperty::SetActionValueAsync", e);
                     throw e;
                 }
@@ -199,6 +201,8 @@ namespace TorleTo.SpectralDevices
                         // or to do anything else with this command from this point
                         // forward
                        Interlocked.Exchange(ref this.busy, 0);
+                        if (IsSync)
+                            SyncClient.Set();
                         // Index 0 is the value placed in the parameter array by the setter.
                         T tmp = (T)command.GetParameters().GetValue(0);
                         InvokeActionValueCompleted(tmp, null, result, false);

@@ -68,5 +68,31 @@ namespace PeldaRa.Tests.TorleTo
             Assert.Equal(0, waiting.ActionValue);
             Assert.False(waiting.IsBusy);
         }
+
+        [Fact]
+        public void CancellingAQueuedBlockingSetReleasesItsCaller()
+        {
+            var gate = new ManualResetEventSlim();
+            var started = new ManualResetEventSlim();
+            var slow = new ActionProperty<int>(queue, (out int error, object[] p) => { started.Set(); gate.Wait(); error = 0; return true; }, 0, dispatcher);
+            var waiting = new ActionProperty<int>(queue, (out int error, object[] p) => { error = 0; return true; }, 0, dispatcher);
+            slow.SetActionValueAsync(1);
+            Assert.True(started.Wait(5000));
+            var caller = new Thread(() => waiting.ActionValue = 2) { IsBackground = true };
+            caller.Start();
+            // The caller queues its command behind the running one and waits.
+            Thread.Sleep(200);
+
+            try
+            {
+                Assert.True(waiting.Cancel());
+                Assert.True(caller.Join(5000));
+                Assert.Equal(0, waiting.ActionValue);
+            }
+            finally
+            {
+                gate.Set();
+            }
+        }
     }
 }
