@@ -297,9 +297,9 @@ namespace TorleTo.SpectralDevices
                                 if (monoPreOpenSerialCheck)
                                 {
                                     string serial = par_serialNum.ToString(CultureInfo.InvariantCulture);
-                                    // Called on the mono API even for filter wheels, overwriting
-                                    // the sb that the filter branch filled.
-                                    ArcInfor.GetPreOpenModelName(iCnt, sb, out errCode);
+                                    // Called on the mono API only for monochromators, since the
+                                    // filter branch already filled sb.
+                                    if (monoPreOpenValid) ArcInfor.GetPreOpenModelName(iCnt, sb, out errCode);
                                     var device
                                         = deviceManager.FindDeviceBySerialNumber(serial);
                                     if (device == null)
