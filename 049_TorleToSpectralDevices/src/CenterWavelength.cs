@@ -111,8 +111,8 @@ namespace TorleTo.SpectralDevices
         /// </summary>
         public void GratingPropertyChangedHandler(object sender, EventArgs Args)
         {
-            // If a driver read fails, the error text is built but not raised, and the unset output
-            // value becomes the new limit.
+            // If a driver read fails, the error text is built but not raised, and the previous
+            // limit is kept.
             double _maxWavelength = GetMaxWavelength();
             double _minWavelength = GetMinWavelength();
 
@@ -199,7 +199,10 @@ namespace TorleTo.SpectralDevices
             int ec;
 
             if (!MonoWaveLength.GetWavelengthMinNanometers(monoTag.MonoEnum, out wavelengthMin, out ec))
+            {
                 handleError(ec);
+                wavelengthMin = minWavelength;
+            }
 
             return wavelengthMin;
         }
@@ -223,7 +226,10 @@ namespace TorleTo.SpectralDevices
             double wavelengthMax;
 
             if (!MonoWaveLength.GetWavelengthCutoffNanometers(monoTag.MonoEnum, out wavelengthMax, out ec))
+            {
                 handleError(ec);
+                wavelengthMax = maxWavelength;
+            }
 
             return wavelengthMax;
         }
