@@ -80,6 +80,11 @@ class CrossProcessFileHelper
         private void AddDevice(XmlDocument xmlDoc, Tag toAdd, Boolean inUse, Boolean isConnected)
         {
             var root = xmlDoc.SelectSingleNode("/Spectral/Devices");
+            if (root == null && xmlDoc.DocumentElement == null)
+            {
+                xmlDoc.LoadXml(firstXmlAccess);
+                root = xmlDoc.SelectSingleNode("/Spectral/Devices");
+            }
 
             var newNode = xmlDoc.CreateElement("Device");
             newNode.InnerXml = "<InUse>" + (inUse ? "true" : "false") +
@@ -138,7 +143,7 @@ class CrossProcessFileHelper
             var xmlDoc = new XmlDocument();
             // A null resolver keeps external references in the file from being fetched.
             xmlDoc.XmlResolver = null;
-            // A missing file yields an empty document, so later lookups find nothing and writes
+            // A missing file yields an empty document, so later lookups find nothing and updates
             // are skipped.
             if (File.Exists(xpFilename_))
             {
