@@ -47,14 +47,14 @@ namespace TorleTo.SpectralDevices
         {
             if (this.ExitSlitChange != null)
             {
-                // Handlers are invoked twice: asynchronously through the delegate and again
-                // through the dispatcher.
+                // Handlers are invoked once: through the dispatcher when present, otherwise
+                // directly.
                 var eargs = new PropertyChangedEventArgs<OpticalPort>(this.exitSlit.ActionValue);
                 //-- No guarantee for any target threads
-                this.ExitSlitChange.BeginInvoke(this, eargs, null, null);
-
                 if (threadDispatcher != null)
                     threadDispatcher.BeginInvoke<PropertyChangedEventArgs<OpticalPort>>(FireExitSlitChange, eargs);
+                else
+                    FireExitSlitChange(eargs);
                 
             }
 
