@@ -24,7 +24,7 @@ namespace TorleTo.SpectralDevices
             if (!communication.OpenSerial(int.Parse(tag.SerialNumber, CultureInfo.InvariantCulture), out filterEnum, out reserved1, out reserved2))
                 throw new InvalidOperationException("ForceReopen failed to open FilterWheel!");
 
-            tag.MonoEnum = filterEnum;
+            monoEnum = filterEnum;
             return filterFactory_.RefreshDevice(this);
         }
 
