@@ -84,6 +84,8 @@ namespace TorleTo.SpectralDevices
                 monoDev.IsConnected = true;
                 monoDev.IsOpen = true;
                 monoDev.DeviceDetectedByScan = true;
+                try
+                {
                 // The model, port, optics and active turret are read before the components are
                 // built, because CreateGratingAndTurrets uses the ActiveTurret field set by
                 // GetActiveTurret.
@@ -105,6 +107,13 @@ namespace TorleTo.SpectralDevices
                 CreateFilters(monoDev, monoEnum, threadDispatcher);
                 CreateCenterWaveLength(monoDev, monoEnum, threadDispatcher);
                 CreateShutter(monoDev, monoEnum, threadDispatcher);
+                }
+                catch
+                {
+                    ArcComm.Close(monoEnum, out errCode);
+                    monoDev.IsOpen = false;
+                    throw;
+                }
             }
         }
 
