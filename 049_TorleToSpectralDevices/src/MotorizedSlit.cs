@@ -29,7 +29,7 @@ namespace TorleTo.SpectralDevices
         private ActionProperty<int> width;
         private int slitWidth;
         /// <summary>
-        /// Zero means unknown; it is cached once, in the constructor.
+        /// Zero means unknown; it is cached once the device reports a non-zero maximum.
         /// </summary>
         private int maxWidth;
         private readonly CommandQueue cmdQueue;
@@ -115,7 +115,7 @@ namespace TorleTo.SpectralDevices
         {
             get
             {
-                // Result is not cached here, so while maxWidth is 0 every read queries the device
+                // Result is cached here, so while maxWidth is 0 every read queries the device
                 // again.
                 if (maxWidth == 0)
                 {
@@ -127,6 +127,7 @@ namespace TorleTo.SpectralDevices
                         APISlit.GetMax(Infor.monoEnum, Infor.Location, out max, out min);
                     }
                     
+                    maxWidth = max;
                     return max;
 
                 }
@@ -258,7 +259,7 @@ namespace TorleTo.SpectralDevices
         {
             // A slit whose maximum is still 0 refuses every width, so no move happens without a
             // known range.
-            if (maxWidth == 0)
+            if (MaximumWidth == 0)
             {
                 var tOutOfRangeException = new ArgumentOutOfRangeException("MotorizedSlit", width, new System.Text.StringBuilder("Slit Max Uninitialized").ToString());
                 throw tOutOfRangeException;
