@@ -569,6 +569,9 @@ namespace TorleTo.SpectralDevices
 
                             os.DeviceDetectedByScan = true;
 
+                            os.CurrentGrating = XmlConvert.ToInt32(currentGrating);
+                            os.FocusMicRange = XmlConvert.ToDouble(focusRange);
+
                             dm.AddDevice(os);
                         }
                         else
