@@ -46,6 +46,19 @@ namespace PeldaRa.Tests.TorleTo
         }
 
         [Fact]
+        public void ABinaryProcessWithAConstantInputTakesTheFormatOfTheOtherInput()
+        {
+            var offset = new PointwiseBinaryDataProcess(PointwiseBinaryOperation.Subtraction, Previous(-1), ConstantValueDataSource.Create(100), new DataProcess[0]);
+            var scale = new PointwiseBinaryDataProcess(PointwiseBinaryOperation.Multiplication, ConstantValueDataSource.Create(2.5), Previous(-1), new DataProcess[] { offset });
+            var formula = new DataProcessFormula(new DataProcess[] { offset, scale });
+
+            var output = formula.GetOutputInfo(Input, null);
+
+            Assert.Equal(100, output.Item1.RegionFormats[0].Width);
+            Assert.Equal(DataProcessDetails.ModifiesData, output.Item3);
+        }
+
+        [Fact]
         public void FrameFlowsJoinAtTheirFirstCommonFrameOrNotAtAll()
         {
             // Outputs at frames 3, 5, 7, ... and at 3, 4, 5, ...: joined they keep 3, 5, 7, ...

@@ -101,8 +101,8 @@ namespace TorleTo.DataProcessing
 			foreach (DataProcess process in this.Items)
 			{
 				Tuple<FrameDataFormat, SensorDataFormat, DataProcessDetails> primaryInput = GetInputInfo(process.PrimaryInputSource, history);
-				FrameDataFormat primaryFormat = process.GetOutputFrameFormat(primaryInput.Item1, initialFrameFormat, initialSensorFormat);
-				SensorDataFormat primarySensor = process.GetOutputSensorFormat(primaryInput.Item2, initialFrameFormat, initialSensorFormat);
+				FrameDataFormat primaryFormat = process.GetOutputFrameFormat(primaryInput != null ? primaryInput.Item1 : null, initialFrameFormat, initialSensorFormat);
+				SensorDataFormat primarySensor = process.GetOutputSensorFormat(primaryInput != null ? primaryInput.Item2 : null, initialFrameFormat, initialSensorFormat);
 
 				DataProcessDetails primaryDetails;
 				PointwiseBinaryDataProcess pwProcess = process as PointwiseBinaryDataProcess;
@@ -119,7 +119,9 @@ namespace TorleTo.DataProcessing
 					// For pointwise binary operations the details follow whichever input decides
 					// the output, e.g. the larger of the two.
 					bool isLarger = PointwiseBinaryDataProcess.IsOutputBasedOnPrimaryInputSource(pwProcess.Operation, pwProcess.PrimaryInputSource, pwProcess.SecondaryInputSource, pwProcess.PreviousProcesses, initialFrameFormat, initialSensorFormat);
-					primaryDetails = (isLarger ? primaryInput.Item3 : secondaryInput.Item3) | process.Details;
+					DataProcessDetails primaryInputDetails = primaryInput != null ? primaryInput.Item3 : DataProcessDetails.None;
+					DataProcessDetails secondaryInputDetails = secondaryInput != null ? secondaryInput.Item3 : DataProcessDetails.None;
+					primaryDetails = (isLarger ? primaryInputDetails : secondaryInputDetails) | process.Details;
 				}
 
 				history.Add(Tuple.Create(primaryFormat, primarySensor, primaryDetails));
