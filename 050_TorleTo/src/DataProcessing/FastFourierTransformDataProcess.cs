@@ -108,8 +108,8 @@ namespace TorleTo.DataProcessing
 
             // An inverse transform can only report sensor regions when it is given the pre-forward
             // format and every region, after binning, already has power-of-two sides. Padding
-            // would then have added nothing to undo. Input that is not null also gives null.
-            if (input == null && forwardFFTInputFormat != null &&
+            // would then have added nothing to undo. Input that is null also gives null.
+            if (input != null && forwardFFTInputFormat != null &&
                 forwardFFTInputFormat.Regions.All(LayoutIsPowerOf2))
             {
                 return forwardFFTInputFormat;
