@@ -408,6 +408,10 @@ namespace TorleTo.DataStorage
             {
                 return DefectMapFileInfoError.FileNotAccessible;
             }
+            catch (UnauthorizedAccessException)
+            {
+                return DefectMapFileInfoError.FileNotAccessible;
+            }
             catch (ParseException parseException)
             {
                 parseErrorLineNumber = parseException.LineNumber;
