@@ -554,6 +554,6 @@ namespace TorleTo.SupportServices.Validation
 		double incrementOutputFrequency_;
 		int maximumModulationsCount_;
 
-		string cannotValidateError_ = String.Empty;
+		string cannotValidateError_ = "Defined duration range is invalid.";
 	}
 }
