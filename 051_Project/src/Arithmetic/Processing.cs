@@ -254,10 +254,15 @@ namespace Project.Arithmetic
                         });
                     }).ContinueWith((task) =>
                     {
-                        task.Wait();
-
-                        Application.UserInterface.DeactivateStatusBar();
-                        IsFinished = true;
+                        try
+                        {
+                            task.Wait();
+                        }
+                        finally
+                        {
+                            Application.UserInterface.DeactivateStatusBar();
+                            IsFinished = true;
+                        }
                     }, uiScheduler);
 
                     while (IsFinished == false)
