@@ -126,9 +126,15 @@ namespace Project.BackgroundSubtraction
 				}).ContinueWith((task) =>
 				{
 					// Wait rethrows any exception from the parallel loop as an AggregateException.
-					task.Wait();
-					Application.UserInterface.DeactivateStatusBar();
-					IsFinished = true;
+					try
+					{
+						task.Wait();
+					}
+					finally
+					{
+						Application.UserInterface.DeactivateStatusBar();
+						IsFinished = true;
+					}
 				}, uiScheduler);
 				// Process returns only after the continuation sets IsFinished. Meanwhile, DoEvents
 				// keeps messages flowing on the calling thread.
