@@ -354,9 +354,8 @@ namespace BRARARIO.Hardware.PowerBoard
             foreach (Mirror mirror in mirrors)
             {
                 string id = mirror.GetCompleteID();
-                // The device ID is compared as is, without stripping "COM", so mirrors on serial
-                // devices are not found by number here.
-                if (mirror.ParentDevice.ID == ID)
+                // "COM" is stripped from the device ID before comparing.
+                if (mirror.ParentDevice.ID.Replace("COM", string.Empty) == ID)
                     if (mirror.ID == mirrorIndex) return mirror;
             }
             return null;
@@ -392,8 +391,8 @@ namespace BRARARIO.Hardware.PowerBoard
             List<Shutter> shutters = GetShutters();
             foreach (Shutter shutter in shutters)
             {
-                // The device ID is compared without stripping "COM".
-                if (shutter.ParentDevice.ID == ID)
+                // "COM" is stripped from the device ID before comparing.
+                if (shutter.ParentDevice.ID.Replace("COM", string.Empty) == ID)
                     if (shutter.ID == index) return shutter;
             }
             return null;
@@ -457,7 +456,7 @@ namespace BRARARIO.Hardware.PowerBoard
             List<Output> outputs = GetOutputs();
             foreach (Output output in outputs)
             {
-                if (output.ParentDevice.ID == ID)
+                if (output.ParentDevice.ID.Replace("COM", string.Empty) == ID)
                     if (output.ID == index) return output;
             }
             return null;
