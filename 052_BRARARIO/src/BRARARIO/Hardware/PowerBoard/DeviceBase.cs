@@ -114,8 +114,9 @@ namespace BRARARIO.Hardware.PowerBoard
             catch (Exception ex)
             {
                 Logfile.AddString("PowerBoard.Device: " + ex.Message);
-                // On failure isOpen is reset, but a serial port already opened stays open.
+                // On failure isOpen is reset and a serial port already opened is closed.
                 isOpen = false;
+                try { if (UseComPort && (serialPort != null)) serialPort.Close(); } catch (Exception) { }
                 return false;
             }
         }
