@@ -121,13 +121,14 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
             {
                 MotorAlignment motorX = null;
                 MotorAlignment motorY = null;
-                // When the pair is not found, nothing moves but true is still returned, unlike
+                // When the pair is not found, nothing moves and false is returned, as in
                 // HomeComplete and StopComplete.
                 if (GetBothMotors(ref motorX, ref motorY))
                 {
                     if (!motorX.MoveTo(xPos, waitForFinished)) throw new Exception();
                     if (!motorY.MoveTo(yPos, waitForFinished)) throw new Exception();
                 }
+                else return false;
                 return true;
             }
             catch (Exception)
