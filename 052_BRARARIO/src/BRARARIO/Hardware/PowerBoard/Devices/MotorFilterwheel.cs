@@ -72,7 +72,7 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
         {
             // Homing puts both discs back on the first combination, so the tracked combination is
             // reset to match.
-            LastUsedFilterwheelCombination = Settings.PossibleCombinations.FirstOrDefault();
+            LastUsedFilterwheelCombination = Settings.PossibleCombinations?.FirstOrDefault();
 
             return base.Home(waitForFinished);
         }
