@@ -106,6 +106,15 @@ namespace PeldaRa.Tests.PowerBoard
         }
 
         [Fact]
+        public void NdSegmentReadsBackTheSlotItWasSentTo()
+        {
+            MotorND_Linear nd = new MotorND_Linear(null, 1);
+            nd.Settings.Type = MotorND_LinearType.Segments;
+            // Filter "0.2" sits one ninth of a turn past filter "0.1" at 0: 4800 / 9 = 533.3 steps, so the motor is sent to 533.
+            Assert.Equal(0.2, nd.CalcNDValueByMotorPosition(533));
+        }
+
+        [Fact]
         public void OutputSetToCalibrationLampIsFoundByItsType()
         {
             Output output = boards.GetOutputByCompleteID("dev23;output2");

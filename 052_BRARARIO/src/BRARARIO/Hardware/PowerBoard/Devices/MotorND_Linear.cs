@@ -196,10 +196,13 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
                         mot1.MoveTo(pos1, waitForFinished);
                         mot2.MoveTo(pos2, waitForFinished);
                     }
+                    else
+                        return false;
                 }
+                else
+                    return false;
 
-                // Also returns true when the pair is not found or the value cannot be converted,
-                // even though nothing has moved.
+                // Returns true only after both motors have been sent to their positions.
                 return true;
             }
             catch (Exception)
@@ -319,9 +322,9 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
                             return 0;
 
                         // Inverse of the segment map, e.g. 2/9 of a revolution gives slot 3;
-                        // truncation means a position a little short of a slot boundary reads as
-                        // the slot before it.
-                        int index = (int)(((double)motorPosition / (double)Parameters.StepsPerRevolution) * 9.0) + 1;
+                        // rounding means a position a little short of a slot boundary reads as
+                        // that slot.
+                        int index = (int)Math.Round(((double)motorPosition / (double)Parameters.StepsPerRevolution) * 9.0) + 1;
 
                         if (index < 0)
                             index = 0;
