@@ -106,12 +106,13 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
                     else if (y == null)
                         return 1;
                     else
-                        return x.Value > y.Value ? 1 : -1;
+                        return x.Value.CompareTo(y.Value);
                 });
 
-                // Index 7 refers to slots of SegmentsFilterStrings, so "infinite" maps to slot 7
-                // on both motors rather than to the "infinite" entry of that list.
-                combinations.Add(new MotorFilterwheelCombination() { Name = "infinite", Value = double.PositiveInfinity, Index1 = 7, Index2 = 7 });
+                // Indices refer to slots of SegmentsFilterStrings, so "infinite" maps to the
+                // "infinite" entry of that list on both motors.
+                int infiniteIndex = Array.IndexOf(SegmentsFilterStrings, "infinite");
+                combinations.Add(new MotorFilterwheelCombination() { Name = "infinite", Value = double.PositiveInfinity, Index1 = infiniteIndex, Index2 = infiniteIndex });
 
                 SegmentsPossibleCombinations = combinations.ToArray();
                 return true;
