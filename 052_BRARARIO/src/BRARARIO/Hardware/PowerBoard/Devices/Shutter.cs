@@ -123,8 +123,8 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
         }
 
         /// <summary>
-        /// True only when a nonzero lock ID differs from our LockByte; an unreadable lock (-1) also
-        /// counts as another client's lock.
+        /// True only when a nonzero lock ID differs from our LockByte; an unreadable lock (-1)
+        /// counts as not locked.
         /// </summary>
         public bool IsLockedByOtherConnection
         {
@@ -134,7 +134,7 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
                 {
                     int i = GetLockID();
                     // Zero means no client holds the lock.
-                    if (i == 0)
+                    if (i == 0 || i == -1)
                         return false;
                     if (i != ParentDevice.parentBoard.LockByte)
                         return true;
