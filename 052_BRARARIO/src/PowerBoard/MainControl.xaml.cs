@@ -116,6 +116,8 @@ public partial class MainControl : UserControl
                     else
                         laserStatusControls[i].Text = "off";
                 }
+                else
+                    laserStatusControls[i].Text = "failed";
             }
             catch (Exception ex)
             {
@@ -280,10 +282,10 @@ public partial class MainControl : UserControl
         string content = System.Text.Encoding.Default.GetString(data);
         // The buffer is zero-filled past the bytes read, so the search for a zero byte finds where
         // the data ends unless the buffer came back full.
-        var end = content.IndexOf(endString);
+        var end = content.IndexOf(endString, StringComparison.Ordinal);
         if (end < 0)
         { 
-            end = content.IndexOf("\0");
+            end = content.IndexOf("\0", StringComparison.Ordinal);
         }
 
         content = content.Substring(0, end);
