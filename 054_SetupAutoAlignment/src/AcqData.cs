@@ -97,8 +97,8 @@ namespace Setup.AutoAlignment
             double min = GetMinWithoutZero();
             double max = GetMaxWithoutZero();
             double diff = max - min;
-            // When every positive value is equal, diff is zero and the factor becomes infinite.
-            double factor = 255.0 / diff;
+            // When every positive value is equal, diff is zero and the factor is zero, so those cells map to black.
+            double factor = diff != 0 ? 255.0 / diff : 0;
             Frame blurred = GetSmoothedFrame();
             int dataIndex = 0;
 
