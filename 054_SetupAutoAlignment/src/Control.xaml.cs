@@ -250,7 +250,8 @@ namespace Setup.AutoAlignment
                 {
                     // SetWavelength needs a selected setup; CurrentSetup is null when no
                     // AcquisitionControl was assigned.
-                    devAlign1.SetWavelength(CurrentSetup.LaserWavelength);
+                    if(CurrentSetup != null)
+                        devAlign1.SetWavelength(CurrentSetup.LaserWavelength);
                     if(motorAlign1X != null && motorAlign1Y != null)
                     {
                         ctrlGroup1.IsEnabled = true;
@@ -275,7 +276,8 @@ namespace Setup.AutoAlignment
             {
                 if(devAlign2.Open())
                 {
-                    devAlign2.SetWavelength(CurrentSetup.LaserWavelength);
+                    if(CurrentSetup != null)
+                        devAlign2.SetWavelength(CurrentSetup.LaserWavelength);
                     if(motorAlign2X != null && motorAlign2Y != null)
                     {
                         ctrlGroup2.IsEnabled = true;
@@ -391,7 +393,7 @@ namespace Setup.AutoAlignment
                 CurrentDetector.SetParameterValue(eParameters.EnableCosmicRayRemovalFilter, true, true);
                 //Setup detector
                 if(!CurrentDetector.SetupAcquisition())
-                    throw new Exception();
+                    throw new Exception("Detector setup failed");
 
                 //Do search job with every pinhole
                 for(int i = 0; i < Global.Settings.AlignPinhole.PinholeIndices.Length; i++)
@@ -409,15 +411,17 @@ namespace Setup.AutoAlignment
                                 CurrentDetector,
                                 Global.Settings.AlignPinhole,
                                 ctrlAlignPinholeCurrentValue))
-                        throw new Exception();
+                        return;
                     // A stop between pinholes is detected here; it is also caught inside
-                    // DoAlignJob, which then returns false.
+                    // DoAlignJob, which then shows it and returns false.
                     if(doLoop == false)
-                        throw new Exception();
+                        return;
                 }
             }
-            catch(Exception)
-            {}
+            catch(Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
             finally
             {
                 //Setup settings for detector
@@ -453,7 +457,7 @@ namespace Setup.AutoAlignment
                 //Exposure time down
                 CurrentDetector.SetParameterValue(eParameters.ExposureTimeMilliseconds, 5);
                 if(!CurrentDetector.SetupAcquisition())
-                    throw new Exception();
+                    throw new Exception("Detector setup failed");
 
                 //Do search job
                 DoRamanJob(
@@ -464,8 +468,10 @@ namespace Setup.AutoAlignment
                     100,
                     3000);
             }
-            catch(Exception)
-            {}
+            catch(Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
             finally
             {
                 //Setup settings for detector
@@ -482,6 +488,8 @@ namespace Setup.AutoAlignment
             //Get current positions
             double? pos1;
             double? pos2;
+            if(motorAlign1X == null || motorAlign1Y == null)
+                return;
             pos1 = motorAlign1X.GetPosition();
             pos2 = motorAlign1Y.GetPosition();
 
@@ -504,6 +512,8 @@ namespace Setup.AutoAlignment
             //Get current positions
             double? pos1;
             double? pos2;
+            if(motorAlign2X == null || motorAlign2Y == null)
+                return;
             pos1 = motorAlign2X.GetPosition();
             pos2 = motorAlign2Y.GetPosition();
 
@@ -524,6 +534,8 @@ namespace Setup.AutoAlignment
             //Get current positions
             double? pos1;
             double? pos2;
+            if(motorAlignPinholeX == null || motorAlignPinholeY == null)
+                return;
             pos1 = motorAlignPinholeX.GetPosition();
             pos2 = motorAlignPinholeY.GetPosition();
 
@@ -544,6 +556,8 @@ namespace Setup.AutoAlignment
             //Get current positions
             double? pos1;
             double? pos2;
+            if(motorAlignEntranceX == null || motorAlignEntranceY == null)
+                return;
             pos1 = motorAlignEntranceX.GetPosition();
             pos2 = motorAlignEntranceY.GetPosition();
 
@@ -907,7 +921,10 @@ namespace Setup.AutoAlignment
 
             //Checks
             if(motX == null || motY == null)
-                throw new Exception("Alignment motors missing!");
+            {
+                MessageBox.Show("Alignment motors missing!");
+                return false;
+            }
 
             //Build AcqData frame
             AcqData acqData = new AcqData(
@@ -1257,39 +1274,47 @@ namespace Setup.AutoAlignment
 
                 //Create finish flag
                 bool isFinished = false;
+                Exception taskError = null;
 
                 //Do job
                 Task.Factory.StartNew(() =>
                 {
                     //Open first slit aperture
                     PeldaRa.Hardware.Spectrometer.Slit slitSpectrEntrance = CurrentSetup.GetUsedSpectrometers()[0].GetSlitEntrance();
-                    if(slitSpectrEntrance != null)
-                        slitSpectrEntrance.Position = slitValueY;
-                    // Y is swept before X. The fine pass uses the same order and starts from the
-                    // positions the rough pass left the motors at.
-                    yBestPos = DoSingleRamanJob(motY, (int)motY.GetPosition().Value, settings.RangeRough, numSteps);
-                    if(slitSpectrEntrance != null)
+                    try
                     {
-                        slitSpectrEntrance.Position = slitValueX;
-                    }
-                    xBestPos = DoSingleRamanJob(motX, (int)motX.GetPosition().Value, settings.RangeRough, numSteps);
+                        if(slitSpectrEntrance != null)
+                            slitSpectrEntrance.Position = slitValueY;
+                        // Y is swept before X. The fine pass uses the same order and starts from the
+                        // positions the rough pass left the motors at.
+                        yBestPos = DoSingleRamanJob(motY, (int)motY.GetPosition().Value, settings.RangeRough, numSteps);
+                        if(slitSpectrEntrance != null)
+                        {
+                            slitSpectrEntrance.Position = slitValueX;
+                        }
+                        xBestPos = DoSingleRamanJob(motX, (int)motX.GetPosition().Value, settings.RangeRough, numSteps);
 
-                    if(settings.FineIsEnabled)
-                    {
-                        yBestPos = DoSingleRamanJob(motY, (int)motY.GetPosition().Value, settings.RangeFine, settings.StepsFine);
-                        xBestPos = DoSingleRamanJob(motX, (int)motX.GetPosition().Value, settings.RangeFine, settings.StepsFine);
+                        if(settings.FineIsEnabled)
+                        {
+                            yBestPos = DoSingleRamanJob(motY, (int)motY.GetPosition().Value, settings.RangeFine, settings.StepsFine);
+                            xBestPos = DoSingleRamanJob(motX, (int)motX.GetPosition().Value, settings.RangeFine, settings.StepsFine);
+                        }
                     }
-
-                    if(slitSpectrEntrance != null)
+                    finally
                     {
-                        // The slit is restored to the stage's entrance value, and only when that
-                        // value is known.
-                        int? tmpVal = CurrentSetup.GetUsedSpectrometers()[0].Stage.GetEntranceSlitValue();
-                        if(tmpVal != null)
-                            slitSpectrEntrance.Position = tmpVal.Value;
+                        if(slitSpectrEntrance != null)
+                        {
+                            // The slit is restored to the stage's entrance value, and only when that
+                            // value is known.
+                            int? tmpVal = CurrentSetup.GetUsedSpectrometers()[0].Stage.GetEntranceSlitValue();
+                            if(tmpVal != null)
+                                slitSpectrEntrance.Position = tmpVal.Value;
+                        }
                     }
                 }).ContinueWith(t =>
                 {
+                    if(t.Exception != null)
+                        taskError = t.Exception.GetBaseException();
                     isFinished = true;
                     //Do ending (in main thread)
                 }, TaskScheduler.FromCurrentSynchronizationContext());
@@ -1299,6 +1324,10 @@ namespace Setup.AutoAlignment
                 {
                     PeldaRa.Library.Global.application.DoEvents();
                 }
+
+                //Exception must be thrown here on main thread not sub thread
+                if(taskError != null)
+                    throw new Exception(taskError.Message);
 
                 Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
@@ -1347,10 +1376,10 @@ namespace Setup.AutoAlignment
             int xBestPos = startPosition;
             // The sweep covers startPosition ± range in steps of 2*range/numStep, using integer
             // division. Example: range 100, numStep 8 gives jumpUnits 25 and nine points, 75 apart
-            // on each side of the start. If 2*range is smaller than numStep, jumpUnits becomes 0
-            // and the loop never advances; numStep 0 throws DivideByZeroException.
+            // on each side of the start. If 2*range is smaller than numStep, jumpUnits is raised
+            // to 1; numStep 0 throws DivideByZeroException.
             int defRange = range * 2;
-            int jumpUnits = defRange / numStep;
+            int jumpUnits = System.Math.Max(1, defRange / numStep);
             List<Point> points = new List<Point>();
             for(int i = (startPosition - range); i <= (startPosition + range); i += jumpUnits)
             {
