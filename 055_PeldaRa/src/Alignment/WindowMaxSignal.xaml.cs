@@ -119,6 +119,9 @@ namespace Alignment
 
                 doLoop = true;
 
+                btnStart.IsEnabled = false;
+                btnStop.IsEnabled = true;
+
                 bool isFinished = false;
 
                 //lets make the loop
@@ -290,10 +293,14 @@ namespace Alignment
             catch (Exception ee)
             {
                 // After Stop, doLoop is false and the abort error is shown; while doLoop is still
-                // true, errors are suppressed.
+                // true, the error is shown as a failure.
                 if (!doLoop)
                 {
                     MessageBox.Show(ee.Message);
+                }
+                else
+                {
+                    MessageBox.Show(ee.Message, "Raman Alignment", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
             }
 
