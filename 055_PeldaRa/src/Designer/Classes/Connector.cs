@@ -111,6 +111,8 @@ namespace PeldaRa.Designer.Classes
         /// </summary>
         protected override Size ArrangeOverride(Size finalSize)
         {   
+            if (connectorElement == null)
+                return finalSize;
             Point p = GetRelativePosition();
             p.X-=(connectorElement.DesiredSize.Width/ 2);
             p.Y-=(connectorElement.DesiredSize.Height);
