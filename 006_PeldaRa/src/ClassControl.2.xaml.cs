@@ -91,7 +91,11 @@ namespace PeldaRa
                             acqControl.StartThread();
                         }
                         else
+                        {
                             acqControl.OnExitAcquire -= acqControl_OnExitAcquire;
+                            parent.settings.IsEnabled = ctrlEnabled.IsChecked.Value;
+                            parent.SaveSettings();
+                        }
 
                         // Runs immediately, before the acquisition finishes.
                         parent.CheckSettings();
@@ -110,6 +114,8 @@ namespace PeldaRa
                                 // Unsubscribes first so later acquisitions do not overwrite the
                                 // reference.
                                 acqControl.OnExitAcquire -= acqControl_OnExitAcquire;
+                                if (selectedDetector != null)
+                                    selectedDetector.SetParameterValue(Hardware.Detector.eParameters.CAPTURE_FOCUS_IMAGE, false, true);
                                 if ((acqControl.Document != null) && (acqControl.Document.HasData) &&
                                     (selectedDetector != null) && (acqControl.SettingsControl != null) &&
                                     (acqControl.SettingsControl.SelectedSetup != null))
@@ -124,6 +130,11 @@ namespace PeldaRa
                                     parent.settings.Filename = filename;
                                     // Restores the enablement from the checkbox, undoing the
                                     // temporary disable made before acquiring.
+                                    parent.settings.IsEnabled = ctrlEnabled.IsChecked.Value;
+                                    parent.SaveSettings();
+                                }
+                                else
+                                {
                                     parent.settings.IsEnabled = ctrlEnabled.IsChecked.Value;
                                     parent.SaveSettings();
                                 }
