@@ -92,6 +92,7 @@ namespace PeldaRa
                         }
                         else
                         {
+                            acqControl.OnExitAcquire -= acqControl_OnExitAcquire;
                             parent.settings.IsEnabled = ctrlEnabled.IsChecked.Value;
                             parent.SaveSettings();
                         }
