@@ -69,8 +69,8 @@ namespace Analysis.DataView.Peakshift_Parabolic
 
             if (Global.Settings.Parabolic.UseReference)
             {
-                double stressPointTrans = Global.Settings.Parabolic.ReferencePosition;
-                double stressPointTrans2 = interpolationBackwards.GetValue(PeldaRa.Library.Math.Conversion.ChangeUnit(stressPointTrans, ParentDocument.xCalibration.Unit, ParentDocument.xCalibration.DisplayUnit, ParentDocument.xCalibration.LaserWave), false);
+                double stressPointTrans = PeldaRa.Library.Math.Conversion.ChangeUnit(Global.Settings.Parabolic.ReferencePosition, ParentDocument.xCalibration.DisplayUnit, ParentDocument.xCalibration.Unit, ParentDocument.xCalibration.LaserWave);
+                double stressPointTrans2 = interpolationBackwards.GetValue(stressPointTrans, false);
                 stressPointTrans2 = frame.GetStressPoint((int)stressPointTrans2, yPos);  // workaround
                 double stressPointDest2 = interpolation.GetValue(stressPointTrans2, false);
                 // Both positions are shifted by the same offset between the configured and the
