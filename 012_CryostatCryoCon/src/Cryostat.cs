@@ -173,6 +173,7 @@ namespace Cryostat.CryoCon
 
         public override bool Stop()
         {
+            if (port == null || !port.IsOpen) return false;
             port.WriteLine("stop");
             return true;
         }
