@@ -74,6 +74,11 @@ namespace Cryostat
             portNames.Insert(0, "USB");
             foreach (var port in portNames)
             {
+                // The link is shared, so probing would reopen and then close the link of a stage
+                // that is in use.
+                if (Cryostats.Any(s => s.IsOpen))
+                    continue;
+
                 Cryostat c = new Cryostat(this);
                 c.Settings.CommunicationPort = port;
                 if (c.Open())
