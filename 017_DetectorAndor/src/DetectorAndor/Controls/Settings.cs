@@ -148,9 +148,10 @@ namespace DetectorAndor.Controls
             }
             set
             {
-                // The setter always selects index 1 and ignores the value assigned, so assigning
-                // false does not change the mode.
-                ctrlShutter.ctrlMode.SelectedIndex = 1;
+                // True selects index 1; false moves off index 1 to the first mode and keeps any
+                // other mode already selected.
+                if (value) ctrlShutter.ctrlMode.SelectedIndex = 1;
+                else if (ctrlShutter.ctrlMode.SelectedIndex == 1) ctrlShutter.ctrlMode.SelectedIndex = 0;
             }
         }
 
