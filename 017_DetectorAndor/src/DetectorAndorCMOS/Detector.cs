@@ -1027,18 +1027,18 @@ namespace DetectorAndorCMOS
 
         /// <summary>
         /// The properties file name drops colons, so a drive letter does not end up inside the file
-        /// name; a local copy is deleted and only the folder copy is read.
+        /// name; a local copy is moved into the folder and only the folder copy is read.
         /// </summary>
         public bool LoadProperties()
         {
             string filename = Assembly.GetExecutingAssembly().Location.Replace(".dll", "_" + Name + ".properties");
             filename = filename.Replace(":", "");
-            if (!string.IsNullOrEmpty(SettingsFilename)) filename = SettingsFilename;
+            if (!string.IsNullOrEmpty(SettingsFilename)) filename = Path.ChangeExtension(SettingsFilename, ".properties");
             FileInfo info = new FileInfo(filename);
             if (File.Exists(filename))
             {
                 string newname = PeldaRa.Library.Global.SettingsCamerasPath + info.Name;
-                if (File.Exists(filename)) File.Delete(filename);
+                File.Move(filename, newname);
             }
             filename = PeldaRa.Library.Global.SettingsCamerasPath + info.Name;
             if (File.Exists(filename))
@@ -1053,7 +1053,7 @@ namespace DetectorAndorCMOS
         {
             string filename = Assembly.GetExecutingAssembly().Location.Replace(".dll", "_" + Name + ".properties");
             filename = filename.Replace(":", "");
-            if (!string.IsNullOrEmpty(SettingsFilename)) filename = SettingsFilename;
+            if (!string.IsNullOrEmpty(SettingsFilename)) filename = Path.ChangeExtension(SettingsFilename, ".properties");
             FileInfo info = new FileInfo(filename);
             filename = PeldaRa.Library.Global.SettingsCamerasPath + info.Name;
             XmlSerializationHelper.Serialize(filename, this.Properties);
