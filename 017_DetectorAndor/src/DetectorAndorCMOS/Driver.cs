@@ -81,6 +81,7 @@ namespace DetectorAndorCMOS
         {
              AndorSDK.FinaliseLibrary();
              AndorSDK.AT_FinaliseUtilityLibrary();
+             IsOpen = false;
              return true;
         }
 
