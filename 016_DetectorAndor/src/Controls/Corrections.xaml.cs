@@ -62,6 +62,10 @@ namespace DetectorAndor.Controls
                 pixelDefects = new List<PixelDefect>(this.detector.Properties.PixelDefects);
                 listDefects.Items.Clear();
             }
+            else
+            {
+                pixelDefects = new List<PixelDefect>();
+            }
             UpdateListDefects();
         }
 
@@ -131,6 +135,8 @@ namespace DetectorAndor.Controls
             {
                 // Save stores the defects in the properties and also writes the settings, so both
                 // files stay in step.
+                if (detector == null)
+                    return;
                 detector.Properties.PixelDefects = pixelDefects.ToArray();
                 detector.SaveProperties();
                 detector.SaveSettings();
