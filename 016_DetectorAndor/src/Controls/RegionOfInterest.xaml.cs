@@ -163,6 +163,9 @@ namespace DetectorAndor.Controls
 
         private void popupRowsBinnedCenter_PopupOpening(object sender, ActiproSoftware.Windows.CancelRoutedEventArgs e)
         {
+            if (detector == null)
+                return;
+
             // The presets are cut to what fits the chip. A height of 50 offers 1 and 10, a height
             // of 512 offers 1, 10, 100 and 512.
             int Height = (int)detector.Properties.ChipInfo.Size.Height;
