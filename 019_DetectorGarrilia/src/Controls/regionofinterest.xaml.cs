@@ -210,6 +210,8 @@ namespace DetectorGarrilia.Controls
 
         private void popupRowsBinnedCenter_PopupOpening(object sender, CancelRoutedEventArgs e)
         {
+            if (detector == null) return;
+
             // The popup offers one choice, the largest vertical binning the detector supports.
             int maxBin = detector.Properties.BinningYMax;
 
