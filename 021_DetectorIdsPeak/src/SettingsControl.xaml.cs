@@ -35,8 +35,10 @@ namespace DetectorIdsPeak
             ctrlBinnings.SelectionChanged -= ctrlBinnings_SelectionChanged;
             ctrlSubsamplings.SelectionChanged -= ctrlSubsamplings_SelectionChanged;
 
+            int storedBinning = this.detector.Settings.Binning;
             this.detector.BinningHorizontal = 1;
             this.detector.BinningVertical = 1;
+            this.detector.Settings.Binning = storedBinning;
 
             ctrlBinnings.Items.Clear();
             // Index 0 is always the "None" entry, so the stored Binning and Subsampling values are
