@@ -503,7 +503,7 @@ namespace DetectorPiCam
 				SetParameterValue(eParameters.ExposureRegionOfInterests, rois);
 
 				setupRegionOfInterest = false;
-				return true;
+				return result;
 			}
 			catch (Exception ex)
 			{
