@@ -2054,9 +2054,9 @@ namespace DetectorPiCam
 					case Classes.RegionOfInterestMode.RowsBinned:
 
 						// RowsBinned centres a band vertically. For a height of 400 and a band of
-						// 100: start = max(1, 200 - 50) - 1 = 149, end = min(399, 149 + 99) = 248,
+						// 100: start = max(0, 200 - 50) = 150, end = min(399, 150 + 99) = 249,
 						// and all 100 rows are binned into one.
-						int startY_new = (int)Math.Max(1, (completeSensorSize.Height / 2) - (settings.RegionOfInterest.RowsBinnedCenterHeight / 2)) - 1;
+						int startY_new = (int)Math.Max(0, (completeSensorSize.Height / 2) - (settings.RegionOfInterest.RowsBinnedCenterHeight / 2));
 
 						regions.Add(new RegionDefinition(0,
 
