@@ -60,13 +60,13 @@ namespace DetectorPiCam.Controls.Gating
                     ctrlValue.Maximum = (int)range.maximum;
                 }
 
-                // -1 stands for an unset value; the integer default is used if the camera reports
-                // one, else -1 is shown and committed.
+                // -1 stands for an unset value; the camera's default is used if it reports one,
+                // else -1 is shown and committed.
                 if (SettingsValue == -1)
                 {
-                    int? val = PiCam.GetParameterIntegerDefaultValue(parentControl.detector.handle, parameter);
+                    double? val = PiCam.GetParameterFloatingPointDefaultValue(parentControl.detector.handle, parameter);
                     if (val != null)
-                        SettingsValue = (int)val;
+                        SettingsValue = (double)val;
                 }
                 ctrlValue.Value = SettingsValue;
                 // Commits immediately so the camera holds the stored value right after Init.
