@@ -59,13 +59,13 @@ namespace DetectorPiCam.Controls.Gating
                     ctrlValue.Maximum = (int)range.maximum;
                 }
 
-                // -1 marks an unset value; it is replaced by the camera's integer default when one
-                // exists, otherwise -1 is kept and sent.
+                // -1 marks an unset value; it is replaced by the camera's default when one exists,
+                // otherwise -1 is kept and sent.
                 if (SettingsValue == -1)
                 {
-                    int? val = PiCam.GetParameterIntegerDefaultValue(parentControl.detector.handle, parameter);
+                    double? val = PiCam.GetParameterFloatingPointDefaultValue(parentControl.detector.handle, parameter);
                     if (val != null)
-                        SettingsValue = (int)val;
+                        SettingsValue = (double)val;
                 }
                 ctrlValue.Value = SettingsValue;
                 // Sends the stored value at once so the camera matches the saved settings after
