@@ -60,13 +60,13 @@ namespace DetectorPiCam.Controls.Gating
                     ctrlValue.Maximum = (int)range.maximum;
                 }
 
-                // A stored -1 means no value yet; the camera's integer default then replaces it,
-                // and if there is none the -1 is still shown and sent.
+                // A stored -1 means no value yet; the camera's default then replaces it, and if
+                // there is none the -1 is still shown and sent.
                 if (SettingsValue == -1)
                 {
-                    int? val = PiCam.GetParameterIntegerDefaultValue(parentControl.detector.handle, parameter);
+                    double? val = PiCam.GetParameterFloatingPointDefaultValue(parentControl.detector.handle, parameter);
                     if (val != null)
-                        SettingsValue = (int)val;
+                        SettingsValue = (double)val;
                 }
                 ctrlValue.Value = SettingsValue;
                 // Init pushes the stored value to the camera at once, so the camera matches the
