@@ -57,13 +57,13 @@ namespace DetectorPiCam.Controls.Gating
                     ctrlValue.Maximum = (int)range.maximum;
                 }
 
-                // -1 means unset; the camera's integer default replaces it if available, otherwise
-                // -1 is sent as is.
+                // -1 means unset; the camera's default replaces it if available, otherwise -1 is
+                // sent as is.
                 if (SettingsValue == -1)
                 {
-                    int? val = PiCam.GetParameterIntegerDefaultValue(parentControl.detector.handle, parameter);
+                    double? val = PiCam.GetParameterFloatingPointDefaultValue(parentControl.detector.handle, parameter);
                     if (val != null)
-                        SettingsValue = (int)val;
+                        SettingsValue = (double)val;
                 }
                 ctrlValue.Value = SettingsValue;
                 // Pushes the value to the camera at once so hardware and stored settings agree.
