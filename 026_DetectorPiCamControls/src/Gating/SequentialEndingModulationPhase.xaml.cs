@@ -50,14 +50,13 @@ namespace DetectorPiCam.Controls.Gating
 					ctrlValue.Maximum = (int)parameterRange.maximum;
 				}
 
-				// -1 marks an unset phase; the default comes from the integer default of the
-				// parameter, so it is always a whole number.
+				// -1 marks an unset phase; it is replaced by the camera's default when one exists.
 				if (this.SettingsValue == -1)
 				{
-					int? parameterDefaultValueMode = PiCam.GetParameterIntegerDefaultValue(parentControl.detector.handle, parameter);
+					double? parameterDefaultValueMode = PiCam.GetParameterFloatingPointDefaultValue(parentControl.detector.handle, parameter);
 
 					if (parameterDefaultValueMode != null)
-						this.SettingsValue = (int)parameterDefaultValueMode;
+						this.SettingsValue = (double)parameterDefaultValueMode;
 				}
 
 				// Init pushes the saved phase to the detector once so both agree on start.
