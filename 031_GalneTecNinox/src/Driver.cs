@@ -40,6 +40,11 @@ namespace GalneTec.Ninox
 
         public override Boolean Close()
         {
+            foreach (var d in Detectors)
+            {
+                if (d.IsOpen)
+                    d.Close();
+            }
             isOpen = false;
             return true;
         }
