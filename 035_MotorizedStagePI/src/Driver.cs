@@ -169,6 +169,8 @@ namespace MotorizedStage.PI
                             stage.ShowButton = true;
                             MotorizedStages.Add(stage);
                         }
+                        else
+                            stage.Close();
                     }
 
                 }
