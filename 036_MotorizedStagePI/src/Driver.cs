@@ -185,6 +185,7 @@ namespace MotorizedStage.PI
                     }
 
                     if (!found) MotorizedStages.Add(stage);
+                    else stage.Close();
                 }
             }
         }
