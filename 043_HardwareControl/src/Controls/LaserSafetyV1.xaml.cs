@@ -91,8 +91,8 @@ namespace HardwareControl.Controls
 
         private void Control_Loaded(object sender, RoutedEventArgs e)
         {
-            // The handler removes itself, so Open runs only on the first load. Unloaded closes the
-            // device, and a later reload will not reopen it.
+            // The handler removes itself, so Open runs once per load. Unloaded closes the device and
+            // attaches the handler again, so a later reload reopens it.
             this.Loaded -= Control_Loaded;
             // Tag is passed to Open as a string, or null if it is not one. If Open fails, the
             // timer never starts and no polling happens.
@@ -110,6 +110,9 @@ namespace HardwareControl.Controls
             timer.Stop();
             if (Device != null)
                 Device.Close();
+
+            this.Loaded -= Control_Loaded;
+            this.Loaded += Control_Loaded;
         }
 
         private void Timer_Tick(object sender, EventArgs e)
