@@ -2,6 +2,7 @@
 	using System;
 	using System.Collections.ObjectModel;
 	using System.IO;
+	using System.Linq;
 
 	using TorleTo.Interop.PI;
 	using TorleTo.SupportServices;
@@ -152,10 +153,13 @@ namespace TorleTo.SensingDevices
 		{
 			get
 			{
-				// Each read rebuilds the collections, so the returned read-only view is replaced
-				// under any enumeration in progress.
-				Initialization(); 
-				return readOnlyRangeConstraints;
+				// Each read rebuilds the collections and returns a copy, so an enumeration in
+				// progress keeps the constraints it started with.
+				lock (intPtrLock)
+				{
+					Initialization();
+					return new ReadOnlyCollection<RangeConstraint<T>>(readOnlyRangeConstraints.ToList());
+				}
 			}
 		}
 
@@ -200,8 +204,11 @@ namespace TorleTo.SensingDevices
 		
 		protected override ReadOnlyCollection<Constraint<T>> GetTypedConstraintCollection()
 		{
-			Initialization();
-			return readOnlyTypedConstraintCollection;
+			lock (intPtrLock)
+			{
+				Initialization();
+				return new ReadOnlyCollection<Constraint<T>>(readOnlyTypedConstraintCollection.ToList());
+			}
 		}
 
 		protected override Constraint<T> GetTightestTypedConstraint()
