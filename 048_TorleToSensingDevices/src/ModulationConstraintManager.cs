@@ -2,6 +2,7 @@
 	using System;
 	using System.Collections.ObjectModel;
 	using System.IO;
+	using System.Linq;
 
 	using TorleTo.Interop.PI;
 	using TorleTo.SupportServices;
@@ -68,12 +69,15 @@ namespace TorleTo.SensingDevices
 		
 		public ReadOnlyCollection<ModulationConstraint> ModulationConstraints
 		{
-			// Every read clears and rebuilds the collections, so a caller's earlier enumeration
-			// sees the rebuilt contents.
+			// Every read clears and rebuilds the collections and returns a copy, so a caller's
+			// earlier enumeration keeps the contents it started with.
 			get
 			{
-				Initialization();
-				return readOnlyModulationConstraint;
+				lock (intPtrLock)
+				{
+					Initialization();
+					return new ReadOnlyCollection<ModulationConstraint>(readOnlyModulationConstraint.ToList());
+				}
 			}
 		}
 
@@ -195,8 +199,11 @@ namespace TorleTo.SensingDevices
 
 		protected override ReadOnlyCollection<Constraint<ModulationCollection>> GetTypedConstraintCollection()
 		{
-			Initialization();
-			return this.readOnlyTypedConstraintCollection;
+			lock (intPtrLock)
+			{
+				Initialization();
+				return new ReadOnlyCollection<Constraint<ModulationCollection>>(this.readOnlyTypedConstraintCollection.ToList());
+			}
 		}
 		
 		protected override Constraint<ModulationCollection> GetLoosestErrorTypedConstraint()
