@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Linq;
 
 using TorleTo.Interop.PI;
 using TorleTo.SupportServices.Threading;
@@ -50,7 +51,7 @@ namespace TorleTo.SensingDevices
         /// <summary>
         /// Contains a collection of general pulse constraints for a given parameter.
         /// </summary>
-        public ReadOnlyCollection<PulseConstraint> PulseConstraints { get { Initialization(); return readOnlyPulseConstraints; } }
+        public ReadOnlyCollection<PulseConstraint> PulseConstraints { get { lock (intPtrLock) { Initialization(); return new ReadOnlyCollection<PulseConstraint>(readOnlyPulseConstraints.ToList()); } } }
 
 
         /// <summary>
@@ -187,9 +188,13 @@ namespace TorleTo.SensingDevices
         /// <returns></returns>
         protected override ReadOnlyCollection<Constraint<Pulse>> GetTypedConstraintCollection()
         {
-            // Every read of the typed collection rebuilds it from the driver first.
-            Initialization();
-            return readOnlyTypedConstraintCollection;
+            // Every read of the typed collection rebuilds it from the driver first and returns a
+            // copy of it.
+            lock (intPtrLock)
+            {
+                Initialization();
+                return new ReadOnlyCollection<Constraint<Pulse>>(readOnlyTypedConstraintCollection.ToList());
+            }
         }
 
 
