@@ -4,6 +4,7 @@ namespace TorleTo.SensingDevices
     using TorleTo.SupportServices.Threading;
     using System;
     using System.Collections.ObjectModel;
+    using System.Linq;
     using System.Threading;
     using System.IO;
     using System.Globalization;
@@ -123,10 +124,13 @@ namespace TorleTo.SensingDevices
         {
             get
             {
-                // Every read rebuilds the collections from the driver, so a caller holding the
-                // returned view sees them emptied and refilled on each later read.
-                this.Initialization();
-                return this.readOnlyRegionsOfInterestConstraint;
+                // Every read rebuilds the collections from the driver and returns a copy, so a
+                // caller holding an earlier copy keeps its contents.
+                lock (this.intPtrLock)
+                {
+                    this.Initialization();
+                    return new ReadOnlyCollection<RegionsOfInterestConstraint>(this.readOnlyRegionsOfInterestConstraint.ToList());
+                }
 
             }
         }
@@ -370,9 +374,12 @@ namespace TorleTo.SensingDevices
         protected override ReadOnlyCollection<Constraint<RegionOfInterestCollection>> GetTypedConstraintCollection()
         {
             // As with the public property, each call clears and rebuilds the collections before
-            // returning the view.
-            this.Initialization();
-            return this.readOnlyTypedConstraintCollection;
+            // returning a copy of the view.
+            lock (this.intPtrLock)
+            {
+                this.Initialization();
+                return new ReadOnlyCollection<Constraint<RegionOfInterestCollection>>(this.readOnlyTypedConstraintCollection.ToList());
+            }
         }
 
         /// <summary>
