@@ -115,9 +115,12 @@ namespace TorleTo.SensingDevices
             csRecord.severity = collectionConstraintStruct.severity;
             Int32 valueCount = csRecord.valueCount = collectionConstraintStruct.valueCount;
             csRecord.valuesArray = new Double[valueCount];
-            // Copies valueCount doubles out of native memory; with a count of zero the copy does
-            // nothing and the array is empty.
-            Marshal.Copy(collectionConstraintStruct.valuesArray, csRecord.valuesArray, 0, valueCount);
+            // Copies valueCount doubles out of native memory; with a count of zero the copy is
+            // skipped and the array is empty.
+            if (valueCount > 0)
+            {
+                Marshal.Copy(collectionConstraintStruct.valuesArray, csRecord.valuesArray, 0, valueCount);
+            }
             CollectionConstraint<T> collectionConstraint = createCollectionConstraint(csRecord);
             var eventChanged = new PropertyChangedEventArgs<CollectionConstraint<T>>(collectionConstraint);
             // Copying the event to a local avoids a race with unsubscription between the null
