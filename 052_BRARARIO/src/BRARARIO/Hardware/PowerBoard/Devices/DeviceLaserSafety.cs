@@ -270,9 +270,9 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
                 try
                 {
                     int lockinfo = GetLockID();
-                    // A lock ID of 0 means unlocked; -1 (no answer or no lock feature) differs
-                    // from the board's byte and so reads as locked by another connection.
-                    if (lockinfo == 0) return false;
+                    // A lock ID of 0 means unlocked; -1 (no answer or no lock feature) means no
+                    // lock is known, so it reads as not locked.
+                    if (lockinfo == 0 || lockinfo == -1) return false;
                     if (lockinfo != parentBoard.LockByte) return true;
                     return false;
                 }
