@@ -93,7 +93,7 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
                     else if (y == null)
                         return 1;
                     else
-                        return x.Value > y.Value ? 1 : -1;
+                        return x.Value.CompareTo(y.Value);
                 });
 
                 // "infinite" is always added last with both indices at 7, whatever position
