@@ -35,7 +35,7 @@ namespace TorleTo.SupportServices.Validation
 		/// An empty string means the configuration passed VerifyConstraints; any other value is the
 		/// message Validate throws with.
 		/// </summary>
-		private string cannotValidateError_ = String.Empty;
+		private string cannotValidateError_ = "Defined width range is invalid.";
 
 		#region RegionsOfInterestValidation Properties
 		public int MinimumX
