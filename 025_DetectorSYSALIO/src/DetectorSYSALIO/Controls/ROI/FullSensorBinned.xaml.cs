@@ -36,15 +36,16 @@ namespace DetectorSYSALIO.Controls.ROI
             {
                 this.ctrlBinWidth.Items.Add(new ComboBoxItem() { Content = x.ToString(), Tag = (int)x });
             }
-            // The index is the position of the item whose Tag equals the stored factor.
-            this.ctrlBinWidth.SelectedIndex = IndexOfFactor(this.ctrlBinWidth, parentControl.detector.Settings.ROI.FullSensorBinX);
+            // The index is the position of the stored factor in the camera's list, which the items
+            // follow.
+            this.ctrlBinWidth.SelectedIndex = parentControl.detector.camDescription.binning_horz_vec.IndexOf((ushort)parentControl.detector.Settings.ROI.FullSensorBinX);
 
             this.ctrlBinHeight.Items.Clear();
             foreach (ushort x in parentControl.detector.camDescription.binning_vert_vec)
             {
                 this.ctrlBinHeight.Items.Add(new ComboBoxItem() { Content = x.ToString(), Tag = (int)x });
             }
-            this.ctrlBinHeight.SelectedIndex = IndexOfFactor(this.ctrlBinHeight, parentControl.detector.Settings.ROI.FullSensorBinY);
+            this.ctrlBinHeight.SelectedIndex = parentControl.detector.camDescription.binning_vert_vec.IndexOf((ushort)parentControl.detector.Settings.ROI.FullSensorBinY);
             Update();
             if (parentControl.detector.Settings.ROI.Mode == RegionOfInterestMode.FullSensorBinned)
             {
@@ -56,16 +57,6 @@ namespace DetectorSYSALIO.Controls.ROI
             // handlers.
             this.ctrlBinWidth.SelectionChanged += new SelectionChangedEventHandler(CtrlBin_SelectionChanged);
             this.ctrlBinHeight.SelectionChanged += new SelectionChangedEventHandler(CtrlBin_SelectionChanged);
-        }
-
-        private static int IndexOfFactor(ComboBox box, int factor)
-        {
-            for (int i = 0; i < box.Items.Count; i++)
-            {
-                if ((int)((ComboBoxItem)box.Items[i]).Tag == factor)
-                    return i;
-            }
-            return -1;
         }
 
         void CtrlBin_SelectionChanged(object sender, SelectionChangedEventArgs e)
