@@ -56,8 +56,8 @@ namespace PeldaRa.Designer.Classes
                         if (designer.UseRaster)
                         {
                             // Snapping applies only with a single selection, raster on, and a
-                            // positive change on at least one axis.
-                            if (e.HorizontalChange > 0 || e.VerticalChange > 0)
+                            // nonzero change on at least one axis.
+                            if (e.HorizontalChange != 0 || e.VerticalChange != 0)
                             {
                                 // The link check runs before the item is moved to the grid.
                                 designerItem.CheckDisconnect();
@@ -91,6 +91,10 @@ namespace PeldaRa.Designer.Classes
                                     designer.IsChanged();
                                 }
                             }
+                        }
+                        else
+                        {
+                            designer.IsChanged();
                         }
 
                         designer.InvalidateMeasure();
