@@ -562,8 +562,8 @@ namespace PeldaRa.Designer
 
                 if (flip == eFlip.None) return null;
 
-                // No center is set here, unlike FlipItem; SetTransformations adds this after the
-                // rotation, so the mirror happens about the group origin.
+                // No center is set here: DragThumb maps drag offsets with this transform, and
+                // SetTransformations mirrors about the rotation center.
                 ScaleTransform transform = new ScaleTransform(1, 1);
 
                 switch (flip)
@@ -599,8 +599,9 @@ namespace PeldaRa.Designer
                 if (RotationAngle == 0) CanResize = true;
                 else CanResize = false;
             }
+            // The mirror is made about the rotation center, so the item flips in place.
             ScaleTransform transform = GetFlipTransformation();
-            if (transform != null) group.Children.Add(transform);
+            if (transform != null) group.Children.Add(new ScaleTransform(transform.ScaleX, transform.ScaleY, RotationCenter.X, RotationCenter.Y));
 
             this.RenderTransform = group;
         }
@@ -803,7 +804,7 @@ namespace PeldaRa.Designer
             xmlOut.WriteAttributeString("ID", HardwareID);
             xmlOut.WriteAttributeString("GUID", ID.ToString());
             xmlOut.WriteAttributeString("Position", PeldaRa.Library.Tools.XML.ConvertToString(Position));
-            if (CanResize)
+            if (CanResize || canResize)
                 xmlOut.WriteAttributeString("Size", PeldaRa.Library.Tools.XML.ConvertToString(new Point(ActualWidth, ActualHeight)));
             xmlOut.WriteAttributeString("RotationAngle", PeldaRa.Library.Tools.XML.DoubleToString(RotationAngle, false));
             // Saves the computed center, while ReadXml puts it into the rotationCenter field,
