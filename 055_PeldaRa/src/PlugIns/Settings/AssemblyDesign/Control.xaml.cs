@@ -534,9 +534,9 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign
                     MicroscopeObject microObj = item as MicroscopeObject;
                     if(microObj.Type == MicroscopeType.RamanBox)
                     {
-                        // The microscope is looked up here by item.ID, whereas the drop handler
-                        // and UpdateMicroscopeObjects use item.HardwareID.
-                        PeldaRa.Hardware.Microscope.Microscope microscope = PeldaRa.Hardware.Microscope.Microscope.ByID(item.ID);
+                        // The microscope is looked up by item.HardwareID, as in the drop handler
+                        // and UpdateMicroscopeObjects.
+                        PeldaRa.Hardware.Microscope.Microscope microscope = PeldaRa.Hardware.Microscope.Microscope.ByID(item.HardwareID);
                         if (microscope != null)
                             microscope.RamanBoxAvailable = false;
                     }
@@ -692,12 +692,9 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign
                         this.btnEditFlipVertical_Click(null, null);
                         e.Handled = true;
                         break;
-                    // The Delete key only removes items from the canvas; unlike the Delete button
-                    // it does not re-enable the tool, reset a Raman box flag or clear the settings
-                    // window.
+                    // The Delete key runs the same deletion as the Delete button.
                     case Key.Delete:
-                        foreach (DesignerItem item in this.designer.SelectedItems)
-                            this.designer.RemoveItem(item);
+                        this.btnEditDelete_Click(null, null);
                         e.Handled = true;
                         break;
 
