@@ -84,9 +84,11 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign.Microscope {
                     // selection. For example, serial "A1" with motor 2 gives "A1;2".
                     o.Tag = ctrl.Serialnumber + ";" + motor.motorNumber;
                     linearStage.Items.Add(o);
-                    // Setting SelectedItem raises SelectionChanged, so restoring a saved motor
-                    // also disables it in the tools control.
-                    if(obj.RamanBoxLinearStage.ConnectedHarwareID == (ctrl.Serialnumber + ";" + motor.motorNumber)) linearStage.SelectedItem = o;
+                    // A saved motor is restored only while its part is Available, so the ID kept
+                    // after a "None" choice is not reselected. Setting SelectedItem raises
+                    // SelectionChanged, so restoring a saved motor also disables it in the tools
+                    // control.
+                    if(obj.RamanBoxLinearStage.Available && obj.RamanBoxLinearStage.ConnectedHarwareID == (ctrl.Serialnumber + ";" + motor.motorNumber)) linearStage.SelectedItem = o;
                 }
             }
 
@@ -97,7 +99,7 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign.Microscope {
                     o.Content = ctrl.Serialnumber + ";Motor " + motor.motorNumber.ToString();
                     o.Tag = ctrl.Serialnumber + ";" + motor.motorNumber;
                     filterwheel.Items.Add(o);
-                    if (obj.RamanBoxFilterWheel.ConnectedHarwareID == (ctrl.Serialnumber + ";" + motor.motorNumber)) filterwheel.SelectedItem = o;
+                    if (obj.RamanBoxFilterWheel.Available && obj.RamanBoxFilterWheel.ConnectedHarwareID == (ctrl.Serialnumber + ";" + motor.motorNumber)) filterwheel.SelectedItem = o;
                 }
             }
 
@@ -111,14 +113,14 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign.Microscope {
                     o.Content = ctrl.Serialnumber + ";Motor " + motor.motorNumber.ToString();
                     o.Tag = ctrl.Serialnumber + ";" + motor.motorNumber;
                     beamsplitter.Items.Add(o);
-                    if (obj.RamanBoxBeamSplitter.ConnectedHarwareID == (ctrl.Serialnumber + ";" + motor.motorNumber)) beamsplitter.SelectedItem = o;
+                    if (obj.RamanBoxBeamSplitter.Available && obj.RamanBoxBeamSplitter.ConnectedHarwareID == (ctrl.Serialnumber + ";" + motor.motorNumber)) beamsplitter.SelectedItem = o;
 
                     sSplit = obj.RamanBoxNotchFilter.ConnectedHarwareID.Split(';');
                     o = new System.Windows.Controls.ComboBoxItem();
                     o.Content = ctrl.Serialnumber + ";Motor " + motor.motorNumber.ToString();
                     o.Tag = ctrl.Serialnumber + ";" + motor.motorNumber;
                     notchfilter.Items.Add(o);
-                    if (obj.RamanBoxNotchFilter.ConnectedHarwareID == (ctrl.Serialnumber + ";" + motor.motorNumber)) notchfilter.SelectedItem = o;
+                    if (obj.RamanBoxNotchFilter.Available && obj.RamanBoxNotchFilter.ConnectedHarwareID == (ctrl.Serialnumber + ";" + motor.motorNumber)) notchfilter.SelectedItem = o;
                 }
             }
 
