@@ -29,9 +29,8 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign.Microscope
 
             DesignerItem = designerItem;
             HardwareID = designerItem.HardwareID;
-            // The lookup uses the designer item's ID, whereas the Raman box version uses
-            // HardwareID.
-            Hardware.Microscope.Microscope existingComponent = Hardware.Microscope.Microscope.ByID(designerItem.ID);
+            // The lookup uses HardwareID, as the Raman box version does.
+            Hardware.Microscope.Microscope existingComponent = Hardware.Microscope.Microscope.ByID(designerItem.HardwareID);
 
             General.Init(existingComponent);
         }
