@@ -81,6 +81,7 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign.Shutter
         {
             if (spec == null) return;
 
+            spec.Shutter.Name = ctrlGeneral.ctrlName.Text;
             spec.Shutter.ShutterMode = (eShutterMode) ctrlGeneral.ctrlMode.SelectedIndex;
             spec.Shutter.ShutterClosedForFilterwheel = ctrlGeneral.ctrlCloseForFilter.IsChecked.Value;
             spec.Shutter.ShutterClosedForSetupChange = ctrlGeneral.ctrlCloseForSystem.IsChecked.Value;
