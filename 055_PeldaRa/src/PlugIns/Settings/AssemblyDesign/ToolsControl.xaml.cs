@@ -94,8 +94,7 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign
 
         /// <summary>
         /// Rebuilds every palette section from the current hardware lists in Global.application.
-        /// Call it again after hardware changes; all sections except microscope and general are
-        /// cleared first.
+        /// Call it again after hardware changes; every section is cleared first.
         /// </summary>
         public void Init()
         {
@@ -632,7 +631,7 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign
 
             #region power board
 
-            List<BRARARIO.Hardware.PowerBoard.Devices.Mirror> mirrors = Library.Global.Hardware.PowerBoards.GetMirrors();
+            List<BRARARIO.Hardware.PowerBoard.Devices.Mirror> mirrors = Library.Global.Hardware.PowerBoards != null ? Library.Global.Hardware.PowerBoards.GetMirrors() : new List<BRARARIO.Hardware.PowerBoard.Devices.Mirror>();
 
             foreach (BRARARIO.Hardware.PowerBoard.Devices.Mirror mirror in mirrors)
             {
@@ -648,8 +647,10 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign
 
         void InitMicroscope()
         {
-            // One tile is created per enum value. This panel is not cleared first, so each call to
-            // Init adds another full set.
+            // One tile is created per enum value. This panel is cleared first, so each call to
+            // Init leaves exactly one full set.
+            this.panelMicroscope.Children.Clear();
+
             foreach (PeldaRa.Designer.Objects.MicroscopeType mtype in Enum.GetValues(typeof(PeldaRa.Designer.Objects.MicroscopeType)))
             {
                 PeldaRa.Designer.Objects.MicroscopeObject mobj = new PeldaRa.Designer.Objects.MicroscopeObject();
@@ -664,6 +665,8 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign
 
         void InitGeneral()
         {
+            this.panelGeneral.Children.Clear();
+
             foreach (PeldaRa.Designer.Objects.GeneralType gtype in Enum.GetValues(typeof(PeldaRa.Designer.Objects.GeneralType)))
             {
                 PeldaRa.Designer.Objects.GeneralObject gobj = new PeldaRa.Designer.Objects.GeneralObject();
