@@ -189,14 +189,22 @@ namespace PeldaRa.PlugIns.Settings.Configurations
         }
         
         /// <summary>
-        /// Renames the selected configuration's files to the typed name; File.Move throws if a
-        /// target file already exists.
+        /// Renames the selected configuration's files to the typed name; a name whose files
+        /// already exist is refused with a message and nothing is renamed.
         /// </summary>
         private void OnAcceptChanges(object sender, RoutedEventArgs e)
         {
             string folder = PeldaRa.Library.Global.SettingsPath;
             string n = folder + selectedConfiguration + ".";
             string p = folder + ctrlSettingsName.Text + ".";
+
+            if (!string.Equals(ctrlSettingsName.Text, selectedConfiguration, System.StringComparison.OrdinalIgnoreCase) &&
+                (File.Exists(p + "assembly") || File.Exists(p + "hardware") || File.Exists(p + "setups")))
+            {
+                MessageBox.Show("A configuration with this name already exists.",
+                    "Rename Configuration", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                return;
+            }
 
             if (System.IO.File.Exists(n + "assembly")) System.IO.File.Move(n + "assembly", p + "assembly");
             if (System.IO.File.Exists(n + "hardware")) System.IO.File.Move(n + "hardware", p + "hardware");
