@@ -55,7 +55,11 @@ namespace PeldaRa.PlugIns.Settings.Devices
                         PeldaRa.Hardware.Hardware.ReadHardware();
                 }
             }
-            catch { }
+            catch (System.Exception ex)
+            {
+                Logfile.AddString("Saving or reloading hardware from devices window failed: " + ex.Message);
+                System.Windows.MessageBox.Show("Hardware-config could not be saved or reloaded: " + ex.Message, "Save changes", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
 
         public override void Closing()
