@@ -115,6 +115,7 @@ namespace PeldaRa.PlugIns.Settings.Devices.Hardware
                 "Error", MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No) == MessageBoxResult.Yes)
             {
                 Global.application.Hardware.Spectrometers.Remove(spec);
+                isChanged = true;
 
                 try
                 {
@@ -125,11 +126,12 @@ namespace PeldaRa.PlugIns.Settings.Devices.Hardware
         }
 
         /// <summary>
-        /// Assumes a selected item; the button is enabled only once a valid port is entered, which
-        /// requires a prior selection.
+        /// Reads out the selected spectrometer; the button follows the port text alone, so with
+        /// nothing selected it does nothing.
         /// </summary>
         private void OnReadout(object sender, RoutedEventArgs e)
         {
+            if (ctrlList.SelectedItem == null) return;
             Spectrometer spec = (Spectrometer)((ListBoxItem)ctrlList.SelectedItem).Tag;
 
             if(!spec.Open(false))
@@ -248,7 +250,7 @@ namespace PeldaRa.PlugIns.Settings.Devices.Hardware
                 case "SP750":
                     newSpec.ComPortSpec = "COM1";
                     newSpec.Model = "SP-2-750i";
-                    newSpec.FocalLength = 500;
+                    newSpec.FocalLength = 750;
                     newSpec.InclusionAngle = 8.6;
                     newSpec.InclusionAngleAdditive = 39.0;
                     newSpec.DetectorAngle = 0.68;
