@@ -130,7 +130,8 @@ namespace PeldaRa.PlugIns.Settings.Devices.Hardware
 
                 if (stage != null)
                 {
-                    ((SettingsUIBase)stage.SettingsControl).Exit();
+                    if (stage.SettingsControl != null)
+                        ((SettingsUIBase)stage.SettingsControl).Exit();
                     isChanged = true;
                 }
             }
