@@ -121,7 +121,13 @@ namespace PeldaRa.PlugIns.Settings.Devices.Hardware
                 System.Windows.MessageBox.Show("Readout failed!\nPlease check connection.", "Error", MessageBoxButton.OK, MessageBoxImage.Warning);
             }
             // Runs even after a failure, so the tree shows whatever state the connections hold.
-            Init();
+            try
+            {
+                Init();
+            }
+            catch (Exception)
+            {
+            }
             isChanged = true;
             Cursor = Cursors.Arrow;
             IsEnabled = true;
