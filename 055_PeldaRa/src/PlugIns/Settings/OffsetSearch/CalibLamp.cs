@@ -201,15 +201,14 @@ namespace PeldaRa.PlugIns.Settings.OffsetSearch
 				else
 					group.IsEnabled = false;
 
-				// Items hidden in the tree are left out of Children, so when any item is invisible
-				// the counts differ and no item states are copied back; only the group flag is
-				// updated.
-				if (groupModel.Children.Count == group.Items.Count)
+				// Items hidden in the tree are left out of Children, so each child is matched to
+				// its item through Tag; hidden items keep their state.
+				if (groupModel.Children.Count <= group.Items.Count)
 				{
 					for (int j = 0; j < groupModel.Children.Count; j++)
 					{
 						TreeViewModel itemModel = groupModel.Children[j];
-						CalibLampItem item = group.Items[j];
+						CalibLampItem item = (CalibLampItem)itemModel.Tag;
 						if (itemModel.IsChecked == true)
 							item.IsEnabled = true;
 						else
