@@ -71,9 +71,10 @@ namespace PeldaRa.PlugIns.Settings.SystemSetup.Controls.PowerBoard
         paramPos1 = setupObject.GetParameter("Position1");
         paramPos2 = setupObject.GetParameter("Position2");
 
-        // bool.Parse accepts only "True" or "False". Other text throws, and then neither position
-        // is restored.
-        ctrlSetPositionDuringSetup.IsChecked = bool.Parse(paramSetValue.Value);
+        // Only "True" or "False" is understood. Other text leaves the box unchecked, and the
+        // positions are still restored.
+        bool setValue;
+        ctrlSetPositionDuringSetup.IsChecked = bool.TryParse(paramSetValue.Value, out setValue) && setValue;
         // Both positions are read as numbers and truncated to integers for the edit boxes. For
         // example, "12.9" shows 12.
         ctrlPos1.Value = (int)XML.StringToDouble(paramPos1.Value);
