@@ -92,9 +92,11 @@ namespace PeldaRa.PlugIns.Settings.SystemSetup.Controls.PowerBoard
         }
         // Index 0 is selected first so the list has a selection even if the steps below throw.
         ctrlValue.SelectedIndex = 0;
-        // bool.Parse accepts only "True" or "False". Other text throws and skips restoring the
-        // value.
-        ctrlSetPositionDuringSetup.IsChecked = bool.Parse(paramSetValue.Value);
+        // bool.TryParse accepts only "True" or "False". Other text leaves the check box as it is
+        // and the position below is still restored.
+        bool setValue;
+        if (bool.TryParse(paramSetValue.Value, out setValue))
+          ctrlSetPositionDuringSetup.IsChecked = setValue;
         // Position1 holds an ND value, not an index. It is mapped to the nearest listed
         // combination, so a stored value that lies between two combinations snaps to the closer
         // one.
