@@ -69,9 +69,8 @@ namespace PeldaRa.PlugIns.Settings.SystemSetup
       checkPositionIsValid.Content = "use this position";
 
       Parameter hardwareID = obj.GetParameter("HardwareID");
-      // The hardware ID is dereferenced before the null check on the next line, so the object must
-      // carry a HardwareID.
-      Microscope microscope = Microscope.ByID(hardwareID.Value);
+      // Without a HardwareID no microscope is looked up and no accessory group is built.
+      Microscope microscope = (hardwareID != null) ? Microscope.ByID(hardwareID.Value) : null;
       Motor motor = null;
       if (hardwareID != null && microscope != null)
       {
