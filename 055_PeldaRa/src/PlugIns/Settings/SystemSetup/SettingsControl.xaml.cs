@@ -318,9 +318,8 @@ namespace PeldaRa.PlugIns.Settings.SystemSetup {
         if (detectorBase != null) setup.Method = MethodEnum.CCD;
       }
 
-      // Writes to the Setup field, not the setup parameter, which differ if the caller passes
-      // another configuration.
-      Setup.IsVisibleForUser = ctrlVisibleForAllUsers.IsChecked.Value;
+      // Writes to the setup parameter, the configuration the caller passes.
+      setup.IsVisibleForUser = ctrlVisibleForAllUsers.IsChecked.Value;
 
       #region Stages
       // this loop checks which stages are used
