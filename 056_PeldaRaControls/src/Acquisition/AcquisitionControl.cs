@@ -1074,9 +1074,10 @@ namespace PeldaRa.Controls.Acquisition
                             save = false;
                             break;
                         case MessageBoxResult.Cancel:
-                            // Cancel flags the event args for the detector and leaves save true,
-                            // so the file is still written.
+                            // Cancel flags the event args for the detector and skips writing the
+                            // file.
                             e.Cancel = true;
+                            save = false;
                             break;
                     }
                 }
@@ -1341,13 +1342,14 @@ namespace PeldaRa.Controls.Acquisition
                             }
                             else
                             {
-                                // A nonzero position is read as two decimal digits, the tens digit
+                                // A nonzero position is read as decimal digits, the tens digit
                                 // for the second wheel and the units digit for the first, each
-                                // 1-based. A reading of 21 gives r1Index 0 and r2Index 1. A value
+                                // 1-based; a single digit leaves the second wheel at its first
+                                // entry. A reading of 21 gives r1Index 0 and r2Index 1. A value
                                 // of 0 selects the first entry of both wheels.
                                 char[] positions = positionND.ToString().ToCharArray();//e.g. 21
-                                r1Index = Int32.Parse(positions[1].ToString()) - 1;//positions[1] is 1
-                                r2Index = Int32.Parse(positions[0].ToString()) - 1;//positions[0] is 2
+                                r1Index = Int32.Parse(positions[positions.Length - 1].ToString()) - 1;//positions[1] is 1
+                                r2Index = positions.Length > 1 ? Int32.Parse(positions[0].ToString()) - 1 : 0;//positions[0] is 2
                             }
                             double r1 = XML.StringToDouble(ndFilter.Filter1Strings[r1Index]);
                             double r2 = XML.StringToDouble(ndFilter.Filter2Strings[r2Index]);
