@@ -16,7 +16,7 @@ namespace PeldaRa.Controls.Acquisition
             this.InitializeComponent();
 
             // Uses the Actipro toolbar look when the application supplies that style.
-            var style = System.Windows.Application.Current.FindResource(ActiproSoftware.Windows.Themes.SharedResourceKeys.ToolBarStyleKey) as Style;
+            var style = System.Windows.Application.Current.TryFindResource(ActiproSoftware.Windows.Themes.SharedResourceKeys.ToolBarStyleKey) as Style;
             if (style != null) this.Style = style;
 
             // Skipped in the designer; otherwise detectors are read only once, so ones connected
