@@ -22,7 +22,7 @@ namespace PeldaRa.Controls.Acquisition
 
         private void ImageAcquisitionControl_Loaded(object sender, RoutedEventArgs e)
         {
-            if (!DesignerProperties.GetIsInDesignMode(this))
+            if (DesignerProperties.GetIsInDesignMode(this))
                 return;
 
             // Restricts the control to the XY image display mode.
