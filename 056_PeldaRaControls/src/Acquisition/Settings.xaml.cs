@@ -598,7 +598,7 @@ namespace PeldaRa.Controls.Acquisition
                 // When linked, the excitation editor follows the main one. The subtractive stage
                 // editor always follows it.
                 if (this.isHeightBinConnected) this.ctrlExitationWavelength.Value = this.ctrlWavelength.Value;
-                this.ctrlWavelength2.Wavelength = this.ctrlWavelength.Value;
+                this.ctrlWavelength2.Wavelength = this.ctrlWavelength.Wavelength;
                 MoveToSelectedPosition();
             }
             else if (sender == this.ctrlWavelength2)
