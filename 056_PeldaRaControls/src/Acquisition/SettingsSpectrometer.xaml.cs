@@ -136,7 +136,7 @@ namespace PeldaRa.Controls.Acquisition
                 // doLoop is cleared by the cancel window, so this checks for cancel before every
                 // hardware move.
                 if (!doLoop)  // Cancelled ?
-                    return false;
+                    break;
 
                 // update spectrometer
                 spec.SetWavelength(setup, wavelength, newOffsetValue, true);
@@ -149,7 +149,11 @@ namespace PeldaRa.Controls.Acquisition
                 // height.
                 peakPosition = GetPeakPosition(spectralSearchPixel);
                 if (peakPosition == null)
+                {
+                    if (tmpOffset != null)
+                        lastStage.Offset = (double)tmpOffset;
                     return false;
+                }
 
                 if (peakPosition == spectralSearchPixel)
                     break;
