@@ -1159,6 +1159,8 @@ namespace PeldaRa.Controls.Document
         protected override void OnPreviewKeyUp(KeyEventArgs e)
         {
             //first - let the views decide to handle the key events
+            if (currentView == null)
+                return;
             currentView.HandleKeyUp(e);//lets the views' method decide to handle keys or not
             if (!e.Handled)
             {
