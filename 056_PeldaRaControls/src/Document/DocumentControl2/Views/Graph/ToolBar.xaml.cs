@@ -23,7 +23,7 @@ namespace PeldaRa.Controls.Document.DocumentControl2.Views.Graph
                   InitializeComponent();
 
                   // Set default style of toolbar.
-                  if (Application.Current.FindResource(ActiproSoftware.Windows.Themes.SharedResourceKeys.ToolBarStyleKey) is Style style)
+                  if (Application.Current.TryFindResource(ActiproSoftware.Windows.Themes.SharedResourceKeys.ToolBarStyleKey) is Style style)
                         this.Style = style;
 
             }
