@@ -40,9 +40,9 @@ namespace PeldaRa.Controls.Document
             if (document == null || document.Frames.Count == 0) 
                 return;
 
-            // Resets an out-of-range frame index to the first frame. Z equal to zDim passes this
-            // test, so the caller must keep Z below zDim for the frame lookups below.
-            if (DocumentControl.cursorPosition.Z > document.zDim)
+            // Resets an out-of-range frame index to the first frame, so Z stays below zDim for
+            // the frame lookups below.
+            if (DocumentControl.cursorPosition.Z >= document.zDim)
                 DocumentControl.cursorPosition.Z = 0;
 
             MinMax? minmax = null;
