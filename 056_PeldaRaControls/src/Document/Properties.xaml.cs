@@ -78,11 +78,10 @@ namespace PeldaRa.Controls.Document
 
             Document = document;
 
-            if (Document != null)
+            if (Document != null && Document.xCalibration != null)
             {
                 unitSelection.IsEnabled = true;
-                // Reads xCalibration without a null check, so a document passed here must have
-                // one.
+                // Reads xCalibration only when the document has one.
                 unitSelection.SelectedUnit = document.xCalibration.DisplayUnit;
             }
 
