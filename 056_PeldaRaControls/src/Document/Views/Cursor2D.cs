@@ -162,6 +162,12 @@ namespace PeldaRa.Controls.Document.Views
             get => cursorType;
             set
             {
+                if (cursorVerticalLine != null) chart.ViewXY.Annotations.Remove(cursorVerticalLine);
+                if (cursorHorizontalLine != null) chart.ViewXY.Annotations.Remove(cursorHorizontalLine);
+                if (bandX != null) chart.ViewXY.Bands.Remove(bandX);
+                cursorVerticalLine = null;
+                cursorHorizontalLine = null;
+                bandX = null;
                 cursorType =value;
                 CreateCursor();
             }
