@@ -200,7 +200,7 @@ namespace PeldaRa.Controls.Document.Views
                             waterfallSeries3D.SetSize(Document.xDim, 2);
                             waterfallSeries3D.BaseLevel = minmaxValues.MinValue;
                             SurfacePoint[,] point = new SurfacePoint[Document.xDim, 2];
-                            for (int j = 0; j < Document.xDim; j++)
+                            for (int j = 0; j < Math.Min(Document.xDim, xAxisValues.Length); j++)
                             {
                                 point[j, 0].X = xAxisValues[j];
                                 point[j, 0].Z = 0;
@@ -236,7 +236,7 @@ namespace PeldaRa.Controls.Document.Views
 
                                 gridSeries.ShowInLegendBox = false;
                             }
-                            else if (DocumentControl.Documents.Count > 1 & sameSize && (multiMode == MultiMode.Off || multiMode == MultiMode.Additive))
+                            else if (DocumentControl.Documents.Count > 1 & sameSize && (multiMode == MultiMode.Off || multiMode == MultiMode.Additive || multiMode == MultiMode.MaxValue))
                             {
                                 //Color Palette Additive
                                 PeldaRa.Document.Frame doc1 = null, doc2 = null, doc3 = null, doc4 = null;
@@ -584,12 +584,7 @@ namespace PeldaRa.Controls.Document.Views
             if (Document != null)
                 yAxis.Title.Text = Document.DataLabel;
 
-            // When the data spans less than one unit, the top of the axis is set to half the
-            // maximum.
-            if (minmaxValues.Difference < 1)
-                yAxis.SetRange(minmaxValues.MinValue, minmaxValues.MaxValue / 2);
-            else
-                yAxis.SetRange(minmaxValues.MinValue, minmaxValues.MaxValue);
+            yAxis.SetRange(minmaxValues.MinValue, minmaxValues.MaxValue);
 
             yAxis.Title.Color = GetAxisLabelColor();
             yAxis.Title.DistanceToAxis = 15;
@@ -608,6 +603,9 @@ namespace PeldaRa.Controls.Document.Views
                     break;
                 case CalibType.PixelItem:
                     zAxisValues = Document.yCalibration.GetLinearArray(Document.yDim);
+                    break;
+                default:
+                    zAxisValues = null;
                     break;
             }
 
