@@ -398,8 +398,11 @@ namespace PeldaRa.Controls.Document.Views
 			// Building runs on the UI dispatcher at Send priority, because it touches the chart.
 			Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Send, new Action(() =>
 			{
+				bool inUpdate = false;
 				try
 				{
+					lock (Document.DataLock)
+					{
 
 					int xn = Document.xDim;
 					int yn = Document.yDim;
@@ -450,6 +453,7 @@ namespace PeldaRa.Controls.Document.Views
               
 					
 					ChartControl.BeginUpdate();
+					inUpdate = true;
 
 					ChartControl.View3D.Polygons.Clear();
 
@@ -474,6 +478,8 @@ namespace PeldaRa.Controls.Document.Views
 							// and maximum, then mapped to a lookup index from 0 to 4095.
 							double value = ((dvalue - min) / range);							
 							
+							if (double.IsNaN(value))
+								value = 0;
 							int index = (int)(value * ((paint.LookupTable.Length - 1)));
 
 							Color lookupColor = paint.LookupTable[index];
@@ -495,9 +501,13 @@ namespace PeldaRa.Controls.Document.Views
 					SortPolygons();
 					UpdateAxes();
 					ChartControl.EndUpdate();
+					inUpdate = false;
+					}
 				}
 				catch (Exception ex)
 				{
+					if (inUpdate)
+						ChartControl.EndUpdate();
 					// Any failure while building is reported as a user message instead of
 					// propagating out of the dispatcher callback.
 					PeldaRa.Library.Global.application.UserInterface.AddMessage(System.Drawing.SystemIcons.Error, "Error updating ViewXYZ", ex.Message, "ViewXYZ");
@@ -512,8 +522,8 @@ namespace PeldaRa.Controls.Document.Views
 
 			if (DocumentControl.Document != null && Document.HasData)
 			{
-				// Invoke blocks until the rebuild is queued while the data lock is held, so frames
-				// are not changed during the read.
+				// Invoke blocks until the rebuild is queued while the data lock is held; the queued
+				// build takes the data lock again, so frames are not changed during the read.
 				Application.Current.Dispatcher.Invoke(DispatcherPriority.Send,
 					  new Action(() =>
 					  {
