@@ -125,9 +125,13 @@ namespace PeldaRa.Controls.Document.Views
                     // document's count array as the fallback.
                     xAxisValues = Document.xCalibration.GetArrayByValueArray(false);
 
-                    if (xAxisValues == null)
+                    if (xAxisValues == null || xAxisValues.Length == 0)
                         xAxisValues = doc.xCalibration.GetCountArray(false);
-                    if (xAxisValues == null) throw new Exception("No x-Axis values");
+                    if (xAxisValues == null || xAxisValues.Length == 0)
+                    {
+                        ChartControl.EndUpdate();
+                        throw new Exception("No x-Axis values");
+                    }
                     axisX.SetRange(xAxisValues.Min(), xAxisValues.Max());
                     axisX.AutoFormatLabels = true;
                     if (Document.xCalibration != null && !string.IsNullOrEmpty(Document.xCalibration.Label))
