@@ -234,8 +234,8 @@ namespace PeldaRa.Controls.Document.Views {
 
                         MinMax minmaxDoc = doc.GetMinMax(yCursorPos, zCursorPos);
                         if (minmaxDoc.MinValue == 0 && minmaxDoc.MaxValue == 0) {
-                            minmax.MinValue = 0;
-                            minmax.MaxValue = 1;
+                            minmax.MinValue = Math.Min(minmax.MinValue, 0);
+                            minmax.MaxValue = Math.Max(minmax.MaxValue, 1);
                         } else {
                             minmax.MinValue = Math.Min(minmax.MinValue, minmaxDoc.MinValue);
                             minmax.MaxValue = Math.Max(minmax.MaxValue, minmaxDoc.MaxValue);
@@ -452,10 +452,11 @@ namespace PeldaRa.Controls.Document.Views {
                     }
                 }
 
-                if (Document.DisplayDotted) pointLineSeriesList[pointLineSeriesList.Count - 1].LineStyle.Pattern = LinePattern.Dot;
-                else pointLineSeriesList[pointLineSeriesList.Count - 1].LineStyle.Pattern = LinePattern.Solid;
+                int mainIndex = MainDocumentInForeground ? 0 : pointLineSeriesList.Count - 1;
+                if (Document.DisplayDotted) pointLineSeriesList[mainIndex].LineStyle.Pattern = LinePattern.Dot;
+                else pointLineSeriesList[mainIndex].LineStyle.Pattern = LinePattern.Solid;
 
-                if (Document.DisplayColor.HasValue) pointLineSeriesList[pointLineSeriesList.Count - 1].LineStyle.Color = Document.DisplayColor.Value;
+                if (Document.DisplayColor.HasValue) pointLineSeriesList[mainIndex].LineStyle.Color = Document.DisplayColor.Value;
                 if (cursor != null) cursor.IsVisible = true;
 
                 SetCursor();
@@ -1079,6 +1080,7 @@ namespace PeldaRa.Controls.Document.Views {
                             }
 
                             ChartControl.BeginUpdate();
+                            try {
 
                             CheckPointLineSeries();
                             UpdateChildDocumentData();
@@ -1128,7 +1130,9 @@ namespace PeldaRa.Controls.Document.Views {
                             UpdateValueWindow();
                             UpdatePeaks();
 
-                            ChartControl.EndUpdate();
+                            } finally {
+                                ChartControl.EndUpdate();
+                            }
                         }));
                     } catch (Exception ex) {
                         Application.Current.Dispatcher.Invoke(new Action(() => {
@@ -1394,7 +1398,7 @@ namespace PeldaRa.Controls.Document.Views {
                     DocumentControl.selectedRectangle.IsValid = false;
                     doSelection = false;
 
-                    int pixelX = (int)xAxisLinearInterpolation.GetValue(valueX, false);
+                    int pixelX = (int)(xAxisLinearInterpolation.GetValue(valueX, false) - 1);
                     DocumentControl.cursorPosition.X = (double)Library.Math.Functions.limit(pixelX, 0, Document.xDim - 1);
                     mTrackPeakPosition = (int)DocumentControl.cursorPosition.X;
 
