@@ -544,7 +544,10 @@ namespace PeldaRa.Controls.Document.Views
                         if (xAxisValues == null)
                             xAxisValues = Document.xCalibration.GetCountArray(false);
                         if (xAxisValues == null)
+                        {
+                            this.ChartControl.EndUpdate();
                             return;
+                        }
 
                         // Update calibrations
                         AxisX xAxis = this.ChartControl.ViewXY.XAxes[0];
@@ -996,7 +999,7 @@ namespace PeldaRa.Controls.Document.Views
 
         private void ChartControl_MouseButtonUp(object sender, MouseButtonEventArgs e)
         {
-            if (Document == null)
+            if (Document == null || frame == null)
                 return;
 
             Point hitPoint = Mouse.GetPosition(ChartControl);
