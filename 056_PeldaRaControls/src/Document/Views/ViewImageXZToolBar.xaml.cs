@@ -17,7 +17,7 @@ namespace PeldaRa.Controls.Document.Views
 
             // Fall back to the default toolbar look when the theme resource is missing or is not a
             // Style.
-            Style style = Application.Current.FindResource(ActiproSoftware.Windows.Themes.SharedResourceKeys.ToolBarStyleKey) as Style;
+            Style style = Application.Current.TryFindResource(ActiproSoftware.Windows.Themes.SharedResourceKeys.ToolBarStyleKey) as Style;
             if (style != null) this.Style = style;
         }
     }
