@@ -328,6 +328,9 @@ namespace PeldaRa.Controls.Editors
 
                         // New stops are black and go on the end, and the new last row is selected
                         // so it can be edited right away.
+                        if (SettingsColorFilter == null)
+                            break;
+
                         SettingsColorFilter.Colors.Add(Colors.Black);
 
                         UpdateColorFilter();
@@ -452,6 +455,16 @@ namespace PeldaRa.Controls.Editors
                 int dest = listBox.Items.IndexOf(e.destination);
                 if (e.MoveDestination == eMoveDestination.After) dest++;
                 listBox.Items.Insert(dest, e.source);
+
+                if (SettingsColorFilter != null)
+                {
+                    SettingsColorFilter.Colors.Clear();
+
+                    foreach (ListBoxItemDragDrop item in listBox.Items)
+                        SettingsColorFilter.Colors.Add((Color)item.Data);
+
+                    UpdatePreview();
+                }
             }
         }
 
