@@ -292,7 +292,8 @@ namespace PeldaRa.Controls.Windows
                     {
                         if (!double.IsNaN(offset.Wavelength))
                         {
-                            Offset curOffset = GetOffsetByWavelength(Setup.Offsets, offset.Wavelength);
+                            double lookupWavelength = (setup.Mode == Setup.Mode && setup.Stages[0].Order != 0) ? offset.Wavelength / Setup.Stages[0].Order * setup.Stages[0].Order : offset.Wavelength;
+                            Offset curOffset = GetOffsetByWavelength(Setup.Offsets, lookupWavelength);
                             if (curOffset == null)
                             {
                                 // Stage arrays are cloned so the two setups never share one array.
