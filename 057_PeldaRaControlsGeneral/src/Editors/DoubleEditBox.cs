@@ -302,8 +302,8 @@ namespace PeldaRa.Controls.General.Editors
             if (e.Key == Key.Return)
             {
                 // Reports the value the inner editor currently holds, not the text typed since the
-                // last commit.
-                if (ValueChangedByReturnKey != null) ValueChangedByReturnKey(this, new DoubleValueChangedEventArgs((double)Value));
+                // last commit; an emptied box is not reported.
+                if (ValueChangedByReturnKey != null && control.Value.HasValue) ValueChangedByReturnKey(this, new DoubleValueChangedEventArgs((double)Value));
                 // Clears the typed text so the next keystroke starts a fresh entry.
                 _text = "";
             }
@@ -318,9 +318,9 @@ namespace PeldaRa.Controls.General.Editors
         {
             try
             {
-                // Only the characters of this input event are parsed, so typing "1" then "2"
-                // reports 1 and then 2, not 12.
-                _text = e.Text;
+                // The characters of this input event are appended to the text typed so far, so
+                // typing "1" then "2" reports 1 and then 12.
+                _text += e.Text;
                 var newvalue = StringToDouble(_text);
                 // Parse failures, such as a lone minus sign, are swallowed so typing is never
                 // interrupted and no event is raised.
@@ -384,8 +384,8 @@ namespace PeldaRa.Controls.General.Editors
         /// </summary>
         void control_ValueChanged(object sender, PropertyChangedRoutedEventArgs<double?> e)
         {
-            // A null new value, such as an emptied box, throws here when cast to double.
-            if (ValueChanged != null) ValueChanged(this, new DoubleValueChangedEventArgs((double)(e.NewValue)));
+            // A null new value, such as an emptied box, is not reported.
+            if (ValueChanged != null && e.NewValue.HasValue) ValueChanged(this, new DoubleValueChangedEventArgs((double)(e.NewValue)));
             _text = "";
 
         }
