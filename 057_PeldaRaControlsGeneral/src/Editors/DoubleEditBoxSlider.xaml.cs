@@ -135,7 +135,7 @@ namespace PeldaRa.Controls.General.Editors
 
 		private void control_ValueChanged(object sender, ActiproSoftware.Windows.PropertyChangedRoutedEventArgs<double?> e)
 		{
-			if (ValueChanged != null) ValueChanged(this, new DoubleValueChangedEventArgs(this.Value));
+			if (ValueChanged != null && this.control.Value.HasValue) ValueChanged(this, new DoubleValueChangedEventArgs(this.Value));
 		}
 
 		#endregion Private Methods
