@@ -56,9 +56,9 @@ namespace PeldaRa.Controls.General.Editors
 			get
 			{
 				// Returns 0 when the inner editor does not exist yet, e.g. before
-				// InitializeComponent has run.
+				// InitializeComponent has run, or holds no value, e.g. an emptied box.
 				if (this.control == null) return 0;
-				else return (int)this.control.Value;
+				else return this.control.Value ?? 0;
 			}
 			set { this.control.Value = value; }
 		}
