@@ -130,11 +130,16 @@ namespace PeldaRa.Controls.General
                 {
                     HeaderImage = (ImageSource)value;
                 }
+                else if (value is string)
+                {
+                    HeaderText = (string)value;
+                }
                 else
                 {
                     stack = new DockPanel();
-                    // A value that is neither an ImageSource nor a UIElement throws on this cast.
+                    // A value that is none of an ImageSource, a string or a UIElement throws on this cast.
                     stack.Children.Add((UIElement)value);
+                    base.Header = stack;
                 }
             }
         }
