@@ -73,9 +73,9 @@ namespace PeldaRa.Controls.General
                 if (p.Y > maxY) maxY = p.Y;
             }
 
-            // All equal X or Y values make the range zero and the factor infinite or NaN.
-            factorX = width / (maxX - minX);
-            factorY = height / (maxY - minY);
+            // All equal X or Y values make the range zero; the factor is then zero so the line stays flat.
+            factorX = (maxX - minX) == 0 ? 0 : width / (maxX - minX);
+            factorY = (maxY - minY) == 0 ? 0 : height / (maxY - minY);
 
 
             for (int i = 0; i < DataPoints.Count - 1; i++)
