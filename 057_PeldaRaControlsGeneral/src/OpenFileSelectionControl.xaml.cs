@@ -7,8 +7,8 @@ namespace PeldaRa.Controls.General
     public partial class OpenFileSelectionControl : UserControl
     {
         /// <summary>
-        /// Raised after every browse-button click, once Filename has been assigned from the dialog
-        /// result.
+        /// Raised after a browse-button click in which a file was chosen, once Filename has been
+        /// assigned from the dialog result.
         /// </summary>
         public event VoidDelegate SelectionChanged;
 
@@ -87,7 +87,10 @@ namespace PeldaRa.Controls.General
 
         private void btnFilenameSelect_Click(object sender, RoutedEventArgs e)
         {
-            Filename = OpenFileDialog(textFilename.Text, Extension, Description);
+            string selected = OpenFileDialog(textFilename.Text, Extension, Description);
+            if (selected == null)
+                return;
+            Filename = selected;
             if (SelectionChanged != null)
                 SelectionChanged();
         }
@@ -116,7 +119,7 @@ namespace PeldaRa.Controls.General
                     filter = extensionDescription + "|" + extension;
 
                 // An "All Files" entry is always added after the configured types.
-                openFileDialogSettings.Filter = filter + "|All Files|*.*";
+                openFileDialogSettings.Filter = filter + (filter == "" ? "" : "|") + "All Files|*.*";
             }
             else
             {
