@@ -92,8 +92,7 @@ namespace PeldaRa.Controls.General
                 // "*.txt" becomes "C:\out\data.txt".
                 if (!filepath.EndsWith(Extension))
                 {
-                    System.IO.FileInfo fileinfo = new System.IO.FileInfo(filepath);                    
-                    filepath = filepath.Replace(fileinfo.Extension, Extension.Replace("*", ""));
+                    filepath = System.IO.Path.ChangeExtension(filepath, Extension.Replace("*", ""));
                 }
 
                 Filename = filepath;
