@@ -96,13 +96,14 @@ namespace PeldaRa.Controls.General
 
                 case NotifyCollectionChangedAction.Remove:
                     {
-                        // Only the element is removed from InnerGrid; the splitter taken from the
-                        // list stays in InnerGrid.Children.
+                        // The element and the splitter taken from the list are both removed from
+                        // InnerGrid.Children.
                         var oldElement = (FrameworkElement)e.OldItems[0];
 
                         // Remove the corresponding column definition and GridSplitter
                         if (e.OldStartingIndex < _gridSplitters.Count)
                         {
+                            InnerGrid.Children.Remove(_gridSplitters[e.OldStartingIndex]);
                             _gridSplitters.RemoveAt(e.OldStartingIndex);
                         }
                         if (e.OldStartingIndex < InnerGrid.ColumnDefinitions.Count)
