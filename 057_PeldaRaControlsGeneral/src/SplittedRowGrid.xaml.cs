@@ -96,13 +96,13 @@ namespace PeldaRa.Controls.General
 
                 case NotifyCollectionChangedAction.Remove:
                     {
-                        // Only the element leaves InnerGrid; the removed splitter stays in
-                        // InnerGrid.Children.
+                        // The element and its splitter both leave InnerGrid.Children.
                         var oldElement = (FrameworkElement)e.OldItems[0];
 
                         // Remove the corresponding row definition and GridSplitter
                         if (e.OldStartingIndex < _gridSplitters.Count)
                         {
+                            InnerGrid.Children.Remove(_gridSplitters[e.OldStartingIndex]);
                             _gridSplitters.RemoveAt(e.OldStartingIndex);
                         }
                         if (e.OldStartingIndex < InnerGrid.RowDefinitions.Count)
