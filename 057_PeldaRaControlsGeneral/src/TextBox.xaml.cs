@@ -12,8 +12,8 @@ namespace PeldaRa.Controls.General
 
         public TextBox()
         {
-            // Needs Application.Current to be non-null, unlike TextBlock which checks it.
-            Style style = Application.Current.FindResource(ActiproSoftware.Windows.Themes.SharedResourceKeys.TextBoxBaseStyleKey) as Style;
+            // Application.Current may be null, so it is checked here as TextBlock does.
+            Style style = Application.Current == null ? null : Application.Current.FindResource(ActiproSoftware.Windows.Themes.SharedResourceKeys.TextBoxBaseStyleKey) as Style;
             if (style != null)
             {
                 base.Style = style;
