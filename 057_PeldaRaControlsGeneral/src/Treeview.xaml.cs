@@ -21,7 +21,7 @@ namespace PeldaRa.Controls.General
 
         public TreeViewDragDrop()
         {
-            Style style = Application.Current.FindResource(ActiproSoftware.Windows.Themes.SharedResourceKeys.TreeViewStyleKey) as Style;
+            Style style = Application.Current != null ? Application.Current.FindResource(ActiproSoftware.Windows.Themes.SharedResourceKeys.TreeViewStyleKey) as Style : null;
             if (style != null)
             {
                 base.Style = style;
@@ -277,7 +277,7 @@ namespace PeldaRa.Controls.General
     {
         public TreeViewItem()
         {
-            Style style = Application.Current.FindResource(ActiproSoftware.Windows.Themes.SharedResourceKeys.TreeViewItemStyleKey) as Style;
+            Style style = Application.Current != null ? Application.Current.FindResource(ActiproSoftware.Windows.Themes.SharedResourceKeys.TreeViewItemStyleKey) as Style : null;
             if (style != null)
             {
                 base.Style = style;
