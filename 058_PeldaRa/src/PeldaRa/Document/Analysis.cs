@@ -247,8 +247,9 @@ namespace PeldaRa.Document
       }
 
       /// <summary>
-      /// Builds a one-row profile with one entry per source frame, in frame order. The frame index
-      /// is used as the destination column, not the position.
+      /// Builds a one-row profile with one entry per source frame, in frame order, reversed when
+      /// the scan ran from high to low. The frame index is used as the destination column, not the
+      /// position.
       /// </summary>
       private Document GetLineScanDocument(Document docSource, MotorizedStage.AcquisitionMode mode, int xPosRef, string xLabel)
       {
@@ -294,10 +295,21 @@ namespace PeldaRa.Document
          // given in the initialiser is just a starting value.
          docDestination.xCalibration.Type = CalibType.ValueArray;
 
+         // A scan that ran from high to low position is stored in reverse so that it matches the
+         // axis, which runs from min to max.
+         Point3D? pFirst = docSource.Frames[0].ValuePosition;
+         Point3D? pLast = docSource.Frames[docSource.Frames.Count - 1].ValuePosition;
+         bool isDescending = false;
+         if (pFirst.HasValue && pLast.HasValue)
+            isDescending = mode == MotorizedStage.AcquisitionMode.LineScanY ? pLast.Value.Y < pFirst.Value.Y
+               : mode == MotorizedStage.AcquisitionMode.LineScanZ ? pLast.Value.Z < pFirst.Value.Z
+               : pLast.Value.X < pFirst.Value.X;
+
          for (int i = 0; i < docSource.Frames.Count; i++)
          {
             CntIterations = i;
-            docDestination.Frames[0].SetValueAt(i, 0, GetValue(docSource.Frames[i], xPosRef, 0, i, 0));
+            int idxDest = isDescending ? docSource.Frames.Count - 1 - i : i;
+            docDestination.Frames[0].SetValueAt(idxDest, 0, GetValue(docSource.Frames[i], xPosRef, 0, idxDest, 0));
 
             // Cancel is checked after the write, so the current point is always stored before the
             // build stops.
@@ -596,11 +608,11 @@ namespace PeldaRa.Document
             int idxZ = (int)z - 1;
             if (idxZ >= doc.zDim) idxZ = doc.zDim - 1;
             if (idxZ < 0) idxZ = 0;
-            // The source frame is taken from the grid index, not from i. This assumes the frames
-            // are stored with x fastest, then y, then z. For example, with 3×2 cells per plane,
-            // cell (1,1,1) reads frame 1*6 + 1*3 + 1 = 10.
+            // The source frame is frame i, whose position chose the cell. xyPos is the cell's
+            // index with x fastest, then y, then z. For example, with 3×2 cells per plane,
+            // cell (1,1,1) has index 1*6 + 1*3 + 1 = 10.
             int xyPos = idxZ * xValues.Count * yValues.Count + idxY * xValues.Count + idxX;
-            doc.Frames[idxZ].SetValueAt(idxX, idxY, GetValue(docSource.Frames[xyPos], xPosRef, 0, idxX, idxY));
+            doc.Frames[idxZ].SetValueAt(idxX, idxY, GetValue(docSource.Frames[i], xPosRef, 0, idxX, idxY));
 
             if (Cancel)
                loopState.Stop();
@@ -707,8 +719,10 @@ namespace PeldaRa.Document
                int idxY = (int)y - 1;
                if (idxY >= doc.yDim) idxY = doc.yDim - 1;
                if (idxY < 0) idxY = 0;
-               // Only plane 0 is written, even though the document was created with zDim planes.
-               doc.Frames[0].SetValueAt(idxX, idxY, GetValue(docSource.Frames[i], xPosRef, 0, idxX, idxY));
+               // Each point is written to the plane of its own z value.
+               int idxZ = Array.IndexOf(zArray, p.Z);
+               if (idxZ < 0) idxZ = 0;
+               doc.Frames[idxZ].SetValueAt(idxX, idxY, GetValue(docSource.Frames[i], xPosRef, 0, idxX, idxY));
 
                if (Cancel)
                   loopState.Stop();
