@@ -84,7 +84,7 @@ namespace PeldaRa.Document
                             double bright = ((rawData[i++] - lower) / divFactor);
                             // The stretch can exceed 255 when brightRect excluded brighter pixels.
                             // Clamping keeps the byte cast from wrapping around.
-                            bright = Math.Min(bright, 255);
+                            bright = Math.Max(0, Math.Min(bright, 255));
                             byte aTemp = (byte)bright;
                             ImageArray[a++] = aTemp;
                             ImageArray[a++] = aTemp;
@@ -122,10 +122,10 @@ namespace PeldaRa.Document
                         Rect aRect = new Rect() { Left = brightRect.Left / 2, Right = brightRect.Right / 2, Top = brightRect.Top / 2, Bottom = brightRect.Bottom / 2 };
                         if (aRect.Right >= width) aRect.Right = width - 1;
                         if (aRect.Bottom >= height) aRect.Bottom = height - 1;
-                        for (int y = (int)aRect.Top; y < (int)aRect.Bottom; y++)
+                        for (int y = (int)aRect.Top * 2; y < (int)aRect.Bottom * 2; y++)
                         {
-                            int index = y * width + (int)aRect.Left;
-                            for (int x = 0; x < (int)aRect.Width; x++)
+                            int index = y * xDim + (int)aRect.Left * 2;
+                            for (int x = 0; x < (int)aRect.Width * 2; x++)
                             {
                                 aPixel = rawData[index];
                                 // Lookup bright and dark levels
@@ -162,9 +162,9 @@ namespace PeldaRa.Document
                             double aRed = (rusa - lower) / divFactor * 0.8f;
                             double pureGreen = (((grusa + aGreen) / 2) - lower) / divFactor;
                             double aBlue = (blue - lower) / divFactor * 1.2f;
-                            if (aRed > 255) aRed = 255;
-                            if (pureGreen > 255) pureGreen = 255;
-                            if (aBlue > 255) aBlue = 255;
+                            if (aRed > 255) aRed = 255; else if (aRed < 0) aRed = 0;
+                            if (pureGreen > 255) pureGreen = 255; else if (pureGreen < 0) pureGreen = 0;
+                            if (aBlue > 255) aBlue = 255; else if (aBlue < 0) aBlue = 0;
                             // Blue comes first to match the Bgr24 byte order.
                             ImageArray[j++] = (byte)aBlue;
                             ImageArray[j++] = (byte)pureGreen;
