@@ -1247,7 +1247,7 @@ namespace PeldaRa.Document
             }
 
             int max_xDim = (int)(((max - min) / minimumDistance));
-            Document result = new Document(max_xDim, 1, docs[0].zDim);
+            Document result = new Document(max_xDim, 1, docs.Max(d => d.zDim));
 
             result.xCalibration = new xCalibration(result, CalibType.Linear, Unit.Nanometer);
             result.xCalibration.InterpolationPointArray.Clear();
@@ -1707,7 +1707,11 @@ namespace PeldaRa.Document
                 bw.Write(@"tvb ".ToCharArray());
                 bw.Write((UInt16)5);
 
-                WriteBinaryFile(bw, this);
+                if (!WriteBinaryFile(bw, this))
+                {
+                    bw.Close();
+                    return false;
+                }
 
                 bw.Close();
                 outStream.Close();
@@ -1751,7 +1755,7 @@ namespace PeldaRa.Document
                 {
                     bw.Write(doc.childDocuments.Count);
                     foreach (Document childDoc in doc.childDocuments)
-                        childDoc.WriteBinaryFile(bw, childDoc);
+                        if (!childDoc.WriteBinaryFile(bw, childDoc)) return false;
                 }
                 else
                     bw.Write(0);
