@@ -29,6 +29,7 @@ namespace PeldaRa.Document.Tools
 
             for (int i = 0; i < Iterations; i++)
             {
+                double[] src = (double[])ret.Clone();
                 for (int x = 0; x < xDim; x++)
                 {
                     double yVal = 0;
@@ -57,7 +58,7 @@ namespace PeldaRa.Document.Tools
                             {
                                 // The result is the plain sum, not divided by the weight total, so
                                 // values grow with the window width.
-                                yVal += docData[pos] * (double)coef;
+                                yVal += src[pos] * (double)coef;
                                 divisor += coef;
                             }
                         }
