@@ -44,7 +44,7 @@ namespace PeldaRa.Document.Tools
 
         /// <summary>
         /// Starting guess: the location is the given pixel, height the raw value there, offset the
-        /// smallest smoothed value in row 0, and width the measured half width unless one is given.
+        /// smallest smoothed value in the given row, and width the measured half width unless one is given.
         /// </summary>
         private bool GetInitValues(double? halfwidth  = null)
 		{
@@ -58,7 +58,7 @@ namespace PeldaRa.Document.Tools
             _parameters.Offset = Double.MaxValue;
 			for (int i = 0; i < _document.xDim; i++)
 			{
-				double val = _data.GetValueAt(i, 0, Double.NaN);
+				double val = _data.GetValueAt(i, _yPos, Double.NaN);
 				if (val < _parameters.Offset) _parameters.Offset = val;
 			}
 
@@ -334,8 +334,8 @@ namespace PeldaRa.Document.Tools
         }
 
 		/// <summary>
-		/// Splits the error at the brightest pixel: the left side uses squared differences over
-		/// pixels before it, the right side absolute differences after it.
+		/// Splits the error at the brightest pixel: both sides use squared differences, the left over
+		/// pixels before it, the right over pixels after it.
 		/// </summary>
 		private PeakFitResult CalcErrorDetailed(ICurve curve)
 		{
@@ -374,6 +374,7 @@ namespace PeldaRa.Document.Tools
 			for (int i = maxPixel + 1; i <= (int)bounds[1].X; i++)
 			{
 				double error = System.Math.Abs((double)_data.GetValueAt(i, _yPos, Double.NaN) - curve.ValueAt(i));
+				error *= error;
 				rightError += error;
 			}
 			// The right divisor counts one pixel more than the right loop sums.
@@ -491,9 +492,10 @@ namespace PeldaRa.Document.Tools
         /// </summary>
         public double? CalcError(Document document, int xPos, int yPos, int zPos, ICurve curve)
         {
-            _document = document;
+            if (document != null)
+                _document = document;
             // With no document the previous copy stays in use.
-            if (_document != null)
+            if (document != null)
                 _data = _document.Frames[zPos].Clone();
 
 			_xPos = xPos;
@@ -504,8 +506,9 @@ namespace PeldaRa.Document.Tools
 
 		public PeakFitResult CalcErrorDetailed(Document document, int xPos, int yPos, int zPos, ICurve curve)
         {
-            _document = document;
-            if (_document != null)
+            if (document != null)
+                _document = document;
+            if (document != null)
                 _data = _document.Frames[zPos].Clone();
 
 			_xPos = xPos;
