@@ -134,16 +134,15 @@ namespace PeldaRa.Hardware.ArduinoHardware
                             int? pos = m.ReadPosition();
                             if (pos != null && pos >= 0)
                                 {
-                                // A stored position of 0 means only the home index needs
+                                // A stored position below 10 means only the home index needs
                                 // restoring.
-                                if (pos == 0)
+                                if (pos < 10)
                                     m.Home(); // Restore home index
                                 else
                                     {
                                     // Any other position is read as two decimal digits: the first
                                     // is the home position and the second is the work position,
-                                    // e.g. 37 gives home 3 and work 7. A single-digit value makes
-                                    // workPositions[1] throw.
+                                    // e.g. 37 gives home 3 and work 7.
                                     char[] workPositions = pos.ToString().ToCharArray();
                                     int workPosition = int.Parse(workPositions[1].ToString());
                                     int homePosition = int.Parse(workPositions[0].ToString());
@@ -273,9 +272,9 @@ namespace PeldaRa.Hardware.ArduinoHardware
                 }
             catch
                 {
-                // Open or I/O errors at this rate are swallowed and reported as false, so the
-                // caller moves on to the next rate.
-                ;
+                // Open or I/O errors at this rate close the port and are reported as false, so
+                // the caller moves on to the next rate.
+                this.Close();
                 }
             return false;
             }
