@@ -86,6 +86,8 @@ namespace PeldaRa.Hardware.ArduinoHardware
         /// </summary>
         BackgroundWorker worker = null;
 
+        private readonly object workerLock = new object();
+
         struct WorkerData
             {
             public int pos0;
@@ -210,7 +212,7 @@ namespace PeldaRa.Hardware.ArduinoHardware
                 // Three firmware families are handled. "2." uses named commands with 1-based
                 // mirrors. "5." and "6." use "m<n>" with 1-based mirrors. All others use "m<n>"
                 // with 0-based mirrors, e.g. mirror 0 sends "m0 1".
-                if (this.Version.Contains("2.")) // version with ok answer strings
+                if (this.Version.Contains("2.") && !this.Version.Contains("5.") && !this.Version.Contains("6.")) // version with ok answer strings
                     {
                     this.Port.WriteLine("mirror" + (mirror+1).ToString() + ".position " + this.CheckInvertPosition(mirror, position));
                     Thread.Sleep(50);
@@ -293,7 +295,7 @@ namespace PeldaRa.Hardware.ArduinoHardware
             {
             if (this.Port.IsOpen)
                 {
-                if (this.Version.Contains("2.")) // version with ok answer strings
+                if (this.Version.Contains("2.") && !this.Version.Contains("5.") && !this.Version.Contains("6.")) // version with ok answer strings
                     {
                     // The "2." reply may carry "ok" and spaces after "="; these are stripped
                     // before parsing.
@@ -423,14 +425,17 @@ namespace PeldaRa.Hardware.ArduinoHardware
             // Runs on a worker thread, so the port is used outside the calling thread while it
             // runs; the first failed mirror ends the run silently.
             WorkerData d = (WorkerData)e.Argument;
-            if (!this.SetMirror(0, d.pos0))
-                return;
-            if (!this.SetMirror(1, d.pos1))
-                return;
-            if (!this.SetMirror(2, d.pos2))
-                return;
-            if (!this.SetMirror(3, d.pos3))
-                return;
+            lock (workerLock)
+                {
+                if (!this.SetMirror(0, d.pos0))
+                    return;
+                if (!this.SetMirror(1, d.pos1))
+                    return;
+                if (!this.SetMirror(2, d.pos2))
+                    return;
+                if (!this.SetMirror(3, d.pos3))
+                    return;
+                }
             }
         }
 
