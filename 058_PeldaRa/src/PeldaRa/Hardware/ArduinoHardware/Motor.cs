@@ -283,7 +283,7 @@ namespace PeldaRa.Hardware.ArduinoHardware
                     FilterPath2Name = XML.GetAttribute(xmlIn, motorString + "FilterPath2Name", "path 2");
                     break;
                 case eMotorType.FilterWheel3:
-                    break;
+                    goto case eMotorType.FilterWheel;
                 case eMotorType.LinearStage:
                     NamePosition1 = XML.GetAttribute(xmlIn, motorString + "NamePosition1", "Pos. 1");
                     Position1 = (int)XML.ConvertFromString(typeof(int), XML.GetAttribute(xmlIn, motorString + "Position1", "0"));
