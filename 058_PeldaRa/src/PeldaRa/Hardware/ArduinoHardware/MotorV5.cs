@@ -346,7 +346,7 @@ namespace PeldaRa.Hardware.ArduinoHardware
                 string result = parent.Port.Command(motorString + "stop", "\r", 200, 0);
             }
             else
-                parent.Port.WriteLine("");
+                parent.Port.WriteLine(motorString + "stop");
         }
 
         public bool IsBusy()
