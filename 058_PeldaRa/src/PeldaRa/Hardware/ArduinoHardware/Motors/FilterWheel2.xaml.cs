@@ -285,6 +285,7 @@ namespace PeldaRa.Hardware.ArduinoHardware.Motors
                         Filter2Selected = StackWheel2.Children[7] as FilterWheelButton;
                         Filter1Selected.State = PeldaRa.Hardware.ArduinoHardware.Motors.Controls.State.Active;
                         Filter2Selected.State = PeldaRa.Hardware.ArduinoHardware.Motors.Controls.State.Active;
+                        UpdateTotalND();
                     }
                     break;
                 default:
