@@ -225,9 +225,8 @@ namespace PeldaRa.Hardware.ArduinoHardware
             // fails.
             shutterOpenedFromTools = false;
 
-            // Unlike OpenShutter, this only opens when there is no port object at all; a closed
-            // existing port makes the method return false.
-            if(Port == null)
+            // Like OpenShutter, this opens the port when there is no port object or it is closed.
+            if(Port == null || !Port.IsOpen)
                 Open();
 
             if (this.Port.IsOpen)
