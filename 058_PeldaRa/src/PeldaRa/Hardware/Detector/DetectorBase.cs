@@ -441,8 +441,7 @@ namespace PeldaRa.Hardware.Detector
             get
             {
                 // Matches on the lower-cased short runtime type name. A generic List reports
-                // "List`1", so the "list<regiondefinition>" case cannot match and such values fall
-                // through to an empty string.
+                // "List`1", which is matched for region lists.
                 switch (Value.GetType().Name.ToLower())
                 {
                     case "bool": case "boolean":
@@ -456,7 +455,7 @@ namespace PeldaRa.Hardware.Detector
                         return XML.DoubleArrayToString((double[])Value);
                     case "colormode":
                         return Enum.GetName(typeof(ColorMode), Value);
-                    case "list<regiondefinition>":
+                    case "list<regiondefinition>": case "list`1":
                         return RegionDefinition.ListToString((List<RegionDefinition>)Value);
                     case "eacquisitionmode":
                         return Enum.GetName(typeof(eAcquisitionMode), Value);
@@ -469,9 +468,10 @@ namespace PeldaRa.Hardware.Detector
             }
             set
             {
-                // The switch is on the type of the incoming value, which is always a string here,
-                // so only the "string" case can match and Value is stored as raw text.
-                switch (value.GetType().Name.ToLower())
+                // The switch is on the parameter's declared type, or else the current Value's type;
+                // without either the text is stored as is.
+                System.Type t = GetParameterType(Type) ?? (Value != null ? Value.GetType() : typeof(string));
+                switch (t.Name.ToLower())
                 {
                     case "bool": case "boolean":
                         Value = XML.ConvertFromString(typeof(bool), value);
@@ -500,7 +500,7 @@ namespace PeldaRa.Hardware.Detector
                     case "colormode":
                         Value = Enum.Parse(typeof(ColorMode), value);
                         break;
-                    case "list<regiondefinition>":
+                    case "list<regiondefinition>": case "list`1":
                         Value = RegionDefinition.ParseList(value);
                         break;
                     case "eacquisitionmode":
