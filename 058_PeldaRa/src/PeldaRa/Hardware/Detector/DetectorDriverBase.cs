@@ -80,6 +80,12 @@ namespace PeldaRa.Hardware.Detector
                         foreach (string name in nKeyNames)
                         {
                             RegistryKey n2Key = nKey.OpenSubKey(name);
+                            foreach (string n2Name in n2Key.GetValueNames())
+                            {
+                                string s2Value = n2Key.GetValue(n2Name).ToString();
+                                if (s2Value.ToLower().Contains(value.ToLower()))
+                                    return s2Value;
+                            }
                             string sReturn = SearchRegistryKey(n2Key, value);
                             if (sReturn != "")
                                 return sReturn;
