@@ -490,14 +490,20 @@ namespace PeldaRa.Hardware
 
                                         if (moveStartupPossible)
                                         {
-                                            // This Open and the Home calls are not inside a try. A
-                                            // failure here leaves ReadXml, and the remaining
-                                            // sections are not read.
-                                            multiControl.Open();
-                                            foreach (Motor motor in multiControl.motors)
+                                            // A failure here is logged, and the remaining sections
+                                            // are still read.
+                                            try
                                             {
-                                                if (motor.HomeAtStartup)
-                                                    motor.Home();
+                                                multiControl.Open();
+                                                foreach (Motor motor in multiControl.motors)
+                                                {
+                                                    if (motor.HomeAtStartup)
+                                                        motor.Home();
+                                                }
+                                            }
+                                            catch (Exception ex)
+                                            {
+                                                Logfile.AddString("Error homing multi-control motors at startup: " + ex.Message);
                                             }
                                         }
 
@@ -533,11 +539,18 @@ namespace PeldaRa.Hardware
 
                                         if (moveStartup)
                                         {
-                                            alignment.Open();
-                                            foreach (Motor motor in alignment.motors)
+                                            try
                                             {
-                                                if (motor.HomeAtStartup)
-                                                    motor.Home();
+                                                alignment.Open();
+                                                foreach (Motor motor in alignment.motors)
+                                                {
+                                                    if (motor.HomeAtStartup)
+                                                        motor.Home();
+                                                }
+                                            }
+                                            catch (Exception ex)
+                                            {
+                                                Logfile.AddString("Error homing alignment-control motors at startup: " + ex.Message);
                                             }
                                         }
 
