@@ -358,10 +358,12 @@ namespace PeldaRa.Hardware.LightSource
                             if (response.ToLower().Contains("ok"))
                                 return true;
                         }
+                        Close();
                         return false;
                     }
                     catch (Exception exc)
                     {
+                        Close();
                         return false;
                     }
 
