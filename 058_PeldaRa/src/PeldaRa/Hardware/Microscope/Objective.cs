@@ -168,11 +168,11 @@ namespace PeldaRa.Hardware.Microscope
         }
 
         /// <summary>
-        /// Declared without override, so this hides object.ToString. Code calling ToString through
-        /// an object reference, such as data binding, does not get this text. Example: "Objective
+        /// Overrides object.ToString, so code calling ToString through an object reference, such
+        /// as data binding, also gets this text. Example: "Objective
         /// (x100)".
         /// </summary>
-        public string ToString()
+        public override string ToString()
         {
             return Name + " (x" + Magnification.ToString("#0") + ")";
         }
