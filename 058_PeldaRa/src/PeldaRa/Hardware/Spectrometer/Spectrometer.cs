@@ -242,7 +242,7 @@ namespace PeldaRa.Hardware.Spectrometer
                             CurrentWavelength = min;
                             return;
                         }
-                        else if (Math.Abs(value) > max)
+                        else if (value > max)
                         {
                             wavelength = max;
                             CurrentWavelength = max;
