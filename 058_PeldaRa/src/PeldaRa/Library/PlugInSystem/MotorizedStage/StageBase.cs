@@ -325,7 +325,7 @@ namespace PeldaRa.Library.PlugInSystem.MotorizedStage
 				{
 					// The axes are moved in a fixed order X, Y, Z on a worker task while this
 					// thread pumps UI events until the task finishes.
-					Task.Factory.StartNew(() =>
+					Task task = Task.Factory.StartNew(() =>
 						{
 							xAxis.PositionInMillimeter = position.X;
 							yAxis.PositionInMillimeter = position.Y;
@@ -335,7 +335,8 @@ namespace PeldaRa.Library.PlugInSystem.MotorizedStage
 					do
 					{
 						Global.application.DoEvents();
-					} while (isFinished == false);
+					} while (isFinished == false && task.IsCompleted == false);
+					if (task.Exception != null) throw task.Exception.InnerException;
 				}
 				else
 				{
@@ -561,8 +562,10 @@ namespace PeldaRa.Library.PlugInSystem.MotorizedStage
 
         public double? DoAutofocus(double zStartPos = 0)
 		{
-			// take last position for autofocus
+			// take last position for autofocus; zStartPos and the last position are in millimeters,
+			// like the returned position, and the scan works in micrometers
 			if (settingsAutofocus.TakeLastFocusPosition && autofocusLastPosition.HasValue == true) zStartPos = autofocusLastPosition.Value;
+			zStartPos = ToMicrometer(zStartPos, MicroscopeAxisUnit.mm);
 
 			switch ((AutofocusMode)settingsAutofocus.Mode_Index)
 			{
@@ -643,7 +646,7 @@ namespace PeldaRa.Library.PlugInSystem.MotorizedStage
 						if (settings.SkipFirstFrame == true) frame = detector.AcquireFrame(); //skip first frame?
 																						
 						// make first scan
-						AutoFocusResult bestPos = new AutoFocusResult();
+						AutoFocusResult bestPos = new AutoFocusResult() { zPosition = zStartPos };
 						detector.SetParameterValue(eParameters.ExposureTimeMilliseconds, exposureTimeMs, true);
 						results.Clear();
 						if (settings.Range1_Points > 0)
