@@ -47,7 +47,7 @@ namespace PeldaRa.Library.PlugInSystem {
 
     }
     public OnlineCorrectionBase(Setup setup) {
-
+      this.setup = setup;
     }
 
     public IApplication Application {
