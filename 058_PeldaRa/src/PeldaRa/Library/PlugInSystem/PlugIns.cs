@@ -394,14 +394,14 @@ namespace PeldaRa.Library.PlugInSystem.Parameters
                     return Int32.Parse(Value);
                 case ParamTypes.ppDoubleArray:
                     // Array values are stored as one string with the elements separated by '|'.
-                    string[] values = Value.Split('|');
+                    string[] values = Value.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
                     double[] retD = new double[values.Length];
-                    for (int i = 0; i < retD.Length - 1; i++) retD[i] = Double.Parse(values[i]);
+                    for (int i = 0; i < retD.Length; i++) retD[i] = Double.Parse(values[i]);
                     return retD;
                 case ParamTypes.ppFloatArray:
-                    string[] values1 = Value.Split('|');
+                    string[] values1 = Value.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
                     float[] retF = new float[values1.Length];
-                    for (int i = 0; i < retF.Length - 1; i++) retF[i] = float.Parse(values1[i]);
+                    for (int i = 0; i < retF.Length; i++) retF[i] = float.Parse(values1[i]);
                     return retF;
                 case ParamTypes.ppDocument:
                     if (this.ValueObject is PeldaRa.Document.Document) return (PeldaRa.Document.Document)this.ValueObject;
@@ -629,6 +629,7 @@ namespace PeldaRa.Library.PlugInSystem.Parameters
                 case "boolean":
                     return Boolean.Parse(Value);
                 case "float":
+                case "single":
                     return float.Parse(Value);
                 case "double":
                     return Double.Parse(Value);
@@ -638,9 +639,10 @@ namespace PeldaRa.Library.PlugInSystem.Parameters
                 case "double[]":
                     return XML.DoubleArrayFromString(Value);
                 case "float[]":
+                case "single[]":
                     string[] values1 = Value.Split('|');
                     float[] retF = new float[values1.Length];
-                    // Unlike Params, all elements are parsed, so an empty string gives one empty
+                    // Unlike Params, empty elements are kept, so an empty string gives one empty
                     // element and float.Parse throws.
                     for (int i = 0; i < retF.Length; i++) retF[i] = float.Parse(values1[i]);
                     return retF;
@@ -666,6 +668,7 @@ namespace PeldaRa.Library.PlugInSystem.Parameters
                     return;
                 // A null float array is stored as an empty string.
                 case "float[]":
+                case "single[]":
                     if (value == null) value = new float[0];
                     float[] retF = (float[])value;
                     foreach (float d in retF) ret += d.ToString() + '|';
