@@ -45,7 +45,7 @@ namespace PeldaRa.Library.Tools
 				}
 				if (obj is T)
 				{
-					return (T)Convert.ChangeType(obj, typeof(T));
+					return (T)(object)obj;
 				}
 			}
 			return default(T);
