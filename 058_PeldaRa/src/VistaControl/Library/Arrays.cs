@@ -31,9 +31,9 @@ namespace VistaControl.Library
             }
             else
             {
-                // The untrimmed result is shorter than full convolution (a.Length + kernel.Length
-                // - 1) when the kernel has more than two taps; its tail is cut off.
-                c = new double[a.Length + kernelHalfSize];
+                // The untrimmed result holds the full convolution (a.Length + kernel.Length - 1),
+                // and is never shorter than a.Length + kernelHalfSize.
+                c = new double[a.Length + System.Math.Max(kernelHalfSize, kernel.Length - 1)];
                 Parallel.For(0, c.Length, k =>
                 {
                     c[k] = 0;
