@@ -116,7 +116,7 @@ namespace VistaControl.Library.Math.Calculations
 				frameCalibrationCurve.DivideValue(frameCalibrationCurve.MaxValue);
 				frameCalibrationLamp.DivideFrame(frameCalibrationCurve);
 
-				frame.DivideFrame(frameCalibrationCurve);
+				frame.DivideFrame(frameCalibrationLamp);
 
 				frame.DivideValue(frame.MaxValue);
 				frame.MultiplyValue(origMax);
