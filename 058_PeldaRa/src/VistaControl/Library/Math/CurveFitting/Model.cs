@@ -133,7 +133,7 @@ namespace VistaControl.Library.Math.CurveFitting
         {
             // gradient must already hold at least two entries; it is written in place, one entry
             // per parameter in the same order.
-            gradient[0] = System.Math.Cos(parameters[1] * x) + parameters[1] * System.Math.Cos(parameters[0] * x);
+            gradient[0] = System.Math.Cos(parameters[1] * x) + parameters[1] * System.Math.Cos(parameters[0] * x) * x;
             gradient[1] = -parameters[0] * System.Math.Sin(parameters[1] * x) * x + System.Math.Sin(parameters[0] * x);
         }
     }
