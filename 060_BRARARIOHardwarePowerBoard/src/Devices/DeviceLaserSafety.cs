@@ -251,7 +251,7 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
                 try
                 {
                     int state = GetLockID();
-                    if (state == 0) return false;
+                    if (state == 0 || state == -1) return false;
                     if (state == parentBoard.LockByte) return false;
                     return true;
                 }
