@@ -105,7 +105,7 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
         }
 
         /// <summary>
-        /// Unlike homing and stopping, this returns true even when the pair is not found and
+        /// Like homing and stopping, this returns false when the pair is not found and
         /// nothing moved.
         /// </summary>
         public bool MoveToPositions(long xPos, long yPos, bool waitForFinished = true)
@@ -120,6 +120,7 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
                     if (motorX.MoveTo(xPos, waitForFinished) == false) throw (new Exception());
                     if (motorY.MoveTo(yPos, waitForFinished) == false) throw (new Exception());
                 }
+                else return (false);
 
                 return (true);
             }
