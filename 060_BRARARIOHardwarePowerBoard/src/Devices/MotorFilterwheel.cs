@@ -37,6 +37,7 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
             {
                 Settings = new MotorFilterwheelSettings();
                 Settings.CalcPossibleCombinations();
+                LastUsedFilterwheelCombination = Settings.PossibleCombinations.FirstOrDefault();
                 return (false);
             }
             else
@@ -84,11 +85,11 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
                 MotorState? state = GetState();
                 if (state.HasValue == false) return (false);
 
-                if (state.Value.IsHomed == false)
+                if ((state.Value.IsHomed == false) || (LastUsedFilterwheelCombination == null))
                 {
                     // Homing first also resets LastUsedFilterwheelCombination; its own result is
-                    // not checked.
-                    Home(true);
+                    // checked.
+                    if (Home(true) == false) return (false);
                 }
 
                 MotorFilterwheelCombination newFilterwheelCombination = Settings.GetNearestCombinationByNDvalue(ndValue);
@@ -107,29 +108,34 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
                 int newIndex1 = newFilterwheelCombination.Index1; //this refers to slot of substarte1 which is closest to detector
                 int newIndex2 = newFilterwheelCombination.Index2; //this refers to slot of substarte2 which is closest to light source
 
+                LastUsedFilterwheelCombination = null; //unknown until all moves succeeded
+                bool moved = true;
+
                 //if current index is not the first slot, then go back to first slot, but the smallest step possible
                 //afterwards we should be ready in the first slot to move to new position
                 if (currentIndex1 != currentIndex2)
                 {
                     // Example: index1 2 and index2 5 gives (2+8-5)=5 segments forward.
-                    if (currentIndex2 > currentIndex1) Move((currentIndex1 + 8 - currentIndex2) * stepsPerSegment, true);
-                    else Move((currentIndex1 - currentIndex2) * stepsPerSegment, true);
+                    if (currentIndex2 > currentIndex1) moved = Move((currentIndex1 + 8 - currentIndex2) * stepsPerSegment, true);
+                    else moved = Move((currentIndex1 - currentIndex2) * stepsPerSegment, true);
+                    if (!moved) return (false);
 
                     currentIndex2 = currentIndex1;
                 }
 
                 //move to new position anyway
-                if (currentIndex1 < newIndex1) Move((newIndex1 - currentIndex1) * stepsPerSegment, true);
-                else Move((8 - currentIndex1 + newIndex1) * stepsPerSegment, true);
+                if (currentIndex1 < newIndex1) moved = Move((newIndex1 - currentIndex1) * stepsPerSegment, true);
+                else moved = Move((8 - currentIndex1 + newIndex1) * stepsPerSegment, true);
+                if (!moved) return (false);
 
 
                 // Moving backwards brings wheel 2 to its new slot. Example: new indices 4 and 1
                 // give 3 segments back.
-                if ((newIndex2 >= 0) && (newIndex2 <= newIndex1)) Move((newIndex1 - newIndex2) * -stepsPerSegment, true);
-                else Move((newIndex1 + 8 - newIndex2) * -stepsPerSegment, true);
+                if ((newIndex2 >= 0) && (newIndex2 <= newIndex1)) moved = Move((newIndex1 - newIndex2) * -stepsPerSegment, true);
+                else moved = Move((newIndex1 + 8 - newIndex2) * -stepsPerSegment, true);
+                if (!moved) return (false);
                 
-                // The return values of the Move calls are not checked, so this is updated even
-                // when a move failed.
+                // Only reached when all Move calls succeeded.
                 LastUsedFilterwheelCombination = newFilterwheelCombination;
 
                 return (true);
