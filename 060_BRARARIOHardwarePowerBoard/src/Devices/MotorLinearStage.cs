@@ -36,7 +36,7 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
             // with factor 0.01 gives 1050 steps.
             if (Settings.UseFactor == true) position = position / Settings.CorrectionFactor;
             long newPos = (long)position;
-            return (SetCurrentPosition(newPos));
+            return (base.SetCurrentPosition(newPos));
         }
 
         public bool MoveToDouble(double position, bool waitForFinished = false)
