@@ -312,7 +312,7 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
                         if (motorPosition < 0.0)
                             return 0.0;
                         // suche den nächstliegenden Wert in den Stellungen
-                        int index = (int)((motorPosition / Parameters.StepsPerRevolution) * 9.0) + 1;
+                        int index = (int)Math.Round((motorPosition / Parameters.StepsPerRevolution) * 9.0) + 1;
                         if (index < 0)
                             index = 0;
                         // Positions past the table are clamped to its last entry. That entry is
