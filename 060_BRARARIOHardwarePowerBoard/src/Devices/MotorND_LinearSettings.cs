@@ -133,9 +133,12 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
                                         return x.Value > y.Value ? 1 : -1;
                                 }));
 
-                // Index1 and Index2 are fixed at 7, not the position of "infinite" in
-                // SegmentsFilterStrings.
-                possCombis.Add(new MotorFilterwheelCombination() { Name = "infinite", Value = double.PositiveInfinity, Index1 = 7, Index2 = 7 });
+                // Index1 and Index2 are the position of "infinite" in SegmentsFilterStrings,
+                // or 7 when the table has no "infinite" entry.
+                int infIndex = Array.IndexOf(SegmentsFilterStrings, "infinite");
+                if (infIndex < 0)
+                    infIndex = 7;
+                possCombis.Add(new MotorFilterwheelCombination() { Name = "infinite", Value = double.PositiveInfinity, Index1 = infIndex, Index2 = infIndex });
 
                 SegmentsPossibleCombinations = possCombis.ToArray();
 
