@@ -210,7 +210,7 @@ namespace PeldaRa.Controls.AnalysisWindows
                         // The second and third axes use the raw calibration array indexed by the
                         // cursor, not the display-unit value.
                         positionMm = DocumentControl.Document.yCalibration.ValueArray[((int)DocumentControl.CursorPosition.Y)];
-                        stage.yAxis.PositionInMillimeter = positionMm / 1000;
+                        stage.zAxis.PositionInMillimeter = positionMm / 1000;
                         break;
                     case AcquisitionMode.MappingXYZ:
                         positionMm = DocumentControl.Document.xCalibration.GetValueAtPositionInDisplayUnit((int)DocumentControl.CursorPosition.X);
