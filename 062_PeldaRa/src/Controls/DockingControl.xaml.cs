@@ -73,7 +73,16 @@ namespace PeldaRa.Controls
         {
             get
             {
-                return (ToolWindow[])(object)dockSite.ToolWindows.ToArray();
+                List<ToolWindow> windows = new List<ToolWindow>();
+
+                foreach (object win in dockSite.ToolWindows)
+                {
+                    ToolWindow toolWindow = win as ToolWindow;
+                    if (toolWindow != null)
+                        windows.Add(toolWindow);
+                }
+
+                return windows.ToArray();
             }
         }
         #endregion
