@@ -326,7 +326,7 @@ namespace PeldaRa.Controls.PowerBoard
                     if (_laserSafety.IsLockFeatureAvailable)
                     {
                         int lockID = _laserSafety.GetLockID();
-                        if ((lockID != 0) && (lockID != _laserSafety.parentBoard.LockByte))
+                        if ((lockID != -1) && (lockID != 0) && (lockID != _laserSafety.parentBoard.LockByte))
                         {
                             MessageBox.Show("Device is locked from other computer!");
                             return false;
