@@ -169,6 +169,7 @@ namespace PeldaRa
             var l = PlugIns.PlugInsRegistered.Where(p => p.GetType() == typeof(RegisteredPlugIn));
             foreach (RegisteredPlugIn plugin in l)
             {
+                tab = null;
                 // get tab
                 switch (plugin.ShowIn)
                 {
@@ -226,7 +227,8 @@ namespace PeldaRa
                             // ItemVariantBehavior applies to the whole shared panel, so every
                             // button in that panel shows small icons only. The last plug-in added
                             // to a panel decides its mode.
-                            panel.ItemVariantBehavior = StackPanelItemVariantBehavior.SmallIconsOnly;
+                            if (panel != null)
+                                panel.ItemVariantBehavior = StackPanelItemVariantBehavior.SmallIconsOnly;
                             button.ImageSourceSmall = img.Source;
                         }
                         else
@@ -238,7 +240,8 @@ namespace PeldaRa
                     {
                         // A plug-in without an icon switches its entire panel to text only,
                         // including buttons added to it earlier.
-                        panel.ItemVariantBehavior = StackPanelItemVariantBehavior.TextOnly;
+                        if (panel != null)
+                            panel.ItemVariantBehavior = StackPanelItemVariantBehavior.TextOnly;
                     }
 
                     if (plugin.Description != "")
@@ -246,7 +249,10 @@ namespace PeldaRa
 
                     button.Click += OnRegisteredPlugIn_Click;
 
-                    panel.Children.Add(button);
+                    if (panel != null)
+                        panel.Children.Add(button);
+                    else
+                        group.Items.Add(button);
 
                     RegisteredPlugInsUIButtons.Add(button);
                 }
@@ -271,6 +277,7 @@ namespace PeldaRa
             var l = PlugIns.PlugInsRegisteredUI.Where(p => p.GetType() == typeof(RegisteredPlugIn_UI));
             foreach (var plugin in l)
             {
+                tab = null;
                 // get tab
                 switch (plugin.ShowIn)
                 {
@@ -310,10 +317,14 @@ namespace PeldaRa
 
                     // create panel
                     StackPanel panel = GetButtonPanel(group, plugin.Panel);
-                    panel.VerticalAlignment = VerticalAlignment.Top;
+                    if (panel != null)
+                        panel.VerticalAlignment = VerticalAlignment.Top;
 
                     // add control
-                    panel.Children.Add(plugin.Control);
+                    if (panel != null)
+                        panel.Children.Add(plugin.Control);
+                    else
+                        group.Items.Add(plugin.Control);
 
                     // set tooltip
                     if (!String.IsNullOrEmpty(plugin.Description))
