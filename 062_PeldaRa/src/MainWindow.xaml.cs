@@ -372,6 +372,7 @@ namespace PeldaRa
                         cw.Activate();
                         return;
                     }
+                    break;
                 }
             }
             #endregion
@@ -820,7 +821,7 @@ namespace PeldaRa
                         {
                             if (XPosition == frame.Peaks[i].PixelPosition)
                                 frame.Peaks.RemoveAt(i);
-                            else if (XPosition > frame.Peaks[i].PixelPosition && XPosition < frame.Peaks[i + 1].PixelPosition)
+                            else if (XPosition > frame.Peaks[i].PixelPosition && XPosition <= frame.Peaks[i + 1].PixelPosition)
                             {
                                 // Ties go to the right-hand peak because the comparison is strict.
                                 // With peaks at 100 and 110, a cursor at 104 removes 100, and a
