@@ -91,7 +91,7 @@ namespace PeldaRa
                 if (pk.PixelPosition < calibration.Length && cnt < Settings.PeakSearch.maxPeaks)
                 {
                     pk.Position = calibration[pk.PixelPosition];
-                    pk.Value = doc.Frames[(int)win.CursorPosition.Z].GetValueAt(pk.PixelPosition, 0, double.NaN);
+                    pk.Value = doc.Frames[(int)win.CursorPosition.Z].GetValueAt(pk.PixelPosition, (int)win.CursorPosition.Y, double.NaN);
                     doc.Frames[(int)win.CursorPosition.Z].Peaks.Add(pk);
                 }
                 cnt++;
