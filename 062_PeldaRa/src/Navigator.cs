@@ -134,12 +134,12 @@ namespace PeldaRa
                                 case Document.DocType.Spectra:
                                     // Example: an unlabelled spectrum with dimensions 1024, 1, 1
                                     // shows "Spectra (1024, 1, 1)"; labelled "Raman" it shows
-                                    // "Raman (1024, 1, 1)". Only this case leaves Tag unset when
-                                    // DocFile is null.
+                                    // "Raman (1024, 1, 1)". Only this case accepts a null DocFile;
+                                    // the tag then carries no filename.
                                     if (d.Label == "") label = "Spectra (" + d.xDim.ToString() + ", " + d.yDim.ToString() + ", " + d.zDim.ToString() + ")";
                                     else label = d.Label + " (" + d.xDim.ToString() + ", " + d.yDim.ToString() + ", " + d.zDim.ToString() + ")";
                                     item = CreateItem(label, "pack://application:,,,/VistaControl;component/images/navigator/treeview/spectra.png");
-                                    if (d.DocFile != null) item.Tag = CreateTag(d.DocFile.Filename, d.Type, d);
+                                    item.Tag = CreateTag(d.DocFile != null ? d.DocFile.Filename : null, d.Type, d);
                                     item.MouseDoubleClick += new MouseButtonEventHandler(node_MouseDoubleClick);
                                     item.MouseRightButtonDown += new MouseButtonEventHandler(new_MouseRightButtonDown);
                                     item.ContextMenu = ItemContextMenu;
@@ -367,7 +367,16 @@ namespace PeldaRa
                     {
                         this.Items.Remove(item);
                         if (!onlyFromList)
-                            Global.DocumentFiles.Remove(docFile);
+                        {
+                            for (int i = 0; i < Global.DocumentFiles.Count; i++)
+                            {
+                                if (Global.DocumentFiles[i].Filename == docFile.Filename)
+                                {
+                                    Global.DocumentFiles.RemoveAt(i);
+                                    break;
+                                }
+                            }
+                        }
                         return;
                     }
                 }
@@ -726,6 +735,7 @@ namespace PeldaRa
         private void paste_Click(object sender, RoutedEventArgs e)
         {
             Document.DocumentFile docCopy = Document.DocumentFile.FromClipboard();
+            if (docCopy == null) return;
             int i = 0;
             do
             {
@@ -771,7 +781,7 @@ namespace PeldaRa
                     Global.mainWindow.OpenFile(file, true, false);
                 }
             }
-            else if (((TreeViewItem)e.source).Tag == null || ((TreeViewItem)e.destination).Tag == null)
+            else if (e.source == null || ((TreeViewItem)e.source).Tag == null || ((TreeViewItem)e.destination).Tag == null)
             {
             }
         }
