@@ -188,6 +188,10 @@ namespace PeldaRa
         /// </summary>
         private static DockingWindow acqWindow = null;
         /// <summary>
+        /// The instance whose handler was last attached to OnEndAcquire by InitEvent.
+        /// </summary>
+        private static Remoting eventSubscriber = null;
+        /// <summary>
         /// Needs a WCF operation context on the calling thread, because OperationContext.Current is
         /// read first. Every call also replaces this instance's callback channel.
         /// </summary>
@@ -215,8 +219,11 @@ namespace PeldaRa
             // acquisition control. The control then keeps the instance alive after the call ends.
             acqControl.UseRemoting = true;
             //"Call them more than once, without having done a -= inbetween, and the code will attach a new instance of your delegate each time, resulting in it triggered multiple times. "
+            if (eventSubscriber != null)
+                acqControl.OnEndAcquire -= eventSubscriber.Control_OnEndAcquire;
             acqControl.OnEndAcquire -= Control_OnEndAcquire;
             acqControl.OnEndAcquire += Control_OnEndAcquire;
+            eventSubscriber = this;
             return true;
         }
         public bool ClearEvent()
@@ -485,7 +492,7 @@ namespace PeldaRa
                 System.IO.File.AppendAllText(logFile, "SetSpectrometerParameters(): " + e.Message + "\r\n");
                 return false;
             }
-            return true;
+            return false;
         }
         /// <summary>
         /// The target is stored in the settings control before the move is requested.
