@@ -56,6 +56,8 @@ namespace PeldaRa
 
         public void StopServer()
         {
+            if (server == null)
+                return;
             server.OnErrorOccured -= server_OnErrorOccured;
             server.OnClientConnected -= server_OnClientConnected;
             server.OnDataReceived -= server_OnDataReceived;
@@ -153,14 +155,17 @@ namespace PeldaRa
                         switch (cmd[1].ToLower())
                         {
                             case "detector.exposuretime":
-                                server.SendLine(e.Client, Library.Tools.XML.DoubleToString(settingsControl.ExposureTimeInMilliseconds, false));
+                                if (settingsControl == null) server.SendLine(e.Client, "error: detector not available");
+                                else server.SendLine(e.Client, Library.Tools.XML.DoubleToString(settingsControl.ExposureTimeInMilliseconds, false));
                                 break;
                             case "detector.closedshutter":
-                                if (settingsControl.UseClosedShutter) server.SendLine(e.Client, "1");
+                                if (settingsControl == null) server.SendLine(e.Client, "error: detector not available");
+                                else if (settingsControl.UseClosedShutter) server.SendLine(e.Client, "1");
                                 else server.SendLine(e.Client, "0");
                                 break;
                             case "detector.triggermode":
-                                if (settingsControl.UseTriggerMode) server.SendLine(e.Client, "1");
+                                if (settingsControl == null) server.SendLine(e.Client, "error: detector not available");
+                                else if (settingsControl.UseTriggerMode) server.SendLine(e.Client, "1");
                                 else server.SendLine(e.Client, "0");
                                 break;
                             case "detector.triggermodeavailable":
@@ -169,25 +174,30 @@ namespace PeldaRa
                                     if (acqControl.SelectedDetector.IsTriggerModeAvailable) server.SendLine(e.Client, "1");
                                     else server.SendLine(e.Client, "0");
                                 }
-                                catch (Exception) { };
+                                catch (Exception) { server.SendLine(e.Client, "error: detector not available"); };
                                 break;
                             case "detector.numframes":
-                                server.SendLine(e.Client, settingsControl.NoOfFrames.ToString());
+                                if (settingsControl == null) server.SendLine(e.Client, "error: detector not available");
+                                else server.SendLine(e.Client, settingsControl.NoOfFrames.ToString());
                                 break;
 
                             case "detector.numframesdelay":
-                                server.SendLine(e.Client, Library.Tools.XML.DoubleToString(settingsControl.NoOfFramesTime, false));
+                                if (settingsControl == null) server.SendLine(e.Client, "error: detector not available");
+                                else server.SendLine(e.Client, Library.Tools.XML.DoubleToString(settingsControl.NoOfFramesTime, false));
                                 break;
 
                             case "detector.numaccumulations":
-                                server.SendLine(e.Client, settingsControl.NoOfAccumulations.ToString());
+                                if (settingsControl == null) server.SendLine(e.Client, "error: detector not available");
+                                else server.SendLine(e.Client, settingsControl.NoOfAccumulations.ToString());
                                 break;
                             case "detector.accumulationsinbackground":
-                                if (settingsControl.AccumulationsInBackground) server.SendLine(e.Client, "1");
+                                if (settingsControl == null) server.SendLine(e.Client, "error: detector not available");
+                                else if (settingsControl.AccumulationsInBackground) server.SendLine(e.Client, "1");
                                 else server.SendLine(e.Client, "0");
                                 break;
                             case "detector.accumulationscalcaverage":
-                                if (settingsControl.AccumulationsCalcAverage) server.SendLine(e.Client, "1");
+                                if (settingsControl == null) server.SendLine(e.Client, "error: detector not available");
+                                else if (settingsControl.AccumulationsCalcAverage) server.SendLine(e.Client, "1");
                                 else server.SendLine(e.Client, "0");
                                 break;
 
@@ -244,7 +254,7 @@ namespace PeldaRa
                             case "specs.params":
                                 SpectrometerParameters spec_params = GetSpectrometerParameters();
 
-                                string json = GetJSONStringFromObject(spec_params.Stages);
+                                string json = spec_params == null ? "error: spectrometer parameters not available" : GetJSONStringFromObject(spec_params.Stages);
 
                                 server.SendLine(e.Client, json);
                                 break;
@@ -445,6 +455,7 @@ namespace PeldaRa
 
                                 case "detector.temperature":
                                     settingsControl.Temperature = Library.Tools.XML.StringToDouble(value);
+                                    server.SendLine(e.Client, e.Message.ToLower() + " - ok");
                                     break;
 
                                 case "detector.roi":
@@ -463,12 +474,12 @@ namespace PeldaRa
                                         usedStages[0].SetEntranceSlitValue(Int32.Parse(value));
                                         acqControl.SettingsControl.UpdateSpectrometers();
                                         usedStages[0].GetEntranceSlit().Position = Int32.Parse(value);
+                                        server.SendLine(e.Client, e.Message.ToLower() + " - ok");
                                     }
                                     catch (Exception)
                                     {
                                         server.SendLine(e.Client, "error: spec0 not available");
                                     };
-                                    server.SendLine(e.Client, e.Message.ToLower() + " - ok");
                                     break;
 
                                 case "spec0.exitslit":
@@ -477,12 +488,12 @@ namespace PeldaRa
                                         usedStages[0].SetExitSlitValue(Int32.Parse(value));
                                         acqControl.SettingsControl.UpdateSpectrometers();
                                         usedStages[0].GetExitSlit().Position = Int32.Parse(value);
+                                        server.SendLine(e.Client, e.Message.ToLower() + " - ok");
                                     }
                                     catch (Exception)
                                     {
                                         server.SendLine(e.Client, "error: spec0 not available");
                                     };
-                                    server.SendLine(e.Client, e.Message.ToLower() + " - ok");
                                     break;
 
                                 case "spec1.entranceslit":
@@ -491,12 +502,12 @@ namespace PeldaRa
                                         usedStages[1].SetEntranceSlitValue(Int32.Parse(value));
                                         acqControl.SettingsControl.UpdateSpectrometers();
                                         usedStages[1].GetEntranceSlit().Position = Int32.Parse(value);
+                                        server.SendLine(e.Client, e.Message.ToLower() + " - ok");
                                     }
                                     catch (Exception)
                                     {
                                         server.SendLine(e.Client, "error: spec1 not available");
                                     };
-                                    server.SendLine(e.Client, e.Message.ToLower() + " - ok");
                                     break;
 
                                 case "spec1.exitslit":
@@ -505,12 +516,12 @@ namespace PeldaRa
                                         usedStages[1].SetExitSlitValue(Int32.Parse(value));
                                         acqControl.SettingsControl.UpdateSpectrometers();
                                         usedStages[1].GetExitSlit().Position = Int32.Parse(value);
+                                        server.SendLine(e.Client, e.Message.ToLower() + " - ok");
                                     }
                                     catch (Exception)
                                     {
                                         server.SendLine(e.Client, "error: spec1 not available");
                                     };
-                                    server.SendLine(e.Client, e.Message.ToLower() + " - ok");
                                     break;
 
                                 case "spec2.entranceslit":
@@ -519,12 +530,12 @@ namespace PeldaRa
                                         usedStages[2].SetEntranceSlitValue(Int32.Parse(value));
                                         acqControl.SettingsControl.UpdateSpectrometers();
                                         usedStages[2].GetEntranceSlit().Position = Int32.Parse(value);
+                                        server.SendLine(e.Client, e.Message.ToLower() + " - ok");
                                     }
                                     catch (Exception)
                                     {
                                         server.SendLine(e.Client, "error: spec2 not available");
                                     };
-                                    server.SendLine(e.Client, e.Message.ToLower() + " - ok");
                                     break;
 
                                 case "spec2.exitslit":
@@ -533,22 +544,22 @@ namespace PeldaRa
                                         usedStages[2].SetExitSlitValue(Int32.Parse(value));
                                         acqControl.SettingsControl.UpdateSpectrometers();
                                         usedStages[2].GetExitSlit().Position = Int32.Parse(value);
+                                        server.SendLine(e.Client, e.Message.ToLower() + " - ok");
                                     }
                                     catch (Exception)
                                     {
                                         server.SendLine(e.Client, "error: spec2 not available");
                                     };
-                                    server.SendLine(e.Client, e.Message.ToLower() + " - ok");
                                     break;
 
                                 case "setup":
-                                    SelectSetupByString(value);
-                                    server.SendLine(e.Client, e.Message.ToLower() + " - ok");
+                                    if (SelectSetupByString(value)) server.SendLine(e.Client, e.Message.ToLower() + " - ok");
+                                    else server.SendLine(e.Client, e.Message.ToLower() + " - failed");
                                     break;
 
                                 case "wavelength":
-                                    MoveToWavelength(Library.Tools.XML.StringToDouble(value));
-                                    server.SendLine(e.Client, e.Message.ToLower() + " - ok");
+                                    if (MoveToWavelength(Library.Tools.XML.StringToDouble(value))) server.SendLine(e.Client, e.Message.ToLower() + " - ok");
+                                    else server.SendLine(e.Client, e.Message.ToLower() + " - failed");
                                     break;
 
                                 case "laserwavelength":
@@ -855,12 +866,22 @@ namespace PeldaRa
                                 break;
                             }
 
-                            TextReader stringReader = new StringReader(cmd[2]);
-                            // cmd[2] = data
+                            if (cmd.Length < 2)
+                            {
+                                server.SendLine(e.Client, "doc.setframe - failed");
+                                break;
+                            }
+                            TextReader stringReader = new StringReader(cmd[cmd.Length - 1]);
+                            // last parameter = data
 
                             Newtonsoft.Json.JsonSerializer serializer = new Newtonsoft.Json.JsonSerializer();
                             Newtonsoft.Json.JsonReader reader = new Newtonsoft.Json.JsonTextReader(stringReader);
                             frame frame = (frame)serializer.Deserialize(reader, typeof(frame));
+                            if (frame == null)
+                            {
+                                server.SendLine(e.Client, "doc.setframe - failed");
+                                break;
+                            }
 
                             Global.mainWindow.btnAppMenuUndo.IsEnabled = true;
 
