@@ -220,7 +220,12 @@ namespace PeldaRa
                             string extensions = "Supported Files|";
 
                             if (Library.PlugInSystem.PlugIns.PlugInsRegisteredFileImport.Count < 1)
-                                throw new Exception();
+                            {
+                                dialog.Filter = "All Files|*.*";
+                                if ((bool)dialog.ShowDialog())
+                                    textBoxFilename.Text = dialog.FileName;
+                                return;
+                            }
 
                             foreach (Library.PlugInSystem.RegisteredPlugIn_FileImport plugin in Library.PlugInSystem.PlugIns.PlugInsRegisteredFileImport)
                             {
@@ -349,7 +354,8 @@ namespace PeldaRa
                     this.Setup.Functions.Clear();
 
                     foreach (ListViewItem item in this.listSetups.Items)
-                        this.Setup.Functions.Add(item.Tag as Library.PlugInSystem.PostprocessingFunction);
+                        if (item.Tag is Library.PlugInSystem.PostprocessingFunction)
+                            this.Setup.Functions.Add(item.Tag as Library.PlugInSystem.PostprocessingFunction);
 
                     Library.PlugInSystem.PostprocessingSetups.Save(Global.PostprocessingSetups);
 
