@@ -64,10 +64,11 @@ namespace PeldaRa.Windows
             this.stackMain.Children.Clear();
 
             ComboBoxItem cmbBoxItem = ctrlFileFormat.SelectedItem as ComboBoxItem;
-            RegisteredPlugIn_FileExport regItem = (RegisteredPlugIn_FileExport)cmbBoxItem.Tag;
+            RegisteredPlugIn_FileExport regItem = cmbBoxItem != null ? (RegisteredPlugIn_FileExport)cmbBoxItem.Tag : null;
 
 
-            Library.Global.application.ApplicationSettings.Settings.FileExport.PluginExtension = regItem.Extension;
+            if (regItem != null)
+                Library.Global.application.ApplicationSettings.Settings.FileExport.PluginExtension = regItem.Extension;
             Library.Global.application.ApplicationSettings.Settings.FileExport.Filename = this.textFilename.Text;        }
 
         private void btn_Click(object sender, RoutedEventArgs e)
@@ -127,6 +128,8 @@ namespace PeldaRa.Windows
         private void ctrlFileFormat_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {          
             ComboBoxItem cmbBoxItem = ctrlFileFormat.SelectedItem as ComboBoxItem;
+            if (cmbBoxItem == null)
+                return;
             plugin = (RegisteredPlugIn_FileExport)cmbBoxItem.Tag;
 
             stackMain.Children.Clear();
