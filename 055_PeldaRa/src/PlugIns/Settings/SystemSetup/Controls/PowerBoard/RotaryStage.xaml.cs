@@ -92,9 +92,9 @@ namespace PeldaRa.PlugIns.Settings.SystemSetup.Controls.PowerBoard
         // Index 0 is selected first so the list has a defined selection before the stored value is
         // applied. If a later step throws, the first position stays selected.
         ctrlPos1.SelectedIndex = 0;
-        // bool.Parse accepts only "True" or "False", in any letter case. Any other text throws,
-        // and the rest of Init is skipped.
-        ctrlSetPositionDuringSetup.IsChecked = bool.Parse(paramSetValue.Value);
+        // bool.TryParse accepts only "True" or "False", in any letter case. Any other text leaves
+        // the box unchecked, and the rest of Init still runs.
+        ctrlSetPositionDuringSetup.IsChecked = bool.TryParse(paramSetValue.Value, out bool setValue) && setValue;
         // Position1 holds the index of the position name, not the name itself. For example, "2"
         // selects the third name. The cast truncates, so 2.7 also gives 2.
         ctrlPos1.SelectedIndex = (int)XML.StringToDouble(paramPos1.Value);
@@ -120,8 +120,8 @@ namespace PeldaRa.PlugIns.Settings.SystemSetup.Controls.PowerBoard
         PowerBoardMotorObject pb = item as PowerBoardMotorObject;
 
         // The parameter and the designer object get the same values, so the saved setup and the
-        // diagram stay in step. bool.ToString writes "True" or "False", which bool.Parse in Init
-        // reads back.
+        // diagram stay in step. bool.ToString writes "True" or "False", which bool.TryParse in
+        // Init reads back.
         paramSetValue.Value = ((bool)ctrlSetPositionDuringSetup.IsChecked).ToString();
         pb.PositionIsValid = (bool)ctrlSetPositionDuringSetup.IsChecked;
 
