@@ -78,9 +78,10 @@ namespace PeldaRa.PlugIns.Settings.SystemSetup.Controls.PowerBoard
         paramPos1 = setupObject.GetParameter("Position1");
         paramPos2 = setupObject.GetParameter("Position2");
 
-        // bool.Parse accepts only "True" or "False". Other text throws, and the remaining steps of
-        // Init are skipped.
-        ctrlSetPositionDuringSetup.IsChecked = bool.Parse(paramSetValue.Value);
+        // Only "True" or "False" is understood. Other text leaves the box unchecked, and the
+        // position is still restored.
+        bool setValue;
+        ctrlSetPositionDuringSetup.IsChecked = bool.TryParse(paramSetValue.Value, out setValue) && setValue;
 
         // Without a Position1 parameter only the checkbox is restored, and both input rows stay
         // visible.
