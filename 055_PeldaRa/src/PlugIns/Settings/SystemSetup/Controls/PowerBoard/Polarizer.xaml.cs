@@ -50,8 +50,10 @@ namespace PeldaRa.PlugIns.Settings.SystemSetup.Controls.PowerBoard
                 this.paramPos1 = setupObject.GetParameter("Position1");
                 this.paramPos2 = setupObject.GetParameter("Position2");
 
-                // The stored value must be text parsable as a boolean, e.g. "True".
-                this.ctrlSetPositionDuringSetup.IsChecked = bool.Parse(this.paramSetValue.Value);
+                // Only "True" or "False" is understood. Other text leaves the box unchecked, and
+                // the position is still restored.
+                bool setValue;
+                this.ctrlSetPositionDuringSetup.IsChecked = bool.TryParse(this.paramSetValue.Value, out setValue) && setValue;
                 this.ctrlPos1.Value = PeldaRa.Library.Tools.XML.StringToDouble(this.paramPos1.Value);
             }
             catch (Exception)
