@@ -18,9 +18,9 @@ namespace PeldaRa.Controls.Document.Views
 		public ViewImage3DToolBar()
 		{
 			InitializeComponent();
-			// FindResource throws if the key is missing; the cast gives null only for a non-Style
-			// resource.
-			Style style = Application.Current.FindResource(SharedResourceKeys.ToolBarStyleKey) as Style;
+			// TryFindResource gives null when the key is missing, and the cast gives null for a
+			// non-Style resource.
+			Style style = Application.Current.TryFindResource(SharedResourceKeys.ToolBarStyleKey) as Style;
 			if (style != null)
 				Style = style;
 		}
