@@ -14,7 +14,7 @@ namespace PeldaRa.Controls.Document.Views
             InitializeComponent();
             // Falls back to the default ToolBar style when the theme resource is missing or is not
             // a Style, so the toolbar still renders.
-            Style style = Application.Current.FindResource(SharedResourceKeys.ToolBarStyleKey) as Style;
+            Style style = Application.Current.TryFindResource(SharedResourceKeys.ToolBarStyleKey) as Style;
             if (style != null)
                 this.Style = style;
         }
