@@ -12,7 +12,7 @@ namespace PeldaRa.Controls.Document.Views
     {
       this.InitializeComponent();
 
-      Style style = Application.Current.FindResource(ActiproSoftware.Windows.Themes.SharedResourceKeys.ToolBarStyleKey) as Style;
+      Style style = Application.Current.TryFindResource(ActiproSoftware.Windows.Themes.SharedResourceKeys.ToolBarStyleKey) as Style;
       if (style != null)
         this.Style = style;
     }
