@@ -26,7 +26,7 @@ namespace PeldaRa.Controls.Document.Views
 
             // Falls back to the toolbar's own style when the Actipro shared toolbar style is not
             // found in application resources.
-            Style style = Application.Current.FindResource(ActiproSoftware.Windows.Themes.SharedResourceKeys.ToolBarStyleKey) as Style;
+            Style style = Application.Current.TryFindResource(ActiproSoftware.Windows.Themes.SharedResourceKeys.ToolBarStyleKey) as Style;
             if (style != null)
                 Style = style;
         }
@@ -263,7 +263,7 @@ namespace PeldaRa.Controls.Document.Views
             InitializeComponent();
 
             // Uses the same style fallback as ViewImageToolBar.
-            Style style = Application.Current.FindResource(ActiproSoftware.Windows.Themes.SharedResourceKeys.ToolBarStyleKey) as Style;
+            Style style = Application.Current.TryFindResource(ActiproSoftware.Windows.Themes.SharedResourceKeys.ToolBarStyleKey) as Style;
             if (style != null)
                 Style = style;
         }
