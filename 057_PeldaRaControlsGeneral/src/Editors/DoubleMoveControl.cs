@@ -51,9 +51,9 @@ namespace PeldaRa.Controls.General.Editors
             // already committed.
             valueChanging = null;
             // Buttons are disabled while listeners run, so a second click cannot re-enter during
-            // handling.
+            // handling. An emptied box is not reported.
             moveButtons.stackButtons.IsEnabled = false;
-            if (ValueChanged != null) ValueChanged(this, new DoubleValueChangedEventArgs(Value));
+            if (ValueChanged != null && doubleInput.control.Value.HasValue) ValueChanged(this, new DoubleValueChangedEventArgs(Value));
             moveButtons.stackButtons.IsEnabled = true;
         }
 
