@@ -46,7 +46,6 @@ namespace PeldaRa.Controls.General.Editors
         {
             get
             {
-                // Casting a null value of the inner editor throws here.
                 return (int)input.Value;
             }
             set
