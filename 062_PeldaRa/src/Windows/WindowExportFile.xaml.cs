@@ -122,7 +122,9 @@ namespace PeldaRa.Windows
             ComboBoxItem cmbBoxItem = ctrlFileFormat.SelectedItem as ComboBoxItem;
             RegisteredPlugIn_FileExport regItem = (RegisteredPlugIn_FileExport)cmbBoxItem.Tag;
             
-            this.textFilename.Text = FileDialogs.SaveFileDialog(textFilename.Text, "*." + regItem.Extension , regItem.Description, null);
+            string filename = FileDialogs.SaveFileDialog(textFilename.Text, "*." + regItem.Extension , regItem.Description, null);
+            if (filename != null)
+                this.textFilename.Text = filename;
         }
 
         private void ctrlFileFormat_SelectionChanged(object sender, SelectionChangedEventArgs e)
