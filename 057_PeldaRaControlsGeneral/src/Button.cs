@@ -16,7 +16,7 @@ namespace PeldaRa.Controls.General
         {
             // FindResource throws if the key is missing; a resource that is not a Style keeps the
             // default look.
-            var style = System.Windows.Application.Current.FindResource(SharedResourceKeys.ButtonBaseStyleKey) as Style;
+            var style = System.Windows.Application.Current == null ? null : System.Windows.Application.Current.FindResource(SharedResourceKeys.ButtonBaseStyleKey) as Style;
             if (style != null)
                 this.Style = style;
         }
@@ -38,7 +38,7 @@ namespace PeldaRa.Controls.General
 
         public ButtonAdvanced() : base()
         {
-            var style = System.Windows.Application.Current.FindResource(SharedResourceKeys.ButtonBaseStyleKey) as Style;
+            var style = System.Windows.Application.Current == null ? null : System.Windows.Application.Current.FindResource(SharedResourceKeys.ButtonBaseStyleKey) as Style;
             if (style != null)
                 this.Style = style;
 
