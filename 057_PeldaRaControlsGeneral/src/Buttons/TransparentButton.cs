@@ -14,7 +14,7 @@ namespace PeldaRa.Controls.General.Buttons {
 
 
     public TransparentButton() : base() {
-      Style style = Application.Current.FindResource(SharedResourceKeys.EmbeddedButtonBaseStyleKey) as Style;
+      Style style = Application.Current == null ? null : Application.Current.FindResource(SharedResourceKeys.EmbeddedButtonBaseStyleKey) as Style;
       // The content alignment is set only when the embedded button style resource is found.
       if (style != null) {
         this.VerticalContentAlignment = VerticalAlignment.Center;
