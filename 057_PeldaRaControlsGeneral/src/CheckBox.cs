@@ -13,7 +13,7 @@ namespace PeldaRa.Controls.General
     {
         public CheckBox() : base() 
         {
-            var style = System.Windows.Application.Current.FindResource(SharedResourceKeys.CheckBoxStyleKey) as Style;
+            var style = System.Windows.Application.Current == null ? null : System.Windows.Application.Current.FindResource(SharedResourceKeys.CheckBoxStyleKey) as Style;
             if (style != null)
             {
                 Style = style;
