@@ -11,7 +11,7 @@ namespace PeldaRa.Controls.General
     {
         public ComboBox() : base()
         {
-            var style = System.Windows.Application.Current.FindResource(SharedResourceKeys.ComboBoxStyleKey) as Style;
+            var style = System.Windows.Application.Current == null ? null : System.Windows.Application.Current.FindResource(SharedResourceKeys.ComboBoxStyleKey) as Style;
             if (style != null)
             {
                 Style = style;
