@@ -15,9 +15,9 @@ namespace PeldaRa.Controls.General.Editors
         /// </summary>
         public TextEditBox()
         {
-            // FindResource throws when the key is missing and needs a running application; the
-            // check only handles a resource of another type.
-            var style = Application.Current.FindResource(SharedResourceKeys.TextBoxBaseStyleKey) as Style;
+            // FindResource throws when the key is missing; with no running application, or a
+            // resource of another type, the default style stays.
+            var style = Application.Current == null ? null : Application.Current.FindResource(SharedResourceKeys.TextBoxBaseStyleKey) as Style;
             if (style != null)
             {
                 Style = style;
