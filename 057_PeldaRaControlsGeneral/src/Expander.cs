@@ -27,13 +27,13 @@ namespace PeldaRa.Controls.General
 
         public Expander() : base()
         {
-	        Style expanderStyle = Application.Current.FindResource(SharedResourceKeys.ExpanderStyleKey) as Style;
-	        Style baseStyle = Application.Current.FindResource(SharedResourceKeys.ToolBarEmbeddedButtonBaseStyleKey) as Style;
+	        Style expanderStyle = Application.Current == null ? null : Application.Current.FindResource(SharedResourceKeys.ExpanderStyleKey) as Style;
+	        Style baseStyle = Application.Current == null ? null : Application.Current.FindResource(SharedResourceKeys.ToolBarEmbeddedButtonBaseStyleKey) as Style;
 
 	        // A resource reference, so the background follows theme changes.
 	        SetResourceReference(Control.BackgroundProperty, AssetResourceKeys.ControlBackgroundNormalBrushKey);
 
-	        Brush headerForegroundBrush = Application.Current.FindResource(AssetResourceKeys.ExpanderHeaderForegroundNormalBrushKey) as Brush;
+	        Brush headerForegroundBrush = Application.Current == null ? null : Application.Current.FindResource(AssetResourceKeys.ExpanderHeaderForegroundNormalBrushKey) as Brush;
 	        Brush headerBackgroundeBrush = new SolidColorBrush(Color.FromRgb(0,102,204));
 
 	        // Without the expander style the header panel is never built, and the header fields
