@@ -12,7 +12,7 @@ namespace PeldaRa.Controls.General
     {
         public GroupBox() : base() 
         {
-            var style = System.Windows.Application.Current.FindResource(SharedResourceKeys.GroupBoxStyleKey) as Style;
+            var style = System.Windows.Application.Current == null ? null : System.Windows.Application.Current.FindResource(SharedResourceKeys.GroupBoxStyleKey) as Style;
             if (style != null)
             {
                 Style = style;
