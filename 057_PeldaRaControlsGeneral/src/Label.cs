@@ -9,7 +9,7 @@ namespace PeldaRa.Controls.General
         {
             // FindResource throws when the key is missing; the cast yields null for a resource
             // that is not a Style.
-            Style style = Application.Current.FindResource(ActiproSoftware.Windows.Themes.SharedResourceKeys.LabelStyleKey) as Style;
+            Style style = Application.Current == null ? null : Application.Current.FindResource(ActiproSoftware.Windows.Themes.SharedResourceKeys.LabelStyleKey) as Style;
 
             if (style != null)
             {
