@@ -43,7 +43,7 @@ namespace PeldaRa.Controls.General
         {
             // FindResource throws if the key is missing. The "as" cast leaves the default style in
             // place when the resource is not a Style.
-            System.Windows.Style style = System.Windows.Application.Current.FindResource(ActiproSoftware.Windows.Themes.SharedResourceKeys.ListBoxStyleKey) as System.Windows.Style;
+            System.Windows.Style style = System.Windows.Application.Current == null ? null : System.Windows.Application.Current.FindResource(ActiproSoftware.Windows.Themes.SharedResourceKeys.ListBoxStyleKey) as System.Windows.Style;
             if (style != null)
                 Style = style;
 
@@ -304,7 +304,7 @@ namespace PeldaRa.Controls.General
 
         public ListBoxItemDragDrop()
         {
-            System.Windows.Style style = System.Windows.Application.Current.FindResource(ActiproSoftware.Windows.Themes.SharedResourceKeys.ListBoxItemStyleKey) as System.Windows.Style;
+            System.Windows.Style style = System.Windows.Application.Current == null ? null : System.Windows.Application.Current.FindResource(ActiproSoftware.Windows.Themes.SharedResourceKeys.ListBoxItemStyleKey) as System.Windows.Style;
             if (style != null)
                 Style = style;
 
