@@ -35,7 +35,7 @@ namespace PeldaRa.Controls.General
         public ListViewDragDrop()
         {
             // FindResource throws on a missing key. A non-Style resource keeps the default style.
-            System.Windows.Style style = System.Windows.Application.Current.FindResource(ActiproSoftware.Windows.Themes.SharedResourceKeys.ListViewStyleKey) as System.Windows.Style;
+            System.Windows.Style style = System.Windows.Application.Current == null ? null : System.Windows.Application.Current.FindResource(ActiproSoftware.Windows.Themes.SharedResourceKeys.ListViewStyleKey) as System.Windows.Style;
             if (style != null)
             {
                 Style = style;
@@ -259,7 +259,7 @@ namespace PeldaRa.Controls.General
 
         public ListViewItem()
         {
-            System.Windows.Style style = System.Windows.Application.Current.FindResource(ActiproSoftware.Windows.Themes.SharedResourceKeys.ListViewItemStyleKey) as System.Windows.Style;
+            System.Windows.Style style = System.Windows.Application.Current == null ? null : System.Windows.Application.Current.FindResource(ActiproSoftware.Windows.Themes.SharedResourceKeys.ListViewItemStyleKey) as System.Windows.Style;
             if (style != null)
             {
                 Style = style;
