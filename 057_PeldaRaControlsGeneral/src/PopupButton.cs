@@ -10,7 +10,7 @@ namespace PeldaRa.Controls.General
     {
         public PopupButton()
         {
-            System.Windows.Style style = Application.Current.FindResource(ActiproSoftware.Windows.Themes.SharedResourceKeys.EmbeddedPopupButtonStyleKey) as System.Windows.Style;
+            System.Windows.Style style = Application.Current == null ? null : Application.Current.FindResource(ActiproSoftware.Windows.Themes.SharedResourceKeys.EmbeddedPopupButtonStyleKey) as System.Windows.Style;
             if (style != null)
             {
                 VerticalContentAlignment = VerticalAlignment.Center;
