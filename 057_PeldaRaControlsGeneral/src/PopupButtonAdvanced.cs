@@ -20,7 +20,7 @@ namespace PeldaRa.Controls.General
         public PopupButtonAdvanced()
         {
             // Check for existence of EmbeddedPopupButtonStyle
-            Style standardPopupButtonStyle = Application.Current.FindResource(SharedResourceKeys.EmbeddedPopupButtonStyleKey) as Style;
+            Style standardPopupButtonStyle = Application.Current == null ? null : Application.Current.FindResource(SharedResourceKeys.EmbeddedPopupButtonStyleKey) as Style;
 
             if (standardPopupButtonStyle != null)
             {
