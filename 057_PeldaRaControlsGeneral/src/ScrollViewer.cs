@@ -15,7 +15,7 @@ namespace PeldaRa.Controls.General
         {
             // FindResource throws when the key is missing; the null check only covers a resource
             // that is not a Style.
-            var style = System.Windows.Application.Current.FindResource(SharedResourceKeys.ScrollViewerStyleKey) as Style;
+            var style = System.Windows.Application.Current == null ? null : System.Windows.Application.Current.FindResource(SharedResourceKeys.ScrollViewerStyleKey) as Style;
             if (style != null)
                 Style = style;
         }
