@@ -13,7 +13,7 @@ namespace PeldaRa.Controls.General.Windows
 		public InputWindowDouble()
         {
             InitializeComponent();
-            Style style = Application.Current.FindResource(SharedResourceKeys.WindowStyleKey) as Style;
+            Style style = Application.Current == null ? null : Application.Current.FindResource(SharedResourceKeys.WindowStyleKey) as Style;
             if (style != null) Style = style;
             this.Loaded += new RoutedEventHandler(InputWindowDouble_Loaded);
         }
