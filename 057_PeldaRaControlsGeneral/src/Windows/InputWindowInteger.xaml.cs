@@ -16,7 +16,7 @@ namespace PeldaRa.Controls.General.Windows
 		public InputWindowInteger()
         {
             InitializeComponent();
-            Style style = Application.Current.FindResource(SharedResourceKeys.WindowStyleKey) as Style;
+            Style style = Application.Current == null ? null : Application.Current.FindResource(SharedResourceKeys.WindowStyleKey) as Style;
             if (style != null) Style = style;
         }
 
