@@ -19,7 +19,7 @@ namespace PeldaRa.Controls.General.Windows
 
             // Applied after InitializeComponent so the Actipro window style replaces the default
             // one.
-            Style style = Application.Current.FindResource(ActiproSoftware.Windows.Themes.SharedResourceKeys.WindowStyleKey) as Style;
+            Style style = Application.Current == null ? null : Application.Current.FindResource(ActiproSoftware.Windows.Themes.SharedResourceKeys.WindowStyleKey) as Style;
             if (style != null) Style = style;
         }
 
