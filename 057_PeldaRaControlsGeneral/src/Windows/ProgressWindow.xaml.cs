@@ -25,7 +25,7 @@ namespace PeldaRa.Controls.General.Windows
             InitializeComponent();
             // Applies the shared theme window style. The null check keeps the default look when
             // the resource is not a Style.
-            Style style = Application.Current.FindResource(SharedResourceKeys.WindowStyleKey) as Style;
+            Style style = Application.Current == null ? null : Application.Current.FindResource(SharedResourceKeys.WindowStyleKey) as Style;
             if (style != null) Style = style;
         }
 
