@@ -14,7 +14,7 @@ namespace PeldaRa.Controls.General.Windows
         /// </summary>
         public ToolWindow()
         {
-            Style style = Application.Current.FindResource(SharedResourceKeys.WindowStyleKey) as Style;
+            Style style = Application.Current == null ? null : Application.Current.FindResource(SharedResourceKeys.WindowStyleKey) as Style;
             if (style != null) Style = style;
             this.ResizeMode = ResizeMode.CanResizeWithGrip;
             this.WindowStyle = WindowStyle.ToolWindow;
