@@ -301,6 +301,7 @@ namespace PeldaRa.Hardware.ArduinoHardware.Motors
                         Filter2Selected = (FilterWheelButton)StackWheel2.Children[StackWheel2.Children.Count - 1];
                         Filter1Selected.State = State.Active;
                         Filter2Selected.State = State.Active;
+                        UpdateTotalND();
                     }
                     break;
             }
