@@ -152,7 +152,7 @@ namespace PeldaRa.Hardware.ArduinoHardware
             // The flag is cleared before any port check, so it is reset even when closing fails.
             shutterOpenedFromTools = false;
 
-            if (Port == null) Open();
+            if (Port == null || !Port.IsOpen) Open();
 
             if (Port.IsOpen)
             {
