@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using PeldaRa.Hardware.Detector;
 using Xunit;
 
@@ -19,6 +20,15 @@ namespace PeldaRa.Tests.Core.Hardware
             Assert.Equal("OVERWRITE", cycleBuffer.ValueAsString);
             Assert.Equal("DataAcquisitionMode", acquisition.Type.ToString());
             Assert.Equal("Spectroscopy", acquisition.ValueAsString);
+        }
+
+        [Fact]
+        public void RegionsOfInterestAreWrittenAsTheirText()
+        {
+            List<RegionDefinition> regions = new List<RegionDefinition> { new RegionDefinition(0, 99, 1, 0, 9, 10) };
+            Parameter roi = new Parameter { Type = eParameters.ExposureRegionOfInterests, Value = regions };
+
+            Assert.Equal(regions, RegionDefinition.ParseList(roi.ValueAsString));
         }
     }
 }
