@@ -14,8 +14,8 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
         public MotorFilterwheelSettings Settings = new MotorFilterwheelSettings();
 
         /// <summary>
-        /// Stays null until settings are loaded or Home runs; MoveToTotalNDvalue reads its indices,
-        /// so moving before either of those throws and returns false.
+        /// Null until settings are loaded or Home runs, and again after a move that failed;
+        /// MoveToTotalNDvalue then homes first.
         /// </summary>
         private MotorFilterwheelCombination LastUsedFilterwheelCombination = null;
 
@@ -41,6 +41,7 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
             {
                 Settings = new MotorFilterwheelSettings();
                 Settings.CalcPossibleCombinations();
+                LastUsedFilterwheelCombination = Settings.PossibleCombinations.FirstOrDefault();
                 return false;
             }
             Settings.CalcPossibleCombinations();
@@ -89,9 +90,10 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
                 if (state == null)
                     return false;
 
-                if (state.Value.IsHomed == false)
+                if (state.Value.IsHomed == false || LastUsedFilterwheelCombination == null)
                 {
-                    Home(true);
+                    if (!Home(true))
+                        return false;
                 }
 
                 var combination = Settings.GetNearestCombinationByNDvalue(ndValue);
@@ -114,15 +116,21 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
                 int b1 = combination.Index1;
                 int b2 = combination.Index2;
 
+                // The combination is unknown until every move has succeeded.
+                LastUsedFilterwheelCombination = null;
+                bool moved;
+
                 // The discs are first brought into line (a2 = a1) by moving forward, so every
                 // later move starts from a known aligned state; e.g. a1 = 2, a2 = 5 gives (2 + 8 -
                 // 5) = 5 slots.
                 if (a1!=a2)
                 {
                     if (a2 > a1)
-                        Move((a1 + 8 - a2) * stepsPerFilter, true);
+                        moved = Move((a1 + 8 - a2) * stepsPerFilter, true);
                     else
-                        Move((a1 - a2) * stepsPerFilter, true);
+                        moved = Move((a1 - a2) * stepsPerFilter, true);
+                    if (!moved)
+                        return false;
 
                     a2 = a1;
                 }
@@ -131,19 +139,22 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
                 // Forward moves turn both discs together to the first target slot; if a1 equals b1
                 // this is a full turn of 8 slots instead of no move.
                 if (a1 < b1)
-                    Move((b1 - a1) * stepsPerFilter, true);
+                    moved = Move((b1 - a1) * stepsPerFilter, true);
                 else
-                    Move((8 - a1 + b1) * stepsPerFilter, true);
+                    moved = Move((8 - a1 + b1) * stepsPerFilter, true);
+                if (!moved)
+                    return false;
 
                 // Turning backward moves only the second disc to b2 while the first stays on b1,
                 // e.g. b1 = 3, b2 = 1 gives -2 slots.
                 if (b2 >= 0 && b2 <= b1)
-                    Move((b1 - b2) * -stepsPerFilter, true);
+                    moved = Move((b1 - b2) * -stepsPerFilter, true);
                 else
-                    Move((b1 + 8 - b2) * -stepsPerFilter, true);
+                    moved = Move((b1 + 8 - b2) * -stepsPerFilter, true);
+                if (!moved)
+                    return false;
 
-                // Saved only after every move has been sent; an exception halfway leaves this
-                // value out of step with the real position.
+                // Saved only after every move has succeeded.
                 LastUsedFilterwheelCombination = combination;
                 return true;
             }
