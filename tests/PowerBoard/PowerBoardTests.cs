@@ -115,6 +115,20 @@ namespace PeldaRa.Tests.PowerBoard
         }
 
         [Fact]
+        public void HomedFilterwheelWithoutSettingsFileMovesToTheFilter()
+        {
+            // At start the board reports the wheel homed, and the wheel has no settings file yet.
+            MotorCard card = new MotorCard("21", "filterwheel");
+            card.Motors[0].Homed = true;
+            server.Cards[1] = card;
+            Boards again = new Boards();
+            again.ReadoutBoards(ethernet: true, usb: false);
+            MotorFilterwheel wheel = Assert.IsType<MotorFilterwheel>(again.GetMotorByCompleteID("dev21;motor1"));
+            Assert.True(wheel.MoveToTotalNDvalue(1, true));
+            Assert.Equal(1.0, wheel.GetCurrentNDvalue());
+        }
+
+        [Fact]
         public void OutputSetToCalibrationLampIsFoundByItsType()
         {
             Output output = boards.GetOutputByCompleteID("dev23;output2");
