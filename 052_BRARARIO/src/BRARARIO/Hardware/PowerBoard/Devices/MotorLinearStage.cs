@@ -49,7 +49,7 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
 
             long p = (long)position;
 
-            return SetCurrentPosition(p);
+            return base.SetCurrentPosition(p);
         }
 
 
