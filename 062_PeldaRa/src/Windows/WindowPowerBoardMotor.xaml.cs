@@ -337,7 +337,7 @@ namespace PeldaRa.Windows
                 if (this._laserSafety.IsLockFeatureAvailable)
                 {
                     int lock_id = this._laserSafety.GetLockID();
-                    if (lock_id != 0 && lock_id != this._laserSafety.parentBoard.LockByte)
+                    if (lock_id != -1 && lock_id != 0 && lock_id != this._laserSafety.parentBoard.LockByte)
                     {
                         MessageBox.Show("Device is locked from other computer!");
                         return false;
