@@ -1043,9 +1043,9 @@ namespace PeldaRa
                         }
 
                         acqControl.SettingsControl.UpdateSpectrometers();
+                        return true;
                     }
                 }
-                return true;
             }
             catch (Exception ex)
             {
