@@ -289,7 +289,7 @@ namespace PeldaRa.Designer.Classes
                             Objects.MicroscopeObject mo = ConnectedObject.ConnectedObject.ConnectedObject.Info.Parent as Objects.MicroscopeObject;
                             mo.ImagingCameraID = "";
 
-                            Hardware.Microscope.Microscope m = Hardware.Microscope.Microscope.ByID(mo.ID);
+                            Hardware.Microscope.Microscope m = Hardware.Microscope.Microscope.ByID(mo.HardwareID);
                             if (m != null) m.ImagingCameraID = "";
                         }
 
