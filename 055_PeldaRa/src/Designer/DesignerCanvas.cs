@@ -232,7 +232,7 @@ namespace PeldaRa.Designer
             if (microscope != null && camera != null)
             {
                 microscope.ImagingCameraID = camera.HardwareID;
-                PeldaRa.Hardware.Microscope.Microscope m = PeldaRa.Hardware.Microscope.Microscope.ByID(microscope.ID);
+                PeldaRa.Hardware.Microscope.Microscope m = PeldaRa.Hardware.Microscope.Microscope.ByID(microscope.HardwareID);
                 if (m != null) m.ImagingCameraID = camera.HardwareID;
             }
         }
