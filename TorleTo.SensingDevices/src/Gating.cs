@@ -87,13 +87,13 @@ namespace TorleTo.SensingDevices
                    typeof(WrapperCollectionSetting<>), typeof(ReadWriteIntStrategy<>));
 
         repetitiveGate = (PulseSetting)creator.CreateObject(ParameterName.RepetitiveGate, "Camera.Gating.RepetitiveGate", typeof(Pulse),
-                   typeof(WrrapperPulseSetting), typeof(ReadWritePulseStrategy));
+                   typeof(WrapperPulseSetting), typeof(ReadWritePulseStrategy));
 
         sequentialStartingGate = (PulseSetting)creator.CreateObject(ParameterName.SequentialStartingGate, "Camera.Gating.Sequential.StartingGate", typeof(Pulse),
-                   typeof(WrrapperPulseSetting), typeof(ReadWritePulseStrategy));
+                   typeof(WrapperPulseSetting), typeof(ReadWritePulseStrategy));
 
         sequentialEndingGate = (PulseSetting)creator.CreateObject(ParameterName.SequentialEndingGate, "Camera.Gating.Sequential.EndingGate", typeof(Pulse),
-                   typeof(WrrapperPulseSetting), typeof(ReadWritePulseStrategy));
+                   typeof(WrapperPulseSetting), typeof(ReadWritePulseStrategy));
 
         // The step count and iterations use the large-integer strategy, so their values are long,
         // which matches RangeSetting<long>.
@@ -104,10 +104,10 @@ namespace TorleTo.SensingDevices
                    typeof(WrapperRangeSetting<>), typeof(ReadWriteLargeIntStrategy<>));
 
         difStartingGate = (PulseSetting)creator.CreateObject(ParameterName.DifStartingGate, "Camera.Gating.Dif.StartingGate", typeof(Pulse),
-                   typeof(WrrapperPulseSetting), typeof(ReadWritePulseStrategy));
+                   typeof(WrapperPulseSetting), typeof(ReadWritePulseStrategy));
 
         difEndingGate = (PulseSetting)creator.CreateObject(ParameterName.DifEndingGate, "Camera.Gating.Dif.EndingGate", typeof(Pulse),
-                   typeof(WrrapperPulseSetting), typeof(ReadWritePulseStrategy));
+                   typeof(WrapperPulseSetting), typeof(ReadWritePulseStrategy));
     }
 
     #endregion Constructors 

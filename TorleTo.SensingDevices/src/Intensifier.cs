@@ -177,7 +177,7 @@ namespace TorleTo.SensingDevices
             auxOutputEnabled			= (CollectionSetting<bool>)creator.CreateObject(ParameterName.EnableAuxOutput, "Camera.HardwareIO.AuxOutput.Enabled", typeof(bool), typeof(WrapperCollectionSetting<>), typeof(ReadWriteIntStrategy<>));
             // The aux output gate is the only setting in this class that carries a Pulse value. It
             // uses a pulse-specific wrapper and strategy and is cast to PulseSetting.
-            auxOutputGate				= (PulseSetting)creator.CreateObject(ParameterName.AuxOutput, "Camera.HardwareIO.AuxOutput.Gate", typeof(Pulse), typeof(WrrapperPulseSetting), typeof(ReadWritePulseStrategy));
+            auxOutputGate				= (PulseSetting)creator.CreateObject(ParameterName.AuxOutput, "Camera.HardwareIO.AuxOutput.Gate", typeof(Pulse), typeof(WrapperPulseSetting), typeof(ReadWritePulseStrategy));
             syncMasterEnabled			= (CollectionSetting<bool>)creator.CreateObject(ParameterName.EnableSyncMaster, "Camera.HardwareIO.SyncMaster.Enabled", typeof(bool), typeof(WrapperCollectionSetting<>), typeof(ReadWriteIntStrategy<>));
             // The sync master delay is a double range under the SyncMaster group, next to the bool
             // that enables it.

@@ -8,11 +8,11 @@ namespace TorleTo.SensingDevices
     /// Builds one PulseSetting at construction and hands out that same instance from every
     /// GetInstance call.
     /// </summary>
-    internal class WrrapperPulseSetting : WrapperBase
+    internal class WrapperPulseSetting : WrapperBase
     {
         PulseSetting instance;
 
-        public WrrapperPulseSetting(Int64 cameraHwnd, ParameterName parameter, String name, ReadWritePulseStrategy readWriteObj, SynchronizingDispatcher threadDispatcher)
+        public WrapperPulseSetting(Int64 cameraHwnd, ParameterName parameter, String name, ReadWritePulseStrategy readWriteObj, SynchronizingDispatcher threadDispatcher)
         {
             // Constructor initialization
             instance = new PulseSetting(cameraHwnd, parameter, name, readWriteObj, threadDispatcher);
