@@ -40,7 +40,7 @@ namespace PeldaRa.Tests.ControlsGeneral
         }
 
         /// <summary>
-        /// The unit drop-down (056 UnitSelection) lists Enum.GetValues of the library's Unit by
+        /// The unit drop-down (UnitSelection of PeldaRa.Controls) lists Enum.GetValues of the library's Unit by
         /// GetEnumDescription; the EnumVisibilityConverter hides the units whose ComVisible is false.
         /// </summary>
         [Fact]

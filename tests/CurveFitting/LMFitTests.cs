@@ -7,12 +7,12 @@ using Xunit;
 namespace PeldaRa.Tests.CurveFitting
 {
     /// <summary>
-    /// The curve fit that 008's Peakshift (Curve-Fit) view and 061's curve fitting run: parameters
+    /// The curve fit that AnalysisDataView's Peakshift (Curve-Fit) view and PeldaRa.Math.CurveFitting run: parameters
     /// [offset, position, width, height] fitted through a residual function like theirs.
     /// </summary>
     public class LMFitTests
     {
-        // The residual function of 008/061: data minus offset minus the sum of curves in [xStart, xEnd).
+        // The residual function of both: data minus offset minus the sum of curves in [xStart, xEnd).
         static int Function(double[] p, double[] dy, IList<double>[] dvec, object vars, CurveType type)
         {
             CustomUserVariable v = (CustomUserVariable)vars;

@@ -4,7 +4,7 @@ using Xunit;
 namespace PeldaRa.Tests.DetectorPiCam
 {
     /// <summary>
-    /// The PiCam plug-in (026): the ADC speed names that the camera properties and each frame's
+    /// The PiCam plug-in (Driver.Detector.PiCam): the ADC speed names that the camera properties and each frame's
     /// info carry. Everything else in the plug-in needs WPF or the camera library.
     /// </summary>
     public class SpeedTests

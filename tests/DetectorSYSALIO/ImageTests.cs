@@ -4,7 +4,7 @@ using Xunit;
 namespace PeldaRa.Tests.DetectorSYSALIO
 {
     /// <summary>
-    /// The image buffers of the camera wrapper (025), allocated as the camera does it (empty image,
+    /// The image buffers of the camera wrapper (DetectorSYSALIO), allocated as the camera does it (empty image,
     /// validAllocation, resize): the detector reads the 16-bit raw pixels, converted 8-bit rows are
     /// padded. Opening a camera needs the vendor SDK, which the stand-in never has.
     /// </summary>

@@ -10,7 +10,7 @@ using Xunit;
 namespace PeldaRa.Tests.DetectorTektronics
 {
     /// <summary>
-    /// The oscilloscope's HTML protocol (045): each command is posted as "COMMAND=..." to
+    /// The oscilloscope's HTML protocol (Detector.Tektronics): each command is posted as "COMMAND=..." to
     /// Comm.html and the answer comes back in the page's TEXTAREA. A local web server plays the
     /// instrument. GetWaveform reports errors through the WPF dispatcher, so it can't run here.
     /// </summary>

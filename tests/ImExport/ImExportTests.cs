@@ -6,7 +6,7 @@ using SpeHeader = PeldaRa.PlugIns.ImExport.SPE.Header;
 namespace PeldaRa.Tests.ImExport
 {
     /// <summary>
-    /// The import/export formats of 042 that load without WPF: the SPE header record and the settings that
+    /// The import/export formats of PeldaRa.PlugIns.ImExport that load without WPF: the SPE header record and the settings that
     /// the registrations read. (Document holds WPF types and the other readers reach System.Drawing, so a
     /// whole import/export can't run here.)
     /// </summary>

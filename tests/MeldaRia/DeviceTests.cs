@@ -5,7 +5,7 @@ using Xunit;
 namespace PeldaRa.Tests.MeldaRia
 {
     /// <summary>
-    /// The camera library (053): command framing, the camera's replies and the frame geometry.
+    /// The camera library MeldaRia: command framing, the camera's replies and the frame geometry.
     /// Sending and reading need an FTDI device, which the stand-in never has.
     /// </summary>
     public class DeviceTests

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace PeldaRa.Tests.ProjectLibrary
 {
-    /// <summary>The library files of 009 (.sii index, .sip peaks) that the search reads.</summary>
+    /// <summary>The library files of Project.Library (.sii index, .sip peaks) that the search reads.</summary>
     public class LibraryFileTests
     {
         [Fact]

@@ -10,7 +10,7 @@ using VistaDocument = VistaControl.Documents.Document;
 namespace PeldaRa.Tests.Scripting
 {
     /// <summary>
-    /// A formula in 004's embedded document template, prepared by Formula.CheckCode as Formula.Compile does.
+    /// A formula in VistaControl.Scripting's embedded document template, prepared by Formula.CheckCode as Formula.Compile does.
     /// (Formula.Compile itself names the WPF document type, so the script is compiled here with the same
     /// template and globals.)
     /// </summary>

@@ -5,7 +5,7 @@ using Xunit;
 namespace PeldaRa.Tests.SetupSystem
 {
     /// <summary>
-    /// The calibration lamp of the offset search (055): the check box tree written back to its lines.
+    /// The calibration lamp of the offset search (Setup.System): the check box tree written back to its lines.
     /// </summary>
     public class CalibLampTests
     {

@@ -4,7 +4,7 @@ using Xunit;
 namespace PeldaRa.Tests.SpectrometerValtato
 {
     /// <summary>
-    /// The Valtato spectrometer driver (041). The vendor library is absent here, so the wrapper
+    /// The Valtato spectrometer driver. The vendor library is absent here, so the wrapper
     /// gives a negative device handle for every serial number.
     /// </summary>
     public class DeviceTests

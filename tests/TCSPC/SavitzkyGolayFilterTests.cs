@@ -3,7 +3,7 @@ using Xunit;
 
 namespace PeldaRa.Tests.TCSPC
 {
-    /// <summary>The smoothing of 011's IRF curve (GetIRFCurveData).</summary>
+    /// <summary>The smoothing of Analysis.TCSPC's IRF curve (GetIRFCurveData).</summary>
     public class SavitzkyGolayFilterTests
     {
         [Fact]

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace PeldaRa.Tests.TorleTo
 {
-    /// <summary>The command queue of 049 and the action properties that set device values through it.</summary>
+    /// <summary>The command queue of TorleTo.SpectralDevices and the action properties that set device values through it.</summary>
     public sealed class CommandQueueTests : IDisposable
     {
         readonly CommandQueue queue = new CommandQueue();

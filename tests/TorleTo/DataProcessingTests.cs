@@ -5,7 +5,7 @@ using Xunit;
 
 namespace PeldaRa.Tests.TorleTo
 {
-    /// <summary>The data-process formulas of 050: the output format and the frame flow they predict.</summary>
+    /// <summary>The data-process formulas of TorleTo.SupportServices: the output format and the frame flow they predict.</summary>
     public class DataProcessingTests
     {
         static readonly FrameDataFormat Input =

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace PeldaRa.Tests.TorleTo
 {
-    /// <summary>The constraints of 048 that a camera setting checks a value against before it is set.</summary>
+    /// <summary>The constraints of TorleTo.SensingDevices that a camera setting checks a value against before it is set.</summary>
     public class SettingConstraintTests
     {
         static RangeConstraintStruct Range(double minimum, double maximum, double increment, double[] excluded = null, double[] outlying = null) => new RangeConstraintStruct

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace PeldaRa.Tests.TorleTo
 {
-    /// <summary>The validation rules of 050 for regions of interest and modulation sequences.</summary>
+    /// <summary>The validation rules of TorleTo.SupportServices for regions of interest and modulation sequences.</summary>
     public class ValidationTests
     {
         /// <summary>A 1024 x 256 sensor, up to four regions, even widths and heights.</summary>

@@ -11,8 +11,8 @@ namespace PeldaRa.Tests.Core.PlugInSystem
         [Fact]
         public void DocumentParameterWithoutDefaultIsDeclared()
         {
-            // 051's NormalizeByFile.Processing declares its reference documents so; its registration
-            // (the third of nine in 051's Registration.main) ends here if this throws.
+            // Project.Postprocessing's NormalizeByFile.Processing declares its reference documents so; its registration
+            // (the third of nine in its Registration.main) ends here if this throws.
             Param param = new Param("DocumentReference", ParamTypes.ppDocument, null);
             Assert.Null(param.Value);
         }
