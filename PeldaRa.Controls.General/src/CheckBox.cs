@@ -30,7 +30,7 @@ namespace PeldaRa.Controls.General
             get { return(Content as String); }
             set 
             { 
-                Content = (String)value; 
+                Content = value; 
             }
         }
     }

@@ -34,7 +34,7 @@ namespace PeldaRa.Controls.General
 	        SetResourceReference(Control.BackgroundProperty, AssetResourceKeys.ControlBackgroundNormalBrushKey);
 
 	        Brush headerForegroundBrush = Application.Current == null ? null : Application.Current.FindResource(AssetResourceKeys.ExpanderHeaderForegroundNormalBrushKey) as Brush;
-	        Brush headerBackgroundeBrush = new SolidColorBrush(Color.FromRgb(0,102,204));
+	        Brush headerBackgroundBrush = new SolidColorBrush(Color.FromRgb(0,102,204));
 
 	        // Without the expander style the header panel is never built, and the header fields
 	        // keep their detached initial controls.

@@ -135,7 +135,7 @@ namespace PeldaRa.Controls.General.Editors
             {
                 // A null limit means unbounded, reported as the extreme double, so callers never
                 // see a nullable value.
-                if (control.Minimum != null) return (double)control.Minimum.Value;
+                if (control.Minimum != null) return control.Minimum.Value;
                 else return Double.MinValue;
             }
             set { control.Minimum = value; }
@@ -147,7 +147,7 @@ namespace PeldaRa.Controls.General.Editors
         {
             get
             {
-                if (control.Maximum != null) return (double)control.Maximum.Value;
+                if (control.Maximum != null) return control.Maximum.Value;
                 else return Double.MaxValue;
             }
             set { control.Maximum = value; }
@@ -303,7 +303,7 @@ namespace PeldaRa.Controls.General.Editors
             {
                 // Reports the value the inner editor currently holds, not the text typed since the
                 // last commit; an emptied box is not reported.
-                if (ValueChangedByReturnKey != null && control.Value.HasValue) ValueChangedByReturnKey(this, new DoubleValueChangedEventArgs((double)Value));
+                if (ValueChangedByReturnKey != null && control.Value.HasValue) ValueChangedByReturnKey(this, new DoubleValueChangedEventArgs(Value));
                 // Clears the typed text so the next keystroke starts a fresh entry.
                 _text = "";
             }
@@ -404,7 +404,7 @@ namespace PeldaRa.Controls.General.Editors
         {
             // Losing focus raises the same event as the return key, so listeners need not tell the
             // two apart.
-            if (useValueChangedWhenLostFocus) if (ValueChangedByReturnKey != null) ValueChangedByReturnKey(this, new DoubleValueChangedEventArgs((double)Value));
+            if (useValueChangedWhenLostFocus) if (ValueChangedByReturnKey != null) ValueChangedByReturnKey(this, new DoubleValueChangedEventArgs(Value));
         }
 
     }

@@ -129,7 +129,7 @@ namespace PeldaRa.Controls.General.Editors
 		{
 			if (e.Key == Key.Return)
 			{
-                if (ValueChangedByReturnKey != null) ValueChangedByReturnKey(this, new DoubleValueChangedEventArgs((double)this.Value));
+                if (ValueChangedByReturnKey != null) ValueChangedByReturnKey(this, new DoubleValueChangedEventArgs(this.Value));
 			}
 		}
 

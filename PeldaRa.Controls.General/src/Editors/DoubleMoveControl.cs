@@ -61,7 +61,7 @@ namespace PeldaRa.Controls.General.Editors
         {
             get
             {
-                return (double)doubleInput.Value;
+                return doubleInput.Value;
             }
             set
             {

@@ -141,13 +141,13 @@ namespace PeldaRa.Controls.General.Editors
 		{
 			if (e.Key == Key.Return)
 			{
-				if (ValueChangedByReturnKey != null) ValueChangedByReturnKey(this, new IntegerValueChangedEventArgs((int)this.Value));
+				if (ValueChangedByReturnKey != null) ValueChangedByReturnKey(this, new IntegerValueChangedEventArgs(this.Value));
 			}
 		}
 
 		private void control_ValueChanged(object sender, PropertyChangedRoutedEventArgs<int?> e)
 		{
-			if (ValueChanged != null) ValueChanged(this, new IntegerValueChangedEventArgs((int)Value));
+			if (ValueChanged != null) ValueChanged(this, new IntegerValueChangedEventArgs(Value));
 		}
 
 		/// <summary>
@@ -156,7 +156,7 @@ namespace PeldaRa.Controls.General.Editors
 		/// </summary>
 		private void control_LostFocus(object sender, RoutedEventArgs e)
 		{
-			if (useValueChangedWhenLostFocus) if (ValueChangedByReturnKey != null) ValueChangedByReturnKey(this, new IntegerValueChangedEventArgs((int)Value));
+			if (useValueChangedWhenLostFocus) if (ValueChangedByReturnKey != null) ValueChangedByReturnKey(this, new IntegerValueChangedEventArgs(Value));
 		}
 
 		#endregion Private Methods

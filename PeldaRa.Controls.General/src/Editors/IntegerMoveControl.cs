@@ -46,7 +46,7 @@ namespace PeldaRa.Controls.General.Editors
         {
             get
             {
-                return (int)input.Value;
+                return input.Value;
             }
             set
             {
@@ -58,8 +58,8 @@ namespace PeldaRa.Controls.General.Editors
         {
             get
             {
-                // Casting a null limit throws here instead of falling back to an extreme value.
-                return (int)input.Minimum;
+                // An unset limit reads as 0 here, not as an extreme value.
+                return input.Minimum;
             }
             set
             {
@@ -71,7 +71,7 @@ namespace PeldaRa.Controls.General.Editors
         {
             get
             {
-                return (int)input.Maximum;
+                return input.Maximum;
             }
             set
             {

@@ -45,28 +45,27 @@ namespace PeldaRa.Controls.Docking
             contentWindow.Title = title;
             contentWindow.Content = control;
 
-            var window = contentWindow;
             // Picks the Float overload that matches which of size and position were given; with
             // neither, the window floats at the docking library's default size and place.
             if (size == null && position == null)
             {
-                window.Float();
+                contentWindow.Float();
             }
             else if (size != null && position == null)
-                window.Float((System.Windows.Size)size);
+                contentWindow.Float((System.Windows.Size)size);
             else if (size == null && position != null)
-                window.Float((System.Windows.Point)position);
+                contentWindow.Float((System.Windows.Point)position);
             else if (size != null && position != null)
-                window.Float((System.Windows.Point)position, (System.Windows.Size)size);
+                contentWindow.Float((System.Windows.Point)position, (System.Windows.Size)size);
             
             // Any exception from Activate is swallowed, so the floated window is still returned.
             try
             {
-                window.Activate();
+                contentWindow.Activate();
             }
             catch (Exception)
             { }
-            return(window);
+            return(contentWindow);
         }
 
         public static ContentWindow OpenControlAsDocument(
