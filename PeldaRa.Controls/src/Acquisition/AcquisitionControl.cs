@@ -91,8 +91,8 @@ namespace PeldaRa.Controls.Acquisition
               
 
                 UserContentArea.Content = ctrlAcquisitionTimer;
-                toolBar.detecorSelection.SelectionChanged -= new SelectionChangedEventHandler(Detector_SelectionChanged);
-                toolBar.detecorSelection.SelectionChanged += new SelectionChangedEventHandler(Detector_SelectionChanged);
+                toolBar.detectorSelection.SelectionChanged -= new SelectionChangedEventHandler(Detector_SelectionChanged);
+                toolBar.detectorSelection.SelectionChanged += new SelectionChangedEventHandler(Detector_SelectionChanged);
 
                 SettingsControl = new Settings();
                 SettingsControl.AcquisitionControl = this;
@@ -133,7 +133,7 @@ namespace PeldaRa.Controls.Acquisition
                 toolBar.focus.IsEnabled = state;
                 toolBar.stop.IsEnabled = !state;
 
-                toolBar.detecorSelection.IsEnabled = state;
+                toolBar.detectorSelection.IsEnabled = state;
                 if (SettingsControl != null)
                     SettingsControl.ctrlSetupSelection.IsEnabled = state;
             });
@@ -253,11 +253,11 @@ namespace PeldaRa.Controls.Acquisition
         {
             get
             {
-                return toolBar.detecorSelection.SelectedDetector;
+                return toolBar.detectorSelection.SelectedDetector;
             }
             set
             {
-                toolBar.detecorSelection.SelectedDetector = value;
+                toolBar.detectorSelection.SelectedDetector = value;
             }
         }
 
@@ -621,7 +621,7 @@ namespace PeldaRa.Controls.Acquisition
         {
             if (SettingsControl.SelectedSetup == null)
                 return;
-            toolBar.detecorSelection.SelectedDetector = SettingsControl.SelectedSetup.Detector;
+            toolBar.detectorSelection.SelectedDetector = SettingsControl.SelectedSetup.Detector;
         }
 
         private void ctrlWavelength_UnitChanged(PeldaRa.Controls.Editors.UnitChangedEventArgs e)
@@ -638,7 +638,7 @@ namespace PeldaRa.Controls.Acquisition
         {
             if (e.AddedItems.Count > 0)
             {
-                DetectorBase detector = toolBar.detecorSelection.SelectedDetector;
+                DetectorBase detector = toolBar.detectorSelection.SelectedDetector;
 
                 //clear GUI
                 if(SettingsControl.ctrlDetectorSettings.Content!=null)
@@ -671,7 +671,7 @@ namespace PeldaRa.Controls.Acquisition
             if (toolBar == null || ChartControl == null)
                 return;
 
-            DetectorBase detector = toolBar.detecorSelection.SelectedDetector;
+            DetectorBase detector = toolBar.detectorSelection.SelectedDetector;
 
             if (detector == null)
                 return;
@@ -731,7 +731,7 @@ namespace PeldaRa.Controls.Acquisition
                 if (e.NoOfFrames == 1 && e.NoOfAccumulations == 1)
                     SetAccumulationFrame(-1, -1);
                 else
-                    SetAccumulationFrame((int)e.NoOfFrame + 1, e.NoOfAccumulation);
+                    SetAccumulationFrame(e.NoOfFrame + 1, e.NoOfAccumulation);
             });
         }
 
@@ -771,7 +771,7 @@ namespace PeldaRa.Controls.Acquisition
                 if (e.NoOfFrames == 1 && e.NoOfAccumulations == 1)
                     SetAccumulationFrame(-1, -1);
                 else
-                    SetAccumulationFrame((int)e.NoOfFrame + 1, e.NoOfAccumulation);
+                    SetAccumulationFrame(e.NoOfFrame + 1, e.NoOfAccumulation);
 
             });
 
@@ -1165,7 +1165,7 @@ namespace PeldaRa.Controls.Acquisition
                                 switch (type.Value.ToLower())
                                 {
                                     case "lightsourceobject":
-                                        Parameter id = (Parameter)objectClass.GetParameter("HardwareID");
+                                        Parameter id = objectClass.GetParameter("HardwareID");
                                         if (id != null)
                                         {
                                             objectsGroup.AddItem("Lightsource", id.Value, true);
@@ -1173,7 +1173,7 @@ namespace PeldaRa.Controls.Acquisition
                                         break;
 
                                     case "cameraobject":
-                                        Parameter cameraId = (Parameter)objectClass.GetParameter("HardwareID");
+                                        Parameter cameraId = objectClass.GetParameter("HardwareID");
                                         if (cameraId != null)
                                         {
                                             objectsGroup.AddItem("Detector", cameraId.Value, true);
@@ -1371,12 +1371,12 @@ namespace PeldaRa.Controls.Acquisition
                                 // light source's LaserPower list must have at least as many
                                 // entries as the microscope has objectives.
                                 double laserPower = lightSource.LaserPower[microscope.ActiveObjectiveIndex];
-                                group.AddItem("Laser-Power", (((double)(laserPower * c) / 100)).ToString("#0.000") + "mW", true);
+                                group.AddItem("Laser-Power", (((laserPower * c) / 100)).ToString("#0.000") + "mW", true);
                             }
                             else if (microscope == null && lightSource != null)//single objective
                             {
                                 double laserPower = lightSource.LaserPower[0];
-                                group.AddItem("Laser-Power", (((double)(laserPower * c) / 100)).ToString("#0.000") + "mW", true);
+                                group.AddItem("Laser-Power", (((laserPower * c) / 100)).ToString("#0.000") + "mW", true);
                             }
                         }
                     }
@@ -1561,7 +1561,7 @@ namespace PeldaRa.Controls.Acquisition
                 if (e.NoOfFrames == 1 && e.NoOfAccumulations == 1)
                     SetAccumulationFrame(-1, -1);
                 else
-                    SetAccumulationFrame((int)e.NoOfFrame + 1, e.NoOfAccumulation);
+                    SetAccumulationFrame(e.NoOfFrame + 1, e.NoOfAccumulation);
             });
 
 

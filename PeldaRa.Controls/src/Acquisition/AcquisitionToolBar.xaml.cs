@@ -23,7 +23,7 @@ namespace PeldaRa.Controls.Acquisition
             // later aren't listed.
             if (!System.ComponentModel.DesignerProperties.GetIsInDesignMode(this))//is not in design mode
             {
-                detecorSelection.Items = PeldaRa.Library.Global.application.Hardware.GetConnectedDetectors();             
+                detectorSelection.Items = PeldaRa.Library.Global.application.Hardware.GetConnectedDetectors();             
             }
         }
     }

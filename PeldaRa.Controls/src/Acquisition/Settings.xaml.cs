@@ -34,7 +34,7 @@ namespace PeldaRa.Controls.Acquisition
             {
                 // Same visibility rule as in the selection handler, applied once for the active
                 // setup at construction time.
-                this.stackExitationWavelength.Visibility = (setup.UsedExcitationStages != null) && (setup.UsedExcitationStages.Count > 0) ? Visibility.Visible : Visibility.Collapsed;
+                this.stackExcitationWavelength.Visibility = (setup.UsedExcitationStages != null) && (setup.UsedExcitationStages.Count > 0) ? Visibility.Visible : Visibility.Collapsed;
                 this.systemShutter = setup.GetSystemShutter();
                 this.systemShutterState = setup.GetShutterState(this.systemShutter);
                 this.ctrlSetupSelection.SelectedSetup = setup;
@@ -123,20 +123,20 @@ namespace PeldaRa.Controls.Acquisition
                 // count get null so their panels show empty.
                 if (excitationStages.Count == excitationSpectrometers.Count)
                 {
-                    if (excitationSpectrometers.Count > 0) this.settingsExitationStage1.Init(excitationStages[0], excitationSpectrometers[0], 0, this);
-                    else this.settingsExitationStage1.Init(null, null, 0, this);
+                    if (excitationSpectrometers.Count > 0) this.settingsExcitationStage1.Init(excitationStages[0], excitationSpectrometers[0], 0, this);
+                    else this.settingsExcitationStage1.Init(null, null, 0, this);
 
-                    if (excitationSpectrometers.Count > 1) this.settingsExitationStage2.Init(excitationStages[1], excitationSpectrometers[1], 1, this);
-                    else this.settingsExitationStage2.Init(null, null, 1, this);
+                    if (excitationSpectrometers.Count > 1) this.settingsExcitationStage2.Init(excitationStages[1], excitationSpectrometers[1], 1, this);
+                    else this.settingsExcitationStage2.Init(null, null, 1, this);
 
-                    if (excitationSpectrometers.Count > 2) this.settingsExitationStage3.Init(excitationStages[2], excitationSpectrometers[2], 2, this);
-                    else this.settingsExitationStage3.Init(null, null, 2, this);
+                    if (excitationSpectrometers.Count > 2) this.settingsExcitationStage3.Init(excitationStages[2], excitationSpectrometers[2], 2, this);
+                    else this.settingsExcitationStage3.Init(null, null, 2, this);
                 }
                 else
                 {
-                    this.settingsExitationStage1.Init(null, null, 0, this);
-                    this.settingsExitationStage2.Init(null, null, 1, this);
-                    this.settingsExitationStage3.Init(null, null, 2, this);
+                    this.settingsExcitationStage1.Init(null, null, 0, this);
+                    this.settingsExcitationStage2.Init(null, null, 1, this);
+                    this.settingsExcitationStage3.Init(null, null, 2, this);
                 }
 
                 var stages = setup.UsedStages;
@@ -180,7 +180,7 @@ namespace PeldaRa.Controls.Acquisition
 
         object systemShutter = null;
         ShutterState systemShutterState = ShutterState.none;
-        bool isHeightBinConnected = true;
+        bool isExcitationWavelengthConnected = true;
 
         public event SetupChangedEventHandler SetupChanged;
         public event UnitChangedEventHandler UnitChanged;
@@ -318,9 +318,9 @@ namespace PeldaRa.Controls.Acquisition
         {
             this.ctrlWavelength.IsEnabled = isEnabled;
             this.stackRange.IsEnabled = isEnabled;
-            this.settingsExitationStage1.IsEnabled = isEnabled;
-            this.settingsExitationStage2.IsEnabled = isEnabled;
-            this.settingsExitationStage3.IsEnabled = isEnabled;
+            this.settingsExcitationStage1.IsEnabled = isEnabled;
+            this.settingsExcitationStage2.IsEnabled = isEnabled;
+            this.settingsExcitationStage3.IsEnabled = isEnabled;
             this.settingsStage1.IsEnabled = isEnabled;
             this.settingsStage2.IsEnabled = isEnabled;
             this.settingsStage3.IsEnabled = isEnabled;
@@ -353,7 +353,7 @@ namespace PeldaRa.Controls.Acquisition
 
                 // Excitation stages follow the main wavelength only when the setup has any and the
                 // link toggle is closed.
-                SelectedSetup.SetWavelength(newX, true, (SelectedSetup.UsedExcitationStages.Count > 0) && this.isHeightBinConnected);
+                SelectedSetup.SetWavelength(newX, true, (SelectedSetup.UsedExcitationStages.Count > 0) && this.isExcitationWavelengthConnected);
 
                 // The pan runs at SystemIdle, so it comes after the move and the UI work already
                 // queued.
@@ -455,7 +455,7 @@ namespace PeldaRa.Controls.Acquisition
             {
                 this.stackStages.Visibility = Visibility.Hidden;
                 this.stackWavelength.Visibility = Visibility.Hidden;
-                this.stackExitationWavelength.Visibility = Visibility.Hidden;
+                this.stackExcitationWavelength.Visibility = Visibility.Hidden;
                 this.stackWavelength2.Visibility = Visibility.Hidden;
                 this.settingsStage1.Init(null, null, 0, this);
                 this.settingsStage2.Init(null, null, 1, this);
@@ -467,7 +467,7 @@ namespace PeldaRa.Controls.Acquisition
                 this.stackStages.Visibility = Visibility.Visible;
                 
                 this.stackWavelength.Visibility = Visibility.Visible;
-                this.stackExitationWavelength.Visibility = (this.ctrlSetupSelection.SelectedSetup.UsedExcitationStages != null) && (this.ctrlSetupSelection.SelectedSetup.UsedExcitationStages.Count > 0) ? Visibility.Visible : Visibility.Collapsed;
+                this.stackExcitationWavelength.Visibility = (this.ctrlSetupSelection.SelectedSetup.UsedExcitationStages != null) && (this.ctrlSetupSelection.SelectedSetup.UsedExcitationStages.Count > 0) ? Visibility.Visible : Visibility.Collapsed;
                 this.stackWavelength2.Visibility = this.ctrlSetupSelection.SelectedSetup.UseSubtractiveStageSeparate ? Visibility.Visible : Visibility.Collapsed;
 
                 this.systemShutter = this.ctrlSetupSelection.SelectedSetup.GetSystemShutter();
@@ -493,8 +493,8 @@ namespace PeldaRa.Controls.Acquisition
                     this.stackWavelengthImageConnection.Visibility = Visibility.Hidden;
                 }
 
-                this.ctrlExitationWavelength.Unit = PeldaRa.Library.Global.application.ApplicationSettings.DefaultUnit;
-                this.ctrlExitationWavelength.Wavelength = this.ctrlSetupSelection.SelectedSetup.WavelengthExitation;
+                this.ctrlExcitationWavelength.Unit = PeldaRa.Library.Global.application.ApplicationSettings.DefaultUnit;
+                this.ctrlExcitationWavelength.Wavelength = this.ctrlSetupSelection.SelectedSetup.WavelengthExitation;
 
                 this.ctrlWavelength2.Unit = PeldaRa.Library.Global.application.ApplicationSettings.DefaultUnit;
                 this.ctrlWavelength2.Wavelength = this.ctrlSetupSelection.SelectedSetup.WavelengthSubtractiveStage;
@@ -550,7 +550,7 @@ namespace PeldaRa.Controls.Acquisition
                 case PeldaRa.Library.Math.Unit.ElectronVolt: this.ctrlWavelengthText.Text = "Energy"; break;
                 case PeldaRa.Library.Math.Unit.Manual: this.ctrlWavelengthText.Text = "Numbers"; break;
             }
-            this.ctrlExitationWavelength.Unit = e.Unit;
+            this.ctrlExcitationWavelength.Unit = e.Unit;
             this.ctrlWavelength2.Unit = e.Unit;
 
             PeldaRa.Library.Global.application.ApplicationSettings.DefaultUnit = e.Unit;
@@ -576,15 +576,15 @@ namespace PeldaRa.Controls.Acquisition
            
         }
 
-        private void ctrlExitationWavelength_UnitChanged(PeldaRa.Controls.Editors.UnitChangedEventArgs e)
+        private void ctrlExcitationWavelength_UnitChanged(PeldaRa.Controls.Editors.UnitChangedEventArgs e)
         {
             switch (e.Unit)
             {
-                case PeldaRa.Library.Math.Unit.Nanometer: this.ctrlExitationWavelengthText.Text = "Exitation Wavelength"; break;
-                case PeldaRa.Library.Math.Unit.absWavenumber: this.ctrlExitationWavelengthText.Text = "Wavenumbers"; break;
-                case PeldaRa.Library.Math.Unit.relWavenumber: this.ctrlExitationWavelengthText.Text = "Wavenumbers"; break;
-                case PeldaRa.Library.Math.Unit.ElectronVolt: this.ctrlExitationWavelengthText.Text = "Energy"; break;
-                case PeldaRa.Library.Math.Unit.Manual: this.ctrlExitationWavelengthText.Text = "Numbers"; break;
+                case PeldaRa.Library.Math.Unit.Nanometer: this.ctrlExcitationWavelengthText.Text = "Exitation Wavelength"; break;
+                case PeldaRa.Library.Math.Unit.absWavenumber: this.ctrlExcitationWavelengthText.Text = "Wavenumbers"; break;
+                case PeldaRa.Library.Math.Unit.relWavenumber: this.ctrlExcitationWavelengthText.Text = "Wavenumbers"; break;
+                case PeldaRa.Library.Math.Unit.ElectronVolt: this.ctrlExcitationWavelengthText.Text = "Energy"; break;
+                case PeldaRa.Library.Math.Unit.Manual: this.ctrlExcitationWavelengthText.Text = "Numbers"; break;
             }
         }
 
@@ -597,7 +597,7 @@ namespace PeldaRa.Controls.Acquisition
             {
                 // When linked, the excitation editor follows the main one. The subtractive stage
                 // editor always follows it.
-                if (this.isHeightBinConnected) this.ctrlExitationWavelength.Value = this.ctrlWavelength.Value;
+                if (this.isExcitationWavelengthConnected) this.ctrlExcitationWavelength.Value = this.ctrlWavelength.Value;
                 this.ctrlWavelength2.Wavelength = this.ctrlWavelength.Wavelength;
                 MoveToSelectedPosition();
             }
@@ -618,15 +618,15 @@ namespace PeldaRa.Controls.Acquisition
 
                 SetStageControlsEnable(true);
             }
-            else if (sender == this.ctrlExitationWavelength)
+            else if (sender == this.ctrlExcitationWavelength)
             {
                 SetStageControlsEnable(false);
 
                 if (SelectedSetup != null)
                 {
-                    double newWavelengthExaitation = this.ctrlExitationWavelength.Wavelength;
-                    SelectedSetup.SetExitationWavelength(newWavelengthExaitation);
-                    SelectedSetup.WavelengthExitation = newWavelengthExaitation;
+                    double newWavelengthExcitation = this.ctrlExcitationWavelength.Wavelength;
+                    SelectedSetup.SetExitationWavelength(newWavelengthExcitation);
+                    SelectedSetup.WavelengthExitation = newWavelengthExcitation;
 
                     PeldaRa.Hardware.Hardware.SaveSetups();
                 }
@@ -768,8 +768,8 @@ namespace PeldaRa.Controls.Acquisition
         {
             // This toggles whether excitation stages follow the main wavelength. The icon shows
             // the link state: closed means linked.
-            this.isHeightBinConnected = !this.isHeightBinConnected;
-            if (this.isHeightBinConnected) this.ctrlWavelengthImageConnection.Source = Library.Global.GetImageFromURI("pack://application:,,,/PeldaRa.Resources;component/Images/ConnectionClosed.png").Source;
+            this.isExcitationWavelengthConnected = !this.isExcitationWavelengthConnected;
+            if (this.isExcitationWavelengthConnected) this.ctrlWavelengthImageConnection.Source = Library.Global.GetImageFromURI("pack://application:,,,/PeldaRa.Resources;component/Images/ConnectionClosed.png").Source;
             else this.ctrlWavelengthImageConnection.Source = Library.Global.GetImageFromURI("pack://application:,,,/PeldaRa.Resources;component/Images/ConnectionOpened.png").Source;
         }
         #endregion

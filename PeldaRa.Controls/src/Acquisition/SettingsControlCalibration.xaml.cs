@@ -133,7 +133,7 @@ namespace PeldaRa.Controls.Acquisition
       }
       selectedCalibration.Setup = setup;
       selectedCalibration.Update(); 
-      contenControl.Content = selectedCalibration.SettingsControl;
+      contentControl.Content = selectedCalibration.SettingsControl;
     }
 
     public void SaveSettings()
@@ -155,13 +155,13 @@ namespace PeldaRa.Controls.Acquisition
 
     private void ctrlMode_SelectionChanged(object sender, SelectionChangedEventArgs e)
     {
-      if (contenControl == null) return;
+      if (contentControl == null) return;
 
-      if (contenControl.Content != null)
+      if (contentControl.Content != null)
       {
         // The previous settings control is detached before another calibration's control is shown.
-        this.RemoveLogicalChild(contenControl.Content);
-        contenControl.Content = null;
+        this.RemoveLogicalChild(contentControl.Content);
+        contentControl.Content = null;
       }
 
       ComboBoxItem cbi = ctrlMode.SelectedItem as ComboBoxItem;
@@ -178,7 +178,7 @@ namespace PeldaRa.Controls.Acquisition
             this.selectedCalibration.SettingsString = this.SettingsControl.SelectedSetup.CalibrationSettingsString;
             this.selectedCalibration.Update();
 
-            contenControl.Content = this.selectedCalibration.SettingsControl;
+            contentControl.Content = this.selectedCalibration.SettingsControl;
 
             // Every change of selection with a valid setup is written to storage at once.
             PeldaRa.Hardware.Hardware.SaveSetups();
@@ -188,7 +188,7 @@ namespace PeldaRa.Controls.Acquisition
            
             this.selectedCalibration.Update();
 
-            contenControl.Content = null;
+            contentControl.Content = null;
            
           }
 

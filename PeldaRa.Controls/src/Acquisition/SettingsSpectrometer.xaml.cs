@@ -416,9 +416,9 @@ namespace PeldaRa.Controls.Acquisition
 
                 // The offset shown is the one stored for the current wavelength. If none is
                 // stored, it shows 0.
-                double? tmp = setup.GetLinearizedOffsetValue(StageNumber, settingsControl.WavelengthPosition);
-                if (tmp != null)
-                    ctrlOffset.Value = (double)tmp;
+                double? linearizedOffset = setup.GetLinearizedOffsetValue(StageNumber, settingsControl.WavelengthPosition);
+                if (linearizedOffset != null)
+                    ctrlOffset.Value = (double)linearizedOffset;
                 else
                     ctrlOffset.Value = 0;
 
@@ -491,7 +491,7 @@ namespace PeldaRa.Controls.Acquisition
 
             // Offsets are keyed by the wavelength rounded to 3 decimals. For example, 532.12345 is
             // stored under 532.123.
-            double key = Math.Round((double)settingsControl.WavelengthPosition, 3);
+            double key = Math.Round(settingsControl.WavelengthPosition, 3);
             setup.SetOffsetValue(spec, key, ctrlOffset.Value);
         }
 
@@ -700,7 +700,7 @@ namespace PeldaRa.Controls.Acquisition
             {
                 settingsControl.SetStageControlsEnable(false);
                 double newOffset = ctrlOffset.Value;
-                spec.SetWavelength(setup, settingsControl.WavelengthPosition, (double)newOffset, false);
+                spec.SetWavelength(setup, settingsControl.WavelengthPosition, newOffset, false);
                 settingsControl.SetStageControlsEnable(true);
             }
         }

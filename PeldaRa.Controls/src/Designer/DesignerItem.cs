@@ -162,7 +162,7 @@ namespace PeldaRa.Designer
             get {
                 // Half of the content's native size, not of ActualWidth, so a 200x100 image turns
                 // about (100, 50) even when the item has been resized.
-                Size size = this.GetDeziredSize();
+                Size size = this.GetDesiredSize();
                 return new Point(size.Width * 0.5, size.Height * 0.5);
             }
         }
@@ -722,7 +722,7 @@ namespace PeldaRa.Designer
             return result;
         }
 
-        public Size GetDeziredSize()
+        public Size GetDesiredSize()
         {
             UIElement root = Content as UIElement;
             if (root == null) return new Size();

@@ -762,8 +762,8 @@ namespace PeldaRa.Controls.Document
                         {
                             // The cursor X index is looked up in the x calibration; a missing
                             // calibration throws and is swallowed, leaving the previous text.
-                            int yPos = (int)CursorPosition.X;
-                            double? axisPos = document.xCalibration.GetValueAtPositionInDisplayUnit(yPos);
+                            int xPos = (int)CursorPosition.X;
+                            double? axisPos = document.xCalibration.GetValueAtPositionInDisplayUnit(xPos);
                             if (axisPos != null) statusPosValue.Text = axisPos.Value.ToString("#0.000");
                             else statusPosValue.Text = "error";
                         }
@@ -774,12 +774,12 @@ namespace PeldaRa.Controls.Document
                         //assuming a 2d document
                         try
                         {
-                            int xPos = (int)CursorPosition.Y;
-                            // The length check allows xPos equal to the length, which throws and
+                            int yPos = (int)CursorPosition.Y;
+                            // The length check allows yPos equal to the length, which throws and
                             // is caught by the empty handler.
-                            if (document.yCalibration.ValueArray != null && document.yCalibration.ValueArray.Length >= xPos)
+                            if (document.yCalibration.ValueArray != null && document.yCalibration.ValueArray.Length >= yPos)
                             {
-                                double? axisPos = document.yCalibration.ValueArray[xPos];
+                                double? axisPos = document.yCalibration.ValueArray[yPos];
                                 // The y value is appended to the x text, giving a "x, y" pair for
                                 // 2D documents.
                                 if (axisPos != null) statusPosValue.Text += ", " + axisPos.Value.ToString("#0.000");

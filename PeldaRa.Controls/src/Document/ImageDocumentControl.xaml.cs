@@ -20,14 +20,14 @@ namespace PeldaRa.Controls.Document
 
             IsDisplayModeSelectionVisible = false;
             
-            Loaded += new RoutedEventHandler(ImageAcquisitionControl_Loaded);
+            Loaded += new RoutedEventHandler(ImageDocumentControl_Loaded);
         }
 
         /// <summary>
         /// Display modes are replaced on Loaded rather than in the constructor; the view-specific
         /// settings apply only when the current view is a ViewImage.
         /// </summary>
-        private void ImageAcquisitionControl_Loaded(object sender, RoutedEventArgs e)
+        private void ImageDocumentControl_Loaded(object sender, RoutedEventArgs e)
         {
             DisplayModes.Clear();
             DisplayModes.Add(DisplayMode.ImageXY);

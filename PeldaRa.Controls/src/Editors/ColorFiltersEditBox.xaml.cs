@@ -244,28 +244,28 @@ namespace PeldaRa.Controls.Editors
                 {
                     case "add":
 
-                        SettingsColorFilter column;
+                        SettingsColorFilter newFilter;
 
                         // A new palette copies the stops of the current one, or gets black and
                         // white when none is selected. The stops are copied one by one, so the two
                         // palettes do not share a list.
                         if (SettingsColorFilter != null)
                         {
-                            column = new SettingsColorFilter();
+                            newFilter = new SettingsColorFilter();
 
                             foreach (var color in SettingsColorFilter.Colors)
-                                column.Colors.Add(color);
+                                newFilter.Colors.Add(color);
                         }
                         else
                         {
-                            column = new SettingsColorFilter();
-                            column.Colors.Add(Colors.Black);
-                            column.Colors.Add(Colors.White);
+                            newFilter = new SettingsColorFilter();
+                            newFilter.Colors.Add(Colors.Black);
+                            newFilter.Colors.Add(Colors.White);
                         }
 
-                        SettingsColorFilter = column;
+                        SettingsColorFilter = newFilter;
 
-                        listBox.Items.Add(CreateNewDragDropItem(column));
+                        listBox.Items.Add(CreateNewDragDropItem(newFilter));
                         // Selecting the new item raises listMain_SelectionChanged, which makes it
                         // the palette being edited.
                         listBox.SelectedIndex = listBox.Items.Count - 1;

@@ -60,10 +60,10 @@ namespace PeldaRa.Controls.Selection
 				General.TreeViewItem tvi = data as General.TreeViewItem;
 				if (tvi != null && tvi.Tag != null && tvi.Tag is NavigatorItemTag)
 				{
-					NavigatorItemTag document = (NavigatorItemTag)tvi.Tag;
-					if (document.Object is PeldaRa.Document.Document)
+					NavigatorItemTag tag = (NavigatorItemTag)tvi.Tag;
+					if (tag.Object is PeldaRa.Document.Document)
 					{
-						PeldaRa.Document.Document doc = document.Object as PeldaRa.Document.Document;
+						PeldaRa.Document.Document doc = tag.Object as PeldaRa.Document.Document;
 						if (doc != null)
 						{
 							e.Effects = DragDropEffects.Copy;
@@ -71,7 +71,7 @@ namespace PeldaRa.Controls.Selection
 							return;
 						}
 					}
-					else if (document.Object is DocumentFile)
+					else if (tag.Object is DocumentFile)
 					{
 					}
 				}
@@ -88,10 +88,10 @@ namespace PeldaRa.Controls.Selection
 				General.TreeViewItem tvi = data as General.TreeViewItem;
 				if (tvi != null && tvi.Tag != null && tvi.Tag is NavigatorItemTag)
 				{
-					NavigatorItemTag document = (NavigatorItemTag)tvi.Tag;
-					if (document.Object is PeldaRa.Document.Document)
+					NavigatorItemTag tag = (NavigatorItemTag)tvi.Tag;
+					if (tag.Object is PeldaRa.Document.Document)
 					{
-						PeldaRa.Document.Document doc = document.Object as PeldaRa.Document.Document;
+						PeldaRa.Document.Document doc = tag.Object as PeldaRa.Document.Document;
 						SelectedDocument = doc;
 
 						// Documents labelled with "intensity" (any case) are shown by their file
@@ -106,7 +106,7 @@ namespace PeldaRa.Controls.Selection
 						// see the new selection.
 						if (SelectionChanged != null) SelectionChanged();
 					}
-					else if (document.Object is DocumentFile)
+					else if (tag.Object is DocumentFile)
 					{
 					}
 				}

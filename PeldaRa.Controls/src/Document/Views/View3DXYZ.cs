@@ -60,7 +60,7 @@ namespace PeldaRa.Controls.Document.Views
 			AxisY3D axisY = null;
 			AxisZ3D axisZ = null;
 
-			bool hideAxis = !Global.Settings.ViewImageXYZ.HideAxis;
+			bool axisVisible = !Global.Settings.ViewImageXYZ.HideAxis;
 
 			double rotation = ChartControl.View3D.Camera.RotationY;
 			if (rotation < 0) 
@@ -138,7 +138,7 @@ namespace PeldaRa.Controls.Document.Views
 				// Alpha is scaled from the stored base color, never from the current material, so
 				// repeated calls do not compound. For example, alpha 32 with factor 4 gives 128;
 				// alpha 80 with factor 4 gives 320, which is clamped to 255.
-				poly.Material.DiffuseColor = Color.FromArgb((byte) System.Math.Min((poly.color.A * factor), 255), (byte)poly.color.R, (byte)poly.color.G, (byte)poly.color.B);
+				poly.Material.DiffuseColor = Color.FromArgb((byte) System.Math.Min((poly.color.A * factor), 255), poly.color.R, poly.color.G, poly.color.B);
 				ChartControl.View3D.Polygons.Add(poly);
 			}
 		}
@@ -324,11 +324,11 @@ namespace PeldaRa.Controls.Document.Views
 				ChartControl.View3D.Camera.RotationX = 38;
 
 				// The setting means "hide", so it is inverted into a visibility flag.
-				bool hideWalls = !Global.Settings.ViewImageXYZ.HideWalls;
-				ChartControl.View3D.WallOnFront.Visible = hideWalls;
-				ChartControl.View3D.WallOnBack.Visible = hideWalls;
-				ChartControl.View3D.WallOnLeft.Visible = hideWalls;
-				ChartControl.View3D.WallOnRight.Visible = hideWalls;
+				bool wallsVisible = !Global.Settings.ViewImageXYZ.HideWalls;
+				ChartControl.View3D.WallOnFront.Visible = wallsVisible;
+				ChartControl.View3D.WallOnBack.Visible = wallsVisible;
+				ChartControl.View3D.WallOnLeft.Visible = wallsVisible;
+				ChartControl.View3D.WallOnRight.Visible = wallsVisible;
 				ChartControl.View3D.WallOnTop.Visible = false;
 				ChartControl.View3D.LegendBox.Visible = false;
 
@@ -364,11 +364,11 @@ namespace PeldaRa.Controls.Document.Views
 			// the threshold or intensity changed, and the boxes are filtered again.
 			if (toolBar.ctrlCheckBoxHideWalls.IsChecked.Value != !ChartControl.View3D.WallOnFront.Visible)
 			{
-				bool hideWalls = !Global.Settings.ViewImageXYZ.HideWalls;
-				ChartControl.View3D.WallOnFront.Visible = hideWalls;
-				ChartControl.View3D.WallOnBack.Visible = hideWalls;
-				ChartControl.View3D.WallOnLeft.Visible = hideWalls;
-				ChartControl.View3D.WallOnRight.Visible = hideWalls;
+				bool wallsVisible = !Global.Settings.ViewImageXYZ.HideWalls;
+				ChartControl.View3D.WallOnFront.Visible = wallsVisible;
+				ChartControl.View3D.WallOnBack.Visible = wallsVisible;
+				ChartControl.View3D.WallOnLeft.Visible = wallsVisible;
+				ChartControl.View3D.WallOnRight.Visible = wallsVisible;
 				
 			}
 			else
@@ -414,12 +414,12 @@ namespace PeldaRa.Controls.Document.Views
 
 					double range = max - min;
 
-					var axises = ChartControl.View3D.GetAxes().ToList();
+					var axes = ChartControl.View3D.GetAxes().ToList();
 
 					// The axes are taken by position from GetAxes, in the order X, Z, Y.
-					var axisX = axises[0];
-					var axisZ = axises[1];
-					var axisY = axises[2];
+					var axisX = axes[0];
+					var axisZ = axes[1];
+					var axisY = axes[2];
 
 					axisX.Minimum = Document.xCalibration.ValueArray.Min();
 					axisX.Maximum = Document.xCalibration.ValueArray.Max();

@@ -116,7 +116,7 @@ namespace PeldaRa.Controls.Document.Views
 
                     axis = ChartControl.View3D.YAxisPrimary3D;
                     var axisY = (AxisY3D)axis;
-                    var axisY2 = (AxisY3D)ChartControl.View3D.YAxisSecondary3D;
+                    var axisY2 = ChartControl.View3D.YAxisSecondary3D;
 
                     axis = ChartControl.View3D.ZAxisPrimary3D;
                     var axisZ = (AxisZ3D)axis;

@@ -589,10 +589,10 @@ namespace PeldaRa.Controls.Document.Views {
         /// Update peaks
         /// </summary>
         public void UpdatePeaks() {
-            List<AnnotationXY> antotations = new List<AnnotationXY>();
-            foreach(AnnotationXY axy in ChartControl.ViewXY.Annotations) if (axy.Tag != null && (string)axy.Tag == "peak") antotations.Add( axy );
+            List<AnnotationXY> annotations = new List<AnnotationXY>();
+            foreach(AnnotationXY axy in ChartControl.ViewXY.Annotations) if (axy.Tag != null && (string)axy.Tag == "peak") annotations.Add( axy );
 
-            foreach (AnnotationXY axy in antotations) ChartControl.ViewXY.Annotations.Remove( axy );
+            foreach (AnnotationXY axy in annotations) ChartControl.ViewXY.Annotations.Remove( axy );
 
             DocumentControl.cursorPosition.Z = Math.Min(DocumentControl.CursorPosition.Z, Document.zDim - 1);
 
@@ -789,7 +789,7 @@ namespace PeldaRa.Controls.Document.Views {
                 CheckPointLineSeries();
 
                 ChartControl.ViewXY.Annotations.Clear();
-                annotationSelection = new AnnotationXY(ChartControl.ViewXY, (AxisX)xAxis, (AxisY)yAxis);
+                annotationSelection = new AnnotationXY(ChartControl.ViewXY, xAxis, yAxis);
                 annotationSelection.LocationCoordinateSystem = CoordinateSystem.AxisValues;
                 annotationSelection.Sizing = AnnotationXYSizing.AxisValuesBoundaries;
                 annotationSelection.Style = AnnotationStyle.Arrow;
@@ -1087,31 +1087,31 @@ namespace PeldaRa.Controls.Document.Views {
 
                             MinMax minmaxX = GetMinMaxX(xAxisValues);
                             if (!IsZoomed) {
-                                if (double.IsInfinity(minmaxX.MinValue) || double.IsInfinity(minmaxX.MaxValue)) ((AxisX)ChartControl.ViewXY.XAxes[0]).SetRange(1, (double)Document.xDim);
-                                else ((AxisX)ChartControl.ViewXY.XAxes[0]).SetRange(minmaxX.MinValue, minmaxX.MaxValue);
+                                if (double.IsInfinity(minmaxX.MinValue) || double.IsInfinity(minmaxX.MaxValue)) ChartControl.ViewXY.XAxes[0].SetRange(1, (double)Document.xDim);
+                                else ChartControl.ViewXY.XAxes[0].SetRange(minmaxX.MinValue, minmaxX.MaxValue);
                             }
 
-                            ((AxisX)ChartControl.ViewXY.XAxes[0]).Title.Text = document.xCalibration.GetAutoLabel();
-                            ((AxisX)ChartControl.ViewXY.XAxes[0]).Title.Visible = true;
-                            ((AxisX)ChartControl.ViewXY.XAxes[0]).Title.Font.Size = FontSize + 2;
+                            ChartControl.ViewXY.XAxes[0].Title.Text = document.xCalibration.GetAutoLabel();
+                            ChartControl.ViewXY.XAxes[0].Title.Visible = true;
+                            ChartControl.ViewXY.XAxes[0].Title.Font.Size = FontSize + 2;
 
-                            MinMax minmaxZ = GetMinMaxY();
-                            minmaxZ.MinValue *= MultiplicationFactor;
-                            minmaxZ.MaxValue *= MultiplicationFactor;
+                            MinMax minmaxY = GetMinMaxY();
+                            minmaxY.MinValue *= MultiplicationFactor;
+                            minmaxY.MaxValue *= MultiplicationFactor;
                             if (!IsZoomed) {
                                 switch (this.ViewMode) {
                                     case ViewGraphMode.autoscale:
-                                        if (minmaxZ.MinValue != Double.MaxValue && minmaxZ.MaxValue != Double.MinValue) {
+                                        if (minmaxY.MinValue != Double.MaxValue && minmaxY.MaxValue != Double.MinValue) {
 
-                                            if (minmaxZ.MinValue == minmaxZ.MaxValue) {
-                                                yAxis.SetRange(minmaxZ.MinValue - 1, minmaxZ.MaxValue + 1);
+                                            if (minmaxY.MinValue == minmaxY.MaxValue) {
+                                                yAxis.SetRange(minmaxY.MinValue - 1, minmaxY.MaxValue + 1);
                                             } else {
-                                                yAxis.SetRange(minmaxZ.MinValue, minmaxZ.MaxValue);
+                                                yAxis.SetRange(minmaxY.MinValue, minmaxY.MaxValue);
                                             }
                                         }
                                         break;
                                     case ViewGraphMode.minmax:
-                                        yAxis.SetRange(Math.Min(minmaxZ.MinValue, yAxis.Minimum), Math.Max(minmaxZ.MaxValue, yAxis.Maximum));
+                                        yAxis.SetRange(Math.Min(minmaxY.MinValue, yAxis.Minimum), Math.Max(minmaxY.MaxValue, yAxis.Maximum));
                                         break;
                                 }
                             }
@@ -1384,9 +1384,9 @@ namespace PeldaRa.Controls.Document.Views {
                 if (Point.Subtract(p, mouseDownPosition).Length >= 5) return;
                 
                 double valueX;
-                bool succesX = xAxis.CoordToValue((int)p.X, out valueX, true, true);
+                bool successX = xAxis.CoordToValue((int)p.X, out valueX, true, true);
 
-                if (succesX) { 
+                if (successX) { 
 
                     AllowSelection = false;
                     annotationSelection.AxisValuesBoundaries.XMin = 0;

@@ -41,8 +41,8 @@ namespace PeldaRa.Controls.Document.Views
 			if (sepMultiOverlay == null || stackMultiOverlay == null)
 				return;
 
-			// Index 2 is the third mode, the only one that shows the overlay option.
-			if (ctrlMultiMode.SelectedIndex == 2)
+			// The index is read as a MultiMode; only Overlay shows the overlay option.
+			if (ctrlMultiMode.SelectedIndex == (int)MultiMode.Overlay)
 			{
 				sepMultiOverlay.Visibility = Visibility.Visible;
 				stackMultiOverlay.Visibility = Visibility.Visible;

@@ -13,11 +13,11 @@ namespace PeldaRa.Controls.Document.Views
         public WindowHalfWidth()
         {
             InitializeComponent();
-            this.Loaded += new RoutedEventHandler(WindowColorFilters_Loaded);
+            this.Loaded += new RoutedEventHandler(WindowHalfWidth_Loaded);
             this.Closing += new CancelEventHandler(WindowHalfWidth_Closing);
         }
 
-        private void WindowColorFilters_Loaded(object sender, RoutedEventArgs e)
+        private void WindowHalfWidth_Loaded(object sender, RoutedEventArgs e)
         {
         }
 

@@ -54,7 +54,7 @@ namespace PeldaRa.Controls.Hardware.StageControl
             // the content area.
             this.ctrlAutofocusMode.SelectedIndex = settings.Mode_Index;
             this.ctrlModeAfterFramesValue.Value = settings.ModeAfterFramesValue;
-            this.ctrlModeTimeDependendValue.Value = settings.ModeTimeValue;
+            this.ctrlModeTimeDependentValue.Value = settings.ModeTimeValue;
 
             this.autoRange1.Value = settings.Range1_Value;
             this.autoRange1Points.Value = settings.Range1_Points;
@@ -82,7 +82,7 @@ namespace PeldaRa.Controls.Hardware.StageControl
             SettingsAutofocus retVal = new SettingsAutofocus();
             retVal.Mode_Index = this.ctrlAutofocusMode.SelectedIndex;
             retVal.ModeAfterFramesValue = this.ctrlModeAfterFramesValue.Value;
-            retVal.ModeTimeValue = this.ctrlModeTimeDependendValue.Value;
+            retVal.ModeTimeValue = this.ctrlModeTimeDependentValue.Value;
 
             retVal.Range1_Value = this.autoRange1.Value;
             retVal.Range1_Points = this.autoRange1Points.Value;
