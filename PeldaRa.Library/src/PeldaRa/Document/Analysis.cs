@@ -740,8 +740,7 @@ namespace PeldaRa.Document
       /// </summary>
       public MotorizedStage.AcquisitionMode GetPositionMode()
       {
-         MotorizedStage.AcquisitionMode acqMode = InitPositions(ref xValues, ref yValues, ref zValues);
-         return acqMode;
+         return InitPositions(ref xValues, ref yValues, ref zValues);
       }
 
       /// <summary>

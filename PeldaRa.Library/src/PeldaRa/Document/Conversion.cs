@@ -150,8 +150,8 @@ namespace PeldaRa.Document
                         for (int x = 0; x < width; x++)
                         {
                             int l = aa + x * 2;
-                            ushort rusa = rawData[l];           // Position 0 in filter
-                            ushort grusa = rawData[l + 1];      // Position 1
+                            ushort red = rawData[l];           // Position 0 in filter
+                            ushort green = rawData[l + 1];      // Position 1
 
                             l += xDim;
                             ushort aGreen = rawData[l];         // Position 2
@@ -159,8 +159,8 @@ namespace PeldaRa.Document
 
                             // Red is scaled by 0.8 and blue by 1.2 as a fixed colour balance.
                             // Green is the mean of the two green sites, using integer division.
-                            double aRed = (rusa - lower) / divFactor * 0.8f;
-                            double pureGreen = (((grusa + aGreen) / 2) - lower) / divFactor;
+                            double aRed = (red - lower) / divFactor * 0.8f;
+                            double pureGreen = (((green + aGreen) / 2) - lower) / divFactor;
                             double aBlue = (blue - lower) / divFactor * 1.2f;
                             if (aRed > 255) aRed = 255; else if (aRed < 0) aRed = 0;
                             if (pureGreen > 255) pureGreen = 255; else if (pureGreen < 0) pureGreen = 0;
@@ -289,8 +289,8 @@ namespace PeldaRa.Document
                         for (int x = 0; x < width; x++)
                         {
                             int l = aa + x * 2;
-                            ushort rusa = rawData[l];           // Position 0 in filter
-                            ushort grusa = rawData[l + 1];      // Position 1
+                            ushort red = rawData[l];           // Position 0 in filter
+                            ushort green = rawData[l + 1];      // Position 1
 
                             l += xDim;
                             ushort aGreen = rawData[l];         // Position 2
@@ -298,8 +298,8 @@ namespace PeldaRa.Document
 
                             // For example, lower 0, upper 255 and a red reading of 200 with
                             // factors 1 and 1.2 give 240, while 220 gives 264, clamped to 255.
-                            double aRed = (rusa - lower) / divFactor * ColorRedFactor * BrightFactor;
-                            double pureGreen = (((grusa + aGreen) / 2) - lower) / divFactor * ColorGreenFactor * BrightFactor;
+                            double aRed = (red - lower) / divFactor * ColorRedFactor * BrightFactor;
+                            double pureGreen = (((green + aGreen) / 2) - lower) / divFactor * ColorGreenFactor * BrightFactor;
                             double aBlue = (blue - lower) / divFactor * ColorBlueFactor * BrightFactor;
                             if (aRed > 255) aRed = 255;
                             if (pureGreen > 255) pureGreen = 255;

@@ -2296,9 +2296,9 @@ namespace PeldaRa.Document
             lock (DataLock)
             {
                 Frames = new List<Frame>();
-                foreach (Frame dim in dataUndo[undoCounter].frames)
+                foreach (Frame frame in dataUndo[undoCounter].frames)
                 {
-                    Frames.Add(dim.Clone());
+                    Frames.Add(frame.Clone());
                 }
                 this.xCalibration = dataUndo[undoCounter].xCalibration.Clone();
                 this.xCalibration.document = this;
@@ -2345,10 +2345,10 @@ namespace PeldaRa.Document
         /// </summary>
         /// <param name="destUnit">the destination unit for the returning array data</param>
         /// <param name="isReversed">true if the array should stored as reverse, else false</param>
-        /// <param name="useNanomter">use nannomter, but why?</param>
+        /// <param name="useNanometer">use nannomter, but why?</param>
         /// <param name="xBinning">the binning value on x-direction</param>
         /// <returns>the double array with the calibration data</returns>
-        public double[] GetCalibrationArray(Unit destUnit, bool isReversed = false, bool useNanomter = false, int xBinning = 1)
+        public double[] GetCalibrationArray(Unit destUnit, bool isReversed = false, bool useNanometer = false, int xBinning = 1)
         {
             double[] result = xCalib.GetArray(true);
             for (int idx = 0; idx < result.Length; idx++)
@@ -2363,13 +2363,13 @@ namespace PeldaRa.Document
         /// Generates and allocate a double array for the x-calibration data. 
         /// </summary>
         /// <param name="isReversed">true if the array should stored as reverse, else false</param>
-        /// <param name="useNanomter">use nannomter, but why?</param>
+        /// <param name="useNanometer">use nannomter, but why?</param>
         /// <param name="xBinning">the binning value on x-direction</param>
         /// <returns>the double array with the calibration data</returns>
-        public double[] GetCalibrationArray(bool isReversed = false, bool useNanomter = false, int xBinning = 1)
+        public double[] GetCalibrationArray(bool isReversed = false, bool useNanometer = false, int xBinning = 1)
         {
             xCalib.document = this;
-            return xCalib.GetArray(useNanomter, xBinning, 0, isReversed);
+            return xCalib.GetArray(useNanometer, xBinning, 0, isReversed);
         }
 
         /// <summary>
@@ -2377,15 +2377,15 @@ namespace PeldaRa.Document
         /// </summary>
         /// <param name="position">index inside the x-dimension</param>
         /// <param name="isReversed">true if the array should stored as reverse, else false</param>
-        /// <param name="useNanomter">use nannomter, but why?</param>
+        /// <param name="useNanometer">use nannomter, but why?</param>
         /// <param name="xBinning">the binning value on x-direction</param>
         /// <returns>the calibration value, if an error was occurred, 0 is returned instead, without any warning about.</returns>
-        public double GetCalibrationPoint(int position, bool isReversed = false, bool useNanomter = false, int xBinning = 1)
+        public double GetCalibrationPoint(int position, bool isReversed = false, bool useNanometer = false, int xBinning = 1)
         {
             xCalib.document = this;
             double? result = null;
 
-            if (useNanomter)
+            if (useNanometer)
                 result = xCalib.GetValueAtPositionInNanometer(position);
             else
             {

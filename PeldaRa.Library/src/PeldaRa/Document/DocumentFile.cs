@@ -244,8 +244,7 @@ namespace PeldaRa.Document
 		private static double GetStepSize(Document document) {
 			try {
 				double[] valueArray = document.xCalibration.ValueArray;
-				double firstValue = valueArray[1] - valueArray[0];
-				return firstValue;
+				return valueArray[1] - valueArray[0];
 			} catch(Exception) {
 				return 0;
 			}

@@ -10,7 +10,7 @@ namespace PeldaRa.Document
 	/// </summary>
 	public class Peak
 	{
-		#region Consrtruction
+		#region Construction
 		public Peak()
 		{
 		}

@@ -1215,8 +1215,7 @@ namespace PeldaRa.Hardware
                     DetectorDriverBase driver = cam.GetDriver();
                     if (driver != null)
                     {
-                        DetectorBase pvCam = driver.DetectorByName(name);
-                        return pvCam;
+                        return driver.DetectorByName(name);
                     }
                     return cam;
                 }                    

@@ -311,8 +311,8 @@ namespace VistaControl.Library
                             int k = s1 + j;
                             if ((k >= 0) && (k < arr.Length))
                             {
-                                double factor = (double)curve[j];
-                                value += result[k] * (double)factor;
+                                double factor = curve[j];
+                                value += result[k] * factor;
                                 sum += factor;
                                 count++;
                             }

@@ -52,7 +52,7 @@ namespace PeldaRa.Document.Tools
                         for (int xp = 0; xp < len; xp++)
                         {
                             int pos = xOffset + xp;
-                            double coef = (double)idt[xp];
+                            double coef = idt[xp];
 
                             if (pos >= 0 && pos < xDim)
                             {

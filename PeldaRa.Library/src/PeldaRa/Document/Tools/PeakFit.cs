@@ -99,7 +99,7 @@ namespace PeldaRa.Document.Tools
 
             // The peak is searched on the smoothed data, but the walks still start from _xPos;
             // only the start value comes from the found peak.
-            int actPeakPosition = document.SearchPeak(_xPos, _yPos, (int)0, maxCounts: 5);
+            int actPeakPosition = document.SearchPeak(_xPos, _yPos, 0, maxCounts: 5);
 
             if (actPeakPosition < 0) return null;
 

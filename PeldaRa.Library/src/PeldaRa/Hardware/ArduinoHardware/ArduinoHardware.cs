@@ -164,7 +164,7 @@ namespace PeldaRa.Hardware.ArduinoHardware
         /// Opens the COM port with specific baudrate
         /// </summary>
         /// <returns>True if port could be opened</returns>
-        public bool Open(string comPort, bool ckeckBaudRate = true)
+        public bool Open(string comPort, bool checkBaudRate = true)
             {
             // Checks the Com Port for right baud rate, "Firmware Version" and 'GARVARIO Control"  
             try
@@ -181,7 +181,7 @@ namespace PeldaRa.Hardware.ArduinoHardware
                 Port.DtrEnable = true;
                 Port.RtsEnable = true;
 
-                if (ckeckBaudRate)
+                if (checkBaudRate)
                     {
                     // The stored rate is tried first, then 115200, then 19200. The settings are
                     // saved only when a fallback rate succeeds, because the check has then written

@@ -5,6 +5,6 @@ namespace PeldaRa.Hardware.LightSource
     /// </summary>
     public enum Status { Unknown = 0, PowerOn = 1, LaserOn = 2, LaserLocked = 3, Error = 4 };
     public enum Type { Laser, CalibrationLamp, Cobolt, StarBright, Sapphire, omicron_cwa_l,
-        // names used by the settings plug-in (055)
+        // names used by the settings plug-in
         LDLS, HG50W, HG75W, HG105W }
 }

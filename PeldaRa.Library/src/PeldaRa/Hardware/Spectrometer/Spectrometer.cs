@@ -285,8 +285,7 @@ namespace PeldaRa.Hardware.Spectrometer
                 if (DemoMode) return grating;
                 else
                 {
-                    int grat = this.device.GetGrating();
-                    return grat;
+                    return this.device.GetGrating();
                 }
             }
 

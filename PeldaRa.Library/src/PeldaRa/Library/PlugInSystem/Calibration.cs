@@ -21,7 +21,7 @@ namespace PeldaRa.Library.PlugInSystem
         {
             if (obj == null) return false;
 
-            CalibrationBase curr = (CalibrationBase)ByID(obj.ID);
+            CalibrationBase curr = ByID(obj.ID);
 
             if (curr == null)
             {

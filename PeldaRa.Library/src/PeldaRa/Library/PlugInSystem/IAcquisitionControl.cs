@@ -1,7 +1,7 @@
 namespace PeldaRa.Library.PlugInSystem
 {
     /// <summary>
-    /// A document window that acquires (056's AcquisitionControl); acquisition plug-ins receive it.
+    /// A document window that acquires, such as AcquisitionControl; acquisition plug-ins receive it.
     /// </summary>
     public interface IAcquisitionControl : IDocumentControl
     {

@@ -28,7 +28,7 @@ namespace PeldaRa.Library.PlugInSystem
         {
             if (obj == null) return false;
 
-            PostprocessingBase curr = (PostprocessingBase)ByCompleteName(obj.CompleteName);
+            PostprocessingBase curr = ByCompleteName(obj.CompleteName);
 
             if (curr == null)
             {

@@ -52,7 +52,7 @@ namespace PeldaRa.Hardware.ArduinoHardware.Motors
             else this.groupOW.Visibility = Visibility.Collapsed;
         }
 
-        private void btnUDB_Click(object sender, RoutedEventArgs e)
+        private void btnUDP_Click(object sender, RoutedEventArgs e)
         {
             Button button = sender as Button;
             if (button == null) return;

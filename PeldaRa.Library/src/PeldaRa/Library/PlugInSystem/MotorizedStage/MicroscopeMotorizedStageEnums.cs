@@ -103,10 +103,10 @@ namespace PeldaRa.Library.PlugInSystem.MotorizedStage
         [Description("Point-Mapping")]
         PointMapping,
         None,
-        // the scan modes the custom (034) and PI (035) stages offer
+        // the scan modes the custom and PI stages offer
         Forward, Reverse, FastForward, FastReverse, Wobbling, Bidirectional, FastBidirectional, Snake,
         Single, Image2D, Image3D, ImageAuto, Mos, Wavelength, WavelengthAuto,
-        // the modes the Tango stage (037) offers
+        // the modes the Tango stage offers
         DiscreteMode, LivingCellMode, RectangularWrapMode, MeanderWrapMode, Free, AutofocusSingle, AutofocusContinuos, JoystickMode
     }
 

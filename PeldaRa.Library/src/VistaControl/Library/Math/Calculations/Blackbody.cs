@@ -19,9 +19,9 @@ namespace VistaControl.Library.Math.Calculations
 
 			double epsilon = emissivity;// in [0...1]
 			double T = temperature; // in Kelvin
-			double h = 6.62606896e-34; // Plancksche Wirkungsquantum [W s^2] or [J s] 
-			double k = 1.3806490e-23; // Boltzmann-Konstante [J/K]
-			double c = 299792458.0; // Lichtgeschwindigkeit
+			double h = Constants.PlancksConstant; // Plancksche Wirkungsquantum [W s^2] or [J s] 
+			double k = Constants.Boltzmann; // Boltzmann-Konstante [J/K]
+			double c = Constants.SpeedOfLight; // Lichtgeschwindigkeit
 			double pi = System.Math.PI;
 
 
@@ -84,10 +84,10 @@ namespace VistaControl.Library.Math.Calculations
 
 			double epsilon = emissivity;// in [0...1]
 			double T = temperature; // in Kelvin
-			double h = 6.62606896e-34; // W s^2		or J 
+			double h = Constants.PlancksConstant; // W s^2		or J 
 
-			double k = 1.3806490e-23; // J/K
-			double c = 299792458.0;
+			double k = Constants.Boltzmann; // J/K
+			double c = Constants.SpeedOfLight;
 
 
 

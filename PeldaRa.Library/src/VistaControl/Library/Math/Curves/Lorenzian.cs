@@ -34,12 +34,12 @@ namespace VistaControl.Library.Math.Curves
                 return 0;
 
             double norm = height / System.Math.Pow(width, 2);
-            double divisort = System.Math.Pow(center - x, 2) + System.Math.Pow(0.5 * width, 2);
-            if (divisort == 0)
+            double divisor = System.Math.Pow(center - x, 2) + System.Math.Pow(0.5 * width, 2);
+            if (divisor == 0)
                 return 0;
             // Width is the full width at half maximum. Example with the defaults Center 5, Width
             // 10, Height 1: x 10 gives 1 / 4 * 100 / (25 + 25) = 0.5, half the peak.
-            y = height / 4 * System.Math.Pow(width, 2) / divisort;
+            y = height / 4 * System.Math.Pow(width, 2) / divisor;
 
             return y;
         }
