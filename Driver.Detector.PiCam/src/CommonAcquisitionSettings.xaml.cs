@@ -159,8 +159,8 @@ namespace DetectorPiCam.Controls
     /// </summary>
     private void btnFile_Click( object sender, RoutedEventArgs e )
     {
-      Button parent = sender as Button;
-      if( parent == null ) return;
+      Button button = sender as Button;
+      if( button == null ) return;
 
       // Construct file names with paths
       System.Reflection.Assembly Assembly = System.Reflection.Assembly.GetExecutingAssembly();
@@ -170,13 +170,13 @@ namespace DetectorPiCam.Controls
       // part of the path before it is rebuilt under SettingsCamerasPath.
       string filename = System.Reflection.Assembly.GetExecutingAssembly().Location.Replace( ".dll", "_" + detector.Name + ".settings" );
       filename = filename.Replace( ":", "" );
-      string File1 = PeldaRa.Library.File.Tools.GetFilenameWithoutExtension( filename, false ) + ".settings";
+      string settingsFileName = PeldaRa.Library.File.Tools.GetFilenameWithoutExtension( filename, false ) + ".settings";
   
-      filename = PeldaRa.Library.Global.SettingsCamerasPath + File1;
+      filename = PeldaRa.Library.Global.SettingsCamerasPath + settingsFileName;
 
       string file;
 
-      switch( (string)parent.Tag )
+      switch( (string)button.Tag )
       {
         case "import":
           file = FileDialogs.OpenFileDialog( filename, "*.settings", "Settings-File", Global.SettingsCamerasPath );

@@ -103,9 +103,9 @@ namespace DetectorPiCam.Controls
 
             // The cursor is only read when the active document is an AcquisitionControl. Otherwise
             // cursorPosition stays null and the add buttons do nothing.
-            var imagingDocumentCloned = Application.Document.ActiveDocumentControl as AcquisitionControl;
-            if (imagingDocumentCloned != null)
-                cursorPosition = new Point((int)imagingDocumentCloned.CursorPosition.X, (int)imagingDocumentCloned.CursorPosition.Y);
+            var acquisitionControl = Application.Document.ActiveDocumentControl as AcquisitionControl;
+            if (acquisitionControl != null)
+                cursorPosition = new Point((int)acquisitionControl.CursorPosition.X, (int)acquisitionControl.CursorPosition.Y);
 
             if (sender == btnAddPixel)
             {

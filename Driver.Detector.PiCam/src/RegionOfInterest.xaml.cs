@@ -55,7 +55,7 @@ namespace DetectorPiCam.Controls
 
         /// <summary>
         /// A negative ModeIndex means no readout mode is chosen, so all choices stay visible. When
-        /// the mode value is 3, the binned full-sensor and custom choices are hidden.
+        /// the mode is Kinetics, the binned full-sensor and custom choices are hidden.
         /// </summary>
         public void Update()
         {
@@ -63,7 +63,7 @@ namespace DetectorPiCam.Controls
             if (detector.Settings.Readout.ModeIndex >= 0)
             {
                 isIsolatedCrops = detector.Properties.Readout.Modes[detector.Settings.Readout.ModeIndex].Value ==
-                                  3;
+                                  (int)PiCam.PicamReadoutControlMode.PicamReadoutControlMode_Kinetics;
             }
 
             ctrlFullSensorBinned.Visibility = isIsolatedCrops ? Visibility.Collapsed : Visibility.Visible;

@@ -37,18 +37,18 @@ namespace DetectorSYSALIO
         {
             SettingsControl = new SettingsControl();
             AddParameter(eParameters.DataAcquisitionMode, "Acquisition Mode", eAcquisitionMode.Video);
-            AddParameter(eParameters.PropertyXPixelSize, "Pixel-Size in µm", (double)6.5);
-            AddParameter(eParameters.PropertyYPixelSize, "Pixel-Size in µm", (double)6.5);
+            AddParameter(eParameters.PropertyXPixelSize, "Pixel-Size in µm", 6.5);
+            AddParameter(eParameters.PropertyYPixelSize, "Pixel-Size in µm", 6.5);
             AddParameter(eParameters.ExposureTimeMilliseconds, "Exposure Time in Milliseconds", (double)0);
             AddParameter(eParameters.ExposureNoOfFrames, "No Of Frames", 1);
             AddParameter(eParameters.ExposureNoOfFramesDelayTimeDisplay, "Time from one to the other frame" , (double)0);
             AddParameter(eParameters.ExposureNoOfFramesDelayTimeDisplayUnit, "Time Unit for delay", "msec");
             AddParameter(eParameters.ExposureNoOfFramesDelayTimeMilliSeconds, "Time from one to the other frame in Milliseconds", (double)0);
             AddParameter(eParameters.ExposureNoOfAccumulations, "No Of Accumulations", 1);
-            AddParameter(eParameters.ExposureAccumulationInBackground, "Accumulations in Background", (bool)false);
-            AddParameter(eParameters.ExposureAccumulationsCalcAverage, "Calc average if Accumulations are used", (bool)false);
-            AddParameter(eParameters.ExposureRegionOfInterests, "Region of Interests", (List<RegionDefinition>)new List<RegionDefinition>());
-            AddParameter(eParameters.AcquisitionUseExternalTrigger, "The camera is triggered by an external signal", (bool)false);
+            AddParameter(eParameters.ExposureAccumulationInBackground, "Accumulations in Background", false);
+            AddParameter(eParameters.ExposureAccumulationsCalcAverage, "Calc average if Accumulations are used", false);
+            AddParameter(eParameters.ExposureRegionOfInterests, "Region of Interests", new List<RegionDefinition>());
+            AddParameter(eParameters.AcquisitionUseExternalTrigger, "The camera is triggered by an external signal", false);
 
         }
 
@@ -201,7 +201,7 @@ namespace DetectorSYSALIO
             try
             {
                 // The cast truncates toward zero: 12.7 becomes 12 and -3.9 becomes -3.
-                Int16 temp = (Int16)(double)temperature;
+                Int16 temp = (Int16)temperature;
                 uint error = sysalio.sdk.SYSALIO_SDK.SYSALIO_SetCoolingSetpointTemperature(handle, temp);
                 return error == 0;
             }

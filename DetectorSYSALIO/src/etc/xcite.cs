@@ -54,7 +54,7 @@ namespace etc
 
         const uint STDOUT_M = 0x01000000;
 
-        const uint DEDUGOUT_M = 0x02000000;
+        const uint DEBUGOUT_M = 0x02000000;
 
         const int LOGMETHOD_STDOUT = 0;
         const int LOGMETHOD_FILE = 1;
@@ -427,12 +427,12 @@ namespace etc
                 // the LED on.
                 if (config.on_states[i] == 1 && dev_str.Channels[i].iBelongToWheelNum != 0)
                 {
-                    int groud_num = dev_str.Channels[i].iBelongToWheelNum;
+                    int group_num = dev_str.Channels[i].iBelongToWheelNum;
 
                     cond_ = true;
                     for (int j = i + 1; j < config.on_states.Length; j++)
                     {
-                        if (config.on_states[j] == 1 && dev_str.Channels[j].iBelongToWheelNum == groud_num)
+                        if (config.on_states[j] == 1 && dev_str.Channels[j].iBelongToWheelNum == group_num)
                         {
                             cond_ = false;
                             break;

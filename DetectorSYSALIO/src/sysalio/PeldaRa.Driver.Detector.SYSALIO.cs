@@ -2921,7 +2921,7 @@ namespace sysalio
                     _calc_time_base(_auto_exp.max_exposure_s, ref max_exp_time, ref exp_time_base);
 
                     min_exp_time = (uint)Math.Round(_auto_exp.min_exposure_s * Math.Pow(10, 9 - 3 * exp_time_base));
-                    err = sysalio.recorder.SYSALIO_RECORDER.SYSALIO_RecorderSetAutoExposure(_rec, _sdk, _auto_exp_state, 3, min_exp_time, max_exp_time, exp_time_base);
+                    err = sysalio.recorder.SYSALIO_RECORDER.SYSALIO_RecorderSetAutoExposure(_rec, _sdk, _auto_exp_state, _auto_exp_smoothness, min_exp_time, max_exp_time, exp_time_base);
                     if (err != sysalio_err.SYSALIO_NOERROR) throw new Camera_Exception(err);
                 }
             }
@@ -3303,7 +3303,7 @@ namespace sysalio
                 throw new Camera_Exception(err);
         }
 
-        private void _set_cam_ram_segement(ushort segment)
+        private void _set_cam_ram_segment(ushort segment)
         {
             if (hasRam() == false)
                 throw new Camera_Exception("Camera does not support CamRam!", 0x80167006);

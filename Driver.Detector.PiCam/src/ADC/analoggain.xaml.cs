@@ -24,7 +24,7 @@ namespace DetectorPiCam.Controls.ADC
             this.InitializeComponent();
         }
 
-        public int SettingsValueReadoutControlMode
+        public int SettingsValueGainIndex
         {
             get { return parentControl.detector.Settings.ADC.GainIndex; }
             set { parentControl.detector.Settings.ADC.GainIndex = value; }
@@ -94,7 +94,7 @@ namespace DetectorPiCam.Controls.ADC
 
                 // A stored index of -1 means no choice has been saved yet, so the camera default
                 // is used, or index 0 when there is no default.
-                if (this.SettingsValueReadoutControlMode == -1)
+                if (this.SettingsValueGainIndex == -1)
                 {
                     int? defaultValue = PiCam.GetParameterIntegerDefaultValue(parentControl.detector.handle, parameter);
                     if (defaultValue != null)
@@ -102,11 +102,11 @@ namespace DetectorPiCam.Controls.ADC
                         SelectedValue = defaultValue.Value;
                     }
                     else
-                        this.SettingsValueReadoutControlMode = 0;
+                        this.SettingsValueGainIndex = 0;
                 }
                 // The stored value is an index into the combo box, not a camera value, so it only
                 // stays right while the camera lists its items in the same order.
-                this.ctrlMode.SelectedIndex = this.SettingsValueReadoutControlMode;
+                this.ctrlMode.SelectedIndex = this.SettingsValueGainIndex;
             }
             Update();
         }
@@ -125,7 +125,7 @@ namespace DetectorPiCam.Controls.ADC
         /// </summary>
         private void ctrlMode_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            this.SettingsValueReadoutControlMode = this.ctrlMode.SelectedIndex;
+            this.SettingsValueGainIndex = this.ctrlMode.SelectedIndex;
             this.parentControl.detector.SetParameterValue(parameter, this.SelectedValue);
             bool res = this.parentControl.detector.CommitParameters();
 

@@ -23,7 +23,7 @@ namespace DetectorPiCam.Controls.ADC
         /// <summary>
         /// Stores the item index of the quality list; -1 means none saved.
         /// </summary>
-        public int SettingsValueReadoutControlMode
+        public int SettingsValueAdcIndex
         {
             get { return parentControl.detector.Settings.ADC.AdcIndex; }
             set { parentControl.detector.Settings.ADC.AdcIndex = value; }
@@ -82,7 +82,7 @@ namespace DetectorPiCam.Controls.ADC
                 }
                 this.ctrlMode.SelectionChanged += this.ctrlMode_SelectionChanged;
 
-                if (this.SettingsValueReadoutControlMode == -1)
+                if (this.SettingsValueAdcIndex == -1)
                 {
                     int? defaultValue = PiCam.GetParameterIntegerDefaultValue(parentControl.detector.handle, parameter);
                     if (defaultValue != null)
@@ -90,11 +90,11 @@ namespace DetectorPiCam.Controls.ADC
                         SelectedValue = defaultValue.Value;
                     }
                     else
-                        this.SettingsValueReadoutControlMode = 0;
+                        this.SettingsValueAdcIndex = 0;
                 }
                 // The index is applied after any default has been selected, so a stored index
                 // beyond the list would not select anything.
-                this.ctrlMode.SelectedIndex = this.SettingsValueReadoutControlMode;
+                this.ctrlMode.SelectedIndex = this.SettingsValueAdcIndex;
             }
             else
             {
@@ -122,7 +122,7 @@ namespace DetectorPiCam.Controls.ADC
         /// </summary>
         private void ctrlMode_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            this.SettingsValueReadoutControlMode = this.ctrlMode.SelectedIndex;
+            this.SettingsValueAdcIndex = this.ctrlMode.SelectedIndex;
             this.parentControl.detector.SetParameterValue(parameter, this.SelectedValue);
 
             parentControl.ctrlSpeed.Init(parentControl);

@@ -39,8 +39,7 @@ namespace DetectorPiCam.Controls.ADC
                 ComboBoxItem item = this.ctrlMode.SelectedItem as ComboBoxItem;
                 if (item != null)
                 {
-                    double tag = (double)item.Tag;
-                    return tag;
+                    return (double)item.Tag;
                 }
                 else
                     return -1;
@@ -104,7 +103,7 @@ namespace DetectorPiCam.Controls.ADC
                 this.ctrlMode.Items.Clear();
                 for (int i = 0; i < collection.values_array.Count; ++i)
                 {
-                    double value = (double)collection.values_array[i];
+                    double value = collection.values_array[i];
                     this.ctrlMode.Items.Add(new ComboBoxItem()
                     {
                         Content = this.GetName(value),

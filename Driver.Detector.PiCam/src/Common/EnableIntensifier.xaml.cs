@@ -82,7 +82,7 @@ namespace DetectorPiCam.Controls.Common
             // other integer means off.
             int? defaultValue = PiCam.GetParameterIntegerDefaultValue(parentControl.detector.handle, parameter);
             if (defaultValue != null)
-                SettingsIsEnabled = (bool)(defaultValue.Value == 1);
+                SettingsIsEnabled = defaultValue.Value == 1;
 
             // Changing IsChecked raises Checked or Unchecked, which writes and commits the value.
             // Setting the same state raises nothing.

@@ -67,7 +67,7 @@ namespace DetectorPiCam.Controls.Common
                 {
                     // Caps the maximum at Int32.MaxValue because the integer edit box cannot hold
                     // a larger camera maximum. For example, 4e9 becomes 2147483647.
-                    int intMax = (int)(Int32.MaxValue / 1);
+                    int intMax = Int32.MaxValue / 1;
                     // The cast truncates a fractional minimum.
                     ctrlValue.Minimum = (int)rangeConstraint.minimum;
                     ctrlValue.Maximum = (int)Math.Min(intMax, rangeConstraint.maximum);

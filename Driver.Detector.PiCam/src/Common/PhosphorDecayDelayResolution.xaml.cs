@@ -100,7 +100,7 @@ namespace DetectorPiCam.Controls.Common
                         unit = "1000ms";
                    
 
-                    ctrlMode.Items.Add(new ComboBoxItem() { Content = (object)unit, Tag = (object)item });
+                    ctrlMode.Items.Add(new ComboBoxItem() { Content = unit, Tag = item });
                 }
                 // Reattached before the selection is restored, so restoring it fires the handler
                 // and commits the value when the parameter is relevant.

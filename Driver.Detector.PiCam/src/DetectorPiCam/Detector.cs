@@ -442,7 +442,7 @@ namespace DetectorPiCam
 					SetParameterValue(eParameters.PropertyADCReadoutPort, mode.Name);
 				}
 
-				SetParameterValue(PiCam.PicamParameter.PicamParameter_AdcSpeed, (double)mode.Speeds[settings.ADC.SpeedIndex].Value);
+				SetParameterValue(PiCam.PicamParameter.PicamParameter_AdcSpeed, mode.Speeds[settings.ADC.SpeedIndex].Value);
 				SetParameterValue(eParameters.PropertyADCRateResolution, mode.Speeds[settings.ADC.SpeedIndex].Name);
 
 				// Bias is reset first, so it stays 0 when no gain is selected (GainIndex below 0).
@@ -837,7 +837,7 @@ namespace DetectorPiCam
 				// buffer by its index.
 				if (usedSettings.Common.NumberOfFrames > 1 && usedSettings.Common.FramesInBackground && usedSettings.Common.NumberOfAccumulations == 1)
 				{
-					var readError = PiCam.Acquire(handle, (int)usedSettings.Common.NumberOfFrames, -1, out av);
+					var readError = PiCam.Acquire(handle, usedSettings.Common.NumberOfFrames, -1, out av);
 
 					if (readError == PiCam.PicamAcquisitionErrorsMask.PicamAcquisitionErrorsMask_None) st.running = 1;
 
@@ -850,9 +850,9 @@ namespace DetectorPiCam
 
 					if (st.running == 1 && av.readout_count > 0)
 					{
-						List<ushort[]> dataSets = new List<ushort[]>((int)usedSettings.Common.NumberOfFrames);
+						List<ushort[]> dataSets = new List<ushort[]>(usedSettings.Common.NumberOfFrames);
 
-						for (int r = 0; r < (int)usedSettings.Common.NumberOfFrames; r++)
+						for (int r = 0; r < usedSettings.Common.NumberOfFrames; r++)
 						{
 							RegionDefinition def = regionDefs[0];
 

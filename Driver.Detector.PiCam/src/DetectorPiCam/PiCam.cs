@@ -1067,7 +1067,7 @@ namespace DetectorPiCam
             for (int i = 0; i < value.Count; i++)
             {
                 Marshal.StructureToPtr(value[i], ptr2, true);
-                MoveMemory((IntPtr)ptr + i * uSize, ptr2, uSize);
+                MoveMemory(ptr + i * uSize, ptr2, uSize);
             }
 
             PicamRois                                                           actual = new PicamRois()
@@ -1263,24 +1263,24 @@ namespace DetectorPiCam
             if (GetParameterValueType(handle, parameter) != PicamValueType.PicamValueType_Modulations)
                 return results;
 
-            PicamModulations*                                                   pRois;
+            PicamModulations*                                                   pModulations;
 
-            Picam_GetParameterModulationsValue(handle, parameter, &pRois);
+            Picam_GetParameterModulationsValue(handle, parameter, &pModulations);
 
-            if ((IntPtr)pRois == IntPtr.Zero)
+            if ((IntPtr)pModulations == IntPtr.Zero)
                 return results;
 
-            PicamModulations                                                    rois        = (PicamModulations)Marshal.PtrToStructure((IntPtr)pRois, typeof(PicamModulations));
+            PicamModulations                                                    modulations = (PicamModulations)Marshal.PtrToStructure((IntPtr)pModulations, typeof(PicamModulations));
 
-            for (int i = 0; i < rois.modulation_count; i++)
+            for (int i = 0; i < modulations.modulation_count; i++)
             {
-                IntPtr                                                          ptr         = (IntPtr)rois.modulation_array + i * Marshal.SizeOf(typeof(PicamModulation));
+                IntPtr                                                          ptr         = (IntPtr)modulations.modulation_array + i * Marshal.SizeOf(typeof(PicamModulation));
                 PicamModulation                                                 info        = (PicamModulation)Marshal.PtrToStructure(ptr, typeof(PicamModulation));
 
                 results.Add(info);
             }
 
-            Picam_DestroyModulations(pRois);
+            Picam_DestroyModulations(pModulations);
 
             return results;
         }        
@@ -1310,7 +1310,7 @@ namespace DetectorPiCam
             for (int i = 0; i < value.Count; i++)
             {
                 Marshal.StructureToPtr(value[i], ptr2, true);
-                MoveMemory((IntPtr)ptr + i * uSize, ptr2, uSize);
+                MoveMemory(ptr + i * uSize, ptr2, uSize);
             }
 
             PicamRois                                                           actual = new PicamRois()
@@ -1510,24 +1510,24 @@ namespace DetectorPiCam
             if (GetParameterValueType(handle, parameter) != PicamValueType.PicamValueType_Modulations)
                 return results;
 
-            PicamModulations*                                                   pRois;
+            PicamModulations*                                                   pModulations;
 
-            Picam_GetParameterModulationsDefaultValue(handle, parameter, &pRois);
+            Picam_GetParameterModulationsDefaultValue(handle, parameter, &pModulations);
 
-            if ((IntPtr)pRois == IntPtr.Zero)
+            if ((IntPtr)pModulations == IntPtr.Zero)
                 return results;
 
-            PicamModulations                                                    rois        = (PicamModulations)Marshal.PtrToStructure((IntPtr)pRois, typeof(PicamModulations));
+            PicamModulations                                                    modulations = (PicamModulations)Marshal.PtrToStructure((IntPtr)pModulations, typeof(PicamModulations));
 
-            for (int i = 0; i < rois.modulation_count; i++)
+            for (int i = 0; i < modulations.modulation_count; i++)
             {
-                IntPtr                                                          ptr         = (IntPtr)rois.modulation_array + i * Marshal.SizeOf(typeof(PicamModulation));
+                IntPtr                                                          ptr         = (IntPtr)modulations.modulation_array + i * Marshal.SizeOf(typeof(PicamModulation));
                 PicamModulation                                                 info        = (PicamModulation)Marshal.PtrToStructure(ptr, typeof(PicamModulation));
 
                 results.Add(info);
             }
 
-            Picam_DestroyModulations(pRois);
+            Picam_DestroyModulations(pModulations);
 
             return results;
         }
@@ -1742,7 +1742,7 @@ namespace DetectorPiCam
             if (count > 0)
             {
                 for (int i = 0; i < count; i++)
-                    output.Add(((PicamParameter*)dataArray)[i]);
+                    output.Add(dataArray[i]);
             }
 
             Picam_DestroyParameters(dataArray);
@@ -2126,7 +2126,7 @@ namespace DetectorPiCam
                 if (nCount > 0)
                 {
                     for (int i = 0; i < nCount; i++)
-                        outputParameters.Add(((PicamParameter*)pTmpData)[i]);
+                        outputParameters.Add(pTmpData[i]);
 
                     var rc = Picam_DestroyParameters(pTmpData);
                 }
@@ -2147,13 +2147,13 @@ namespace DetectorPiCam
         /// readout arrived. Anything else, including a timeout with no data, comes back as DataLost
         /// with empty data.
         /// </summary>
-        public static unsafe PicamAcquisitionErrorsMask                         Acquire(nint handle, Int64 numberOfFrames, Int32 timeBetween, out PicamAvailableData availableData)
+        public static unsafe PicamAcquisitionErrorsMask                         Acquire(nint handle, Int64 numberOfFrames, Int32 readoutTimeOut, out PicamAvailableData availableData)
         {
             PicamAcquisitionErrorsMask                                          mask        = PicamAcquisitionErrorsMask.PicamAcquisitionErrorsMask_None;
             UnmanagedMemory                                                     unmanaged   = new UnmanagedMemory();
             PicamAvailableData*                                                 pData       = (PicamAvailableData*)unmanaged.Allocate(Marshal.SizeOf(typeof(PicamAvailableData)));
 
-            Int32                                                               result      = Picam_Acquire(handle, numberOfFrames, timeBetween, pData, &mask);
+            Int32                                                               result      = Picam_Acquire(handle, numberOfFrames, readoutTimeOut, pData, &mask);
             
             // Only the pointer and the count are copied out before the temporary struct is freed.
             // The pointer still refers to library-owned readout memory.

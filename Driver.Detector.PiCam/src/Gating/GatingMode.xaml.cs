@@ -27,7 +27,7 @@ namespace DetectorPiCam.Controls.Gating
 				if (ctrlMode.SelectedItem is ComboBoxItem item)
 				{
 					Classes.EnumerationString s = (Classes.EnumerationString)item.Tag;
-					return (int)s.Value;
+					return s.Value;
 				}
 
 				return -1;

@@ -11,7 +11,7 @@ namespace DetectorPiCam.Controls.Readout
 	{
 		internal ReadoutControl parentControl = null;
 		internal EnumerationString[] items = null;
-		internal PiCam.PicamParameter parameterTriggerSource = PiCam.PicamParameter.PicamParameter_ReadoutControlMode;
+		internal PiCam.PicamParameter parameter = PiCam.PicamParameter.PicamParameter_ReadoutControlMode;
 
 		public ReadoutControlMode()
 		{
@@ -35,7 +35,7 @@ namespace DetectorPiCam.Controls.Readout
 				if (ctrlMode.SelectedItem is ComboBoxItem item)
 				{
 					EnumerationString s = (EnumerationString)item.Tag;
-					return (int)s.Value;
+					return s.Value;
 				}
 
 				return -1;
@@ -64,9 +64,9 @@ namespace DetectorPiCam.Controls.Readout
 			this.parentControl = parentControl;
 			this.stackMode.Visibility = Visibility.Collapsed;
 
-			if (PiCam.DoesParameterExist(parentControl.detector.handle, parameterTriggerSource))
+			if (PiCam.DoesParameterExist(parentControl.detector.handle, parameter))
 			{
-				items = PiCam.GetEnumerationObjects(parentControl.detector.handle, parameterTriggerSource);
+				items = PiCam.GetEnumerationObjects(parentControl.detector.handle, parameter);
 
 				if (items == null || items.Length < 1)
 					return;
@@ -87,7 +87,7 @@ namespace DetectorPiCam.Controls.Readout
 				// SelectionChanged stores that item's index.
 				if (this.SettingsValueReadoutControlMode == -1)
 				{
-					int? parameterDefaultValueMode = PiCam.GetParameterIntegerDefaultValue(parentControl.detector.handle, parameterTriggerSource);
+					int? parameterDefaultValueMode = PiCam.GetParameterIntegerDefaultValue(parentControl.detector.handle, parameter);
 
 					if (parameterDefaultValueMode != null)
 					{
@@ -108,14 +108,14 @@ namespace DetectorPiCam.Controls.Readout
 			if (parentControl == null)
 				return;
 
-			stackMode.Visibility = PiCam.IsParameterRelevant(parentControl.detector.handle, parameterTriggerSource)
+			stackMode.Visibility = PiCam.IsParameterRelevant(parentControl.detector.handle, parameter)
 					? Visibility.Visible : Visibility.Collapsed;
 		}
 		private void ctrlMode_SelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
 			// Index and value differ: the index is saved, the value is sent.
 			this.SettingsValueReadoutControlMode = this.ctrlMode.SelectedIndex;
-			parentControl.detector.SetParameterValue(this.parameterTriggerSource, this.SelectedValueReadoutControlMode);
+			parentControl.detector.SetParameterValue(this.parameter, this.SelectedValueReadoutControlMode);
 			bool success = parentControl.detector.CommitParameters();
 			parentControl.Update();
 		}

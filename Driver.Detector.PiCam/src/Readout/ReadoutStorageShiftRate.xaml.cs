@@ -35,7 +35,7 @@ namespace DetectorPiCam.Controls.Readout
 				if (ctrlMode.SelectedItem is ComboBoxItem item)
                 {
 					EnumerationStringDouble s = (EnumerationStringDouble)item.Tag;
-					return (double)s.Value;
+					return s.Value;
 				}
 
 				return -1;

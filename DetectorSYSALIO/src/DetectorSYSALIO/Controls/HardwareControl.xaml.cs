@@ -29,15 +29,15 @@ namespace DetectorSYSALIO.Controls
             // Clears the panel first so that repeated loads do not add duplicate signal panels.
             stackItems.Children.Clear();
 
-            UInt16 wNumADCsDESC = 0;
+            UInt16 wSignalCount = 0;
 
-            UInt32 err = SYSALIO_SDK.SYSALIO_GetHWIOSignalCount(parentControl.detector.handle, ref wNumADCsDESC);
+            UInt32 err = SYSALIO_SDK.SYSALIO_GetHWIOSignalCount(parentControl.detector.handle, ref wSignalCount);
             if (err == 0)
             {
                 // One HardwareSignalControl is built for each signal that has at least one
                 // non-empty name. The signal number g is kept as its index, so the panel numbering
                 // can skip signals.
-                for (UInt16 g = 0; g < wNumADCsDESC; g++)
+                for (UInt16 g = 0; g < wSignalCount; g++)
                 {
                     SYSALIO_SDK_STRUCTURES.SYSALIO_Single_Signal_Desc desc = new SYSALIO_SDK_STRUCTURES.SYSALIO_Single_Signal_Desc();
                     desc.wSize = (ushort)Marshal.SizeOf(desc);

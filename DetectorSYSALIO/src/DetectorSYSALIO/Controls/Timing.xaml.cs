@@ -8,13 +8,13 @@ namespace DetectorSYSALIO.Controls
 {
     public partial class Timing : UserControl
     {
-        public static readonly System.Windows.DependencyProperty CursorBrushProperty = System.Windows.DependencyProperty.Register("DelayMilliseconds", typeof(double), typeof(Timing));
+        public static readonly System.Windows.DependencyProperty DelayMillisecondsProperty = System.Windows.DependencyProperty.Register("DelayMilliseconds", typeof(double), typeof(Timing));
         internal SettingsControl parentControl = null;
 
         public double DelayMilliseconds
         {
-            get { return (double)GetValue(CursorBrushProperty); }
-            set { SetValue(CursorBrushProperty, value); }
+            get { return (double)GetValue(DelayMillisecondsProperty); }
+            set { SetValue(DelayMillisecondsProperty, value); }
         }
 
         public Timing()

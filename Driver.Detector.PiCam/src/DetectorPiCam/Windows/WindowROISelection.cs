@@ -176,7 +176,7 @@ namespace DetectorPiCam.Windows
                 if (docControl.Document == null)
                     return;
 
-                DetectorPiCam.Classes.Properties detectProp = ((detector as Detector).Properties as DetectorPiCam.Classes.Properties);
+                DetectorPiCam.Classes.Properties detectProp = (detector as Detector).Properties;
 
                 Selection selection = docControl.SelectedRectangle;
                 if (!selection.IsValid)
