@@ -41,8 +41,8 @@ namespace TorleTo.Interop.Arc
             // ensures the error code must be set if any of the parameters is null.
             if (sendCommand == null)
             {
-                // 1003 is the same code the Information wrappers use for a null argument.
-                errorCode = 1003;
+                // NoInfoToSend (1003) is the same code the Information wrappers use for a null argument.
+                errorCode = (int)Constants.ErrorCode.NoInfoToSend;
                 return false;
             }
 
@@ -50,7 +50,7 @@ namespace TorleTo.Interop.Arc
             // ensures the error code must be set if any of the parameters is null.
             if (receiveBuffer == null)
             {
-                errorCode = 1003;
+                errorCode = (int)Constants.ErrorCode.NoInfoToSend;
                 return false;
             }
 

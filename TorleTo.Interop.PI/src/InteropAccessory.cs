@@ -348,8 +348,7 @@ namespace TorleTo.Interop.PI
             if (cal.point_count == 0)
                 return PicamError.None;
 
-            IntPtr tempPtr = cal.point_array;
-            var calObj = tempPtr;
+            var calObj = cal.point_array;
             calibrationPoints = new PicamCalibrationPoint[cal.point_count];
 
             for (int i = 0; i < cal.point_count; i++)

@@ -682,7 +682,7 @@ namespace TorleTo.Interop.PI
             {
                 // The last argument is false because the block is freshly allocated and holds no
                 // earlier structures whose contents would need releasing first.
-                Marshal.StructureToPtr(modulationArray[i], new IntPtr(((IntPtr)modulation.modulation_array).ToInt64() + (i * modSize)), false);
+                Marshal.StructureToPtr(modulationArray[i], new IntPtr(modulation.modulation_array.ToInt64() + (i * modSize)), false);
             }
            
             // call picam function, don't forget ref
@@ -715,7 +715,7 @@ namespace TorleTo.Interop.PI
             //Copy each modulation into the array memory
             for (int i = 0; i < modulations.Length; i++)
             {
-                Marshal.StructureToPtr(modulations[i], new IntPtr(((IntPtr)modulation.modulation_array).ToInt64() + (i * modSize)), false);
+                Marshal.StructureToPtr(modulations[i], new IntPtr(modulation.modulation_array.ToInt64() + (i * modSize)), false);
             }
             // The count has to match the number of elements written into the block, because the
             // driver reads that many structures from modulation_array.
@@ -778,18 +778,18 @@ namespace TorleTo.Interop.PI
         /// </summary>
         public ModulationConstraintStruct ConvertModulationInteropConstraint(InteropPicamModulationsConstraint result)
         {
-            ModulationConstraintStruct grh = new ModulationConstraintStruct();
-            grh.scope = result.scope;
-            grh.severity = result.severity;
-            grh.emptySet = result.emptySet;
-            grh.maximum_modulation_count = result.maximum_modulation_count;
+            ModulationConstraintStruct constraint = new ModulationConstraintStruct();
+            constraint.scope = result.scope;
+            constraint.severity = result.severity;
+            constraint.emptySet = result.emptySet;
+            constraint.maximum_modulation_count = result.maximum_modulation_count;
             
-            InteropConstraints.GetRangeData(result.duration_constraint, ref grh.duration_constraint);
-            InteropConstraints.GetRangeData(result.frequency_constraint, ref grh.frequency_constraint);
-           InteropConstraints.GetRangeData(result.phase_constraint, ref grh.phase_constraint);
-            InteropConstraints.GetRangeData(result.output_signal_frequency_constraint, ref grh.output_signal_frequency_constraint);
+            InteropConstraints.GetRangeData(result.duration_constraint, ref constraint.duration_constraint);
+            InteropConstraints.GetRangeData(result.frequency_constraint, ref constraint.frequency_constraint);
+           InteropConstraints.GetRangeData(result.phase_constraint, ref constraint.phase_constraint);
+            InteropConstraints.GetRangeData(result.output_signal_frequency_constraint, ref constraint.output_signal_frequency_constraint);
             
-            return grh;
+            return constraint;
         }
 
         /// <summary>
@@ -798,17 +798,17 @@ namespace TorleTo.Interop.PI
         /// </summary>
         public PulseConstraintStruct ConvertPulseInteropConstraint(InteropPulseConstraint result)
         {
-            PulseConstraintStruct grh = new PulseConstraintStruct();        
-            grh.scope = result.scope;
-            grh.severity = result.severity;
-            grh.emptySet = result.emptySet;
-            grh.maxDuration = result.maxDuration;
-            grh.minDuration = result.minDuration;
+            PulseConstraintStruct constraint = new PulseConstraintStruct();        
+            constraint.scope = result.scope;
+            constraint.severity = result.severity;
+            constraint.emptySet = result.emptySet;
+            constraint.maxDuration = result.maxDuration;
+            constraint.minDuration = result.minDuration;
 
-            InteropConstraints.GetRangeData(result.widthConstraint, ref grh.widthConstraint); 
-            InteropConstraints.GetRangeData(result.delayConstraint, ref grh.delayConstraint);
+            InteropConstraints.GetRangeData(result.widthConstraint, ref constraint.widthConstraint); 
+            InteropConstraints.GetRangeData(result.delayConstraint, ref constraint.delayConstraint);
 
-            return grh;
+            return constraint;
         }
 
         #endregion

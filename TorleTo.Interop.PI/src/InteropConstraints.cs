@@ -461,8 +461,7 @@ namespace TorleTo.Interop.PI
             result.maximum = data.maximum;
             result.minimum = data.minimum;
 
-            // The native count is narrowed to int for the array size and for Marshal.Copy.
-            int valcount = (int)data.excludedValueCount;
+            int valcount = data.excludedValueCount;
 
             // The count is always stored. The array is only allocated when the count is positive,
             // so with zero it stays null and callers must check the count first.
@@ -472,7 +471,7 @@ namespace TorleTo.Interop.PI
                 Marshal.Copy(data.excludedValues, result.excludedValues, 0, valcount);
             }
 
-            valcount = (int)data.outlyingValueCount;
+            valcount = data.outlyingValueCount;
 
             // Same rule as the excluded values: outlyingValues stays null when the count is zero.
             if ((result.outlyingValueCount = valcount) > 0)

@@ -208,9 +208,7 @@ namespace TorleTo.Interop.PI
 
 		public PicamError GetDiagnosticIntegerParameterValue(Int64 cameraHandle, int diagnosticID, out int value, out int errorCode)
 		{
-			PicamError error = PicamInternal_GetDiagnosticIntegerParameterValue(cameraHandle, diagnosticID, out value, out errorCode);
-
-			return error;
+			return PicamInternal_GetDiagnosticIntegerParameterValue(cameraHandle, diagnosticID, out value, out errorCode);
 		}
 
 		public PicamError SetDiagnosticIntegerParameterValue(Int64 cameraHandle, int diagnosticID, int value, out int errorCode)
@@ -220,9 +218,7 @@ namespace TorleTo.Interop.PI
 
 		public PicamError GetDiagnosticFloatingPointParameterValue(Int64 cameraHandle, int diagnosticID, out double value, out int errorCode)
 		{
-			PicamError error = PicamInternal_GetDiagnosticFloatingPointParameterValue(cameraHandle, diagnosticID, out value, out errorCode);
-
-			return error;
+			return PicamInternal_GetDiagnosticFloatingPointParameterValue(cameraHandle, diagnosticID, out value, out errorCode);
 		}
 
 		public PicamError SetDiagnosticFloatingPointParameterValue(Int64 cameraHandle, int diagnosticID, double value, out int errorCode)

@@ -499,7 +499,7 @@ namespace TorleTo.SensingDevices
             // The bounds are recorded before the driver call, so they are set even if the driver
             // rejects the buffer.
             addressPtr = buffer.memory.ToInt64();
-            addressEnd = addressPtr + (long) size;
+            addressEnd = addressPtr + size;
 
             returnCode = _memoryLoader.SetAcquisitionBuffer(_hcam, buffer);
 

@@ -21,10 +21,10 @@ namespace TorleTo.SensingDevices
         /// </summary>
         InteropCamera InteropCam = new InteropCamera();
 
-        internal Builder(DeviceManager deviceMananger)
+        internal Builder(DeviceManager deviceManager)
         {
-            this.cameraFactory = new CameraFactory(deviceMananger, ref InteropCam);
-            this.accessoryFactory = new AccessoryFactory(deviceMananger);
+            this.cameraFactory = new CameraFactory(deviceManager, ref InteropCam);
+            this.accessoryFactory = new AccessoryFactory(deviceManager);
         }
 
         /// <summary>

@@ -36,7 +36,7 @@ namespace TorleTo.SensingDevices
         private InteropCameraParameterSetting InterCamParam = new InteropCameraParameterSetting();
         private InteropCameraCallback InterCamEventNotifier = new InteropCameraCallback();
         private Dictionary<string, Setting> CameraAndItsParamDict;
-        private Collection<string> CameraAndItsMissingParamDict;
+        private Collection<string> CameraAndItsMissingParams;
         private SynchronizingDispatcher threadDispatcher_;
 
         internal CameraComponentFactory(Int64 handle, Dictionary<string, Setting> deviceSettingDictionary, Collection<string> deviceSettingsMissing, SynchronizingDispatcher threadDispatcher)
@@ -44,7 +44,7 @@ namespace TorleTo.SensingDevices
             handle_ = handle;
             threadDispatcher_ = threadDispatcher;
             CameraAndItsParamDict = deviceSettingDictionary;
-            CameraAndItsMissingParamDict = deviceSettingsMissing;
+            CameraAndItsMissingParams = deviceSettingsMissing;
         }
 
         /// <summary>
@@ -223,9 +223,9 @@ namespace TorleTo.SensingDevices
             }
             else
             {
-                if (!CameraAndItsMissingParamDict.Contains(parameterId.ToString()))
+                if (!CameraAndItsMissingParams.Contains(parameterId.ToString()))
                 {
-                    CameraAndItsMissingParamDict.Add(parameterId.ToString());
+                    CameraAndItsMissingParams.Add(parameterId.ToString());
                 }
                 return false;
             }

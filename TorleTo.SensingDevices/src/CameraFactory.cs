@@ -173,8 +173,7 @@ namespace TorleTo.SensingDevices
             // A null identification gives null instead of a device.
             if (null == CameraID) return null;
 
-            var objCam = new CameraDevice(CameraID, threadDispatcher);
-            return objCam;
+            return new CameraDevice(CameraID, threadDispatcher);
         }
 
         /// <summary>

@@ -142,28 +142,28 @@ namespace TorleTo.SensingDevices {
             //conversion from double to T
                             if( value is double ) {
                                 foreach(double d in collectionConstrain.valuesArray)
-                                {double dtemp = d;
-                                    this.value = ( T )( object )dtemp;
+                                {
+                                    this.value = ( T )( object )d;
                                     collectionConstraints.Add( this.value );
                                 }
                             } else if( value.GetType().IsEnum || value is int ) {
                                 foreach(double d in collectionConstrain.valuesArray)
-                                {double dtemp = d;
-                                    this.value = ( T )( object ) Convert.ToInt32(dtemp);
+                                {
+                                    this.value = ( T )( object ) Convert.ToInt32(d);
                                     collectionConstraints.Add( this.value );
                                 }
                             } else if( value is long ) {
                                 foreach(double d in collectionConstrain.valuesArray)
-                                {double dtemp = d;
-                                    this.value = ( T )( object ) Convert.ToInt64(dtemp);
+                                {
+                                    this.value = ( T )( object ) Convert.ToInt64(d);
                                     collectionConstraints.Add( this.value );
                                 }
                             } else if( value is bool ) {
                                 foreach(double d in collectionConstrain.valuesArray)
-                                {double dtemp = d;
+                                {
                                     // Any non-zero double becomes true, so 0 and 1 map to false
                                     // and true.
-                                    this.value = ( T )( object ) Convert.ToBoolean(dtemp);
+                                    this.value = ( T )( object ) Convert.ToBoolean(d);
                                     collectionConstraints.Add( this.value );
                                 }
                             }

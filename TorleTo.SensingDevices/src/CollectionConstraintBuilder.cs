@@ -30,8 +30,8 @@ namespace TorleTo.SensingDevices
                {
                     if (!ccStructArray[i].Equals(null))
                     {
-                        CollectionConstraint<T> collectiontConstraintValue = GetConstraints(ccStructArray[i]);
-                        collectionConstraintManager.AddConstraintToCollection(collectiontConstraintValue);
+                        CollectionConstraint<T> collectionConstraintValue = GetConstraints(ccStructArray[i]);
+                        collectionConstraintManager.AddConstraintToCollection(collectionConstraintValue);
                     }
                 }
                 // The native constraint block is released only after every struct has been
@@ -46,8 +46,7 @@ namespace TorleTo.SensingDevices
 
         internal CollectionConstraint<T> GetConstraints(CollectionConstraintStruct constrainStruct)
         {
-            CollectionConstraint<T> collectionConstraintValue = new CollectionConstraint<T>(constrainStruct);
-            return collectionConstraintValue;
+            return new CollectionConstraint<T>(constrainStruct);
         }
 
         internal CollectionConstraint<T> GetConstraints(ConstraintCategory category)

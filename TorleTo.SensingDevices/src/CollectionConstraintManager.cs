@@ -178,8 +178,7 @@ namespace TorleTo.SensingDevices
 
         internal CollectionConstraint<T> createCollectionConstraint(CollectionConstraintStruct constrainStruct)
         {
-            CollectionConstraint<T> collectionConstraint = new CollectionConstraint<T>(constrainStruct);
-            return collectionConstraint;
+            return new CollectionConstraint<T>(constrainStruct);
         }
 
         /// <summary>

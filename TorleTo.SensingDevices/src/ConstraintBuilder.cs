@@ -34,12 +34,12 @@ namespace TorleTo.SensingDevices
         /// Determine if constraint is valid                      
         /// </summary>
         /// <param name="errText"></param>
-        /// <param name="mgrType"></param>
-        protected void IsValidConstraint(string errText, Object mgrType)
+        /// <param name="manager"></param>
+        protected void IsValidConstraint(string errText, Object manager)
         {
 
             // test for valid cast
-            if (mgrType == null)
+            if (manager == null)
                 throw new System.InvalidCastException(errText + " bad cast");
 
             // check for for valid setting/parameter combination in conversion

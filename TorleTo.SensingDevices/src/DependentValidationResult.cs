@@ -171,7 +171,7 @@ namespace TorleTo.SensingDevices
 				// Throws KeyNotFoundException if the failed parameter is not in the lookup table,
 				// so the table must cover every parameter the native side can report.
 				Setting test = ParamDict[marshalFailedDependentSetting.failedParameterId];
-                ConstraintManager cm = (ConstraintManager)test.ConstraintManager;
+                ConstraintManager cm = test.ConstraintManager;
 				// strip off the constraint collection
 				ReadOnlyCollection<Constraint> ConstraintCollection = cm.Constraints;
 				

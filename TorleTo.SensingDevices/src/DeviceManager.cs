@@ -295,10 +295,10 @@ namespace TorleTo.SensingDevices
             
             Identification identification_ = new Identification(outputId, null);
 
-            // maxms counts passes, not milliseconds. i runs from 0 to 700 inclusive, which is 701
+            // maxPasses counts passes of the wait loop. i runs from 0 to 700 inclusive, which is 701
             // sleeps of 10 ms, so the wait lasts about 7 seconds at most.
-            int maxms = 700;
-            for (int i = 0; _waitingForFoundCamera && i <= maxms; i++) {
+            int maxPasses = 700;
+            for (int i = 0; _waitingForFoundCamera && i <= maxPasses; i++) {
                 // IsLost is false only when a lost camera with the same model and "serial:Demo"
                 // serial reported IsCameraIDOpenElsewhere. In that case the wait is skipped and
                 // the lookup below runs at once.

@@ -82,7 +82,7 @@ namespace TorleTo.SensingDevices
             // Type dispatch again uses the increment field, so it follows T rather than the actual
             // value.
             if (increment is double)
-                return (T)(object)obj;
+                return (T)obj;
 
             if (increment is int)
                 return (T)(object)Convert.ToInt32(obj);
@@ -116,8 +116,7 @@ namespace TorleTo.SensingDevices
             IList<T> collection = new List<T>(inputValues.GetLength(0));
             foreach (var d in inputValues)
             {
-                Double dbl = (Double)d;
-                collection.Add(converter(dbl));
+                collection.Add(converter(d));
             }
 
             return new ReadOnlyCollection<T>(collection);

@@ -110,12 +110,12 @@ namespace TorleTo.SensingDevices
             TorleTo.Interop.PI.PicamError retCode = InteropCamSetting.GetDoubleParameter(hcam, paramId, out t);
             if (TorleTo.Interop.PI.PicamError.None != retCode)
             {
-                errString = string.Format("ReadDoubleStrategy SetRTypedValue {0}", ((TorleTo.Interop.PI.ParameterName)paramId).ToString());
+                errString = string.Format("ReadDoubleStrategy SetRTypedValue {0}", paramId.ToString());
                 handleError(errString, retCode);
             }
             // The value is boxed first so the unboxing cast to T compiles; it only succeeds when T
             // is exactly double.
-            object input = (double)t;
+            object input = t;
             return (T)input;
         }
 

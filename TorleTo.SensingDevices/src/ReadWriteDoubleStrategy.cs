@@ -90,16 +90,16 @@ namespace TorleTo.SensingDevices {
         }
         #endregion
         private static void handleError( string errStr, PicamError retCode ) {
-            string erroStr1 = string.Format( "{0} Error {1}", errStr, retCode.ToString() );
+            string completeMessage = string.Format( "{0} Error {1}", errStr, retCode.ToString() );
             // The exception type is chosen from the error name. Names containing "Invalid" map to
             // ArgumentException, UnexpectedNullPointer to ArgumentNullException, and everything else to
             // IOException.
             if( retCode.ToString().Contains( "Invalid" ) ) {
-                throw new ArgumentException( erroStr1 );
+                throw new ArgumentException( completeMessage );
             } else if( ( int ) PicamError.UnexpectedNullPointer == ( int ) retCode ) {
-                throw new ArgumentNullException( erroStr1 );
+                throw new ArgumentNullException( completeMessage );
             } else {
-                throw new IOException( erroStr1 );
+                throw new IOException( completeMessage );
             }
         }
     }

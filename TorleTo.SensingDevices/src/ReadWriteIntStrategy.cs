@@ -33,7 +33,7 @@ namespace TorleTo.SensingDevices
 			if (retcode != PicamError.None)
 			{
 				string s = string.Format("{0} {1}", "ReadWriteStrategy GetDefaultValue",
-					((ParameterName)this.paramId).ToString());
+					this.paramId.ToString());
 				handleError(s, retcode);
 			}
 
@@ -55,7 +55,7 @@ namespace TorleTo.SensingDevices
             if (retcode != PicamError.None)
             {
                 string s = string.Format("{0} {1}", "ReadWriteStrategy SetRWTypedValue",
-                    ((ParameterName)this.paramId).ToString());
+                    this.paramId.ToString());
                 handleError(s, retcode);
             }
 
@@ -76,7 +76,7 @@ namespace TorleTo.SensingDevices
             if (retcode != PicamError.None)
             {
                 string s = string.Format("{0}{1}", "ReadWriteStrategy SetRWTypedValue=" + input.ToString()
-                    + " ID=", ((ParameterName)this.paramId).ToString());
+                    + " ID=", this.paramId.ToString());
                 handleError(s, retcode);
             }
         }
@@ -89,7 +89,7 @@ namespace TorleTo.SensingDevices
 			if (retcode != PicamError.None)
 			{
                 string s = string.Format("{0}{1}", "ReadWriteStrategy CanSetRWTypedValue=" + input.ToString()
-                    + " ID=", ((ParameterName)this.paramId).ToString());
+                    + " ID=", this.paramId.ToString());
                 handleError(s, retcode);
             }
 			// The native answer is an integer flag, and any non-zero value means the value can be

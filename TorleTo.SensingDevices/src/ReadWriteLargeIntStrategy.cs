@@ -26,7 +26,7 @@ namespace TorleTo.SensingDevices
             if (retcode != PicamError.None)
             {
                 string s = string.Format("{0} {1}", "ReadWriteStrategy GetDefaultValue",
-                    ((ParameterName)this.paramId).ToString());
+                    this.paramId.ToString());
                 handleError(s, retcode);
             }
             // There is no bool branch here, unlike the int strategy, so T = bool would throw.
@@ -39,7 +39,7 @@ namespace TorleTo.SensingDevices
             if (retcode != PicamError.None)
 			{
 				string s = string.Format("{0} {1}", "ReadWriteStrategy SetRWTypedValue",
-					((ParameterName)this.paramId).ToString());
+					this.paramId.ToString());
 				handleError(s, retcode);
 			}
 			return (T)(Object)val;
@@ -55,7 +55,7 @@ namespace TorleTo.SensingDevices
 			if (retcode != PicamError.None)
 			{
 				string s = string.Format("{0}{1}", "ReadWriteStrategy SetRWTypedValue=" + input.ToString()
-					+ " ID=", ((ParameterName)this.paramId).ToString());
+					+ " ID=", this.paramId.ToString());
 				handleError(s, retcode);
 			}
 		}
@@ -69,7 +69,7 @@ namespace TorleTo.SensingDevices
 			if (retcode != PicamError.None)
 			{
 				string s = string.Format("{0}{1}", "ReadWriteStrategy CanSetRWTypedValue=" + input.ToString()
-					+ " ID=", ((ParameterName)this.paramId).ToString());
+					+ " ID=", this.paramId.ToString());
 				handleError(s, retcode);
 			}
             return (result != 0);

@@ -39,7 +39,7 @@ namespace TorleTo.SensingDevices
 				string s = String.Format("{0} {1} {2}",
 					"ReadWriteModulationCollectionStrategy",
 					"ReadWriteStrategy GetDefaultValue",
-					((ParameterName)this.paramId).ToString());
+					this.paramId.ToString());
 
 				// handleError always throws, so the loop below runs only when the native call
 				// succeeded.
@@ -68,7 +68,7 @@ namespace TorleTo.SensingDevices
                 string s = string.Format("{0} {1} {2}",
                     "ReadWriteModulationCollectionStrategy",
                     "ReadWriteStrategy GetRWTypedValue",
-                    ((ParameterName)this.paramId).ToString());
+                    this.paramId.ToString());
 
                 ErrorHandler.handleError(s, retcode);
             }
@@ -107,7 +107,7 @@ namespace TorleTo.SensingDevices
 				string s = string.Format("{0} {1} {2}",
 					"ReadWriteModulationCollectionStrategy",
 					"ReadWriteStrategy SetRWTypedValue",
-					((ParameterName)this.paramId).ToString());
+					this.paramId.ToString());
 
 				ErrorHandler.handleError(s, retcode);
 			}
@@ -138,7 +138,7 @@ namespace TorleTo.SensingDevices
 				string s = string.Format("{0} {1} {2}",
 					"ReadWriteModulationCollectionStrategy",
 					"ReadWriteStrategy SetRWTypedValue",
-					((ParameterName)this.paramId).ToString());
+					this.paramId.ToString());
 
 				ErrorHandler.handleError(s, retcode);
 			}

@@ -54,7 +54,7 @@ namespace TorleTo.SensingDevices
             {
                 // handleError always throws, so the code after this block only runs when the
                 // driver reported no error.
-                errString = string.Format("ReadWriteCollectionStrategy ReadWriteStrategy GetDefaultValue {0}", ((TorleTo.Interop.PI.ParameterName)paramId).ToString());
+                errString = string.Format("ReadWriteCollectionStrategy ReadWriteStrategy GetDefaultValue {0}", paramId.ToString());
                 handleError(errString, retCode);
             }
             // A null block from the driver is reported as an empty collection rather than an
@@ -109,7 +109,7 @@ namespace TorleTo.SensingDevices
             PicamError retCode = InteropCamSetting.GetParameterRegionsOfInterest(hcam, paramId, out outputPointer);
             if (PicamError.None != retCode)
             {
-                errString = string.Format("ReadWriteCollectionStrategy ReadWriteStrategy SetRWTypedValue {0}", ((TorleTo.Interop.PI.ParameterName)paramId).ToString());
+                errString = string.Format("ReadWriteCollectionStrategy ReadWriteStrategy SetRWTypedValue {0}", paramId.ToString());
                 handleError(errString, retCode);
             }
             if (outputPointer.Equals(IntPtr.Zero))
@@ -148,7 +148,7 @@ namespace TorleTo.SensingDevices
             PicamError retCode = InteropCamSetting.DestroyRois(output);
             if (PicamError.None != retCode)
             {
-                errString =string.Format( "ReadWriteCollectionStrategy ReadWriteStrategy destroy roi {0}", ((TorleTo.Interop.PI.ParameterName)paramId).ToString());
+                errString =string.Format( "ReadWriteCollectionStrategy ReadWriteStrategy destroy roi {0}", paramId.ToString());
                 handleError(errString, retCode);
             }
         }

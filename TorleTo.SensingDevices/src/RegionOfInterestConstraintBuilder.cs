@@ -74,13 +74,13 @@ namespace TorleTo.SensingDevices
                 handleError("Constraint Factory GetConstraints - error with setting " + paramId.ToString(), ret); 
 
             // Dereference AF into CAF structure
-            RegionsOfInterestConstraint rConstiant = GetConstraints(result );
+            RegionsOfInterestConstraint rConstraint = GetConstraints(result );
 
 			// The struct must be fully converted before the native object is destroyed.
 			if ((ret = InteropCam.DestroyRoisConstraint(ptrObj)) != PI.PicamError.None)
 				handleError("RegionsOfInterestConstraint GetConstraints DestroyRoisConstraint- error with setting " + paramId.ToString(), ret); 
 
-            return rConstiant;
+            return rConstraint;
         }
         /// <summary>
         /// Extracts the given model of constraint stored in a c_PS_AF structure for a given setting in a given camera

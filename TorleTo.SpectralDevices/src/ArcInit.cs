@@ -56,7 +56,7 @@ namespace TorleTo.SpectralDevices
         /// </summary>
         public bool ExecuteSearchForLightSourceDevices(TorleTo.Interop.Arc.LightSourceDevice.Communication ArcSourceCom, out string serials, out int errorCode)
         {
-            bool sucess = false;
+            bool success = false;
 
             int NumOfDevices=0;
 
@@ -70,8 +70,8 @@ namespace TorleTo.SpectralDevices
                 devScanMutex.WaitOne();
                 lock (this.QueueLock)
                 {
-                    sucess = ArcSourceCom.FindLightSourceDevices(out NumOfDevices, serialsBuilder, out errorCode);
-                    if (sucess)
+                    success = ArcSourceCom.FindLightSourceDevices(out NumOfDevices, serialsBuilder, out errorCode);
+                    if (success)
                         serials = serialsBuilder.ToString();
                 }
             }
@@ -94,7 +94,7 @@ namespace TorleTo.SpectralDevices
                 throw new InvalidProgramException("FindLightSourceDevices errorCode " + errorCode);
             }
 
-            return sucess;
+            return success;
         }
         
         private bool ExecuteSearchForInstruments(out int NumOfInst)

@@ -68,10 +68,10 @@ namespace TorleTo.SpectralDevices
 
             if (this.MeasuredCenterWavelengthChanged != null)
             {
-                // Reading MeasuredCenterWavelenght queries the hardware under the command lock, so
+                // Reading MeasuredCenterWavelength queries the hardware under the command lock, so
                 // each notification costs a driver call.
                 PropertyChangedEventArgs<double> pargs =
-                    new PropertyChangedEventArgs<double>(this.MeasuredCenterWavelenght);
+                    new PropertyChangedEventArgs<double>(this.MeasuredCenterWavelength);
 
                 if (threadDispatcher != null)
                     threadDispatcher.BeginInvoke<PropertyChangedEventArgs<double>>(FireMeasuredCenterWavelengthChanged, pargs);
@@ -171,7 +171,7 @@ namespace TorleTo.SpectralDevices
             else
             {
                 PropertyChangedEventArgs<double> pargs =
-                    new PropertyChangedEventArgs<double>(MeasuredCenterWavelenght);
+                    new PropertyChangedEventArgs<double>(MeasuredCenterWavelength);
 
                 if (threadDispatcher != null)
                     threadDispatcher.BeginInvoke<PropertyChangedEventArgs<double>>(FireMeasuredCenterWavelengthChanged, pargs);
@@ -255,7 +255,7 @@ namespace TorleTo.SpectralDevices
 
 
         /// <summary>
-        /// The last value read through MeasuredCenterWavelenght, with no hardware access; it is 0
+        /// The last value read through MeasuredCenterWavelength, with no hardware access; it is 0
         /// until the first read.
         /// </summary>
         internal double CachedMeasuredCenterWavelength
@@ -266,7 +266,7 @@ namespace TorleTo.SpectralDevices
             }
         }
 
-        internal double MeasuredCenterWavelenght
+        internal double MeasuredCenterWavelength
         {
             get
             {

@@ -96,9 +96,9 @@ namespace TorleTo.SpectralDevices
         {
             #region Local variables
             bool par_status = true;
-            errorCode = (Int32)0;
+            errorCode = 0;
             // Selects which diverter mirror on the monochromator is moved.
-            const int selorDiverter = 1;
+            const int diverterNumber = 1;
             // This is read before validation, so a null or non-OpticalPort argument throws here,
             // before the range check runs.
             OpticalPortLocation par_position = ((OpticalPort)paramlst.GetValue(0)).Infor.Location;
@@ -115,7 +115,7 @@ namespace TorleTo.SpectralDevices
             try
             {
                     par_status = ApiMirror.SetDiverterPosition(monoTag.MonoEnum,
-                                     selorDiverter, par_position, out errorCode);
+                                     diverterNumber, par_position, out errorCode);
             }
             catch (Exception)
             {

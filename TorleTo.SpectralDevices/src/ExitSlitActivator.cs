@@ -114,7 +114,7 @@ namespace TorleTo.SpectralDevices
         private bool ExecuteExitSlit(out int errorCode, params object[] paramlst)
         {
 
-            bool t = true;
+            bool success = true;
             errorCode = 0;
 
             // Fixed value passed as the diverter argument on every call.
@@ -131,7 +131,7 @@ namespace TorleTo.SpectralDevices
 
             try
             {
-                t = ApiMirror.SetDiverterPosition(monoTag.MonoEnum, mirror, portLoc, out errorCode);
+                success = ApiMirror.SetDiverterPosition(monoTag.MonoEnum, mirror, portLoc, out errorCode);
 
             }
 
@@ -140,7 +140,7 @@ namespace TorleTo.SpectralDevices
                 // Rethrows unchanged, keeping the original stack trace.
                 throw;
             }
-            return t;
+            return success;
         }
     }
 }

@@ -65,8 +65,8 @@ namespace TorleTo.SpectralDevices
             isDisposed = true;
         }
 
-        internal FilterWheelDevice(FilterInfor infor, ref CommandQueue cmdQueue, SynchronizingDispatcher threadDispatcher, bool isConnected, bool stayOpen, bool skipXPUpate, DeviceManager dm)
-            : base(infor, ref cmdQueue, filter, threadDispatcher, isConnected, stayOpen, skipXPUpate, dm)
+        internal FilterWheelDevice(FilterInfor infor, ref CommandQueue cmdQueue, SynchronizingDispatcher threadDispatcher, bool isConnected, bool stayOpen, bool skipXPUpdate, DeviceManager dm)
+            : base(infor, ref cmdQueue, filter, threadDispatcher, isConnected, stayOpen, skipXPUpdate, dm)
         {
             this.cmdQueue = cmdQueue;
             this.threadDispatcher = threadDispatcher;

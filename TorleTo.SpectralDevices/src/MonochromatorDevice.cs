@@ -67,8 +67,8 @@ namespace TorleTo.SpectralDevices
             }
         public event EventHandler<PropertyChangedEventArgs<OpticalPort>> EntrancePortChanged
             {
-            add { entransceSlitChanged += value; }
-            remove { entransceSlitChanged -= value; }
+            add { entranceSlitChanged += value; }
+            remove { entranceSlitChanged -= value; }
             }
         public event EventHandler<PropertyChangedEventArgs<OpticalPort>> ExitPortChanged
             {
@@ -87,7 +87,7 @@ namespace TorleTo.SpectralDevices
         private EventHandler<PropertyChangedEventArgs<double>> measuredCenterWavelengthChanged;
         private EventHandler<PropertyChangedEventArgs<double>> minimumCenterWavelengthChanged;
         private EventHandler<PropertyChangedEventArgs<double>> maximumCenterWavelengthChanged;
-        private EventHandler<PropertyChangedEventArgs<OpticalPort>> entransceSlitChanged;
+        private EventHandler<PropertyChangedEventArgs<OpticalPort>> entranceSlitChanged;
         private EventHandler<PropertyChangedEventArgs<OpticalPort>> exitSlitChanged;
         private EventHandler<PropertyChangedEventArgs<Turret>> turretChanged;
         private EventHandler<PropertyChangedEventArgs<Grating>> gratingChanged;
@@ -129,9 +129,9 @@ namespace TorleTo.SpectralDevices
 
         internal void NotifyEntranceSlitChange(object sender, PropertyChangedEventArgs<OpticalPort> entranceSlitChanged)
             {
-                if (this.entransceSlitChanged != null) //No listeners just return
+                if (this.entranceSlitChanged != null) //No listeners just return
                     {
-                    this.entransceSlitChanged(this, entranceSlitChanged);
+                    this.entranceSlitChanged(this, entranceSlitChanged);
                     }
             }
         internal void NotifyExitSlitChange(object sender, PropertyChangedEventArgs<OpticalPort> exitSlitChanged)
@@ -586,7 +586,7 @@ namespace TorleTo.SpectralDevices
                     {
                     throw new ObjectDisposedException(tag.SerialNumber);
                     }
-                return this.centerWavelength.MeasuredCenterWavelenght;
+                return this.centerWavelength.MeasuredCenterWavelength;
                 }
             }
 

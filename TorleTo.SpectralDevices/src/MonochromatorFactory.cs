@@ -369,7 +369,7 @@ namespace TorleTo.SpectralDevices
         /// </summary>
         public void CreateSlits(MonochromatorDevice mono, int monoEnum,TorleTo.SupportServices.Threading.SynchronizingDispatcher threadDispatcher)
         {
-            bool isMotorzided = false;
+            bool isMotorized = false;
             OpticalPortLocation portLocation, exitPortLocation;
             int errCode, width = 0;
             OpticalPortType portType;
@@ -380,10 +380,10 @@ namespace TorleTo.SpectralDevices
             // The description buffer is reused across all four ports without being cleared, so
             // each SlitInfor sees whatever GetDescription leaves in it.
             System.Text.StringBuilder portDescription = new System.Text.StringBuilder();
-            System.Text.StringBuilder divertorDescription = new System.Text.StringBuilder();
+            System.Text.StringBuilder diverterDescription = new System.Text.StringBuilder();
             // The error codes from these three reads are overwritten without being checked.
             ApiMirror.GetDiverterPosition(monoEnum, 1, out portLocation, out errCode);
-            ApiMirror.GetDiverterPositionDescription(monoEnum, 1, divertorDescription, out errCode);
+            ApiMirror.GetDiverterPositionDescription(monoEnum, 1, diverterDescription, out errCode);
             MonoSlit.GetExitSlit(monoEnum, out exitPortLocation, out errCode);
             List<OpticalPortLocation> ports = new List<OpticalPortLocation>();
             ports.Add(OpticalPortLocation.FrontEntrance);
@@ -403,7 +403,7 @@ namespace TorleTo.SpectralDevices
                     tempMonoSlit = new SlitInfor(tempPortLoc, portDescription.ToString(), portType, mono.tag, portShutterType);
                     if (OpticalPortType.ContinuouslyMotorizedSlit == portType)
                     {
-                        isMotorzided = true;
+                        isMotorized = true;
                         if (!MonoSlit.GetWidth(monoEnum, tempPortLoc, out width, out errCode))
                         { handleError(errCode); }
                         MotorizedMonoSlit = new MotorizedSlit(ref cmdQueue, width, threadDispatcher, tempMonoSlit);
@@ -413,14 +413,14 @@ namespace TorleTo.SpectralDevices
                     }
                     else
                     {
-                        isMotorzided = false;
+                        isMotorized = false;
                         manualMonoSlit = new OpticalPort(tempMonoSlit, threadDispatcher);
                     }
 
                     bool Found = false;
                     if (tempPortLoc == OpticalPortLocation.SideEntrance || tempPortLoc == OpticalPortLocation.FrontEntrance)
                     {
-                        if (isMotorzided)
+                        if (isMotorized)
                         {
                             foreach (OpticalPort p in mono.EntranceSlitList)
                             {
@@ -455,7 +455,7 @@ namespace TorleTo.SpectralDevices
                     }
                     else
                     {
-                        if (isMotorzided)
+                        if (isMotorized)
                         {
                             foreach (OpticalPort p in mono.ExitSlitList)
                             {
@@ -596,8 +596,7 @@ namespace TorleTo.SpectralDevices
             GetGratingBlaze(monoEnum, GratingCnt, Blaze);
 
             GratingInfor tempGratingInfor = new GratingInfor(Blaze.ToString(), Density, GratingCnt, MaxCenterWave(monoEnum, Density));
-            Grating tempGrating = new Grating(tempGratingInfor);
-            return tempGrating;
+            return new Grating(tempGratingInfor);
         }
 
         private void BuildGratingActivator(MonochromatorDevice mono, ref CommandQueue cmdQueue, int monoEnum, Grating GratingObj,Turret TurretObj,TorleTo.SupportServices.Threading.SynchronizingDispatcher threadDispatcher)

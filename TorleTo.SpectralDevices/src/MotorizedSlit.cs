@@ -70,7 +70,7 @@ namespace TorleTo.SpectralDevices
         {
             // NaN means the estimate could not be made, because the queue was busy or the query
             // failed.
-            double milliseconds = double.NaN;
+            double estimateTimeToComplete = double.NaN;
             // A zero timeout so estimating never blocks behind a running command; a busy queue
             // returns NaN.
             if (Monitor.TryEnter(cmdQueue.CommandLock, 0))
@@ -78,11 +78,11 @@ namespace TorleTo.SpectralDevices
                 try
                 {
                     int errorCode;
-                    int tmpMilliseconds = 0;
-                    if (APISlit.GetWidthProcessTime(Infor.monoEnum, Infor.Location, width, out tmpMilliseconds, out errorCode))
+                    int processTimeInMilliseconds = 0;
+                    if (APISlit.GetWidthProcessTime(Infor.monoEnum, Infor.Location, width, out processTimeInMilliseconds, out errorCode))
                     {
                         // Converts milliseconds to seconds: 2500 ms gives 2.5.
-                        milliseconds = (double)tmpMilliseconds / 1000;
+                        estimateTimeToComplete = (double)processTimeInMilliseconds / 1000;
                     }
                 }
                 finally
@@ -91,7 +91,7 @@ namespace TorleTo.SpectralDevices
                 }
             }
 
-            return milliseconds;
+            return estimateTimeToComplete;
 
         }
 

@@ -43,7 +43,7 @@ namespace TorleTo.SpectralDevices
         /// </summary>
         private bool ExecuteTurretRequest(out Int32 errorCode, params object[] paramlst)
             {
-            int newTurret = (int)((Turret)paramlst.GetValue(0)).TurretEnum;
+            int newTurret = ((Turret)paramlst.GetValue(0)).TurretEnum;
             bool retVal=ApiGrating.SetTurret(monoTag.MonoEnum, newTurret, out errorCode);
 
             int grating;
@@ -55,8 +55,7 @@ namespace TorleTo.SpectralDevices
         #endregion
         private bool GetGrating(out int grating, out Int32 errorCode)
             {
-            bool retval = ApiGrating.GetGrating(monoTag.MonoEnum, out grating, out errorCode);
-            return retval;
+            return ApiGrating.GetGrating(monoTag.MonoEnum, out grating, out errorCode);
             }
         }
     }

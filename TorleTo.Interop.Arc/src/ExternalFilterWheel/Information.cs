@@ -82,7 +82,7 @@ namespace TorleTo.Interop.Arc.ExternalFilterWheel
         {
             if (modelName == null)
             {
-                errorCode = 1003;
+                errorCode = (int)Constants.ErrorCode.NoInfoToSend;
                 return false;
             }
 
@@ -96,7 +96,7 @@ namespace TorleTo.Interop.Arc.ExternalFilterWheel
         {
             if (serialNumber == null)
             {
-                errorCode = 1003;
+                errorCode = (int)Constants.ErrorCode.NoInfoToSend;
                 return false;
             }
 
@@ -131,7 +131,7 @@ namespace TorleTo.Interop.Arc.ExternalFilterWheel
         {
             if (modelName == null)
             {
-                errorCode = 1003;
+                errorCode = (int)Constants.ErrorCode.NoInfoToSend;
                 return false;
             }
 

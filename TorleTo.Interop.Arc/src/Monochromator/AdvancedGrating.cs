@@ -312,7 +312,7 @@ namespace TorleTo.Interop.Arc.Monochromator
             {
                 // This code is set locally, not by the native library, so it reaches callers the
                 // same way a native error code would.
-                errorCode = 1003;
+                errorCode = (int)Constants.ErrorCode.NoInfoToSend;
                 return false;
             }
 

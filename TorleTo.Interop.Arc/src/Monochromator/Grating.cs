@@ -300,7 +300,7 @@ namespace TorleTo.Interop.Arc.Monochromator
       {
         // Fixed code returned for a null builder so callers see a failure through the same
         // errorCode path as driver errors.
-        errorCode = 1003;
+        errorCode = (int)Constants.ErrorCode.NoInfoToSend;
         return false;
       }
       // Capacity is passed as the buffer size, so the caller must size the StringBuilder before

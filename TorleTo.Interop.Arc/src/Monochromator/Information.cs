@@ -123,7 +123,7 @@ namespace TorleTo.Interop.Arc.Monochromator
             // the method returns false.
             if (modelName == null)
             {
-                errorCode = 1003;
+                errorCode = (int)Constants.ErrorCode.NoInfoToSend;
             }
             else
             {
@@ -142,7 +142,7 @@ namespace TorleTo.Interop.Arc.Monochromator
         {
             if (modelName == null)
             {
-                errorCode = 1003;
+                errorCode = (int)Constants.ErrorCode.NoInfoToSend;
             }
             else
             {
@@ -218,7 +218,7 @@ namespace TorleTo.Interop.Arc.Monochromator
         {
             if (serialNumber == null)
             {
-                errorCode = 1003;
+                errorCode = (int)Constants.ErrorCode.NoInfoToSend;
             }
             else
             {

@@ -217,7 +217,7 @@ namespace TorleTo.Interop.Arc.Monochromator
             // on null.
             if (slitType == null)
                 {
-                errorCode = 1003;
+                errorCode = (int)Constants.ErrorCode.NoInfoToSend;
                 return false;
                 }
 
@@ -238,7 +238,7 @@ namespace TorleTo.Interop.Arc.Monochromator
                 // A null buffer returns code 1003 with no native call.
                 if (slitName == null)
                     {
-                    errorCode = 1003;
+                    errorCode = (int)Constants.ErrorCode.NoInfoToSend;
                     return false;
                     }
 

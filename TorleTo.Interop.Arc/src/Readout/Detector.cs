@@ -317,7 +317,7 @@ namespace TorleTo.Interop.Arc.Readout
         {
             if (type == null)
             {
-                errorCode = 1003;
+                errorCode = (int)Constants.ErrorCode.NoInfoToSend;
                 return false;
             }
 
@@ -369,7 +369,7 @@ namespace TorleTo.Interop.Arc.Readout
         {
             if (bipolar == null)
             {
-                errorCode = 1003;
+                errorCode = (int)Constants.ErrorCode.NoInfoToSend;
                 return false;
             }
 
@@ -456,7 +456,7 @@ namespace TorleTo.Interop.Arc.Readout
         {
             if (readUnits == null)
             {
-                errorCode = 1003;
+                errorCode = (int)Constants.ErrorCode.NoInfoToSend;
                 return false;
             }
 

@@ -77,7 +77,7 @@ namespace TorleTo.Interop.Arc.Readout
         {
             if (serialNumber == null)
             {
-                errorCode = 1003;
+                errorCode = (int)Constants.ErrorCode.NoInfoToSend;
                 return false;
             }
             // Tells the native side the buffer holds PassStringDataSize characters. Callers should
@@ -115,7 +115,7 @@ namespace TorleTo.Interop.Arc.Readout
         {
             if (modelName == null)
             {
-                errorCode = 1003;
+                errorCode = (int)Constants.ErrorCode.NoInfoToSend;
                 return false;
             }
             return ARC_get_ReadOut_Model_CharStr(nclEnum, modelName, PassStringDataSize, out errorCode);
@@ -128,7 +128,7 @@ namespace TorleTo.Interop.Arc.Readout
         {
             if (modelName == null)
             {
-                errorCode = 1003;
+                errorCode = (int)Constants.ErrorCode.NoInfoToSend;
                 return false;
             }
             return ARC_get_ReadOut_preOpen_Model_CharStr(nclEnum, modelName, PassStringDataSize, out errorCode);

@@ -171,7 +171,7 @@ class CrossProcessFileHelper
 
         internal Boolean UpdateOrAddDevice(Tag tag, Boolean inUse, Boolean isConnected)
         {
-            Boolean someErrorsOccured = false;
+            Boolean someErrorsOccurred = false;
             Lock();
             try
             {
@@ -195,7 +195,7 @@ class CrossProcessFileHelper
                 Unlock();
             }
             // Always returns true, because no path sets the error flag.
-            return !someErrorsOccured;
+            return !someErrorsOccurred;
         }
 
         internal Boolean IsConnected(string serialNumber)

@@ -2,7 +2,7 @@ using System.Diagnostics;
 namespace TorleTo.Utility.Diagnostics.Debug
 {
      /// <summary>
-     /// Every method here is an empty stub. Calls to the Conditional("DEBUG") methods are also
+     /// Every method here is empty. Calls to the Conditional("DEBUG") methods are also
      /// dropped from non-DEBUG builds, so their arguments are never evaluated there.
      /// </summary>
      internal static class Dbg
