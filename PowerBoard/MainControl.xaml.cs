@@ -134,7 +134,7 @@ public partial class MainControl : UserControl
         UpdateControls();
         // The status query runs only after the board has sent its greeting, so an unreachable
         // board leaves the status fields hidden.
-        if (Open(ip, 5000))
+        if (Open(ip, BRARARIO.Hardware.PowerBoard.Board.DefaultPort))
         {
             UpdateStatus();
         }

@@ -104,7 +104,7 @@ namespace Driver.Spectrometer.Kymera
         /// <summary>
         /// Virtual the helper function which creates a new device object.
         /// </summary>
-        /// <returns>ISpectrometro type (See Device class).</returns>
+        /// <returns>ISpectrometer type (See Device class).</returns>
         public ISpectrometer CreateDevice()
         {
             // The new device is not opened; the caller must call Open with a serial number.

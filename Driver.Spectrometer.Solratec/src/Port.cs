@@ -44,7 +44,7 @@ namespace Driver.Spectrometer.Solratec
         }
 
         /// <summary>
-        /// Liest bis Zum Line-Umbruch oder bis readTimoueout erreicht ist
+        /// Liest bis Zum Line-Umbruch oder bis readTimeout erreicht ist
         /// </summary>
         /// <param name="readTimeout">Timeout in msec</param>
         /// <returns></returns>

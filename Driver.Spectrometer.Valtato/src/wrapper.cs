@@ -605,7 +605,7 @@ namespace Driver.Spectrometer.Valtato
         /// takes a raw pointer rather than a managed value. Returns false if the copy or the call
         /// throws.
         /// </summary>
-        public static unsafe bool SeDeviceInfo(int id, SPEC_INFO info)
+        public static unsafe bool SetDeviceInfo(int id, SPEC_INFO info)
         {
             try
             {
@@ -1440,7 +1440,7 @@ namespace Driver.Spectrometer.Valtato
             return spec_set_motor_speed(id, index, speed);
         }
 
-        public static unsafe bool GetMotorSteps(int id, int index, out int speed)
+        public static unsafe bool GetMotorSpeed(int id, int index, out int speed)
         {
             speed = 0;
             int val;

@@ -54,7 +54,7 @@ namespace MotorizedStage.Custom
             this.ctrlWobble.IsChecked = this.stage.ShowWobbleButton;
 
             //set motor types to use
-            List<Devices.Motor> availablelMotors = PeldaRa.Library.Global.Hardware.PowerBoards.GetMotorsByType(Classes.MotorType.Linearstage);
+            List<Devices.Motor> availableMotors = PeldaRa.Library.Global.Hardware.PowerBoards.GetMotorsByType(Classes.MotorType.Linearstage);
 
             // Starts at 0, so a saved device that is no longer listed falls back to the first
             // entry (the first other stage, else the first motor) instead of no selection.
@@ -76,7 +76,7 @@ namespace MotorizedStage.Custom
                 // If several entries carry the saved tag, the last one wins.
                 if (tag == this.stage.Settings.xDevice) selectedIndex = counter;
             }
-            foreach (Devices.Motor m in availablelMotors)
+            foreach (Devices.Motor m in availableMotors)
             {
                 string tag = m.GetCompleteID();
                 int counter = this.xAxisSettings.ctrlDeviceSelection.Items.Add(new ComboBoxItem() { Content = m.Name + "(" + tag + ")", VerticalContentAlignment = VerticalAlignment.Center, Tag = tag });
@@ -100,7 +100,7 @@ namespace MotorizedStage.Custom
                 int counter = this.yAxisSettings.ctrlDeviceSelection.Items.Add(new ComboBoxItem() { Content = m.Name + "(" + m.ConnectionString + ")", VerticalContentAlignment = VerticalAlignment.Center, Tag = tag });
                 if (tag == this.stage.Settings.yDevice) selectedIndex = counter;
             }
-            foreach (Devices.Motor m in availablelMotors)
+            foreach (Devices.Motor m in availableMotors)
             {
                 string tag = m.GetCompleteID();
                 int counter = this.yAxisSettings.ctrlDeviceSelection.Items.Add(new ComboBoxItem() { Content = m.Name + "(" + tag + ")", VerticalContentAlignment = VerticalAlignment.Center, Tag = tag });
@@ -122,7 +122,7 @@ namespace MotorizedStage.Custom
                 int counter = this.zAxisSettings.ctrlDeviceSelection.Items.Add(new ComboBoxItem() { Content = m.Name + "(" + m.ConnectionString + ")", VerticalContentAlignment = VerticalAlignment.Center, Tag = tag });
                 if (tag == this.stage.Settings.zDevice) selectedIndex = counter;
             }
-            foreach (Devices.Motor m in availablelMotors)
+            foreach (Devices.Motor m in availableMotors)
             {
                 string tag = m.GetCompleteID();
                 int counter = this.zAxisSettings.ctrlDeviceSelection.Items.Add(new ComboBoxItem() { Content = m.Name + "(" + tag + ")", VerticalContentAlignment = VerticalAlignment.Center, Tag = tag });

@@ -193,10 +193,10 @@ namespace MotorizedStage.PI
         /// </summary>
         public Boolean LoadSettings()
         {
-            string dll = PeldaRa.Library.Global.SettingsPluginsPath + Global.GetAssemblyName().Replace(".dll", "_" + Settings.Serialnumber + ".xml");
-            if (System.IO.File.Exists(dll))
+            string fileName = PeldaRa.Library.Global.SettingsPluginsPath + Global.GetAssemblyName().Replace(".dll", "_" + Settings.Serialnumber + ".xml");
+            if (System.IO.File.Exists(fileName))
             {
-                Settings = PeldaRa.Library.Tools.XmlSerializationHelper.Deserialize<StageSettings>(dll);
+                Settings = PeldaRa.Library.Tools.XmlSerializationHelper.Deserialize<StageSettings>(fileName);
                 return true;
             }
             return false;
@@ -207,8 +207,8 @@ namespace MotorizedStage.PI
         /// </summary>
         public void SaveSettings()
         {
-            string dll = PeldaRa.Library.Global.SettingsPluginsPath + Global.GetAssemblyName().Replace(".dll", "_" + Settings.Serialnumber + ".xml");
-            PeldaRa.Library.Tools.XmlSerializationHelper.Serialize<StageSettings>(dll, Settings);
+            string fileName = PeldaRa.Library.Global.SettingsPluginsPath + Global.GetAssemblyName().Replace(".dll", "_" + Settings.Serialnumber + ".xml");
+            PeldaRa.Library.Tools.XmlSerializationHelper.Serialize<StageSettings>(fileName, Settings);
         }
 
         /// <summary>

@@ -53,7 +53,7 @@ namespace MotorizedStage
             this.ctrlShowButton.IsChecked = this.stage.ShowButton;
             // Reads IsTriggerModeAvailable, but Exit writes Settings.IsFastModeAvailable, so the
             // loaded and saved properties differ.
-            this.ctrlfFastModeAvailable.IsChecked = this.stage.IsTriggerModeAvailable;
+            this.ctrlFastModeAvailable.IsChecked = this.stage.IsTriggerModeAvailable;
             this.ctrlTriggerDelay.Value = this.stage.TriggerDelayTimeMicroseconds;
             this.ctrlPowerSwitchesAvailable.IsChecked = this.stage.PowerSwitchesAvailable;
             this.ctrlAutofocusAvailable.IsChecked = this.stage.AutofocusAvailable;
@@ -114,7 +114,7 @@ namespace MotorizedStage
             this.stage.Model = this.ctrlModel.Text;
             this.stage.Serialnumber = this.ctrlSerialnumber.Text;
             this.stage.ShowButton = this.ctrlShowButton.IsChecked.Value;
-            this.stage.Settings.IsFastModeAvailable = this.ctrlfFastModeAvailable.IsChecked.Value;
+            this.stage.Settings.IsFastModeAvailable = this.ctrlFastModeAvailable.IsChecked.Value;
             this.stage.TriggerDelayTimeMicroseconds = this.ctrlTriggerDelay.Value;
             this.stage.PowerSwitchesAvailable = this.ctrlPowerSwitchesAvailable.IsChecked.Value;
             this.stage.AutofocusAvailable = this.ctrlAutofocusAvailable.IsChecked.Value;

@@ -805,11 +805,11 @@ namespace MotorizedStage
                                     // Converts the sensor delta into a Z distance using the
                                     // calibration for that direction. Example: deltaStage 0.02 mm,
                                     // deltaLaser 800 and delta 400 give 0.01 mm.
-                                    Z_Neu = ((double)afcParams.paramUp.deltaStage) / afcParams.paramUp.deltaLaser * (double)delta.Value;
+                                    Z_Neu = afcParams.paramUp.deltaStage / afcParams.paramUp.deltaLaser * (double)delta.Value;
                                 }
                                 else
                                 {
-                                    Z_Neu = ((double)afcParams.paramDown.deltaStage) / afcParams.paramDown.deltaLaser * (double)delta.Value;
+                                    Z_Neu = afcParams.paramDown.deltaStage / afcParams.paramDown.deltaLaser * (double)delta.Value;
                                 }
                                 // baseSteps grows by one after every Rough_MaxTries misses, which
                                 // shrinks the correction step.
@@ -906,11 +906,11 @@ namespace MotorizedStage
                                 double Z_Neu = 0;
                                 if (delta.Value > 0)
                                 {
-                                    Z_Neu = (((double)afcParams.paramUp.deltaStage) / afcParams.paramUp.deltaLaser * (double)delta.Value);
+                                    Z_Neu = (afcParams.paramUp.deltaStage / afcParams.paramUp.deltaLaser * (double)delta.Value);
                                 }
                                 else
                                 {
-                                    Z_Neu = (((double)afcParams.paramDown.deltaStage) / afcParams.paramDown.deltaLaser * (double)delta.Value);
+                                    Z_Neu = (afcParams.paramDown.deltaStage / afcParams.paramDown.deltaLaser * (double)delta.Value);
                                 }
                                 // Example: a 0.01 mm estimate with Fine_Stepsize_Factor 4 gives a
                                 // 0.0025 mm step.

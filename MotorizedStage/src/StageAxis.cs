@@ -46,7 +46,7 @@ namespace MotorizedStage
         {
             get
             {
-                return (Stage)(object)parent;
+                return (Stage)parent;
             }
         }
 
@@ -162,7 +162,7 @@ namespace MotorizedStage
                             // of 500 µm then returns 9.75.
                             a = a / Factor;
                             position = a;
-                            a = a - ((double)OffsetInMicrons / 1000 / Factor);
+                            a = a - (OffsetInMicrons / 1000 / Factor);
                             return a;
                         }
                     }
@@ -193,7 +193,7 @@ namespace MotorizedStage
                             // Example: 9.5 mm with Factor 2 gives 19, and an offset of 500 µm
                             // makes it 19.5.
                             pos = pos * Factor;
-                            pos = pos + ((double)OffsetInMicrons / 1000);
+                            pos = pos + (OffsetInMicrons / 1000);
 
                             if (UseBacklash == true)
                             {
@@ -244,9 +244,9 @@ namespace MotorizedStage
             {
                 lock (StageParent.lockObject)
                 {
-                    double pos = (double)position;
+                    double pos = position;
                     pos = pos * Factor;
-                    pos = pos + ((double)OffsetInMicrons / 1000);
+                    pos = pos + (OffsetInMicrons / 1000);
 
                     oldPosition = pos;
 
@@ -452,13 +452,13 @@ namespace MotorizedStage
                 switch (Name)
                 {
                     case "X":
-                        StageParent.Here((double)OffsetInMicrons / 1000, null, null);
+                        StageParent.Here(OffsetInMicrons / 1000, null, null);
                         break;
                     case "Y":
-                        StageParent.Here(null, (double)OffsetInMicrons / 1000, null);
+                        StageParent.Here(null, OffsetInMicrons / 1000, null);
                         break;
                     case "Z":
-                        StageParent.Here(null, null, (double)OffsetInMicrons / 1000);
+                        StageParent.Here(null, null, OffsetInMicrons / 1000);
                         break;
                 }
             }

@@ -873,7 +873,7 @@ namespace Cryostat
             {
                 var ctrl = new SettingsControl();
                 ctrl.Init(this);
-                return (PeldaRa.Hardware.Cryostat.SettingsUIBase)ctrl;
+                return ctrl;
             }
         }
 

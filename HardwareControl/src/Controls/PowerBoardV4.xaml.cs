@@ -114,9 +114,9 @@ namespace HardwareControl.Controls
 
                 UpdateStatus();
 
-                foreach (ControlLaser ip in wrapMain.Children)
+                foreach (ControlLaser cl in wrapMain.Children)
                 {
-                    ip.UpdateControls();
+                    cl.UpdateControls();
                 }
             }
         }

@@ -77,11 +77,11 @@ namespace MotorizedStage.Control
         /// <returns></returns>
         private int AddItemToListBox(AdFoConParamSet item)
         {
-            ListBoxItem temListBoxItem = new ListBoxItem();
-            temListBoxItem.Content = item.Name;
-            temListBoxItem.Tag = item;
+            ListBoxItem listBoxItem = new ListBoxItem();
+            listBoxItem.Content = item.Name;
+            listBoxItem.Tag = item;
 
-            return ctrlList.Items.Add(temListBoxItem);
+            return ctrlList.Items.Add(listBoxItem);
         }
 
 

@@ -111,11 +111,11 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
                 if (stateChars.Length != 5) throw new Exception("Invalid number of chars");
                 LaserSafetyState state = new LaserSafetyState
                 {
-                    SafetyCircuit = stateChars[0] == (char)'1',
-                    OpenShutter = (stateChars[1] == (char)'1'),
-                    ShutterIsOpen = (stateChars[2] == (char)'1'),
-                    InterlockSwitch = (stateChars[3] == (char)'1'),
-                    InterlockBySoftware = (stateChars[4] == (char)'1'),
+                    SafetyCircuit = stateChars[0] == '1',
+                    OpenShutter = (stateChars[1] == '1'),
+                    ShutterIsOpen = (stateChars[2] == '1'),
+                    InterlockSwitch = (stateChars[3] == '1'),
+                    InterlockBySoftware = (stateChars[4] == '1'),
                 };
                 return state;
             }
@@ -143,11 +143,11 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
                 if (stateChars.Length != 5) throw new Exception("Invalid number of chars");
                 LaserSafetyInputs state = new LaserSafetyInputs
                 {
-                    Input1 = stateChars[0] == (char)'1',
-                    Input2 = stateChars[1] == (char)'1',
-                    Input3 = stateChars[2] == (char)'1',
-                    Input4 = stateChars[3] == (char)'1',
-                    Interlock = stateChars[4] == (char)'1',
+                    Input1 = stateChars[0] == '1',
+                    Input2 = stateChars[1] == '1',
+                    Input3 = stateChars[2] == '1',
+                    Input4 = stateChars[3] == '1',
+                    Interlock = stateChars[4] == '1',
                 };
                 return state;
             }

@@ -33,7 +33,7 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
                 return null;
 
             // For example 1000 steps with factor 0.005 gives 5.0.
-            double d = (double)ret.Value * Settings.CorrectionFactor;
+            double d = ret.Value * Settings.CorrectionFactor;
             return d;
         }
 

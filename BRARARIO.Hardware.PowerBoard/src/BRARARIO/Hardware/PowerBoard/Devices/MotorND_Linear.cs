@@ -324,7 +324,7 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
                         // Inverse of the segment map, e.g. 2/9 of a revolution gives slot 3;
                         // rounding means a position a little short of a slot boundary reads as
                         // that slot.
-                        int index = (int)Math.Round(((double)motorPosition / (double)Parameters.StepsPerRevolution) * 9.0) + 1;
+                        int index = (int)Math.Round((motorPosition / (double)Parameters.StepsPerRevolution) * 9.0) + 1;
 
                         if (index < 0)
                             index = 0;
