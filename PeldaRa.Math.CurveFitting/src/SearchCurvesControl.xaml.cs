@@ -129,9 +129,9 @@ namespace PeldaRa.Math.CurveFitting
 			int xPos = (int)DocumentControl.CursorPosition.X;
 			int yPos = (int)DocumentControl.CursorPosition.Y;
 			int zPos = (int)DocumentControl.CursorPosition.Z;
-			int xDim = (int)Document.xDim;
-			int yDim = (int)Document.yDim;
-			int zDim = (int)Document.zDim;
+			int xDim = Document.xDim;
+			int yDim = Document.yDim;
+			int zDim = Document.zDim;
 
 			// The residual document is created only on the first search after a reset. It is a
 			// smoothed copy of the raw frame, and later searches use the residual left by Calc.
@@ -321,9 +321,9 @@ namespace PeldaRa.Math.CurveFitting
 			int yPos = (int)DocumentControl.CursorPosition.Y;
 			int zPos = (int)DocumentControl.CursorPosition.Z;
 
-			int xDim = (int)Document.xDim;
-			int yDim = (int)Document.yDim;
-			int zDim = (int)Document.zDim;
+			int xDim = Document.xDim;
+			int yDim = Document.yDim;
+			int zDim = Document.zDim;
 
 			PeldaRa.Document.Frame frame = Document.Frames[zPos].Clone();
 
@@ -461,9 +461,9 @@ namespace PeldaRa.Math.CurveFitting
 			int xPos = (int)DocumentControl.CursorPosition.X;
 			int yPos = (int)DocumentControl.CursorPosition.Y;
 
-			int xDim = (int)Document.xDim;
-			int yDim = (int)Document.yDim;
-			int zDim = (int)Document.zDim;
+			int xDim = Document.xDim;
+			int yDim = Document.yDim;
+			int zDim = Document.zDim;
 
 			PeldaRa.Document.Frame frame = Document.Frames[zPos].Clone();
 
@@ -565,9 +565,9 @@ namespace PeldaRa.Math.CurveFitting
 			int yPos = (int)DocumentControl.CursorPosition.Y;
 			int zPos = (int)DocumentControl.CursorPosition.Z;
 
-			int xDim = (int)Document.xDim;
-			int yDim = (int)Document.yDim;
-			int zDim = (int)Document.zDim;
+			int xDim = Document.xDim;
+			int yDim = Document.yDim;
+			int zDim = Document.zDim;
 
 			// Alpha 128 dims the measured spectrum so the fitted overlays stay visible.
 			Document.SpectraAlpha = 128;
@@ -580,7 +580,7 @@ namespace PeldaRa.Math.CurveFitting
 			List<PeldaRa.Document.Frame> frames = new List<PeldaRa.Document.Frame>();
 			foreach(var item in result.CurveItems)
 			{
-				PeldaRa.Document.Frame curveFrame = new PeldaRa.Document.Frame(item.CalculateCurveArray((int)Document.xDim));
+				PeldaRa.Document.Frame curveFrame = new PeldaRa.Document.Frame(item.CalculateCurveArray(Document.xDim));
 				frames.Add(curveFrame);
 			}
 
@@ -660,7 +660,7 @@ namespace PeldaRa.Math.CurveFitting
 			if(this.Document != null)
 			{
 				this.ctrlRangeFrom.Value = 0;
-				this.ctrlRangeTo.Value = (int)this.Document.xDim - 1;
+				this.ctrlRangeTo.Value = this.Document.xDim - 1;
 			}
 		}
 
@@ -851,7 +851,7 @@ namespace PeldaRa.Math.CurveFitting
 			else
 			{
 				ctrlRangeFrom.Value = 0;
-				ctrlRangeTo.Value = (int)this.DocumentControl.Document.FirstFrame.xDim - 1;
+				ctrlRangeTo.Value = this.DocumentControl.Document.FirstFrame.xDim - 1;
 			}
 		}
 	}

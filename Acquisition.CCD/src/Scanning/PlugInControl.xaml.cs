@@ -568,9 +568,9 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.Scanning
 				if (control.Tag !=																null)
 				{
 					if (acqControl ==															null || acqControl.SelectedDetector == null)		return;
-					String test =																(string)control.Tag;
+					String buttonTag =																(string)control.Tag;
 					
-					switch (test)
+					switch (buttonTag)
 					{
 						case "start":
 							// The controls are saved first so the filename and mode checks below

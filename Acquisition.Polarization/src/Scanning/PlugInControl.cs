@@ -124,10 +124,10 @@ namespace PeldaRa.PlugIns.Acquisition.Polarization.Scanning
             {
                 // The cursor's X position is the pixel column read from each frame. The result is
                 // a profile of intensity versus angle at that column.
-                int y = (int)acqControl.CursorPosition.X;
+                int x = (int)acqControl.CursorPosition.X;
                 for (int z = 0; z < docSrc.Frames.Count; z++)
                 {
-                    docDest.Frames[0].SetValueAt(z, 0, docSrc.Frames[z].GetValueAt(y, 0));
+                    docDest.Frames[0].SetValueAt(z, 0, docSrc.Frames[z].GetValueAt(x, 0));
                 }
             }
             if(updateView)
@@ -496,7 +496,7 @@ namespace PeldaRa.PlugIns.Acquisition.Polarization.Scanning
                         // gets one point per position.
                         posArray = Library.Tools.Arrays.CreatePositionList(from, to, step);
                         int iLen = posArray.Count;
-                        newDoc = new Document.Document(iLen, (int)1);
+                        newDoc = new Document.Document(iLen, 1);
                         // The profile's x axis is labelled by linear interpolation between point 1
                         // (From) and point iLen (To). For example, From 0, To 90 and five
                         // positions give 0, 22.5, 45, 67.5 and 90. This matches the real angles

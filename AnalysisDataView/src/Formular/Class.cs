@@ -83,7 +83,7 @@ namespace Analysis.DataView.Formular
                 // Only double and integer results are returned. Any other result type falls
                 // through to NaN.
                 if (rsv.ReturnType == PeldaRa.Library.Math.Parser.SimplificationReturnValue.ReturnTypes.DOUBLE)
-                    return (double)rsv.DoubleValue;
+                    return rsv.DoubleValue;
 
                 if (rsv.ReturnType == PeldaRa.Library.Math.Parser.SimplificationReturnValue.ReturnTypes.INTEGER)
                     return (double)rsv.IntValue;

@@ -399,7 +399,7 @@ namespace PeldaRa.PlugIns.ImExport.NAO
                             for (int j = 0; j < df1.width; j++)
                             {
                                 // Metres are scaled to µm, so 2.5e-7 m becomes 0.25.
-                                df1.data[ii] = (float)br.ReadSingle() * 1e6f;
+                                df1.data[ii] = br.ReadSingle() * 1e6f;
                                 ii++;
                             }
                         }
@@ -413,7 +413,7 @@ namespace PeldaRa.PlugIns.ImExport.NAO
                             for (int j = 0; j < df1.width; j++)
                             {
                                 // Ohms are scaled to megaohms, so 4.7e6 Ohm becomes 4.7.
-                                df1.data[ii] = (float)br.ReadSingle() / 1e6f;
+                                df1.data[ii] = br.ReadSingle() / 1e6f;
                                 ii++;
                             }
                         }
@@ -426,7 +426,7 @@ namespace PeldaRa.PlugIns.ImExport.NAO
                             int zeilennr = br.ReadInt32();
                             for (int j = 0; j < df1.width; j++)
                             {
-                                df1.data[ii] = (float)br.ReadSingle();
+                                df1.data[ii] = br.ReadSingle();
                                 ii++;
                             }
                         }
@@ -696,7 +696,7 @@ namespace PeldaRa.PlugIns.ImExport.NAO
                             for (int j = 0; j < df1.width; j++)
                             {
                                 // Metres are scaled to µm, so 1e-6 becomes 1.
-                                df1.data[ii] = (float)br.ReadSingle() * 1e6f;
+                                df1.data[ii] = br.ReadSingle() * 1e6f;
                                 ii++;
                             }
                         }
@@ -709,7 +709,7 @@ namespace PeldaRa.PlugIns.ImExport.NAO
                             int zeilennr = br.ReadInt32();
                             for (int j = 0; j < df1.width; j++)
                             {
-                                df1.data[ii] = (float)br.ReadSingle() / 1e6f;
+                                df1.data[ii] = br.ReadSingle() / 1e6f;
                                 ii++;
                             }
                         }
@@ -722,7 +722,7 @@ namespace PeldaRa.PlugIns.ImExport.NAO
                             int zeilennr = br.ReadInt32();
                             for (int j = 0; j < df1.width; j++)
                             {
-                                df1.data[ii] = (float)br.ReadSingle();
+                                df1.data[ii] = br.ReadSingle();
                                 ii++;
                             }
                         }

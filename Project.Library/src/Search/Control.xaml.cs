@@ -118,7 +118,7 @@ namespace Project.Search
 			double percent = 0;
 
 			double maxDiffPosition = ctrlPeakSearchMaxDiffPosition.Value;
-			double maxDiffPercent = (double)(ctrlPeakSearchMaxDiffValuePercent.Value / 100.0);
+			double maxDiffPercent = ctrlPeakSearchMaxDiffValuePercent.Value / 100.0;
 			int maximumResults = ctrlPeakSearchMaximumResults.Value;
 			double overPercent = ctrlPeakSearchResultOverPercent.Value;
 
@@ -284,7 +284,7 @@ namespace Project.Search
 
 			List<SearchResult> resultList2 = new List<SearchResult>();
 			int j = 0;
-			// Applies the threshold and then the cap. count grows for every entry, so at most
+			// Applies the threshold and then the cap. j grows for every entry, so at most
 			// maximumResults of the sorted results are taken.
 			foreach (SearchResult sr in resultList)
 			{
@@ -332,7 +332,7 @@ namespace Project.Search
 						// Each point scores min/max, in the range 0..1 for non-negative values,
 						// and any ratio above 0.6 counts as a full match. Example: 0.5 against 0.8
 						// gives 0.625, which becomes 1; 0.4 against 0.8 gives 0.5.
-						double p = (double)(min / max);
+						double p = min / max;
 						if (p > 0.6)
 						{
 							p = 1;
@@ -487,7 +487,7 @@ namespace Project.Search
 			if (searchResult.Count > 0)
 			{
 				double maxDiffPosition = ctrlPeakSearchMaxDiffPosition.Value;
-				double maxDiffPercent = (double)(ctrlPeakSearchMaxDiffValuePercent.Value / 100.0);
+				double maxDiffPercent = ctrlPeakSearchMaxDiffValuePercent.Value / 100.0;
 				int maximumResults = ctrlPeakSearchMaximumResults.Value;
 				double overPercent = ctrlPeakSearchResultOverPercent.Value;
 

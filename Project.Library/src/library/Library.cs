@@ -535,7 +535,7 @@ namespace Project.library
 
                         Peak peak = new Peak();
                         peak.PositionInWavenumbers = wavenumbers[i];
-                        peak.Value = document.Frames[0].GetValueAt((int)i, 0, double.NaN);
+                        peak.Value = document.Frames[0].GetValueAt(i, 0, double.NaN);
                         peaks.Add(peak);
                     }
 
@@ -581,7 +581,7 @@ namespace Project.library
         {
             try
             {
-                LibraryFile = XmlSerializationHelper.Deserialize<LibraryFile>(filename) as LibraryFile;
+                LibraryFile = XmlSerializationHelper.Deserialize<LibraryFile>(filename);
                 return true;
             }
             catch (System.Exception ex)

@@ -87,30 +87,30 @@ namespace Project.library
                 PeldaRa.Document.Document doc = new PeldaRa.Document.Document();
 
                 // Find proper range of data
-                int firstZero = 0;
-                // Despite its name, firstZero ends up as the first non-zero index, and lastZero as
-                // the last one. If every point is zero, both stay 0 and only point 0 is kept.
+                int firstNonZero = 0;
+                // firstNonZero ends up as the first non-zero index, and lastNonZero as the last
+                // one. If every point is zero, both stay 0 and only point 0 is kept.
                 for (int i = 0; i < DataPoints.Count; i++)
                 {
                     if (DataPoints[i] != 0)
                     {
-                        firstZero = i;
+                        firstNonZero = i;
                         break;
                     }
                 }
 
-                int lastZero = 0;
+                int lastNonZero = 0;
                 for (int i = DataPoints.Count - 1; i >= 0; i--)
                 {
                     if (DataPoints[i] != 0)
                     {
-                        lastZero = i;
+                        lastNonZero = i;
                         break;
                     }
                 }
 
                 List<double> cutData = new List<double>();
-                for (int i = firstZero; i <= lastZero; i++)
+                for (int i = firstNonZero; i <= lastNonZero; i++)
                     cutData.Add(DataPoints[i]);
 
                 // Real data
@@ -141,10 +141,10 @@ namespace Project.library
                     doc.Frames[0].SetValueAt(i, 0, DataPoints[i]);
 
                 doc.xCalibration.InterpolationPointArray.Clear();
-                // With firstZero 10 and lastZero 989, the cut keeps 980 points. Point 1 gets
+                // With firstNonZero 10 and lastNonZero 989, the cut keeps 980 points. Point 1 gets
                 // ValueArray[10] and point 980 gets ValueArray[989].
-                doc.xCalibration.InterpolationPointArray.Add(new System.Windows.Point(1, doc.xCalibration.ValueArray[firstZero]));
-                doc.xCalibration.InterpolationPointArray.Add(new System.Windows.Point(DataPoints.Count, doc.xCalibration.ValueArray[lastZero]));
+                doc.xCalibration.InterpolationPointArray.Add(new System.Windows.Point(1, doc.xCalibration.ValueArray[firstNonZero]));
+                doc.xCalibration.InterpolationPointArray.Add(new System.Windows.Point(DataPoints.Count, doc.xCalibration.ValueArray[lastNonZero]));
 
                 return doc;
 

@@ -130,8 +130,7 @@ namespace Project.Arithmetic
 
         /// <summary>
         /// Tab index 0 means function mode, any other index means formula mode. Settings are
-        /// persisted first and then copied into Parameters, which is what Process reads. Value is
-        /// cast to double to match the Double type declared for that parameter.
+        /// persisted first and then copied into Parameters, which is what Process reads.
         /// </summary>
         private void SaveSettings()
         {
@@ -143,7 +142,7 @@ namespace Project.Arithmetic
 
             processBase.Parameters.SetValue("UseFormular", Global.Settings.Arithmetic.UseFormular);
             processBase.Parameters.SetValue("Function", Global.Settings.Arithmetic.Function);
-            processBase.Parameters.SetValue("Value", (double)Global.Settings.Arithmetic.Value);
+            processBase.Parameters.SetValue("Value", Global.Settings.Arithmetic.Value);
             processBase.Parameters.SetValue("Formular", Global.Settings.Arithmetic.Formular);
         }
 

@@ -71,7 +71,7 @@ namespace Project.Arithmetic
             parser.RemoveAllVariables();
             parser.AddVariable("min", min);
             parser.AddVariable("max", max);
-            parser.AddVariable("pi", 3.141592653589793);
+            parser.AddVariable("pi", Math.PI);
             parser.AddVariable("x", 0);
             parser.AddVariable("y", 0);
             parser.AddVariable("z", 0);

@@ -116,7 +116,7 @@ namespace Project.ArithmeticFile
             string filename = (string)this.Parameters.GetValue("Filename"); 
             PeldaRa.Document.Document documentBackground = (PeldaRa.Document.Document)Parameters.GetValue("DocumentBackground");
             bool fitsize = (bool)this.Parameters.GetValue("FitSize");
-            string funtion = (string)this.Parameters.GetValue("Function");
+            string function = (string)this.Parameters.GetValue("Function");
             string formular = (string)this.Parameters.GetValue("Formular");
 
             List<PeldaRa.Document.Frame> frms = doc.Frames;
@@ -159,7 +159,7 @@ namespace Project.ArithmeticFile
                 PeldaRa.Document.Frame frmFile = new PeldaRa.Document.Frame(backData);
                 foreach (PeldaRa.Document.Frame frm in doc.Frames)
                 {
-                    switch (funtion)
+                    switch (function)
                     {
                         case "+": frm.AddFrame(frmFile); break;
                         case "-": frm.SubtractFrame(frmFile); break;

@@ -347,8 +347,7 @@ namespace Project
                 {
                     try
                     {
-                        PeldaRa.Document.Document doc = analyser.CreatePositionDocument(pos, AcquisitionMode.None);
-                        tempDoc = doc;
+                        tempDoc = analyser.CreatePositionDocument(pos, AcquisitionMode.None);
                     }
                     catch (Exception)
                     {

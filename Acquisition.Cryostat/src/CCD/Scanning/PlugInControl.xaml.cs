@@ -94,10 +94,10 @@ namespace PeldaRa.PlugIns.Acquisition.CCD.Scanning
                     {
                         // The cursor's X position is truncated to an integer index into each
                         // frame.
-                        int row = (int)acqControl.CursorPosition.X;
+                        int x = (int)acqControl.CursorPosition.X;
                         for (int fNr = 0; fNr < docSource.Frames.Count; fNr++)
                         {
-                            docDest.Frames[0].SetValueAt(fNr, 0, docSource.Frames[fNr].GetValueAt(row, 0));
+                            docDest.Frames[0].SetValueAt(fNr, 0, docSource.Frames[fNr].GetValueAt(x, 0));
                         }
                     }
 

@@ -70,8 +70,8 @@ namespace Analysis.TCSPC
             // The window spans half the border-point count on each side of the peak, clamped to
             // the array ends. Six border points around a peak at pixel 100 give pixels 97 to
             // 100+3.
-            int minimumIndex = Math.Max(0, (int)peakPositionPixel - halfMaxList.Count / 2);
-            int maximumIndex = Math.Min((int)peakPositionPixel + halfMaxList.Count / 2, timeAxis.ValueArray.Length - 1);
+            int minimumIndex = Math.Max(0, peakPositionPixel - halfMaxList.Count / 2);
+            int maximumIndex = Math.Min(peakPositionPixel + halfMaxList.Count / 2, timeAxis.ValueArray.Length - 1);
 
             //対象のピクセル数
             int pixelCount = maximumIndex - minimumIndex;
@@ -131,7 +131,7 @@ namespace Analysis.TCSPC
             };
             // Stored in the static field, so every later Calculation instance convolves its single
             // fit with this response until it is replaced.
-            IRFDocument = GetIRF_Document((IRF_Result)irfResult);
+            IRFDocument = GetIRF_Document(irfResult);
             return irfResult;
         }
 
@@ -143,9 +143,9 @@ namespace Analysis.TCSPC
         public double[] GetIRFCurveData(Document doc)
         {
             //フィルターは5固定とする
-            SavitzkyGolayFilter filder = new SavitzkyGolayFilter(5, 1);
+            SavitzkyGolayFilter filter = new SavitzkyGolayFilter(5, 1);
 
-            double[] filteredData = filder.Process(doc.FirstFrame.Data);
+            double[] filteredData = filter.Process(doc.FirstFrame.Data);
 
             return filteredData;
         }

@@ -187,13 +187,11 @@ namespace Analysis.TCSPC.Calc
             var func = ObjectiveFunction.NonlinearModel(ModelWithoutIRF, x, y, w, 2);
 
             int maxIter = 10000;
-            double toleranceP = 1e-8;
-            double toleranceF = 1e-7;
-            double toleranceG = 1e-8;
-            // The fifth argument is the iteration limit, set equal to maxIter.
-            int callbackInterval = maxIter;
+            double gradientTolerance = 1e-8;
+            double stepTolerance = 1e-7;
+            double functionTolerance = 1e-8;
             Double initialDamping = 1e-3;
-            var solver = new LevenbergMarquardtMinimizer(initialDamping, toleranceP, toleranceF, toleranceG, callbackInterval);
+            var solver = new LevenbergMarquardtMinimizer(initialDamping, gradientTolerance, stepTolerance, functionTolerance, maxIter);
 
             MathNet.Numerics.Optimization.NonlinearMinimizationResult result = solver.FindMinimum(func,
                 new DenseVector(new double[] { initialA1.value, initialTau1.value }),

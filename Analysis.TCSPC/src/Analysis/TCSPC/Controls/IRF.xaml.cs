@@ -77,19 +77,19 @@ namespace Analysis.TCSPC.Controls
         {
             if(sender == ctrlCenter)
             {
-                IRF_Center = (double)e.Value;
+                IRF_Center = e.Value;
             }
             else if(sender == ctrlHeight)
             {
-                IRF_Height = (double)e.Value;                
+                IRF_Height = e.Value;                
             }
             else if(sender == ctrlWidth)
             {
-                IRF_Width = (double)e.Value;
+                IRF_Width = e.Value;
             }
             else if(sender == ctrlOffset)
             {
-                IRF_Offset = (double)e.Value;
+                IRF_Offset = e.Value;
             }            
         }
         /// <summary>
