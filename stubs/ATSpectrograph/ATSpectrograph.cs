@@ -1,4 +1,4 @@
-// Stand-in for the Andor ATSpectrograph library that 040's Kymera driver calls through Device.wrapper: no spectrograph is attached, so enumeration finds none and every per-device call fails.
+// Stand-in for the Andor ATSpectrograph library that the Kymera driver calls through Device.wrapper: no spectrograph is attached, so enumeration finds none and every per-device call fails.
 using System;
 
 public enum eATSpectrographReturnCodes

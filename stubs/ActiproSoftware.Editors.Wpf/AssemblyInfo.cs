@@ -1,4 +1,4 @@
-// Stand-in for the Actipro editors' XAML schema mapping: the editors schema URI the parts' XAML names.
+// Stand-in for the Actipro editors' XAML schema mapping: the editors schema URI the callers' XAML names.
 using System.Windows.Markup;
 
 [assembly: XmlnsPrefix("http://schemas.actiprosoftware.com/winfx/xaml/editors", "editors")]

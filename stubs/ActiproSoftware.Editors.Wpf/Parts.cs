@@ -1,4 +1,4 @@
-// Stand-in for the Actipro edit box parts that the parts' part edit boxes hold: a number part and an enum label part.
+// Stand-in for the Actipro edit box parts that the callers' part edit boxes hold: a number part and an enum label part.
 using System;
 using System.ComponentModel;
 using System.Linq;

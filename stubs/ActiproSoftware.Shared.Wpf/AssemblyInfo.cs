@@ -1,4 +1,4 @@
-// Stand-in for the Actipro WPF suite's XAML schema mappings: the schema URIs the parts' XAML names.
+// Stand-in for the Actipro WPF suite's XAML schema mappings: the schema URIs the callers' XAML names.
 using System.Windows;
 using System.Windows.Markup;
 

@@ -1,4 +1,4 @@
-// Stand-in for the Actipro circular gauge: scales, tick sets and ranges that hold the values the parts set (nothing is drawn).
+// Stand-in for the Actipro circular gauge: scales, tick sets and ranges that hold the values callers set (nothing is drawn).
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;

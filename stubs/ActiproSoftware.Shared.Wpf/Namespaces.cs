@@ -1,4 +1,4 @@
-// Stand-in for Actipro namespaces that the parts name in using directives but take no type from.
+// Stand-in for Actipro namespaces that callers name in using directives but take no type from.
 namespace ActiproSoftware.Ribbon { internal static class NamespaceAnchor { } }
 namespace ActiproSoftware.Windows.Input { internal static class NamespaceAnchor { } }
 namespace ActiproSoftware.Windows.Data { internal static class NamespaceAnchor { } }

@@ -1,4 +1,4 @@
-// Stand-in for the Actipro syntax editor: a plain multi-line code TextBox (no highlighting or IntelliPrompt) with the document, caret and view calls the parts make.
+// Stand-in for the Actipro syntax editor: a plain multi-line code TextBox (no highlighting or IntelliPrompt) with the document, caret and view calls its callers make.
 using System;
 using System.Linq;
 using System.Windows;

@@ -1,4 +1,4 @@
-// Stand-in for the older LightningChart Ultimate WPF chart control that 056's Graph view names in XAML: a plain control that draws nothing.
+// Stand-in for the older LightningChart Ultimate WPF chart control that the Graph view of PeldaRa.Controls names in XAML: a plain control that draws nothing.
 using System.Windows.Controls;
 
 namespace Arction.WPF.LightningChartUltimate

@@ -1,4 +1,4 @@
-// Stand-in for older LightningChart Ultimate namespaces that the parts import but take no member from: each holds only an internal marker.
+// Stand-in for older LightningChart Ultimate namespaces that callers import but take no member from: each holds only an internal marker.
 
 namespace Arction.WPF.LightningChartUltimate.Annotations
 {

@@ -1,4 +1,4 @@
-// Stand-in for the LightningChart WPF chart control: a plain control that draws nothing and holds the values the parts set.
+// Stand-in for the LightningChart WPF chart control: a plain control that draws nothing and holds the values callers set.
 using System;
 using System.Windows.Controls;
 using System.Windows.Media;

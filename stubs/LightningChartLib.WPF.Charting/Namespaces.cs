@@ -1,4 +1,4 @@
-// Stand-in for LightningChart namespaces that the parts import but take no member from: each holds only an internal marker.
+// Stand-in for LightningChart namespaces that callers import but take no member from: each holds only an internal marker.
 
 namespace LightningChartLib.WPF.Charting.Cursors
 {

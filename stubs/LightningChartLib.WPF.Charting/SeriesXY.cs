@@ -1,4 +1,4 @@
-// Stand-in for LightningChart XY series: the points, values and styling the parts hand in, held as given, except the intensity grid data, which nothing reads back.
+// Stand-in for LightningChart XY series: the points, values and styling callers hand in, held as given, except the intensity grid data, which nothing reads back.
 using System.Windows.Media;
 using LightningChartLib.WPF.Charting.Axes;
 using LightningChartLib.WPF.Charting.Titles;

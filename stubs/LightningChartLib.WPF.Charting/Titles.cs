@@ -1,4 +1,4 @@
-// Stand-in for LightningChart titles: text, colour and font that the parts set on charts, axes and series.
+// Stand-in for LightningChart titles: text, colour and font that callers set on charts, axes and series.
 using System.Windows.Media;
 
 namespace LightningChartLib.WPF.Charting.Titles

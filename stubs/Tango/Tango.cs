@@ -1,4 +1,4 @@
-// Stand-in for the Märzhäuser Tango stage controller library that 037 calls as the static class Tango: no controller is attached, so ConnectSimple fails, the calls that return text throw and the other controller calls return the "not connected" error.
+// Stand-in for the Märzhäuser Tango stage controller library that MotorizedStage calls as the static class Tango: no controller is attached, so ConnectSimple fails, the calls that return text throw and the other controller calls return the "not connected" error.
 using System;
 
 /// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for WriteableBitmapEx's BitmapContext: the context that 057's GetBitmapContext returns; no caller reads from it.
+// Stand-in for WriteableBitmapEx's BitmapContext: the context that the GetBitmapContext extension of PeldaRa.Controls.General returns; no caller reads from it.
 namespace System.Windows.Media.Imaging
 {
     public class BitmapContext
@@ -8,7 +8,7 @@ namespace System.Windows.Media.Imaging
         }
 
         /// <summary>
-        /// mode is the ReadWriteMode that 057 defines, which this assembly cannot name.
+        /// mode is the ReadWriteMode that PeldaRa.Controls.General defines, which this assembly cannot name.
         /// </summary>
         public BitmapContext(WriteableBitmap bmp, Enum mode)
         {

@@ -1,4 +1,4 @@
-// Stand-in for the enumerations of the SYSALIO high-level camera API that the part's sysalio.Camera and Image use.
+// Stand-in for the enumerations of the SYSALIO high-level camera API that DetectorSYSALIO's sysalio.Camera and Image use.
 namespace sysalio
 {
     public enum CameraInterface { Any }

@@ -1,4 +1,4 @@
-// Stand-in for the recorder constants of the SYSALIO SDK: distinct values for the modes and recorder types the part's sysalio.Camera combines.
+// Stand-in for the recorder constants of the SYSALIO SDK: distinct values for the modes and recorder types DetectorSYSALIO's sysalio.Camera combines.
 namespace sysalio.recorder
 {
     public static class SYSALIO_RECORDER_DEFINES
