@@ -85,8 +85,7 @@ namespace Alignment
                     motorY = motorX.parent.motors[motorX.motorNumber + 1];
                 }
 
-                // The cast assumes the X motor's controller is an ArduinoHardware.
-                if (!((ArduinoHardware)motorX.parent).Open())
+                if (!motorX.parent.Open())
                     throw new Exception("Communication problem with motor control");
 
                 if (motorX == null || motorY == null)

@@ -981,15 +981,15 @@ namespace Setup.AutoAlignment
                 case JobModes.Cross:
                     int scanpointsCount = acqData.Stride;
                     //for every point in cross
-                    int middePoint = scanpointsCount / 2;
+                    int middlePoint = scanpointsCount / 2;
                     for(int i = 0; i < scanpointsCount; i++)
                     {
                         // Cross mode marks only the middle row and the middle column as pending
                         // (-1); every other cell keeps its initial value and is skipped by the
                         // scan. With a stride of 5, middle is 2, so indices 10..14 (row) and 2, 7,
                         // 12, 17, 22 (column) are scanned, and index 12 is marked twice.
-                        acqData.ValueArray[middePoint * scanpointsCount + i] = -1;
-                        acqData.ValueArray[scanpointsCount * i + middePoint] = -1;
+                        acqData.ValueArray[middlePoint * scanpointsCount + i] = -1;
+                        acqData.ValueArray[scanpointsCount * i + middlePoint] = -1;
                     }
                     return DoAlignJob(
                         infoText,
@@ -1130,7 +1130,7 @@ namespace Setup.AutoAlignment
                                 {
                                     //Write to image
                                     valueControl.Text = power.Value.ToString();
-                                    ctrlImageOutput.Source = acqData.CreateBitmap() as BitmapSource;
+                                    ctrlImageOutput.Source = acqData.CreateBitmap();
                                     ctrlMinValue.Text = "Min: " + lowestValue.ToString();
                                     ctrlMaxValue.Text = "Max: " + highestValue.ToString();
                                     // Progress uses i before the increment, so the bar reaches

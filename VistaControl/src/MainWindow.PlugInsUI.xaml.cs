@@ -52,7 +52,7 @@ namespace PeldaRa
             // find open document winodw
             foreach (ContentWindow dw in docking.DocumentWindows)
             {
-                IDocumentControl docCont = ((ContentWindow)dw).Content as IDocumentControl;
+                IDocumentControl docCont = dw.Content as IDocumentControl;
                 if (docCont != null)
                 {
                     if (docCont.Document != null)
@@ -68,7 +68,7 @@ namespace PeldaRa
             }
 
             // file is open
-            if ((cw != null) && !(((ContentWindow)cw).Content is AcquisitionControl)) cw.Close();
+            if ((cw != null) && !(cw.Content is AcquisitionControl)) cw.Close();
         }
         /// <summary>
         /// Close all open documents.

@@ -272,9 +272,9 @@ namespace PeldaRa
             // "1234;3". All shutters on one board share "serial;Shutter", whatever the number. The
             // motor is looked up from this ID on each click.
             if(motor.Type == PeldaRa.Hardware.ArduinoHardware.eMotorType.Shutter)
-                newButton.Tag = ((PeldaRa.Hardware.ArduinoHardware.ArduinoHardware)motor.parent).Serialnumber + ";Shutter";
+                newButton.Tag = motor.parent.Serialnumber + ";Shutter";
             else
-                newButton.Tag = ((PeldaRa.Hardware.ArduinoHardware.ArduinoHardware)motor.parent).Serialnumber + ";" + number;
+                newButton.Tag = motor.parent.Serialnumber + ";" + number;
 
             newButton.Click += (obj, args) =>
             {

@@ -729,8 +729,8 @@ namespace PeldaRa
             // Both editors must hold a value when the popup closes, otherwise Nullable.Value
             // throws InvalidOperationException. Settings are read on open and written back only on
             // close.
-            Settings.Spikes.MaxIterations = (int)ctrlEditSpikesMaxIterations.Value.Value;
-            Settings.Spikes.MaxHalfWidth = (double)ctrlEditSpikesMaxHalfWidth.Value.Value;
+            Settings.Spikes.MaxIterations = ctrlEditSpikesMaxIterations.Value.Value;
+            Settings.Spikes.MaxHalfWidth = ctrlEditSpikesMaxHalfWidth.Value.Value;
         }
         #endregion
 
@@ -877,7 +877,7 @@ namespace PeldaRa
             // Same rule as above: every editor must hold a value when the popup closes.
             Settings.PeakSearch.maxPeaks = ctrlPeakSearchSettingsMaxPeaks.Value.Value;
             Settings.PeakSearch.ManualMode = ctrlPeakSearchSettingsManual.IsChecked.Value;
-            Settings.PeakSearch.Threshold = (double)ctrlPeakSearchSettingsThreshold.Value.Value;
+            Settings.PeakSearch.Threshold = ctrlPeakSearchSettingsThreshold.Value.Value;
             Settings.PeakSearch.useSmoothing = ctrlPeakSearchSettingsUseSmoothing.IsChecked.Value;
             Settings.PeakSearch.SmoothingRadius = ctrlPeakSearchSettingsSmoothingRadius.Value.Value;
             Settings.PeakSearch.SmoothingIterations = ctrlPeakSearchSettingsSmoothingIterations.Value.Value;
@@ -889,7 +889,7 @@ namespace PeldaRa
             // the popup to close.
             if (e.Key == Key.Return)
             {
-                Settings.PeakSearch.Threshold = (double)ctrlPeakSearchSettingsThreshold.Value.Value;
+                Settings.PeakSearch.Threshold = ctrlPeakSearchSettingsThreshold.Value.Value;
                 SearchPeaks();
             }
         }

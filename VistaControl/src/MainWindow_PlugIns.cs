@@ -450,7 +450,7 @@ namespace PeldaRa
                         , System.Windows.Threading.DispatcherPriority.SystemIdle);
 
                 doc.Title = title;
-                return (IDocumentControl)doc.DocumentControl;
+                return doc.DocumentControl;
             }
             catch (Exception)
             {
@@ -752,8 +752,7 @@ namespace PeldaRa
         public Point GetScreenPosition(System.Windows.UIElement element)
         {
          Point myPoint = element.TranslatePoint(new Point(0,0),this);
-         Point ScreenPosition = PointToScreen(myPoint);
-         return ScreenPosition;
+         return PointToScreen(myPoint);
         }
 
         #region PlugIns

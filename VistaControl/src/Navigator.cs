@@ -155,7 +155,7 @@ namespace PeldaRa
                                     item.MouseRightButtonDown += new MouseButtonEventHandler(new_MouseRightButtonDown);
                                     item.ContextMenu = ItemContextMenu;
                                     node.Items.Add(item);
-                                    AddChilds((TreeViewItem)item, d.ChildDocuments);
+                                    AddChilds(item, d.ChildDocuments);
                                     break;
                                 case Document.DocType.Bitmap:
                                     // Width and height come from the first image and the count
@@ -170,7 +170,7 @@ namespace PeldaRa
                                     item.MouseRightButtonDown += new MouseButtonEventHandler(new_MouseRightButtonDown);
                                     item.ContextMenu = ItemContextMenu;
                                     node.Items.Add(item);
-                                    AddChilds((TreeViewItem)item, d.ChildDocuments);
+                                    AddChilds(item, d.ChildDocuments);
                                     break;
                                 case Document.DocType.Report:
                                     // Reports always show "Report"; their Label is not used here
@@ -181,7 +181,7 @@ namespace PeldaRa
                                     item.MouseRightButtonDown += new MouseButtonEventHandler(new_MouseRightButtonDown);
                                     item.ContextMenu = ItemContextMenu;
                                     node.Items.Add(item);
-                                    AddChilds((TreeViewItem)item, d.ChildDocuments);
+                                    AddChilds(item, d.ChildDocuments);
                                     break;
                             }
                         }
@@ -436,8 +436,7 @@ namespace PeldaRa
                 NavigatorItemTag tag = (NavigatorItemTag)item.Tag;
                 if (tag.Object != null)
                 {
-                    Document.DocumentFile file = tag.Object as Document.DocumentFile;
-                    return file;
+                    return tag.Object as Document.DocumentFile;
                 }
             }
             return null;
@@ -596,7 +595,7 @@ namespace PeldaRa
                     break;
                 case "rename":
                     WindowChangeName win = new WindowChangeName();
-                    win.Owner = (Window)Global.mainWindow;
+                    win.Owner = Global.mainWindow;
                     if (doc != null)
                     {
                         // Only the in-memory label changes; UpdateDocumentHeader then rebuilds the

@@ -59,7 +59,7 @@ namespace PeldaRa
                                                 // Formatted through the program's XML helper, so
                                                 // clients get the same number format the program
                                                 // uses in its files.
-                                                return Library.Tools.XML.DoubleToString((double)settingsUI.ExposureTimeInMilliseconds,false);
+                                                return Library.Tools.XML.DoubleToString(settingsUI.ExposureTimeInMilliseconds,false);
                                             case "useclosedshutter":
                                                 if (settingsUI.UseClosedShutter) 
                                                     return "1";
@@ -78,11 +78,11 @@ namespace PeldaRa
                                                 else
                                                     return "0";
                                             case "numframes":
-                                                return ((int)settingsUI.NoOfFrames).ToString();
+                                                return settingsUI.NoOfFrames.ToString();
                                             case "numframesdelay":
-                                                return Library.Tools.XML.DoubleToString((double)settingsUI.NoOfFramesTime,false);
+                                                return Library.Tools.XML.DoubleToString(settingsUI.NoOfFramesTime,false);
                                             case "numaccumulations":
-                                                return ((int)settingsUI.NoOfAccumulations).ToString();
+                                                return settingsUI.NoOfAccumulations.ToString();
                                             case "accumulationsinbackground":
                                                 if (settingsUI.AccumulationsInBackground)
                                                     return "1";
@@ -318,7 +318,7 @@ namespace PeldaRa
                                 parameters.exposureTimeMS = (double?)settingsUI.ExposureTimeInMilliseconds;
                                 parameters.useShutterClosed = (bool?)settingsUI.UseClosedShutter;
                                 // Always filled. Unlike the other fields, it is not nullable.
-                                parameters.isTriggerModeAvailable = (bool)acqControl.SelectedDetector.IsTriggerModeAvailable;
+                                parameters.isTriggerModeAvailable = acqControl.SelectedDetector.IsTriggerModeAvailable;
                                 parameters.useTriggerMode = (bool?)settingsUI.UseTriggerMode;
                                 parameters.Frames.noOfFrames = (int?)settingsUI.NoOfFrames;
                                 parameters.Frames.timeBetweenTwoFrames = (double?)settingsUI.NoOfFramesTime;

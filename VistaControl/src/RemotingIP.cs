@@ -238,13 +238,13 @@ namespace PeldaRa
                             case "setups":
                                 List<string> setups = GetSetups();
 
-                                TextWriter setrx = new StringWriter();
-                                Newtonsoft.Json.JsonSerializer settarjson = new Newtonsoft.Json.JsonSerializer();
-                                Newtonsoft.Json.JsonWriter setrxJson = new Newtonsoft.Json.JsonTextWriter(setrx);
+                                TextWriter textWriter = new StringWriter();
+                                Newtonsoft.Json.JsonSerializer jsonSerializer = new Newtonsoft.Json.JsonSerializer();
+                                Newtonsoft.Json.JsonWriter jsonWriter = new Newtonsoft.Json.JsonTextWriter(textWriter);
 
-                                settarjson.Serialize(setrxJson, setups);
-                                setrxJson.Close();
-                                server.SendLine(e.Client, setrx.ToString());
+                                jsonSerializer.Serialize(jsonWriter, setups);
+                                jsonWriter.Close();
+                                server.SendLine(e.Client, textWriter.ToString());
                                 break;
 
                             case "wavelength":
@@ -743,17 +743,17 @@ namespace PeldaRa
                             frame.yCalibLabel = acqControl.Document.yCalibration.GetAutoLabel();
                             if (acqControl.Document.yCalibration.Label == "")
                                 frame.yCalibLabel = "Counts";
-                            var setrxMinMax = acqControl.Document.Frames[frameNum].MinMax;
-                            frame.yCalibMinValue = setrxMinMax.MinValue;
-                            frame.yCalibMaxValue = setrxMinMax.MaxValue;
+                            var minMax = acqControl.Document.Frames[frameNum].MinMax;
+                            frame.yCalibMinValue = minMax.MinValue;
+                            frame.yCalibMaxValue = minMax.MaxValue;
 
-                            TextWriter setrx = new StringWriter();
-                            Newtonsoft.Json.JsonSerializer settarjson = new Newtonsoft.Json.JsonSerializer();
-                            Newtonsoft.Json.JsonWriter setrxJson = new Newtonsoft.Json.JsonTextWriter(setrx);
+                            TextWriter textWriter = new StringWriter();
+                            Newtonsoft.Json.JsonSerializer jsonSerializer = new Newtonsoft.Json.JsonSerializer();
+                            Newtonsoft.Json.JsonWriter jsonWriter = new Newtonsoft.Json.JsonTextWriter(textWriter);
 
-                            settarjson.Serialize(setrxJson, frame);
-                            setrxJson.Close();
-                            server.SendLine(e.Client, setrx.ToString());
+                            jsonSerializer.Serialize(jsonWriter, frame);
+                            jsonWriter.Close();
+                            server.SendLine(e.Client, textWriter.ToString());
                         }
                         catch (Exception ex)
                         {
@@ -779,13 +779,13 @@ namespace PeldaRa
 
                             docinfo.zDim = docControl.Document.zDim;
 
-                            TextWriter setrx = new StringWriter();
-                            Newtonsoft.Json.JsonSerializer settarjson = new Newtonsoft.Json.JsonSerializer();
-                            Newtonsoft.Json.JsonWriter setrxJson = new Newtonsoft.Json.JsonTextWriter(setrx);
+                            TextWriter textWriter = new StringWriter();
+                            Newtonsoft.Json.JsonSerializer jsonSerializer = new Newtonsoft.Json.JsonSerializer();
+                            Newtonsoft.Json.JsonWriter jsonWriter = new Newtonsoft.Json.JsonTextWriter(textWriter);
 
-                            settarjson.Serialize(setrxJson, docinfo);
-                            setrxJson.Close();
-                            server.SendLine(e.Client, setrx.ToString());
+                            jsonSerializer.Serialize(jsonWriter, docinfo);
+                            jsonWriter.Close();
+                            server.SendLine(e.Client, textWriter.ToString());
                         }
                         catch (Exception ex)
                         {
@@ -828,17 +828,17 @@ namespace PeldaRa
                             frame.yCalibLabel = docControl.Document.yCalibration.GetAutoLabel();
                             if (docControl.Document.yCalibration.Label == "")
                                 frame.yCalibLabel = "Counts";
-                            var setrxMinMax = docControl.Document.Frames[frameNum].MinMax;
-                            frame.yCalibMinValue = setrxMinMax.MinValue;
-                            frame.yCalibMaxValue = setrxMinMax.MaxValue;
+                            var minMax = docControl.Document.Frames[frameNum].MinMax;
+                            frame.yCalibMinValue = minMax.MinValue;
+                            frame.yCalibMaxValue = minMax.MaxValue;
 
-                            TextWriter setrx = new StringWriter();
-                            Newtonsoft.Json.JsonSerializer settarjson = new Newtonsoft.Json.JsonSerializer();
-                            Newtonsoft.Json.JsonWriter setrxJson = new Newtonsoft.Json.JsonTextWriter(setrx);
+                            TextWriter textWriter = new StringWriter();
+                            Newtonsoft.Json.JsonSerializer jsonSerializer = new Newtonsoft.Json.JsonSerializer();
+                            Newtonsoft.Json.JsonWriter jsonWriter = new Newtonsoft.Json.JsonTextWriter(textWriter);
 
-                            settarjson.Serialize(setrxJson, frame);
-                            setrxJson.Close();
-                            server.SendLine(e.Client, setrx.ToString());
+                            jsonSerializer.Serialize(jsonWriter, frame);
+                            jsonWriter.Close();
+                            server.SendLine(e.Client, textWriter.ToString());
                         }
                         break;
 
@@ -924,14 +924,14 @@ namespace PeldaRa
         {
             try
             {
-                TextWriter setrx = new StringWriter();
-                Newtonsoft.Json.JsonSerializer settarjson = new Newtonsoft.Json.JsonSerializer();
-                Newtonsoft.Json.JsonWriter setrxJson = new Newtonsoft.Json.JsonTextWriter(setrx);
+                TextWriter textWriter = new StringWriter();
+                Newtonsoft.Json.JsonSerializer jsonSerializer = new Newtonsoft.Json.JsonSerializer();
+                Newtonsoft.Json.JsonWriter jsonWriter = new Newtonsoft.Json.JsonTextWriter(textWriter);
 
-                settarjson.Serialize(setrxJson, obj);
-                setrxJson.Close();
+                jsonSerializer.Serialize(jsonWriter, obj);
+                jsonWriter.Close();
 
-                return setrx.ToString();
+                return textWriter.ToString();
             }
             catch (Exception)
             {

@@ -207,7 +207,7 @@ namespace PeldaRa
 
                         TextBox textBoxFilename = new TextBox();
                         textBoxFilename.Width = 200;
-                        textBoxFilename.Text = (string)param.Value;
+                        textBoxFilename.Text = param.Value;
                         panelFilename.Children.Add(textBoxFilename);
 
                         Button buttonFilename = new Button();

@@ -57,8 +57,7 @@ namespace PeldaRa.Windows {
                 TextReader textReader = new StringReader(xml);
                 JsonSerializer serializer = new JsonSerializer();
                 JsonReader jsonReader = new JsonTextReader(textReader);
-                var objectProvider = (PowerBoardCollectionSettings)serializer.Deserialize(jsonReader, typeof(PowerBoardCollectionSettings));
-                return objectProvider;
+                return (PowerBoardCollectionSettings)serializer.Deserialize(jsonReader, typeof(PowerBoardCollectionSettings));
             } 
             catch (Exception) {                
                 return null;
@@ -136,7 +135,7 @@ namespace PeldaRa.Windows {
         public void AddMotor(string id) {
             // The id can be a motor ID or a laser-safety ID, so both lookups are tried. An id that
             // matches neither adds nothing.
-            Motor motor = Global.application.Hardware.PowerBoards.GetMotorByCompleteID(id) as Motor;
+            Motor motor = Global.application.Hardware.PowerBoards.GetMotorByCompleteID(id);
             DeviceBase laserSafety = Global.application.Hardware.PowerBoards.GetDeviceByID(id.Replace("dev","").Replace(";lasersafety","")); //device needs ID without prefix
             
             //add new or filter double adds

@@ -216,13 +216,13 @@ namespace PeldaRa.Windows
                             ctrlRotarystagePos.Items.Add(_rotarystage.Settings.Names[i]);
                         }
                         //select current position and set control to that position
-                        double? wolteConvert = _rotarystage.GetPosition();
-                        if (wolteConvert != null)
+                        double? posRotary = _rotarystage.GetPosition();
+                        if (posRotary != null)
                         {
-                            ctrlRotarystageValue.Value = wolteConvert.Value;
+                            ctrlRotarystageValue.Value = posRotary.Value;
                             for (int i = 0; i < _rotarystage.Settings.Positions.Count; i++)
                             {
-                                if (_rotarystage.Settings.Positions[i] == wolteConvert)
+                                if (_rotarystage.Settings.Positions[i] == posRotary)
                                 {
                                     ctrlRotarystagePos.SelectedIndex = i;
                                     break;
@@ -410,10 +410,10 @@ namespace PeldaRa.Windows
             }
             else if (_rotarystage != null)
             {
-                double? volte = _rotarystage.GetPosition();
-                if (volte != null)
+                double? pos = _rotarystage.GetPosition();
+                if (pos != null)
                 {
-                    ctrlRotarystageValue.Value = volte.Value;
+                    ctrlRotarystageValue.Value = pos.Value;
                 }
 
             }

@@ -65,12 +65,12 @@ namespace VistaControl.Scripting
                         // The line is shifted by 6 so it counts from the inserted code. For
                         // example, "(8,5)" becomes line 2, column 5.
                         int lineposition = int.Parse(positions.First()) - 6;
-                        int cursoroposition = int.Parse(positions.Last());
+                        int cursorposition = int.Parse(positions.Last());
                         // Only the text after the last colon is kept. "(8,5): error CS1002: ;
                         // expected" gives "; expected".
                         string[] messages = message.Split(new char[] { ':' });
                         string messageString = messages.Last().TrimStart(new char[] { ' ' });
-                        results.Add(new CompilerResult() { LinePosition = lineposition, CursorPosition = cursoroposition, Message = messageString });
+                        results.Add(new CompilerResult() { LinePosition = lineposition, CursorPosition = cursorposition, Message = messageString });
 
                     }
                     catch (Exception)

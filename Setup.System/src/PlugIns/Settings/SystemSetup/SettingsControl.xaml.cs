@@ -484,7 +484,7 @@ namespace PeldaRa.PlugIns.Settings.SystemSetup {
     {
       if (Setup == null) return;
 
-      Setup.UseCustomSettings = (bool)cbCustomSettings.IsChecked;
+      Setup.UseCustomSettings = cbCustomSettings.IsChecked;
       // Stage panels are refreshed after the custom-settings flag changes, so they pick up the new
       // setting.
       foreach (SettingsSpec ss in stackStages.Children) ss.Update();

@@ -47,12 +47,12 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign.LightSources {
                 light.Wavelengths.Clear();
 
                 if (ctrlFixedWavelength.IsChecked.Value) {
-                    light.Wavelengths.Add((double)ctrlValue.Value);
+                    light.Wavelengths.Add(ctrlValue.Value);
                 } else {
                     // Every list item is expected to be a DoubleEditBox, because only the Add
                     // button and the reload below add items.
                     foreach (Controls.General.Editors.DoubleEditBox TB in ctrlValues.Items) {
-                        light.Wavelengths.Add((double)TB.Value);
+                        light.Wavelengths.Add(TB.Value);
                     }
                 }
 
@@ -82,7 +82,7 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign.LightSources {
             // switching modes. The fixed box keeps its old value if the list is empty.
             if (ctrlFixedWavelength.IsChecked.Value) {
                 if (light.Wavelengths.Count > 0) {
-                    ctrlValue.Value = (double)light.Wavelengths[0];
+                    ctrlValue.Value = light.Wavelengths[0];
                 }
             } else {
                 ctrlValues.Items.Clear();

@@ -102,7 +102,7 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign.Motor
             Hardware.ArduinoHardware.Motor obj = Hardware.ArduinoHardware.ArduinoHardware.GetMotorByHardwareID(HardwareID);
             if (obj == null) return;
 
-            ((Hardware.ArduinoHardware.ArduinoHardware)obj.parent).Open();
+            obj.parent.Open();
 
             // The button's Tag picks the command; a Tag other than "home" opens the connection but
             // sends nothing.

@@ -75,7 +75,7 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign.Motor
             Hardware.ArduinoHardware.Motor obj = Hardware.ArduinoHardware.ArduinoHardware.GetMotorByHardwareID(HardwareID);
             if (obj == null) return;
 
-            ((Hardware.ArduinoHardware.ArduinoHardware)obj.parent).Open();
+            obj.parent.Open();
             obj.SetPosition(ctrlPosition.Value);
         }
     }

@@ -24,13 +24,13 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign.Spectrometer
             {
                 stackPanelDemoMode.Visibility = System.Windows.Visibility.Visible;
                 stackBacklash.Visibility = System.Windows.Visibility.Visible;
-                stackDriveDrirection.Visibility = System.Windows.Visibility.Visible;
+                stackDriveDirection.Visibility = System.Windows.Visibility.Visible;
             }
             else
             {
                 stackPanelDemoMode.Visibility = System.Windows.Visibility.Collapsed;
                 stackBacklash.Visibility = System.Windows.Visibility.Collapsed;
-                stackDriveDrirection.Visibility = System.Windows.Visibility.Collapsed;
+                stackDriveDirection.Visibility = System.Windows.Visibility.Collapsed;
             }
 
             // Cleared first so a repeated Init does not list ports twice.
@@ -86,10 +86,10 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign.Spectrometer
             spectrometer.ComPortSpec = ctrlComPort.Text;
             spectrometer.DemoMode = ctrlDemoMode.IsChecked.Value;
             spectrometer.FocalLength = ctrlFocallength.Value;
-            spectrometer.InclusionAngle = (double)ctrlInclusionAngle.Value;
-            spectrometer.InclusionAngleAdditive = (double)ctrlInclusionAngleAdditive.Value;
-            spectrometer.PixelWidthExitFront = (double)ctrlPixelWidthExitFront.Value;
-            spectrometer.PixelWidthExitSide = (double)ctrlPixelWidthExitSide.Value;
+            spectrometer.InclusionAngle = ctrlInclusionAngle.Value;
+            spectrometer.InclusionAngleAdditive = ctrlInclusionAngleAdditive.Value;
+            spectrometer.PixelWidthExitFront = ctrlPixelWidthExitFront.Value;
+            spectrometer.PixelWidthExitSide = ctrlPixelWidthExitSide.Value;
 
             switch (ctrlBacklash.SelectedIndex)
             {

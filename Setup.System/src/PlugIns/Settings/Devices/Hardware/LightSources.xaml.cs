@@ -58,7 +58,7 @@ namespace PeldaRa.PlugIns.Settings.Devices.Hardware
 			return ctrlList.Items.Add(item);
 		}
 
-		private void ctrlList_SelctionChanged(object sender, SelectionChangedEventArgs e)
+		private void ctrlList_SelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
 			if (ctrlList.SelectedItem == null)
 				return;

@@ -70,7 +70,7 @@ namespace PeldaRa.PlugIns.Settings.Devices.Hardware
         /// Copies the selected spectrometer into the edit fields; nothing is written back until
         /// Accept Changes.
         /// </summary>
-        private void ctrlList_SelctionChanged(object sender, SelectionChangedEventArgs e)
+        private void ctrlList_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (ctrlList.SelectedItem == null) return;
 

@@ -41,7 +41,7 @@ namespace PeldaRa.PlugIns.Settings.SystemSetup.Controls.PowerBoard
 
             try
             {
-                this.ctrlName.Text = ((BRARARIO.Hardware.PowerBoard.Devices.Motor)motor).Name;
+                this.ctrlName.Text = motor.Name;
 
                 // The hardware ID is kept so AcceptChanges can find the matching designer item.
                 this.paramID = setupObject.GetParameter("HardwareID");
