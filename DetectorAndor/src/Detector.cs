@@ -1246,18 +1246,18 @@ namespace DetectorAndor
             int numberADChannels = 0;
             int amp = 0;
             int gainMax = 0;
-            int index = 0;
+            int bitDepth = 0;
             int numberOfSpeedsAvailable = 0;
             int bool_gainAvailable = 0;
             float hSSpeed = 0;
-            float found = 0;
+            float preAmpGain = 0;
             result = andor.GetNumberADChannels(ref numberADChannels);
             result = andor.GetNumberAmp(ref amp);
             result = andor.GetNumberPreAmpGains(ref gainMax);
             List<AD_Channel> lst3 = new List<AD_Channel>();
             for (int i = 0; i < numberADChannels; i++)
             {
-                andor.GetBitDepth(i, ref index);
+                andor.GetBitDepth(i, ref bitDepth);
                 for (int iamp = 0; iamp < amp; iamp++)
                 {
                     andor.GetNumberHSSpeeds(i, iamp, ref numberOfSpeedsAvailable);
@@ -1267,7 +1267,7 @@ namespace DetectorAndor
 
                         AD_Channel channel = new AD_Channel()
                         {
-                            BitDepth = index,
+                            BitDepth = bitDepth,
                             HSSpeed = hSSpeed,
                             GainMax=gainMax,
                             BIASValues=new int[gainMax]
@@ -1283,7 +1283,7 @@ namespace DetectorAndor
                         // queries inside the loop do not change the stored channel.
                         for (int k = 0; k < gainMax; k++)
                         {
-                            andor.GetPreAmpGain(k, ref found);
+                            andor.GetPreAmpGain(k, ref preAmpGain);
                           
                             andor.IsPreAmpGainAvailable(i, j, j, k, ref bool_gainAvailable); 
                         }
@@ -1364,10 +1364,10 @@ namespace DetectorAndor
             int pixelV = 0;
             andor.GetDetector(ref pixelH, ref pixelV);
             chip.Size = new Size(pixelH, pixelV);
-            float index1 = 0f;
-            float index2 = 0f;
-            andor.GetPixelSize(ref index1, ref index2);
-            chip.PixelSize = new Size(index1, index2);
+            float xSize = 0f;
+            float ySize = 0f;
+            andor.GetPixelSize(ref xSize, ref ySize);
+            chip.PixelSize = new Size(xSize, ySize);
             Logfile.AddString("andor_logfile.txt", string.Format("GetChipInfo() ({0}) - ok", handle));
             return chip;
         }

@@ -1271,8 +1271,7 @@ namespace DetectorAndor
         {
             // The DateTime constructor throws ArgumentOutOfRangeException if any field is out of
             // range, for example a month of 0 in an all-zero SYSTEMTIME.
-            DateTime temp = new DateTime(stime.wYear, stime.wMonth, stime.wDay, stime.wHour, stime.wMinute, stime.wSecond, stime.wMilliseconds);
-            return temp;
+            return new DateTime(stime.wYear, stime.wMonth, stime.wDay, stime.wHour, stime.wMinute, stime.wSecond, stime.wMilliseconds);
         }
 
         #region "Custom functions"

@@ -442,8 +442,7 @@ namespace DetectorGarrilia
         {
             get
             {
-                double val = Settings.General.ExposureTime;
-                return val;
+                return Settings.General.ExposureTime;
             }
             set
             {
@@ -656,7 +655,7 @@ namespace DetectorGarrilia
                     break;
             }
 
-            if (!wrapper.SetBinningMode((int)xBin, (int)yBin, ref statusMSG, this.handle)) throw new Exception("SetBinningMode: " + wrapper.GetErrorMessageString(statusMSG));
+            if (!wrapper.SetBinningMode(xBin, yBin, ref statusMSG, this.handle)) throw new Exception("SetBinningMode: " + wrapper.GetErrorMessageString(statusMSG));
 
             // Special mode records a single region with y from 0 to 0 and a bin of 1, matching the
             // one-line frame that AcquireSingleFrame builds.
@@ -780,7 +779,7 @@ namespace DetectorGarrilia
                 // a frame one line high.
                 if (this.Settings.ROI.Mode == RegionOfInterestMode.Special)
                 {
-                    var data1 = frame.GetLine((int)this.Settings.ROI.SpecialPosY - 1);
+                    var data1 = frame.GetLine(this.Settings.ROI.SpecialPosY - 1);
 
                     // The second line is added only if SpecialPosY < yDim, so that line
                     // SpecialPosY (0-based) exists. When SpecialPosY is the last line, the single
@@ -788,7 +787,7 @@ namespace DetectorGarrilia
                     if (this.Settings.ROI.SpecialPosBinY == 2 && this.Settings.ROI.SpecialPosY < frame.yDim)
                     {
 
-                        var data2 = frame.GetLine((int)this.Settings.ROI.SpecialPosY);
+                        var data2 = frame.GetLine(this.Settings.ROI.SpecialPosY);
                         for (int i = 0; i < data1.Length; i++)
                         {
                             data1[i] += data2[i];
@@ -858,7 +857,7 @@ namespace DetectorGarrilia
             res.AddItem("Pixel_Size", XML.DoubleToString((double)GetParameterValue(eParameters.PropertyXPixelSize, 0.0), false) + ";" + XML.DoubleToString((double)GetParameterValue(eParameters.PropertyYPixelSize, 0.0), false), true);
             if (this.IsParameterAvailable(eParameters.PropertyTemperature)) res.AddItem("Detector_Temperature", XML.DoubleToString((double)GetParameterValue(eParameters.PropertyTemperature, "0.00"), false), true);
 
-            res.AddItem("Exposure_Time_(ms)", XML.DoubleToString((double)this.Settings.General.ExposureTime, false), true);
+            res.AddItem("Exposure_Time_(ms)", XML.DoubleToString(this.Settings.General.ExposureTime, false), true);
             res.AddItem("No_of_Accumulations", this.Settings.General.NumberOfAccumulations.ToString(), true);
             res.AddItem("Calc_Average", this.Settings.General.AccumulationsCalcAverage.ToString(), true);
             res.AddItem("No_of_Frames", this.Settings.General.NumberOfFrames.ToString(), true);

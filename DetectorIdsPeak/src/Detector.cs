@@ -1434,10 +1434,10 @@ namespace DetectorIdsPeak
                         // times the factor.
                         int indx = yy * Settings.Subsampling * stride + xx * Settings.Subsampling * 4;
                         int indxDst = yy * strideSubsampling + xx * 4;
-                        dst[indxDst++] = (byte)rbg[indx++];
-                        dst[indxDst++] = (byte)rbg[indx++];
-                        dst[indxDst++] = (byte)rbg[indx++];
-                        dst[indxDst] = (byte)rbg[indx];
+                        dst[indxDst++] = rbg[indx++];
+                        dst[indxDst++] = rbg[indx++];
+                        dst[indxDst++] = rbg[indx++];
+                        dst[indxDst] = rbg[indx];
                     }
                 }
                 width = w;
@@ -1459,7 +1459,7 @@ namespace DetectorIdsPeak
                 UInt32 G = rbg[indx1++];
                 UInt32 R = rbg[indx1++];
                 indx1 += 1;
-                UInt32 color =  (UInt32)B | ((UInt32)G << 8) | ((UInt32)R << 16);
+                UInt32 color =  B | (G << 8) | (R << 16);
                 frame.SetValueAt(xx, yy, color);
                 xx++;
                 // Pixels are laid out row-major across frame.xDim, which must equal the width

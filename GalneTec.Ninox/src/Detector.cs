@@ -56,11 +56,11 @@ namespace GalneTec.Ninox
             AddParameter(eParameters.PropertyXPixelSize, "Pixel-Size in µm", 15.0);
             AddParameter(eParameters.PropertyYPixelSize, "Pixel-Size in µm", 15.0);
             AddParameter(eParameters.ExposureTimeMilliseconds, "Exposure Time in Milliseconds", 0.0);
-            AddParameter(eParameters.ExposureNoOfFrames, "No Of Frames", (Int32)1);
+            AddParameter(eParameters.ExposureNoOfFrames, "No Of Frames", 1);
             AddParameter(eParameters.ExposureNoOfFramesDelayTimeDisplay, "Time from one to the other frame", 0.0);
             AddParameter(eParameters.ExposureNoOfFramesDelayTimeDisplayUnit, "Time Unit for delay", "msec");
             AddParameter(eParameters.ExposureNoOfFramesDelayTimeMilliSeconds, "Time from one to the other frame in Milliseconds", 0.0);
-            AddParameter(eParameters.ExposureNoOfAccumulations, "No Of Accumulations", (Int32)1);
+            AddParameter(eParameters.ExposureNoOfAccumulations, "No Of Accumulations", 1);
             AddParameter(eParameters.ExposureAccumulationInBackground, "Accumulations in Background", false);
             AddParameter(eParameters.ExposureAccumulationsCalcAverage, "Calc average if Accumulations are used", false);
             AddParameter(eParameters.ExposureRegionOfInterests, "Region of Interests", new List<RegionDefinition>());
@@ -389,11 +389,11 @@ namespace GalneTec.Ninox
 
                     // x2 and y2 are inclusive, so one is added for the read end. Any count other
                     // than width x height throws and ends in the catch.
-                    Int32 width = (Int32)roi.WidthRaw; 
-                    Int32 height = (Int32)roi.HeightRaw;
+                    Int32 width = roi.WidthRaw; 
+                    Int32 height = roi.HeightRaw;
                     frame = new Frame(width,height);
                     UInt16[] buf = new UInt16[width * height];
-                    Int32 cnt = Raptor.Ninox.Pxd_readushort(deviceID, 1, roi.x1, roi.y1, roi.x2 + 1, roi.y2 + 1, buf, (Int32)buf.Length, "Grey");
+                    Int32 cnt = Raptor.Ninox.Pxd_readushort(deviceID, 1, roi.x1, roi.y1, roi.x2 + 1, roi.y2 + 1, buf, buf.Length, "Grey");
                     if (cnt != width * height)
                         throw new Exception();
 
@@ -573,11 +573,11 @@ namespace GalneTec.Ninox
             detector.AddItem("Serialnumber", SerialNumber, true);
 
             detector.AddItem("Detector_Size", XML.PointToString(new Point(Size.Width, Size.Height)), true);
-            detector.AddItem("Pixel_Size", XML.DoubleToString((Double)GetParameterValue(eParameters.PropertyXPixelSize, (double)0.0), false) +
-                ";" + XML.DoubleToString((Double)GetParameterValue(eParameters.PropertyYPixelSize, (double)0.0), false), true);
+            detector.AddItem("Pixel_Size", XML.DoubleToString((Double)GetParameterValue(eParameters.PropertyXPixelSize, 0.0), false) +
+                ";" + XML.DoubleToString((Double)GetParameterValue(eParameters.PropertyYPixelSize, 0.0), false), true);
             if (IsParameterAvailable(eParameters.ExposureTimeMilliseconds))
             {
-                detector.AddItem("Exposure_Time_(ms)", XML.DoubleToString((Double)GetParameterValue(eParameters.ExposureTimeMilliseconds, (double)0.0), false), true);
+                detector.AddItem("Exposure_Time_(ms)", XML.DoubleToString((Double)GetParameterValue(eParameters.ExposureTimeMilliseconds, 0.0), false), true);
             }
             return detector;
         }

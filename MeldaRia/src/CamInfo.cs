@@ -85,7 +85,7 @@ namespace MeldaRia
                 // division, so 264 rows with a bin of 5 gives 52.
                 if (YBin == 0)
                     return 0;
-                else if (YBin == 128)
+                else if (YBin == (int)RoiYBinnings.FVB)
                     return 1;
                 else
                     return YDim / YBin;

@@ -209,7 +209,7 @@ namespace Detector.PicoHarp300
                         if (Settings.ModeIndex == 0)
                             return AcquireHistogram();
                         else
-                            return AquireTTTRMode();
+                            return AcquireTTTRMode();
                     }
                     else
                         return null;
@@ -262,15 +262,15 @@ namespace Detector.PicoHarp300
                         doLoop = false;
                 }
                 retcode = wrapper.PH_StopMeas(deviceIndex);
-                Frame res = new Frame(65536, 1);
-                uint[] histogram = new uint[65536];
+                Frame res = new Frame(wrapper.HISTCHA, 1);
+                uint[] histogram = new uint[wrapper.HISTCHA];
 
                 // A count rate in counts per second gives the period in microseconds. For example,
                 // a rate of 1e7 gives 0.1 µs, and the axis ends at 100 ns. A rate of 0 makes this
                 // infinity, not an exception.
                 double StopAtInSec = ((1.0 / countrate) * 1E6);
                 int length = (int)(StopAtInSec * 1000.0 / Settings.AcqResolutionInPS);
-                length = 65536;
+                length = wrapper.HISTCHA;
                 res = new Frame(length, 1);
                 histogram = new uint[length];
 
@@ -296,7 +296,7 @@ namespace Detector.PicoHarp300
         /// TTTR mode: drain the FIFO into buffers until the measurement reports done, then decode
         /// them as T2 (ModeIndex 1) or T3 (ModeIndex 2).
         /// </summary>
-        public Frame AquireTTTRMode()
+        public Frame AcquireTTTRMode()
         {
             bool debug = Global.application.UserLevel == PlugInSystem.UserLevels.Developer;
             int retcode = 0;
@@ -338,8 +338,8 @@ namespace Detector.PicoHarp300
                     }
                     // A new buffer is needed every pass because the list keeps the reference.
                     // Slots past nactual stay zero, and the decoders skip zero words.
-                    UInt32[] buffer = new UInt32[131072];
-                    retcode = wrapper.PH_ReadFiFo(deviceIndex, buffer, 131072, ref nactual);
+                    UInt32[] buffer = new UInt32[wrapper.TTREADMAX];
+                    retcode = wrapper.PH_ReadFiFo(deviceIndex, buffer, wrapper.TTREADMAX, ref nactual);
                     if (retcode < 0)
                     {
                         throw new Exception("Aquisition ReadFiFo Error (PH_ReadFiFo): ");

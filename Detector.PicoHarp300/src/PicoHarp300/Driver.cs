@@ -53,49 +53,49 @@ namespace Detector.PicoHarp300
         /// </summary>
         public override void GetAvailableDetectors()
         {
-            foreach (Detector detector11 in base.Detectors)
+            foreach (Detector detector in base.Detectors)
             {
-                detector11.Close();
+                detector.Close();
             }
             base.Detectors.Clear();
             try
             {
                 // Probes every index from 0 to 7, the same count as wrapper.MAXDEVNUM; an index
                 // with no unit fails Open and is skipped.
-                for (int devidx13 = 0; devidx13 < 8; devidx13++)
+                for (int devidx = 0; devidx < wrapper.MAXDEVNUM; devidx++)
                 {
-                    Detector detector14 = new Detector
+                    Detector detector = new Detector
                     {
                         Parent = this,
-                        deviceIndex = devidx13
+                        deviceIndex = devidx
                     };
-                    if (detector14.Open())
+                    if (detector.Open())
                     {
-                        detector14.DisplayName = detector14.Name;
-                        base.Detectors.Add(detector14);
-                        DetectorBase detector15 = null;
+                        detector.DisplayName = detector.Name;
+                        base.Detectors.Add(detector);
+                        DetectorBase existingDetector = null;
                         // Matching is by Name only; the first configured detector with the same
                         // name wins, and a unit with no match keeps its own name as display name.
-                        foreach (DetectorBase detector9 in base.Application.Hardware.Detectors)
+                        foreach (DetectorBase configuredDetector in base.Application.Hardware.Detectors)
                         {
-                            if (detector9.Name == detector14.Name)
+                            if (configuredDetector.Name == detector.Name)
                             {
-                                detector15 = detector9;
+                                existingDetector = configuredDetector;
                                 break;
                             }
                         }
-                        if (detector15 != null)
+                        if (existingDetector != null)
                         {
                             // Copies identity and usage from the configured entry so the found
                             // unit carries the same GUID and setup as the hardware already
                             // configured.
-                            detector14.GUID = detector15.GUID;
-                            detector14.DriverName = detector15.DriverName;
-                            detector14.SerialNumber = detector15.SerialNumber;
-                            detector14.DetectorType = detector15.DetectorType;
-                            detector14.Size = detector15.Size;
-                            detector14.Usage = detector15.Usage;
-                            detector14.DisplayName = detector15.DisplayName;
+                            detector.GUID = existingDetector.GUID;
+                            detector.DriverName = existingDetector.DriverName;
+                            detector.SerialNumber = existingDetector.SerialNumber;
+                            detector.DetectorType = existingDetector.DetectorType;
+                            detector.Size = existingDetector.Size;
+                            detector.Usage = existingDetector.Usage;
+                            detector.DisplayName = existingDetector.DisplayName;
                         }
                     }
                 }
@@ -112,11 +112,11 @@ namespace Detector.PicoHarp300
         /// </summary>
         public override void SearchDetectors()
         {
-            foreach (Detector detector10 in base.Detectors)
+            foreach (Detector detector in base.Detectors)
             {
-                if (detector10.Open())
+                if (detector.Open())
                 {
-                    detector10.SaveSettings();
+                    detector.SaveSettings();
                 }
             }
         }

@@ -102,9 +102,9 @@ namespace Detector.PicoHarp300
 
             ctrlChannelSelection.SelectedIndex = this.detector.Settings.T2ModeSettings.ActiveChannelIndex;
             ctrlTTTRReduceData.IsChecked = this.detector.Settings.T2ModeSettings.ReduceDataTo1Period;
-            // Raises ctrlDetecorMode_SelectionChanged, which stores the mode and shows the channel
+            // Raises ctrlDetectorMode_SelectionChanged, which stores the mode and shows the channel
             // and standard-mode panels, because index 0 makes them visible.
-            ctrlDetecorMode.SelectedIndex = 0;
+            ctrlDetectorMode.SelectedIndex = 0;
             return true;
         }
 
@@ -419,11 +419,11 @@ namespace Detector.PicoHarp300
             detector.Settings.T2ModeSettings.ActiveChannelIndex = ctrlChannelSelection.SelectedIndex;
         }
 
-        private void ctrlDetecorMode_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void ctrlDetectorMode_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            detector.Settings.DetecorModeIndex = ctrlDetecorMode.SelectedIndex;
+            detector.Settings.DetecorModeIndex = ctrlDetectorMode.SelectedIndex;
             // The sync, channel 1 and standard-mode panels are shown only in detector mode 0.
-            Visibility visibility = ctrlDetecorMode.SelectedIndex == 0 ? Visibility.Visible : Visibility.Collapsed;
+            Visibility visibility = ctrlDetectorMode.SelectedIndex == 0 ? Visibility.Visible : Visibility.Collapsed;
             stackSyncChannel.Visibility = visibility;
             stackChannel1.Visibility = visibility;
             stackStandardMode.Visibility = visibility;

@@ -320,7 +320,7 @@ namespace Detector
     {
       // start continious acquisition
       if (this.cycleBufferMode != CycleBufferMode.NONE)
-        return PvCam32.Exp_StartContinious(this.handle, this.buffer, (uint)this.bufferSize);
+        return PvCam32.Exp_StartContinious(this.handle, this.buffer, this.bufferSize);
 
       return true;
     }
@@ -1409,9 +1409,9 @@ namespace Detector
         {
           foreach (RegionDefinition roi in this.usedROIs)
           {
-            int dataLenghtWord = (int)roi.DataLengthRaw / 2;
-            ushort[] outFrame = new ushort[dataLenghtWord];
-            for (int i = 0; i < dataLenghtWord; i++)
+            int dataLengthWord = (int)roi.DataLengthRaw / 2;
+            ushort[] outFrame = new ushort[dataLengthWord];
+            for (int i = 0; i < dataLengthWord; i++)
               outFrame[i] = (ushort)this.random.Next(400, 800);
 
             output.Add(outFrame);
@@ -1421,9 +1421,9 @@ namespace Detector
         {
           foreach (RegionDefinition roi in this.usedROIs)
           {
-            int dataLenghtWord = (int)roi.DataLength / 2;
-            ushort[] outFrame = new ushort[dataLenghtWord];
-            for (int i = 0; i < dataLenghtWord; i++)
+            int dataLengthWord = (int)roi.DataLength / 2;
+            ushort[] outFrame = new ushort[dataLengthWord];
+            for (int i = 0; i < dataLengthWord; i++)
               outFrame[i] = (ushort)this.random.Next(400, 800);
 
             output.Add(outFrame);

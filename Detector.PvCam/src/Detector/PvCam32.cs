@@ -878,7 +878,7 @@ namespace Detector
                     double val64d ;
                     result = pl_get_param(handle, (UInt32)id, attr_id, &val64d);
                     if (result)
-                        return (Double)val64d;
+                        return val64d;
                     return (Double)0;
                 
                 // On success an enum value comes back as a boxed Double. On failure it comes back
@@ -888,7 +888,7 @@ namespace Detector
                     result = pl_get_param(handle, (UInt32)id, attr_id, &enumVal32);
                     if (result)
                         return (Double)enumVal32;
-                    return (int)0;
+                    return 0;
 
                 // A boolean parameter is returned as a boxed bool, not a Double, and false on
                 // failure.

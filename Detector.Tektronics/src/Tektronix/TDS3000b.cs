@@ -31,7 +31,7 @@ namespace Tektronix
         List<HtmlAgilityPack.HtmlNode> nodes;
         public bool useHTML = false;
         internal Detector.Client client = new Detector.Client();
-        public int TimimgDelay = 0;
+        public int TimingDelay = 0;
 
         public TDS3000b()
         {
@@ -302,7 +302,7 @@ namespace Tektronix
             try
             {
                 SendCommand("ACQUIRE:STATE RUN");
-                Wait(TimimgDelay);
+                Wait(TimingDelay);
                 // The curve arrives as comma-separated ASCII because both connection paths set
                 // DAT:ENC ASCII. Fields that fail to parse stay 0.
                 string[] s = SendCommandWithResult("CURVe?").Split(',');

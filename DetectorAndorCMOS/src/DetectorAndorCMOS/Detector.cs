@@ -633,8 +633,8 @@ namespace DetectorAndorCMOS
 
             // Exposure is written again after the region and readout changes, since those can
             // narrow the allowed exposure range.
-            bool ttt = this.Properties.FeatureExposureTime.SetValue(handle, usedSettings.General.ExposureTime / 1000.0);
-            double? bbb = this.Properties.FeatureExposureTime.GetValue(handle);
+            bool exposureTimeSet = this.Properties.FeatureExposureTime.SetValue(handle, usedSettings.General.ExposureTime / 1000.0);
+            double? exposureTimeRead = this.Properties.FeatureExposureTime.GetValue(handle);
             SetParameterValue(eParameters.ExposureRegionOfInterests, checkedRegions);
             SetParameterValue(eParameters.DataUseSoftwareBinning, usedSettings.ROI.UseSoftwareBinning);
             SetParameterValue(eParameters.DataAcquisitionMode, usedSettings.ROI.AcquisitionMode);

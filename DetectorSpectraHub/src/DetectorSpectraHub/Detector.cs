@@ -134,7 +134,7 @@ namespace DetectorSpectraHub
             }
             catch (Exception e)
             {
-                string bla = e.Message;
+                string message = e.Message;
                 return "not available";
             }
         }
@@ -154,7 +154,7 @@ namespace DetectorSpectraHub
             }
             catch (Exception e)
             {
-                string bla = e.Message;
+                string message = e.Message;
                 return "not available";
             }
         }
@@ -814,7 +814,7 @@ namespace DetectorSpectraHub
                 ((SettingsControl)SettingsControl).ctrlScanningChart.Update();
                 if (((SettingsControl)SettingsControl).ctrlScanningChart.Series.Count == 0) return;
 
-                LineChartSerie serie = ((SettingsControl)SettingsControl).ctrlScanningChart.Series.First() as LineChartSerie;
+                LineChartSerie serie = ((SettingsControl)SettingsControl).ctrlScanningChart.Series.First();
 
                 // Starts from the lowest double so any measured value, negative ones included,
                 // becomes the maximum.
@@ -847,18 +847,18 @@ namespace DetectorSpectraHub
             AddParameter(eParameters.PropertyYPixelSize, "Pixel-Size in µm", (double)1);
             AddParameter(eParameters.ExposureTimeMilliseconds, "Exposure Time in Milliseconds", (double)0);
 
-            AddParameter(eParameters.ExposureNoOfFrames, "No Of Frames", (int)1);
+            AddParameter(eParameters.ExposureNoOfFrames, "No Of Frames", 1);
             AddParameter(eParameters.ExposureNoOfFramesDelayTimeDisplay, "Time from one to the other frame", (double)0);
             AddParameter(eParameters.ExposureNoOfFramesDelayTimeDisplayUnit, "Time Unit for delay", "msec");
             AddParameter(eParameters.ExposureNoOfFramesDelayTimeMilliSeconds, "Time from one to the other frame in Milliseconds", (double)1);
 
-            AddParameter(eParameters.ExposureNoOfAccumulations, "No Of Accumulations", (int)1);
-            AddParameter(eParameters.ExposureAccumulationInBackground, "Accumulations in Background", (bool)false);
+            AddParameter(eParameters.ExposureNoOfAccumulations, "No Of Accumulations", 1);
+            AddParameter(eParameters.ExposureAccumulationInBackground, "Accumulations in Background", false);
             AddParameter(eParameters.ExposureRegionOfInterests, "Region of Interests", new List<RegionDefinition>());
 
             //not stored in Settings atm
-            AddParameter(eParameters.SpectraHubHighVoltage, "High Voltage", (int)400);
-            AddParameter(eParameters.SpectraHubUseHighVoltage, "Use High Voltage", (bool)false);
+            AddParameter(eParameters.SpectraHubHighVoltage, "High Voltage", 400);
+            AddParameter(eParameters.SpectraHubUseHighVoltage, "Use High Voltage", false);
 
         }
 

@@ -474,7 +474,7 @@ namespace DetectorSyvator {
                     if (Settings.Flatfield.isEnabled && rgbValuesFlatfield!= null && (rgbValuesFlatfield.Length == imageArray.Length) &&minValueFlatfield>0) {
                         Parallel.For(0, imageArray.Length, i => {
                             int temp = imageArray[i];
-                            double tempFlat = rgbValuesFlatfield[i]  / (double)maxValueFlatfield;
+                            double tempFlat = rgbValuesFlatfield[i]  / maxValueFlatfield;
                             temp = (int)(temp / tempFlat);
                             imageArray[i] = (byte)Math.Min(temp,255);
                         });
@@ -537,9 +537,9 @@ namespace DetectorSyvator {
 
             // These blocks are released by memory.FreeAll in Abort, together with the frame
             // buffer.
-            int* widths = (int*)(IntPtr)memory.Allocate(sizeof(int*) * num);
-            int* heights = (int*)(IntPtr)memory.Allocate(sizeof(int*) * num);
-            int* types = (int*)(IntPtr)memory.Allocate(sizeof(int*) * num);
+            int* widths = (int*)memory.Allocate(sizeof(int*) * num);
+            int* heights = (int*)memory.Allocate(sizeof(int*) * num);
+            int* types = (int*)memory.Allocate(sizeof(int*) * num);
 
             Syvator.GetBinningList(Handle, widths, heights);
             Syvator.GetBinningType(Handle, types);
@@ -579,7 +579,7 @@ namespace DetectorSyvator {
 
             //RGB Gain Values
             int gainCount = Syvator.GetGainCount(Handle);
-            float* gainList = (float*)(IntPtr)memory.Allocate(sizeof(float*) * gainCount);
+            float* gainList = (float*)memory.Allocate(sizeof(float*) * gainCount);
 
             // The stored gain list is replaced only when the camera returns one.
             if (Syvator.GetGainList(Handle, gainList)) {
@@ -696,7 +696,7 @@ namespace DetectorSyvator {
 
             // E.g. 1280 x 1024 colour: 1280 * 1024 * 1 * 3 = 3,932,160 bytes.
             bufferSize = (int)activeBinning.Size.Width * (int)activeBinning.Size.Height * bytes * pixelSize;
-            buffer = (byte*)(IntPtr)memory.Allocate((int)bufferSize);
+            buffer = (byte*)memory.Allocate(bufferSize);
 
             //Exposure
             float time = (float)Settings.ExposureTime.Value; 
@@ -821,7 +821,7 @@ namespace DetectorSyvator {
                         uint B = b[index++];
                         // Packs the three bytes into one value with the first byte lowest; e.g.
                         // 0x10, 0x20, 0x30 gives 0x302010.
-                        uint value = R | ((uint)G << 8) | ((uint)B << 16);
+                        uint value = R | (G << 8) | (B << 16);
                         frame.SetValueAt(xPos, yPos, value);
 
                         xPos++;
@@ -884,8 +884,8 @@ namespace DetectorSyvator {
                 heightFlatfield = (int)height;
 
                 PeldaRa.Document.Document doc = PeldaRa.Document.Document.FromBinaryFile(Settings.Flatfield.Filename);
-                BitmapSource orgBitmpaSource = doc.FirstFrame.ToBitmapSource(doc.ColorMode, 0, doc.FirstFrame.MaxValue);
-                BitmapSource newBitmapSource = Bitmaps.Resize(orgBitmpaSource, width, height);
+                BitmapSource orgBitmapSource = doc.FirstFrame.ToBitmapSource(doc.ColorMode, 0, doc.FirstFrame.MaxValue);
+                BitmapSource newBitmapSource = Bitmaps.Resize(orgBitmapSource, width, height);
                 
                 newBitmapSource = PeldaRa.Library.Tools.Bitmaps.ConvertPixelFormat(newBitmapSource, System.Windows.Media.PixelFormats.Bgr24);
                 int bytesPerPixel = (newBitmapSource.PixelWidth * 3);
@@ -948,27 +948,27 @@ namespace DetectorSyvator {
             if (Detectors.Count > 0)
                 return;
 
-            IntPtr newHandel = IntPtr.Zero;
+            IntPtr newHandle = IntPtr.Zero;
             Detectors.Clear();
 
 
             try {
                 int newCounter = 0;
                 // FindCamera returns one new handle per call until it returns IntPtr.Zero.
-                while (((newHandel = Syvator.FindCamera()) != IntPtr.Zero)) {
+                while (((newHandle = Syvator.FindCamera()) != IntPtr.Zero)) {
                     Detector det = new Detector();
                     // The name depends on the order of discovery. It is used for the settings file
                     // and for matching the hardware list.
                     det.Name = "MotiCam_" + newCounter.ToString();
                     Logfile.AddString(System.Reflection.Assembly.GetExecutingAssembly().Location.Replace(".dll", ".logfile"), "Syvator.SearchDetectors.Found: " + det.Name);
 
-                    var type = Syvator.GetType(newHandel);
+                    var type = Syvator.GetType(newHandle);
                     // The type is set only when the enum name splits into exactly three parts.
                     string[] s = type.ToString().Split('_');
                     if (s.Length == 3)
                         det.Type = s[2];
 
-                    det.Handle = newHandel;
+                    det.Handle = newHandle;
                     det.Parent = this;
 
                     Detectors.Add(det);

@@ -114,7 +114,7 @@ namespace Raptor
         /// Factory calibration as read by SerialGetManufacturersData. The DAC points scale the TEC
         /// set point, and the ADC points scale the sensor temperature.
         /// </summary>
-        public struct ManufacurersData
+        public struct ManufacturersData
         {
             public Int32 Serialnumber;
             public DateTime BuildDate;
@@ -128,7 +128,7 @@ namespace Raptor
         public struct SystemState
         {
             public Boolean FPGA_IsHeldInReset;
-            public Boolean FPGA_BootedSuccesfully;
+            public Boolean FPGA_BootedSuccessfully;
             public Boolean CommandAckEnabled;
             public Boolean CheckSumModeEnabled;
         }
@@ -270,7 +270,7 @@ namespace Raptor
             try
             {
                 // Calibration is read through the same unitmap the caller passed.
-                ManufacurersData? md = SerialGetManufacturersData(unitmap);
+                ManufacturersData? md = SerialGetManufacturersData(unitmap);
                 if (!md.HasValue) throw new System.Exception();
                 double cal0p = md.Value.DACcal0Point;
                 double cal40p = md.Value.DACcal40Point;
@@ -384,7 +384,7 @@ namespace Raptor
                 // This flag is inverted: bit 0x02 set means the FPGA is not held in reset. The
                 // write side in SerialSetSystemState uses bit 0x01 instead.
                 ss.FPGA_IsHeldInReset = ((response[0] & 0x02) != 0) ? false : true;
-                ss.FPGA_BootedSuccesfully = ((response[0] & 0x04) == 0) ? false : true;
+                ss.FPGA_BootedSuccessfully = ((response[0] & 0x04) == 0) ? false : true;
                 ss.CommandAckEnabled = ((response[0] & 0x10) == 0) ? false : true;
                 ss.CheckSumModeEnabled = ((response[0] & 0x40) == 0) ? false : true;
                 return ss;
@@ -459,7 +459,7 @@ namespace Raptor
         {
             try
             {
-                ManufacurersData? md = SerialGetManufacturersData(unitmap);
+                ManufacturersData? md = SerialGetManufacturersData(unitmap);
                 if (!md.HasValue) return double.NaN;
                 ulong val = 0;
                 byte[] valarray = new byte[2];
@@ -561,7 +561,7 @@ namespace Raptor
         {
             // Calibration is read through the caller's unitmap. A failed read gives NaN before any
             // temperature register is queried.
-            ManufacurersData? md = SerialGetManufacturersData(unitmap);
+            ManufacturersData? md = SerialGetManufacturersData(unitmap);
             if (!md.HasValue) return double.NaN;
             byte[] response1 = SerialSendReceive(unitmap, new byte[] { (byte)'S', 0x01, (byte)0x03, (byte)0x01, (byte)0x05, (byte)0x6e, (byte)'P' });
             byte[] response2 = SerialSendReceive(unitmap, new byte[] { (byte)'S', 0x01, (byte)0x03, (byte)0x01, (byte)0x05, (byte)0x6f, (byte)'P' });
@@ -628,14 +628,14 @@ namespace Raptor
                 return null;
             }
         }
-        public static ManufacurersData? SerialGetManufacturersData(Int32 unitmap)
+        public static ManufacturersData? SerialGetManufacturersData(Int32 unitmap)
         {
             byte[] response = SerialSendReceive(unitmap, new byte[] { (byte)'S', 0x05, (byte)0x05, (byte)0x14, (byte)0x03, (byte)0x00,
                         (byte)0x00, (byte)0x00, (byte)'P' });
             // Only a null reply is handled. A short reply throws IndexOutOfRangeException, and an
             // invalid day or month throws from DateTime, so callers may see exceptions.
             if (response == null) return null;
-            ManufacurersData md = new ManufacurersData()
+            ManufacturersData md = new ManufacturersData()
             {
                 Serialnumber = ((response[1] << 8) + response[0]),
                 BuildDate = new DateTime((response[4] + 2000), response[3], response[2]),

@@ -231,7 +231,7 @@ namespace Detector.Tektronics
             Frame result = null;
 
             // Fractional delays are truncated to whole units.
-            oszi.TimimgDelay = (int)Settings.TimimgDelay;
+            oszi.TimingDelay = (int)Settings.TimimgDelay;
 
             double[] waveform = oszi.GetWaveform();
 

@@ -93,7 +93,7 @@ namespace Detector.Tektronics
 
                 Detectors.Add(detector);
 
-                DetectorBase exsistingDetector = null;
+                DetectorBase existingDetector = null;
 
                 // Matched by name against detectors the host already knows, so GUID, usage and
                 // display name carry over and saved configurations still refer to it.
@@ -101,20 +101,20 @@ namespace Detector.Tektronics
                 {
                     if(d.Name==detector.Name)
                     {
-                        exsistingDetector = d;
+                        existingDetector = d;
                         break;
                     }
                 }
 
-                if(exsistingDetector!=null)
+                if(existingDetector!=null)
                 {
-                    detector.GUID = exsistingDetector.GUID;
-                    detector.DriverName = exsistingDetector.DriverName;
-                    detector.SerialNumber = exsistingDetector.SerialNumber;
-                    detector.DetectorType = exsistingDetector.DetectorType;
-                    detector.Size = exsistingDetector.Size;
-                    detector.Usage = exsistingDetector.Usage;
-                    detector.DisplayName = exsistingDetector.DisplayName;
+                    detector.GUID = existingDetector.GUID;
+                    detector.DriverName = existingDetector.DriverName;
+                    detector.SerialNumber = existingDetector.SerialNumber;
+                    detector.DetectorType = existingDetector.DetectorType;
+                    detector.Size = existingDetector.Size;
+                    detector.Usage = existingDetector.Usage;
+                    detector.DisplayName = existingDetector.DisplayName;
                 }
 
             }

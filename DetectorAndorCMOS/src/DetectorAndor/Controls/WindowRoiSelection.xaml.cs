@@ -66,7 +66,7 @@ namespace DetectorAndor.Controls
             MinMax minmax = frame.MinMax;
 
             // Find first and last row that contains values above threshold
-            List<MinMax> squezed = new List<MinMax>();
+            List<MinMax> squeezed = new List<MinMax>();
             // The threshold is a fraction of the frame maximum: with a peak of 4000 and a slider
             // at 0.5, a row qualifies when any pixel reaches 2000.
             double threshold = ctrlSpectroscopyThreshold.Value;

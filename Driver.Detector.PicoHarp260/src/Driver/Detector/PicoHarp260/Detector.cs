@@ -58,7 +58,7 @@ namespace Driver.Detector.PicoHarp260
             public static ValueT2 FromBinary(uint binaryValue)
             {
                 // A 25-bit tag wraps every 2^25 = 33554432 units, so absolute times need the
-                // overflow records handled in AquireTTTRMode.
+                // overflow records handled in AcquireTTTRMode.
                 ValueT2 valueT2 = new ValueT2
                 {
                     BinaryValue = binaryValue,
@@ -269,7 +269,7 @@ namespace Driver.Detector.PicoHarp260
                         {
                             //Set the length for the histogram
                             int actualLength = 0;
-                            retCode =  wrapper.TH260_SetHistoLen(deviceIndex, 5, ref actualLength);
+                            retCode =  wrapper.TH260_SetHistoLen(deviceIndex, wrapper.MAXLENCODE, ref actualLength);
                             if (retCode != (int)wrapper.PH260_ERROR_CODES.PH260_ERROR_NONE)
                                 throw new Exception("Channel1 SetHistogram: ");
                         }
@@ -330,7 +330,7 @@ namespace Driver.Detector.PicoHarp260
                         if (Settings.ModeIndex == 0)
                             return AcquireHistogram();
                         else
-                            return AquireTTTRMode();
+                            return AcquireTTTRMode();
                     }
 
                     return null;
@@ -391,12 +391,12 @@ namespace Driver.Detector.PicoHarp260
                     throw new Exception("AquireStart (TH260_StartMeas): ");
 
                 int ctcdone = 0;
-                bool bAquisitionRunning = true;
+                bool bAcquisitionRunning = true;
 
 
                 // Polls until the measurement timer reports completion or Abort is requested.
                 // There is no timeout otherwise.
-                while (bAquisitionRunning == true)
+                while (bAcquisitionRunning == true)
                 {
 
                     retCode = wrapper.TH260_CTCStatus(deviceIndex, ref ctcdone);
@@ -407,14 +407,14 @@ namespace Driver.Detector.PicoHarp260
                     }
 
                     if (ctcdone > 0 || abortRequested)
-                        bAquisitionRunning = false;
+                        bAcquisitionRunning = false;
 
                 }
 
                 retCode = wrapper.TH260_StopMeas(deviceIndex);
 
                 // The buffer is the histogram read from the board, 32768 bins.
-                uint[] countsBuffer = new uint[32768];
+                uint[] countsBuffer = new uint[wrapper.MAXHISTLEN];
                 retCode = wrapper.TH260_GetHistogram(deviceIndex, countsBuffer, 0, 0);
 
                 if (retCode != (int)wrapper.PH260_ERROR_CODES.PH260_ERROR_NONE)
@@ -492,7 +492,7 @@ namespace Driver.Detector.PicoHarp260
         /// FIFO is empty, then decodes the records into a 10000-bin frame over the exposure time.
         /// With ReduceDataTo1Period set, the frame is folded into one sync period instead.
         /// </summary>
-        public Frame AquireTTTRMode()
+        public Frame AcquireTTTRMode()
         {
             bool bDebugMode = Global.application.UserLevel == PeldaRa.Library.PlugInSystem.UserLevels.Developer;
             int retCode = 0;
@@ -500,7 +500,7 @@ namespace Driver.Detector.PicoHarp260
             int flags = 0;
             int nRecords = 0;
             List<uint[]> records = new List<uint[]>();
-            bool bAquisitionSucceed = false;
+            bool bAcquisitionSucceed = false;
 
             ulong overflowCorrection = 0;
             ulong J_tagValue = 0;
@@ -512,14 +512,14 @@ namespace Driver.Detector.PicoHarp260
                 if (retCode != (int)wrapper.PH260_ERROR_CODES.PH260_ERROR_NONE)
                     throw new Exception("AquireStart (TH260_StartMeas): ");
 
-                bool bAquisitionRunning = true;
+                bool bAcquisitionRunning = true;
 
                 FileStream fileStream = null;
                 BinaryWriter bw = null;
 
                 // Stops when a FIFO read returns no records and the timer reports completion,
                 // so data still buffered after the timer ends is drained first, or on Abort.
-                while (bAquisitionRunning == true)
+                while (bAcquisitionRunning == true)
                 {
                     if (abortRequested)
                     {
@@ -549,8 +549,8 @@ namespace Driver.Detector.PicoHarp260
 
                     // A fresh buffer is used per read because each buffer is kept in records.
                     // Unused slots stay zero, and zero entries are skipped when decoding.
-                    uint[] buffer = new uint[131072];
-                    retCode = wrapper.TH260_ReadFiFo(deviceIndex, buffer, 131072, ref nRecords);
+                    uint[] buffer = new uint[wrapper.TTREADMAX];
+                    retCode = wrapper.TH260_ReadFiFo(deviceIndex, buffer, wrapper.TTREADMAX, ref nRecords);
                     if (retCode < 0)
                     {
                         throw new Exception("Aquisition ReadFiFo Error: ");
@@ -581,8 +581,8 @@ namespace Driver.Detector.PicoHarp260
 
                         if (ctcdone > 0)
                         {
-                            bAquisitionSucceed = true;
-                            bAquisitionRunning = false;
+                            bAcquisitionSucceed = true;
+                            bAcquisitionRunning = false;
 
                             if (bDebugMode == true)
                             {
@@ -598,16 +598,16 @@ namespace Driver.Detector.PicoHarp260
 
                 //End of Aquisition
 
-                if (bAquisitionSucceed == false)
+                if (bAcquisitionSucceed == false)
                     return null;
 
                 List<ValueT2> value2s = new List<ValueT2>();
 
 
 
-                foreach (uint[] intputBuffer in records)
+                foreach (uint[] inputBuffer in records)
                 {
-                    foreach (uint item in intputBuffer)
+                    foreach (uint item in inputBuffer)
                     {
                         if (item != 0)
                         {
@@ -631,7 +631,7 @@ namespace Driver.Detector.PicoHarp260
                     Global.application.UserInterface.AddMessage($"numItems = {value2s.Count}");
                 }
 
-                if (bAquisitionSucceed == true)
+                if (bAcquisitionSucceed == true)
                 {
                     // Each overflow record adds 2^25 tag units per overflow it counts. For
                     // example, an overflow record with TimeTag 3 moves the base forward by 3 *
@@ -887,7 +887,7 @@ namespace Driver.Detector.PicoHarp260
 
         override public eDetectorType DetectorType
         { 
-            get { return (eDetectorType)eDetectorType.TimeCorrelatedSinglePhotonCounting; }
+            get { return eDetectorType.TimeCorrelatedSinglePhotonCounting; }
         }
 
         override public System.Windows.Size Size

@@ -72,7 +72,7 @@ namespace Driver.Detector.PicoHarp260
             {
                 // Device indices run 0 to 3, the same limit as wrapper.MAXDEVNUM; an index with no
                 // card simply fails to open and is skipped.
-                for (int dev = 0; dev < 4; dev++)
+                for (int dev = 0; dev < wrapper.MAXDEVNUM; dev++)
                 {
                     Detector detector = new Detector() { Parent = this, deviceIndex = dev };
                     if (detector.Open() == true)

@@ -97,10 +97,10 @@ namespace Driver.Detector.PicoHarp260.Controls
 
             this.UpdateResolution();
 
-            // Setting the index raises ctrlDetecorMode_SelectionChanged. That handler writes the
+            // Setting the index raises ctrlDetectorMode_SelectionChanged. That handler writes the
             // same index back to Settings and sets panel visibility. It depends on this.detector
             // already being assigned.
-            this.ctrlDetecorMode.SelectedIndex = this.detector.Settings.DetecorModeIndex;
+            this.ctrlDetectorMode.SelectedIndex = this.detector.Settings.DetecorModeIndex;
 
             this.startTimer();
 
@@ -189,7 +189,7 @@ namespace Driver.Detector.PicoHarp260.Controls
 
             this.detector.Settings.UseLowRes = this.ctrlAcqLowRes.IsChecked.Value;
 
-            this.detector.Settings.DetecorModeIndex = this.ctrlDetecorMode.SelectedIndex;
+            this.detector.Settings.DetecorModeIndex = this.ctrlDetectorMode.SelectedIndex;
 
             // Zero cross and edge are stored only for device types whose name contains the
             // matching text. For other types their stored values stay as they were.
@@ -668,11 +668,11 @@ namespace Driver.Detector.PicoHarp260.Controls
             this.UpdateResolution();
         }
 
-        private void ctrlDetecorMode_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void ctrlDetectorMode_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            this.detector.Settings.DetecorModeIndex = this.ctrlDetecorMode.SelectedIndex;
+            this.detector.Settings.DetecorModeIndex = this.ctrlDetectorMode.SelectedIndex;
             // Only the first detector mode shows the main, sync, channel 1 and standard panels.
-            Visibility visibility = ctrlDetecorMode.SelectedIndex == 0 ? Visibility.Visible : Visibility.Collapsed;
+            Visibility visibility = ctrlDetectorMode.SelectedIndex == 0 ? Visibility.Visible : Visibility.Collapsed;
             stackMain.Visibility = visibility;
             ((UIElement)stackSyncChannel).Visibility = visibility;
             ((UIElement)stackChannel1).Visibility = visibility;
