@@ -7,7 +7,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading.Tasks;
+using System.Threading;
 
 namespace PowerBoardDevice
 {
@@ -41,19 +41,22 @@ namespace PowerBoardDevice
             Cards[0].Locks = locks;
             listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
-            Task.Run(Accept);
+            new Thread(Accept) { IsBackground = true }.Start();
         }
 
         public void Dispose() => listener.Stop();
 
-        private async Task Accept()
+        /// <summary>
+        /// Serves each connection on a thread of its own, so that open connections hold no thread of the pool.
+        /// </summary>
+        private void Accept()
         {
             while (true)
             {
                 TcpClient client;
-                try { client = await listener.AcceptTcpClientAsync(); }
+                try { client = listener.AcceptTcpClient(); }
                 catch (Exception) { return; }
-                _ = Task.Run(() => Serve(client));
+                new Thread(() => Serve(client)) { IsBackground = true }.Start();
             }
         }
 
