@@ -15,7 +15,7 @@ namespace GalneTec.Ninox.Controls.ADC
 
         #region helper
         internal AnalogToDigitalConversion parentControl = null;
-        public int SettingsValueReadoutControlMode
+        public int SettingsValueGainIndex
         {
             get { return parentControl.detector.Settings.ADC.GainIndex; }
             set { parentControl.detector.Settings.ADC.GainIndex = value; }
@@ -36,7 +36,7 @@ namespace GalneTec.Ninox.Controls.ADC
         { 
             this.parentControl = parentControl;
 
-            ctrlMode.SelectedIndex = SettingsValueReadoutControlMode;
+            ctrlMode.SelectedIndex = SettingsValueGainIndex;
             Update();
         }
         public void Update()
@@ -53,7 +53,7 @@ namespace GalneTec.Ninox.Controls.ADC
         /// </summary>
         private void ctrlMode_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            SettingsValueReadoutControlMode = ctrlMode.SelectedIndex;
+            SettingsValueGainIndex = ctrlMode.SelectedIndex;
 
             parentControl.Update();
         }

@@ -37,7 +37,7 @@ namespace GalneTec.Controls.ADC
         // Properties
         //---------------------------------------------------------------
 
-        public Int32 SettingsValueReadoutControlMode
+        public Int32 SettingsValueGainIndex
         {
             // The gain is kept as an index; the combo box item order must match the detector's
             // gain list.
@@ -61,7 +61,7 @@ namespace GalneTec.Controls.ADC
 
             // Raises SelectionChanged, which writes the index back and calls parentControl.Update
             // before Init's own Update.
-            ctrlMode.SelectedIndex = SettingsValueReadoutControlMode;
+            ctrlMode.SelectedIndex = SettingsValueGainIndex;
 
             Update();
         }
@@ -79,7 +79,7 @@ namespace GalneTec.Controls.ADC
         private void ctrlMode_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // An empty selection writes -1 as the gain index.
-            SettingsValueReadoutControlMode = ctrlMode.SelectedIndex;
+            SettingsValueGainIndex = ctrlMode.SelectedIndex;
 
             // The parent is refreshed on every gain change so dependent displays follow.
             parentControl.Update();
