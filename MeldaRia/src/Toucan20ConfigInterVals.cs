@@ -16,7 +16,7 @@ namespace MeldaRia
         Snapshot = 1,
 
         /// <summary>
-        /// Used by the Raptor driver (030); the USB readout trigger is switched off.
+        /// Used by the Raptor driver of the GalneTec plug-in; the USB readout trigger is switched off.
         /// </summary>
         TriggerEMX4
     };
