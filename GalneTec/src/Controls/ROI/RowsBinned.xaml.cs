@@ -122,14 +122,13 @@ namespace GalneTec.Controls.ROI
 
         private void ctrlRowsBinnedCenterListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // The mode is selected before the null check, so clearing the list selection also
-            // selects this mode.
-            IsSelected = true;
-
             ListBoxItem item = ctrlRowsBinnedCenterListBox.SelectedItem as ListBoxItem;
 
+            // Clearing the list raises this with no item; only a chosen height selects this mode.
             if (item == null)
                 return;
+
+            IsSelected = true;
 
             // Heights above 64 (the full chip) lock the editor; its IsEnabledChanged handler then
             // moves the maximum.
