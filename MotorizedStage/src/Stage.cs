@@ -691,6 +691,10 @@ namespace MotorizedStage
             bool tooBig = false;
             bool tooSmall = false;
             var lstZ = new List<double>();
+            // The search counters persist across passes; reaching coarse focus resets them.
+            int observerCounter = 0;
+            int baseSteps = 1;
+            int targetCounter = 0;
 
             lf210.SetLaserIntensityPercent((double)activeAFCParamSet.LaserPowerPercentValue);
             double Z_Reference = afcParams.zPosition;
@@ -708,9 +712,6 @@ namespace MotorizedStage
 
                     int? delta = null;
                     int com1 = 1;
-                    int observerCounter = 0;
-                    int baseSteps = 1;
-                    int targetCounter = 0;
                     switch (AdFoConState)
                     {
                         case AFCState.SearchReference:
