@@ -37,14 +37,14 @@ namespace PeldaRa.PlugIns.Settings.Alignment
 
         public void LoadSettings()
         {
-            string filename = System.Reflection.Assembly.GetExecutingAssembly().Location.Replace(".dll", ".xml");
+            string filename = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\Alignment.settings";
             if (System.IO.File.Exists(filename))
             {
                 try
                 {
                     // If the file can't be read, defaults are used. If the file is missing, the
                     // current Settings are kept.
-                    Settings = XmlSerializationHelper.Deserialize<Settings>(filename);
+                    Settings = JsonHelpers.CreateFromJsonFile<Settings>(filename);
                 }
                 catch (Exception)
                 {
