@@ -93,9 +93,6 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign.Laser
         rotationAngleBackup = DesignerItem.RotationAngle;
       }
 
-      PeldaRa.Hardware.Hardware.SaveHardware();
-      Global.AssemblyDesign.mainControl.IsChanged = true;
-
       if (lightsource != null)
       {
         Global.AssemblyDesign.lightSource.LaserPower[0] = this.ctrlLaserpower1.Power;
@@ -109,6 +106,9 @@ namespace PeldaRa.PlugIns.Settings.AssemblyDesign.Laser
         Global.AssemblyDesign.lightSource.LaserPower[8] = this.ctrlLaserpower9.Power;
         Global.AssemblyDesign.lightSource.LaserPower[9] = this.ctrlLaserpower10.Power;
       }
+
+      PeldaRa.Hardware.Hardware.SaveHardware();
+      Global.AssemblyDesign.mainControl.IsChanged = true;
     }
 
     /// <summary>
