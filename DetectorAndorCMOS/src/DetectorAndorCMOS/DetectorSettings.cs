@@ -157,7 +157,7 @@ namespace DetectorAndorCMOS
 
 
         /// <summary>
-        /// The integer delays and widths below are read in the units selected by these two indices.
+        /// The units in which the delays and widths below are shown; the integers themselves are in picoseconds.
         /// </summary>
         public int DDGDelayUnitIndex = 0;
         public int DDGWidthUnitIndex = 0;

@@ -379,8 +379,8 @@ namespace DetectorAndor.Controls
     private void InitDDGGater()
     {
       ctrlDDGGaterEnabled.IsChecked = detector.Settings.Gating.DDGGaterEnabled;
-      ctrlDDGGaterDelayValue.Value = detector.Settings.Gating.DDGGaterDelay;
-      ctrlDDGGaterWidthValue.Value = detector.Settings.Gating.DDGGaterWidth;
+      ctrlDDGGaterDelayValue.ValueInPicoSeconds = detector.Settings.Gating.DDGGaterDelay;
+      ctrlDDGGaterWidthValue.ValueInPicoSeconds = detector.Settings.Gating.DDGGaterWidth;
       ctrlDDGGaterStep.IsChecked = detector.Settings.Gating.DDGGaterStepEnabled;
     }
 
@@ -409,8 +409,8 @@ namespace DetectorAndor.Controls
     private void InitOutputA()
     {
       ctrlDDGOutputAEnabled.IsChecked = detector.Settings.Gating.DDGOutputAEnabled;
-      ctrlDDGOutputADelayValue.Value = detector.Settings.Gating.DDGOutputADelay;
-      ctrlDDGOutputAWidthValue.Value = detector.Settings.Gating.DDGOutputAWidth;
+      ctrlDDGOutputADelayValue.ValueInPicoSeconds = detector.Settings.Gating.DDGOutputADelay;
+      ctrlDDGOutputAWidthValue.ValueInPicoSeconds = detector.Settings.Gating.DDGOutputAWidth;
       // All three outputs use the same polarity list, each with its own stored index.
       InitComboBox(ctrlDDGOutputAPolarity, "DDGOutputPolarity", detector.Settings.Gating.DDGOutputAPolarityIndex);
       ctrlDDGOutputAStep.IsChecked = detector.Settings.Gating.DDGOutputAStepEnabled;  
@@ -420,9 +420,9 @@ namespace DetectorAndor.Controls
     private void SaveOutputA()
     {
       detector.Settings.Gating.DDGOutputAEnabled = ctrlDDGOutputAEnabled.IsChecked.Value;
-      // These store the Value in the displayed unit, truncated to int.
-      detector.Settings.Gating.DDGOutputADelay = (int)ctrlDDGOutputADelayValue.Value;
-      detector.Settings.Gating.DDGOutputAWidth = (int)ctrlDDGOutputAWidthValue.Value;
+      // As for the gater, delay and width are kept in picoseconds and truncated to int.
+      detector.Settings.Gating.DDGOutputADelay = (int)ctrlDDGOutputADelayValue.ValueInPicoSeconds;
+      detector.Settings.Gating.DDGOutputAWidth = (int)ctrlDDGOutputAWidthValue.ValueInPicoSeconds;
       detector.Settings.Gating.DDGOutputAPolarityIndex = ctrlDDGOutputAPolarity.SelectedIndex;
       detector.Settings.Gating.DDGOutputAStepEnabled = ctrlDDGOutputAStep.IsChecked.Value;
     }
@@ -442,8 +442,8 @@ namespace DetectorAndor.Controls
     private void InitOutputB()
     {
       ctrlDDGOutputBEnabled.IsChecked = detector.Settings.Gating.DDGOutputBEnabled;
-      ctrlDDGOutputBDelayValue.Value = detector.Settings.Gating.DDGOutputBDelay;
-      ctrlDDGOutputBWidthValue.Value = detector.Settings.Gating.DDGOutputBWidth;
+      ctrlDDGOutputBDelayValue.ValueInPicoSeconds = detector.Settings.Gating.DDGOutputBDelay;
+      ctrlDDGOutputBWidthValue.ValueInPicoSeconds = detector.Settings.Gating.DDGOutputBWidth;
       InitComboBox(ctrlDDGOutputBPolarity, "DDGOutputPolarity", detector.Settings.Gating.DDGOutputBPolarityIndex);
       ctrlDDGOutputBStep.IsChecked = detector.Settings.Gating.DDGOutputBStepEnabled;  
       UpdateInputFormats();
@@ -452,8 +452,8 @@ namespace DetectorAndor.Controls
     private void SaveOutputB()
     {
       detector.Settings.Gating.DDGOutputBEnabled = ctrlDDGOutputBEnabled.IsChecked.Value;
-      detector.Settings.Gating.DDGOutputBDelay = (int)ctrlDDGOutputBDelayValue.Value;
-      detector.Settings.Gating.DDGOutputBWidth = (int)ctrlDDGOutputBWidthValue.Value;
+      detector.Settings.Gating.DDGOutputBDelay = (int)ctrlDDGOutputBDelayValue.ValueInPicoSeconds;
+      detector.Settings.Gating.DDGOutputBWidth = (int)ctrlDDGOutputBWidthValue.ValueInPicoSeconds;
       detector.Settings.Gating.DDGOutputBPolarityIndex = ctrlDDGOutputBPolarity.SelectedIndex;
       detector.Settings.Gating.DDGOutputBStepEnabled = ctrlDDGOutputBStep.IsChecked.Value;
     }
@@ -473,8 +473,8 @@ namespace DetectorAndor.Controls
     private void InitOutputC()
     {
       ctrlDDGOutputCEnabled.IsChecked = detector.Settings.Gating.DDGOutputCEnabled;
-      ctrlDDGOutputCDelayValue.Value = detector.Settings.Gating.DDGOutputCDelay;
-      ctrlDDGOutputCWidthValue.Value = detector.Settings.Gating.DDGOutputCWidth;
+      ctrlDDGOutputCDelayValue.ValueInPicoSeconds = detector.Settings.Gating.DDGOutputCDelay;
+      ctrlDDGOutputCWidthValue.ValueInPicoSeconds = detector.Settings.Gating.DDGOutputCWidth;
       InitComboBox(ctrlDDGOutputCPolarity, "DDGOutputPolarity", detector.Settings.Gating.DDGOutputCPolarityIndex);
       ctrlDDGOutputCStep.IsChecked = detector.Settings.Gating.DDGOutputCStepEnabled;  
       UpdateInputFormats();
@@ -483,8 +483,8 @@ namespace DetectorAndor.Controls
     private void SaveOutputC()
     {
       detector.Settings.Gating.DDGOutputCEnabled = ctrlDDGOutputCEnabled.IsChecked.Value;
-      detector.Settings.Gating.DDGOutputCDelay = (int)ctrlDDGOutputCDelayValue.Value;
-      detector.Settings.Gating.DDGOutputCWidth = (int)ctrlDDGOutputCWidthValue.Value;
+      detector.Settings.Gating.DDGOutputCDelay = (int)ctrlDDGOutputCDelayValue.ValueInPicoSeconds;
+      detector.Settings.Gating.DDGOutputCWidth = (int)ctrlDDGOutputCWidthValue.ValueInPicoSeconds;
       detector.Settings.Gating.DDGOutputCPolarityIndex = ctrlDDGOutputCPolarity.SelectedIndex;
       detector.Settings.Gating.DDGOutputCStepEnabled = ctrlDDGOutputCStep.IsChecked.Value;
     }
