@@ -299,8 +299,8 @@ namespace Detector
                 widthBackground = (int)width;
                 heightBackground = (int)height;
 
-                // Loads the same file as the flat-field image (Settings.Flatfield.Filename).
-                var doc = Document.FromBinaryFile(Settings.Flatfield.Filename);
+                // Loads the background image (Settings.Background.Filename).
+                var doc = Document.FromBinaryFile(Settings.Background.Filename);
                 // Mirrors the stored image the same way as the live image so that the pixels line
                 // up.
                 if (_flipVertical)
