@@ -437,9 +437,9 @@ namespace Project.Search
 				else if (y.percent == 100 && y.NumValidPoints == 1 && x.percent != 100)
 				{
 					if (v2 < v1)
-						return 1;
-					else
 						return -1;
+					else
+						return 1;
 				}
 				else if (x.percent < y.percent)
 					return 1;
