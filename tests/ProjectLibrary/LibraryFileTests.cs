@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Text;
 using Project.library;
 using Xunit;
 
@@ -52,6 +54,26 @@ namespace PeldaRa.Tests.ProjectLibrary
                 Assert.True(peaks.ReadPeaks(0));
                 double score = peaks.ComparePeaks(new List<Peak> { new Peak { PositionInWavenumbers = 1332, Value = 1 } }, 5, 0.1, out int valid, out List<Peak> found);
                 Assert.Equal(100, score);
+            }
+            finally
+            {
+                File.Delete(name);
+            }
+        }
+
+        [Fact]
+        public void StringLongerThanOneChunkIsReadWhole()
+        {
+            string name = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".sit");
+            string text = new string('x', 200);
+            File.WriteAllBytes(name, Encoding.Unicode.GetBytes(text + new string('\0', 100)));
+            try
+            {
+                // Open and ReadString are internal.
+                STJ_Library stj = new STJ_Library();
+                Assert.True((bool)typeof(STJ_Library).GetMethod("Open", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(stj, new object[] { name }));
+                MethodInfo readString = typeof(STJ_Library).GetMethod("ReadString", BindingFlags.Instance | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+                Assert.Equal(text, (string)readString.Invoke(stj, null));
             }
             finally
             {

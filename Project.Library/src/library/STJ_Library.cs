@@ -332,7 +332,7 @@ namespace Project.library
                     length = str.Length;
                     st += str;
                 }
-            } while (length == 256);
+            } while (length == 128);
 
             return st;
         }
