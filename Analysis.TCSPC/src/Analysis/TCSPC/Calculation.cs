@@ -274,6 +274,10 @@ namespace Analysis.TCSPC
             double a = p[1];
             double tau = p[2];
 
+            // Without a response the model is the plain exponential, which is what a convolution
+            // with a unit impulse gives.
+            if (IRFDocument == null) return Vector<double>.Build.Dense(x.Count, i => y0 + a * Math.Exp(-x[i] / tau));
+
             // Copies both arrays so that the vectors built here never share storage with the time
             // axis or the response frame.
             double[] timeArray = (double[])x.AsArray().Clone();
@@ -310,7 +314,7 @@ namespace Analysis.TCSPC
         /// </summary>
         /// <param name="result"></param>
         /// <returns></returns>
-        public Document GetSingle_DocumentWithIRF(Document baseDocument, IRF_Result result)
+        public Document GetSingle_DocumentWithIRF(Document baseDocument, DecayResult result)
         {
             Document doc = baseDocument.Clone();
             doc.Label = "Decay Single";
@@ -319,8 +323,9 @@ namespace Analysis.TCSPC
 
             //時間軸の座標値を取得する
             Vector<double> x = Vector<double>.Build.Dense(_xCalib.ValueArray);
+            // Offset 0 with the fitted amplitude and lifetime, convolved with the stored IRF.
             Vector<double> y = SingleModelWithIRF
-                (Vector<double>.Build.Dense(new double[] { result.Center, result.Height, result.Width, result.Offset }), x);
+                (Vector<double>.Build.Dense(new double[] { 0.0, result.a, result.tau }), x);
 
             doc.FirstFrame.Data = y.ToArray();
 

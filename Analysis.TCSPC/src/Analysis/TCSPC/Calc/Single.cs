@@ -109,6 +109,10 @@ namespace Analysis.TCSPC.Calc
             double A = p[1];        //A1
             double tau = p[2];      //tau1
 
+            // Without an IRF the model is the plain exponential, which is what a convolution with
+            // a unit impulse gives.
+            if (IRFDocument == null) return CreateVector.Dense<double>(x.Count, i => height + A * Math.Exp(-x[i] / tau));
+
             double[] sampleData = (double[])x.AsArray().Clone();
             // The IRF must have as many points as x, because the untrimmed convolution is cut back
             // to x.Count with no shift.
@@ -136,16 +140,15 @@ namespace Analysis.TCSPC.Calc
         }
 
 
-        public Document GetSingle_DocumentWithIRF(Document baseDocument, IRF_Result result)
+        public Document GetSingle_DocumentWithIRF(Document baseDocument, DecayResult result)
         {
             Document singleDocument = baseDocument.Clone();
             singleDocument.Label = "Decay Single";
             singleDocument.Name = "Decay Single";
             Vector<double> x = CreateVector.Dense(_xCalib.ValueArray);
-            // Passes four values where ModelWithIRF reads only the first three as height, A and
-            // tau.
+            // Height 0 with the fitted A and tau, convolved with the static IRF.
             Vector<double> y = ModelWithIRF(CreateVector.Dense(
-                new double[] { result.Center, result.Height, result.Width, result.Offset }), x);
+                new double[] { 0.0, result.a, result.tau }), x);
             singleDocument.FirstFrame.Data = y.ToArray();
             return singleDocument;
         }
