@@ -23,8 +23,8 @@ namespace VistaControl.Scripting.Generator
         /// <summary>
         /// Parameters are listed in the same order as the arguments in each Name. A parameter of
         /// type Variable expects a document from CreateDocument, the only entry with an available
-        /// OutputVariable. int.MinValue is written as -0x7fffffff-1 because -0x80000000 would be a
-        /// long and not assignable to int.
+        /// OutputVariable. The stage position takes any value from int.MinValue (written as
+        /// -0x7fffffff-1) to int.MaxValue.
         /// </summary>
         public static List<Function> PossibleFunctions = new List<Function>() {
 
@@ -38,7 +38,7 @@ namespace VistaControl.Scripting.Generator
         ,Parameters=new List<Parameter>(new[]{new Parameter("Output", "The previously created document", eParameterType.Variable),new Parameter("From Wavelength", "", eParameterType.Wavelength),new Parameter("To Wavelength", "", eParameterType.Wavelength),new Parameter("Overlap in %", "", eParameterType.IntegerValue),new Parameter("Skip Pixels Left", "", eParameterType.IntegerValue),new Parameter("Skip Pixels Right", "", eParameterType.IntegerValue),}) },
 
         new Function(){ Name="MoveMotorizedStageZ(Position)", Description="Move the stage in z-Direction"
-        ,Parameters=new List<Parameter>(new[]{new Parameter("Position in µm", "", eParameterType.DoubleValue){ minInteger = -0x7fffffff-1, maxInteger = 0x7fffffff },}) },
+        ,Parameters=new List<Parameter>(new[]{new Parameter("Position in µm", "", eParameterType.DoubleValue){ minDouble = -0x7fffffff-1, maxDouble = 0x7fffffff },}) },
         };
         #endregion
 
