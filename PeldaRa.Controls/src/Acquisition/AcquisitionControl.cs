@@ -184,7 +184,7 @@ namespace PeldaRa.Controls.Acquisition
             if (detector.DetectorType == eDetectorType.MCT)
                 return;
 
-            acquireSetup.SetSystemShutter(ShutterState.none);
+            acquireSetup.SetSystemShutter(ShutterState.closed);
         }
 
         public void ShutterOpen()
@@ -192,7 +192,7 @@ namespace PeldaRa.Controls.Acquisition
             if (detector.DetectorType == eDetectorType.MCT)
                 return;
 
-            acquireSetup.SetSystemShutter(ShutterState.closed);
+            acquireSetup.SetSystemShutter(ShutterState.open);
         }
 
         public bool CanClose
