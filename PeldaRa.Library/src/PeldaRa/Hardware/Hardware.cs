@@ -285,9 +285,9 @@ namespace PeldaRa.Hardware
 		    Version = (int)XML.ConvertFromString(typeof(int), XML.GetAttribute(xmlIn, "Version", "1"));
             XML.MoveToNextElement(xmlIn);
 
-            // The loop ends after the first Microscopes, Microscope or unrecognized element, or
-            // when no next element exists. A section written after that point is not read by this
-            // loop.
+            // The loop ends after the first Microscopes (and the Cryostats that follow it),
+            // Microscope or unrecognized element, or when no next element exists. A section
+            // written after that point is not read by this loop.
             do
 		    {
                 switch (xmlIn.Name)
@@ -611,6 +611,25 @@ namespace PeldaRa.Hardware
                             XML.MoveToEndElement(xmlIn, "Microscopes");
                         }
                         repeatRead = true;
+                        // Cryostats are written after Microscopes. Without them the reader stops
+                        // on the end of "Hardware".
+                        if (xmlIn.ReadToNextSibling("Cryostats"))
+                            goto case "Cryostats";
+                        break;
+
+                    case "Cryostats":
+                        count = (int) XML.ConvertFromString(typeof (int), XML.GetAttribute(xmlIn, "Count", "0"));
+                        if (count > 0)
+                        {
+                            for (int k = 0; k < count; k++)
+                            {
+                                XML.MoveToNextElement(xmlIn);
+                                CryostatBase cryostat = new CryostatBase();
+                                cryostat.ReadXml(xmlIn);
+                                cryostats.Add(cryostat);
+                            }
+                            XML.MoveToEndElement(xmlIn, "Cryostats");
+                        }
                         break;
 
                     // Older files hold a single "Microscope" element. It replaces the whole list.
