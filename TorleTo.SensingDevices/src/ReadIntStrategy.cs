@@ -56,9 +56,9 @@ namespace TorleTo.SensingDevices
         /// <returns>true</returns>
         public bool CancelStatusNotification(T valueForNotification, Delegate callbackThatWasRegistered)
         {
-            // This calls the register entry point, not a cancel entry point, with the same
-            // arguments as RegisterForStatusNotification.
-            PicamError retCode = interopCamSetting_.RegisterForStatusNotification(hCam_, paramId_, (Int32)(object)valueForNotification, callbackThatWasRegistered);
+            // This calls the cancel entry point with the same arguments as
+            // RegisterForStatusNotification.
+            PicamError retCode = interopCamSetting_.CancelStatusNotification(hCam_, paramId_, (Int32)(object)valueForNotification, callbackThatWasRegistered);
             if (retCode != PicamError.None)
             {
                 handleError("ReadIntStrategy CancelStatusNotification " + paramId_.ToString(), retCode);
