@@ -90,11 +90,6 @@ namespace TorleTo.SensingDevices
         public Task RegisterForStatusNotification(T valueForNotification, CancellationToken tokenToCancel)
         {
             TaskCompletionSource<object> taskSource = new TaskCompletionSource<object>();
-            // CancellationToken.None can never be cancelled, so no callback is registered for it.
-            if (tokenToCancel != CancellationToken.None)
-            {
-                tokenToCancel.Register(() => this.CancelStatusNotification(valueForNotification, taskSource));
-            }
             lock (callTasksLock_)
             {
                 // The strategy is registered only for the first waiter on a value; later waiters
@@ -110,6 +105,13 @@ namespace TorleTo.SensingDevices
                     callbacks_.Add(valueForNotification, taskList);
                     this.ValueStrategy.RegisterForStatusNotification(valueForNotification, this.callbackFromPICAM_);
                 }
+            }
+            // Registered once the task is listed, so a token that is already cancelled runs the
+            // callback at once and finds the task to cancel. CancellationToken.None can never be
+            // cancelled, so no callback is registered for it.
+            if (tokenToCancel != CancellationToken.None)
+            {
+                tokenToCancel.Register(() => this.CancelStatusNotification(valueForNotification, taskSource));
             }
             return taskSource.Task;
         }
