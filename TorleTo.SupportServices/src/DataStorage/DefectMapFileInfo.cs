@@ -33,7 +33,7 @@ namespace TorleTo.DataStorage
 
 
         private static readonly PathValidator defectMapFilePathValidator_ =
-            new PathValidator(PathValidationRules.MustExist, "csv", true);
+            new PathValidator(PathValidationRules.None, "csv", true);
 
 
         #endregion
