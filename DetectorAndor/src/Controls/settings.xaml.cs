@@ -213,24 +213,31 @@ namespace DetectorAndor.Controls
         {
             get
             {
-                if (ctrlTrigger.ctrlResponse.SelectedIndex < 0)
+                if (ctrlTrigger.ctrlSource.SelectedIndex < 0)
                     return false;
 
-                // The Response index is used to look up Timing_Modes, the same list that fills the
-                // Source combo box.
-                EnumerationObject mode = detector.Properties.Timing_Modes[ctrlTrigger.ctrlResponse.SelectedIndex];
+                // The Source index looks up Timing_Modes, the list that fills the Source combo box.
+                EnumerationObject mode = detector.Properties.Timing_Modes[ctrlTrigger.ctrlSource.SelectedIndex];
                 // A mode counts as external when its lower-cased name contains "ext".
                 return mode.Name.ToLower().Contains("ext");
             }
             set
             {
+                // False moves off an external mode to the first mode and keeps any other mode
+                // already selected.
+                if (!value)
+                {
+                    if (UseTriggerMode)
+                        ctrlTrigger.ctrlSource.SelectedIndex = 0;
+                    return;
+                }
                 // Every match overwrites the selection, so the last mode containing "ext" wins;
                 // with no match the selection stays as it was.
                 for (int i = 0; i < detector.Properties.Timing_Modes.Length; ++i)
                 {
                     EnumerationObject mode = detector.Properties.Timing_Modes[i];
                     if (mode.Name.ToLower().Contains("ext"))
-                        ctrlTrigger.ctrlResponse.SelectedIndex = i;
+                        ctrlTrigger.ctrlSource.SelectedIndex = i;
                 }
             }
         }
