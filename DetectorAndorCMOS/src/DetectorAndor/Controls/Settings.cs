@@ -161,25 +161,30 @@ namespace DetectorAndor.Controls
         public override bool UseTriggerMode
         {
             // A trigger mode counts as external when its name contains "ext", ignoring case. The
-            // selected index is used directly as a position in the detector's TriggerModes list.
+            // selected Source index is used directly as a position in the detector's TriggerModes list.
             get
             {
-                if (ctrlTrigger.ctrlResponse.SelectedIndex < 0) return false;
+                if (ctrlTrigger.ctrlSource.SelectedIndex < 0) return false;
 
-                DetectorAndorCMOS.EnumerationObject selObj = detector.Properties.TriggerModes.Enumerations[ctrlTrigger.ctrlResponse.SelectedIndex];
+                DetectorAndorCMOS.EnumerationObject selObj = detector.Properties.TriggerModes.Enumerations[ctrlTrigger.ctrlSource.SelectedIndex];
                 return (selObj.Name.ToLower().Contains("ext"));
             }
             set
             {
-                // Every matching mode is visited, so the last one whose name contains "ext" ends
-                // up selected. If none match, the selection is left unchanged, and the assigned
-                // value is not consulted.
+                // True visits every matching mode, so the last one whose name contains "ext" ends
+                // up selected; if none match, the selection is left unchanged. False moves off an
+                // external mode to the first mode and keeps any other mode already selected.
+                if (!value)
+                {
+                    if (UseTriggerMode) ctrlTrigger.ctrlSource.SelectedIndex = 0;
+                    return;
+                }
                 for (int i = 0; i < detector.Properties.TriggerModes.Enumerations.Length; i++)
                 {
                     DetectorAndorCMOS.EnumerationObject selObj = detector.Properties.TriggerModes.Enumerations[i];
 
                     if (selObj.Name.ToLower().Contains("ext"))
-                        ctrlTrigger.ctrlResponse.SelectedIndex = i;
+                        ctrlTrigger.ctrlSource.SelectedIndex = i;
                 }
             }
         }
