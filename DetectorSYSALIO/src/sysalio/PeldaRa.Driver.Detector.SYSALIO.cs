@@ -882,16 +882,21 @@ namespace sysalio
 
             m_min_image = Math.Min(m_newest_image, m_valid_images) - 1;
 
-            // get average image from buffer
-            err = sysalio.recorder.SYSALIO_RECORDER.SYSALIO_RecorderCopyAverageImage(_rec, _sdk, 0, m_min_image, (ushort)roi.x0, (ushort)roi.y0, (ushort)roi.x1, (ushort)roi.y1,
-                image.raw_vector_8bit());
+            // get average image from buffer into the raw buffer of the camera's raw format
+            if (_raw_format_mode == RawFormat.UInt16)
+                err = sysalio.recorder.SYSALIO_RECORDER.SYSALIO_RecorderCopyAverageImage(_rec, _sdk, 0, m_min_image, (ushort)roi.x0, (ushort)roi.y0, (ushort)roi.x1, (ushort)roi.y1,
+                    image.raw_vector_16bit());
+            else
+                err = sysalio.recorder.SYSALIO_RECORDER.SYSALIO_RecorderCopyAverageImage(_rec, _sdk, 0, m_min_image, (ushort)roi.x0, (ushort)roi.y0, (ushort)roi.x1, (ushort)roi.y1,
+                    image.raw_vector_8bit());
             image.setRecorderImageNumber(m_min_image);
             if (err != sysalio_err.SYSALIO_NOERROR)
             {
                 throw new Camera_Exception(err);
             }
 
-            if (data_format != DataFormat.Mono16)
+            // The raw format's own data format (Mono8 for 8-bit, Mono16 for 16-bit raw) needs no conversion.
+            if (data_format != (_raw_format_mode == RawFormat.Byte ? DataFormat.Mono8 : DataFormat.Mono16))
             {
                 if (_conv_map == null)
                 {
