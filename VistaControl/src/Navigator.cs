@@ -601,7 +601,7 @@ namespace PeldaRa
                         // Only the in-memory label changes; UpdateDocumentHeader then rebuilds the
                         // header text from it.
                         win.TextBox.Text = doc.Label;
-                        win.ShowDialog();
+                        if (win.ShowDialog() != true) break;
                         doc.Label = win.TextBox.Text;
 
                         this.UpdateDocumentHeader(item);
@@ -610,7 +610,7 @@ namespace PeldaRa
                     {
                         string oldFilename = docFile.Filename;
                         win.TextBox.Text = System.IO.Path.GetFileNameWithoutExtension((docFile.Filename));
-                        win.ShowDialog();
+                        if (win.ShowDialog() != true) break;
                         // The new path keeps the old directory and extension, e.g. "D:\runs\a.spe"
                         // renamed to "b" becomes "D:\runs\b.spe". Filename and header are changed
                         // before the move. If File.Move throws, only the message is shown and both

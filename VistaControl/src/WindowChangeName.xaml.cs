@@ -3,7 +3,8 @@ using System.Windows;
 namespace PeldaRa
 {
     /// <summary>
-    /// Asks for a new name; the caller reads it from TextBox after the dialog closes.
+    /// Asks for a new name; OK closes it with DialogResult true, after which the caller reads the
+    /// name from TextBox.
     /// </summary>
     public partial class WindowChangeName : PeldaRa.Controls.General.Windows.Window
     {
@@ -15,7 +16,7 @@ namespace PeldaRa
 
         private void OnOk(object sender, RoutedEventArgs e)
         {
-            Close();
+            DialogResult = true;
         }
     }
 }
