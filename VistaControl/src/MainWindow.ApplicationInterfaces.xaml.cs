@@ -913,8 +913,8 @@ namespace PeldaRa
     public Controls.Document.DocumentWindow CreateNewDocumentWindow(int xDim, int yDim, int zDim)
     {
       DocumentFile openFile = new DocumentFile((PeldaRa.Hardware.Setup.Setup)null);
-      Document.Document document = openFile.AddDocument();
-      document = new Document.Document(xDim, yDim, zDim);
+      Document.Document document = new Document.Document(xDim, yDim, zDim);
+      openFile.AddDocument(document);
       var window = CreateNewDocumentWindow(document);
       window.Activate();
       if (openFile != null)
