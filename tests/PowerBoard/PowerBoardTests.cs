@@ -138,6 +138,15 @@ namespace PeldaRa.Tests.PowerBoard
         }
 
         [Fact]
+        public void OutputLockedByAnotherConnectionRefusesTheLock()
+        {
+            Output output = boards.GetOutputByCompleteID("dev23;output1");
+            server.Answer("dev23[out1.lock 99]1");
+            Assert.Equal(99, output.GetLockID());
+            Assert.Equal(eLockResult.Failed, output.Lock());
+        }
+
+        [Fact]
         public void LaserSafetyLockedByOneConnectionIsSeenByAnother()
         {
             DeviceLaserSafety safety = boards.GetLaserSafety(20);

@@ -5,8 +5,8 @@ using System.Threading;
 namespace BRARARIO.Hardware.PowerBoard.Devices
 {
     /// <summary>
-    /// One switchable output on an output card. The command prefix is "out{ID}" for name, type and
-    /// state, but "m{ID}" for locking.
+    /// One switchable output on an output card. The command prefix is "out{ID}" for name, type,
+    /// state and locking.
     /// </summary>
     public class Output
     {
@@ -163,7 +163,7 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
                 if (ParentDevice.IsLockFeatureAvailable == false)
                     return eLockResult.NotImplemented;
 
-                string result = ParentDevice.SendAndReceive($"m{ID}.lock {ParentDevice.parentBoard.LockByte}", 500);
+                string result = ParentDevice.SendAndReceive($"out{ID}.lock {ParentDevice.parentBoard.LockByte}", 500);
                 if (result.ToLower().Contains("ok"))
                     return eLockResult.OK;
                 if (result.ToLower().Contains("failed"))
@@ -187,7 +187,7 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
                 if (ParentDevice.IsLockFeatureAvailable == false)
                     return eLockResult.NotImplemented;
 
-                string result = ParentDevice.SendAndReceive($"m{ID}.unlock {ParentDevice.parentBoard.LockByte}", 500);
+                string result = ParentDevice.SendAndReceive($"out{ID}.unlock {ParentDevice.parentBoard.LockByte}", 500);
                 if (result.ToLower().Contains("ok"))
                     return eLockResult.OK;
                 if (result.ToLower().Contains("failed"))
@@ -216,7 +216,7 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
                 if (ParentDevice.parentBoard.IsLockFeatureAvailable == false)
                     return -1;
 
-                string result = ParentDevice.SendAndReceive($"m{ID}.lock?", 500);
+                string result = ParentDevice.SendAndReceive($"out{ID}.lock?", 500);
                 if (result.ToLower().Contains("ok"))
                 {
                     // its "Ok 123" we want to return the ID only

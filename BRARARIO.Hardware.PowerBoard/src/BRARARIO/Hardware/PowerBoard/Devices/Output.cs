@@ -190,9 +190,8 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
                 if (!ParentDevice.IsLockFeatureAvailable)
                     return eLockResult.NotImplemented;
 
-                // Lock commands use the m{ID} prefix rather than out{ID}, and send the board's
-                // LockByte.
-                string cmd = $"m{ID}.lock {ParentDevice.parentBoard.LockByte}";
+                // Lock commands send the board's LockByte.
+                string cmd = $"out{ID}.lock {ParentDevice.parentBoard.LockByte}";
                 string ret = ParentDevice.SendAndReceive(cmd, 500, 0);
 
                 // Replies are matched without regard to case; "ok" is tested first, so a reply
@@ -222,7 +221,7 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
                 if (!ParentDevice.IsLockFeatureAvailable)
                     return eLockResult.NotImplemented;
 
-                string cmd = $"m{ID}.unlock {ParentDevice.parentBoard.LockByte}";
+                string cmd = $"out{ID}.unlock {ParentDevice.parentBoard.LockByte}";
                 string ret = ParentDevice.SendAndReceive(cmd, 500, 0);
                 if (ret.ToLower().Contains("ok"))
                     return eLockResult.OK;
@@ -250,7 +249,7 @@ namespace BRARARIO.Hardware.PowerBoard.Devices
                 if (!ParentDevice.parentBoard.IsLockFeatureAvailable)
                     return -1;
 
-                string cmd = $"m{ID}.lock?";
+                string cmd = $"out{ID}.lock?";
                 string ret = ParentDevice.SendAndReceive(cmd, 500, 0);
                 if (ret.ToLower().Contains("ok"))
                 {
