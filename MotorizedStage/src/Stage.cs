@@ -932,7 +932,6 @@ namespace MotorizedStage
                                         zAxis.PositionInMillimeter = Z_Neu;
                                         AdFoConState = AFCState.InFocus;
                                         Z_Reference = zAxis.PositionInMillimeter.Value;
-                                        tooBig = true;
                                     }
                                     else
                                         zAxis.PositionInMillimeter = Z_Neu;
