@@ -73,9 +73,10 @@ namespace PeldaRa.Hardware.Setup
                             xmlOut.WriteAttributeString("Step", XML.ConvertToString(pmt.Step));
                             break;
 
-                        // IVT writes only its type tag, and NumPoints is not stored.
                         case "ExperimentIVT":
+                            ExperimentIVT ivt = (ExperimentIVT)ExperimentData;
                             xmlOut.WriteAttributeString("Type", "IVT");
+                            xmlOut.WriteAttributeString("NumPoints", XML.ConvertToString(ivt.NumPoints));
                             break;
                     }
                 }
@@ -94,8 +95,7 @@ namespace PeldaRa.Hardware.Setup
         {
             string type = XML.GetAttribute(xmlIn, "Type", "");
 
-            // An unknown or missing Type leaves ExperimentData unchanged, and "IVT" also leaves it
-            // unchanged instead of creating an ExperimentIVT.
+            // An unknown or missing Type leaves ExperimentData unchanged.
             switch (type)
             {
                 case "CCD":
@@ -117,6 +117,9 @@ namespace PeldaRa.Hardware.Setup
                     break;
 
                 case "IVT":
+                    ExperimentIVT ivt = new ExperimentIVT();
+                    ivt.NumPoints = (int)XML.ConvertFromString(typeof(int), XML.GetAttribute(xmlIn, "NumPoints", "0"));
+                    ExperimentData = ivt;
                     break;
             }
         }
