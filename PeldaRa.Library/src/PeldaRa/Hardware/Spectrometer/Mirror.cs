@@ -7,7 +7,7 @@ namespace PeldaRa.Hardware.Spectrometer
 {
     /// <summary>
     /// A mirror's settings. Name and State are plain values; Position goes to the device unless the
-    /// parent is in demo mode.
+    /// mirror has no parent or the parent is in demo mode.
     /// </summary>
     [TypeConverter(typeof(MirrorTypeConverter))]
     public class Mirror
@@ -44,9 +44,9 @@ namespace PeldaRa.Hardware.Spectrometer
         {
             get
             {
-                // Parent must be set through Initialize first. Outside demo mode, each read asks
+                // Without a parent, the cached value is returned. Outside demo mode, each read asks
                 // the device and overwrites the cached value.
-                if (!Parent.DemoMode)
+                if (Parent != null && !Parent.DemoMode)
                 {
                     position = Parent.device.GetMirror(GetMirrorByName());
                 }
@@ -54,7 +54,7 @@ namespace PeldaRa.Hardware.Spectrometer
             }
             set
             {
-                if (!Parent.DemoMode)
+                if (Parent != null && !Parent.DemoMode)
                 {
                     // The cached value changes only when the device accepts the move, so a failed
                     // SetMirror keeps the old position.

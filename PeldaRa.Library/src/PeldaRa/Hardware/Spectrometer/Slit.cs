@@ -39,16 +39,16 @@ namespace PeldaRa.Hardware.Spectrometer
         {
             get
             {
-                // Outside demo mode every read queries the device and leaves the cached position
-                // untouched, so Parent must be set through Initialize before any access.
-                if (!Parent.DemoMode)
+                // With a parent outside demo mode every read queries the device and leaves the
+                // cached position untouched; otherwise the cached position is returned.
+                if (Parent != null && !Parent.DemoMode)
                     return Parent.device.GetSlit(GetSlitByName());
                 else
                     return position;
             }
             set
             {
-                if (!Parent.DemoMode)
+                if (Parent != null && !Parent.DemoMode)
                 {
                     // The cached position changes only when the device accepts the move; a
                     // rejected move keeps the last accepted value.
@@ -60,7 +60,7 @@ namespace PeldaRa.Hardware.Spectrometer
                     position = value;
                     // An integer formatted with "#0.000" always shows three zero decimals, so 250
                     // prints as "250.000".
-                    if (Global.application.UserLevel == PeldaRa.Library.PlugInSystem.UserLevels.Developer)
+                    if (Parent != null && Global.application.UserLevel == PeldaRa.Library.PlugInSystem.UserLevels.Developer)
                         Global.application.UserInterface.AddMessage("pack://application:,,,/PeldaRa.Resources;component/Images/Devices/Spectrometer.png", "Demo: Spectrometer Slit (" + Parent.portSpec + ", " + Name + ") moved to position: " + position.ToString("#0.000"), null, null);
                 }
             }
