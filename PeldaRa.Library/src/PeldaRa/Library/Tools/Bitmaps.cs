@@ -15,7 +15,7 @@ namespace PeldaRa.Library.Tools
         {
             // Source and Transform may only be set between BeginInit and EndInit. The other
             // transforms below follow the same pattern.
-            Transform transform = new RotateTransform(-90);
+            Transform transform = new RotateTransform(90);
 
             TransformedBitmap tb = new TransformedBitmap();
             tb.BeginInit();
@@ -27,7 +27,7 @@ namespace PeldaRa.Library.Tools
 
         public static BitmapSource RotateLeft(BitmapSource bm)
         {
-            Transform transform = new RotateTransform(90);
+            Transform transform = new RotateTransform(-90);
 
             TransformedBitmap tb = new TransformedBitmap();
             tb.BeginInit();
