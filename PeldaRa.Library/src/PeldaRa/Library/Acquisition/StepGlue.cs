@@ -133,6 +133,9 @@ namespace PeldaRa.Library.Acquisition
 			calFrom = calib.GetValue(skipLeft);
 			calTo = calib.GetValue((int)(setup.Detector.Size.Width / (double)calib.BinningX) - skipRight);
 
+			if (calFrom == null || calTo == null)
+				return false;
+
 			double fpcov = setup.FocalPlaneCoverageAsNanometer;
 			fpcov = calTo.Value - calFrom.Value;
 			// Overlap is a percentage of the covered span, e.g. 40 nm coverage at 25% overlap
@@ -212,7 +215,7 @@ namespace PeldaRa.Library.Acquisition
 			Task.Factory.StartNew( () =>
 			{
 				int SpecPosCnt = 0;
-				int SpecPosCntMax = ( int )( ( to - from ) / step ) + 1;
+				int SpecPosCntMax = specPositions.Count;
 
 				for( int i = 0; i < specPositions.Count; i++ )
 				{
