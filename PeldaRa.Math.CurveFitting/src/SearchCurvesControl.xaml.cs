@@ -64,8 +64,8 @@ namespace PeldaRa.Math.CurveFitting
 				{
 					double height = ((ListBoxItemCurve)item).CurveHeight;
 					double widthPixels = ((ListBoxItemCurve)item).CurveWidthInPixels;
-					// This fallback is overwritten just below. Height is always re-read from the
-					// data at the curve's pixel, and width always comes from the list item.
+					// A curve without a height (1 or less) takes the data value at its pixel and a
+					// width of 10 pixels.
 					if(height <= 1)
 					{
 						// Height is read at the curve's pixel on the cursor's row and frame, so it
@@ -73,9 +73,6 @@ namespace PeldaRa.Math.CurveFitting
 						height = Document.Frames[(int)DocumentControl.CursorPosition.Z].GetValueAt((int)((ListBoxItemCurve)item).xPosPixel, (int)DocumentControl.CursorPosition.Y, double.NaN);
 						widthPixels = 10;
 					}
-
-					height = Document.Frames[(int)DocumentControl.CursorPosition.Z].GetValueAt((int)((ListBoxItemCurve)item).xPosPixel, (int)DocumentControl.CursorPosition.Y, double.NaN);
-					widthPixels = ((ListBoxItemCurve)item).CurveWidthInPixels;
 
 					this.Items.CurveItems.Add(new ItemCurve
 					{
@@ -731,7 +728,7 @@ namespace PeldaRa.Math.CurveFitting
 						IsHeightFixed = Global.Settings.CurveFittingDefaultSearchSettings.Height.isFixed,
 						HeightUseLimits = Global.Settings.CurveFittingDefaultSearchSettings.Height.useLimits,
 						HeightLimits = Global.Settings.CurveFittingDefaultSearchSettings.Height.LimitValue,
-						CurveHeight = Document.GetDataValue(xPosPixel, (int)DocumentControl.CursorPosition.Y, (int)DocumentControl.CursorPosition.Z) - baselineValue,
+						CurveHeight = Document.GetDataValue(xPosPixel, (int)DocumentControl.CursorPosition.Y, (int)DocumentControl.CursorPosition.Z),
 
 						IsWidthFixed = Global.Settings.CurveFittingDefaultSearchSettings.Width.isFixed,
 						WidthUseLimits = Global.Settings.CurveFittingDefaultSearchSettings.Width.useLimits,
@@ -821,7 +818,7 @@ namespace PeldaRa.Math.CurveFitting
 				try
 				{
 					// Items is rebuilt from the list before saving, so the file holds what is
-					// shown, with heights re-read from the data.
+					// shown.
 					GenerateItemList();
 
 					string path = FileDialogs.SaveFileDialog("", "*.xml", "XML-File");
