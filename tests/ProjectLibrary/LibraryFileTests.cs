@@ -62,6 +62,27 @@ namespace PeldaRa.Tests.ProjectLibrary
         }
 
         [Fact]
+        public void SinglePeakIsStoredAtFullScale()
+        {
+            string name = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".sip");
+            PeakFile writer = new PeakFile(null);
+            writer.CreateFile(name);
+            writer.AddToFile(new List<Peak> { new Peak { PositionInWavenumbers = 1332, Value = 80 } });
+            writer.CloseFile();
+            try
+            {
+                // Header byte (peak count), then the uint position and the ushort value.
+                byte[] bytes = File.ReadAllBytes(name);
+                Assert.Equal(1332u, BitConverter.ToUInt32(bytes, 1));
+                Assert.Equal(65535, BitConverter.ToUInt16(bytes, 5));
+            }
+            finally
+            {
+                File.Delete(name);
+            }
+        }
+
+        [Fact]
         public void StringLongerThanOneChunkIsReadWhole()
         {
             string name = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".sit");

@@ -115,8 +115,8 @@ namespace Project.library
                 max = System.Math.Max(p.Value, max);
             }
 
-            // A single peak or equal values give dif 0, so every scaled value becomes NaN before
-            // the ushort cast.
+            // A single peak or equal values give dif 0; every value is then stored as 65535, which
+            // ReadPeaks reads back as 1.
             double dif = max - min;
 
 
@@ -125,7 +125,7 @@ namespace Project.library
             for (int i = 0; i < Peaks.Count; i++)
             {
                 //limit to 65535
-                Peaks[i].Value = (Peaks[i].Value - min) / dif;
+                Peaks[i].Value = dif == 0 ? 1 : (Peaks[i].Value - min) / dif;
                 // Example: min 10, max 30, value 20 gives 0.5, which becomes 32767 after
                 // truncation.
                 Peaks[i].Value = (int)(Peaks[i].Value * 65535);
