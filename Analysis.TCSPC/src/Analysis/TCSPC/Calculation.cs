@@ -38,10 +38,9 @@ namespace Analysis.TCSPC
             _document = document;
             _xCalib = _document.xCalibration;
 
-            // The cast throws when no peak is found, so a document without a maximum cannot be
-            // used to construct this class.
+            // A first frame without a peak gives the position (0, 0).
             Point? peak = document.FirstFrame.SearchMaxPeakPosition(0);
-            _peakPosition = (Point)peak;
+            _peakPosition = peak ?? new Point();
 
 
         }

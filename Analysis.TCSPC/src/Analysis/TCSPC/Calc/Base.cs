@@ -44,10 +44,9 @@ namespace Analysis.TCSPC.Calc
         {
             _document = document;
             _xCalib = _document.xCalibration;
-            // Throws when the first frame has no peak, because the nullable result is cast without
-            // a check.
+            // A first frame without a peak gives the position (0, 0).
             Point? p = document.FirstFrame.SearchMaxPeakPosition(0);
-            _peakPosition = (Point)p;
+            _peakPosition = p ?? new Point();
         }
 
         internal double GetSingleWeightValue(double val)
