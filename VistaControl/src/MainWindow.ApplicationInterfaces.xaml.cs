@@ -903,11 +903,8 @@ namespace PeldaRa
     {
       Controls.Document.DocumentWindow docWindow = null;
 
-      if (ActiveDocument == null)
-      {
-        docWindow = new Controls.Document.DocumentWindow(docking.dockSite, document);
-        ActiveWindow = docWindow;
-      }
+      docWindow = new Controls.Document.DocumentWindow(docking.dockSite, document);
+      ActiveWindow = docWindow;
     }
 
     public Controls.Document.DocumentWindow CreateNewDocumentWindow(int xDim, int yDim, int zDim)
