@@ -406,17 +406,20 @@ namespace PeldaRa.PlugIns.Acquisition.StageControl.Stitching
                     double wStep = acqControl.acqControl.Document.xDim / stepX;
                     double hStep = acqControl.acqControl.Document.yDim / stepY;
 
-                    // An area no wider than one tile is replaced by a single tile centred on 0 in
-                    // that axis. This changes the saved settings values, not the edit boxes.
+                    // An area no wider than one tile is replaced by a single tile centred on the
+                    // area's middle in that axis. This changes the saved settings values, not the
+                    // edit boxes.
                     if (Math.Abs(Global.Settings.Stitching.fromPos.X - Global.Settings.Stitching.toPos.X) <= wStep)
                     {
-                        Global.Settings.Stitching.fromPos.X = -wStep / 2;
-                        Global.Settings.Stitching.toPos.X = wStep / 2;
+                        double centreX = (Global.Settings.Stitching.fromPos.X + Global.Settings.Stitching.toPos.X) / 2;
+                        Global.Settings.Stitching.fromPos.X = centreX - wStep / 2;
+                        Global.Settings.Stitching.toPos.X = centreX + wStep / 2;
                     }
                     if (Math.Abs(Global.Settings.Stitching.fromPos.Y - Global.Settings.Stitching.toPos.Y) <= hStep)
                     {
-                        Global.Settings.Stitching.fromPos.Y = -hStep / 2;
-                        Global.Settings.Stitching.toPos.Y = hStep / 2;
+                        double centreY = (Global.Settings.Stitching.fromPos.Y + Global.Settings.Stitching.toPos.Y) / 2;
+                        Global.Settings.Stitching.fromPos.Y = centreY - hStep / 2;
+                        Global.Settings.Stitching.toPos.Y = centreY + hStep / 2;
                     }
 
                     // Tiles advance by (1 - overlap/100) of a tile. Example: a 500 µm tile at 20 %
