@@ -1834,13 +1834,17 @@ namespace DetectorPiCam
 
 			FileInfo fi = new FileInfo(locFileName);
 
-			// A file found at the derived or explicit location is deleted. Only the copy under
-			// Global.SettingsCamerasPath is read.
+			// A file found at the derived or explicit location is copied to the cameras folder when
+			// no copy exists there, then deleted. Only the copy under Global.SettingsCamerasPath is
+			// read.
 			if (File.Exists(locFileName))
 			{
 				string s = Global.SettingsCamerasPath + fi.Name;
 
-				if (File.Exists(locFileName))
+				if (!File.Exists(s))
+					File.Copy(locFileName, s);
+
+				if (File.Exists(locFileName) && !string.Equals(Path.GetFullPath(locFileName), Path.GetFullPath(s), StringComparison.OrdinalIgnoreCase))
 					File.Delete(locFileName);
 			}
 
