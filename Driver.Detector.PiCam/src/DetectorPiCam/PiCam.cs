@@ -1292,20 +1292,20 @@ namespace DetectorPiCam
         [DllImport("picam.dll", ExactSpelling = true, CharSet = CharSet.Unicode, SetLastError = true, CallingConvention = CallingConvention.StdCall)]
         static extern unsafe void                                               Picam_SetParameterModulationsValue(IntPtr camera, PicamParameter parameter, PicamModulations* value);
 
-        public static unsafe bool                                               SetParameterModulationsValue(nint handle, List<PicamRoi> value)
+        public static unsafe bool                                               SetParameterModulationsValue(nint handle, PicamParameter parameter, List<PicamModulation> value)
         {
             int                                                                 settable    = 0;
 
-            if (GetParameterValueType(handle, PicamParameter.PicamParameter_Rois) != PicamValueType.PicamValueType_Rois ||
+            if (GetParameterValueType(handle, parameter) != PicamValueType.PicamValueType_Modulations ||
                 value == null || value.Count == 0)
                 return false;
 
             UnmanagedMemory                                                     unmanaged   = new UnmanagedMemory();
-            PicamRoi[]                                                          rois        = value.ToArray();
-            int                                                                 uSize       = Marshal.SizeOf(typeof(PicamRoi));
+            PicamModulation[]                                                   rois        = value.ToArray();
+            int                                                                 uSize       = Marshal.SizeOf(typeof(PicamModulation));
             int                                                                 totalSize   = uSize * value.Count;
             IntPtr                                                              ptr         = unmanaged.Allocate(totalSize);
-            IntPtr                                                              ptr2        = unmanaged.Allocate(Marshal.SizeOf(typeof(PicamRoi)));
+            IntPtr                                                              ptr2        = unmanaged.Allocate(Marshal.SizeOf(typeof(PicamModulation)));
 
             for (int i = 0; i < value.Count; i++)
             {
@@ -1313,16 +1313,16 @@ namespace DetectorPiCam
                 MoveMemory(ptr + i * uSize, ptr2, uSize);
             }
 
-            PicamRois                                                           actual = new PicamRois()
+            PicamModulations                                                    actual = new PicamModulations()
             {
-                roi_array = (PicamRoi*)ptr,
-                roi_count = value.Count,
+                modulation_array = (PicamModulation*)ptr,
+                modulation_count = value.Count,
             };
 
-            Picam_CanSetParameterRoisValue(handle, PicamParameter.PicamParameter_Rois, &actual, &settable);
+            Picam_CanSetParameterModulationsValue(handle, parameter, &actual, &settable);
 
             if (settable != 0)
-                Picam_SetParameterRoisValue(handle, PicamParameter.PicamParameter_Rois, &actual);
+                Picam_SetParameterModulationsValue(handle, parameter, &actual);
 
             unmanaged.FreeAll();
 
