@@ -119,17 +119,20 @@ namespace PeldaRa.Controls.Windows
             Setup.Offsets.Add(offset);
             Setup.Offsets.Sort(CompareOffsets);            
 
-            // Rebuilds the list from the setup and selects the new entry. Items already removed
-            // from the list come back, and unsaved Accept edits on the old Tags are lost.
+            // Rebuilds the list from its own offsets plus a clone of the new one, in wavelength
+            // order, and selects the new entry. Removed items stay out and Accept edits are kept.
+            List<Setup.Offset> listOffsets = listMain.Items.Cast<ListBoxItem>().Select(listItem => (Setup.Offset)listItem.Tag).ToList();
+            listOffsets.Add(Library.Tools.ObjectClone.Clone(offset));
+            listOffsets.Sort(CompareOffsets);
             listMain.Items.Clear();
-            if (Setup.Offsets != null && Setup.Offsets.Count > 0)
+            if (listOffsets.Count > 0)
             {
                 int i = 0;
-                foreach (Setup.Offset o in Setup.Offsets)
+                foreach (Setup.Offset o in listOffsets)
                 {
                     ListBoxItem item = new ListBoxItem();
                     item.Content = o.Wavelength.ToString("#0.000");
-                    item.Tag = Library.Tools.ObjectClone.Clone(o);
+                    item.Tag = o;
                     int index = listMain.Items.Add(item);
 
                     // If several items matched, the last index would win; uniqueness above keeps
