@@ -438,6 +438,8 @@ namespace Setup.AutoAlignment
         /// </summary>
         private void DoAlignEntranceJob()
         {
+            // The exposure time in use before the job, restored when the job ends.
+            object exposureTime = null;
             try
             {
                 //Checks
@@ -455,7 +457,8 @@ namespace Setup.AutoAlignment
                 motorAlignLin.MoveTo(Global.Settings.AlignEntrance.LinearStagePositionName);
 
                 //Exposure time down
-                CurrentDetector.SetParameterValue(eParameters.ExposureTimeMilliseconds, 5);
+                exposureTime = CurrentDetector.GetParameterValue(eParameters.ExposureTimeMilliseconds);
+                CurrentDetector.SetParameterValue(eParameters.ExposureTimeMilliseconds, 5.0);
                 if(!CurrentDetector.SetupAcquisition())
                     throw new Exception("Detector setup failed");
 
@@ -476,7 +479,11 @@ namespace Setup.AutoAlignment
             {
                 //Setup settings for detector
                 if(CurrentDetector != null)
+                {
+                    if(exposureTime != null)
+                        CurrentDetector.SetParameterValue(eParameters.ExposureTimeMilliseconds, exposureTime);
                     CurrentDetector.SetupAcquisition();
+                }
             }
         }
 
