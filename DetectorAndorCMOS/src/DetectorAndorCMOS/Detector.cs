@@ -43,7 +43,8 @@ namespace DetectorAndorCMOS
 
         /// <summary>
         /// Number of image buffers queued with the SDK before a continuous acquisition starts; each
-        /// buffer is ImageSizeBytes long and owned by acqMemory until Abort frees them.
+        /// buffer is ImageSizeBytes long and owned by acqMemory until Abort or the next setup frees
+        /// them.
         /// </summary>
         private int NumberOfBuffers = 10;
         internal int handle;
@@ -658,6 +659,12 @@ namespace DetectorAndorCMOS
             // the SDK will deliver.
             var imageSize = AndorSDK.GetInt(this.handle, "ImageSizeBytes");
             this.PixelEncoding = AndorSDK.GetFeatureEnumerated(this.handle, "PixelEncoding");
+
+            // Buffers queued by an earlier setup are released first, in the order Abort uses, so
+            // repeated setups do not pile up buffers.
+            AndorSDK.AcquisitionStop(this.handle);
+            AndorSDK.Flush(this.handle);
+            acqMemory.FreeAll();
 
             // Continuous modes queue NumberOfBuffers buffers and start acquisition; otherwise one
             // buffer is queued and acquisition is not started here.
