@@ -606,7 +606,7 @@ namespace DetectorGarrilia
             int h = (int)this.Properties.ChipInfo.Size.Height;
 
             // The mode and bin sizes are read from this.Settings, not from the settings argument.
-            // Custom leaves all coordinates and bins at 0.
+            // Only binning is sent to the camera, so every mode covers the whole sensor.
             switch (this.Settings.ROI.Mode)
             {
                 case RegionOfInterestMode.FullSensor:
@@ -641,7 +641,14 @@ namespace DetectorGarrilia
                     yBin = h;
                     break;
 
-                case RegionOfInterestMode.Custom: //Custom from Properties
+                case RegionOfInterestMode.Custom: //Custom binning from the first region of the settings
+                    x1 = 0;
+                    x2 = w - 1;
+                    xBin = this.Settings.ROI.ROIs[0].xbin;
+
+                    y1 = 0;
+                    y2 = h - 1;
+                    yBin = this.Settings.ROI.ROIs[0].ybin;
                     break;
 
                 case RegionOfInterestMode.Special:
