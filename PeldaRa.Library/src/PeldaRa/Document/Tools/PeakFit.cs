@@ -97,8 +97,7 @@ namespace PeldaRa.Document.Tools
 
             Document document = new Document(_data);
 
-            // The peak is searched on the smoothed data, but the walks still start from _xPos;
-            // only the start value comes from the found peak.
+            // The peak is searched near _xPos, and the walks start from the found peak.
             int actPeakPosition = document.SearchPeak(_xPos, _yPos, 0, maxCounts: 5);
 
             if (actPeakPosition < 0) return null;
@@ -112,15 +111,15 @@ namespace PeldaRa.Document.Tools
             currValue = value;
 
             // increase starting index to centerposition to get limited by the borders of the measurement
-            for (i = 1; i < _xPos; i++)
+            for (i = 1; i < actPeakPosition; i++)
             {
                 // Stops before index 0, so the left border never reaches the first pixel.
-                if (!(_xPos - i > 0))
+                if (!(actPeakPosition - i > 0))
                 {
                     break;
                 }
 
-                double val = _data.GetValueAt(_xPos - i, _yPos, Double.NaN);
+                double val = _data.GetValueAt(actPeakPosition - i, _yPos, Double.NaN);
 
                 double diffAbs = System.Math.Abs(currValue - val);
                 double ratioLin = val / currValue;
@@ -140,14 +139,14 @@ namespace PeldaRa.Document.Tools
             //Border on right side
             int rightHalfWidth = 0;
             currValue = value;
-            for (i = 1; i < _document.xDim - _xPos; i++)
+            for (i = 1; i < _document.xDim - actPeakPosition; i++)
             {
                 // Stops before the last pixel, so the right border stays inside the frame.
-                if (!(_xPos + i < _document.xDim - 1))
+                if (!(actPeakPosition + i < _document.xDim - 1))
                 {
                     break;
                 }
-                double val = _data.GetValueAt(_xPos + i, _yPos, Double.NaN);
+                double val = _data.GetValueAt(actPeakPosition + i, _yPos, Double.NaN);
                 double diffAbs = System.Math.Abs(currValue - val);
                 double ratioLin = val / currValue;
 
@@ -164,7 +163,7 @@ namespace PeldaRa.Document.Tools
             // cannot be computed.
             if ((leftHalfWidth < 1) || (rightHalfWidth < 1)) return null;
 
-            for (i = (_xPos - leftHalfWidth); i <= (_xPos + rightHalfWidth); i++)
+            for (i = (actPeakPosition - leftHalfWidth); i <= (actPeakPosition + rightHalfWidth); i++)
             {
                 points.Add(new System.Windows.Point(i, _data.GetValueAt(i, _yPos, Double.NaN)));
             }
