@@ -1301,7 +1301,7 @@ namespace DetectorPiCam
                 return false;
 
             UnmanagedMemory                                                     unmanaged   = new UnmanagedMemory();
-            PicamModulation[]                                                   rois        = value.ToArray();
+            PicamModulation[]                                                   modulations = value.ToArray();
             int                                                                 uSize       = Marshal.SizeOf(typeof(PicamModulation));
             int                                                                 totalSize   = uSize * value.Count;
             IntPtr                                                              ptr         = unmanaged.Allocate(totalSize);
